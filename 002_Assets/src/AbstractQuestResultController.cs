@@ -1,0 +1,6 @@
+using UnityEngine;
+using Burst.Shared.Dto.Quest;
+
+public abstract class AbstractQuestResultController : MonoBehaviour
+{
+}

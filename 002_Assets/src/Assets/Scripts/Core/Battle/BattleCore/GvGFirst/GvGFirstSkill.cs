@@ -1,0 +1,48 @@
+using System;
+using System.Linq;
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core.Models.Managers.ConstInfo;
+using Burst.Shared.Common.AppCode;
+using Burst.Shared.Dto.Battle.Editor;
+using Burst.Shared.Dto.Battle.Const;
+using Burst.Shared.Dto.Battle.Core;
+using Burst.Shared.Dto.Battle.Models;
+using UniRx;
+using UnityEngine;
+
+namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
+{
+    /// <summary>
+    /// Skill that also sends some player skills to other raid players.
+    /// </summary>
+    public class GvGFirstSkill : Skill
+    {
+        public GvGFirstSkill(AbstractCharacterController characterController, BattleSkillMasterDto skillMaster) : base(characterController, skillMaster)
+        {
+        }
+
+        public override void ExecuteMotion(AbstractCharacterController[] targets, bool canExecute)
+        {
+            // Sends before running the local motion.
+            SendExecute(targets, canExecute);
+
+            base.ExecuteMotion(targets, canExecute);
+        }
+
+        public override void SendExecute(AbstractCharacterController[] targets, bool canExecute)
+        {
+            if (CharacterController.PlayerType == BattleConstBase.PlayerType.Player)
+            {
+                // Only player skills that target the whole party or a single one are sent; others
+                // stay local.
+                if (SkillMaster.IsAllParty ||
+                    (SkillMaster.TargetType == BattleConstBase.TargetType.One &&
+                     SkillMaster.Category == BattleConstBase.SkillCategory.Single))
+                {
+                    SingletonMonoBehaviour<GvGFirstRoundPhotonManager>.Instance.Events.SendExecuteSkill(SkillMaster, canExecute);
+                }
+            }
+            
+        }
+    }
+}

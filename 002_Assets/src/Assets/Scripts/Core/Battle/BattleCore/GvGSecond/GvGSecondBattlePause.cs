@@ -1,0 +1,30 @@
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Components.Raid.Api.Battle.RaidSecond.GimmickTrigger;
+using Assets.Scripts.Core.Battle.BattleCore.Yielder;
+using Assets.Scripts.Core.Utility;
+using Assets.Scripts.EnumValues;
+using Burst.Shared.Common.AppCode;
+using Burst.Shared.Dto.Battle.Const;
+using Burst.Shared.Dto.Battle.Core;
+using Burst.Shared.Dto.Raid.RaidSecond.GimmickTrigger;
+
+namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
+{
+    public class GvGSecondBattlePause : BattlePause
+    {
+        public GvGSecondBattlePause(UIPauseController controller) : base(controller)
+        {
+
+        }
+
+        /// <summary>
+        /// Pause is always unavailable, and Initialize sets nothing up.
+        /// </summary>
+        public override bool CaneExecute { get { return false; } }
+
+        public override void Initialize()
+        {
+
+        }
+    }
+}

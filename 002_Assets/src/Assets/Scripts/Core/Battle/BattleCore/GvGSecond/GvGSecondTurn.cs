@@ -1,0 +1,512 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.Common;
+using Assets.Scripts.Common.Master;
+using Assets.Scripts.Components.BattleCharacters;
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Components.Screens;
+using Assets.Scripts.Components.UI.Common;
+using Assets.Scripts.EnumValues;
+using Assets.Scripts.Core.Utility;
+using Burst.Shared.Common.AppCode;
+using Burst.Shared.Common.Dto.Home;
+using Burst.Shared.Dto.Battle.Const;
+using Burst.Shared.Dto.Battle.Core;
+using Burst.Shared.Dto.GvG;
+using UniRx;
+using UnityEngine;
+
+namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
+{
+    public partial class GvGSecondTurn : Turn
+    {
+        private readonly BattleDataHolder _battleData;
+        private readonly long _timeStamp;
+        private readonly Dictionary<BattleConstBase.PlayerType, Dictionary<DeckPosition, int>> _beforeHitPoints;
+        private readonly Dictionary<BattleConstBase.PlayerType, Dictionary<DeckPosition, int>> _beforeBurstCastTurns;
+        private readonly Dictionary<BattleConstBase.PlayerType, Dictionary<DeckPosition, int>> _beforeSkillCastTurns;
+        private readonly Dictionary<BattleConstBase.PlayerType, Dictionary<DeckPosition, int>> _beforeRevivalCounts;
+        private long _lastAttackTimeStatmp;
+        private enum AnimationTypes
+        {
+            Damage = 1,
+            Died,
+            Heal,
+            Revive,
+        }
+
+        private readonly Dictionary<int, bool> _sendTurnResults;
+
+        public GvGSecondTurn(int turnCount) : base(turnCount)
+        {
+            _battleData = BattleDataHolder.Instance;
+            // The time stamp of the last attack when this turn was created. It is returned
+            // unchanged by GetGvGSecondTimeStamp.
+            _timeStamp = _battleData.BattleApiModel.GvGSecondApiModel.LastAttackTimeStatmp;
+            _lastAttackTimeStatmp = _battleData.BattleApiModel.GvGSecondApiModel.LastAttackTimeStatmp;
+            // One flag for each attack turn, numbered from 1 to AttackTurnCount. All start false.
+            _sendTurnResults = Enumerable.Range(1, (int)_battleData.BattleApiModel.GvGSecondApiModel.AttackTurnCount)
+                .ToDictionary(x => x, y => false);
+            // The starting snapshots use the first battle master's enemies and the stored player
+            // data. A null burst or skill counts as cast turn 0.
+            var battleMaster = BattleDataHolder.Instance.QuestMaster.BattleMasters.First();
+            _beforeHitPoints = new Dictionary<BattleConstBase.PlayerType, Dictionary<DeckPosition, int>>
+            {
+                {
+                    BattleConstBase.PlayerType.Player,
+                    _battleData.Players.ToDictionary(
+                        x => x.DeckPosition,
+                        y => y.HitPoint)
+                },
+                {
+                    BattleConstBase.PlayerType.Enermy,
+                    battleMaster.Enemies.ToDictionary(
+                        x => x.DeckPosition,
+                        y => y.HitPoint)
+                },
+            };
+            _beforeBurstCastTurns = new Dictionary<BattleConstBase.PlayerType, Dictionary<DeckPosition, int>>
+            {
+                {
+                    BattleConstBase.PlayerType.Player,
+                    _battleData.Players.ToDictionary(
+                        x => x.DeckPosition,
+                        y => y.BurstAttackMotion?.FirstCastTurn ?? 0)
+                },
+                {
+                    BattleConstBase.PlayerType.Enermy,
+                    battleMaster.Enemies.ToDictionary(
+                        x => x.DeckPosition,
+                        y => y.BurstAttackMotion?.FirstCastTurn ?? 0)
+                },
+            };
+            _beforeSkillCastTurns = new Dictionary<BattleConstBase.PlayerType, Dictionary<DeckPosition, int>>
+            {
+                {
+                    BattleConstBase.PlayerType.Player,
+                    _battleData.Players.ToDictionary(
+                        x => x.DeckPosition,
+                        y => y.Skill?.FirstCastTurn ?? 0)
+                },
+                {
+                    BattleConstBase.PlayerType.Enermy,
+                    battleMaster.Enemies.ToDictionary(
+                        x => x.DeckPosition,
+                        y => y.Skill?.FirstCastTurn ?? 0)
+                },
+            };
+            _beforeRevivalCounts = new Dictionary<BattleConstBase.PlayerType, Dictionary<DeckPosition, int>>
+            {
+                {
+                    BattleConstBase.PlayerType.Player,
+                    _battleData.Players.ToDictionary(
+                        x => x.DeckPosition,
+                        y => y.RevivalCount)
+                },
+                {
+                    BattleConstBase.PlayerType.Enermy,
+                    battleMaster.Enemies.ToDictionary(
+                        x => x.DeckPosition,
+                        y => y.RevivalCount)
+                },
+            };
+        }
+
+        public override long GetGvGSecondTimeStamp()
+        {
+            return _timeStamp;
+        }
+
+        /// <summary>
+        /// Only an enemy turn that is not a restart sends the turn result first. The base Init then
+        /// runs from the completion callback.
+        /// </summary>
+        public override void Init(bool isPlayer, bool isShowCutIn, bool isBattleStart, bool isRestart, Action completeAction = null)
+        {
+            IsChanging.Value = true;
+            if (isPlayer)
+            {
+                base.Init(true, isShowCutIn, isBattleStart, isRestart, completeAction);
+            }
+            else if (isRestart)
+            {
+                base.Init(false, isShowCutIn, isBattleStart, true, completeAction);
+            }
+            else
+            {
+                var complete = new Action(() =>
+                {
+                    base.Init(false, isShowCutIn, isBattleStart, false, completeAction);
+                });
+                SendTurnResult(complete, false);
+            }
+        }
+
+
+        public override bool IsSendTurnResult(int turnCount)
+        {
+            // Turn numbers outside 1 to AttackTurnCount report false.
+            return _sendTurnResults.ContainsKey(turnCount) && _sendTurnResults[turnCount];
+        }
+
+        private void AddSendTurnResult(int turnCount)
+        {
+            // Turn numbers without a flag are ignored.
+            if (!_sendTurnResults.ContainsKey(turnCount))
+            {
+                return;
+            }
+
+            _sendTurnResults[Count.Value] = true;
+        }
+
+        private IEnumerator UpdateEnemyStatus(GvGSecondRoundBattleTurnResultDto result, Action complete)
+        {
+            // 失敗
+            if (result.ErrorCode == BattleApiErrorCode.BossBattleEnd)
+            {
+                NoticeManager.Instance.CreateNoticeShort(
+                    "失敗",
+                    result.ErrorMessage,
+                    "OK",
+                    () =>
+                    {
+                        SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("GvGTopScene", 0f);
+                        BgmController.Play(BGM.聖戦ホームテーマ, 0, 0, 0);
+                    },
+                    string.Empty,
+                    null);
+                yield break;
+            }
+
+            // 終了ターン
+            if (result.ErrorCode == BattleApiErrorCode.LastTurnEnd)
+            {
+                NoticeManager.Instance.CreateNoticeShort(
+                    "失敗",
+                    result.ErrorMessage,
+                    "OK",
+                    () =>
+                    {
+                        var p = BattleManager.Quest.CreateGvGSecondResultParameter() as GvGSecondRoundBattleResultParameter;
+                        BattleManager.Quest.OnLoadGvGSecondResult(p);
+                    },
+                    string.Empty,
+                    null);
+                yield break;
+            }
+
+            if (result.ShouldShowSliceIn)
+            {
+                SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(
+                    BattleConstBase.PlayerType.Player,
+                    "メンバーの攻撃");
+            }
+
+            var offsetHitPoints = new Dictionary<DeckPosition, int>();
+            var animationTypess = new Dictionary<DeckPosition, AnimationTypes>();
+            for (int i = 0; i < BattleManager.Enemies.Length; i++)
+            {
+                var deckPosition = BattleManager.Enemies[i].Character.DeckPosition;
+                var resultEnemy = result.Enemies.FirstOrDefault(x => x.DeckPosition == deckPosition);
+                // Enemies the server did not report keep their hit point and cast turns unchanged
+                // for this turn.
+                if (resultEnemy == null)
+                {
+                    continue;
+                }
+
+                if (BattleManager.Enemies[i].Character.HitPoint != resultEnemy.HitPoint)
+                {
+                    // A negative offset is damage and a positive one is healing. For example, 1200
+                    // before and 900 from the server gives -300.
+                    var offsetHitPoint = resultEnemy.HitPoint - BattleManager.Enemies[i].Character.HitPoint;
+                    // Only a crossing from alive to dead counts as a death. An enemy that was
+                    // already at zero and stays at or below zero takes the later branches, so it
+                    // is never killed twice and DeadCount is not raised again.
+                    if (BattleManager.Enemies[i].Character.HitPoint > 0 && resultEnemy.HitPoint <= 0)
+                    {
+                        // Hit points set by the server have no real attacker, so a fixed player
+                        // slot with plain, non-critical flags is used only to show the damage
+                        // number.
+                        var attackResult = new AttackResultDto(DeckPosition.Player1st, BattleConstBase.PlayerType.Player, 1, 1)
+                        {
+                            IsCritical = false,
+                            IsMiss = false,
+                            IsOverKill = false,
+                            ElementAffinityType = BattleConstBase.ElementAffinityType.None,
+                            EffectPoint = offsetHitPoint,
+                        };
+                        BattleManager.Enemies[i].CharacterMotion.ShowDamagePoint(attackResult);
+                        BattleManager.Enemies[i].Character.HitPoint = resultEnemy.HitPoint;
+
+                        BattleManager.Enemies[i].Character.State.Value = BattleConstBase.CharacterState.Dead;
+                        ++BattleManager.Enemies[i].Character.DeadCount;
+                        // A dead enemy can no longer be the target, so another target is chosen
+                        // while one is still alive.
+                        if (BattleManager.Instance.TargetDeckPosition.Value == deckPosition)
+                        {
+                            BattleManager.Instance.TrySetTargetDeckPosition();
+                        }
+                        animationTypess.Add(deckPosition, AnimationTypes.Died);
+                    }
+                    else if (BattleManager.Enemies[i].Character.HitPoint <= 0 && resultEnemy.HitPoint > 0)
+                    {
+                        BattleManager.Enemies[i].Character.HitPoint = resultEnemy.HitPoint;
+                        BattleManager.Enemies[i].Character.State.Value = BattleConstBase.CharacterState.Idle;
+                        animationTypess.Add(deckPosition, AnimationTypes.Revive);
+                    }
+                    else if (offsetHitPoint < 0)
+                    {
+                        var attackResult = new AttackResultDto(DeckPosition.Player1st, BattleConstBase.PlayerType.Player, 1, 1)
+                        {
+                            IsCritical = false,
+                            IsMiss = false,
+                            IsOverKill = false,
+                            ElementAffinityType = BattleConstBase.ElementAffinityType.None,
+                            EffectPoint = offsetHitPoint,
+                        };
+                        BattleManager.Enemies[i].CharacterMotion.ShowDamagePoint(attackResult);
+                        BattleManager.Enemies[i].Character.HitPoint = resultEnemy.HitPoint;
+                        animationTypess.Add(deckPosition, AnimationTypes.Damage);
+                    }
+                    else if (offsetHitPoint > 0)
+                    {
+                        BattleManager.Enemies[i].Character.HitPoint = resultEnemy.HitPoint;
+                        animationTypess.Add(deckPosition, AnimationTypes.Heal);
+                    }
+                    else
+                    {
+                        // This branch is reached only when the offset is zero, which the outer
+                        // check rules out. If it were reached, the enemy would get no animation
+                        // entry and no offset entry.
+                        continue;
+                    }
+
+                    // Only enemies with a changed hit point are added here, and each has a
+                    // matching entry in animationTypess. The animation step looks up
+                    // animationTypess by the same key.
+                    offsetHitPoints.Add(deckPosition, offsetHitPoint);
+                }
+
+                if (resultEnemy.BurstAttackMotion != null)
+                {
+                    // The server's FirstCastTurn is one behind the value shown here, so one is
+                    // added. The result is capped at the character's own CastTurn: a server value
+                    // of 4 becomes 5, and with a CastTurn of 3 the gauge shows 3.
+                    var burstCastTurn = resultEnemy.BurstAttackMotion.FirstCastTurn + 1;
+
+                    BattleManager.Enemies[i].BurstAttack.CastTurn.Value = burstCastTurn <= BattleManager.Enemies[i].Character.BurstAttackMotion.CastTurn
+                        ? burstCastTurn
+                        : BattleManager.Enemies[i].Character.BurstAttackMotion.CastTurn;
+                }
+
+                if (resultEnemy.Skill != null)
+                {
+                    // Same rule as the burst gauge: the server value plus one, capped at the
+                    // skill's own CastTurn.
+                    var skillCastTurn = resultEnemy.Skill.FirstCastTurn + 1;
+                    BattleManager.Enemies[i].Skill.CastTurn.Value = skillCastTurn <= BattleManager.Enemies[i].Character.Skill.CastTurn
+                        ? skillCastTurn
+                        : BattleManager.Enemies[i].Character.Skill.CastTurn;
+                }
+            }
+
+            if (offsetHitPoints.Any())
+            {
+                // All enemy animations run in parallel. This coroutine continues only after every
+                // one of them has sent OnCompleted, and each one does so in its hide callback.
+                yield return Observable.StartAsCoroutine(
+                    offsetHitPoints.Select(
+                        x =>
+                            Observable.FromCoroutine<Unit>(
+                                (observer, cancel) => ExecuteResultAnimationAsync(observer, cancel, x.Key, animationTypess[x.Key], x.Value)))
+                        .WhenAll());
+            }
+
+            // The loop waits for as long as every character is dead, has its parent object hidden
+            // and is not running a death action.
+            while (BattleManager.AllCharacterControllers.All(x =>
+                    !x.Character.IsAlive.Value
+                    && !x.transform.parent.gameObject.activeSelf
+                    && !x.IsDeadAction))
+            {
+                yield return null;
+            }
+
+            // The snapshots below become the "before" state that the next turn's result is
+            // compared with. They must be taken after the animations, because the animations can
+            // still change hit points.
+            _lastAttackTimeStatmp = result.LastAttackTimeStatmp;
+            _beforeHitPoints[BattleConstBase.PlayerType.Player] = BattleManager.Players.ToDictionary(
+                x => x.Character.DeckPosition,
+                y => y.Character.HitPoint);
+            _beforeHitPoints[BattleConstBase.PlayerType.Enermy] = BattleManager.Enemies.ToDictionary(
+                x => x.Character.DeckPosition,
+                y => y.Character.HitPoint);
+
+            _beforeBurstCastTurns[BattleConstBase.PlayerType.Player] = BattleManager.Players.ToDictionary(
+                x => x.Character.DeckPosition,
+                y => y.BurstAttack?.CastTurn.Value ?? 0);
+            _beforeBurstCastTurns[BattleConstBase.PlayerType.Enermy] = BattleManager.Enemies.ToDictionary(
+                x => x.Character.DeckPosition,
+                y => y.BurstAttack?.CastTurn.Value ?? 0);
+
+            _beforeSkillCastTurns[BattleConstBase.PlayerType.Player] = BattleManager.Players.ToDictionary(
+                x => x.Character.DeckPosition,
+                y => y.Skill?.CastTurn.Value ?? 0);
+            _beforeSkillCastTurns[BattleConstBase.PlayerType.Enermy] = BattleManager.Enemies.ToDictionary(
+                x => x.Character.DeckPosition,
+                y => y.Skill?.CastTurn.Value ?? 0);
+
+            _beforeRevivalCounts[BattleConstBase.PlayerType.Player] = BattleManager.Players.ToDictionary(
+                x => x.Character.DeckPosition,
+                y => y.Character.RevivalCount);
+            _beforeRevivalCounts[BattleConstBase.PlayerType.Enermy] = BattleManager.Enemies.ToDictionary(
+                x => x.Character.DeckPosition,
+                y => y.Character.RevivalCount);
+
+
+            // Clears the pending heal amounts so that the next turn's wait on CurrentAddHitPoint
+            // does not stall.
+            BattleManager.AllCharacterControllers.ForEach(x => x.Character.CurrentAddHitPoint = 0);
+
+            // On the last attack turn, if the battle has not been judged over, the round-end
+            // motion is played instead of the completion action, so the next turn does not start.
+            if (BattleManager.Turn.Count.Value == _battleData.BattleApiModel.GvGSecondApiModel.AttackTurnCount
+                && !BattleManager.Battle.IsJudgeEnd)
+            {
+                BattleManager.BattleResultCutInController.BattleResultMotion.ExecuteToBeContinued();
+            }
+            else
+            {
+                complete?.Invoke();
+            }
+        }
+
+        private IEnumerator ExecuteResultAnimationAsync(
+            IObserver<Unit> observer,
+            CancellationToken cancel,
+            DeckPosition deckPosition,
+            AnimationTypes animationType,
+            int offsetHitPoint)
+        {
+            var controller = BattleManager.Enemies.FirstOrDefault(x => x.Character.DeckPosition == deckPosition);
+            // An enemy at zero or below shows its bar and numbers on the dead motion, so the
+            // matching controller is chosen once here.
+            var healController = controller.Character.HitPoint <= 0
+                ? controller.CharacterMotion.DeadMotion.HealPointController
+                : controller.CharacterMotion.HealPointController;
+            // The bar moves from the previous value, which is the current value minus the offset,
+            // to the current value.
+            var isVisibleHPBar = healController.TrySetVisibleHitPointBarConditionally(
+                healController.HitPoint,
+                (healController.HitPoint - offsetHitPoint), true);
+            // Waits one frame so the bar visibility takes effect before the numbers appear.
+            yield return null;
+
+            switch (animationType)
+            {
+                case AnimationTypes.Damage:
+                    if (controller.Character.HitPoint <= 0)
+                    {
+                        controller.CharacterMotion.DeadMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
+                    }
+                    else
+                    {
+                        controller.CharacterMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
+                    }
+                    break;
+                case AnimationTypes.Died:
+                    if (controller.Character.HitPoint <= 0)
+                    {
+                        controller.CharacterMotion.DeadMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
+                    }
+                    else
+                    {
+                        controller.CharacterMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
+                    }
+                    break;
+                case AnimationTypes.Heal:
+                    if (controller.Character.HitPoint <= 0)
+                    {
+                        controller.CharacterMotion.DeadMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
+                    }
+                    else
+                    {
+                        controller.CharacterMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
+                    }
+                    // Healing also raises the pending heal amount. The wait below holds until that
+                    // amount has been used up.
+                    healController.HealPoint += offsetHitPoint;
+                    break;
+                case AnimationTypes.Revive:
+                    break;
+            }
+
+            // Waits until the pending heal has been applied, so the bar does not hide halfway
+            // through.
+            while (controller.Character.CurrentAddHitPoint != 0)
+            {
+                yield return null;
+            }
+
+            if (isVisibleHPBar)
+            {
+                // The extra frame lets the bar animation start before its handle is checked.
+                yield return null;
+                while (!controller.CharacterMotion.DeadMotion.AnimationController.HitPointBar.AnimationHandle.IsCompleted)
+                {
+                    yield return null;
+                }
+            }
+
+            if (controller.Character.HitPoint <= 0)
+            {
+                // observer must always be completed inside the hide callback. Otherwise the
+                // parallel wait in UpdateEnemyStatus never finishes.
+                controller.CharacterMotion.DeadMotion.HideHealPointController(
+                    () =>
+                    {
+                        // A revived enemy still has the dead motion showing, so the living motion
+                        // is restored and its hit point refreshed here.
+                        if (animationType == AnimationTypes.Revive)
+                        {
+                            controller.CharacterMotion.DeadMotion.SetVisibleMotion(false);
+                            controller.CharacterMotion.SetVisibleMotion(true);
+                            controller.CharacterMotion.UpdateHitPoint();
+                            controller.CharacterMotion.Idle();
+                        }
+                        observer.OnNext(Unit.Default);
+                        observer.OnCompleted();
+                    });
+            }
+            else
+            {
+                controller.CharacterMotion.HideHealPointController(() =>
+                {
+                    switch (animationType)
+                    {
+                        case AnimationTypes.Died:
+                        case AnimationTypes.Damage:
+                            // Result is clamped to the range from 0 to HitPointBar.MaxHitPoint.
+                            controller.Character.HitPoint = (controller.Character.HitPoint <= 0)
+                                ? 0
+                                : (HitPointBar.MaxHitPoint < (controller.Character.HitPoint + offsetHitPoint))
+                                ? HitPointBar.MaxHitPoint
+                                : (controller.Character.HitPoint + offsetHitPoint);
+                            controller.CharacterMotion.UpdateHitPoint();
+                            break;
+                        default:
+                            break;
+                    }
+
+                    observer.OnNext(Unit.Default);
+                    observer.OnCompleted();
+                });
+            }
+        }
+    }
+}

@@ -1,0 +1,205 @@
+using System.Collections;
+using System.Linq;
+using Assets.Scripts.Common;
+using Assets.Scripts.Common.Util;
+using Assets.Scripts.Components;
+using Assets.Scripts.Components.Common.Extension;
+using Assets.Scripts.Components.Common.Loader;
+using Assets.Scripts.Components.Common.UIViews;
+using Assets.Scripts.Components.MenuSceneName;
+using Assets.Scripts.Components.MultiQuestSceneName;
+using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
+using Assets.Scripts.Core.Battle.BattleCore.AdditionalSkills;
+using Assets.Scripts.Core.Battle.BattleCore.Audio;
+using Assets.Scripts.Core.Battle.BattleCore.Characters;
+using Assets.Scripts.Core.Battle.BattleCore.FriendSupports;
+using Assets.Scripts.Core.Battle.BattleCore.QuestClearTasks;
+using Assets.Scripts.Core.Battle.BattleCore.SkillEffect.EffectDataProviders;
+using Assets.Scripts.Core.Battle.BattleCore.SkillEffect.Parameters;
+using Assets.Scripts.Core.Battle.BattleCore.SkillEffect.Skills;
+using Assets.Scripts.Core.Battle.BattleCore.Specialties;
+using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks;
+using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Multiply;
+using Assets.Scripts.Core.Battle.BattleCore.States;
+using Assets.Scripts.Core.Battle.BattleCore.TacticsProcesses;
+using Assets.Scripts.Core.Battle.BattleCore.Turns;
+using Assets.Scripts.Core.Battle.BattleCore.UI;
+using Assets.Scripts.Core.Battle.BattleCore.Walls;
+using Assets.Scripts.Core.Battle.Common;
+using Assets.Scripts.Core.Battle.Provider;
+using Assets.Scripts.Core.Battle.Result.Log;
+using Assets.Scripts.Core.Battle.Result.Log.Content;
+using Assets.Scripts.Core.Battle.Story;
+using Assets.Scripts.Core.Burst.Consts;
+using Assets.Scripts.Core.Burst.DB;
+using Assets.Scripts.Core.Burst.DB.Tables;
+using Assets.Scripts.Core.Burst.DB.Tables.Masters;
+using Burst.Shared.Common.AppCode;
+using Burst.Shared.Dto;
+using Burst.Shared.Dto.Battle.Const;
+using Burst.Shared.Dto.Battle.Core;
+using Burst.SharedCode.Const.Battle.Core;
+using DG.Tweening;
+using UniRx;
+using UniRx.Async;
+using UnityEngine;
+using Burst.Shared.Common.AppCode.Const; 
+
+namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Multiply
+{
+    /// <summary>
+    /// Composite gimmick for stages that run two stage gimmicks at once. Each call is routed to
+    /// Gimmick01 or Gimmick02 by the matching entry in StatgeGimmickMasters (index 0 or 1).
+    /// </summary>
+    public class MultiGimmickMultiplyGimmick : GimmickMultiplyGimmick
+    {
+        public MultiGimmickMultiplyGimmick(StageGimmickMasterDto stageGimmickMaster01, StageGimmickMasterDto stageGimmickMaster02) : base(stageGimmickMaster01, stageGimmickMaster02)
+        {
+        }
+
+        /// <summary>
+        /// Runs both child turn-change routines in parallel and resumes only after both have
+        /// finished. The outer observer is handed to each child, so each child signals it on its
+        /// own completion.
+        /// </summary>
+        public override IEnumerator SendExecuteTurnChangeRoutine(IObserver<Unit> observer, CancellationToken cancel, BattleConstBase.PlayerType playerType)
+        {
+            var gimmick01 = Observable.FromCoroutine<Unit>((o, c) => Gimmick01.SendExecuteTurnChangeRoutine(observer, cancel, playerType));
+            var gimmick02 = Observable.FromCoroutine<Unit>((o, c) => Gimmick02.SendExecuteTurnChangeRoutine(observer, cancel, playerType));
+
+            // WhenAll waits for both coroutines, so a slow or cancelled child holds back the whole
+            // turn change.
+            yield return Observable.WhenAll(new[] { gimmick01, gimmick02 }).StartAsCoroutine();
+        }
+
+        /// <summary>
+        /// A received execution is routed by stage gimmick id. Only the first matching child runs.
+        /// An id matching neither master is ignored.
+        /// </summary>
+        public override IEnumerator ReceiveExecuteTurnChangeRoutine(StageGimmickExecution stageGimmickExecution)
+        {
+            // ステージギミック01
+            if (StatgeGimmickMasters[0].Id == stageGimmickExecution.StageGimmickId)
+            {
+                yield return BattleManager.StartCoroutine(Gimmick01.ReceiveExecuteTurnChangeRoutine(stageGimmickExecution));
+            }
+            else if (StatgeGimmickMasters[1].Id == stageGimmickExecution.StageGimmickId)
+            {
+                yield return BattleManager.StartCoroutine(Gimmick02.ReceiveExecuteTurnChangeRoutine(stageGimmickExecution));
+            }
+        }
+
+        /// <summary>
+        /// The completion notice carries no gimmick id, so both children are marked complete
+        /// together.
+        /// </summary>
+        public override void ReceiveCompleteStageGimmick()
+        {
+            Gimmick01.ReceiveCompleteStageGimmick();
+            Gimmick02.ReceiveCompleteStageGimmick();
+        }
+
+        /// <summary>
+        /// Countdown events go only to children whose category is Count. When both are Count
+        /// gimmicks, both receive the event.
+        /// </summary>
+        public override void SuccessCountDown(AbstractCharacterController countDown)
+        {
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick01.SuccessCountDown(countDown);
+            }
+
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick02.SuccessCountDown(countDown);
+            }
+        }
+
+        public override void StopCountDown(AbstractCharacterController countDown, bool isForced)
+        {
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick01.StopCountDown(countDown, isForced);
+            }
+
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick02.StopCountDown(countDown, isForced);
+            }
+        }
+
+        /// <summary>
+        /// Uses the same Count-category filter as SuccessCountDown, so sends and receives reach the
+        /// same children.
+        /// </summary>
+        public override void SendSuccessCountDown(DeckPosition deckPosition)
+        {
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick01.SendSuccessCountDown(deckPosition);
+            }
+
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick02.SendSuccessCountDown(deckPosition);
+            }
+        }
+
+        public override void ReceiveCountDownSuccess(DeckPosition deckPosition)
+        {
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick01.ReceiveCountDownSuccess(deckPosition);
+            }
+
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick02.ReceiveCountDownSuccess(deckPosition);
+            }
+        }
+
+        public override void SendStopCountDown(DeckPosition deckPosition)
+        {
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick01.SendStopCountDown(deckPosition);
+            }
+
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick02.SendStopCountDown(deckPosition);
+            }
+        }
+
+        public override void ReceiveCountDownStop(DeckPosition deckPosition)
+        {
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick01.ReceiveCountDownStop(deckPosition);
+            }
+
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            {
+                Gimmick02.ReceiveCountDownStop(deckPosition);
+            }
+        }
+
+        /// <summary>
+        /// These are two independent checks rather than an else-if. If both masters share the id,
+        /// both children run, one after the other.
+        /// </summary>
+        public override IEnumerator ReceiveExecuteTarget(StageGimmickExecution stageGimmickExecution)
+        {
+            if (StatgeGimmickMasters[0].Id == stageGimmickExecution.StageGimmickId)
+            {
+                yield return BattleManager.StartCoroutine(Gimmick01.ReceiveExecuteTarget(stageGimmickExecution));
+            }
+
+            if (StatgeGimmickMasters[1].Id == stageGimmickExecution.StageGimmickId)
+            {
+                yield return BattleManager.StartCoroutine(Gimmick02.ReceiveExecuteTarget(stageGimmickExecution));
+            }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using Burst.Shared.Common.AppCode;
+using Burst.Shared.Dto.Battle.Core;
+using Burst.Shared.Dto.Character;
+using Burst.Shared.Dto.Battle.Const;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
+
+namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills {
+    /// <summary>
+    /// Turns one or two passive skill records into the matching behaviour object for a character.
+    /// </summary>
+    public class PassiveSkillFactory {
+        /// <summary>
+        /// Returns null when no behaviour applies, so callers must handle a null skill.
+        /// </summary>
+        public static AbstractPassiveSkill CreateInstance(PassiveSkillMasterDto passiveSkillMaster01, PassiveSkillMasterDto passiveSkillMaster02, AbstractCharacterController trigger) {
+            // Without a first record there is no skill, even if a second one is given.
+            if (passiveSkillMaster01 == null) { //スキル01がnullならnull
+                return null;
+            }
+
+            // A second record always produces a combined skill, whatever the categories; the
+            // category switch below is used only for a single record.
+            if (passiveSkillMaster02 != null) { //スキル02が指定されていたら複合
+                return new PassiveSkillMultiply(passiveSkillMaster01, passiveSkillMaster02, trigger);
+            }
+
+            // Each category maps to exactly one behaviour class; adding a category needs a new
+            // case here or it falls through to null.
+            switch (passiveSkillMaster01.Category) {
+                case PassiveSkillType.特定属性攻撃力上昇: //特定属性攻撃力UP
+                    return new PassiveSkillElementKiller(passiveSkillMaster01, trigger);
+                case PassiveSkillType.相手特定属性攻撃力低下: //相手の特定属性攻撃力DOWN
+                    return new PassiveSkillElementResistance(passiveSkillMaster01, trigger);
+                case PassiveSkillType.バーストゲージ上昇量Up: //バーストゲージ上昇量UP
+                    return new PassiveSkillBurstGaugeUp(passiveSkillMaster01, trigger);
+                case PassiveSkillType.クリティカルダメージUp: //クリティカルダメージUP
+                    return new PassiveSkillCriticalUp(passiveSkillMaster01, trigger);
+                case PassiveSkillType.シールド破りダメージUp: //シールド破りダメージUP
+                    return new PassiveSkillShieldBreaker(passiveSkillMaster01, trigger);
+                case PassiveSkillType.エネミー連撃ダメージ無効: //エネミー連撃ダメージ無効
+                    return new PassiveSkillEnemyLinkBreaker(passiveSkillMaster01, trigger);
+                case PassiveSkillType.デバフ無効: //デバフ無効
+                    return new PassiveSkillAntiAbnormalState(passiveSkillMaster01, trigger);
+                case PassiveSkillType.オーラギミック無効: //オーラギミック無効
+                    return new PassiveSkillAuraGimmick(passiveSkillMaster01, trigger);
+                case PassiveSkillType.範囲攻撃無効: //範囲攻撃無効
+                   return new PassiveSkillInvalidAreaEffect(passiveSkillMaster01, trigger);
+                case PassiveSkillType.クリティカル発動時デバフ: //クリティカル発動時デバフ
+                    return new PassiveSkillAddAbnormalStateInCritical(passiveSkillMaster01, trigger);
+                case PassiveSkillType.球ギミック無効: //球ギミック無効
+                    return new PassiveSkillInvalidSphere(passiveSkillMaster01, trigger);
+                case PassiveSkillType.スタックダウン無効: //スタックダウン無効
+                    return new PassiveSkillInvalidCountDown(passiveSkillMaster01, trigger);
+                case PassiveSkillType.バーストが苦手: //相手のバースト攻撃対策
+                    return new PassiveSkillBurstWall(passiveSkillMaster01, trigger);
+                case PassiveSkillType.飛今の静寂: //飛今の静寂
+                    return new PassiveSkillInvalidRangeAttack(passiveSkillMaster01, trigger);
+                case PassiveSkillType.変動の静寂: //変動の静寂
+                    return new PassiveSkillInvalidWall(passiveSkillMaster01, trigger);
+                // These two gauge categories get no behaviour object and return null, the same as
+                // unknown categories.
+                case PassiveSkillType.バーストゲージの満タン1G: //バーストゲージの満タン1G
+                case PassiveSkillType.バーストゲージの満タン1G相手側: //バーストゲージの満タン1G相手側
+                default:
+                    return null;
+            }
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using Assets.Scripts.Common;
+using Assets.Scripts.Common.Constants;
+using Assets.Scripts.Components.Battle.BattleCore.Display;
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Components.RaidBattle.Common;
+using Assets.Scripts.Components.Overworld;
+using Assets.Scripts.Core.Utility;
+using Burst.Shared.Dto.Raid;
+using UnityEngine;
+using Burst.Shared.Common.AppCode;
+using Assets.Scripts.Core.Common.ModuleAPI;
+using Assets.Scripts.Components.RaidBattle.MenuRaid.Wall;
+using Assets.Scripts.Core.Controller.RaidBattle;
+
+namespace Assets.Scripts.Core.Battle.BattleCore.Raid
+{
+    /// <summary>
+    /// Raid version of the menu view motion, adding the raid timer display.
+    /// </summary>
+    public class RaidUIMenuViewMotion : UIMenuViewMotion
+    {
+        // コンストラクタ
+        public RaidUIMenuViewMotion(UIMenuViewController uiMenuViewController)
+            : base(uiMenuViewController)
+        {
+        }
+
+        /// <summary>
+        /// タイマー表示メソッド
+        /// </summary>
+        /// <param name="time"></param>
+        private void DisplayTimer(TimeSpan time)
+        {
+            // 分
+            UIMenuViewController.UITimerMinLabel.text = time.Minutes <= 0 ? "00" : $"{time.Minutes:00}";
+
+            // 秒
+            UIMenuViewController.UITimerSecLabel.text = time.Seconds <= 0 ? "00" : $"{time.Seconds:00}";
+        }
+    }
+}

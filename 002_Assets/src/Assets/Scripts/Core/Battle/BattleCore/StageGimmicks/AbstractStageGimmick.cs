@@ -1,0 +1,120 @@
+using System;
+using System.Collections;
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
+using Burst.Shared.Common.AppCode;
+using Burst.Shared.Dto.Battle.Core;
+using Burst.Shared.Dto.Battle.Const;
+using UniRx;
+
+namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
+{
+    /// <summary>
+    /// ステージギミックのAbstractクラス
+    /// </summary>
+    public abstract class AbstractStageGimmick
+    {
+        /// <summary>
+        /// Set by subclasses once the gimmick is gone; derived classes decide how it affects later
+        /// turns.
+        /// </summary>
+        protected bool IsExtinct { get; set; }
+        public bool IsCompletedStageGimmick { get; set; }
+        public abstract bool IsActivating { get; }
+
+        public abstract bool CanExecuteForSkillAttackCalculation { get; }
+
+        public abstract bool CanExecuteForSkillAttackResult { get; }
+
+        /// <summary>
+        /// Asked per target position, so a gimmick can protect some characters from shield-break
+        /// loss and not others.
+        /// </summary>
+        public abstract bool CanDecrementShieldBreakRate(DeckPosition targetDeckPosition);
+
+        public abstract bool CanExecuteSucceess { get; }
+
+        public abstract IEnumerator OnBattleStart();
+
+        /// <summary>
+        /// プレイヤーのターン開始前チェック
+        /// プレイヤーのカウントダウンを呼び出している場合、減らす。
+        /// </summary>
+        /// <param name="isBattleStart"></param>
+        /// <param name="stageGimmickId"></param>
+        /// <returns></returns>
+        public abstract IEnumerator OnChangePalyerTurn(bool isBattleStart, int? stageGimmickId);
+
+        /// <summary>
+        /// エネミーのターン開始前チェック
+        /// エネミーのカウントダウンを呼び出している場合、減らす。
+        /// </summary>
+        /// <param name="stageGimmickId"></param>
+        /// <returns></returns>
+        public abstract IEnumerator OnChangeEnemyTurn(int? stageGimmickId);
+
+        public abstract void SuccessCountDown(AbstractCharacterController countDown);
+
+        public abstract void StopCountDown(AbstractCharacterController countDown, bool isForced);
+
+        public abstract void OnExtinct(BattleConstBase.StageGimmickCategory stageGimmickCategory, int? attackCharacterId, DeckPosition? deckPosition, bool isMine);
+
+        /// <summary>
+        /// These hooks are nullable delegates; callers should check for null, as subclasses may
+        /// leave them unset.
+        /// </summary>
+        public abstract System.Action AttackStartAction { get; protected set; }
+
+        public abstract System.Action<BattleArithmeticParameter> AttackCalculateAction { get; protected set; }
+
+        public abstract System.Action<AttackResultDto, bool, bool, BattleConstBase.CharacterAttackType> AttackAddResultPredictAction { get; protected set; }
+
+        public abstract System.Action<AttackResultDto, bool, bool, BattleConstBase.CharacterAttackType> AttackResultAction { get; protected set; }
+
+        public abstract void Dead(int? attackerCharacterId, DeckPosition? attackerDeckPosition, DeckPosition targetDeckPosition, BattleConstBase.PlayerType targetType, bool isMine);
+
+        /// <summary>
+        /// The send side reports completion through the observer and stops when the token is
+        /// cancelled; the receive side replays the shared StageGimmickExecution on other clients.
+        /// </summary>
+        public abstract IEnumerator SendExecuteTurnChangeRoutine(UniRx.IObserver<Unit> observer, CancellationToken cancel, BattleConstBase.PlayerType playerType);
+
+        public abstract IEnumerator ReceiveExecuteTurnChangeRoutine(StageGimmickExecution stageGimmickExecution);
+
+        public abstract void ReceiveCompleteStageGimmick();
+
+        /// <summary>
+        /// Send methods broadcast a countdown result by deck position, and the matching Receive
+        /// methods apply it on the other clients.
+        /// </summary>
+        public abstract void SendSuccessCountDown(DeckPosition deckPosition);
+
+        public abstract void SendStopCountDown(DeckPosition deckPosition);
+
+        public abstract void ReceiveCountDownSuccess(DeckPosition deckPosition);
+
+        public abstract void ReceiveCountDownStop(DeckPosition deckPosition);
+
+        public abstract IEnumerator ReceiveExecuteTarget(StageGimmickExecution stageGimmickExecution);
+
+        /// <summary>
+        /// Shows the start banner and writes the start log entry together, so on-screen display and
+        /// battle log stay in step.
+        /// </summary>
+        protected void OnExecutionGimmickSliceIn(BattleConstBase.PlayerType playerType, string effectText, int? characterId, DeckPosition? deckPosition, bool positive)
+        {
+            SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(playerType, "ギミック発動", effectText, characterId, deckPosition, positive, true, true);
+            SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogStageGimmickStart(effectText);
+        }
+
+        /// <summary>
+        /// isMine is accepted but not used here, so every client shows the same end banner.
+        /// </summary>
+        protected void OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType playerType, string effectText, int? characterId, DeckPosition? deckPosition, bool positive, bool isMine)
+        {
+            // The end banner passes null for effect text; the text goes only to the battle log.
+            SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(playerType, "ギミック消滅！", null, characterId, deckPosition, positive, true, true);
+            SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogStageGimmickEnd(effectText);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Assets.Scripts.Core
+{
+    public enum ScrollViewType
+    {
+        Horizontal,
+        Vertical,
+        /// <summary>
+        /// Member order fixes the implicit values 0 to 2.
+        /// </summary>
+        VerticalPager,
+    }
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.Core
+{
+    public enum TradeType
+    {
+        Recruit,
+        Search,
+    }
+}

@@ -1,0 +1,9 @@
+namespace Assets.Scripts.Core
+{
+    public enum TransitionFromContact
+    {
+        None,
+		Help,
+		Faq
+    }
+}

@@ -1,0 +1,8 @@
+namespace Assets.Scripts.EnumValues
+{
+    public enum Policy
+    {
+        利用規約,
+        プライバシーポリシー,
+    }
+}

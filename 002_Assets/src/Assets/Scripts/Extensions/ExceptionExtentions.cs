@@ -1,0 +1,19 @@
+using System;
+
+namespace Assets.Scripts.Extensions
+{
+    public static class ExceptionExtentions
+    {
+        /// <summary>
+        /// Anything that is not a LocationServiceHandledErrorException, including null, maps to
+        /// Other.
+        /// </summary>
+        public static LocationServiceManager.ResultType GetLocationServiceResultType(this Exception exception)
+        {
+            var lsEx = exception as LocationServiceHandledErrorException;
+            return (lsEx != null)
+                ? (LocationServiceManager.ResultType)lsEx.Result
+                : LocationServiceManager.ResultType.Other;
+        }
+    }
+}

@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Burst.Shared.Dto.Character;
+using UnityEngine.UI;
+using Assets.Scripts.Common;
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Extensions;
+using Assets.Scripts.Core.Character;
+using Assets.Scripts.Core;
+using Assets.Scripts.AssetBundles;
+using Assets.Scripts.EnumValues;
+using Assets.Scripts.Models;
+using Burst.Shared.Dto.User;
+using UniRx;
+using Assets.Scripts.Localize;
+
+/// <summary>
+/// Plays the sound cues for the evolution or rebirth animation; the On* methods have no callers in
+/// these files, so they are meant to be triggered from outside, such as animation events.
+/// </summary>
+public class EvolutionRebirthEffectPrefabController : MonoBehaviour
+{
+    public Image BackgroundImage;
+    public Image ShadeRight;
+    public Image ShadeLeft;
+    public Image ShadeOver;
+    public Image ShadeUnder1;
+    public Image ShadeUnder2;
+    public Image ShadeCenterOver;
+    public Image ShadeCenterUnder;
+
+    public Button Button;
+    public Image BeforeCharacterImage;
+    public Image[] AfterCharacterImages;
+    public Animator Animator;
+    public ItemPrefabController[] ItemPrefabControllers;
+    public AudioSource[] AudioSources;
+    AssetBundleStruct _assetBundleStruct;
+
+    /// <summary>
+    /// Maps each cue to an index into AudioSources, so that array needs at least five entries in
+    /// this order; a cue missing from the map throws KeyNotFoundException.
+    /// </summary>
+    static readonly Dictionary<AnimationSE, int> AnimationSEs
+        = new Dictionary<AnimationSE, int>
+    {
+        { AnimationSE.強化進化素材出現, 0 },
+        { AnimationSE.進化素材投入時, 1 },
+        { AnimationSE.進化進むアイコン高速回転, 2 },
+        { AnimationSE.進化はじける時, 3 },
+        { AnimationSE.最後にキラーン, 4 }
+    };
+
+    /// <summary>
+    /// Three colours per transform type: evolution uses yellows and rebirth uses purples.
+    /// </summary>
+    static readonly Dictionary<TransformType, Tuple<Color32, Color32, Color32>> BackgroundColors
+        = new Dictionary<TransformType, Tuple<Color32, Color32, Color32>>
+    {
+        { TransformType.Evolution, new Tuple<Color32, Color32, Color32>(ClientConst.CommonYellowColor32, new Color32(0xFF, 0xDC, 0x00, 220), new Color32(0xFF, 0xFF, 0x9A, 255)) },
+        { TransformType.Rebirth, new Tuple<Color32, Color32, Color32>(new Color32(200, 100, 255, 255), new Color32(200, 100, 255, 255), new Color32(244, 150, 255, 255)) }
+    };
+
+    /// <summary>
+    /// Clears the scene history and turns off the back key so the effect cannot be left while it
+    /// plays.
+    /// </summary>
+    void Start()
+    {
+        GlobalSceneHistory.Reset();
+        SingletonMonoBehaviour<GlobalSceneHistory>.Instance.BackKeyEnabled = false;
+    }
+
+    public void OnAppearMaterials()
+    {
+        AudioSources[AnimationSEs[AnimationSE.強化進化素材出現]].Play();
+    }
+
+    public void OnThrowMaterials()
+    {
+        AudioSources[AnimationSEs[AnimationSE.進化素材投入時]].Play();
+    }
+
+    public void OnRotateEvolutionIcon()
+    {
+        AudioSources[AnimationSEs[AnimationSE.進化進むアイコン高速回転]].Play();
+    }
+
+    public void OnPopBall()
+    {
+        AudioSources[AnimationSEs[AnimationSE.進化はじける時]].Play();
+    }
+
+    public void OnFinishedEffect()
+    {
+        AudioSources[AnimationSEs[AnimationSE.最後にキラーン]].Play();
+    }
+
+    /// <summary>
+    /// Unloads whatever bundle path _assetBundleStruct holds when this object is destroyed.
+    /// </summary>
+    void OnDestroy()
+    {
+        AssetBundleManager.UnloadAssetBundle(_assetBundleStruct.AssetBundlePath);
+    }
+}

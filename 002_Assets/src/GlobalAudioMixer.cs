@@ -1,0 +1,128 @@
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Extensions;
+using UnityEngine;
+using UnityEngine.Audio;
+
+/// <summary>
+/// Keeps volume and mute settings in PlayerPrefs and pushes each change to the mixer.
+/// </summary>
+public class GlobalAudioMixer : SingletonMonoBehaviour<GlobalAudioMixer>
+{
+    /// <summary>
+    /// -80 dB is used as silence for the master channel.
+    /// </summary>
+    const float MuteVolume = -80;
+    const float DefaultMasterVolume = 0;
+
+    public AudioMixer Mixer;
+
+    // Access to mixer groups
+    public AudioMixerGroup BgmGroup;
+    public AudioMixerGroup BgmTable1Group;
+    public AudioMixerGroup BgmTable2Group;
+    public AudioMixerGroup SeGroup;
+    public AudioMixerGroup VoiceGroup;
+    public AudioMixerGroup SystemSeGroup;
+    public AudioMixerGroup AnimationSeGroup;
+
+    public float BgmVolume
+    {
+        get
+        {
+            // The values are in decibels; without a saved value, BGM defaults to -8 dB.
+            return PlayerPrefs.HasKey(SettingPlayerPrefsKeys.BgmVolume) ?
+                PlayerPrefs.GetFloat(SettingPlayerPrefsKeys.BgmVolume) : -8;
+        }
+        set
+        {
+            PlayerPrefs.SetFloat(SettingPlayerPrefsKeys.BgmVolume, value);
+            // The parameter name must match the one exposed on the mixer, or the change is not
+            // heard.
+            Mixer.SetFloat("BGMVolume", value);
+        }
+    }
+
+    public float SeVolume
+    {
+        get
+        {
+            return PlayerPrefs.HasKey(SettingPlayerPrefsKeys.SeVolume) ?
+                PlayerPrefs.GetFloat(SettingPlayerPrefsKeys.SeVolume) : -10;
+        }
+        set
+        {
+            PlayerPrefs.SetFloat(SettingPlayerPrefsKeys.SeVolume, value);
+            Mixer.SetFloat("SEVolume", value);
+        }
+    }
+
+    public float VoiceVolume
+    {
+        get
+        {
+            return PlayerPrefs.HasKey(SettingPlayerPrefsKeys.VoiceVolume) ?
+                PlayerPrefs.GetFloat(SettingPlayerPrefsKeys.VoiceVolume) : -6;
+        }
+        set
+        {
+            PlayerPrefs.SetFloat(SettingPlayerPrefsKeys.VoiceVolume, value);
+            Mixer.SetFloat("VoiceVolume", value);
+        }
+    }
+
+    public float BattleSeVolume
+    {
+        get
+        {
+            return PlayerPrefs.HasKey(SettingPlayerPrefsKeys.BattleSeVolume) ?
+                PlayerPrefs.GetFloat(SettingPlayerPrefsKeys.BattleSeVolume) : -10;
+        }
+        set
+        {
+            PlayerPrefs.SetFloat(SettingPlayerPrefsKeys.BattleSeVolume, value);
+            Mixer.SetFloat("BattleSEVolume", value);
+        }
+    }
+
+    public bool SettingSoundActive
+    {
+        get
+        {
+            // Sound counts as on until a setting has been saved.
+            return !PlayerPrefs.HasKey(SettingPlayerPrefsKeys.SettingSoundActive) ||
+                   PlayerPrefs.GetInt(SettingPlayerPrefsKeys.SettingSoundActive).ToBool();
+        }
+
+        set
+        {
+            if (value)
+            {
+                PlayerPrefs.SetInt(SettingPlayerPrefsKeys.SettingSoundActive, 1);
+                // Only the master channel is muted, so the per-channel levels survive muting.
+                Mixer.SetFloat("MasterVolume", DefaultMasterVolume);
+            }
+            else
+            {
+                PlayerPrefs.SetInt(SettingPlayerPrefsKeys.SettingSoundActive, 0);
+                Mixer.SetFloat("MasterVolume", MuteVolume);
+            }
+        }
+    }
+
+    void Start()
+    {
+        // BattleSeVolume is not pushed at startup, so the mixer keeps its own value until the
+        // setter runs.
+        Mixer.SetFloat("BGMVolume", BgmVolume);
+        Mixer.SetFloat("SEVolume", SeVolume);
+        Mixer.SetFloat("VoiceVolume", VoiceVolume);
+
+        // Muting is applied after the channels, so a stored mute holds on launch.
+        Mixer.SetFloat("MasterVolume", SettingSoundActive ? DefaultMasterVolume : MuteVolume);
+
+        transform.position = new Vector3(Screen.width / 2f, Screen.height / 2f);
+
+        // Kept across scenes so settings stay applied after every load.
+        DontDestroyOnLoad(transform.gameObject);
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Collections;
+using System.Linq;
+using Assets.Scripts.AssetBundles;
+using Assets.Scripts.Components.Common;
+using Burst.Shared.Dto.Shop;
+using Burst.Shared.WebApi.Shop;
+using UniRx;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LimitedShopItemPrefabController : MonoBehaviour {
+    public GameObject LoadingImageSetter;
+    public Image ItemImage;
+    public Text Description;
+    
+    public Button BuyButton;
+
+    private ShopDetail _shopDetail;
+    private AssetBundleStruct _assetBundleStruct;
+
+    /// <summary>
+    /// When the shop is closed, loading is ended and the user is sent home instead of purchasing.
+    /// </summary>
+    private IEnumerator Buy() {
+        if (!SingletonMonoBehaviour<GlobalObject>.Instance.SettingsItem.IsOpenShop) {
+            SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
+            NoticeManager.Instance.CreateNotice("メンテナンス", "ショップ機能はただいまメンテナンス中です", "ホームへ",
+                () => {
+                    SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("HomeScene");
+                });
+            yield break;
+        }
+        
+        SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading();
+        // Consuming first lets a repeatable product be bought again; the purchase carries the user
+        // id as its payload.
+        Prime31.GoogleIAB.consumeProduct(_shopDetail.ProductId);
+        Prime31.GoogleIAB.purchaseProduct(_shopDetail.ProductId, SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid.ToString());
+    }
+    
+    /// <summary>
+    /// Unloads with false so assets already in use by loaded objects are kept.
+    /// </summary>
+    private void OnDestroy() {
+        AssetBundleManager.UnloadAssetBundle(_assetBundleStruct.AssetBundlePath, false);
+    }
+    private void Awake() {
+        // Every purchase goes through a confirmation dialog, and only the confirm button starts
+        // Buy.
+        BuyButton.OnClickAsObservable().Subscribe(_ => {
+            NoticeManager.Instance.CreateNoticeShort("購入確認", string.Join(Environment.NewLine, new[]{ string.Format("「{0}」を購入します。", _shopDetail.Name), "よろしいですか？" }),
+            "購入", () => {
+                StartCoroutine(Buy());
+            }, 
+            "キャンセル");
+        }).AddTo(this);
+    }
+}

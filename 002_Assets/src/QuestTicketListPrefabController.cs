@@ -1,0 +1,79 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Displayer;
+using Burst.Shared.Common.AppCode;
+using Burst.Shared.Dto.User;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Fills one ticket slot per entry in Parents and routes each ticket in the given DTO to the slot
+/// for its country.
+/// </summary>
+public class QuestTicketListPrefabController : MonoBehaviour
+{
+    public Text ItemNameText;
+    public Transform[] Parents;
+    public GameObject QuestTicketPrefab;
+
+    private readonly Dictionary<CountryType, QuestTicketPrefabController> _controllers =
+        new Dictionary<CountryType, QuestTicketPrefabController>();
+
+    private static readonly Dictionary<QuestTicketCategory, string> QuestTicketCategory =
+        new Dictionary<QuestTicketCategory, string>
+        {
+            { Burst.Shared.Common.AppCode.QuestTicketCategory.RaidAmount, "レイドの証" },
+            { Burst.Shared.Common.AppCode.QuestTicketCategory.EventQuestAmount, "聖域の証" },
+        };
+
+    private static readonly CountryType[] TargetCountry = { CountryType.Japan, CountryType.USA, CountryType.UnitedKingdom, CountryType.Spain, CountryType.Italy, CountryType.China };
+
+    private void Start()
+    {
+        var index = 1;
+        foreach (var parent in Parents)
+        {
+            var go = Instantiate(QuestTicketPrefab);
+            go.transform.SetParent(parent, false);
+            // Slot keys start at 1 and follow the order of Parents, so the Nth parent is assumed
+            // to hold CountryType value N.
+            _controllers.Add((CountryType)index++, go.GetComponent<QuestTicketPrefabController>());
+        }
+    }
+
+    /// <summary>
+    /// Coroutine that waits for Start to fill the slots before using them. It spins forever if
+    /// Parents does not hold exactly as many entries as TargetCountry.
+    /// </summary>
+    public IEnumerator Set(UserEquipQuestTicketListDto data)
+    {
+        // 初期化完了まで待機
+        while (_controllers.Count != TargetCountry.Length)
+        {
+            yield return null;
+        }
+
+        // An unknown category leaves the label at the dictionary default instead of throwing.
+        ItemNameText.text = QuestTicketCategory.GetValueOrDefault((QuestTicketCategory)data.Category);
+       
+        foreach (var equipItem in data.UserEquipQuestTickets)
+        {
+            // Tickets whose country has no slot are skipped.
+            var controller = _controllers.GetValueOrDefault((CountryType)equipItem.QuestTicketMaster.Type);
+            if (controller == null)
+            {
+                continue;
+            }
+
+            controller.Set(equipItem, true, true, 140f);
+        }
+        if (SingletonMonoBehaviour<QuestTicketSelectListManager>.Instance)
+        {
+            // Every slot is registered with the select list, including slots that got no ticket in
+            // this call. Each further call registers them again.
+            _controllers.ForEach(x => SingletonMonoBehaviour<QuestTicketSelectListManager>.Instance.AddList(x.Value));
+        }
+    }
+}

@@ -1,0 +1,142 @@
+using System;
+using System.Linq;
+using AssetBundles;
+using Assets.Scripts.AssetBundles;
+using Assets.Scripts.Common;
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Extensions;
+using Assets.Scripts.ImageEffects;
+using Burst.App.Client.TextDatas.Common;
+using Burst.Shared.Border;
+using Burst.Shared.Common.AppCode;
+using Burst.Shared.Dto.Raid;
+using Burst.Shared.Dto.Shop;
+using Burst.Shared.Dto.User;
+using Ionic.Zlib;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// 交換所のイベント項目
+/// </summary>
+public class RaidGoodsPrefabController : MonoBehaviour
+{
+
+	[SerializeField]
+	public GameObject LoadingImages;
+
+	[SerializeField]
+	public GameObject CharaGameObject;
+
+	[SerializeField]
+	public GameObject CharacterIconPrefab;
+	[SerializeField]
+	public GameObject AlertImage;
+	[SerializeField]
+	public Image GoodsImage;
+	[SerializeField]
+	public Text GoodsTitleLabel;
+	[SerializeField]
+	public Text GoodsNameLabel;
+	[SerializeField]
+	public Text GoodsPriceLabel;
+	[SerializeField]
+	public Button CurrentButton;
+
+	/// <summary>
+	/// レイドの交換情報
+	/// </summary>
+	private RaidExchangeMasterDto ExchangeMasterDto { get; set; }
+
+	/// <summary>
+	/// 各イベントの景品名
+	/// </summary>
+	private string GoodsName { get; set; }
+
+	AssetBundleStruct _assetBundleStruct;
+
+	// Use this for initialization
+	void Start()
+	{
+	   //交換に必要なものが足りているかをチェック
+		int NeedCount = SingletonMonoBehaviour<UIRaidExchangeManager>.Instance.CurrentCash.TotalCashCount;
+
+		//echange Notfund
+		if (NeedCount < ExchangeMasterDto.Price)
+		{
+			AlertImage.SetActive(true);
+			return;
+		}
+
+		LoadingImages.SetActive(false);
+
+		//ボタンのイベント登録
+		CurrentButton.OnClickResistOverlapAction(() => OnClick());
+	}
+
+	/// <summary>
+	/// アイテム表示文言の取得
+	/// </summary>
+	private string GetGoodsText(EquipCategory equipCategory, int itemNum)
+	{
+		switch (equipCategory)
+		{
+			// Card amounts are labelled as gold, while the three rate categories are shown as an
+			// added bonus; any other category is shown as a plain count.
+			case EquipCategory.Card:
+				return string.Format("{0} ゴルド", itemNum);
+			case EquipCategory.Exp:
+				return string.Format("{0} EXP", itemNum);
+			case EquipCategory.Coin:
+				return string.Format("{0} ポイント", itemNum);
+			case EquipCategory.Speed:
+			case EquipCategory.ItemDropAddingRate:
+			case EquipCategory.RebirthRateAddingRate:
+				return string.Format("+ {0} 追加", itemNum);
+			default:
+				return string.Format("{0} 個", itemNum);
+		}
+	}
+
+	/// <summary>
+	/// 交換ボタンをクリック
+	/// </summary>
+	public void OnClick()
+	{
+		// Nothing is exchanged here; ExecuteExchange runs only after OK is pressed, and Cancel
+		// does nothing.
+		NoticeManager.Instance.CreateNotice("交換確認",
+			string.Join(Environment.NewLine, new string[]
+			{
+				string.Format("<color=yellow>{0}</color>と",GoodsName),
+				"交換します。",
+				"よろしいですか？",
+				string.Empty,
+				string.Format("必要な{0}：<color=yellow>{1}</color>",SingletonMonoBehaviour<UIRaidExchangeManager>.Instance.CurrentCash.Name,ExchangeMasterDto.Price),
+			}),"OK", ExecuteExchange,"キャンセル",null);
+	}
+
+	/// <summary>
+	/// 本交換を実行
+	/// </summary>
+	private void ExecuteExchange()
+	{
+		// Only the exchange id is sent; the price check is left to the manager.
+		var exchangeValue = new RaidExchangeInfo()
+		{
+			ExchangeId = ExchangeMasterDto.Id,
+		};
+		// 交換を実際に行う
+		SingletonMonoBehaviour<UIRaidExchangeManager>.Instance.ExecuteExchange(exchangeValue);
+	}
+
+	/// <summary>
+	/// 破棄する時に開放
+	/// </summary>
+	private void OnDestroy()
+	{
+		// キャッシュから削除
+		AssetBundleManager.UnloadAssetBundle(_assetBundleStruct.AssetBundlePath, false, false);
+	}
+
+}

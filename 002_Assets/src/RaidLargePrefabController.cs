@@ -1,0 +1,43 @@
+using Assets.Scripts.AssetBundles;
+using Assets.Scripts.Extensions;
+using Burst.Shared.Common.AppCode;
+using Burst.Shared.Dto.Raid;
+using Ionic.Zlib;
+using UnityEngine.UI;
+
+/// <summary>
+/// Stage banner for the raid menu; a click records the stage id on the raid mode manager and then
+/// moves to the next panel.
+/// </summary>
+public class RaidLargePrefabController : UnityEngine.MonoBehaviour
+{
+    public UnityEngine.GameObject AlertPanel;
+    public UnityEngine.GameObject LoadingImages;
+    public Image BannerImage;
+    public Text QuestLabel;
+    public Text StateLabel;
+    public Text AlertLabel;
+    public Button CurrentButton;
+    private int _stageId; //ステージ
+    private AssetBundleStruct _assetBundleStruct;
+
+    private void Awake()
+    {
+        this.LoadingImages.SetActive(false);
+        this.CurrentButton.OnClickResistOverlapAction(this.OnClick, 2f);
+    }
+
+    public void OnClick()
+    {
+        // The id is set before OnGoNextPanel so the next panel can read the chosen stage.
+        Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidModeManager>.Instance.StageId = _stageId;
+        Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidModeManager>.Instance.OnGoNextPanel();
+    }
+
+    private void OnDestroy()
+    {
+        // Runs even when no bundle was loaded, so _assetBundleStruct may still hold its default
+        // value here.
+        AssetBundleManager.UnloadAssetBundle(_assetBundleStruct.AssetBundlePath, false);
+    }
+}

@@ -1,0 +1,81 @@
+using System;
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core.Utility;
+using Burst.Shared.Common;
+using Burst.Shared.Dto.Shop;
+using UnityEngine;
+using UnityEngine.UI;
+using ExecuteRecoveryApResult = Burst.Shared.Common.AppCode.ExecuteRecoveryApResult;
+
+public partial class RecoverApController : MonoBehaviour
+{
+    public Button Button;
+
+    /// <summary>
+    /// Same 3-diamond threshold and shop prompt as the box extension; the two must change together
+    /// if the price changes.
+    /// </summary>
+    public bool CheckDiamond()
+    {
+        if (SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Diamond < 3)
+        {
+            NoticeManager.Instance.CreateNoticeShort("ダイヤ不足",
+               string.Join(Environment.NewLine, "ダイヤが不足しています。", "ダイヤ購入ショップへ移動しますか？", $"（ダイヤ所持数：<color=yellow>{SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Diamond}</color>個）"),
+               "OK",
+               () =>
+                   {
+                       SingletonMonoBehaviour<GlobalNavigatorOverlayManager>.Instance.SetActiveAgeVerificationPanel(true, "ShopScene");
+                   },
+                "キャンセル", null);
+
+            return false;
+        }
+        return true;
+    }
+
+    private static void OnSuccess(ShopRecoverApDto data)
+    {
+        switch (data.Result)
+        {
+            case ExecuteRecoveryApResult.Success:
+                // Adds a full MaxActionPoint on top of current AP instead of setting it to the
+                // maximum, e.g. 20 AP with a maximum of 100 becomes 120.
+                SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.ActionPoint += SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.MaxActionPoint;
+                SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.FreeDiamond = data.Diamond.FreeDiamond;
+                SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.PaidDiamond = data.Diamond.PaidDiamond;
+                NoticeManager.Instance.CreateNoticeShort("AP全回復完了！",
+                    string.Join(Environment.NewLine, $"ダイヤを<color=yellow>{3}個</color>消費して", "<color=yellow>APを全回復</color>させました。"), "OK", NoticeManager.Instance.OnClickCancel);
+                break;
+            // Full means the server refused because AP was already full; the diamond balance is
+            // left unchanged here.
+            case ExecuteRecoveryApResult.Full:
+                NoticeManager.Instance.CreateNoticeShort("AP満タン",
+String.Join(Environment.NewLine, "APが<color=yellow>全回復状態</color>ですので", "回復しませんでした。"), "OK", NoticeManager.Instance.OnClickCancel);
+                break;
+        }
+    }
+
+    /// <summary>
+    /// ActionPointHealer is disabled first and only ConfirmAgent_OnCompleteAction re-enables it, so
+    /// returning on low diamonds leaves it off.
+    /// </summary>
+    private void RequestApi()
+    {
+        ActionPointHealer.Enable = false;
+        if (!CheckDiamond()) return;
+        ConfirmRecoveryAp();
+    }
+
+    private static void ConfirmAgent_OnCompleteAction(UniRx.Unit data)
+    {
+        ActionPointHealer.Enable = true;
+    }
+    
+    /// <summary>
+    /// On failure, the retry handler is given ExecuteRecoveryAp.
+    /// </summary>
+    private void ApiAgent_OnError(Exception ex)
+    {
+        ApiUtil.OnFail(ex, ExecuteRecoveryAp);
+    }
+}

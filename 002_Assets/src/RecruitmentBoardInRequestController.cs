@@ -1,0 +1,48 @@
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
+using Assets.Scripts.Core.SingletonBase;
+using Assets.Scripts.Core.Utility;
+using Assets.Scripts.Extensions;
+using Burst.Shared.Common.AppCode;
+using Burst.Shared.Dto.Team;
+
+using UniRx;
+
+using UnityEngine;
+using UnityEngine.UI;
+
+public partial class RecruitmentBoardInRequestController : MonoBehaviour
+{
+  /// <summary>
+  /// Member row controllers for the team the player has asked to join.
+  /// </summary>
+  public RecruitmentBoardTeamMemberPrefabController[] TeamMemberPrefabControllers;
+  public Button CancelJoinRequestButton;
+
+  private long _teamId;
+
+  private void Start()
+  {
+    // Asks for confirmation before withdrawing; only the confirm button sends the request.
+    CancelJoinRequestButton.OnClickResistOverlapAction(() => {
+      NoticeManager.Instance.CreateNoticeShort(title: "加入申請取り下げ",
+                                               message: "加入申請を取り下げますか？",
+                                               confirmButtonText: "取り下げる",
+                                               confirmClickAction: ExecuteCancelJoinRequest,
+                                               cancelButtonText: "キャンセル");
+    });
+  }
+
+  /// <summary>
+  /// Updates the manager's state first, then returns to the board once the player confirms the
+  /// notice.
+  /// </summary>
+  private static void OnSuccess() {
+    RecruitmentBoardManager.Instance.OnSuccessCancelRequestJoin();
+    NoticeManager.Instance.CreateNoticeShort(title: "申請取り下げ完了",
+                                             message: "加入申請を取り下げました。",
+                                             confirmButtonText: "OK",
+                                             confirmClickAction:
+                                             () => RecruitmentBoardManager.Instance.SwitchToRecruitmentBoard());
+  }
+}

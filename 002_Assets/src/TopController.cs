@@ -1,0 +1,55 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Assets.Scripts.Components.Common;
+using UnityEngine.EventSystems;
+using Assets.Scripts.Navigators;
+using Assets.Scripts.Core.Utility;
+using Burst.Shared.DataMasters;
+using Assets.Scripts.EnumValues;
+using UniRx;
+using Assets.Scripts.Core;
+using Burst.Shared.Dto.Gacha;
+
+public class TopController : TopAbstractController
+{
+    public Text VersionText;
+    public GameObject FlyingBirdPrefab;
+    public TutorialStateManager TutorialStateManager;
+
+    private GlobalObject _globalObject;
+    
+    public override TopAbstractController NextController { get { return SingletonMonoBehaviour<TopManager>.Instance.TopIncrementalDownloadController; } }
+    public override string Title { get { return string.Empty; } }
+
+    public override TopAbstractController CurrentController
+    {
+        get { return this; }
+    }
+
+    private void OnEnable()
+    {
+        // Runs on every activation, not just the first, so the manager's CurrentController follows
+        // whichever panel was enabled last.
+        Init();
+    }
+
+    /// <summary>
+    /// Tutorial players are routed by their saved tutorial step; everyone else goes straight to the
+    /// home scene.
+    /// </summary>
+    private void OnClick(PointerEventData x)
+    {
+        FlyingBirdPrefab.SetActive(false);
+
+        // _globalObject is never assigned in the shown code, so this branch depends on it being
+        // set elsewhere before a click.
+        if (_globalObject.IsTutorial)
+        {
+            SingletonMonoBehaviour<TopManager>.Instance.GoToTarget();
+        }
+        else
+        {
+            SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("HomeScene");
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
+using Assets.Scripts.EnumValues;
+using Assets.Scripts.UI.Component.Tutorial;
+using UniRx;
+using UnityEngine;
+
+namespace Tutorial.Navigator
+{
+    /// <summary>
+    /// Tutorial step that asks for the diamond draw button, then hides the arrow and turns the
+    /// footer draw button back on.
+    /// </summary>
+    class GachaSubMenuToGachaTopTutorialNavigator : TutorialNavigator
+    {
+        public GachaSubMenuToGachaTopTutorialNavigator(MonoBehaviour caller, ClientTutorialState clientTutorialState, TutorialStartPrefabController startController, TutorialArrowPrefabController arrowController, TutorialBalloonPrefabController balloonController, TutorialFramePrefabController frameController, GameObject tutorialArrowPrefab, IObservable<Unit> click) : base(caller, clientTutorialState, startController, arrowController, balloonController, frameController, tutorialArrowPrefab, click)
+        {
+        }
+
+        internal override void Navigate()
+        {
+            Caller.AddRxComponent(a =>
+            {
+                BalloonController.SetBalloonText(Voice.続いてダイヤガチャボタンをタップしてください);
+            },
+            a =>
+            {
+                BalloonController.OnNextToVoice();
+            }, __ =>
+            {
+                // Enabled only after the line has been advanced, so the footer draw button cannot
+                // be used while it is still speaking.
+                SingletonMonoBehaviour<GlobalNavigatorSubMenuManager>.Instance.FooterGachaButton.enabled = true;
+                ArrowController.gameObject.SetActive(false);
+            });
+        }
+    }
+}

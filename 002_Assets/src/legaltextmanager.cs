@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members and holds no behaviour.
+/// </summary>
+public class LegalTextManager : MonoBehaviour
+{
+}
