@@ -1,5 +1,5 @@
 using System.Collections;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Core;
 
 /// <summary>

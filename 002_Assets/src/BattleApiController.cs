@@ -1,6 +1,6 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.View.Battle.Before;

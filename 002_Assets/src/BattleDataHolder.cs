@@ -1,5 +1,5 @@
 using System;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
 using Assets.Scripts.Core.Battle.BattleCore;
 using Burst.Shared.Dto.Battle.Core.BattleScene;

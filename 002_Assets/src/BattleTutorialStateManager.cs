@@ -11,7 +11,7 @@ using Assets.Scripts.Core.Battle.Presentation.View;
 using Assets.Scripts.Core.Dao;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;

@@ -8,7 +8,7 @@ using Assets.Scripts.Components.View.InGame.CharacterIcon;
 using Assets.Scripts.Core;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Extensions.CommonObservable;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.User;
 

@@ -3,7 +3,7 @@ using Assets.Scripts.Components.Common;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Core;
 using Assets.Scripts.Extensions;
 

@@ -8,7 +8,7 @@ using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 public class CharacterLoader : SingletonMonoBehaviour<CharacterLoader>
 {

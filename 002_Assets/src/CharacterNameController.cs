@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Core.Character;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 
 public class CharacterNameController : MonoBehaviour

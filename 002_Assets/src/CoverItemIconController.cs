@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 using UnityEngine.UI;
 

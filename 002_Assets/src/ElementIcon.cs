@@ -1,5 +1,5 @@
 using System.Collections;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,7 +2,7 @@ using System;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UniRx;
 using UniRx.Diagnostics;
 using UniRx.Triggers;

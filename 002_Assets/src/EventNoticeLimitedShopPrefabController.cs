@@ -1,5 +1,5 @@
 using Assets.Scripts.AssetBundles;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -5,7 +5,7 @@ using Assets.Scripts.Common.Entities.Quest.EventTicket;
 using Assets.Scripts.Component.Api.Quest;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Quest;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
 using UnityEngine;
 using UnityEngine.UI;

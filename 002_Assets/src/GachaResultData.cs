@@ -1,7 +1,7 @@
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Gacha;
 using UnityEngine;
 using UnityEngine.Events;

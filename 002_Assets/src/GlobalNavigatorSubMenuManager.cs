@@ -10,7 +10,7 @@ using Assets.Scripts.Core;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.EnumValues;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine.EventSystems;

@@ -4,7 +4,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Arena;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Configuration;

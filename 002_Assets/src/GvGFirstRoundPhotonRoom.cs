@@ -10,7 +10,7 @@ using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using UniRx;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle;
 using Burst.Shared.Dto.GvG;
 using Burst.Shared.Dto.User;

@@ -1,6 +1,6 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Linq;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Core.Utility;
 using Burst.Shared.Dto.GvG;
 using UnityEngine;

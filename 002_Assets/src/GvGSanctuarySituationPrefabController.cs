@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.GvG;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 /// <summary>
 /// Each reward cell owns its own loading indicator, created in Awake, so the manager's

@@ -1,7 +1,7 @@
 using System.Collections;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Login;
 using Burst.Shared.Dto.Common;
 using UniRx;

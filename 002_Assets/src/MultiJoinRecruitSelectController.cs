@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Assets.Scripts.EnumValues;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.MultiQuest;
 using UnityEngine;
 using Assets.Scripts.Components.Common;

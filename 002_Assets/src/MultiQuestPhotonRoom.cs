@@ -10,7 +10,7 @@ using Assets.Scripts.Core.UI;
 using Assets.Scripts.Dto;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.ValueObject;
 using Burst.Shared.Dto.MultiQuest;
 using Burst.Shared.Dto.Quest;

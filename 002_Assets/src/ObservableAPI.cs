@@ -14,7 +14,7 @@ using UnityEngine;
 using System.Linq;
 using Core.DeviceModelSettings;
 using Burst.Shared;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto;
 using Debug = UnityEngine.Debug;
 

@@ -4,7 +4,7 @@ using Assets.Scripts.Common.View.Dto;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Battle.BattleCore;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using UniRx;
 using UniRx.Triggers;

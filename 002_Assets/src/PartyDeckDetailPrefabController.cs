@@ -4,7 +4,7 @@ using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Const;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
 using UniRx;
 using UnityEngine;

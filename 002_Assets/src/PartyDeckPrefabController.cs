@@ -4,7 +4,7 @@ using Assets.Scripts.Components.Common;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Party;
 using Burst.Shared.Dto.User;
 using Assets.Scripts.Extensions;

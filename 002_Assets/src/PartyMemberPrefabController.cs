@@ -3,7 +3,7 @@ using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.Common.Doods;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Party;
 using Burst.Shared.Dto.User;
 using UniRx;

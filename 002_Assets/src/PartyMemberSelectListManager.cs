@@ -1,6 +1,6 @@
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
 using UnityEngine;
 using UnityEngine.UI;

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions.System.Collections.Generic;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
 
 public class PlusItemListPrefabController : MonoBehaviour {

@@ -4,7 +4,7 @@ using Assets.Scripts.Components.Enums;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Profile;
 using Burst.Shared.Dto.TalkList;
 using System;

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 using Prime31;
 using UnityEngine;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Configuration;
 
 [DisallowMultipleComponent]

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Core.EasingFunctions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Battle.Const;
 using UniRx;

@@ -3,7 +3,7 @@ using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Tutorial;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Quest;
 using UniRx;

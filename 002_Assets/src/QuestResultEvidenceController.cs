@@ -6,7 +6,7 @@ using Assets.Scripts.EnumValues;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Common;
 using Burst.Shared.Dto.Quest;
 using UniRx;

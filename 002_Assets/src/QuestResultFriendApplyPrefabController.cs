@@ -1,7 +1,7 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Friend;
 using Burst.Shared.Dto.Quest;
 using Environment = System.Environment;

@@ -1,6 +1,6 @@
 using System.Linq;
 using Assets.Scripts.Core.Character;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Quest;
 using UnityEngine;
 using UnityEngine.UI;

@@ -9,7 +9,7 @@ using Assets.Scripts.Components.Native;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Common.Startup.Cache;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Common;

@@ -11,7 +11,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Core;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 /// <summary>
 /// 共闘クエストの結果レアドロップ出現演出処理

@@ -3,7 +3,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Net.Api;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Quest;
 using UnityEngine;
 using UnityEngine.Events;

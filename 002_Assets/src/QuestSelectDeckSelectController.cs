@@ -4,7 +4,7 @@ using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Boomlagoon.JSON;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Common;
 using Burst.Shared.Dto.Quest;
 using Burst.Shared.Dto.Room;

@@ -33,7 +33,7 @@ using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.ScriptableObjects;
 using Burst.Shared.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Character;

@@ -8,7 +8,7 @@ using Assets.Scripts.Extensions;
 using Assets.Scripts.ImageEffects;
 using Burst.App.Client.TextDatas.Common;
 using Burst.Shared.Border;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Raid;
 using Burst.Shared.Dto.Shop;
 using Burst.Shared.Dto.User;

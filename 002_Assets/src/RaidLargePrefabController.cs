@@ -1,6 +1,6 @@
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Raid;
 using Ionic.Zlib;
 using UnityEngine.UI;

@@ -4,7 +4,7 @@ using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Battle;
 using Burst.Shared.Dto.GvG;
 using Burst.Shared.Dto.Raid;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Ionic.Zlib;
 using UniRx;
 using UnityEngine.UI;

@@ -2,7 +2,7 @@ using System;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Raid;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine.UI;
 
 public class RaidMissionPrefabController : UnityEngine.MonoBehaviour

@@ -1,5 +1,5 @@
 using Assets.Scripts.AssetBundles;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Quest;
 using Burst.Shared.Dto.Raid;
 using Ionic.Zlib;

@@ -3,7 +3,7 @@ using Assets.Scripts.Common.Tool;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.Common.Animations;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Common.Tool;
 using UnityEngine;
 using UnityEngine.UI;

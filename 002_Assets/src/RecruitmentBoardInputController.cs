@@ -5,7 +5,7 @@ using Assets.Scripts.Core;
 using Assets.Scripts.Core.SingletonBase;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 using UniRx;
 

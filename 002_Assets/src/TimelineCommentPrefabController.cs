@@ -3,7 +3,7 @@ using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Timeline;
 using UniRx;
 using UnityEngine;

@@ -8,7 +8,7 @@ using Assets.Scripts.Core.Formations;
 using Assets.Scripts.Core.Sound;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Sandbox.Communicator;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Timeline;
 using Burst.Shared.Dto.User;

@@ -10,7 +10,7 @@ using Assets.Scripts.Core.Utility;
 using Burst.Shared.Dto.GlobalNavigator;
 using Burst.Shared.Dto.Startup;
 using Burst.Shared.Dto.Top;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Core.Dto.Gacha;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto;
 using UnityEngine;
 using UnityEngine.Events;

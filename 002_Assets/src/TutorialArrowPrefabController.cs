@@ -1,7 +1,7 @@
 using System.Collections;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 
 public class TutorialArrowPrefabController : MonoBehaviour

@@ -6,7 +6,7 @@ using Assets.Scripts.Core;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 using Burst.Shared.Dto.Top;
 using UnityEngine.EventSystems;

@@ -7,7 +7,7 @@ using Assets.Scripts.Extensions;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 public partial class TutorialStartController : TopAbstractController
 {

@@ -1,7 +1,7 @@
 using System;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using JetBrains.Annotations;
 using UnityEngine;
 using UnityEngine.Events;

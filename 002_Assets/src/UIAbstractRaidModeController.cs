@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 using UniRx;
 

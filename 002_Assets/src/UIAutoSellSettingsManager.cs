@@ -6,7 +6,7 @@ using Assets.Scripts.Core.Net.Protocol;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.AutoSell;
 using UniRx;

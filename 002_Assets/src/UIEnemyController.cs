@@ -1,7 +1,7 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore;
 using Assets.Scripts.Core.EasingFunctions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

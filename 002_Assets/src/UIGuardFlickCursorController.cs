@@ -2,7 +2,7 @@ using System.Collections;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle;
 using Assets.Scripts.Core.Battle.BattleCore;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 
 /// <summary>

@@ -7,7 +7,7 @@ using Assets.Scripts.Common;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.GvGScene.PhotonVersion.FirstRound;
 using Assets.Scripts.Core.Scene;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.GvG;

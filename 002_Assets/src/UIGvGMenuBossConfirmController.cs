@@ -1,7 +1,7 @@
 using System.Collections;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,6 +1,6 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -4,7 +4,7 @@ using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.GvG;
 using UnityEngine;
 using UnityEngine.UI;

@@ -6,7 +6,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.GvG;
 using Mst.Client;
 using UniRx;

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.GvG;
 using UnityEngine;
 

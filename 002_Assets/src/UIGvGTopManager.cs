@@ -6,7 +6,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.Mission;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 
 public class UIGvGTopManager : SingletonMonoBehaviour<UIGvGTopManager>

@@ -3,7 +3,7 @@ using Assets.Scripts.Components.Attribute;
 using Assets.Scripts.Core.LogProvider;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Api.User;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
 using System.Collections;
 using UnityEngine;

@@ -7,7 +7,7 @@ using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Models;
 using Assets.Scripts.Models.Apis;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
 using UnityEngine;
 using UnityEngine.EventSystems;

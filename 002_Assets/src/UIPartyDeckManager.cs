@@ -3,7 +3,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Api;
 using Assets.Scripts.Core.Dto;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Party;
 using Burst.Shared.Dto.User;

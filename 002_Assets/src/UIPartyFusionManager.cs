@@ -7,7 +7,7 @@ using Assets.Scripts.Core;
 using Assets.Scripts.Core.Party;
 using Assets.Scripts.Core.Utility;
 using Burst.Shared.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Common;
 using Burst.Shared.Dto.Party;

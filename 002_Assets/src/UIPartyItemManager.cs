@@ -11,7 +11,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using Burst.Shared.Dto.Party;
 using System.Collections.Generic;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
 using Assets.Scripts.Extensions;
 

@@ -4,7 +4,7 @@ using System.Linq;
 using Assets.Scripts.Controllers;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Raid;
 using UniRx;
 using UnityEngine;

@@ -7,7 +7,7 @@ using Assets.Scripts.CommonModules;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Common.AppCode.EquipClass;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.Character;

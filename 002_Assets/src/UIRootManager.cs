@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Core.Battle.BattleCore;
 using Assets.Scripts.Extensions;
 using System.Collections.Generic;

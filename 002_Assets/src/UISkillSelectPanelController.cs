@@ -1,5 +1,5 @@
 using Assets.Scripts.Core.Battle.BattleCore;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 
 public class UISkillSelectPanelController : MonoBehaviour

@@ -2,7 +2,7 @@ using System;
 using Assets.Scripts.Components.BattleScene.UIControllers;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.BattleActivator;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System;
 using Assets.Scripts.Common;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using UnityEngine;
 using UnityEngine.UI;

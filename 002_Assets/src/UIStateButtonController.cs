@@ -1,7 +1,7 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
 using System.Linq;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -14,7 +14,7 @@ using Burst.Shared.Dto.Timeline;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.ApiParams.Timeline;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 public partial class UITimelineController : MonoBehaviour
 {

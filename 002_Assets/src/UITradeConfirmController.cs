@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using UniRx;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Packets.Trade.Item.Change;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Common;

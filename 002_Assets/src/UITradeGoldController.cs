@@ -4,7 +4,7 @@ using Assets.Scripts.Constant;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Trade;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.User;
 using UnityEngine;

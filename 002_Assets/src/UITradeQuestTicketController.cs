@@ -6,7 +6,7 @@ using Assets.Scripts.Core;
 using Assets.Scripts.Core.Trade;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.User;
 using UniRx;

@@ -1,7 +1,7 @@
 using UnityEngine.UI;
 using UnityEngine;
 using Burst.Shared.Dto.Profile;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using System;
 using UniRx;
 using System.Linq;

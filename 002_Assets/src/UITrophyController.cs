@@ -1,6 +1,6 @@
 using Burst.Shared.Common.ApiParam;
 using Burst.Shared.Dto.Profile;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Common;
 using Assets.Scripts.Core.Models.Api;

@@ -1,5 +1,5 @@
 using Burst.Shared.Dto.Profile;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using System.Linq;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 /// <summary>
 /// トロフィーの画像を管理するスクリプト.

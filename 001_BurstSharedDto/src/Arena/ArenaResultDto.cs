@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Common;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Common;
 
 namespace Burst.Shared.Dto.Character

@@ -1,6 +1,6 @@
 using System.Linq;
 using Burst.Shared.Dto.Character;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 namespace Burst.Shared.Dto.Friend
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Quest;
 using Burst.Shared.Dto.TeamBoxGacha;

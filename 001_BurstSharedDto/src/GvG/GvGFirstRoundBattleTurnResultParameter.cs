@@ -1,4 +1,4 @@
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using System.Collections.Generic;
 using Burst.Shared.Dto.Battle.Core;
 using System.Linq;

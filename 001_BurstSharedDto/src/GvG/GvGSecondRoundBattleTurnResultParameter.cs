@@ -3,7 +3,7 @@ namespace Burst.Shared.Dto.GvG
     using System.Collections.Generic;
     using System.Linq;
 
-    using Burst.Shared.Common.AppCode;
+    using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Battle;
     using Burst.Shared.Dto.Battle.Const;
     using Burst.Shared.Dto.Battle.Core;

@@ -1,5 +1,5 @@
 using System;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 namespace Burst.Shared.Dto.Item
 {

@@ -5,7 +5,7 @@ using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Common;
 using Burst.Shared.Dto.Configuration;
 using Burst.Shared.Dto.User;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 namespace Burst.Shared.Dto.PresentBox
 {

@@ -1,6 +1,6 @@
 namespace Burst.Shared.Dto.Quest
 {
-    using Burst.Shared.Common.AppCode;
+    using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Battle.Const;
 
     /// <summary>

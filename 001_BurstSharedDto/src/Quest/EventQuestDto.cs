@@ -2,7 +2,7 @@ namespace Burst.Shared.Dto.Quest
 {
     using System;
     using System.Linq;
-    using Burst.Shared.Common.AppCode;
+    using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Character;
 
     public class EventStageMasterDto

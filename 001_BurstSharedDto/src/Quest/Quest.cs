@@ -7,7 +7,7 @@ using Burst.Shared.Dto.Configuration;
 using Burst.Shared.Dto.Friend;
 using Burst.Shared.Dto.MultiQuest;
 using Burst.Shared.Dto.User;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 namespace Burst.Shared.Dto.Quest
 {

@@ -1,7 +1,7 @@
 namespace Burst.Shared.Dto.Quest
 {
     using System.Linq;
-    using Burst.Shared.Common.AppCode;
+    using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Battle.Const;
 
     public class QuestMasterDto

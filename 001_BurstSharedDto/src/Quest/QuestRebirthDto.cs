@@ -1,6 +1,6 @@
 namespace Burst.Shared.Dto.Quest
 {
-    using Burst.Shared.Common.AppCode;
+    using static Burst.Shared.Common.AppCode;
 
     /// <summary>クエスト転生詳細</summary>
     public class QuestRebirthDetailDto

@@ -1,7 +1,7 @@
 namespace Burst.Shared.Dto.Quest
 {
     using System;
-    using Burst.Shared.Common.AppCode;
+    using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Configuration;
 
     /// <summary>聖域に侵入したときに返すディスパッチクラス</summary>

@@ -1,9 +1,8 @@
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Common;
 using Burst.Shared.Dto.Configuration;
-using Burst.Shared.Enumeration;
 using System.Linq;
 using System.Collections.Generic;
 

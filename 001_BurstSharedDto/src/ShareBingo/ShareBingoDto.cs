@@ -1,5 +1,5 @@
 using System.Linq;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Common;
 
 namespace Burst.Shared.Dto.ShareBingo

@@ -1,6 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 namespace Burst.Shared.Dto.Shop
 {

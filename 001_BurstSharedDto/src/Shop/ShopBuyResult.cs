@@ -1,6 +1,6 @@
 using System;
 
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Common;
 

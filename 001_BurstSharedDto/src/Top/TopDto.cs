@@ -3,7 +3,7 @@ using Burst.Shared.Dto.User;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 namespace Burst.Shared.Dto.Top
 {

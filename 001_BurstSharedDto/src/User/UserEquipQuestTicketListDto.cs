@@ -1,4 +1,4 @@
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using System.Linq;
 
 namespace Burst.Shared.Dto.User

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 
 namespace Burst.Shared.Dto.Battle.Core
@@ -44,8 +44,8 @@ namespace Burst.Shared.Dto.Battle.Core
             return targetDeckPositions.Select(x => new AttackResultDto(
                     deckPosition: DeckPosition.Position1,
                     attackerType: attackerType,
-                    attackElementType: 1,
-                    attackWeaponType: 1
+                    attackCount: 1,
+                    hitCount: 1
                 )
                 {
                     // ダメージ量 / 現在の生存したキャラ数

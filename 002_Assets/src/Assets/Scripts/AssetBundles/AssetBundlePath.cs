@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Core;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UniRx;
 using UnityEngine;
 

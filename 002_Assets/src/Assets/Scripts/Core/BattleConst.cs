@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using UnityEngine;
 

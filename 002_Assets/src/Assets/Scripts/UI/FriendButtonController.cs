@@ -4,7 +4,7 @@ using Assets.Scripts.Extensions;
 using Assets.Scripts.UI;
 using Burst.Api.Friend;
 using Burst.Api.FriendFavorite;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Friend;
 using Burst.Shared.ErrorCode;
 using Burst.Shared.Param.Friend;

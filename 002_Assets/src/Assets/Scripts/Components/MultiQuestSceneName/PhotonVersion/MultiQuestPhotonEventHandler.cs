@@ -9,7 +9,7 @@ using Assets.Scripts.Core.BattleConst;
 using Assets.Scripts.Core.Const;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Core.Utility.CorrectionValue.Character.Status;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.MultiQuest;
 using UnityEngine;

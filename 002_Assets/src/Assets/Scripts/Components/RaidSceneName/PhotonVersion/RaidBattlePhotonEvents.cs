@@ -2,7 +2,7 @@ using Assets.Scripts.Core.BattleConst;
 using Assets.Scripts.Core.Utility;
 using Burst.Shared.Dto.Battle.Core;
 using System.Collections.Generic;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 
 namespace Assets.Scripts.Components.RaidSceneName.PhotonVersion

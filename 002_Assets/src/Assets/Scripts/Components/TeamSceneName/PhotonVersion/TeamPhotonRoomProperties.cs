@@ -3,7 +3,7 @@ using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Newtonsoft.Json;
 using PhotonWrapper;
 

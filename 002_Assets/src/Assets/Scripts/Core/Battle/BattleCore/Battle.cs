@@ -14,7 +14,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
     using Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks;
     using Assets.Scripts.Core.Battle.BattleCore.PassiveSkills;
     using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks;
-    using Burst.Shared.Common.AppCode;
+    using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Battle.Const;
     using Burst.Shared.Dto.Character;
     using Burst.Shared.DtoWeb.Response.Stamina;

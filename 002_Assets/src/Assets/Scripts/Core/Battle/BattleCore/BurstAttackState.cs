@@ -1,5 +1,5 @@
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using System;

@@ -6,7 +6,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Core.CharacterGroup;
 using Assets.Scripts.Core.EasingFunctions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using UniRx;
 using UnityEngine;

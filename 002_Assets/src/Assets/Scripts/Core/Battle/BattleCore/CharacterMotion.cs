@@ -3,7 +3,7 @@ using Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using System;

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 
 namespace Assets.Scripts.Core.Battle.BattleCore

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UniRx;
 using System.Linq;
 using Assets.Scripts.Components.Common;

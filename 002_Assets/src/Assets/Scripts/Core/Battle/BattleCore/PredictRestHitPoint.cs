@@ -1,4 +1,4 @@
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 namespace Assets.Scripts.Core.Battle.BattleCore
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Arena;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.GvG;

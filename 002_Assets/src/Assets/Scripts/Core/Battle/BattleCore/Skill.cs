@@ -4,7 +4,7 @@ using Assets.Scripts.Common.Constants;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Skills;
 using Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using UniRx;

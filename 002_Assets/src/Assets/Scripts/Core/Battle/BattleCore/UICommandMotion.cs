@@ -1,6 +1,6 @@
 using System.Collections;
 using System.Linq;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Assets.Scripts.Components.Audio.Effect;
 using UniRx;

@@ -4,7 +4,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.GvGScene.PhotonVersion.MainRound;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Newtonsoft.Json;

@@ -1,6 +1,6 @@
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using ExitGames.Client.Photon;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks

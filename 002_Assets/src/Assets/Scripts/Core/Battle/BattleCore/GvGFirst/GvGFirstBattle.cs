@@ -4,7 +4,7 @@ using System.Linq;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.GvG;
 using UnityEngine;

@@ -1,6 +1,6 @@
 using System.Linq;
 using Assets.Scripts.Core.Utility;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
 {

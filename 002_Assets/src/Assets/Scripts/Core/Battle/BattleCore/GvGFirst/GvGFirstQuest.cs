@@ -1,7 +1,7 @@
 using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.GvG;
 using Burst.Shared.Dto.Quest;
 using UniRx;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Models.Managers.ConstInfo;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Editor;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;

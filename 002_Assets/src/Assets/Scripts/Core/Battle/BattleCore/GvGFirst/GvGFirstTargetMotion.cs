@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Core.Utility;
 using UniRx;
 using UnityEngine;

@@ -24,7 +24,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
     using Assets.Scripts.Extensions;
     using Assets.Scripts.Scenes.Battles;
     using Assets.Scripts.Scenes.Globals;
-    using Burst.Shared.Common.AppCode;
+    using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Battle.Const;
     using Burst.Shared.Dto.Battle.Core;
     using Burst.Shared.Dto.GvG;

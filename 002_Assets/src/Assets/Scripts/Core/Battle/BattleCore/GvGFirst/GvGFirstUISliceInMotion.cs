@@ -4,7 +4,7 @@ using Assets.Scripts.Components.BattleScene.UIControllers;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using UnityEngine;
 using UnityEngine.Events;

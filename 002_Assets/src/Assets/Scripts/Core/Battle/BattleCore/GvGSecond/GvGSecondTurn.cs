@@ -10,7 +10,7 @@ using Assets.Scripts.Components.Screens;
 using Assets.Scripts.Components.UI.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Core.Utility;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Common.Dto.Home;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;

@@ -2,7 +2,7 @@ using Burst.Presentation;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.Battle;
 using UnityEngine;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Core.Framework.Extension;
 using Assets.Scripts.Components.Common;
 

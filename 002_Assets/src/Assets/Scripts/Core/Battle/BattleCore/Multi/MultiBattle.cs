@@ -4,7 +4,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Master;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Const.Master;
 using Burst.Shared.Dto.MultiQuest;
 using Burst.Shared.Models.Masters.Definitions;

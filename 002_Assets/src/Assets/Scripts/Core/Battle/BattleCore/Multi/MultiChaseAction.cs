@@ -5,7 +5,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.MultiQuestSceneName;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.MultiQuest;

@@ -6,7 +6,7 @@ using Assets.Scripts.Components.MultiQuestSceneName;
 using Assets.Scripts.Constant;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.MultiQuest;
 using UniRx;
 

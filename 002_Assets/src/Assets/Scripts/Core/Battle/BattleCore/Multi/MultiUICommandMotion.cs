@@ -1,5 +1,5 @@
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Multi

@@ -1,6 +1,6 @@
 using System;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Multi
 {

@@ -1,7 +1,7 @@
 using Assets.Scripts.Core.Battle.BattleCore.Characters;
 using Assets.Scripts.Core.Battle.BattleCore.Common.StartStatus;
 using Assets.Scripts.Core.Burst.DB.Tables.Masters;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 

@@ -19,7 +19,7 @@ using Assets.Scripts.Core.Battle.Result.Log.Content;
 using Assets.Scripts.Core.Burst.DB;
 using Assets.Scripts.Core.Burst.DB.Tables;
 using Assets.Scripts.Core.Burst.DB.Tables.Masters;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;

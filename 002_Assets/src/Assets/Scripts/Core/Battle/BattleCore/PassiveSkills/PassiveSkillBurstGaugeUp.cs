@@ -2,7 +2,7 @@ using System;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Battle.Const;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills {
     /// <summary>

@@ -1,6 +1,6 @@
 using System;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;

@@ -1,7 +1,7 @@
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleEffect;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;

@@ -13,7 +13,7 @@ using Burst.Shared.Dto.Quest;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Raid;

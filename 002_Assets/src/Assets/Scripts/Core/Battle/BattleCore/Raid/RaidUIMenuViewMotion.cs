@@ -8,7 +8,7 @@ using Assets.Scripts.Components.Overworld;
 using Assets.Scripts.Core.Utility;
 using Burst.Shared.Dto.Raid;
 using UnityEngine;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Core.Common.ModuleAPI;
 using Assets.Scripts.Components.RaidBattle.MenuRaid.Wall;
 using Assets.Scripts.Core.Controller.RaidBattle;

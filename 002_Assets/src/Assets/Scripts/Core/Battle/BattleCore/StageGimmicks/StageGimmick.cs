@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using static Burst.Shared.Dto.Battle.Const.BattleConstBase;

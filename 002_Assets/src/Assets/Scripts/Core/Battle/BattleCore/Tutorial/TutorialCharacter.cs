@@ -1,7 +1,7 @@
 using Assets.Scripts.Components.Common;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Tutorial
 {

@@ -6,7 +6,7 @@ using Assets.Scripts.Core.Battle.BattleCore.GvGFirst.LimitGimmicks.ElementAttack
 using Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks;
 using Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.ElementAttack;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Raid;

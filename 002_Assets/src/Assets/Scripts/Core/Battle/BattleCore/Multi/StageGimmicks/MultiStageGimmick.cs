@@ -11,7 +11,7 @@ using Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Sphere;
 using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks;
 using Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Marking;
 using Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Multiply;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Battle.Const;
 using System.Collections;

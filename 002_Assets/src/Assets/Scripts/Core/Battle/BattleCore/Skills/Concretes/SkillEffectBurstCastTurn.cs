@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Burst.Shared.Dto.Battle.Core;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Scripts;
 using UnityEngine;

@@ -16,7 +16,7 @@ using Assets.Scripts.Core.Commons.Resource;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Api.Battle.Request;
 using Burst.Shared.Battle.Common.Entity;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Common.Const;
 using Burst.Shared.Common.Origin.MasterTables;
 using Burst.Shared.Dto.Battle.Const;

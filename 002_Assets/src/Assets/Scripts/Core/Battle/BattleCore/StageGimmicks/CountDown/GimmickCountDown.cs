@@ -10,7 +10,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.BurstAttacks;
 using Assets.Scripts.Extensions;
 
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 

@@ -7,7 +7,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
     using Assets.Scripts.Core.Browser;
     using Assets.Scripts.Core.EasingFunctions;
     using Assets.Scripts.Extensions;
-    using Burst.Shared.Common.AppCode;
+    using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Battle.Const.BattleConstBase;
     using Burst.Shared.Dto.Battle.Core;
     using System.Collections;

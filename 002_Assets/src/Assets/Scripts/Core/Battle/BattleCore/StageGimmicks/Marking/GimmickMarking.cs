@@ -11,7 +11,7 @@ using Assets.Scripts.Components.SingleQuestSceneName.Battle;
 using Assets.Scripts.Core.Battle.BattleCore.EffectPlayers;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Const.BattleConstBase;
 using Burst.Shared.Dto.Battle.Core;

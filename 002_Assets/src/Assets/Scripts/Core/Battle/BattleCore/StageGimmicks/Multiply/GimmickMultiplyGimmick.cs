@@ -3,7 +3,7 @@ using System.Collections;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using UniRx;

@@ -7,7 +7,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.AreaEffect
     using Core.Battle.BattleCore.StageGimmicks.AreaEffect;
     using Core.Battle.BattleCore.StageGimmicks.Parameters;
     using Assets.Scripts.Core.Battle.BattleCore.Yielder;
-    using Burst.Shared.Common.AppCode;
+    using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Battle.Const;
     using Burst.Shared.Dto.Battle.Core;
     using UniRx;

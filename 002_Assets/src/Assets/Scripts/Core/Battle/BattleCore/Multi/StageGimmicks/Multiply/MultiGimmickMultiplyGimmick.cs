@@ -34,7 +34,7 @@ using Assets.Scripts.Core.Burst.Consts;
 using Assets.Scripts.Core.Burst.DB;
 using Assets.Scripts.Core.Burst.DB.Tables;
 using Assets.Scripts.Core.Burst.DB.Tables.Masters;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;

@@ -25,7 +25,7 @@ using Assets.Scripts.Core.Battle.Story;
 using Assets.Scripts.Core.Burst.DB;
 using Assets.Scripts.Core.Burst.DB.Tables.Masters;
 using Assets.Scripts.UI.Components;
-using Burst.Shared.Common.AppCode;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Common.AppCode.Const;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.Battle.Const;
