@@ -115,6 +115,7 @@ namespace UnityEngine
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         public void Translate(Vector3 translation) { m_LocalPosition += m_LocalRotation * translation; }
+        public void Translate(Vector3 translation, Space relativeTo) { if (relativeTo == Space.Self) Translate(translation); else position += translation; }
         public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
         public void Rotate(Vector3 eulers) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers); }
         public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
