@@ -95,11 +95,6 @@ public static class PhotonNetwork
         }
     }
 
-    public static bool JoinLobby()
-    {
-        return JoinLobby(null);
-    }
-
     public static bool JoinLobby(TypedLobby typedLobby)
     {
         if (!connected || inRoom)

@@ -48,21 +48,10 @@ public class RaiseEventOptions
     public ReceiverGroup Receivers;
 }
 
-/// <summary>Causes passed to OnFailedToConnectToPhoton and OnConnectionFail (values as Photon's).</summary>
+/// <summary>The cause passed to OnFailedToConnectToPhoton and OnConnectionFail; in process no
+/// connection fails, so no cause arises.</summary>
 public enum DisconnectCause
 {
-    DisconnectByServerUserLimit = 1042,
-    ExceptionOnConnect = 1023,
-    DisconnectByServerTimeout = 1041,
-    DisconnectByServerLogic = 1043,
-    Exception = 1026,
-    InvalidAuthentication = 32767,
-    MaxCcuReached = 32757,
-    InvalidRegion = 32756,
-    SecurityExceptionOnConnect = 1022,
-    DisconnectByClientTimeout = 1040,
-    InternalReceiveException = 1039,
-    AuthenticationTicketExpired = 32753,
 }
 
 /// <summary>The stream of an observed view (named by the project's IPunObservable).</summary>

@@ -21,7 +21,6 @@ namespace Prime31
     {
         public string orderId { get; set; }
         public string productId { get; set; }
-        public string developerPayload { get; set; }
         public GooglePurchaseState purchaseState { get; set; }
         public string purchaseToken { get; set; }
         public string signature { get; set; }
@@ -66,7 +65,6 @@ namespace Prime31
                 return;
             }
 
-            purchase.developerPayload = developerPayload;
             Player.Post(() => GoogleIABManager.PurchaseSucceeded(purchase));
         }
 

@@ -32,11 +32,6 @@ namespace UniLinq
             return System.Linq.Enumerable.Count(source);
         }
 
-        public static int Count<TSource>(this IEnumerable<TSource> source, Func<TSource, bool> predicate)
-        {
-            return System.Linq.Enumerable.Count(source, predicate);
-        }
-
         public static TSource First<TSource>(this IEnumerable<TSource> source)
         {
             return System.Linq.Enumerable.First(source);
@@ -45,11 +40,6 @@ namespace UniLinq
         public static TSource First<TSource>(this IEnumerable<TSource> source, Func<TSource, bool> predicate)
         {
             return System.Linq.Enumerable.First(source, predicate);
-        }
-
-        public static TSource FirstOrDefault<TSource>(this IEnumerable<TSource> source)
-        {
-            return System.Linq.Enumerable.FirstOrDefault(source);
         }
 
         public static TSource FirstOrDefault<TSource>(this IEnumerable<TSource> source, Func<TSource, bool> predicate)
