@@ -33,7 +33,7 @@ public static class PhotonNetwork
 
     public static bool insideLobby { get; private set; }
 
-    public static TypedLobby lobby { get; set; } = TypedLobby.Default;
+    public static TypedLobby lobby { get; private set; } = TypedLobby.Default;
 
     public static PhotonPlayer player { get; private set; } = NewLocalPlayer();
 
@@ -134,6 +134,11 @@ public static class PhotonNetwork
 
         Enqueue(() =>
         {
+            if (room != null)
+            {
+                return;
+            }
+
             if (Rooms.ContainsKey(roomName))
             {
                 Fail("OnPhotonCreateRoomFailed", (short)32766, "A game with the specified id already exist.");
@@ -157,7 +162,11 @@ public static class PhotonNetwork
         Enqueue(() =>
         {
             Room found;
-            if (!Rooms.TryGetValue(roomName, out found))
+            if (room != null)
+            {
+                // An earlier call of this frame entered a room already.
+            }
+            else if (!Rooms.TryGetValue(roomName, out found))
             {
                 Fail("OnPhotonJoinRoomFailed", (short)32758, "Game does not exist");
             }
@@ -188,7 +197,11 @@ public static class PhotonNetwork
         Enqueue(() =>
         {
             Room found;
-            if (!Rooms.TryGetValue(roomName, out found))
+            if (room != null)
+            {
+                // An earlier call of this frame entered a room already.
+            }
+            else if (!Rooms.TryGetValue(roomName, out found))
             {
                 EnterRoom(NewRoom(roomName, roomOptions, typedLobby));
                 Send("OnCreatedRoom");
