@@ -67,6 +67,22 @@ namespace UnityEngine
 
     public class Collider2D : Component { }
 
+    public sealed class BoxCollider2D : Collider2D
+    {
+        [SerializeField] Vector2 m_Offset;
+        [SerializeField] Vector2 m_Size = Vector2.one;
+
+        public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
+        public Vector2 size { get { return m_Size; } set { m_Size = value; } }
+    }
+
+    // The Java bridge of an Android player. There is no Java VM here: a static field reads as its type's default.
+    public class AndroidJavaClass
+    {
+        public AndroidJavaClass(string className) { }
+        public T GetStatic<T>(string fieldName) { return default(T); }
+    }
+
     public struct RaycastHit2D
     {
         public Collider2D collider { get; }

@@ -27,6 +27,8 @@ namespace UnityEngine
         public Color color { get { return m_Color; } set { m_Color = value; } }
     }
 
+    public sealed class TrailRenderer : Renderer { }
+
     public sealed class LineRenderer : Renderer
     {
         [SerializeField] List<Vector3> m_Positions = new List<Vector3>();

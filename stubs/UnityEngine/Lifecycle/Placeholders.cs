@@ -44,11 +44,24 @@ namespace UnityEngine.StandIn
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract && type != typeof(Component)) return null;
+                // A singleton's field in a scene names the scene's one instance: use it if it is there.
+                if (IsSingleton(type))
+                    foreach (var existing in Player.SceneObjects())
+                        foreach (var c in existing.components)
+                            if (c.GetType() == type && !c.destroyed) return c;
                 var go = NewObject(name, host, depth);
                 if (type == typeof(Component) || type == typeof(Transform) || type == typeof(RectTransform)) return go.transform;
                 return Lifecycle.AddComponent(go, type, depth);
             }
             return Asset(type, name);
+        }
+
+        // The self-typed base pattern, class T : Base<T>, marks a type with one instance.
+        static bool IsSingleton(Type type)
+        {
+            for (var b = type.BaseType; b != null; b = b.BaseType)
+                if (b.IsGenericType && Array.IndexOf(b.GetGenericArguments(), type) >= 0) return true;
+            return false;
         }
 
         static GameObject NewObject(string name, GameObject host, int depth)
