@@ -12,7 +12,9 @@ namespace UnityEngine
             var line = type == LogType.Log ? text : type + ": " + text;
             if (type == LogType.Log || type == LogType.Warning) Console.WriteLine(line);
             else Console.Error.WriteLine(line);
-            Application.RaiseLog(text, type == LogType.Exception && message is Exception e ? e.StackTrace : "", type);
+            // As Unity reports it: an exception's condition is "Type: message", its trace the stack.
+            if (message is Exception e) Application.RaiseLog(e.GetType().Name + ": " + e.Message, e.StackTrace ?? "", type);
+            else Application.RaiseLog(text, "", type);
         }
 
         public static void Log(object message) { Write(LogType.Log, message, null); }

@@ -111,7 +111,7 @@ namespace UnityEngine.StandIn
         internal static void DestroyComponent(Component c)
         {
             if (c.destroyed) return;
-            if (c is Transform) { DestroyGameObject(c.gameObject); return; }
+            if (c is Transform) { Debug.LogError("Destroying the transform component is not allowed."); return; }
             Deactivate(c);
             DestroyComponentState(c);
             c.gameObject.components.Remove(c);

@@ -147,6 +147,7 @@ namespace UnityEngine.StandIn
             exceptions.Clear();
             SceneManager.activeScene = "";
             QuitRequested = false;
+            PlayerPrefs.Forget();
             Time.timeScale = 1f;
         }
 

@@ -28,6 +28,9 @@ namespace UnityEngine
             }
         }
 
+        // Read the file again at the next use (between tests).
+        internal static void Forget() { values = null; }
+
         static void Set(string key, object value) { Values[key] = value; Save(); }
 
         static T Get<T>(string key, T defaultValue)
