@@ -11,14 +11,12 @@ namespace UnityEngine
         int stateFrame = -1;
 
         public float speed { get; set; } = 1f;
-        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public void SetTrigger(string name) { parameters[name] = true; }
         public void ResetTrigger(string name) { parameters[name] = false; }
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) && v is int i ? i : 0; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
 
@@ -43,8 +41,6 @@ namespace UnityEngine
             return new AnimatorStateInfo(state, Time.frameCount > stateFrame ? 1f : 0f);
         }
 
-        public static int StringToHash(string name) { return name.GetHashCode(); }
-
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
         public AnimatorTransitionInfo GetAnimatorTransitionInfo(int layerIndex) { return new AnimatorTransitionInfo(); }
     }
@@ -61,7 +57,6 @@ namespace UnityEngine
 
         public float normalizedTime { get; }
         public float length { get { return 0f; } }
-        public int shortNameHash { get { return Animator.StringToHash(name ?? ""); } }
         public bool IsName(string stateName) { return name == stateName || (name != null && name.EndsWith("." + stateName)); }
     }
 
@@ -79,8 +74,6 @@ namespace UnityEngine
     public abstract class StateMachineBehaviour : ScriptableObject
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     public sealed class Animation : Behaviour
@@ -90,7 +83,6 @@ namespace UnityEngine
 
         public AnimationClip clip { get; set; }
         public bool isPlaying { get { return playing != null && Time.frameCount <= playFrame; } }
-        public bool IsPlaying(string name) { return isPlaying && playing == name; }
         public bool Play() { return Play(clip != null ? clip.name : ""); }
 
         public bool Play(string animation)

@@ -24,11 +24,9 @@ namespace UnityEngine
         public void Play() { playing = true; playFrame = Time.frameCount; }
         public void Stop() { playing = false; }
         public void Pause() { playing = false; }
-        public void PlayOneShot(AudioClip clip) { }
 
         // Silence: the samples are zero.
         public void GetOutputData(float[] samples, int channel) { System.Array.Clear(samples, 0, samples.Length); }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
 }
 
@@ -42,10 +40,7 @@ namespace UnityEngine.Audio
         public bool GetFloat(string name, out float value) { return values.TryGetValue(name, out value); }
     }
 
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer { get; set; }
-    }
+    public class AudioMixerGroup : Object { }
 }
 
 namespace UnityEngine.Assertions

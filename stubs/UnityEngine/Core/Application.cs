@@ -12,7 +12,6 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
 
         public static RuntimePlatform platform { get { return Player.Platform; } }
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
 
         // This build is not altered.

@@ -47,6 +47,5 @@ namespace UnityEngine
         public float endWidth { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
-        public Vector3 GetPosition(int index) { return m_Positions[index]; }
     }
 }

@@ -7,8 +7,6 @@ namespace UnityEngine
     {
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
         public static float realtimeSinceStartup { get { return (float)Player.Now; } }
@@ -16,9 +14,7 @@ namespace UnityEngine
         internal static void BeginFrame(double elapsed)
         {
             frameCount++;
-            unscaledDeltaTime = (float)elapsed;
-            unscaledTime += unscaledDeltaTime;
-            deltaTime = unscaledDeltaTime * timeScale;
+            deltaTime = (float)elapsed * timeScale;
             time += deltaTime;
         }
     }

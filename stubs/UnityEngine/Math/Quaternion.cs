@@ -18,38 +18,13 @@ namespace UnityEngine
             return AngleAxis(y, new Vector3(0, 1, 0)) * AngleAxis(x, new Vector3(1, 0, 0)) * AngleAxis(z, new Vector3(0, 0, 1));
         }
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             var n = axis.normalized;
             var half = angle * Mathf.Deg2Rad * 0.5f;
             var s = (float)Math.Sin(half);
             return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
         }
-
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                // inverse of Euler above (rotation = Ry * Rx * Rz)
-                var sinX = 2f * (w * x - y * z);
-                float ex, ey, ez;
-                if (Math.Abs(sinX) >= 0.9999f)
-                {
-                    ex = 90f * Math.Sign(sinX);
-                    ey = (float)Math.Atan2(2f * (x * y - w * z), 1f - 2f * (y * y + z * z)) * Mathf.Rad2Deg;
-                    ez = 0f;
-                }
-                else
-                {
-                    ex = (float)Math.Asin(sinX) * Mathf.Rad2Deg;
-                    ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y)) * Mathf.Rad2Deg;
-                    ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z)) * Mathf.Rad2Deg;
-                }
-                return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
-            }
-        }
-
-        static float Wrap(float a) { a %= 360f; return a < 0f ? a + 360f : a; }
 
         public static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
 

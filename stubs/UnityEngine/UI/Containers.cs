@@ -30,10 +30,8 @@ namespace UnityEngine.UI
             set { if (m_NormalizedPosition == value) return; m_NormalizedPosition = value; m_OnValueChanged.Invoke(value); }
         }
 
-        public float horizontalNormalizedPosition { get { return m_NormalizedPosition.x; } set { normalizedPosition = new Vector2(value, m_NormalizedPosition.y); } }
         public float verticalNormalizedPosition { get { return m_NormalizedPosition.y; } set { normalizedPosition = new Vector2(m_NormalizedPosition.x, value); } }
 
-        public void StopMovement() { velocity = Vector2.zero; }
         public virtual void OnBeginDrag(PointerEventData eventData) { }
         public virtual void OnDrag(PointerEventData eventData) { }
         public virtual void OnEndDrag(PointerEventData eventData) { }
@@ -41,9 +39,6 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        [Serializable]
-        public class SubmitEvent : UnityEvent<string> { }
-
         [Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
 
@@ -54,7 +49,6 @@ namespace UnityEngine.UI
         [SerializeField] ContentType m_ContentType;
         [SerializeField] Text m_TextComponent;
         [SerializeField] Graphic m_Placeholder;
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
 
         public string text
@@ -75,33 +69,15 @@ namespace UnityEngine.UI
         public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
         public Text textComponent { get { return m_TextComponent; } set { m_TextComponent = value; } }
         public Graphic placeholder { get { return m_Placeholder; } set { m_Placeholder = value; } }
-        public SubmitEvent onEndEdit { get { return m_OnEndEdit; } set { m_OnEndEdit = value; } }
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
-        public bool isFocused { get; private set; }
-
-        public void ActivateInputField() { isFocused = true; }
-
-        // The end of an edit (the keyboard closed): onEndEdit gets the text.
-        public void DeactivateInputField()
-        {
-            if (!isFocused) return;
-            isFocused = false;
-            m_OnEndEdit.Invoke(m_Text);
-        }
     }
 
     public class LayoutElement : UIBehaviour
     {
-        [SerializeField] bool m_IgnoreLayout;
-        [SerializeField] float m_MinWidth = -1f, m_MinHeight = -1f, m_PreferredWidth = -1f, m_PreferredHeight = -1f, m_FlexibleWidth = -1f, m_FlexibleHeight = -1f;
+        [SerializeField] float m_PreferredWidth = -1f, m_PreferredHeight = -1f;
 
-        public bool ignoreLayout { get { return m_IgnoreLayout; } set { m_IgnoreLayout = value; } }
-        public float minWidth { get { return m_MinWidth; } set { m_MinWidth = value; } }
-        public float minHeight { get { return m_MinHeight; } set { m_MinHeight = value; } }
         public float preferredWidth { get { return m_PreferredWidth; } set { m_PreferredWidth = value; } }
         public float preferredHeight { get { return m_PreferredHeight; } set { m_PreferredHeight = value; } }
-        public float flexibleWidth { get { return m_FlexibleWidth; } set { m_FlexibleWidth = value; } }
-        public float flexibleHeight { get { return m_FlexibleHeight; } set { m_FlexibleHeight = value; } }
     }
 
     public abstract class LayoutGroup : UIBehaviour

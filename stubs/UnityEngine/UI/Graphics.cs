@@ -6,18 +6,14 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] bool m_RaycastTarget = true;
         [SerializeField] Material m_Material;
 
         public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-        public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
         public virtual Material material { get { return m_Material; } set { m_Material = value; } }
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
 
-        // No renderer: a fade lands on its target at once.
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { }
+        // Nothing is drawn, so there is nothing to rebuild.
         public virtual void SetAllDirty() { }
-        public virtual void SetNativeSize() { }
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -28,13 +24,11 @@ namespace UnityEngine.UI
         [SerializeField] Font m_Font;
         [SerializeField] int m_FontSize = 14;
         [SerializeField] TextAnchor m_Alignment;
-        [SerializeField] bool m_SupportRichText = true;
 
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public Font font { get { return m_Font; } set { m_Font = value; } }
         public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
         public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
-        public bool supportRichText { get { return m_SupportRichText; } set { m_SupportRichText = value; } }
 
         // No font metrics: the preferred size is estimated from the characters and the font size.
         public virtual float preferredWidth { get { return m_Text.Length * m_FontSize; } }
@@ -44,19 +38,14 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
 
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] Sprite m_OverrideSprite;
         [SerializeField] Type m_Type;
-        [SerializeField] FillMethod m_FillMethod;
         [SerializeField] float m_FillAmount = 1f;
         [SerializeField] bool m_PreserveAspect;
 
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public Sprite overrideSprite { get { return m_OverrideSprite ?? m_Sprite; } set { m_OverrideSprite = value; } }
         public Type type { get { return m_Type; } set { m_Type = value; } }
-        public FillMethod fillMethod { get { return m_FillMethod; } set { m_FillMethod = value; } }
         public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
         public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
     }

@@ -9,21 +9,15 @@ namespace UnityEngine.UI
 {
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
-        public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
-
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
-        [SerializeField] Transition m_Transition = Transition.ColorTint;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
-        public Transition transition { get { return m_Transition; } set { m_Transition = value; } }
         public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
         public virtual bool IsInteractable() { return m_Interactable; }
         public virtual void OnPointerDown(PointerEventData eventData) { }
         public virtual void OnPointerUp(PointerEventData eventData) { }
-        public virtual void Select() { EventSystem.current?.SetSelectedGameObject(gameObject); }
     }
 
     [Serializable]
@@ -118,15 +112,6 @@ namespace UnityEngine.UI
         }
 
         public bool AnyTogglesOn() { return toggles.Any(t => t.isOn); }
-        public IEnumerable<Toggle> ActiveToggles() { return toggles.Where(t => t.isOn); }
-
-        public void SetAllTogglesOff()
-        {
-            var old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var t in toggles.ToList()) t.isOn = false;
-            m_AllowSwitchOff = old;
-        }
     }
 
     public class Slider : Selectable
