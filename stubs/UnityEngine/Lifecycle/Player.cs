@@ -23,6 +23,7 @@ namespace UnityEngine.StandIn
         static double clockRate = 1.0, clockBase, clockMark, lastFrame;
         static string resourcesRoot, persistentDataPath;
         static bool stepping;
+        const double MaximumDeltaTime = 1.0 / 3.0;
 
         public static event Action<string> SceneLoadRequested;
         public static IReadOnlyList<string> SceneLoads { get { return sceneLoads; } }
@@ -83,8 +84,11 @@ namespace UnityEngine.StandIn
             stepping = true;
             try
             {
-                Time.BeginFrame(Now - lastFrame);
-                lastFrame = Now;
+                // As in Unity, a frame counts at most a third of a second (of real time), so a pause
+                // between frames (a test's setup, a debugger) does not leap game time ahead.
+                var now = Now;
+                Time.BeginFrame(Math.Min(now - lastFrame, MaximumDeltaTime * clockRate));
+                lastFrame = now;
                 while (posted.TryDequeue(out var action))
                 {
                     try { action(); } catch (Exception e) { Report(e); }
