@@ -5,8 +5,9 @@ namespace Assets.Scripts.Core
         Horizontal,
         Vertical,
         /// <summary>
-        /// Member order fixes the implicit values 0 to 2.
+        /// Member order fixes the implicit values 0 to 3.
         /// </summary>
         VerticalPager,
+        Homu,
     }
 }

@@ -34,6 +34,20 @@ namespace Assets.Scripts.Extensions
             }, OnAddListenerForWaitError);
         }
 
+        /// <summary>
+        /// 連打防止: 押されてから interval 秒の間の次のクリックは無視する
+        /// </summary>
+        public static void OnClickResistOverlapAction(this Button btn, Action action, float interval = 2f)
+        {
+            var acceptTime = 0f;
+            btn.OnClickAsObservable().Subscribe(_ => {
+                if (Time.realtimeSinceStartup < acceptTime)
+                    return;
+                acceptTime = Time.realtimeSinceStartup + interval;
+                action();
+            });
+        }
+
         private static void OnAddListenerForWaitError(Exception ex)
         {
         }

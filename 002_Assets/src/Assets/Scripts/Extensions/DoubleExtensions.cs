@@ -1,4 +1,5 @@
 using System;
+using Burst.Shared.Dto.Battle.Core;
 
 namespace Assets.Scripts.Extensions
 {

@@ -6,14 +6,14 @@ namespace Assets.Scripts.Extensions
     {
         /// <summary>
         /// Anything that is not a LocationServiceHandledErrorException, including null, maps to
-        /// Other.
+        /// Unknown.
         /// </summary>
         public static LocationServiceManager.ResultType GetLocationServiceResultType(this Exception exception)
         {
             var lsEx = exception as LocationServiceHandledErrorException;
             return (lsEx != null)
                 ? (LocationServiceManager.ResultType)lsEx.Result
-                : LocationServiceManager.ResultType.Other;
+                : LocationServiceManager.ResultType.Unknown;
         }
     }
 }

@@ -1,3 +1,4 @@
+using Burst.Shared.Dto.Battle.Core;
 using UnityEngine;
 
 namespace Assets.Scripts.Extensions

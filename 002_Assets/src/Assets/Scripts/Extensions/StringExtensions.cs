@@ -8,6 +8,8 @@ namespace Assets.Scripts.Extensions
     using System.Security.Cryptography;
     using System.Text;
     using System.Text.RegularExpressions;
+    using Assets.Scripts.Components.Common;
+    using Burst.Shared.Dto.Battle.Core;
 
     #endregion
 

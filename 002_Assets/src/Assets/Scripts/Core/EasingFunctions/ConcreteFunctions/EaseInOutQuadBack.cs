@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Assets.Scripts.Core.EasingFunctions.ConcreteFunctions {
     public class EaseInOutQuadBack : IEasingFunction {
-        public EaseType EaseType { get { return EaseType.EaseOutExpo; } }
+        public EaseType EaseType { get { return EaseType.EaseInOutQuadBack; } }
         public float Calculate(float start, float target, float percentage) {
             // Rounding to three decimals makes the segment boundaries 0.25 and 0.95 match exactly
             // despite float error.

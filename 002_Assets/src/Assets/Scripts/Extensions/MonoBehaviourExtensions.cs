@@ -1,0 +1,89 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace Assets.Scripts.Extensions
+{
+    public static class MonoBehaviourExtensions
+    {
+        /// <summary>
+        /// コルーチンを配列の順に一つずつ実行する
+        /// </summary>
+        public static Coroutine StartCoroutineContinue(this MonoBehaviour self, params IEnumerator[] routines)
+        {
+            return self.StartCoroutineContinue(routines, null);
+        }
+
+        /// <summary>
+        /// コルーチンを順に一つずつ実行し、全て終わったら onComplete を呼ぶ
+        /// </summary>
+        public static Coroutine StartCoroutineContinue(this MonoBehaviour self, IEnumerable<IEnumerator> routines, UnityAction onComplete)
+        {
+            return self.StartCoroutine(Continue(self, routines, onComplete));
+        }
+
+        private static IEnumerator Continue(MonoBehaviour self, IEnumerable<IEnumerator> routines, UnityAction onComplete)
+        {
+            foreach (var routine in routines)
+            {
+                yield return self.StartCoroutine(routine);
+            }
+            if (onComplete != null)
+            {
+                onComplete();
+            }
+        }
+
+        /// <summary>
+        /// コルーチンを同時に開始し、全て終わるまで待つ
+        /// </summary>
+        public static Coroutine StartCoroutineParallel(this MonoBehaviour self, params IEnumerator[] routines)
+        {
+            return self.StartCoroutine(Parallel(self, routines));
+        }
+
+        private static IEnumerator Parallel(MonoBehaviour self, IEnumerator[] routines)
+        {
+            var running = routines.Select(self.StartCoroutine).ToArray();
+            foreach (var coroutine in running)
+            {
+                yield return coroutine;
+            }
+        }
+
+        /// <summary>
+        /// 処理をコルーチンにする。onError が無ければ例外はそのまま投げる
+        /// </summary>
+        public static IEnumerator ConvertToCoroutine(this MonoBehaviour self, UnityAction action, UnityAction onComplete = null, UnityAction<System.Exception> onError = null)
+        {
+            try
+            {
+                action();
+            }
+            catch (System.Exception ex) when (onError != null)
+            {
+                onError(ex);
+                yield break;
+            }
+            if (onComplete != null)
+            {
+                onComplete();
+            }
+            yield break;
+        }
+
+        /// <summary>
+        /// yieldInstruction を待ってから action を呼ぶ
+        /// </summary>
+        public static IEnumerator WaitCoroutine(this MonoBehaviour self, YieldInstruction yieldInstruction, UnityAction action = null)
+        {
+            yield return yieldInstruction;
+            if (action != null)
+            {
+                action();
+            }
+        }
+    }
+}
