@@ -1,9 +1,11 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.AssetBundles;
 using UniRx;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public partial class AssetCache
 {
@@ -76,6 +78,16 @@ public partial class AssetCache
     public static void Add<T>(AssetBundleStruct assetBundleStruct, T asset) where T : Object
     {
         CacheDictionary[assetBundleStruct] = new AssetStruct{ Asset = asset, Score = DefaultScore};
+    }
+
+    /// <summary>
+    /// Reads the cache only; the entry's score stays as it is.
+    /// </summary>
+    public static bool TryLoadFromCache<T>(AssetBundleStruct assetBundleStruct, out T asset) where T : Object
+    {
+        AssetStruct entry;
+        asset = CacheDictionary.TryGetValue(assetBundleStruct, out entry) ? entry.Asset as T : null;
+        return asset != null;
     }
 
     public static bool Remove(AssetBundleStruct assetBundleStruct)

@@ -7,7 +7,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Battle.BattleCore;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
-using Assets.Scripts.Core.BattleConst;
+using static Assets.Scripts.Core.BattleConst;
 using Assets.Scripts.Core.EasingFunctions;
 using UnityEngine.Events;
 

@@ -20,6 +20,11 @@ public class ElementIcon : MonoBehaviour
 
     public Image ElementImage;
 
+    public void ChangeElementIcon(ElementType element)
+    {
+        StartCoroutine(ChangeElementIconCoroutine(element));
+    }
+
     private IEnumerator ChangeElementIconCoroutine(ElementType element)
     {
         // Waits frame by frame until ElementImage is assigned, so a call made before setup still
@@ -33,22 +38,22 @@ public class ElementIcon : MonoBehaviour
         // white and enabled.
         switch (element)
         {
-            case ElementType.Fire:
+            case ElementType.火:
                 ElementImage.sprite = ElementSprite1;
                 break;
-            case ElementType.Ice:
+            case ElementType.水:
                 ElementImage.sprite = ElementSprite2;
                 break;
-            case ElementType.Thunder:
+            case ElementType.木:
                 ElementImage.sprite = ElementSprite3;
                 break;
-            case ElementType.Dark:
+            case ElementType.闇:
                 ElementImage.sprite = ElementSprite4;
                 break;
-            case ElementType.Soul:
+            case ElementType.光:
                 ElementImage.sprite = ElementSprite5;
                 break;
-            case ElementType.Nature:
+            case ElementType.無:
                 ElementImage.sprite = ElementSprite6;
                 break;
         }

@@ -172,7 +172,7 @@ public class GvGMemberStatusPrefabController : MonoBehaviour {
         characterIconPrefab.transform.SetAsFirstSibling();
 
         // キャラ詳細を表示するように処理をUIUtilに移行
-        characterController.Set(leaderDto, true, longTapAction: longTapAction);
+        characterController.Set(leaderDto, true, longTap: longTapAction);
 
         // The player's own name is highlighted in yellow. NickName keeps the plain text for use in
         // the confirmation messages.

@@ -1,6 +1,6 @@
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.BattleConst;
+using static Assets.Scripts.Core.BattleConst;
 using UniRx;
 using UnityEngine;
 

@@ -103,7 +103,7 @@ public class TeamMemberPrefabController : MonoBehaviour
       yield return null;
 
     // キャラアイコン
-    _characterIconController.Set(data.LeaderCharacter, cb: null, level: -1);
+    _characterIconController.Set(data.LeaderCharacter, clicked: null, index: -1);
 
     // ボタン
     SwitchButton(UITeamMemberManager.TeamMemberExecuteMode.Profile);

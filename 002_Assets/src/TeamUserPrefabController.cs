@@ -133,7 +133,7 @@ public partial class TeamUserPrefabController : MonoBehaviour
       yield return null;
 
     // キャラアイコン
-    _characterIconController.Set(_user.LeaderId, cb: null, level: -1);
+    _characterIconController.Set(_user.LeaderId, clicked: null, index: -1);
   }
 
   /// <summary>

@@ -76,7 +76,7 @@ public class UITradeCharacterController : UITradeAbstractController
     {
         var characterIconController = characterIcon.GetComponent<CharacterIconController>();
         characterIconController.Set(data: data,
-                                onTapCharacterIcon: () => {
+                                clicked: () => {
             characterIconController.HideNew();
                                     UITradeManager.Instance.SwitchCharacterDetail(true, data);
                                 },

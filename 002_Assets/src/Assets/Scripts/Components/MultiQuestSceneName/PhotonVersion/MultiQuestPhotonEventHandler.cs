@@ -5,7 +5,7 @@ using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.Common.EventResultParameters;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.BattleConst;
+using static Assets.Scripts.Core.BattleConst;
 using Assets.Scripts.Core.Const;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Core.Utility.CorrectionValue.Character.Status;

@@ -6,11 +6,12 @@ using Assets.Scripts.Core.Utility;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle;
 using Burst.Shared.Dto.Battle.Const;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.MultiQuest;
 using ExitGames.Client.Photon;
 using UnityEngine;
-using Assets.Scripts.Core.BattleConst;
+using static Assets.Scripts.Core.BattleConst;
 using Assets.Scripts.Core.ApiCommunication.BindingDto;
 
 namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion

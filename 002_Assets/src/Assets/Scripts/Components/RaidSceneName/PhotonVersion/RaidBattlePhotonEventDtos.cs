@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.BattleConst;
+using static Assets.Scripts.Core.BattleConst;
 using Assets.Scripts.Core.Utility;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;

@@ -1,4 +1,4 @@
-using Assets.Scripts.Core.BattleConst;
+using static Assets.Scripts.Core.BattleConst;
 using Assets.Scripts.Core.Utility;
 using Burst.Shared.Dto.Battle.Core;
 using System.Collections.Generic;

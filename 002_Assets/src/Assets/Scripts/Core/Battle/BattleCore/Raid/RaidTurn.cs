@@ -15,6 +15,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Raid;
 
