@@ -86,11 +86,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
             AuraGimmickMaster = auraGimmickMaster;
             TargetCharacterController = targetCharacterController;
             EffectResultDictionary = new Dictionary<DeckPosition, bool>();
-            EffectResultDictionary.Add(DeckPosition.Specific1,false);
-            EffectResultDictionary.Add(DeckPosition.Specific2,false);
-            EffectResultDictionary.Add(DeckPosition.Specific3,false);
-            EffectResultDictionary.Add(DeckPosition.Specific4,false);
-            EffectResultDictionary.Add(DeckPosition.Specific5,false);
+            EffectResultDictionary.Add(DeckPosition.Position1,false);
+            EffectResultDictionary.Add(DeckPosition.Position2,false);
+            EffectResultDictionary.Add(DeckPosition.Position3,false);
+            EffectResultDictionary.Add(DeckPosition.Position4,false);
+            EffectResultDictionary.Add(DeckPosition.Position5,false);
         }
 
         /// <summary>
@@ -149,7 +149,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
         /// <param name="effectText"></param>
         /// <param name="character"></param>
         /// <param name="positive"></param>
-        protected void CreateSliceIn(BattleConstBase.AuraGimmickCategory category, BattleConstBase.PlayerType playerType, string effectText, Character character, bool positive)
+        protected void CreateSliceIn(BattleConstBase.AuraGimmickCategory category, BattleConstBase.PlayerType playerType, string effectText, Character character, bool positive = true)
         {
             string title = string.Empty;
             // A category outside the four handled here leaves the slide-in title empty rather than

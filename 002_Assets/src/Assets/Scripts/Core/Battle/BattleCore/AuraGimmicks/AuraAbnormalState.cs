@@ -75,14 +75,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
         /// <returns></returns>
         private bool IsBadAbnormalState(BattleConstBase.CharacterAbnormalState abnormalState)
         {
-            if (abnormalState == BattleConstBase.CharacterAbnormalState.AttackDown
-                || abnormalState == BattleConstBase.CharacterAbnormalState.DefenceDown
-                || abnormalState == BattleConstBase.CharacterAbnormalState.Paralysis
-                || abnormalState == BattleConstBase.CharacterAbnormalState.Poison 
-                || abnormalState==BattleConstBase.CharacterAbnormalState.InsuranceEffectZero 
-                || abnormalState == BattleConstBase.CharacterAbnormalState.BacheaEffectZero
-                || abnormalState == BattleConstBase.CharacterAbnormalState.CharaHealHpEffectZero
-                || abnormalState == BattleConstBase.CharacterAbnormalState.FixedDamageEffectZero
+            if (abnormalState == BattleConstBase.CharacterAbnormalState.攻撃Down
+                || abnormalState == BattleConstBase.CharacterAbnormalState.防御Down
+                || abnormalState == BattleConstBase.CharacterAbnormalState.麻痺
+                || abnormalState == BattleConstBase.CharacterAbnormalState.毒 
+                || abnormalState==BattleConstBase.CharacterAbnormalState.バーストダメージDown 
+                || abnormalState == BattleConstBase.CharacterAbnormalState.バースト封印
+                || abnormalState == BattleConstBase.CharacterAbnormalState.スキル封印
+                || abnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルDown
                 )
             {
                 return true;

@@ -1,5 +1,6 @@
 using System.Linq;
 using Burst.Shared.Dto.Battle.Core;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 {
@@ -27,12 +28,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 
 	    public override bool IsAttackResultEffectType
 	    {
-	        get { return AuraGimmickMaster.Category == AuraGimmickCategory.PlayerAttack || AuraGimmickMaster.Category == AuraGimmickCategory.EnemyAttack; }
+	        get { return AuraGimmickMaster.Category == AuraGimmickCategory.Green || AuraGimmickMaster.Category == AuraGimmickCategory.Purple; }
 	    }
 
 	    public override bool IsDefeatEffectType
 	    {
-	        get { return AuraGimmickMaster.Category == AuraGimmickCategory.PlayerDefeat || AuraGimmickMaster.Category == AuraGimmickCategory.EnemyDefeat; }
+	        get { return AuraGimmickMaster.Category == AuraGimmickCategory.Blue || AuraGimmickMaster.Category == AuraGimmickCategory.Red; }
 	    }
 
         public override bool IsAddBurstPoint
@@ -53,7 +54,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 	    {
 	        switch (AuraGimmickMaster.Category)
 	        {
-                case AuraGimmickCategory.PlayerAttack:
+                case AuraGimmickCategory.Green:
 
                     // The visual and banner are shown only on the first trigger; later calls skip
                     // straight to the charge change.
@@ -72,7 +73,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 	                }
                     break;
 
-                case AuraGimmickCategory.EnemyAttack:
+                case AuraGimmickCategory.Purple:
 
                     if (!IsInvokedEffect)
                     {
@@ -99,7 +100,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 	    {
 	        switch (AuraGimmickMaster.Category)
 	        {
-	            case AuraGimmickCategory.PlayerDefeat:
+	            case AuraGimmickCategory.Blue:
 
 	                if (!IsInvokedEffect)
 	                {
@@ -128,7 +129,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 	                }
 	                break;
 
-                case AuraGimmickCategory.EnemyDefeat:
+                case AuraGimmickCategory.Red:
 
                     if (!IsInvokedEffect)
                     {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Burst.Shared.Dto.Battle.Core;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 {
@@ -43,7 +44,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
         {
             switch (AuraGimmickMaster.Category)
             {
-                case AuraGimmickCategory.PlayerAttack:
+                case AuraGimmickCategory.Green:
 
                     var attackers = BattleManager.Instance.GetAttackCharacterControllers();
                     // The attacker's own position is excluded, so a combo needs at least two

@@ -1,5 +1,6 @@
 using System;
 using Burst.Shared.Dto.Battle.Core;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 {
@@ -44,13 +45,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 	    {
 	        switch (AuraGimmickMaster.Category)
 	        {
-	            case AuraGimmickCategory.PlayerAttack:
+	            case AuraGimmickCategory.Green:
 	                // For example, a buff of 1.0 becomes 0.5; a second pass on the same parameter
 	                // would bring it to 0.0.
 	                parameter.DefenseBuff -= 0.5;
 	                break;
 
-	            case AuraGimmickCategory.EnemyAttack:
+	            case AuraGimmickCategory.Purple:
 	                parameter.DefenseBuff += 0.5;
 	                break;
 	        }
@@ -65,7 +66,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 	    {
 	        switch (AuraGimmickMaster.Category)
 	        {
-                case AuraGimmickCategory.PlayerAttack:
+                case AuraGimmickCategory.Green:
                     if (!IsInvokedEffect)
                     {
                         IsInvokedEffect = true;
@@ -76,7 +77,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
                     AuraGimmickSpawner.Instance.SpawnEffect(AuraGimmickMaster.EffectId, target);
                     break;
 
-                case AuraGimmickCategory.EnemyAttack:
+                case AuraGimmickCategory.Purple:
                     if (!IsInvokedEffect)
                     {
                         IsInvokedEffect = true;

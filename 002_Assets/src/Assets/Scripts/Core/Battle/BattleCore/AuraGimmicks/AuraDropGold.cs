@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 {
@@ -60,7 +61,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
         {
             switch (AuraGimmickMaster.Category)
             {
-                case AuraGimmickCategory.PlayerDefeat:
+                case AuraGimmickCategory.Blue:
 
                     if (!IsInvokedEffect)
                     {
@@ -83,7 +84,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
                     }
                     break;
 
-                case AuraGimmickCategory.EnemyDefeat:
+                case AuraGimmickCategory.Red:
 
                     if (!IsInvokedEffect)
                     {

@@ -1,5 +1,6 @@
 using System;
 using Burst.Shared.Dto.Battle.Core;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 {
@@ -48,7 +49,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 	    {
 	        switch (AuraGimmickMaster.Category)
 	        {
-	            case AuraGimmickCategory.PlayerAttack:
+	            case AuraGimmickCategory.Green:
 
 	                if (!IsInvokedEffect)
 	                {
@@ -61,7 +62,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 	                result.DropHeartCount = result.DropHeartCount * (int) AuraGimmickMaster.EffectValue / 100;
 	                break;
 
-	            case AuraGimmickCategory.EnemyAttack:
+	            case AuraGimmickCategory.Purple:
 
 	                if (!IsInvokedEffect)
 	                {

@@ -56,28 +56,28 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
             // directly and a missing key throws.
             AuraEffectCounts = effectCounts ?? new Dictionary<AuraGimmickCategory, int>
             {
-                { AuraGimmickCategory.Good, 0 },
-                { AuraGimmickCategory.GoodSpecial, 0 },
-                { AuraGimmickCategory.Bad, 0 },
-                { AuraGimmickCategory.BadSpecial, 0 }
+                { AuraGimmickCategory.Blue, 0 },
+                { AuraGimmickCategory.Green, 0 },
+                { AuraGimmickCategory.Purple, 0 },
+                { AuraGimmickCategory.Red, 0 }
             };
 
             // Good and GoodSpecial masters share one weighted pool keyed by Rate; with no such
             // master the pool stays null and no draw can succeed.
             GoodAuras = SingletonMonoBehaviour<BattleDataHolder>.Instance.QuestMaster.AuraGimmickMasters != null
                 && SingletonMonoBehaviour<BattleDataHolder>.Instance.QuestMaster.AuraGimmickMasters
-                .Any(x => x.Category == AuraGimmickCategory.Good || x.Category == AuraGimmickCategory.GoodSpecial)
+                .Any(x => x.Category == AuraGimmickCategory.Blue || x.Category == AuraGimmickCategory.Green)
                 ? BattleManager.QuestMaster.AuraGimmickMasters
-                    .Where(x => x.Category == AuraGimmickCategory.Good || x.Category == AuraGimmickCategory.GoodSpecial)
+                    .Where(x => x.Category == AuraGimmickCategory.Blue || x.Category == AuraGimmickCategory.Green)
                     .ToWeightedSampleSeed(x => x.Rate)
                 : null;
 
             // Bad and BadSpecial masters form the second pool, built the same way as the good one.
             BadAuras = SingletonMonoBehaviour<BattleDataHolder>.Instance.QuestMaster.AuraGimmickMasters != null
                 && SingletonMonoBehaviour<BattleDataHolder>.Instance.QuestMaster.AuraGimmickMasters
-                .Any(x => x.Category == AuraGimmickCategory.Bad || x.Category == AuraGimmickCategory.BadSpecial)
+                .Any(x => x.Category == AuraGimmickCategory.Purple || x.Category == AuraGimmickCategory.Red)
                 ? BattleManager.QuestMaster.AuraGimmickMasters
-                    .Where(x => x.Category == AuraGimmickCategory.Bad || x.Category == AuraGimmickCategory.BadSpecial)
+                    .Where(x => x.Category == AuraGimmickCategory.Purple || x.Category == AuraGimmickCategory.Red)
                     .ToWeightedSampleSeed(x => x.Rate)
                 : null;
         }
@@ -130,7 +130,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
         {
             // 状態異常をしていないキャラクターが存在
             var existNormalStateCharacter = BattleManager.GetAttackCharacterController(
-                x => !x.Character.HasAbnormalState(CharacterAbnormalState.Sealing))
+                x => !x.Character.HasAbnormalState(CharacterAbnormalState.麻痺))
                 .Any();
 
             // オーラキャスト中
@@ -148,7 +148,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
                 DecrementCastTurn();
             }
 
-            // A draw is tried only when at least one attack character is free of Sealing, so auras
+            // A draw is tried only when at least one attack character is free of paralysis, so auras
             // never appear when nobody can act.
             if (existNormalStateCharacter && TryDrawAuraGimmick())
             {
@@ -215,46 +215,46 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
             // here or its draw yields null.
             switch (auraGimmickMaster.AuraGimmickType)
             {
-                case AuraGimmickType.AddAbnormalState:
+                case AuraGimmickType.AuraAbnormalState:
                     return new AuraAbnormalState(auraGimmickMaster, targetCharacterController);
 
-                case AuraGimmickType.AddBurstPoint:
+                case AuraGimmickType.AuraBurstGauge:
                     return new AuraBurstGauge(auraGimmickMaster, targetCharacterController);
                 
-                case AuraGimmickType.CancelCharge:
+                case AuraGimmickType.AuraBurstRecast:
                     return new AuraBurstRecast(auraGimmickMaster, targetCharacterController);
                 
-                case AuraGimmickType.RevisionDefense:
+                case AuraGimmickType.AuraDefenseBuff:
                     return new AuraDefenseBuff(auraGimmickMaster, targetCharacterController);
                 
-                case AuraGimmickType.HalfDamage:
+                case AuraGimmickType.AuraDoubleEdgedSword:
                     return new AuraDoubleEdgedSword(auraGimmickMaster, targetCharacterController);
                 
-                case AuraGimmickType.AddDeadMoney:
+                case AuraGimmickType.AuraDropGold:
                     return new AuraDropGold(auraGimmickMaster, targetCharacterController);
                 
-                case AuraGimmickType.AddHeart:
+                case AuraGimmickType.AuraDropHeart:
                     return new AuraDropHeart(auraGimmickMaster, targetCharacterController);
                 
-                case AuraGimmickType.RevisionDefenseBreak:
+                case AuraGimmickType.AuraShieldBreak:
                     return new AuraShieldBreak(auraGimmickMaster, targetCharacterController);
                 
-                case AuraGimmickType.RevisionDefenseBreakRate:
+                case AuraGimmickType.AuraShieldBreakRate:
                     return new AuraShieldBreakRate(auraGimmickMaster, targetCharacterController);
                 
-                case AuraGimmickType.HealAbnormalState:
+                case AuraGimmickType.AuraHealAbnormalState:
                     return new AuraHealAbnormalState(auraGimmickMaster, targetCharacterController);
                 
-                case AuraGimmickType.HealDefenseBreak:
+                case AuraGimmickType.AuraHealShieldBreak:
                     return new AuraHealShieldBreak(auraGimmickMaster, targetCharacterController);
                 
-                case AuraGimmickType.HealHp:
+                case AuraGimmickType.AuraHealHitPoint:
                     return new AuraHealHitPoint(auraGimmickMaster, targetCharacterController);
                 
-                case AuraGimmickType.RevisionRecastSkill:
+                case AuraGimmickType.AuraSkillRecast:
                     return new AuraSkillRecast(auraGimmickMaster, targetCharacterController);
 
-                case AuraGimmickType.AddCriticalRate:
+                case AuraGimmickType.AuraCriticalRate:
                     return new AuraCriticalRate(auraGimmickMaster, targetCharacterController);
 
                 default:
@@ -482,11 +482,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
             // aura untouched.
             switch (BadAuraGimmick.AuraGimmickMaster.Category)
             {
-                case AuraGimmickCategory.Bad:
+                case AuraGimmickCategory.Purple:
                     colorName = "パープル";
                     break;
 
-                case AuraGimmickCategory.BadSpecial:
+                case AuraGimmickCategory.Red:
                     colorName = "レッド";
                     break;
 

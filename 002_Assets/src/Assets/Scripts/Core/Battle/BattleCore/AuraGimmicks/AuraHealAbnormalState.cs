@@ -66,7 +66,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
             // does nothing.
             switch (AuraGimmickMaster.Category)
             {
-                case AuraGimmickCategory.Good:
+                case AuraGimmickCategory.Blue:
                     // The banner and aura effect play once, on the first defeat that triggers this
                     // aura.
                     if (!IsInvokedEffect)
@@ -101,7 +101,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 
                     break;
 
-                case AuraGimmickCategory.BadSpecial:
+                case AuraGimmickCategory.Red:
                     if (!IsInvokedEffect)
                     {
                         IsInvokedEffect = true;

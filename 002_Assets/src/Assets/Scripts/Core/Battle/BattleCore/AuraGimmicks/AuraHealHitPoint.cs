@@ -14,8 +14,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
     {
         #region Constructors
         /// <summary>
-        /// Declares itself a defeat effect but does not override ExeucteDefeatEffect, so the base
-        /// implementation decides what a defeat does.
+        /// A defeat effect: see ExeucteDefeatEffect.
         /// </summary>
         public AuraHealHitPoint(AuraGimmickMasterDto auraGimmickMaster, AbstractCharacterController targetCharacterController)
             : base(auraGimmickMaster, targetCharacterController) { }
@@ -62,6 +61,42 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
             bool isLastHit)
         {
             throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// Blue heals every living player and Red every living enemy by EffectValue percent of its
+        /// max HP, each deck position once per aura; other categories do nothing.
+        /// </summary>
+        public override void ExeucteDefeatEffect(AbstractCharacterController attacker, AbstractCharacterController target)
+        {
+            AbstractCharacterController[] characters;
+            switch (AuraGimmickMaster.Category)
+            {
+                case BattleConstBase.AuraGimmickCategory.Blue:
+                    characters = SingletonMonoBehaviour<BattleManager>.Instance.Players;
+                    break;
+                case BattleConstBase.AuraGimmickCategory.Red:
+                    characters = SingletonMonoBehaviour<BattleManager>.Instance.Enemies;
+                    break;
+                default:
+                    return;
+            }
+
+            if (!IsInvokedEffect)
+            {
+                IsInvokedEffect = true;
+                ShowAuraEffect();
+                CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.Player, AuraGimmickMaster.SliceTitle, attacker.Character, AuraGimmickMaster.Category == BattleConstBase.AuraGimmickCategory.Blue);
+            }
+
+            foreach (var character in characters)
+            {
+                if (!character.Character.IsAlive.Value || EffectResultDictionary[character.Character.DeckPosition]) continue;
+
+                EffectResultDictionary[character.Character.DeckPosition] = true;
+                character.Character.AddHitPoint((int)(character.Character.MaxHitPoint.Get() * AuraGimmickMaster.EffectValue / 100), out _);
+                SingletonMonoBehaviour<AuraGimmickSpawner>.Instance.SpawnEffect(AuraGimmickMaster.EffectId, character);
+            }
         }
 
         /// <summary>

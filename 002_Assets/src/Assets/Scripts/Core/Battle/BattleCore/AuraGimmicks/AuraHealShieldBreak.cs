@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Burst.Shared.Dto.Battle.Core;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Dto.Battle.Core.Message;
 using Burst.Shared.Dto.Battle.Const;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
@@ -55,14 +54,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
       // nothing.
       switch (AuraGimmickMaster.Category)
       {
-        case BattleConstBase.AuraGimmickCategory.Auto2:
+        case BattleConstBase.AuraGimmickCategory.Blue:
           // IsInvokedEffect keeps the aura display and slice-in to the first defeat that triggers
           // this aura; later defeats only run the per-character loop below.
           if (!IsInvokedEffect)
           {
             IsInvokedEffect = true;
             ShowAuraEffect();
-            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.All, AuraGimmickMaster.SliceTitle, attacker.Character);
+            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.Player, AuraGimmickMaster.SliceTitle, attacker.Character);
           }
           {
             // Auto2 targets living players; the set is re-read on every defeat, so a unit that has
@@ -84,14 +83,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
             }
           }
           break;
-        case BattleConstBase.AuraGimmickCategory.Auto8:
+        case BattleConstBase.AuraGimmickCategory.Red:
           if (!IsInvokedEffect)
           {
             IsInvokedEffect = true;
             ShowAuraEffect();
             // Same as Auto2 but passes false as the last slice-in argument, and the targets below
             // are enemies instead of players.
-            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.All, AuraGimmickMaster.SliceTitle, attacker.Character, false);
+            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.Player, AuraGimmickMaster.SliceTitle, attacker.Character, false);
           }
           {
             var characters = BattleManager.Instance.Enemies.Where(x => x.Character.IsAlive.Value).ToArray();

@@ -3,7 +3,6 @@ using System.Linq;
 using Burst.Shared.Dto.Battle.Core;
 using Assets.Scripts.Components.Common;
 using Burst.Shared.Dto.Battle.Const;
-using Burst.Shared.Dto.Battle.Core.Message;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 {
@@ -54,14 +53,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
       // Only Auto2 and Auto8 are handled; other categories leave the defeat with no effect.
       switch (AuraGimmickMaster.Category)
       {
-        case BattleConstBase.AuraGimmickCategory.Auto2:
+        case BattleConstBase.AuraGimmickCategory.Blue:
           // The aura display and slice-in run once per instance; every later defeat goes straight
           // to the shield-break loop.
           if (!IsInvokedEffect)
           {
             IsInvokedEffect = true;
             ShowAuraEffect();
-            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.All, AuraGimmickMaster.SliceTitle, attacker.Character);
+            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.Player, AuraGimmickMaster.SliceTitle, attacker.Character);
           }
           {
             // Auto2 breaks the shields of living enemies, the opposite side from the heal-break
@@ -78,18 +77,18 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
               EffectResultDictionary[characters[i].Character.DeckPosition] = true;
               // ShieldBreak is given null here; the marker above is what keeps each position from
               // being broken twice by this aura.
-              characters[i].CharacterMotion.ShieldBreak(null);
+              characters[i].CharacterMotion.ShieldBreak(null, BattleConstBase.CharacterAttackType.その他);
             }
           }
           break;
-        case BattleConstBase.AuraGimmickCategory.Auto8:
+        case BattleConstBase.AuraGimmickCategory.Red:
           if (!IsInvokedEffect)
           {
             IsInvokedEffect = true;
             ShowAuraEffect();
             // Auto8 mirrors Auto2 onto living players and passes false as the extra slice-in
             // argument.
-            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.All, AuraGimmickMaster.SliceTitle, attacker.Character, false);
+            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.Player, AuraGimmickMaster.SliceTitle, attacker.Character, false);
           }
           {
             var characters = BattleManager.Instance.Players.Where(x => x.Character.IsAlive.Value).ToArray();
@@ -100,7 +99,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
                 return;
               }
               EffectResultDictionary[characters[i].Character.DeckPosition] = true;
-              characters[i].CharacterMotion.ShieldBreak(null);
+              characters[i].CharacterMotion.ShieldBreak(null, BattleConstBase.CharacterAttackType.その他);
             }
           }
           break;

@@ -2,7 +2,6 @@ using System;
 using Burst.Shared.Dto.Battle.Core;
 using Assets.Scripts.Components.Common;
 using Burst.Shared.Dto.Battle.Const;
-using Burst.Shared.Dto.Battle.Core.Message;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 {
@@ -35,13 +34,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
       // several reductions in one calculation each take the same amount.
       switch (AuraGimmickMaster.Category)
       {
-        case BattleConstBase.AuraGimmickCategory.Auto3:
+        case BattleConstBase.AuraGimmickCategory.Green:
           // Ceiling rounds the reduction up, e.g. base rate 30 with EffectValue 25 gives 7.5, so 8
           // is subtracted; any nonzero base and EffectValue removes at least 1. Nothing here
           // clamps the result at zero.
           parameter.ShieldBreakRate -= (int)Math.Ceiling((double)TargetCharacterController.Character.BaseShieldBreakRate * AuraGimmickMaster.EffectValue / 100d);
           break;
-        case BattleConstBase.AuraGimmickCategory.Auto5:
+        case BattleConstBase.AuraGimmickCategory.Purple:
           parameter.ShieldBreakRate -= (int)Math.Ceiling((double)TargetCharacterController.Character.BaseShieldBreakRate * AuraGimmickMaster.EffectValue / 100d);
           break;
       }
@@ -59,22 +58,22 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
       // above.
       switch (AuraGimmickMaster.Category)
       {
-        case BattleConstBase.AuraGimmickCategory.Auto3:
+        case BattleConstBase.AuraGimmickCategory.Green:
           if (!IsInvokedEffect)
           {
             IsInvokedEffect = true;
             ShowAuraEffect();
             // Auto3 uses the slice-in default and Auto5 passes false, the same split as the other
             // categories use.
-            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.All, AuraGimmickMaster.SliceTitle, attacker.Character);
+            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.Player, AuraGimmickMaster.SliceTitle, attacker.Character);
           }
           break;
-        case BattleConstBase.AuraGimmickCategory.Auto5:
+        case BattleConstBase.AuraGimmickCategory.Purple:
           if (!IsInvokedEffect)
           {
             IsInvokedEffect = true;
             ShowAuraEffect();
-            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.All, AuraGimmickMaster.SliceTitle, attacker.Character, false);
+            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.Player, AuraGimmickMaster.SliceTitle, attacker.Character, false);
           }
           break;
       }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Burst.Shared.Dto.Battle.Core;
 using Assets.Scripts.Components.Common;
-using Burst.Shared.Dto.Battle.Core.Message;
 using Burst.Shared.Dto.Battle.Const;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
@@ -23,9 +22,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
     /// <summary>与ダメージ修正型か</summary>
     public override bool IsAttackCalculateEffectType { get { return false; } }
     /// <summary>被ダメージ修正型か</summary>
-    public override bool IsAttackResultEffectType { get { return AuraGimmickMaster.Category == BattleConstBase.AuraGimmickCategory.Auto3 || AuraGimmickMaster.Category == BattleConstBase.AuraGimmickCategory.Auto5; } }
+    public override bool IsAttackResultEffectType { get { return AuraGimmickMaster.Category == BattleConstBase.AuraGimmickCategory.Green || AuraGimmickMaster.Category == BattleConstBase.AuraGimmickCategory.Purple; } }
     /// <summary>倒されたらかどうか</summary>
-    public override bool IsDefeatEffectType { get { return AuraGimmickMaster.Category == BattleConstBase.AuraGimmickCategory.Auto2 || AuraGimmickMaster.Category == BattleConstBase.AuraGimmickCategory.Auto8; } }
+    public override bool IsDefeatEffectType { get { return AuraGimmickMaster.Category == BattleConstBase.AuraGimmickCategory.Blue || AuraGimmickMaster.Category == BattleConstBase.AuraGimmickCategory.Red; } }
     /// <summary>バーストポイントを増減する効果か</summary>
     public override bool IsAddBurstPoint { get { return false; } }
     /// <summary>攻撃計算時の効果を実行する</summary>
@@ -47,12 +46,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
       // who gets shortened.
       switch (AuraGimmickMaster.Category)
       {
-        case BattleConstBase.AuraGimmickCategory.Auto3:
+        case BattleConstBase.AuraGimmickCategory.Green:
           if (!IsInvokedEffect)
           {
             IsInvokedEffect = true;
             ShowAuraEffect();
-            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.All, AuraGimmickMaster.SliceTitle, attacker.Character);
+            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.Player, AuraGimmickMaster.SliceTitle, attacker.Character);
           }
           // A unit without a skill gets neither the cast-turn change nor the spawned effect,
           // though the aura display above still runs.
@@ -60,21 +59,21 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
           {
             // Each qualifying hit takes one turn off the cast count, so a three-hit attack can
             // take three turns off.
-            attacker.Skill.DecrementCastTurn(aggregateEffect: true, decrementCastTurn: 1);
+            attacker.Skill.DecrementCastTurn(isForced: true, decrementCount: 1);
 
             SingletonMonoBehaviour<AuraGimmickSpawner>.Instance.SpawnEffect(AuraGimmickMaster.EffectId, attacker);
           }
           break;
-        case BattleConstBase.AuraGimmickCategory.Auto5:
+        case BattleConstBase.AuraGimmickCategory.Purple:
           if (!IsInvokedEffect)
           {
             IsInvokedEffect = true;
             ShowAuraEffect();
-            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.All, AuraGimmickMaster.SliceTitle, attacker.Character, false);
+            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.Player, AuraGimmickMaster.SliceTitle, attacker.Character, false);
           }
           if (target.Skill != null)
           {
-            target.Skill.DecrementCastTurn(aggregateEffect: true, decrementCastTurn: 1);
+            target.Skill.DecrementCastTurn(isForced: true, decrementCount: 1);
 
             SingletonMonoBehaviour<AuraGimmickSpawner>.Instance.SpawnEffect(AuraGimmickMaster.EffectId, target);
           }
@@ -93,12 +92,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
       // nothing on defeat.
       switch (AuraGimmickMaster.Category)
       {
-        case BattleConstBase.AuraGimmickCategory.Auto2:
+        case BattleConstBase.AuraGimmickCategory.Blue:
           if (!IsInvokedEffect)
           {
             IsInvokedEffect = true;
             ShowAuraEffect();
-            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.All, AuraGimmickMaster.SliceTitle, attacker.Character);
+            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.Player, AuraGimmickMaster.SliceTitle, attacker.Character);
           }
           {
             // Units without a skill are filtered out here, so the loop can call Skill without a
@@ -121,12 +120,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
             }
           }
           break;
-        case BattleConstBase.AuraGimmickCategory.Auto8:
+        case BattleConstBase.AuraGimmickCategory.Red:
           if (!IsInvokedEffect)
           {
             IsInvokedEffect = true;
             ShowAuraEffect();
-            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.All, AuraGimmickMaster.SliceTitle, attacker.Character, false);
+            CreateSliceIn(AuraGimmickMaster.Category, BattleConstBase.PlayerType.Player, AuraGimmickMaster.SliceTitle, attacker.Character, false);
           }
           {
             // Same filter as Auto2, applied to enemies instead of players.

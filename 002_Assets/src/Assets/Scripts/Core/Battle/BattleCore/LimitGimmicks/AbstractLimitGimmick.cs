@@ -117,7 +117,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks
         {
             get
             {
-                return this.BossController.Character.IsAlive.Value && this.CurrentMode != LimitGimmickModeType.SuperBoost;
+                return this.BossController.Character.IsAlive.Value && this.CurrentMode != LimitGimmickModeType.Rest;
             }
         }
 
@@ -208,8 +208,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks
                 : this.LimitGimmickMaster.LimitAttackSliceTitle;
 
             var attackType = this.CurrentMode == LimitGimmickModeType.Boost
-                ? CharacterAttackType.LimitAttackMax
-                : CharacterAttackType.LimitAttack;
+                ? CharacterAttackType.リミットアタックmax
+                : CharacterAttackType.リミットアタック;
 
             yield return this.BattleManager.StartCoroutine(this.InhaleOrbLimitAttack(attackType));
 
@@ -263,9 +263,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks
                         this.SetCurrentMode(LimitGimmickModeType.Boost);
                         break;
                     case LimitGimmickModeType.Boost:
-                        this.SetCurrentMode(LimitGimmickModeType.SuperBoost);
+                        this.SetCurrentMode(LimitGimmickModeType.Rest);
                         break;
-                    case LimitGimmickModeType.SuperBoost:
+                    case LimitGimmickModeType.Rest:
                         this.SetCurrentMode(LimitGimmickModeType.Normal);
                         break;
                 }
@@ -321,7 +321,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks
         /// </summary>
         protected IEnumerator InhaleOrbLimitAttack(CharacterAttackType limitAttackType)
         {
-            if (limitAttackType != CharacterAttackType.LimitAttack && limitAttackType != CharacterAttackType.LimitAttackMax)
+            if (limitAttackType != CharacterAttackType.リミットアタック && limitAttackType != CharacterAttackType.リミットアタックmax)
             {
                 yield break;
             }
@@ -345,7 +345,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks
             rampRight.gameObject.SetActive(false);
 
             var bossPosition = MainCameraWorldPositionToUiCameraWorldPosition(this.BossController.BasePosition + new Vector3(0.0f, 0.7f));
-            var textEffectId = limitAttackType == CharacterAttackType.LimitAttack ? 600004 : 600006;
+            var textEffectId = limitAttackType == CharacterAttackType.リミットアタック ? 600004 : 600006;
             var text = SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(textEffectId, bossPosition);
             text.gameObject.SetActive(true);
 
@@ -362,7 +362,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks
 
             IObservable<Unit>[] observables;
 
-            if (limitAttackType == CharacterAttackType.LimitAttack)
+            if (limitAttackType == CharacterAttackType.リミットアタック)
             {
                 observables = new IObservable<Unit>[] { left, center, right };
             }

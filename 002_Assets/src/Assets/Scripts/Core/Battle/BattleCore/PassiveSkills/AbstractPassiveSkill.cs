@@ -1,6 +1,3 @@
-using Assets.Scripts.Core.Battle.BattleCore.Characters;
-using Assets.Scripts.Core.Battle.BattleCore.Common.StartStatus;
-using Assets.Scripts.Core.Burst.DB.Tables.Masters;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;

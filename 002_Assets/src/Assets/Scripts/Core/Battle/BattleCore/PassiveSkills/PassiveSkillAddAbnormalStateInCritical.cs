@@ -1,30 +1,13 @@
 using System;
 using System.Linq;
-using Assets.Scripts.Common;
 using Assets.Scripts.Components;
-using Assets.Scripts.Components.Common.UIViews;
 using Assets.Scripts.Components.MultiQuestSceneName;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
-using Assets.Scripts.Core.Battle.BattleCore.AdditionalSkills;
-using Assets.Scripts.Core.Battle.BattleCore.Characters;
-using Assets.Scripts.Core.Battle.BattleCore.Common.EffectStatus;
-using Assets.Scripts.Core.Battle.BattleCore.Common.StartStatus;
 using Assets.Scripts.Core.Battle.BattleCore.PassiveSkills;
-using Assets.Scripts.Core.Battle.BattleCore.States;
-using Assets.Scripts.Core.Battle.BattleCore.TacticsProcesses;
-using Assets.Scripts.Core.Battle.Common;
-using Assets.Scripts.Core.Battle.Provider;
-using Assets.Scripts.Core.Battle.Result.Log;
-using Assets.Scripts.Core.Battle.Result.Log.Content;
-using Assets.Scripts.Core.Burst.DB;
-using Assets.Scripts.Core.Burst.DB.Tables;
-using Assets.Scripts.Core.Burst.DB.Tables.Masters;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;
-using Burst.Shared.DtoFactory.Battle.CreateDto;
-using Burst.SharedCode.Const.Battle.Core;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills
 {
@@ -48,7 +31,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills
             // DetailCategory is split into its single flag values, with None excluded. For
             // example, Intimidation|Fear yields both states, and a value of 0 yields an empty
             // array.
-            this._abnormalStates = Enum.GetValues(abnormalStates.GetType()).Cast<BattleConstBase.CharacterAbnormalState>().Where(state => state != BattleConstBase.CharacterAbnormalState.None && (abnormalStates & state) == state).ToArray();
+            this._abnormalStates = Enum.GetValues(abnormalStates.GetType()).Cast<BattleConstBase.CharacterAbnormalState>().Where(state => state != BattleConstBase.CharacterAbnormalState.通常 && (abnormalStates & state) == state).ToArray();
 
             // Chance in percent. It is compared against a roll of 1 to 100, so 30 gives a 30%
             // chance, 0 or less never hits, and 100 or more always hits.
@@ -144,7 +127,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills
                 var chantId = 0;
                 switch (this._abnormalStates[i])
                 {
-                    case BattleConstBase.CharacterAbnormalState.Intimidation:
+                    case BattleConstBase.CharacterAbnormalState.毒:
 
                         // Intimidation lasts 3 (passed as 4, since 1 is added below) with a rate
                         // of 10. Fear keeps the defaults of 1 (passed as 2) and rate 0.
@@ -153,7 +136,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills
                         // Evaluates to 200021. Fear uses 200022.
                         chantId = 2 * 100000 + 21;
                         break;
-                    case BattleConstBase.CharacterAbnormalState.Fear:
+                    case BattleConstBase.CharacterAbnormalState.麻痺:
 
                         chantId = 2 * 100000 + 22;
                         break;

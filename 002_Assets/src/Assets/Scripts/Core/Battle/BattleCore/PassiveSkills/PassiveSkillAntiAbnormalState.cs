@@ -1,30 +1,13 @@
 using System;
 using System.Linq;
-using Assets.Scripts.Common;
 using Assets.Scripts.Components;
-using Assets.Scripts.Components.Common.UIViews;
 using Assets.Scripts.Components.MultiQuestSceneName;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
-using Assets.Scripts.Core.Battle.BattleCore.AdditionalSkills;
-using Assets.Scripts.Core.Battle.BattleCore.Characters;
-using Assets.Scripts.Core.Battle.BattleCore.Common.EffectStatus;
-using Assets.Scripts.Core.Battle.BattleCore.Common.StartStatus;
 using Assets.Scripts.Core.Battle.BattleCore.PassiveSkills;
-using Assets.Scripts.Core.Battle.BattleCore.States;
-using Assets.Scripts.Core.Battle.BattleCore.TacticsProcesses;
-using Assets.Scripts.Core.Battle.Common;
-using Assets.Scripts.Core.Battle.Provider;
-using Assets.Scripts.Core.Battle.Result.Log;
-using Assets.Scripts.Core.Battle.Result.Log.Content;
-using Assets.Scripts.Core.Burst.DB;
-using Assets.Scripts.Core.Burst.DB.Tables;
-using Assets.Scripts.Core.Burst.DB.Tables.Masters;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;
-using Burst.Shared.DtoFactory.Battle.CreateDto;
-using Burst.SharedCode.Const.Battle.Core;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills
 {
@@ -43,7 +26,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills
             var abnormalStates = (BattleConstBase.CharacterAbnormalState)passiveSkillMaster.DetailCategory;
             // Uses the same flag split as PassiveSkillAddAbnormalStateInCritical: single flags
             // only, with None excluded.
-            this._abnormalStates = Enum.GetValues(abnormalStates.GetType()).Cast<BattleConstBase.CharacterAbnormalState>().Where(state => state != BattleConstBase.CharacterAbnormalState.None && (abnormalStates & state) == state).ToArray();
+            this._abnormalStates = Enum.GetValues(abnormalStates.GetType()).Cast<BattleConstBase.CharacterAbnormalState>().Where(state => state != BattleConstBase.CharacterAbnormalState.通常 && (abnormalStates & state) == state).ToArray();
             for (var i = 0; i < _abnormalStates.Length; i++)
             {
                 // Immunity is registered when the skill is constructed, so constructing the skill
@@ -123,7 +106,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills
             {
                 return false;
             }
-            return (this._abnormalStates.Contains(BattleConstBase.CharacterAbnormalState.ShieldBreakCritical) || this._abnormalStates.Contains(BattleConstBase.CharacterAbnormalState.CriticalDamageAddOn)) && stageGimmickMaster.GimmickCategory == BattleConstBase.StageGimmickCategory.CriticalRate;
+            return (this._abnormalStates.Contains(BattleConstBase.CharacterAbnormalState.毒) || this._abnormalStates.Contains(BattleConstBase.CharacterAbnormalState.麻痺)) && stageGimmickMaster.GimmickCategory == BattleConstBase.StageGimmickCategory.エリアエフェクト;
         }
 
         public override int DecrementShieldBreakRate(int shieldBreakRate, bool isCritical)

@@ -74,22 +74,22 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills {
         private bool CanExecuteTarget(ElementType element) {
             ElementTypeFlags targetElement;
             switch (element) {
-                case ElementType.Fire://火属性
+                case ElementType.火://火属性
                     targetElement = ElementTypeFlags.火;
                     break;
-                case ElementType.Water://水属性
+                case ElementType.水://水属性
                     targetElement = ElementTypeFlags.水;
                     break;
-                case ElementType.Wood://木属性
+                case ElementType.木://木属性
                     targetElement = ElementTypeFlags.木;
                     break;
-                case ElementType.Dark://闇属性
+                case ElementType.闇://闇属性
                     targetElement = ElementTypeFlags.闇;
                     break;
-                case ElementType.Light://光属性
+                case ElementType.光://光属性
                     targetElement = ElementTypeFlags.光;
                     break;
-                case ElementType.Empty://無属性
+                case ElementType.無://無属性
                     targetElement = ElementTypeFlags.無;
                     break;
                 default:

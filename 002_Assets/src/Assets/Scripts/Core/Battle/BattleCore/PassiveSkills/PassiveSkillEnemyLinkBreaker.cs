@@ -14,7 +14,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills {
         /// <summary>
         /// The one stage gimmick category this skill reacts to.
         /// </summary>
-        private const StageGimmickCategory TargetStageGimmick = StageGimmickCategory.相手単体連撃;
+        private const StageGimmickCategory TargetStageGimmick = StageGimmickCategory.エネミーリンク;
 
         /// <summary>
         /// Source record; no member of this class reads it.
@@ -101,7 +101,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills {
             }
             // Removes the combo gimmick for the attacking character at the given deck position and
             // side.
-            SingletonMonoBehaviour<BattleManager>.Instance.Battle.StageGimmick.ExecuteExtinction(StageGimmickCategory.相手単体連撃, attackCharacterId, deckPosition, isMine);
+            SingletonMonoBehaviour<BattleManager>.Instance.Battle.StageGimmick.ExecuteExtinction(StageGimmickCategory.エネミーリンク, attackCharacterId, deckPosition, isMine);
         }
     }
 }

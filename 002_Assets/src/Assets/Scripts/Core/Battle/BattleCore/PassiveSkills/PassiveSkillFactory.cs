@@ -27,40 +27,37 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills {
             // Each category maps to exactly one behaviour class; adding a category needs a new
             // case here or it falls through to null.
             switch (passiveSkillMaster01.Category) {
-                case PassiveSkillType.特定属性攻撃力上昇: //特定属性攻撃力UP
+                case PassiveSkillType.属性キラー: //特定属性攻撃力UP
                     return new PassiveSkillElementKiller(passiveSkillMaster01, trigger);
-                case PassiveSkillType.相手特定属性攻撃力低下: //相手の特定属性攻撃力DOWN
+                case PassiveSkillType.属性耐性: //相手の特定属性攻撃力DOWN
                     return new PassiveSkillElementResistance(passiveSkillMaster01, trigger);
-                case PassiveSkillType.バーストゲージ上昇量Up: //バーストゲージ上昇量UP
+                case PassiveSkillType.バーストゲージアップ: //バーストゲージ上昇量UP
                     return new PassiveSkillBurstGaugeUp(passiveSkillMaster01, trigger);
-                case PassiveSkillType.クリティカルダメージUp: //クリティカルダメージUP
+                case PassiveSkillType.クリティカルアップ: //クリティカルダメージUP
                     return new PassiveSkillCriticalUp(passiveSkillMaster01, trigger);
-                case PassiveSkillType.シールド破りダメージUp: //シールド破りダメージUP
+                case PassiveSkillType.盾ブレイカー: //シールド破りダメージUP
                     return new PassiveSkillShieldBreaker(passiveSkillMaster01, trigger);
-                case PassiveSkillType.エネミー連撃ダメージ無効: //エネミー連撃ダメージ無効
+                case PassiveSkillType.リンク破壊: //エネミー連撃ダメージ無効
                     return new PassiveSkillEnemyLinkBreaker(passiveSkillMaster01, trigger);
-                case PassiveSkillType.デバフ無効: //デバフ無効
+                case PassiveSkillType.アンチ状態異常: //デバフ無効
                     return new PassiveSkillAntiAbnormalState(passiveSkillMaster01, trigger);
-                case PassiveSkillType.オーラギミック無効: //オーラギミック無効
+                case PassiveSkillType.オーラギミック: //オーラギミック無効
                     return new PassiveSkillAuraGimmick(passiveSkillMaster01, trigger);
-                case PassiveSkillType.範囲攻撃無効: //範囲攻撃無効
+                case PassiveSkillType.サークル無効: //範囲攻撃無効
                    return new PassiveSkillInvalidAreaEffect(passiveSkillMaster01, trigger);
-                case PassiveSkillType.クリティカル発動時デバフ: //クリティカル発動時デバフ
+                case PassiveSkillType.クリティカル状態異常付与: //クリティカル発動時デバフ
                     return new PassiveSkillAddAbnormalStateInCritical(passiveSkillMaster01, trigger);
-                case PassiveSkillType.球ギミック無効: //球ギミック無効
+                case PassiveSkillType.スフィア無効: //球ギミック無効
                     return new PassiveSkillInvalidSphere(passiveSkillMaster01, trigger);
-                case PassiveSkillType.スタックダウン無効: //スタックダウン無効
+                case PassiveSkillType.カウントダウン停止: //スタックダウン無効
                     return new PassiveSkillInvalidCountDown(passiveSkillMaster01, trigger);
-                case PassiveSkillType.バーストが苦手: //相手のバースト攻撃対策
+                case PassiveSkillType.バースト防御: //相手のバースト攻撃対策
                     return new PassiveSkillBurstWall(passiveSkillMaster01, trigger);
-                case PassiveSkillType.飛今の静寂: //飛今の静寂
+                case PassiveSkillType.遠距離無効: //飛今の静寂
                     return new PassiveSkillInvalidRangeAttack(passiveSkillMaster01, trigger);
-                case PassiveSkillType.変動の静寂: //変動の静寂
+                case PassiveSkillType.防御貫通: //変動の静寂
                     return new PassiveSkillInvalidWall(passiveSkillMaster01, trigger);
-                // These two gauge categories get no behaviour object and return null, the same as
-                // unknown categories.
-                case PassiveSkillType.バーストゲージの満タン1G: //バーストゲージの満タン1G
-                case PassiveSkillType.バーストゲージの満タン1G相手側: //バーストゲージの満タン1G相手側
+                // Categories without a case here get no behaviour object and return null.
                 default:
                     return null;
             }

@@ -1,4 +1,5 @@
 using System;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;
@@ -63,7 +64,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills {
                 return false;
             }
             // Only the area attack category is cancelled; every other gimmick still applies.
-            return (stageGimmickMaster.GimmickCategory == BattleConstBase.StageGimmickCategory.状態攻撃);
+            return (stageGimmickMaster.GimmickCategory == BattleConstBase.StageGimmickCategory.エリアエフェクト);
         }
 
         public override AttackResultDto DrawAddAbnormalStateInCritical(AttackResultDto result) {

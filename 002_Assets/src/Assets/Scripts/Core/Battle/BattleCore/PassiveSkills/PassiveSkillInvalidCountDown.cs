@@ -1,6 +1,5 @@
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleEffect;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
@@ -94,7 +93,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills
             // カウントダウンギミック発動中判定
             if (SingletonMonoBehaviour<BattleManager>.Instance.Battle.StageGimmick.IsActivating &&
                 SingletonMonoBehaviour<BattleManager>.Instance.Battle.StageGimmick.StageGimmickMasters.Any(
-                    x => x.GimmickCategory == BattleConstBase.StageGimmickCategory.一定攻撃回数近くになると発動))
+                    x => x.GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン))
             {
                 // 発動状態となっているコントローラを取得
                 var activateController = SingletonMonoBehaviour<BattleManager>.Instance.GetTargetCharacterController(result.TargetDeckPosition);

@@ -79,7 +79,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills
                 return false;
             }
             // ダメージ・バフ・デバフ無効にするステージギミックかどうか
-            return stageGimmickMaster.GimmickCategory == BattleConstBase.StageGimmickCategory.守護球に弱体を入れる;
+            return stageGimmickMaster.GimmickCategory == BattleConstBase.StageGimmickCategory.スフィア;
         }
 
         #region 未実装

@@ -12,19 +12,19 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills
 		{
 			switch(skillMaster.Category)
 			{
-                case BattleConstBase.SkillCategory.Revive:
+                case BattleConstBase.SkillCategory.蘇生:
                     return new SkillEffectRevive(skillMaster, trigger);
 
-                case BattleConstBase.SkillCategory.AbnormalState:
+                case BattleConstBase.SkillCategory.状態異常:
                     return new SkillEffectAbnormalState(skillMaster, trigger);
 
-                case BattleConstBase.SkillCategory.BurstCastTurn:
+                case BattleConstBase.SkillCategory.Burstキャストターン:
                     return new SkillEffectBurstCastTurn(skillMaster, trigger);
 
-                case BattleConstBase.SkillCategory.SkillCastTurn:
+                case BattleConstBase.SkillCategory.Skillキャストターン:
                     return new SkillEffectSkillCastTurn(skillMaster, trigger);
 
-                case BattleConstBase.SkillCategory.ElementAttack:
+                case BattleConstBase.SkillCategory.属性攻撃:
                     // Attack categories are built through BattleActivator so it can choose the
                     // concrete class; the cast assumes it returns an element attack type.
                     var elementAttackInstance = (SkillEffectElementAttack)SingletonMonoBehaviour<BattleManager>.Instance.BattleActivator.CreateInstance(BattleActivator.InstanceType.SkillEffectElementAttack, skillMaster, trigger);
@@ -34,25 +34,25 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills
                     return new SkillEffectBurstGauge(skillMaster, trigger);
 
 
-                case BattleConstBase.SkillCategory.HealShieldBreak:
+                case BattleConstBase.SkillCategory.ブレイク回復:
 					return new SkillEffectHealShieldBreak(skillMaster, trigger);
 
-				case BattleConstBase.SkillCategory.PowerfulAttack:
+				case BattleConstBase.SkillCategory.強力攻撃:
                     // Same as above for powerful attacks; a mismatched instance from the activator
                     // throws InvalidCastException.
                     var powerfulAttackInstance = (SkillEffectPowerfulAttack)SingletonMonoBehaviour<BattleManager>.Instance.BattleActivator.CreateInstance(BattleActivator.InstanceType.SkillEffectPowerfulAttack, skillMaster, trigger);
                     return powerfulAttackInstance;
 
-                case BattleConstBase.SkillCategory.Dead:
+                case BattleConstBase.SkillCategory.即死:
                     return new SkillEffectDead(skillMaster, trigger);
                      
-                case BattleConstBase.SkillCategory.DeadAttack:
+                case BattleConstBase.SkillCategory.死亡攻撃:
                     return new SkillEffectDeadAttack(skillMaster, trigger);
 
-                case BattleConstBase.SkillCategory.Sacrifice:
+                case BattleConstBase.SkillCategory.犠牲:
                     return new SkillEffectSacrifice(skillMaster, trigger);
 
-                case BattleConstBase.SkillCategory.DoubleEdgedSwordBuff:
+                case BattleConstBase.SkillCategory.諸刃バフ:
                     return new SkillEffectDoubleEdgedSwordBuff(skillMaster, trigger);
 
 				// Unlisted categories yield null, so callers must handle a missing effect.

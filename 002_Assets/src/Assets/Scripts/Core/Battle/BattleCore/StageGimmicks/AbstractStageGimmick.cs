@@ -53,9 +53,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
         /// <returns></returns>
         public abstract IEnumerator OnChangeEnemyTurn(int? stageGimmickId);
 
-        public abstract void SuccessCountDown(AbstractCharacterController countDown);
+        public virtual void SuccessCountDown(AbstractCharacterController countDown) { }
 
-        public abstract void StopCountDown(AbstractCharacterController countDown, bool isForced);
+        public virtual void StopCountDown(AbstractCharacterController countDown, bool isForced) { }
 
         public abstract void OnExtinct(BattleConstBase.StageGimmickCategory stageGimmickCategory, int? attackCharacterId, DeckPosition? deckPosition, bool isMine);
 
@@ -77,31 +77,31 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
         /// The send side reports completion through the observer and stops when the token is
         /// cancelled; the receive side replays the shared StageGimmickExecution on other clients.
         /// </summary>
-        public abstract IEnumerator SendExecuteTurnChangeRoutine(UniRx.IObserver<Unit> observer, CancellationToken cancel, BattleConstBase.PlayerType playerType);
+        public abstract IEnumerator SendExecuteTurnChangeRoutine(IObserver<Unit> observer, CancellationToken cancel, BattleConstBase.PlayerType playerType);
 
-        public abstract IEnumerator ReceiveExecuteTurnChangeRoutine(StageGimmickExecution stageGimmickExecution);
+        public virtual IEnumerator ReceiveExecuteTurnChangeRoutine(StageGimmickExecution stageGimmickExecution) { yield break; }
 
-        public abstract void ReceiveCompleteStageGimmick();
+        public virtual void ReceiveCompleteStageGimmick() { }
 
         /// <summary>
         /// Send methods broadcast a countdown result by deck position, and the matching Receive
         /// methods apply it on the other clients.
         /// </summary>
-        public abstract void SendSuccessCountDown(DeckPosition deckPosition);
+        public virtual void SendSuccessCountDown(DeckPosition deckPosition) { }
 
-        public abstract void SendStopCountDown(DeckPosition deckPosition);
+        public virtual void SendStopCountDown(DeckPosition deckPosition) { }
 
-        public abstract void ReceiveCountDownSuccess(DeckPosition deckPosition);
+        public virtual void ReceiveCountDownSuccess(DeckPosition deckPosition) { }
 
-        public abstract void ReceiveCountDownStop(DeckPosition deckPosition);
+        public virtual void ReceiveCountDownStop(DeckPosition deckPosition) { }
 
-        public abstract IEnumerator ReceiveExecuteTarget(StageGimmickExecution stageGimmickExecution);
+        public virtual IEnumerator ReceiveExecuteTarget(StageGimmickExecution stageGimmickExecution) { yield break; }
 
         /// <summary>
         /// Shows the start banner and writes the start log entry together, so on-screen display and
         /// battle log stay in step.
         /// </summary>
-        protected void OnExecutionGimmickSliceIn(BattleConstBase.PlayerType playerType, string effectText, int? characterId, DeckPosition? deckPosition, bool positive)
+        protected void OnExecutionGimmickSliceIn(BattleConstBase.PlayerType playerType, string effectText, int? characterId = null, DeckPosition? deckPosition = null, bool positive = false)
         {
             SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(playerType, "ギミック発動", effectText, characterId, deckPosition, positive, true, true);
             SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogStageGimmickStart(effectText);
@@ -110,7 +110,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
         /// <summary>
         /// isMine is accepted but not used here, so every client shows the same end banner.
         /// </summary>
-        protected void OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType playerType, string effectText, int? characterId, DeckPosition? deckPosition, bool positive, bool isMine)
+        protected void OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType playerType, string effectText, int? characterId, DeckPosition? deckPosition, bool positive = true, bool isMine = true)
         {
             // The end banner passes null for effect text; the text goes only to the battle log.
             SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(playerType, "ギミック消滅！", null, characterId, deckPosition, positive, true, true);

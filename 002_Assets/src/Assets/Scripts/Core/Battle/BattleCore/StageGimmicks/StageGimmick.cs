@@ -44,7 +44,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 		/// <summary>ターン開始後の処理</summary>
 		public virtual IEnumerator ExecuteTurnChangeRoutine(PlayerType playerType)
 		{
-			if (playerType == PlayerType.Mine)
+			if (playerType == PlayerType.Player)
 			{
 				// This goes through the battle's StageGimmick rather than this instance, so a
 				// subclass override still reaches the active one; null is passed as the gimmick
@@ -62,13 +62,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 		/// <summary>攻撃開始前の処理</summary>
 		public IEnumerator ExecuteChangePlayerTurn(int? stageGimmickId)
 		{
-			// The player-turn hook runs only if some attacker is alive and not under BarrierFull;
+			// The player-turn hook runs only if some attacker is alive and not paralysed;
 			// with none left the gimmick is skipped for this turn.
 			if (IsActivating)
 			{
 				//攻撃可能なキャラクターが存在しているか確認する
 				var tCharaList = SingletonMonoBehaviour<BattleManager>.Instance.GetAttackCharacterController(x =>
-					x.Character.IsAlive.Value && !x.Character.HasAbnormalState(CharacterAbnormalState.BarrierFull)).Any();
+					x.Character.IsAlive.Value && !x.Character.HasAbnormalState(CharacterAbnormalState.麻痺)).Any();
 				if (tCharaList)
 					yield return SingletonMonoBehaviour<BattleManager>.Instance.StartCoroutine(ActivatingStageGimmick.OnChangePalyerTurn(false, stageGimmickId));
 			}
@@ -129,9 +129,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 		/// <summary>攻撃を行った後の加算処理（スキル攻撃用）</summary>
 		public AttackResultDto ExecuteSkillAttackResultAction(AttackResultDto attackResult, bool isAffected, bool isLastHit)
 		{
-			// Skill results are always reported to the gimmick as Magic attacks.
+			// Skill results are always reported to the gimmick as skill attacks.
 			if (IsActivating && ActivatingStageGimmick.CanExecuteForSkillAttackResult && ActivatingStageGimmick.AttackResultAction != null)
-				ActivatingStageGimmick.AttackResultAction(attackResult, isAffected, isLastHit, CharacterAttackType.Magic);
+				ActivatingStageGimmick.AttackResultAction(attackResult, isAffected, isLastHit, CharacterAttackType.攻撃スキル);
 			return attackResult;
 		}
 
@@ -194,7 +194,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 		{
 			switch (stageGimmickMaster01.GimmickCategory)
 			{
-				case StageGimmickCategory.EnemyLink:
+				case StageGimmickCategory.エネミーリンク:
 					// Any second master, whatever its category, yields a combined gimmick; a
 					// single EnemyLink with an unlisted effect type falls out of the switch and
 					// returns null.
@@ -202,9 +202,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 					{
 						switch (stageGimmickMaster01.GimmickEffectType)
 						{
-							case StageGimmickEffectType.BarrierPenetration: return new EnemyLink.GimmickGuardianLink(stageGimmickMaster01);
-							case StageGimmickEffectType.DamageSwap: return new EnemyLink.GimmickBufferLink(stageGimmickMaster01);
-							case StageGimmickEffectType.ChainAttack: return new EnemyLink.GimmickBurstLink(stageGimmickMaster01);
+							case StageGimmickEffectType.ダメージ無し: return new EnemyLink.GimmickGuardianLink(stageGimmickMaster01);
+							case StageGimmickEffectType.AttackDefenseバフ: return new EnemyLink.GimmickBufferLink(stageGimmickMaster01);
+							case StageGimmickEffectType.BurstAttackバフ: return new EnemyLink.GimmickBurstLink(stageGimmickMaster01);
 						}
 					}
 					else
@@ -212,7 +212,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 						return new Multiply.GimmickMultiplyGimmick(stageGimmickMaster01, stageGimmickMaster02);
 					}
 					break;
-				case StageGimmickCategory.CountDown:
+				case StageGimmickCategory.カウントダウン:
 					if (stageGimmickMaster02 == null)
 					{
 						return new CountDown.GimmickCountDown(stageGimmickMaster01);
@@ -221,7 +221,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 					{
 						return new Multiply.GimmickMultiplyGimmick(stageGimmickMaster01, stageGimmickMaster02);
 					}
-				case StageGimmickCategory.Invisible:
+				case StageGimmickCategory.インビジブル:
 					if (stageGimmickMaster02 == null)
 					{
 						return new Invisible.GimmickInvisible(stageGimmickMaster01);
@@ -230,7 +230,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 					{
 						return new Multiply.GimmickMultiplyGimmick(stageGimmickMaster01, stageGimmickMaster02);
 					}
-				case StageGimmickCategory.Marking:
+				case StageGimmickCategory.マーキング:
 					if (stageGimmickMaster02 == null)
 					{
 						return new Marking.GimmickMarking(stageGimmickMaster01);
@@ -239,7 +239,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 					{
 						return new Multiply.GimmickMultiplyGimmick(stageGimmickMaster01, stageGimmickMaster02);
 					}
-				case StageGimmickCategory.AreaEffect:
+				case StageGimmickCategory.エリアエフェクト:
 					if (stageGimmickMaster02 == null)
 					{
 						return new AreaEffect.GimmickAreaEffect(stageGimmickMaster01);
@@ -248,7 +248,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 					{
 						return new Multiply.GimmickMultiplyGimmick(stageGimmickMaster01, stageGimmickMaster02);
 					}
-				case StageGimmickCategory.Seal:
+				case StageGimmickCategory.シール:
 					if (stageGimmickMaster02 == null)
 					{
 						return new Seal.GimmickSeal(stageGimmickMaster01);
@@ -257,7 +257,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 					{
 						return new Multiply.GimmickMultiplyGimmick(stageGimmickMaster01, stageGimmickMaster02);
 					}
-				case StageGimmickCategory.Sphere:
+				case StageGimmickCategory.スフィア:
 					if (stageGimmickMaster02 == null)
 					{
 						return new Sphere.GimmickSphere(stageGimmickMaster01);
@@ -266,7 +266,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 					{
 						return new Multiply.GimmickMultiplyGimmick(stageGimmickMaster01, stageGimmickMaster02);
 					}
-				case StageGimmickCategory.Barrier:
+				case StageGimmickCategory.バリア:
 					if (stageGimmickMaster02 == null)
 					{
 						return new Barrier.GimmickFullBarrier(stageGimmickMaster01);
@@ -275,7 +275,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 					{
 						return new Multiply.GimmickMultiplyGimmick(stageGimmickMaster01, stageGimmickMaster02);
 					}
-				case StageGimmickCategory.PhaseChange:
+				case StageGimmickCategory.フェーズチェンジ:
 					if (stageGimmickMaster02 == null)
 					{
 						return new PhaseChange.GimmickPhaseChange(stageGimmickMaster01);

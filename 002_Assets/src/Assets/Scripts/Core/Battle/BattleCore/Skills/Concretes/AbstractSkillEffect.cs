@@ -21,7 +21,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             SkillMaster = skillMaster;
             Trigger = trigger;
             // With no trigger, the effect counts as the player's side.
-            TriggerPlayerType = trigger != null ? trigger.PlayerType : BattleConstBase.PlayerType.PLAYER;
+            TriggerPlayerType = trigger != null ? trigger.PlayerType : BattleConstBase.PlayerType.Player;
         }
 
         protected AbstractSkillEffect(BattleSkillMasterDto skillMaster, AbstractCharacterController trigger,
@@ -30,7 +30,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             SkillMaster = skillMaster;
             Trigger = trigger;
             Target = target;
-            TriggerPlayerType = trigger != null ? trigger.PlayerType : BattleConstBase.PlayerType.PLAYER;
+            TriggerPlayerType = trigger != null ? trigger.PlayerType : BattleConstBase.PlayerType.Player;
         }
 
         public abstract UnityAction SpawnEffectAction { get; set; }

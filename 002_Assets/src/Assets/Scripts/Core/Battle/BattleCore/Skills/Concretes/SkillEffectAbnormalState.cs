@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleCore.Skills.Abstracts;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Battle.Const;
 using System.Collections.Generic;
@@ -64,11 +63,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                 var index = i;
                 switch (_abnormalStates[index])
                 {
-                    case BattleConstBase.CharacterAbnormalState.Stun:
-                    case BattleConstBase.CharacterAbnormalState.Petrification:
+                    case BattleConstBase.CharacterAbnormalState.毒:
+                    case BattleConstBase.CharacterAbnormalState.麻痺:
                         // For Friend skills, the negative states here are cleansed from an ally.
                         // Otherwise they are inflicted on the target.
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -76,7 +75,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                                 // result list and queue. This keeps attacks prepared while
                                 // petrified from being carried over. Stun removal leaves the
                                 // attack state alone.
-                                if (_abnormalStates[index] == BattleConstBase.CharacterAbnormalState.Petrification)
+                                if (_abnormalStates[index] == BattleConstBase.CharacterAbnormalState.麻痺)
                                 {
                                     Target.Attack.InitializeCount();
                                     Target.Attack.Result.Clear();
@@ -98,12 +97,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.BurstAttackSealed:
-                    case BattleConstBase.CharacterAbnormalState.SkillSealed:
-                    case BattleConstBase.CharacterAbnormalState.AllAttackSealed:
+                    case BattleConstBase.CharacterAbnormalState.バースト封印:
+                    case BattleConstBase.CharacterAbnormalState.スキル封印:
+                    case BattleConstBase.CharacterAbnormalState.沈黙:
                         // The seals follow the same rule: Friend removes them, and any other
                         // target type adds them for EffectTurn turns.
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -122,8 +121,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                     // Weakness is not added as a state. On an opponent it goes through the attack
                     // power buff with the master's EffectValue. A Friend skill removes the
                     // Weakness state instead.
-                    case BattleConstBase.CharacterAbnormalState.Weakness:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.攻撃Down:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -140,8 +139,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
 
                         break;
                     // Fragile works like Weakness, but through the defense buff.
-                    case BattleConstBase.CharacterAbnormalState.Fragile:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.防御Down:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -160,8 +159,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                     // BurstAttackDown and SkillAttackDown follow the same pattern through the
                     // burst and skill attack buffs. The buff helper is the same one the Favor
                     // states use, so only EffectValue separates a raise from a drop.
-                    case BattleConstBase.CharacterAbnormalState.BurstAttackDown:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージDown:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -177,8 +176,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.SkillAttackDown:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキルDown:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -197,8 +196,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                     // For the positive states below the direction is reversed. A Friend skill
                     // grants the buff or state to an ally, and any other target type strips it
                     // from the target.
-                    case BattleConstBase.CharacterAbnormalState.Power:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.攻撃Up:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -214,8 +213,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.Diffence:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.防御Up:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -231,8 +230,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.BurstAttackFavor:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージUp:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -248,8 +247,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.SkillAttackFavor:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキルUp:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -267,8 +266,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         break;
                     // Vitality is added as an abnormal state, not as a stat buff, with EffectTurn
                     // unchanged.
-                    case BattleConstBase.CharacterAbnormalState.Vitality:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.毎ターン回復:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -286,17 +285,17 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         break;
                     // These states have no buff helper. They are added or removed directly as
                     // abnormal states.
-                    case BattleConstBase.CharacterAbnormalState.Odium:
-                    case BattleConstBase.CharacterAbnormalState.PublicEnemy:
-                    case BattleConstBase.CharacterAbnormalState.Protection:
-                    case BattleConstBase.CharacterAbnormalState.EsseneceSkill:
-                    case BattleConstBase.CharacterAbnormalState.EsseneceAttack:
-                    case BattleConstBase.CharacterAbnormalState.BlackScale:
-                    case BattleConstBase.CharacterAbnormalState.RedScale:
-                    case BattleConstBase.CharacterAbnormalState.BlueScale:
-                    case BattleConstBase.CharacterAbnormalState.YellowScale:
-                    case BattleConstBase.CharacterAbnormalState.Bizarre:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.クリティカルUp:
+                    case BattleConstBase.CharacterAbnormalState.絶対防御:
+                    case BattleConstBase.CharacterAbnormalState.反射:
+                    case BattleConstBase.CharacterAbnormalState.注目:
+                    case BattleConstBase.CharacterAbnormalState.ステルス:
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキル吸収:
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキル反射:
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージ吸収:
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージ反射:
+                    case BattleConstBase.CharacterAbnormalState.復活:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             SkillExecuteActions.Add(delegate
                             {
@@ -358,13 +357,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             {
                 switch (_abnormalStates[index])
                 {
-                    case BattleConstBase.CharacterAbnormalState.Stun:
-                    case BattleConstBase.CharacterAbnormalState.Petrification:
-                    case BattleConstBase.CharacterAbnormalState.Weakness:
-                    case BattleConstBase.CharacterAbnormalState.Fragile:
+                    case BattleConstBase.CharacterAbnormalState.毒:
+                    case BattleConstBase.CharacterAbnormalState.麻痺:
+                    case BattleConstBase.CharacterAbnormalState.攻撃Down:
+                    case BattleConstBase.CharacterAbnormalState.防御Down:
                         // A cleanse only targets a living ally that actually has the state.
                         // Inflicting it needs only a living opponent.
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && target.Character.HasAbnormalState(_abnormalStates[index]))
                             {
@@ -380,9 +379,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.BurstAttackDown:
-                    case BattleConstBase.CharacterAbnormalState.BurstAttackSealed:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージDown:
+                    case BattleConstBase.CharacterAbnormalState.バースト封印:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && target.Character.HasAbnormalState(_abnormalStates[index]))
                             {
@@ -400,8 +399,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.SkillSealed:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.スキル封印:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && target.Character.HasAbnormalState(_abnormalStates[index]))
                             {
@@ -418,8 +417,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.SkillAttackDown:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキルDown:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && target.Character.HasAbnormalState(_abnormalStates[index]))
                             {
@@ -433,7 +432,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                                 // Only opponents whose skill is in the Curse or Power category are
                                 // worth a skill attack debuff. The same check limits allies for
                                 // SkillAttackFavor.
-                                if (target.Skill.SkillMaster.Category == BattleConstBase.SkillCategory.Curse || target.Skill.SkillMaster.Category == BattleConstBase.SkillCategory.Power)
+                                if (target.Skill.SkillMaster.Category == BattleConstBase.SkillCategory.属性攻撃 || target.Skill.SkillMaster.Category == BattleConstBase.SkillCategory.強力攻撃)
                                 {
                                     optimumTarget = true;
                                 }
@@ -441,8 +440,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.AllAttackSealed:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.沈黙:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && target.Character.HasAbnormalState(_abnormalStates[index]))
                             {
@@ -463,16 +462,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.Power:
-                    case BattleConstBase.CharacterAbnormalState.Diffence:
-                    case BattleConstBase.CharacterAbnormalState.Odium:
-                    case BattleConstBase.CharacterAbnormalState.PublicEnemy:
-                    case BattleConstBase.CharacterAbnormalState.Vitality:
-                    case BattleConstBase.CharacterAbnormalState.Protection:
-                    case BattleConstBase.CharacterAbnormalState.Bizarre:
+                    case BattleConstBase.CharacterAbnormalState.攻撃Up:
+                    case BattleConstBase.CharacterAbnormalState.防御Up:
+                    case BattleConstBase.CharacterAbnormalState.クリティカルUp:
+                    case BattleConstBase.CharacterAbnormalState.絶対防御:
+                    case BattleConstBase.CharacterAbnormalState.毎ターン回復:
+                    case BattleConstBase.CharacterAbnormalState.反射:
+                    case BattleConstBase.CharacterAbnormalState.復活:
                         // A Friend skill can grant these to any living ally, even one that already
                         // has the state. Stripping them needs an opponent that has the state.
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value)
                             {
@@ -488,20 +487,20 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.EsseneceSkill:
-                    case BattleConstBase.CharacterAbnormalState.EsseneceAttack:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.注目:
+                    case BattleConstBase.CharacterAbnormalState.ステルス:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value)
                             {
                                 // The two Essence states exclude each other on an ally. An ally
                                 // holding EsseneceAttack is not a target for EsseneceSkill, and
                                 // the reverse also holds.
-                                if (_abnormalStates[index] == BattleConstBase.CharacterAbnormalState.EsseneceSkill && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.EsseneceAttack))
+                                if (_abnormalStates[index] == BattleConstBase.CharacterAbnormalState.注目 && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.ステルス))
                                 {
                                     optimumTarget = true;
                                 }
-                                else if (_abnormalStates[index] == BattleConstBase.CharacterAbnormalState.EsseneceAttack && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.EsseneceSkill))
+                                else if (_abnormalStates[index] == BattleConstBase.CharacterAbnormalState.ステルス && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.注目))
                                 {
                                     optimumTarget = true;
                                 }
@@ -516,8 +515,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.BurstAttackFavor:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージUp:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && target.BurstAttack != null)
                             {
@@ -533,12 +532,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.SkillAttackFavor:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキルUp:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && target.Skill != null)
                             {
-                                if (target.Skill.SkillMaster.Category == BattleConstBase.SkillCategory.Curse || target.Skill.SkillMaster.Category == BattleConstBase.SkillCategory.Power)
+                                if (target.Skill.SkillMaster.Category == BattleConstBase.SkillCategory.属性攻撃 || target.Skill.SkillMaster.Category == BattleConstBase.SkillCategory.強力攻撃)
                                 {
                                     optimumTarget = true;
                                 }
@@ -553,12 +552,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.BlackScale:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキル吸収:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
                             // Black and Red scales exclude each other on an ally, and so do Blue
                             // and Yellow. An ally holding the paired scale is skipped.
-                            if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.RedScale))
+                            if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキル反射))
                             {
                                 optimumTarget = true;
                             }
@@ -572,10 +571,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.RedScale:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキル反射:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
-                            if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.BlackScale))
+                            if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキル吸収))
                             {
                                 optimumTarget = true;
                             }
@@ -589,10 +588,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.BlueScale:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージ吸収:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
-                            if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.YellowScale))
+                            if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.バーストダメージ反射))
                             {
                                 optimumTarget = true;
                             }
@@ -606,10 +605,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         }
 
                         break;
-                    case BattleConstBase.CharacterAbnormalState.YellowScale:
-                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージ反射:
+                        if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                         {
-                            if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.BlueScale))
+                            if (TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && !target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.バーストダメージ吸収))
                             {
                                 optimumTarget = true;
                             }
@@ -641,7 +640,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             }
 
             AbstractCharacterController[] controllers;
-            if (SkillMaster.TargetType == BattleConstBase.TargetType.Friend)
+            if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
             {
                 // Friend skills look at the trigger's own side. Any trigger that is not of
                 // PlayerType Player counts as the enemy side.
@@ -671,21 +670,21 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             {
                 switch (_abnormalStates[index])
                 {
-                    case BattleConstBase.CharacterAbnormalState.Power:
-                    case BattleConstBase.CharacterAbnormalState.Weakness:
-                    case BattleConstBase.CharacterAbnormalState.Odium:
-                    case BattleConstBase.CharacterAbnormalState.BurstAttackFavor:
-                    case BattleConstBase.CharacterAbnormalState.BurstAttackDown:
-                    case BattleConstBase.CharacterAbnormalState.BurstAttackSealed:
-                    case BattleConstBase.CharacterAbnormalState.SkillSealed:
-                    case BattleConstBase.CharacterAbnormalState.SkillAttackFavor:
-                    case BattleConstBase.CharacterAbnormalState.SkillAttackDown:
+                    case BattleConstBase.CharacterAbnormalState.攻撃Up:
+                    case BattleConstBase.CharacterAbnormalState.攻撃Down:
+                    case BattleConstBase.CharacterAbnormalState.クリティカルUp:
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージUp:
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージDown:
+                    case BattleConstBase.CharacterAbnormalState.バースト封印:
+                    case BattleConstBase.CharacterAbnormalState.スキル封印:
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキルUp:
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキルDown:
                         // Attack-related states rank the highest base attack power first.
                         orderedController = orderedController == null
                             ? controllers.OrderByDescending(x => x.Character.BaseAttackPower.Get())
                             : orderedController.ThenByDescending(x => x.Character.BaseAttackPower.Get());
                         break;
-                    case BattleConstBase.CharacterAbnormalState.Vitality:
+                    case BattleConstBase.CharacterAbnormalState.毎ターン回復:
                         // Vitality ranks by missing HP, using base max HP and not buffed max HP.
                         // For example, max 1000 with 400 left gives 600, which ranks above max 800
                         // with 500 left (300).
@@ -693,41 +692,41 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                             ? controllers.OrderByDescending(x => (x.Character.BaseMaxHitPoint.Get() - x.Character.HitPoint))
                             : orderedController.ThenByDescending(x => (x.Character.BaseMaxHitPoint.Get() - x.Character.HitPoint));
                         break;
-                    case BattleConstBase.CharacterAbnormalState.Diffence:
-                    case BattleConstBase.CharacterAbnormalState.Fragile:
+                    case BattleConstBase.CharacterAbnormalState.防御Up:
+                    case BattleConstBase.CharacterAbnormalState.防御Down:
                         orderedController = orderedController == null
                             ? controllers.OrderByDescending(x => x.Character.BaseDefense.Get())
                             : orderedController.ThenByDescending(x => x.Character.BaseDefense.Get());
                         break;
-                    case BattleConstBase.CharacterAbnormalState.Protection:
-                    case BattleConstBase.CharacterAbnormalState.BlackScale:
-                    case BattleConstBase.CharacterAbnormalState.RedScale:
-                    case BattleConstBase.CharacterAbnormalState.BlueScale:
-                    case BattleConstBase.CharacterAbnormalState.YellowScale:
+                    case BattleConstBase.CharacterAbnormalState.反射:
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキル吸収:
+                    case BattleConstBase.CharacterAbnormalState.攻撃スキル反射:
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージ吸収:
+                    case BattleConstBase.CharacterAbnormalState.バーストダメージ反射:
                         // Protection and the scales go to the lowest base defense first, while
                         // Diffence and Fragile above go to the highest.
                         orderedController = orderedController == null
                             ? controllers.OrderBy(x => x.Character.BaseDefense.Get())
                             : orderedController.ThenBy(x => x.Character.BaseDefense.Get());
                         break;
-                    case BattleConstBase.CharacterAbnormalState.EsseneceSkill:
+                    case BattleConstBase.CharacterAbnormalState.注目:
                         // EsseneceSkill prefers the highest current HP. Stun and EsseneceAttack
                         // prefer the lowest.
                         orderedController = orderedController == null
                             ? controllers.OrderByDescending(x => x.Character.HitPoint)
                             : orderedController.ThenByDescending(x => x.Character.HitPoint);
                         break;
-                    case BattleConstBase.CharacterAbnormalState.Stun:
-                    case BattleConstBase.CharacterAbnormalState.EsseneceAttack:
+                    case BattleConstBase.CharacterAbnormalState.毒:
+                    case BattleConstBase.CharacterAbnormalState.ステルス:
                         orderedController = orderedController == null
                             ? controllers.OrderBy(x => x.Character.HitPoint)
                             : orderedController.ThenBy(x => x.Character.HitPoint);
                         break;
-                    case BattleConstBase.CharacterAbnormalState.Petrification:
-                    case BattleConstBase.CharacterAbnormalState.PublicEnemy:
-                    case BattleConstBase.CharacterAbnormalState.Bizarre:
-                    case BattleConstBase.CharacterAbnormalState.AllAttackSealed:
-                    case BattleConstBase.CharacterAbnormalState.EsseneceAll:
+                    case BattleConstBase.CharacterAbnormalState.麻痺:
+                    case BattleConstBase.CharacterAbnormalState.絶対防御:
+                    case BattleConstBase.CharacterAbnormalState.復活:
+                    case BattleConstBase.CharacterAbnormalState.沈黙:
+                    case BattleConstBase.CharacterAbnormalState.属性バリア:
                         // These rank by the sum of base max HP, attack and defense. For example,
                         // 1000 + 200 + 150 gives 1350.
                         orderedController = orderedController == null

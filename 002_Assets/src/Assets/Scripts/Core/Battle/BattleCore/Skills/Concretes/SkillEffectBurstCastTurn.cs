@@ -5,7 +5,6 @@ using Burst.Shared.Dto.Battle.Core;
 using Assets.Scripts.Components.Common;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
-using Burst.Shared.Dto.Battle.Scripts;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -28,7 +27,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
         public SkillEffectBurstCastTurn(BattleSkillMasterDto skillMaster, AbstractCharacterController trigger, AbstractCharacterController target) : base(skillMaster, trigger, target)
         {
             CanDecrementEffectTurn = true;
-            if (SkillMaster.TargetType == BattleConstBase.TargetType.Self)
+            if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
             {
                 SpawnEffectAction = () => SingletonMonoBehaviour<SkillSpawner>.Instance.SpawnExecutionSkillEffect(skillMaster.ExecutionEffectId, Trigger, Target, this);
                 SkillExecuteActions = new List<UnityAction>()
@@ -74,7 +73,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
         {
             // Allies qualify only while alive, owning a burst attack and with IsCastTurn set, so
             // allies with no charge to shorten are skipped.
-            if (SkillMaster.TargetType == BattleConstBase.TargetType.Self)
+            if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
                 return TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && target.BurstAttack != null && target.BurstAttack.IsCastTurn;
             else
                 return TriggerPlayerType != target.PlayerType && target.BurstAttack != null && target.Character.IsAlive.Value;
@@ -84,7 +83,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
         {
             // Returning null for all-target skills leaves target choice to the caller.
             if (SkillMaster.IsAllTarget) return null;
-            if (SkillMaster.TargetType == BattleConstBase.TargetType.Self)
+            if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
             {
                 var targets = Trigger.Character.PlayerType == BattleConstBase.PlayerType.Player ? SingletonMonoBehaviour<BattleManager>.Instance.Players : SingletonMonoBehaviour<BattleManager>.Instance.Enemies;
                 targets = targets.Where(CanTarget).ToArray();

@@ -21,7 +21,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
         {
             CanDecrementEffectTurn = true;
             // Non-Self skills leave the spawn and execute actions unset.
-            if (SkillMaster.TargetType != BattleConstBase.TargetType.Self) return;
+            if (SkillMaster.TargetType != BattleConstBase.TargetType.Ally) return;
             // Trigger is passed as both source and target since the gauge belongs to no single
             // target.
             SpawnEffectAction = () => SingletonMonoBehaviour<SkillSpawner>.Instance.SpawnExecutionSkillEffect(skillMaster.ExecutionEffectId, Trigger, Trigger, this);
@@ -47,7 +47,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
         {
             // Enemy-side triggers can never target, so enemies never fill the gauge.
             if (TriggerPlayerType == BattleConstBase.PlayerType.Enemy) return false;
-            return SkillMaster.TargetType == BattleConstBase.TargetType.Self;
+            return SkillMaster.TargetType == BattleConstBase.TargetType.Ally;
         }
 
         public override AbstractCharacterController GetOptimumTarget()

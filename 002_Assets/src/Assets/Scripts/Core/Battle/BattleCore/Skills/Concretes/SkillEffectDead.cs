@@ -29,14 +29,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
         public SkillEffectDead(BattleSkillMasterDto skillMaster, AbstractCharacterController trigger, AbstractCharacterController target, bool canExecute) : base(skillMaster, trigger, target)
         {
             CanDecrementEffectTurn = true;
-            if (SkillMaster.TargetType == BattleConstBase.TargetType.Self) return;
+            if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally) return;
             SpawnEffectAction = delegate
             {
                 if (canExecute)
                 {
                     // HitPoint is set to 0 before Died runs.
                     Target.Character.HitPoint = 0;
-                    Target.CharacterMotion.Died(trigger, BattleConstBase.CharacterAttackType.Normal, true);
+                    Target.CharacterMotion.Died(trigger, BattleConstBase.CharacterAttackType.通常攻撃, true);
                     SingletonMonoBehaviour<SkillSpawner>.Instance.SpawnExecutionSkillEffect(skillMaster.ExecutionEffectId, Trigger, Target, this);
                 }
                 else
@@ -69,7 +69,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
 
         public override bool CanTarget(AbstractCharacterController target)
         {
-            if (SkillMaster.TargetType == BattleConstBase.TargetType.Self) return false;
+            if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally) return false;
             return TriggerPlayerType != target.PlayerType && target.Character.IsAlive.Value;
         }
 

@@ -1,12 +1,12 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Common.Util;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
 {
@@ -46,17 +46,17 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
 
             // The execution effect always plays at the corner-centre slot of the trigger's own
             // side, whatever the target.
-            var executeEffectPosition = TriggerPlayerType == PlayerType.Player ? BattleConst.PlayerSidePositions[DeckPosition.角中央] : BattleConst.EnemySidePositions[DeckPosition.角中央];
+            var executeEffectPosition = TriggerPlayerType == PlayerType.Player ? BattleConst.PlayerSidePositions[DeckPosition.Position5] : BattleConst.EnemySidePositions[DeckPosition.Position5];
 
             SpawnEffectAction = () =>
             {
                 SingletonMonoBehaviour<SkillSpawner>.Instance.SpawnExecutionSkillEffect
                 (
-                    ExecutionEffectId: skillMaster.ExecutionEffectId,
-                    Trigger: Trigger,
-                    Target: Target,
-                    ExecuteEffectPosition: executeEffectPosition,
-                    effectInfo: this
+                    effectId: skillMaster.ExecutionEffectId,
+                    trigger: Trigger,
+                    target: Target,
+                    position: executeEffectPosition,
+                    skillEffect: this
                 );
             };
         }
@@ -108,13 +108,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                             // EffectPoint. For example, a max HP of 2000 with EffectValue 25 gives
                             // -500.
                             var damageValue = enemies[index].Character.MaxHitPoint.Get() * (-SkillMaster.EffectValue) / 100;
-                            AttackResultDto attackResult = new AttackResultDto(enemies[index].Character.DeckPosition, enemies[index].Character.PlayerType, bulletCount: 1, powerSplitCount: 1)
+                            AttackResultDto attackResult = new AttackResultDto(enemies[index].Character.DeckPosition, enemies[index].Character.PlayerType, attackCount: 1, hitCount: 1)
                             {
                                 IsGuardShield = false,
                                 IsOverKill = false,
                                 IsCritical = false,
                                 IsShieldBreak = false,
-                                ElementAffinityType = BattleConstBase.ElementAffinityType.None,
+                                ElementAffinityType = BattleConstBase.ElementAffinityType.普通,
                                 EffectPoint = damageValue,
                                 EffectedStatus = BattleConstBase.StatusType.HitPoint,
                             };
@@ -124,17 +124,17 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                             attackResult.AddDamageAction(
                                 isDied =>
                                 {
-                                    if (isDied) enemies[index].CharacterMotion.Died(Target, BattleConstBase.CharacterAttackType.Attack);
+                                    if (isDied) enemies[index].CharacterMotion.Died(Target, BattleConstBase.CharacterAttackType.通常攻撃);
                                     else enemies[index].CharacterMotion.DamageBackward();
                                 });
 
-                            enemies[index].CharacterMotion.Damage(attackResult);
+                            enemies[index].CharacterMotion.Damage(attackResult, BattleConstBase.CharacterAttackType.通常攻撃);
                         }
                     };
 
                     // The trigger effect plays at the centre of the opponents' side, taken from
                     // the first living enemy.
-                    var position = enemies[0].PlayerType == PlayerType.Player ? BattleConst.PlayerSidePositions[DeckPosition.角中央] : BattleConst.EnemySidePositions[DeckPosition.角中央];
+                    var position = enemies[0].PlayerType == PlayerType.Player ? BattleConst.PlayerSidePositions[DeckPosition.Position5] : BattleConst.EnemySidePositions[DeckPosition.Position5];
                     SingletonMonoBehaviour<SkillSpawner>.Instance.SpawnTriggerSkillEffect(SkillMaster.TriggerEffectId, position, fireAction);
                     waitTime = 3.5f;
                     break;
@@ -178,9 +178,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                             allies[i].Character.AddHitPoint(heal, out isDied);
 
                             // The HP is added first, then any ally still marked dead is revived
-                            // without raising the revive event.
+                            // as a plain revive, not a continue.
                             if (allies[i].Character.IsAlive.Value == false)
-                                allies[i].OnRevive(throwEvent: false);
+                                allies[i].OnRevive(isContinued: false);
 
                             SingletonMonoBehaviour<SkillSpawner>.Instance.SpawnTriggerSkillEffect(SkillMaster.TriggerEffectId, allies[i]);
                         }
@@ -195,7 +195,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         {
                             // Paralysis is given EffectTurn + 1 turns, while poison below is given
                             // exactly EffectTurn.
-                            opponents[i].Character.AddAbnormalState(BattleConstBase.CharacterAbnormalState.Paralysis, TriggerPlayerType, SkillMaster.EffectTurn + 1, SkillMaster.EffectValue, SkillMaster.ExecutionEffectId, SkillMaster.TriggerEffectId);
+                            opponents[i].Character.AddAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺, TriggerPlayerType, SkillMaster.EffectTurn + 1, SkillMaster.EffectValue, SkillMaster.ExecutionEffectId, SkillMaster.TriggerEffectId);
                             SingletonMonoBehaviour<SkillSpawner>.Instance.SpawnTriggerSkillEffect(SkillMaster.TriggerEffectId, opponents[i]);
                         }
                     }
@@ -206,7 +206,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                         var opponents = (Trigger.PlayerType == PlayerType.Player ? SingletonMonoBehaviour<BattleManager>.Instance.Enemies : SingletonMonoBehaviour<BattleManager>.Instance.Players).Where(x => x.Character.IsAlive.Value).ToArray();
                         for (var i = 0; i < opponents.Length; i++)
                         {
-                            opponents[i].Character.AddAbnormalState(BattleConstBase.CharacterAbnormalState.Poison, TriggerPlayerType, SkillMaster.EffectTurn, SkillMaster.EffectValue, SkillMaster.ExecutionEffectId, SkillMaster.TriggerEffectId);
+                            opponents[i].Character.AddAbnormalState(BattleConstBase.CharacterAbnormalState.毒, TriggerPlayerType, SkillMaster.EffectTurn, SkillMaster.EffectValue, SkillMaster.ExecutionEffectId, SkillMaster.TriggerEffectId);
                             SingletonMonoBehaviour<SkillSpawner>.Instance.SpawnTriggerSkillEffect(SkillMaster.TriggerEffectId, opponents[i]);
                         }
                     }
@@ -216,7 +216,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
 
             // The slice-in uses Target's side and character, so Target must be set for any
             // category, including ones that never use it.
-            SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(Target.PlayerType, SkillMaster.Name, characterId: Target.Character.CharacterId, deckPosition: Target.Character.DeckPosition);
+            SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(Target.PlayerType, SkillMaster.Name, secondLineText: null, characterId: Target.Character.CharacterId, deckPosition: Target.Character.DeckPosition, positive: true, isMine: true);
 
             yield return BattleYielders.WaitForSeconds(waitTime);
         }
@@ -228,7 +228,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
         /// </summary>
         public override bool CanTarget(AbstractCharacterController target)
         {
-            if (SkillMaster.TargetType == BattleConstBase.TargetType.MyTeam)
+            if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
             {
                 return TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value;
             }

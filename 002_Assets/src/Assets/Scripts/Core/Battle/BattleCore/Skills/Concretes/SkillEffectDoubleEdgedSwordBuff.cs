@@ -1,11 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Common.Util;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
 {
@@ -67,7 +67,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
 
         public override bool CanTarget(AbstractCharacterController target)
         {
-            if (SkillMaster.TargetType == BattleConstBase.TargetType.MyTeam)
+            if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally)
             {
                 return TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value;
             }

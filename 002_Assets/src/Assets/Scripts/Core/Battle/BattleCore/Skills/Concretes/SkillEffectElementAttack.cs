@@ -44,7 +44,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
 
             // Friendly-target skills leave SpawnEffectAction unset, so this effect only ever
             // damages the opposing side.
-            if (SkillMaster.TargetType == TargetType.FRIEND)
+            if (SkillMaster.TargetType == TargetType.Ally)
             {
                 return;
             }
@@ -83,7 +83,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
         public override bool CanTarget(AbstractCharacterController target)
         {
             // 対象が自分以外
-            if (SkillMaster.TargetType == TargetType.FRIEND)
+            if (SkillMaster.TargetType == TargetType.Ally)
             {
                 return false;
             }
@@ -119,7 +119,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             }
 
             // 自分の属性がプレイヤーの場合、エネミーを取得する
-            var characters = Trigger.Character.PlayerType == PlayerType.PLAYER ? BattleManager.Enemies : BattleManager.Players;
+            var characters = Trigger.Character.PlayerType == PlayerType.Player ? BattleManager.Enemies : BattleManager.Players;
 
             // TargetSelectorデリゲートstaticメソッドを適用した対象（生存判定有り）
             characters = BattleManager.TargetSelector(characters, true).ToArray();
@@ -136,13 +136,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
 
             // 属性有利の相手がいる
             if (elementDamage.Where(x =>
-                    BattleArithmetic.JudgeElementAffinityDamage(Trigger.Character.ElementType, x.Character.ElementType) == ElementAffinityType.GOOD)
+                    BattleArithmetic.JudgeElementAffinityDamage(Trigger.Character.ElementType, x.Character.ElementType) == ElementAffinityType.有利)
                 .ToArray().Any())
             {
                 // 属性有利の取得
                 elementDamage = elementDamage.Where(x =>
                     BattleArithmetic.JudgeElementAffinityDamage(Trigger.Character.ElementType, x.Character.ElementType) ==
-                    ElementAffinityType.GOOD).ToArray();
+                    ElementAffinityType.有利).ToArray();
             }
 
             // シールドブレイクを発動している敵、シールドブレイクしやすい敵がいる
@@ -262,14 +262,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             attackResult.DropHeartCount = 0;
 
             // エレメンタルバリア
-            if (Target.Character.HasAbnormalState(CharacterAbnormalState.ELEMENT_BARRIER))
+            if (Target.Character.HasAbnormalState(CharacterAbnormalState.属性バリア))
             {
                 // エレメンタルバリアチェック
                 attackResult = Target.Character.ExecuteElementBarrier(attackResult, Trigger);
             }
 
             // 完全防御
-            if (Target.Character.HasAbnormalState(CharacterAbnormalState.PERFECT_DEFENSE))
+            if (Target.Character.HasAbnormalState(CharacterAbnormalState.絶対防御))
             {
                 // 完全防御チェック
                 attackResult = Target.Character.ExecutePerfectDefense(attackResult, Target);
@@ -292,7 +292,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                 if (isDied)
                 {
                     // 死亡
-                    Target.CharacterMotion.Died(Trigger, CharacterAttackType.SKILL, true);
+                    Target.CharacterMotion.Died(Trigger, CharacterAttackType.攻撃スキル, true);
                 }
                 else
                 {
@@ -313,19 +313,19 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             // 各ギミックのスキル攻撃結果
             result = SingletonMonoBehaviour<BattleManager>.Instance.Battle.StageGimmick.ExecuteSkillAttackResultAction(result, true, true);
 
-            if (Target.Character.HasAbnormalState(CharacterAbnormalState.REFLECTION))
+            if (Target.Character.HasAbnormalState(CharacterAbnormalState.攻撃スキル反射))
             {
                 // リフレクションチェック
-                Target.Character.ExecuteReflection(CharacterAbnormalState.REFLECTION, result);
+                Target.Character.ExecuteReflection(CharacterAbnormalState.攻撃スキル反射, result);
             }
-            else if (Target.Character.HasAbnormalState(CharacterAbnormalState.ABSORPTION))
+            else if (Target.Character.HasAbnormalState(CharacterAbnormalState.攻撃スキル吸収))
             {
                 // 吸収チェック
-                Target.Character.ExecuteAbsorption(CharacterAbnormalState.ABSORPTION, result);
+                Target.Character.ExecuteAbsorption(CharacterAbnormalState.攻撃スキル吸収, result);
             }
 
             // キャラモーション
-            Target.CharacterMotion.Damage(result, CharacterAttackType.SKILL);
+            Target.CharacterMotion.Damage(result, CharacterAttackType.攻撃スキル);
         }
     }
 }

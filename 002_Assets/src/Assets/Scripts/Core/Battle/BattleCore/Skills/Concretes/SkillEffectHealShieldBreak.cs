@@ -36,7 +36,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
 
             // Only friendly-target skills heal; any other target type leaves SpawnEffectAction
             // unset.
-            if (SkillMaster.TargetType != TargetType.FRIEND)
+            if (SkillMaster.TargetType != TargetType.Ally)
             {
                 return;
             }
@@ -77,7 +77,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
         public override bool CanTarget(AbstractCharacterController target)
         {
             // 対象が自分以外
-            if (SkillMaster.TargetType == TargetType.FRIEND)
+            if (SkillMaster.TargetType == TargetType.Ally)
             {
                 // 自分と対象のプレイヤータイプが同じ
                 return TriggerPlayerType == target.PlayerType && target.Character.IsAlive.Value && target.Character.IsShieldBreak.Value;
@@ -94,7 +94,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             }
 
             // 対象のプレイヤータイプの取得
-            var characters = Trigger.Character.PlayerType == PlayerType.PLAYER ? SingletonMonoBehaviour<BattleManager>.Instance.Players : SingletonMonoBehaviour<BattleManager>.Instance.Enemies;
+            var characters = Trigger.Character.PlayerType == PlayerType.Player ? SingletonMonoBehaviour<BattleManager>.Instance.Players : SingletonMonoBehaviour<BattleManager>.Instance.Enemies;
 
             // 対象の生死判定
             characters = characters.Where(CanTarget).ToArray();

@@ -3,12 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleCore.Skills.Contracts;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.Shared.Dto.Battle.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using Random = UnityEngine.Random;
@@ -52,7 +50,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             CanDecrementEffectTurn = true;
             // A Self target type leaves SpawnEffectAction unset, so nothing is spawned for this
             // instance.
-            if (SkillMaster.TargetType == BattleConstBase.TargetType.Self) return;
+            if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally) return;
             SpawnEffectAction = () =>
             {
                 if (canExecute)
@@ -63,16 +61,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                     // Reflection or absorption runs here on the raw result, and AddResult checks
                     // the same states again after the stage gimmick, so a protected target is
                     // handled twice for one hit.
-                    if (Target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.ReflectionProtect))
-                        Target.Character.ExecuteReflection(BattleConstBase.CharacterAbnormalState.ReflectionProtect, result);
-                    else if (Target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.AbsorptionProtect))
-                        Target.Character.ExecuteAbsorption(BattleConstBase.CharacterAbnormalState.AbsorptionProtect, result);
+                    if (Target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキル反射))
+                        Target.Character.ExecuteReflection(BattleConstBase.CharacterAbnormalState.攻撃スキル反射, result);
+                    else if (Target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキル吸収))
+                        Target.Character.ExecuteAbsorption(BattleConstBase.CharacterAbnormalState.攻撃スキル吸収, result);
 
                     AddResult(result);
                 }
                 else
                 {
-                    SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(TriggerPlayerType, "失敗・・・", null, trigger.Character.CharacterId, trigger.Character.DeckPosition);
+                    SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(TriggerPlayerType, "失敗・・・", null, trigger.Character.CharacterId, trigger.Character.DeckPosition, false, true);
                     // The skill end is reported one second after the banner so the banner stays on
                     // screen before the turn moves on.
                     IEnumerator coroutine = trigger.WaitCoroutine(BattleYielders.WaitForSeconds(1f), () =>
@@ -108,7 +106,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
 
         public override bool CanTarget(AbstractCharacterController target)
         {
-            if (SkillMaster.TargetType == BattleConstBase.TargetType.Self) return false;
+            if (SkillMaster.TargetType == BattleConstBase.TargetType.Ally) return false;
             if (TriggerPlayerType == target.PlayerType) return false;
             // Both branches differ only in the flag passed to TargetSelector, which is true for an
             // all-target skill.
@@ -131,7 +129,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             var prioritizeTargets = targets;
 
             // 属性相性有利
-            var material = prioritizeTargets.Where(x => BattleArithmetic.JudgeElementAffinityDamage(Trigger.Character.ElementType, x.Character.ElementType) == BattleConstBase.ElementAffinityType.Advantageus).ToArray();
+            var material = prioritizeTargets.Where(x => BattleArithmetic.JudgeElementAffinityDamage(Trigger.Character.ElementType, x.Character.ElementType) == BattleConstBase.ElementAffinityType.有利).ToArray();
             // Each filter narrows only if it leaves at least one candidate, so a later filter
             // works within the survivors of the earlier ones.
             if (material.Any()) prioritizeTargets = material;
@@ -214,7 +212,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             result.DropHeartCount = 0;
 
             // 完全防御状態
-            if (Target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.PerfectDefense))
+            if (Target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.絶対防御))
             {
                 // Perfect defense replaces the result before the display flags are cleared below.
                 result = Target.Character.ExecutePerfectDefense(result, Target);
@@ -232,7 +230,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             result.AddDamageAction(isDied =>
             {
                 if (isDied)
-                    Target.CharacterMotion.Died(Trigger, BattleConstBase.CharacterAttackType.Skill, true);
+                    Target.CharacterMotion.Died(Trigger, BattleConstBase.CharacterAttackType.攻撃スキル, true);
                 else
                     Target.CharacterMotion.DamageBackward();
             });
@@ -246,12 +244,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
             // motion use it.
             result = SingletonMonoBehaviour<BattleManager>.Instance.Battle.StageGimmick.ExecuteSkillAttackResultAction(result, true, true);
 
-            if (Target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.ReflectionProtect))
-                Target.Character.ExecuteReflection(BattleConstBase.CharacterAbnormalState.ReflectionProtect, result);
-            else if (Target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.AbsorptionProtect))
-                Target.Character.ExecuteAbsorption(BattleConstBase.CharacterAbnormalState.AbsorptionProtect, result);
+            if (Target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキル反射))
+                Target.Character.ExecuteReflection(BattleConstBase.CharacterAbnormalState.攻撃スキル反射, result);
+            else if (Target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキル吸収))
+                Target.Character.ExecuteAbsorption(BattleConstBase.CharacterAbnormalState.攻撃スキル吸収, result);
 
-            Target.CharacterMotion.Damage(result, BattleConstBase.CharacterAttackType.Skill);
+            Target.CharacterMotion.Damage(result, BattleConstBase.CharacterAttackType.攻撃スキル);
         }
     }
 }

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleCore.Skills.Contracts;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Battle.Core;
@@ -67,7 +66,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
         {
             // A Self target type means fallen allies of the user; any other type means fallen
             // characters on the opposing side.
-            return SkillMaster.TargetType == Burst.Shared.Dto.Battle.Const.BattleConstBase.TargetType.Self ? TriggerPlayerType == target.PlayerType && !target.Character.IsAlive.Value : TriggerPlayerType != target.PlayerType && !target.Character.IsAlive.Value;
+            return SkillMaster.TargetType == Burst.Shared.Dto.Battle.Const.BattleConstBase.TargetType.Ally ? TriggerPlayerType == target.PlayerType && !target.Character.IsAlive.Value : TriggerPlayerType != target.PlayerType && !target.Character.IsAlive.Value;
         }
 
         public override AbstractCharacterController GetOptimumTarget()

@@ -3,12 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleCore.Skills.Contracts;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.Shared.Dto.Battle.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using Random = UnityEngine.Random;
@@ -82,7 +80,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
         {
             // Only Self-type skills can target, and then any character on the user's side, whether
             // alive or fallen.
-            return SkillMaster.TargetType == BattleConstBase.TargetType.Self && TriggerPlayerType == target.PlayerType;
+            return SkillMaster.TargetType == BattleConstBase.TargetType.Ally && TriggerPlayerType == target.PlayerType;
         }
 
         public override AbstractCharacterController GetOptimumTarget()

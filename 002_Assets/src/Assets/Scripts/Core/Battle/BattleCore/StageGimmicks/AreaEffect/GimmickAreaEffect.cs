@@ -5,26 +5,13 @@ using System.Linq;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
-using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion.Common;
-using Assets.Scripts.Components.SingleQuestSceneName;
-using Assets.Scripts.Components.SingleQuestSceneName.Modes;
-using Assets.Scripts.Components.SingleQuestSceneName.Modes.Battle;
 using Assets.Scripts.Core.Battle.BattleCore;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
-using Assets.Scripts.Core.Commons.MasterManagement;
-using Assets.Scripts.Core.Commons.Resource;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Api.Battle.Request;
-using Burst.Shared.Battle.Common.Entity;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Common.Const;
-using Burst.Shared.Common.Origin.MasterTables;
 using Burst.Shared.Dto.Battle.Const;
-using Burst.Shared.Dto.Battle.Const.BattleConstBase;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.Shared.Dto.Battle.Init;
-using Burst.Shared.Dto.Battle.ResultLog;
-using DarkTonic.MasterAudio;
 using Photon;
 using UniRx;
 using UnityEngine;
@@ -52,7 +39,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.AreaEffect
             StageGimmickMaster = stageGimmickMaster;
 
             // Only deck positions tagged as Zone in the master can be marked.
-            _stakeholders = StageGimmickMaster.MemberTypes.Where(x => x.Value == StageGimmickMemberType.Zone).Select(x => x.Key).ToArray();
+            _stakeholders = StageGimmickMaster.MemberTypes.Where(x => x.Value == StageGimmickMemberType.Stakeholder).Select(x => x.Key).ToArray();
 
 
             // Detail 1 gives the area effect shown on marked enemies. Detail 2 gives the effect
@@ -70,7 +57,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.AreaEffect
             {
                 #region 能力低下１
 
-                case StageGimmickEffectType.Drain:
+                case StageGimmickEffectType.毒:
                     AttackResultAction = (attackResult, isAffected, isLastHit, attackType) =>
                         {
                             // Only player-turn attacks count, and only against an enemy currently
@@ -109,13 +96,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.AreaEffect
 
                             // Inside this case the type is always Drain, so the category is always
                             // 10.
-                            var effectCategory = StageGimmickMaster.GimmickEffectType != StageGimmickEffectType.Drain ? 0 : 10;
+                            var effectCategory = StageGimmickMaster.GimmickEffectType != StageGimmickEffectType.毒 ? 0 : 10;
 
                             _effectedPlayerControllers.Add(damagePlayer);
                             _stageGimmickSpawner.SpawnEffect(_effectId, damagePlayer, Vector3.zero);
                             // Applies ActionEffectLockMask for 3, sourced from the enemy side,
                             // with _effectId as the effect ids.
-                            damagePlayer.Character.AddAbnormalState(CharacterAbnormalState.ActionEffectLockMask, PlayerType.Enemy, 3, effectCategory, _effectId, _effectId);
+                            damagePlayer.Character.AddAbnormalState(CharacterAbnormalState.毒, PlayerType.Enemy, 3, effectCategory, _effectId, _effectId);
 
                             OnExecutionGimmickSliceIn(PlayerType.Player, StageGimmickMaster.SliceTitle, damagePlayer.Character.CharacterId, damagePlayer.Character.DeckPosition);
                         };
@@ -125,7 +112,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.AreaEffect
 
                 #region 行動不能１
 
-                case StageGimmickEffectType.Freez:
+                case StageGimmickEffectType.麻痺:
                     AttackResultAction = (attackResult, isAffected, isLastHit, attackType) =>
                         {
                             if (!BattleManager.Turn.IsPlayer.Value)
@@ -167,8 +154,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.AreaEffect
                             damagePlayer.AttackEndRoutines.Add(SingletonMonoBehaviour<BattleManager>.Instance.ConvertToCoroutine(() =>
                                 {
                                     _stageGimmickSpawner.SpawnEffect(_effectId, damagePlayer, Vector3.zero);
-                                    var effectCategory = StageGimmickMaster.GimmickEffectType != StageGimmickEffectType.Drain ? 0 : 10;
-                                    damagePlayer.Character.AddAbnormalState(CharacterAbnormalState.Stop, PlayerType.Enemy, 2, effectCategory, _effectId, _effectId);
+                                    var effectCategory = StageGimmickMaster.GimmickEffectType != StageGimmickEffectType.毒 ? 0 : 10;
+                                    damagePlayer.Character.AddAbnormalState(CharacterAbnormalState.麻痺, PlayerType.Enemy, 2, effectCategory, _effectId, _effectId);
                                 },
                                                                                                                 null,
                                                                                                                 BattleYielders.WaitForSeconds(1.5f)));
@@ -179,28 +166,28 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.AreaEffect
 
                 #region 火、水、雷、光、闇ダメージ低減
 
-                case StageGimmickEffectType.FireDamageDeDamage:
-                case StageGimmickEffectType.WaterDamageDeDamage:
-                case StageGimmickEffectType.ThunderDamageDeDamage:
-                case StageGimmickEffectType.LightDamageDeDamage:
-                case StageGimmickEffectType.DarkDamageDeDamage:
-                    var elementType = ElementType.None;
+                case StageGimmickEffectType.火属性攻撃カット:
+                case StageGimmickEffectType.水属性攻撃カット:
+                case StageGimmickEffectType.木属性攻撃カット:
+                case StageGimmickEffectType.光属性攻撃カット:
+                case StageGimmickEffectType.闇属性攻撃カット:
+                    var elementType = ElementType.なし;
                     switch (StageGimmickMaster.GimmickEffectType)
                     {
-                        case StageGimmickEffectType.FireDamageDeDamage:
-                            elementType = ElementType.Fire;
+                        case StageGimmickEffectType.火属性攻撃カット:
+                            elementType = ElementType.火;
                             break;
-                        case StageGimmickEffectType.WaterDamageDeDamage:
-                            elementType = ElementType.Water;
+                        case StageGimmickEffectType.水属性攻撃カット:
+                            elementType = ElementType.水;
                             break;
-                        case StageGimmickEffectType.ThunderDamageDeDamage:
-                            elementType = ElementType.Thunder;
+                        case StageGimmickEffectType.木属性攻撃カット:
+                            elementType = ElementType.木;
                             break;
-                        case StageGimmickEffectType.LightDamageDeDamage:
-                            elementType = ElementType.Dark;
+                        case StageGimmickEffectType.光属性攻撃カット:
+                            elementType = ElementType.光;
                             break;
-                        case StageGimmickEffectType.DarkDamageDeDamage:
-                            elementType = ElementType.Light;
+                        case StageGimmickEffectType.闇属性攻撃カット:
+                            elementType = ElementType.闇;
                             break;
                         default:
                             return;
@@ -407,7 +394,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.AreaEffect
             {
                 #region 能力低下１
 
-                case StageGimmickEffectType.Drain:
+                case StageGimmickEffectType.毒:
                     if (targetType == PlayerType.Player)
                         return;
 
@@ -435,17 +422,17 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.AreaEffect
 
                 #region 行動不能１
 
-                case StageGimmickEffectType.Freez:
+                case StageGimmickEffectType.麻痺:
 
                 #endregion
 
                 #region 火、水、雷、光、闇ダメージ低減
 
-                case StageGimmickEffectType.FireDamageDeDamage:
-                case StageGimmickEffectType.WaterDamageDeDamage:
-                case StageGimmickEffectType.ThunderDamageDeDamage:
-                case StageGimmickEffectType.LightDamageDeDamage:
-                case StageGimmickEffectType.DarkDamageDeDamage:
+                case StageGimmickEffectType.火属性攻撃カット:
+                case StageGimmickEffectType.水属性攻撃カット:
+                case StageGimmickEffectType.木属性攻撃カット:
+                case StageGimmickEffectType.光属性攻撃カット:
+                case StageGimmickEffectType.闇属性攻撃カット:
                     if (targetType == PlayerType.Player)
                         return;
 
@@ -564,7 +551,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.AreaEffect
             // If every living attacker already has Stop, no areas are spawned this turn.
             // MasterCharacterControllers is still set and the affected list is still cleared
             // before this return.
-            if (SingletonMonoBehaviour<BattleManager>.Instance.GetAttackCharacterController(x => x.Character.IsAlive.Value).All(x => x.Character.HasAbnormalState(CharacterAbnormalState.Stop)))
+            if (SingletonMonoBehaviour<BattleManager>.Instance.GetAttackCharacterController(x => x.Character.IsAlive.Value).All(x => x.Character.HasAbnormalState(CharacterAbnormalState.麻痺)))
                 return;
 
             foreach (var t in MasterCharacterControllers)

@@ -77,7 +77,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Barrier
             StageGimmickMaster = stageGimmickMaster;
             // Only enemy members can take a barrier; the keys of MemberTypes are the deck
             // positions eligible for one.
-            _stakeholders = stageGimmickMaster.MemberTypes.Where(x => x.Value == StageGimmickMemberType.Enemy).Select(x => x.Key).ToArray();
+            _stakeholders = stageGimmickMaster.MemberTypes.Where(x => x.Value == StageGimmickMemberType.Stakeholder).Select(x => x.Key).ToArray();
 
             // DetailId 1 is the barrier effect and DetailId 2 the hit effect; when either is
             // missing its ID stays 0.
@@ -211,9 +211,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Barrier
             }
 
             // 通常 & 奥義 & フィールドスキル以外は無効
-            if (attackType != CharacterAttackType.Normal &&
-                attackType != CharacterAttackType.Burst &&
-                attackType != CharacterAttackType.Field)
+            if (attackType != CharacterAttackType.通常攻撃 &&
+                attackType != CharacterAttackType.バーストアタック &&
+                attackType != CharacterAttackType.攻撃スキル)
             {
                 return false;
             }
@@ -287,7 +287,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Barrier
                 return;
             }
 
-            OnExtinctionGimmickSliceIn(PlayerType.Player, StageGimmickMaster.SliceTitle, attackerCharacterId, attackerDeckPosition, isSend: true, isMine: isMine);
+            OnExtinctionGimmickSliceIn(PlayerType.Player, StageGimmickMaster.SliceTitle, attackerCharacterId, attackerDeckPosition, isMine: isMine);
             _isClear = true;
 
         }
@@ -416,7 +416,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Barrier
         public override void OnExtinct(StageGimmickCategory stageGimmickCategory, int? attackCharacterId, DeckPosition? deckPosition, bool isMine)
         {
             IsExtinct = true;
-            OnExtinctionGimmickSliceIn(PlayerType.Player, StageGimmickMaster.SliceTitle, attackCharacterId, deckPosition, isSend: true, isMine: isMine);
+            OnExtinctionGimmickSliceIn(PlayerType.Player, StageGimmickMaster.SliceTitle, attackCharacterId, deckPosition, isMine: isMine);
         }
 
         /// <summary>
@@ -442,7 +442,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Barrier
         /// <summary>
         /// ターン切り替え時の送信処理
         /// </summary>
-        public override IEnumerator SendExecuteTurnChangeRoutine(UniRx.IObserver<Unit> observer, UniRx.CancellationToken cancel, PlayerType playerType)
+        public override IEnumerator SendExecuteTurnChangeRoutine(IObserver<Unit> observer, UniRx.CancellationToken cancel, PlayerType playerType)
         {
             yield break;
         }

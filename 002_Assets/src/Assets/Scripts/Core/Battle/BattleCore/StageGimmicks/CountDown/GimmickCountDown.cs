@@ -2,17 +2,14 @@ using System;
 using System.Collections;
 using System.Linq;
 
-using Assets.Scripts.Common.Formatters;
-using Assets.Scripts.Common.GameSystem.Constant;
-using Assets.Scripts.Common.GameSystem.Cuttain;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleCore.BurstAttacks;
 using Assets.Scripts.Extensions;
 
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 
 using UniRx;
 
@@ -321,6 +318,59 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.CountDown
                 }, ex =>
                 {
                 });
+
+            // The counters run down through the player's turn once they are shown.
+            BattleManager.StartCoroutine(DecrementCount());
+        }
+
+        /// <summary>
+        /// [I]エネミーターン開始時にギミック効果を実行する
+        /// A countdown still running stops. Each living stakeholder whose countdown failed then
+        /// gives one living player, drawn at random, the state of the gimmick's effect type:
+        /// poison for PoisonEffectedTurn turns at 10 percent, or paralysis for
+        /// ParalysisEffectedTurn turns, each with the one extra turn harmful states get.
+        /// </summary>
+        /// <param name="stageGimmickId">ステージギミックID</param>
+        public override IEnumerator OnChangeEnemyTurn(int? stageGimmickId)
+        {
+            ShouldDecrementCount = false;
+
+            var failedStakeholders = BattleManager.Enemies
+                .Where(x => x.Character.IsAlive.Value && Results.ContainsKey(x.Character.DeckPosition) && !Results[x.Character.DeckPosition])
+                .ToArray();
+            if (!failedStakeholders.Any()) yield break;
+
+            CharacterAbnormalState abnormalState;
+            int effectedTurn;
+            int effectValue;
+            switch (StageGimmickMaster.GimmickEffectType)
+            {
+                case StageGimmickEffectType.毒:
+                    abnormalState = CharacterAbnormalState.毒;
+                    effectedTurn = PoisonEffectedTurn;
+                    effectValue = 10;
+                    break;
+                case StageGimmickEffectType.麻痺:
+                    abnormalState = CharacterAbnormalState.麻痺;
+                    effectedTurn = ParalysisEffectedTurn;
+                    effectValue = 0;
+                    break;
+                default:
+                    yield break;
+            }
+
+            for (var i = 0; i < failedStakeholders.Length; i++)
+            {
+                var players = BattleManager.Players.Where(x => x.Character.IsAlive.Value).ToArray();
+                if (!players.Any()) break;
+
+                var target = players[Random.Next(players.Length)];
+                OnExecutionGimmickSliceIn(PlayerType.Enemy, StageGimmickMaster.SliceTitle, failedStakeholders[i].Character.CharacterId, failedStakeholders[i].Character.DeckPosition);
+                SingletonMonoBehaviour<StageGimmickSpawner>.Instance.SpawnEffect(ExecutionEffectId, target);
+                target.Character.AddAbnormalState(abnormalState, PlayerType.Enemy, effectedTurn + 1, effectValue, ExecutionEffectId, ExecutionEffectId);
+            }
+
+            yield return Yielder.BattleYielders.WaitForSeconds(1.5f);
         }
 
         /// <summary>

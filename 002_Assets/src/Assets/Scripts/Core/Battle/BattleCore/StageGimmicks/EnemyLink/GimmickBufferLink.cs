@@ -11,9 +11,6 @@ using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using UniRx;
 using UnityEngine;
-using FloatMinusOperationCollection = Assets.Scripts.Utility.BuffArithmetic.FloatMinusOperationCollection;
-using FloatMultiplyOperationCollection = Assets.Scripts.Utility.BuffArithmetic.FloatMultiplyOperationCollection;
-using ConstParams = Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion.ConstParams;
 using ValueType=Burst.Shared.Dto.Battle.Const.BattleConstBase.StageGimmickMemberType;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
@@ -41,6 +38,35 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
         #endregion
 
 
+        #region コンストラクタ
+
+        public GimmickBufferLink(StageGimmickMasterDto stageGimmickMaster)
+        {
+            BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
+            StageGimmickMaster = stageGimmickMaster;
+            _stageGimmickSpawner = SingletonMonoBehaviour<StageGimmickSpawner>.Instance;
+            _isTargetStageGimmick = stageGimmickMaster.GimmickCategory == BattleConstBase.StageGimmickCategory.エネミーリンク;
+            _masters = stageGimmickMaster.MemberTypes.Where(x => x.Value == ValueType.Master).Select(x => x.Key).ToArray();
+            _stakeholders = stageGimmickMaster.MemberTypes.Where(x => x.Value == ValueType.Stakeholder).Select(x => x.Key).ToArray();
+
+            // Detail ids 1 to 3 give the link line, the ring under a master and the ring shown on a
+            // hit; a missing detail leaves its id at 0.
+            var lineEffect = stageGimmickMaster.StageGimmickEffectMasters.FirstOrDefault(x => x.DetailId == 1);
+            if (lineEffect != null) _enemyLinkLineEffectId = lineEffect.EffectId;
+            var ringEffect = stageGimmickMaster.StageGimmickEffectMasters.FirstOrDefault(x => x.DetailId == 2);
+            if (ringEffect != null) _enemyLinkRingEffectId = ringEffect.EffectId;
+            var effectRingEffect = stageGimmickMaster.StageGimmickEffectMasters.FirstOrDefault(x => x.DetailId == 3);
+            if (effectRingEffect != null) _enemyLinkEffectRingEffectId = effectRingEffect.EffectId;
+
+            // The links drawn for the turn are taken down when the attack starts.
+            AttackStartAction = DisableStageGimmickObject;
+            AttackCalculateAction = AttackStartActionCallback;
+            AttackAddResultPredictAction = AttackAddResultPredictActionCallback;
+        }
+
+        #endregion
+
+
         #region プロパティ
 
         public sealed override Action AttackStartAction { get; protected set; }
@@ -54,7 +80,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
 
         #region メソッド(public)
 
-        public override System.Collections.IEnumerator SendExecuteTurnChangeRoutine(UniRx.IObserver<UniRx.Unit> observer,
+        public override System.Collections.IEnumerator SendExecuteTurnChangeRoutine(IObserver<UniRx.Unit> observer,
             CancellationToken cancel, Burst.Shared.Dto.Battle.Const.BattleConstBase.PlayerType playerType)
         {
             yield break;
@@ -302,14 +328,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
             {
                 // During a multi-ultimate display the passive-skill override is skipped, and only
                 // the ring effect below can happen.
-                if (attackType != Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAttackType.UltimateUseMulti) //マルチアルティメット表示中は以下処理を行わない
+                if (attackType != Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAttackType.バーストチェイン) //マルチアルティメット表示中は以下処理を行わない
                 {
                     AbstractCharacterController attackCharacter = BattleManager.GetAttackCharacterController(attackResult.DeckPosition);
                     if (attackCharacter.Character.PassiveSkill != null &&
                         attackCharacter.Character.PassiveSkill.ShouldExecuteStageGimmickAttackResult(StageGimmickMaster) &&
                         attackResult.TargetDeckPosition == master.Character.DeckPosition)
                     {
-                        attackCharacter.Character.PassiveSkill.ExecuteStageGimmickAttackResult(StageGimmickMaster,attackCharacter.Character.CharacterId, attackCharacter.Character.DeckPosition);
+                        attackCharacter.Character.PassiveSkill.ExecuteStageGimmickAttackResult(StageGimmickMaster,attackCharacter.Character.CharacterId, attackCharacter.Character.DeckPosition, true);
                         // If the attacker's passive skill handles this hazard, it replaces the hit
                         // ring effect entirely.
                         return;

@@ -64,6 +64,68 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
         protected readonly StageGimmickMasterDto StageGimmickMaster;
 
         /// <summary>
+        /// コンストラクタ
+        /// </summary>
+        public GimmickBurstLink(StageGimmickMasterDto stageGimmickMaster)
+        {
+            BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
+            StageGimmickMaster = stageGimmickMaster;
+            _stageGimmickSpawner = SingletonMonoBehaviour<StageGimmickSpawner>.Instance;
+            _isTargetStageGimmick = stageGimmickMaster.GimmickCategory == BattleConstBase.StageGimmickCategory.エネミーリンク;
+            _masters = stageGimmickMaster.MemberTypes.Where(x => x.Value == BattleConstBase.StageGimmickMemberType.Master).Select(x => x.Key).ToArray();
+            _stakeholders = stageGimmickMaster.MemberTypes.Where(x => x.Value == BattleConstBase.StageGimmickMemberType.Stakeholder).Select(x => x.Key).ToArray();
+
+            // Detail ids 1 to 3 give the link line, the ring under a master and the ring shown on a
+            // hit; a missing detail leaves its id at 0.
+            var lineEffect = stageGimmickMaster.StageGimmickEffectMasters.FirstOrDefault(x => x.DetailId == 1);
+            if (lineEffect != null) _enemyLinkLineEffectId = lineEffect.EffectId;
+            var ringEffect = stageGimmickMaster.StageGimmickEffectMasters.FirstOrDefault(x => x.DetailId == 2);
+            if (ringEffect != null) _enemyLinkRingEffectId = ringEffect.EffectId;
+            var effectRingEffect = stageGimmickMaster.StageGimmickEffectMasters.FirstOrDefault(x => x.DetailId == 3);
+            if (effectRingEffect != null) _enemyLinkEffectRingEffectId = effectRingEffect.EffectId;
+
+            // The links drawn for the turn are taken down when the attack starts.
+            AttackStartAction = () =>
+            {
+                if (_stageGimmickSpawner.EnemyLinkLines.Any())
+                {
+                    BattleManager.StartCoroutineParallel(_stageGimmickSpawner.EnemyLinkLines.Select(x => x.OnHide()).ToArray());
+                    _stageGimmickSpawner.EnemyLinkLines.Clear();
+                }
+
+                if (_stageGimmickSpawner.EnemyLinkRings.Any())
+                {
+                    _stageGimmickSpawner.EnemyLinkRings.ForEach(x => x.OnHide());
+                    _stageGimmickSpawner.EnemyLinkRings.Clear();
+                }
+            };
+
+            // While a stakeholder lives, the player's burst attacks deal no damage to a living
+            // master; the ring effect shows on the master when the hit lands.
+            AttackResultAction = (attackResult, isAffected, isLastHit, attackType) =>
+            {
+                if (!BattleManager.Turn.IsPlayer.Value || attackResult == null
+                    || attackType != BattleConstBase.CharacterAttackType.バーストアタック
+                    || !CanExecute(attackResult.TargetDeckPosition))
+                {
+                    return;
+                }
+
+                var master = BattleManager.Enemies.FirstOrDefault(x => x.Character.DeckPosition == attackResult.TargetDeckPosition);
+                if (master == null || !master.Character.IsAlive.Value)
+                {
+                    return;
+                }
+
+                attackResult.EffectPoint = 0;
+                attackResult.IsShieldBreak = false;
+                attackResult.IsOverKill = false;
+                attackResult.IsCritical = false;
+                attackResult.AddDamageAction(isDied => _stageGimmickSpawner.SpawnEnemyLinkEffectRing(StageGimmickMaster.GimmickEffectType, _enemyLinkEffectRingEffectId, master));
+            };
+        }
+
+        /// <summary>
         /// 攻撃開始時の処理
         /// </summary>
         public sealed override Action AttackStartAction { get; protected set; }
@@ -97,7 +159,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
         /// <param name="cancel"></param>
         /// <param name="playerType"></param>
         /// <returns></returns>
-        public override IEnumerator SendExecuteTurnChangeRoutine(UniRx.IObserver<Unit> observer, CancellationToken cancel, BattleConstBase.PlayerType playerType)
+        public override IEnumerator SendExecuteTurnChangeRoutine(IObserver<Unit> observer, CancellationToken cancel, BattleConstBase.PlayerType playerType)
         {
             // This gimmick does no work on a turn change. The player-turn effects run from
             // OnChangePalyerTurn instead.

@@ -49,6 +49,29 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
 
 		private bool IsShowExtinctionGimmickSliceIn { get; set; }
 
+		public GimmickGuardianLink(StageGimmickMasterDto stageGimmickMaster)
+		{
+			BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
+			StageGimmickMaster = stageGimmickMaster;
+			_isTargetStageGimmick = stageGimmickMaster.GimmickCategory == BattleConstBase.StageGimmickCategory.エネミーリンク;
+			_masters = stageGimmickMaster.MemberTypes.Where(x => x.Value == BattleConstBase.StageGimmickMemberType.Master).Select(x => x.Key).ToArray();
+			_stakeholders = stageGimmickMaster.MemberTypes.Where(x => x.Value == BattleConstBase.StageGimmickMemberType.Stakeholder).Select(x => x.Key).ToArray();
+
+			// Detail ids 1 to 3 give the link line, the ring under a master and the ring shown on a
+			// protected hit; a missing detail leaves its id at 0.
+			var lineEffect = stageGimmickMaster.StageGimmickEffectMasters.FirstOrDefault(x => x.DetailId == 1);
+			if (lineEffect != null) _enemyLinkLineEffectId = lineEffect.EffectId;
+			var ringEffect = stageGimmickMaster.StageGimmickEffectMasters.FirstOrDefault(x => x.DetailId == 2);
+			if (ringEffect != null) _enemyLinkRingEffectId = ringEffect.EffectId;
+			var effectRingEffect = stageGimmickMaster.StageGimmickEffectMasters.FirstOrDefault(x => x.DetailId == 3);
+			if (effectRingEffect != null) _enemyLinkEffectRingEffectId = effectRingEffect.EffectId;
+
+			// The links drawn for the turn are taken down when the attack starts.
+			AttackStartAction = HideEnemyLinkEffects;
+			AttackAddResultPredictAction = ExecuteAttackAddResultPredict;
+			AttackResultAction = ExecuteAttackResult;
+		}
+
 		public override IEnumerator SendExecuteTurnChangeRoutine(IObserver<Unit> observer, CancellationToken cancel, BattleConstBase.PlayerType playerType)
 		{
 			yield break;
@@ -116,7 +139,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
 			BattleConstBase.PlayerType targetType,
 			bool isMine)
 		{
-			if (targetType == BattleConstBase.PlayerType.None)
+			if (targetType == BattleConstBase.PlayerType.Player)
 			{
 				return;
 			}
@@ -150,7 +173,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
 				return;
 			}
 
-			OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType.None, StageGimmickMaster.SliceTitle, attackerCharacterId, attackerDeckPosition, true, isMine);
+			OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType.Player, StageGimmickMaster.SliceTitle, attackerCharacterId, attackerDeckPosition, true, isMine);
 			IsShowExtinctionGimmickSliceIn = true;
 		}
 
@@ -248,7 +271,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
 				return;
 			}
 
-			OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType.None, StageGimmickMaster.SliceTitle, attackCharacterId, deckPosition, true, isMine);
+			OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType.Player, StageGimmickMaster.SliceTitle, attackCharacterId, deckPosition, true, isMine);
 			IsShowExtinctionGimmickSliceIn = true;
 		}
 
@@ -286,7 +309,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
 			// the hit shown.
 			attackResult.AddDamageAction(isDied =>
 			{
-				if (attackType != BattleConstBase.CharacterAttackType.StageGimmick)
+				if (attackType != BattleConstBase.CharacterAttackType.バーストチェイン)
 				{
 					var attacker = BattleManager.GetAttackCharacterController(attackResult.DeckPosition);
 					// An attacker whose passive skill handles this gimmick runs that instead of

@@ -3,13 +3,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
     using Assets.Scripts.Components.Common;
     using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
     using Assets.Scripts.Core.Battle.BattleCore.Yielder;
-    using Assets.Scripts.Core.Battle.Presentation.Attack.Displayers;
-    using Assets.Scripts.Core.Browser;
     using Assets.Scripts.Core.EasingFunctions;
     using Assets.Scripts.Extensions;
     using static Burst.Shared.Common.AppCode;
-    using Burst.Shared.Dto.Battle.Const.BattleConstBase;
+    using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
     using Burst.Shared.Dto.Battle.Core;
+    using System;
     using System.Collections;
     using System.Linq;
     using UniRx;
@@ -59,9 +58,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
             this.BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
             this.StageGimmickMaster = stageGimmickMaster;
 
-            this._isTargetStageGimmick = stageGimmickMaster.GimmickCategory == StageGimmickCategory.REQUEST_OF_LOVE;
+            this._isTargetStageGimmick = stageGimmickMaster.GimmickCategory == StageGimmickCategory.インビジブル;
 
-            this._stakeholders = stageGimmickMaster.MemberTypes.Where(x => x.Value == StageGimmickMemberType.TARGET).Select(x => x.Key).ToArray();
+            this._stakeholders = stageGimmickMaster.MemberTypes.Where(x => x.Value == StageGimmickMemberType.Stakeholder).Select(x => x.Key).ToArray();
 
             // Effect ids come from detail ids 1 to 4. A missing detail leaves the id at 0, and
             // that 0 is still passed to SpawnEffect.
@@ -91,7 +90,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
 
             switch (this.StageGimmickMaster.GimmickEffectType)
             {
-                case StageGimmickEffectType.INVISIBLE:
+                case StageGimmickEffectType.ダメージ無し:
                     this.AttackResultAction = (attackResult, isAffected, isLastHit, attackType) =>
                     {
                         // The shield applies only to player attacks, so a hook that fires during
@@ -137,7 +136,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
 
         public sealed override System.Action<AttackResultDto, bool, bool, CharacterAttackType> AttackResultAction { get; protected set; }
 
-        public override IEnumerator SendExecuteTurnChangeRoutine(UniRx.IObserver<UniRx.Unit> observer, UniRx.CancellationToken cancel, PlayerType playerType)
+        public override IEnumerator SendExecuteTurnChangeRoutine(IObserver<UniRx.Unit> observer, UniRx.CancellationToken cancel, PlayerType playerType)
         {
             yield break;
         }
@@ -172,10 +171,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
         {
             switch (this.StageGimmickMaster.GimmickEffectType)
             {
-                case StageGimmickEffectType.ALL_DEFEAT:
+                case StageGimmickEffectType.復活:
                     // ALL_DEFEAT ends only when the last target member dies. Player deaths,
                     // non-target deaths and deaths after extinction are ignored.
-                    if (targetType == PlayerType.PLAYER ||
+                    if (targetType == PlayerType.Player ||
                     !this._stakeholders.Contains(targetDeckPosition) ||
                     this.IsExtinct)
                     {
@@ -196,13 +195,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
                         new IEnumerator[]
                         {
                             this.OnHide(),
-                            this.BattleManager.WaitCoroutine(BattleYielders.WaitForEndOfFrame(), () => this.OnExtinctionGimmickSliceIn(PlayerType.PLAYER, StageGimmickMaster.SliceTitle, attackerCharacterId, attackerDeckPosition, true, isMine))
+                            this.BattleManager.WaitCoroutine(BattleYielders.WaitForEndOfFrame(), () => this.OnExtinctionGimmickSliceIn(PlayerType.Player, StageGimmickMaster.SliceTitle, attackerCharacterId, attackerDeckPosition, true, isMine))
                         },
                         null);
                     break;
 
-                case StageGimmickEffectType.INVISIBLE:
-                    if (targetType == PlayerType.PLAYER)
+                case StageGimmickEffectType.ダメージ無し:
+                    if (targetType == PlayerType.Player)
                     {
                         return;
                     }
@@ -242,7 +241,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
                             new IEnumerator[]
                             {
                                 this.OnHide(),
-                                this.BattleManager.WaitCoroutine(BattleYielders.WaitForEndOfFrame(), () => this.OnExtinctionGimmickSliceIn(PlayerType.PLAYER, StageGimmickMaster.SliceTitle, attackerCharacterId, attackerDeckPosition, true, isMine))
+                                this.BattleManager.WaitCoroutine(BattleYielders.WaitForEndOfFrame(), () => this.OnExtinctionGimmickSliceIn(PlayerType.Player, StageGimmickMaster.SliceTitle, attackerCharacterId, attackerDeckPosition, true, isMine))
                             },
                             null);
                     }
@@ -262,7 +261,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
 
         public override bool CanDecrementShieldBreakRate(DeckPosition targetDeckPosition)
         {
-            if (this.StageGimmickMaster.GimmickEffectType != StageGimmickEffectType.INVISIBLE)
+            if (this.StageGimmickMaster.GimmickEffectType != StageGimmickEffectType.ダメージ無し)
             {
                 return true;
             }
@@ -314,7 +313,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
                     Vector3.zero);
 
                 // The circle sits at the fixed POS_5 enemy slot, whatever the target's position.
-                this._magicCircle.transform.position = BattleConst.EnemySidePositions[DeckPosition.POS_5];
+                this._magicCircle.transform.position = BattleConst.EnemySidePositions[DeckPosition.Position5];
 
                 // The circle moves to the disable layer while a burst attack runs and returns to
                 // the default layer afterwards. The subscription ends when the circle object is
@@ -345,7 +344,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
 
             switch (this.StageGimmickMaster.GimmickEffectType)
             {
-                case StageGimmickEffectType.INVISIBLE:
+                case StageGimmickEffectType.ダメージ無し:
                     if (this._invisibleEffect == null)
                     {
                         this._invisibleEffect = SingletonMonoBehaviour<StageGimmickSpawner>.Instance.SpawnEffect(
@@ -416,8 +415,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
 
             switch (this.StageGimmickMaster.GimmickEffectType)
             {
-                case StageGimmickEffectType.ALL_DEFEAT:
-                    this.OnExecutionGimmickSliceIn(PlayerType.ENEMY, this.StageGimmickMaster.SliceTitle);
+                case StageGimmickEffectType.復活:
+                    this.OnExecutionGimmickSliceIn(PlayerType.Enemy, this.StageGimmickMaster.SliceTitle);
                     // ALL_DEFEAT revives every dead enemy at full HP each enemy turn while any
                     // target member is alive, including members that are not targets.
                     SingletonMonoBehaviour<BattleManager>.Instance.Enemies.Where(x => !x.Character.IsAlive.Value).ForEach(x =>
@@ -434,7 +433,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
                     });
                     yield return BattleYielders.WaitForSeconds(3);
                     break;
-                case StageGimmickEffectType.INVISIBLE:
+                case StageGimmickEffectType.ダメージ無し:
                     // INVISIBLE revives only when every non-target enemy is dead. Target members
                     // are never revived here. With no non-targets, All is true, so the slice-in
                     // still plays.
@@ -444,7 +443,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
                         // least one target enemy to exist.
                         var stakeHolderCharacter = BattleManager.Enemies.First(x => this._stakeholders.Contains(x.Character.DeckPosition));
 
-                        this.OnExecutionGimmickSliceIn(PlayerType.ENEMY, this.StageGimmickMaster.SliceTitle, stakeHolderCharacter.Character.CharacterId, stakeHolderCharacter.Character.DeckPosition);
+                        this.OnExecutionGimmickSliceIn(PlayerType.Enemy, this.StageGimmickMaster.SliceTitle, stakeHolderCharacter.Character.CharacterId, stakeHolderCharacter.Character.DeckPosition);
 
                         SingletonMonoBehaviour<BattleManager>.Instance.Enemies.Where(x => !this._stakeholders.Contains(x.Character.DeckPosition) && !x.Character.IsAlive.Value).ForEach(x =>
                         {
@@ -551,7 +550,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible
             // An external extinction marks the gimmick finished without the hide animation, so the
             // magic circle and aura are left in place.
             this.IsExtinct = true;
-            this.OnExtinctionGimmickSliceIn(PlayerType.PLAYER, this.StageGimmickMaster.SliceTitle, attackCharacterId, deckPosition, true, isMine);
+            this.OnExtinctionGimmickSliceIn(PlayerType.Player, this.StageGimmickMaster.SliceTitle, attackCharacterId, deckPosition, true, isMine);
         }
     }
 }

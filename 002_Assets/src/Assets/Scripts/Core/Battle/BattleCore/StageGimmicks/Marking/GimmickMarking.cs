@@ -6,17 +6,12 @@ using Assets.Scripts.Components;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.MultiQuestSceneName;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
-using Assets.Scripts.Components.SingleQuestSceneName;
-using Assets.Scripts.Components.SingleQuestSceneName.Battle;
-using Assets.Scripts.Core.Battle.BattleCore.EffectPlayers;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
-using Burst.Shared.Dto.Battle.Const.BattleConstBase;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.Shared.Dto.Battle.Master.Character;
-using Burst.Shared.Dto.Battle.Sync;
 using UniRx;
 using UnityEngine;
 
@@ -52,7 +47,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking {
             BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
             _stageGimmickSpawner = SingletonMonoBehaviour<StageGimmickSpawner>.Instance;
             StageGimmickMaster = stageGimmickMaster;
-            _isTargetStageGimmick = stageGimmickMaster.GimmickCategory == StageGimmickCategory.Marking;
+            _isTargetStageGimmick = stageGimmickMaster.GimmickCategory == StageGimmickCategory.マーキング;
             // Only Stakeholder positions whose player character is alive at construction are kept.
             // A position whose player is already down here is never marked later, even if that
             // player comes back.
@@ -174,7 +169,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking {
         /// <returns></returns>
         public override IEnumerator OnBattleStart() {
             // 「現在のプレイヤーのターン終了時にマーキングされた敵と自分のステータスを入れ替える」
-            if (StageGimmickMaster.GimmickEffectType == StageGimmickEffectType.GimmickBlowUpMarkingExchange) {
+            if (StageGimmickMaster.GimmickEffectType == StageGimmickEffectType.ステータスコピー) {
                 var targetDeckPositions = _stakeholders
                                           .Where(x => BattleManager.Players.Any(p => p.Character.DeckPosition == x && p.Character.IsAlive.Value) &&
                                                       BattleManager.Enemies.Any(e => e.Character.DeckPosition == x && e.Character.IsAlive.Value))
@@ -220,7 +215,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking {
 
             switch (StageGimmickMaster.GimmickEffectType) {
             // 「マーキングされたプレイヤーをカウントダウン終了時に強制的に戦闘不能にする」
-            case StageGimmickEffectType.GimmickRetaliationMarkingOverkill: {
+            case StageGimmickEffectType.即死: {
                 // The count is only decremented after the first turn, so the first display shows
                 // the master value. For example, with ExecutionCount 3 the counts go 3, 2, 1 over
                 // the first three turns, and the knock-out runs on the fourth turn change.
@@ -259,7 +254,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking {
                         // Hit points are set to zero directly rather than through damage, so the
                         // knock-out ignores defence and shields.
                         targetPlayer.Character.HitPoint = 0;
-                        targetPlayer.CharacterMotion.Died(null, CharacterAttackType.LastAttack, true);
+                        targetPlayer.CharacterMotion.Died(null, CharacterAttackType.その他, true);
                     }
 
                     yield return BattleYielders.WaitForSeconds(2.5f);
@@ -283,7 +278,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking {
             }
 
             // 「現在のプレイヤーのターン終了時にマーキングされた敵と自分のステータスを入れ替える」
-            case StageGimmickEffectType.GimmickBlowUpMarkingExchange: {
+            case StageGimmickEffectType.ステータスコピー: {
                 // ステギ開始時にプレイヤーの攻撃力と防御力を代入しているので、それ以降は同期処理を行わない
                 if (!isBattleStart) {
                     yield break;
@@ -399,7 +394,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking {
             playerMark.gameObject.SetActive(true);
             switch (StageGimmickMaster.GimmickEffectType) {
             // 「マーキングされたプレイヤーをカウントダウン終了時に強制的に戦闘不能にする」
-            case StageGimmickEffectType.GimmickRetaliationMarkingOverkill: {
+            case StageGimmickEffectType.即死: {
                 // In the overkill variant the player mark also plays its reverse animation, in
                 // parallel with both show animations.
                 yield return Observable.WhenAll(
@@ -411,7 +406,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking {
                 break;
             }
 
-            case StageGimmickEffectType.GimmickBlowUpMarkingExchange: {
+            case StageGimmickEffectType.ステータスコピー: {
                 // ドクロ演出
                 _stageGimmickSpawner.SpawnEffect(_deadEffectEffectId, targetPlayer, Vector3.zero);
                 yield return BattleYielders.WaitForSeconds(0.4f);
@@ -443,7 +438,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking {
         public override void Dead(int? attackerCharacterId, DeckPosition? attackerDeckPosition, DeckPosition targetDeckPosition, PlayerType targetType, bool isMine) {
             switch (StageGimmickMaster.GimmickEffectType) {
             // 「現在のプレイヤーのターン終了時にマーキングされた敵と自分のステータスを入れ替える」
-            case StageGimmickEffectType.GimmickBlowUpMarkingExchange: {
+            case StageGimmickEffectType.ステータスコピー: {
                 // プレイヤーの死亡は対象外
                 if (targetType == PlayerType.Player) {
                     break;
@@ -477,7 +472,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking {
                 break;
             }
 
-            case StageGimmickEffectType.GimmickRetaliationMarkingOverkill:
+            case StageGimmickEffectType.即死:
                 // プレイヤーのターンはステギ動かない
                 if (targetType == PlayerType.Player || BattleManager.Turn.IsAttackStart || !IsActivating || IsExtinct) {
                     return;

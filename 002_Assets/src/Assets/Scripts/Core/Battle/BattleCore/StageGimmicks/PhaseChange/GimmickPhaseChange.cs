@@ -2,14 +2,12 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Components.Battle;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using UniRx;
-using UniRx.Async;
 using UnityEngine;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.PhaseChange
@@ -153,7 +151,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.PhaseChange
         {
             this.IsExtinct = true;
             // The slice-in is shown with PlayerType.None and no specific side.
-            OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType.None, this.StageGimmickMaster.SliceTitle, attackCharacterId, deckPosition, true, isMine);
+            OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType.Player, this.StageGimmickMaster.SliceTitle, attackCharacterId, deckPosition, true, isMine);
         }
 
         /// <summary>
@@ -178,8 +176,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.PhaseChange
 
         public override void Dead(int? attackerCharacterId, DeckPosition? attackerDeckPosition, DeckPosition targetDeckPosition, BattleConstBase.PlayerType targetType, bool isMine)
         {
-            // Deaths with no player type are ignored.
-            if (targetType == BattleConstBase.PlayerType.None) return;
+            // Player deaths are ignored.
+            if (targetType == BattleConstBase.PlayerType.Player) return;
             if (!this.IsActivating) return;
             // Each slot is counted once, so a repeated death report for the same slot adds no
             // further buff.

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
-using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
@@ -114,33 +113,33 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Seal
 			// adds no abnormal state, so nothing is lifted later either.
 			switch (StageGimmickMaster.GimmickEffectType)
 			{
-				case BattleConstBase.StageGimmickEffectType.GimmickSealAttack:
+				case BattleConstBase.StageGimmickEffectType.スキル封印:
 					// The duration 1000000 keeps the seal in place for the whole battle in
 					// practice; it is meant to end through the shield-break check in
 					// OnChangeEnemyTurn, not by expiry.
 					BattleManager.Players.Where(x => x.Character.IsAlive.Value)
 					.ForEach(x => x.Character.AddAbnormalState(
-						BattleConstBase.CharacterAbnormalState.GimmickSealAttack
+						BattleConstBase.CharacterAbnormalState.スキル封印
 						, BattleConstBase.PlayerType.Enemy
 						, 1000000
 						, 0
 						, _executionEffectId
 						, _executionEffectId));
 					break;
-				case BattleConstBase.StageGimmickEffectType.GimmickSealBuff:
+				case BattleConstBase.StageGimmickEffectType.バースト封印:
 					BattleManager.Players.Where(x => x.Character.IsAlive.Value)
 					.ForEach(x => x.Character.AddAbnormalState(
-						BattleConstBase.CharacterAbnormalState.GimmickSealBuff
+						BattleConstBase.CharacterAbnormalState.バースト封印
 						, BattleConstBase.PlayerType.Enemy
 						, 1000000
 						, 0
 						, _executionEffectId
 						, _executionEffectId));
 					break;
-				case BattleConstBase.StageGimmickEffectType.GimmickSealDebuff:
+				case BattleConstBase.StageGimmickEffectType.沈黙:
 					BattleManager.Players.Where(x => x.Character.IsAlive.Value)
 					.ForEach(x => x.Character.AddAbnormalState(
-						BattleConstBase.CharacterAbnormalState.GimmickSealDebuff
+						BattleConstBase.CharacterAbnormalState.沈黙
 						, BattleConstBase.PlayerType.Enemy
 						, 1000000
 						, 0
@@ -164,40 +163,40 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Seal
 			// by index in the lists.
 			switch (StageGimmickMaster.GimmickEffectType)
 			{
-				case BattleConstBase.StageGimmickEffectType.GimmickSealAttack:
+				case BattleConstBase.StageGimmickEffectType.スキル封印:
 					SingletonMonoBehaviour<BattleManager>.Instance.Players.Where(x => x.Character.IsAlive.Value)
 					.ForEach(player =>
 					{
 						var enemy = this.BattleManager.Enemies.FirstOrDefault(e => e.Character.DeckPosition == player.Character.DeckPosition);
 						// The HasAbnormalState check keeps the heal effect from replaying on later
 						// enemy turns once this player's seal has already been removed.
-						if (enemy != null && enemy.Character.IsShieldBreak.Value && player.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.GimmickSealAttack))
+						if (enemy != null && enemy.Character.IsShieldBreak.Value && player.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.スキル封印))
 						{
-							player.Character.RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.GimmickSealAttack, false, false);
+							player.Character.RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.スキル封印, false, false);
 							StageGimmickSpawner.Instance.SpawnEffect(_healEffectId, player, Vector3.zero);
 						}
 					});
 					break;
-				case BattleConstBase.StageGimmickEffectType.GimmickSealBuff:
+				case BattleConstBase.StageGimmickEffectType.バースト封印:
 					SingletonMonoBehaviour<BattleManager>.Instance.Players.Where(x => x.Character.IsAlive.Value)
 					.ForEach(player =>
 					{
 						var enemy = this.BattleManager.Enemies.FirstOrDefault(e => e.Character.DeckPosition == player.Character.DeckPosition);
-						if (enemy != null && enemy.Character.IsShieldBreak.Value && player.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.GimmickSealBuff))
+						if (enemy != null && enemy.Character.IsShieldBreak.Value && player.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.バースト封印))
 						{
-							player.Character.RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.GimmickSealBuff, false, false);
+							player.Character.RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.バースト封印, false, false);
 							StageGimmickSpawner.Instance.SpawnEffect(_healEffectId, player, Vector3.zero);
 						}
 					});
 					break;
-				case BattleConstBase.StageGimmickEffectType.GimmickSealDebuff:
+				case BattleConstBase.StageGimmickEffectType.沈黙:
 					SingletonMonoBehaviour<BattleManager>.Instance.Players.Where(x => x.Character.IsAlive.Value)
 					.ForEach(player =>
 					{
 						var enemy = this.BattleManager.Enemies.FirstOrDefault(e => e.Character.DeckPosition == player.Character.DeckPosition);
-						if (enemy != null && enemy.Character.IsShieldBreak.Value && player.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.GimmickSealDebuff))
+						if (enemy != null && enemy.Character.IsShieldBreak.Value && player.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙))
 						{
-							player.Character.RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.GimmickSealDebuff, false, false);
+							player.Character.RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙, false, false);
 							StageGimmickSpawner.Instance.SpawnEffect(_healEffectId, player, Vector3.zero);
 						}
 					});
@@ -228,13 +227,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Seal
 		public override void OnExtinct(BattleConstBase.StageGimmickCategory stageGimmickCategory, int? attackCharacterId, DeckPosition? deckPosition, bool isMine)
 		{
 			IsExtinct = true;
-			this.OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType.Dear
+			this.OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType.Player
 				, StageGimmickMaster.SliceTitle, attackCharacterId, deckPosition, true, isMine);
 		}
 
 		#region オンライン
 
-		public override IEnumerator SendExecuteTurnChangeRoutine(UniRx.IObserver<UniRx.Unit> observer, UniRx.CancellationToken cancel, BattleConstBase.PlayerType playerType)
+		public override IEnumerator SendExecuteTurnChangeRoutine(IObserver<UniRx.Unit> observer, UniRx.CancellationToken cancel, BattleConstBase.PlayerType playerType)
 		{
 			yield break;
 		}

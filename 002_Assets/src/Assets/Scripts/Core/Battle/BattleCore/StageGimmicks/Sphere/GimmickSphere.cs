@@ -83,7 +83,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Sphere
 
             _stakeholders =
                 stageGimmickMaster.MemberTypes
-                    .Where(x => x.Value == StageGimmickMemberType.Target)
+                    .Where(x => x.Value == StageGimmickMemberType.Stakeholder)
                     .Select(x => x.Key)
                     .ToArray();
 
@@ -169,9 +169,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Sphere
                 IsOverKill = false,
                 IsCritical = false,
                 IsShieldBreak = false,
-                ElementAffinityType = ElementAffinityType.None,
+                ElementAffinityType = ElementAffinityType.普通,
                 EffectPoint = _damagePoints[attacker.Character.DeckPosition],
-                EffectedStatus = StatusType.Hp,
+                EffectedStatus = StatusType.HitPoint,
             };
 
             bool? isDiedAnimation = null;
@@ -180,7 +180,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Sphere
                     isDiedAnimation = isDied;
                     if (isDied)
                     {
-                        attacker.CharacterMotion.Died(target, CharacterAttackType.Normal, true);
+                        attacker.CharacterMotion.Died(target, CharacterAttackType.通常攻撃, true);
                     }
                     else
                     {
@@ -192,7 +192,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Sphere
                 }
             );
 
-            attacker.CharacterMotion.Damage(damageResult, CharacterAttackType.Normal);
+            attacker.CharacterMotion.Damage(damageResult, CharacterAttackType.通常攻撃);
             // Waits until the damage callback reports whether the attacker died; the rest of the
             // routine needs that answer.
             while (isDiedAnimation == null)
@@ -363,7 +363,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Sphere
         public sealed override Action<AttackResultDto, bool, bool, CharacterAttackType> AttackAddResultPredictAction { get; protected set; }
         public sealed override Action<AttackResultDto, bool, bool, CharacterAttackType> AttackResultAction { get; protected set; }
 
-        public override IEnumerator SendExecuteTurnChangeRoutine(UniRx.IObserver<Unit> observer, CancellationToken cancel, PlayerType playerType)
+        public override IEnumerator SendExecuteTurnChangeRoutine(IObserver<Unit> observer, CancellationToken cancel, PlayerType playerType)
         {
             yield break;
         }
