@@ -1,12 +1,10 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Common.Entities.Quest;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Quest;
-using Core.OptimizedUI.ScrollView;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -131,6 +129,20 @@ public partial class EventAreaSelectController : AbstractQuestSelectController
 		// when the stage has rebirth details.
 		RebirthDetailPanel.transform.SetAsLastSibling();
         RebirthDetailPanel.SetActive(EventStageMaster.RebirthDetailDto != null);
+    }
+
+    /// <summary>
+    /// Flips every area card between its quest and mission side.
+    /// </summary>
+    private void OnReverse()
+    {
+        IsActivedMissionPanel = !IsActivedMissionPanel;
+        _selectTypeState = IsActivedMissionPanel ? QuestSelectManager.AreaSelectType.ミッション情報 : QuestSelectManager.AreaSelectType.クエスト情報;
+        _controllers
+            .Select(x => Observable.FromCoroutine(() => x.OnReverseAnimation(_selectTypeState)))
+            .WhenAll()
+            .Subscribe()
+            .AddTo(_disposable);
     }
 
     private void SetElementData(GameObject target, QuestMasterDto questMaster, int index)

@@ -1,11 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Common.Entities.Quest;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using Burst.Shared.Dto.Quest;
-using Core.OptimizedUI.ScrollView;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -30,10 +28,10 @@ public class EventQuestSelectController : AbstractQuestSelectController {
     public override AbstractQuestSelectController PreviousController{
         get
         {
-            // Back goes to mode select for EventEvent quests, and to quest type select for every
+            // Back goes to mode select for sanctuary quests, and to quest type select for every
             // other type.
-            return SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == Burst.Shared.Common.AppCode.QuestType.EventEvent ?
-                SingletonMonoBehaviour<QuestSelectManager>.Instance.QuestModeSelect :
+            return SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == Burst.Shared.Common.AppCode.QuestType.聖域 ?
+                (AbstractQuestSelectController)SingletonMonoBehaviour<QuestSelectManager>.Instance.QuestModeSelect :
                 SingletonMonoBehaviour<QuestSelectManager>.Instance.QuestTypeSelect;
         }
     }

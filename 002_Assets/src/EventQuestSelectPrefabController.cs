@@ -1,12 +1,10 @@
 using System.Linq;
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.Common.Entities.Quest;
-using Assets.Scripts.Common.Entities.Quest.EventTicket;
-using Assets.Scripts.Component.Api.Quest;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Quest;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,7 +29,7 @@ public partial class EventQuestSelectPrefabController : MonoBehaviour
         {
             if (isBanner)
             {
-                SingletonMonoBehaviour<QuestSelectManager>.Instance.QuestSelectApi.OnLoadQuest(QuestType.Event,
+                SingletonMonoBehaviour<QuestSelectManager>.Instance.QuestSelectApi.OnLoadQuest(QuestType.イベント,
                     () => { questSelectManager.OnSelectEventStage(this, eventStageMaster, true); });
             }
             else
@@ -56,7 +54,7 @@ public partial class EventQuestSelectPrefabController : MonoBehaviour
             return;
         }
 
-        var str = nowDate.ToRemainingTimeString(eventStageMaster.EndDate);
+        var str = span.ToRemainingTimeString();
 
         // Shows the "あと" prefix only when a remaining-time string comes back. Otherwise State is
         // left empty.
@@ -71,6 +69,26 @@ public partial class EventQuestSelectPrefabController : MonoBehaviour
         var firstMasters = eventStageMaster.EventQuestMasterDtos.First().QuestType;
         SetBannerIcon(firstMasters, eventStageMaster.BannerId);
         Title.text = eventStageMaster.Name;
+    }
+
+    /// <summary>
+    /// Sanctuary stages take their banner from the sanctuary banners, every other type from the
+    /// event banners.
+    /// </summary>
+    private void SetBannerIcon(QuestType questType, int bannerId)
+    {
+        LoadingImages.SetActive(true);
+        var banner = questType == QuestType.聖域
+            ? AssetBundlePath.GetSanctuaryQuestBannerObservable(bannerId, out _assetBundleStruct)
+            : AssetBundlePath.GetEventQuestBannerObservable(bannerId, out _assetBundleStruct);
+        banner.Subscribe(x =>
+            {
+                if (!BannerIcon) return;
+                LoadingImages.SetActive(false);
+                BannerIcon.sprite = x;
+                BannerIcon.enabled = true;
+            }, ex => { BannerIcon.enabled = false; })
+            .AddTo(this);
     }
 
     void OnDestroy()

@@ -5,7 +5,6 @@ using Assets.Scripts.Components.QuestScene.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Quest;
-using Core.OptimizedUI.ScrollView;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Common.Entities.Quest;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.QuestScene.Common;
-using Assets.Scripts.Components.Scenes.Extra;
-using Assets.Scripts.Components.Views.QuestScene;
 using Assets.Scripts.Core;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Quest;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 public class EventSchedulePrefabController : MonoBehaviour
@@ -35,7 +31,7 @@ public class EventSchedulePrefabController : MonoBehaviour
     {
         get
         {
-            return UniRx.Tuple.Create(ScheduleDetailDto.StageId, ScheduleDetailDto.EventNo).GetHashCode();
+            return Tuple.Create(ScheduleDetailDto.StageId, ScheduleDetailDto.EventNo).GetHashCode();
         }
     }
 

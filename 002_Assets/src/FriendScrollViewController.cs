@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.UI.Modules.Loading;
+using Assets.Scripts.UI;
 using Burst.Shared.Dto.Friend;
 using UniRx;
 using UnityEngine;

@@ -1,10 +1,12 @@
 using System;
 using System.Collections;
+using Assets.Scripts;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Character;
 using Assets.Scripts.Core.EasingFunctions;
-using Assets.Scripts.UI.Modules.Loading;
+using Assets.Scripts.Extensions;
+using Assets.Scripts.UI;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.Friend;
 using UniRx;
@@ -61,6 +63,18 @@ public class FriendUserPrefabController : MonoBehaviour, IBeginDragHandler, IDra
     private bool CanSlide
     {
         get { return FriendButtonController.FriendStatus.Value == AppCode.FriendStatus.フレンド; }
+    }
+
+    private void Awake()
+    {
+        // The front panel slides left by SlideValue from where the prefab places it.
+        _parentScrollRect = GetComponentInParent<ScrollRect>();
+        _startPositionX = FrontPanelTransform.localPosition.x;
+        _endPositionX = _startPositionX - SlideValue;
+
+        Button.OnClickResistOverlapAction(OnClickProfile, 0.5f);
+        DeleteButton.OnClickResistOverlapAction(FriendButtonController.OnClickDelete, 0.5f);
+        FavoriteButton.OnClickResistOverlapAction(FriendButtonController.OnClickFavorite, 0.5f);
     }
 
     public void Set(FriendUserDto data)

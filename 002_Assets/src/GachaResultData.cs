@@ -30,7 +30,7 @@ public class GachaResultData : SingletonMonoBehaviour<GachaResultData>
         // TeamBoxGachaScene.
         switch (data.GachaType)
         {
-            case GachaType.Friend:
+            case GachaType.FriendPoint:
             case GachaType.Diamond:
                 BackAction = () => GlobalNavigatorController.Instance.LoadScene("GachaScene");
                 break;

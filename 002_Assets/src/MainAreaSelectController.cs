@@ -1,8 +1,5 @@
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.Cache;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Photo;
-using Assets.Scripts.Components.UI;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
@@ -57,7 +54,7 @@ public partial class MainAreaSelectController : AbstractQuestSelectController
         {
             // Main quest returns to the stage list. Every other quest type returns to the event
             // list.
-            return SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.MainQuest ? SingletonMonoBehaviour<QuestSelectManager>.Instance.MainQuestSelect : SingletonMonoBehaviour<QuestSelectManager>.Instance.EventQuestSelect ;
+            return SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.メイン ? (AbstractQuestSelectController)SingletonMonoBehaviour<QuestSelectManager>.Instance.MainQuestSelect : SingletonMonoBehaviour<QuestSelectManager>.Instance.EventQuestSelect ;
         }
     }
 
@@ -106,15 +103,14 @@ public partial class MainAreaSelectController : AbstractQuestSelectController
     {
         // メインナビゲーションのヘッダー画像を取得する
         var questSelectDto = SingletonMonoBehaviour<QuestSelectManager>.Instance.QuestSelectApi.QuestSelectDto;
-        // StageId selects the header. If no stage matches or the URL is empty, the header image is
-        // hidden.
+        // StageId selects the header, loaded from the stage's banner id. If no stage matches, the
+        // header image is hidden.
         var stageMasterDto = questSelectDto.StageMasterDtos.Where(x => x.StageId == StageId).FirstOrDefault();
-        if (stageMasterDto != null && !string.IsNullOrEmpty(stageMasterDto.HeaderImageUrl))
+        if (stageMasterDto != null)
         {
-            _assetBundleStruct = new AssetBundleStruct(stageMasterDto.HeaderImageUrl);
             // The subscription goes into _disposable, so OnDisable clears it. The callback checks
             // HeaderImage because the object may be destroyed before the sprite arrives.
-            AssetCacheManager.Instance.LoadAssetAsync<Sprite>(_assetBundleStruct.AssetBundleName, _assetBundleStruct.AssetName)
+            AssetBundlePath.GetMainQuestHeaderObservable(stageMasterDto.BannerId, out _assetBundleStruct)
                 .Subscribe(x =>
                 {
                     if (!HeaderImage) return;
@@ -137,8 +133,9 @@ public partial class MainAreaSelectController : AbstractQuestSelectController
 
 
         // The second OrderBy replaces the first as the primary key. Because LINQ ordering is
-        // stable, cards end up sorted by AreaId, and StageId only breaks ties.
-        StartCoroutine(ScrollView.CreateScrollView(SingletonMonoBehaviour<QuestSelectManager>.Instance.QuestSelectApi.QuestSelectDto.QuestMasterDtos
+        // stable, cards end up sorted by AreaId, and StageId only breaks ties. The areas are those
+        // of the selected stage; none when no stage matches.
+        StartCoroutine(ScrollView.CreateScrollView((stageMasterDto != null ? stageMasterDto.QuestMasterDtos : new QuestMasterDto[0])
             .OrderBy(x => x.StageId).OrderBy(x => x.AreaId).ToArray(),
             AreaSelectPrefab, SetElementData, ScrollViewType.Vertical));
     }
@@ -147,6 +144,20 @@ public partial class MainAreaSelectController : AbstractQuestSelectController
     {
         var mainAreaSelectPrefabController = target.GetComponent<MainAreaSelectPrefabController>();
         mainAreaSelectPrefabController.SetData(questMaster);
+    }
+
+    /// <summary>
+    /// Flips every area card between its quest and mission side.
+    /// </summary>
+    private void OnReverse()
+    {
+        IsActivedMissionPanel = !IsActivedMissionPanel;
+        _selectTypeState = IsActivedMissionPanel ? QuestSelectManager.AreaSelectType.ミッション情報 : QuestSelectManager.AreaSelectType.クエスト情報;
+        ScrollView.GetComponentsInChildren<MainAreaSelectPrefabController>()
+            .Select(OnAnimationAsObservable)
+            .WhenAll()
+            .Subscribe()
+            .AddTo(_disposable);
     }
 
     private IObservable<Unit> OnAnimationAsObservable(MainAreaSelectPrefabController x)

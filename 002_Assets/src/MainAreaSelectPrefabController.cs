@@ -1,8 +1,6 @@
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Photo;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.EasingFunctions;
-using Assets.Scripts.Database;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Common;
@@ -16,7 +14,6 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
-using Assets.Scripts.Room;
 using UnityEngine.EventSystems;
 using QuestType = Burst.Shared.Common.AppCode.QuestType;
 
@@ -92,7 +89,7 @@ public partial class MainAreaSelectPrefabController : MonoBehaviour
         SetBlinkText(questMaster);
 
         UserStageProgressDto[] userStageProgressDtos;
-        if(SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType != QuestType.MainQuest)
+        if(SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType != QuestType.メイン)
         {
             userStageProgressDtos = SingletonMonoBehaviour<QuestSelectManager>.Instance.QuestSelectApi.QuestSelectDto.UserEventStageProgressDtos;
         }
@@ -146,7 +143,7 @@ public partial class MainAreaSelectPrefabController : MonoBehaviour
     {
         // For Quest type with a ticket the user holds, both state texts show the remaining uses
         // instead of CLEAR or NEW. The badge shows only while the quest is not cleared.
-        if(SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.Quest)
+        if(SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.イベント)
         {
             if(questMaster.NeedTicketId.HasValue)
             {
@@ -265,6 +262,28 @@ public partial class MainAreaSelectPrefabController : MonoBehaviour
         SetBlinkTextColor(endColor);
         observer.OnNext(Unit.Default);
         observer.OnCompleted();
+    }
+
+    /// <summary>
+    /// A running quest bonus shows its description and the time it has left, blinking until this
+    /// card is destroyed; without one the text is hidden.
+    /// </summary>
+    private void SetBlinkText(QuestMasterDto questMaster)
+    {
+        var bonusRate = questMaster.QuestBonusRateMaster;
+        var now = SingletonMonoBehaviour<NtpDateTime>.Instance.Now;
+        if (bonusRate == null || bonusRate.EndDate <= now)
+        {
+            BlinkText.gameObject.SetActive(false);
+            return;
+        }
+
+        BlinkText.gameObject.SetActive(true);
+        BlinkText.text = string.Format("{0} あと{1}", bonusRate.Description, (bonusRate.EndDate - now).ToRemainingTimeString());
+        Observable.FromCoroutine<Unit>((observer, cancel) => OnBlinkAsync(observer, cancel, _startColor, _endColor))
+            .RepeatSafe()
+            .Subscribe(_ => { }, ex => { })
+            .AddTo(this);
     }
 
     private void SetBlinkTextColor(Color color)

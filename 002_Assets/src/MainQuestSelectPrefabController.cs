@@ -3,12 +3,11 @@ using UnityEngine.UI;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Burst.Shared.Dto.Quest;
-using Assets.Scripts.EnumValues.Quest;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Quest;
-using DG.Tweening;
 using UniRx;
 using JetBrains.Annotations;
+using System.Linq;
 
 public class MainQuestSelectPrefabController : MonoBehaviour
 {
@@ -31,6 +30,41 @@ public class MainQuestSelectPrefabController : MonoBehaviour
     /// first frame after the prefab is instantiated.
     /// </summary>
     private void Awake() => LoadingImages.SetActive(false);
+
+    /// <summary>
+    /// Shows the stage with its banner and its state: NEW without progress, CLEAR once cleared.
+    /// A tap opens the stage's areas.
+    /// </summary>
+    public void SetData(StageMasterDto stageMaster)
+    {
+        SelfButton.OnClickResistOverlapAction(() => SingletonMonoBehaviour<QuestSelectManager>.Instance.OnSelectMainQuestStage(stageMaster));
+        Title.text = stageMaster.Name;
+
+        var progresses = SingletonMonoBehaviour<QuestSelectManager>.Instance.QuestSelectApi.QuestSelectDto.UserStageProgressDtos;
+        var progress = progresses == null ? null : progresses.FirstOrDefault(x => x.StageId == stageMaster.StageId);
+        if (progress == null)
+        {
+            State.text = "NEW";
+            State.color = Color.yellow;
+            SelfAnimator.SetBool("Badge", true);
+        }
+        else
+        {
+            State.text = progress.IsClear ? "CLEAR" : string.Empty;
+            State.color = Color.cyan;
+        }
+
+        LoadingImages.SetActive(true);
+        AssetBundlePath.GetMainQuestBannerObservable(stageMaster.BannerId, out _assetBundleStruct)
+            .Subscribe(x =>
+            {
+                if (!BannerIcon) return;
+                LoadingImages.SetActive(false);
+                BannerIcon.sprite = x;
+                BannerIcon.enabled = true;
+            }, ex => { BannerIcon.enabled = false; })
+            .AddTo(this);
+    }
 
     /// <summary>
     /// Releases the bundle named by the stored path when this entry is destroyed, so every banner

@@ -1,9 +1,9 @@
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Enums;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
+using Assets.Scripts.UI;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Profile;
 using Burst.Shared.Dto.TalkList;
@@ -126,7 +126,7 @@ public partial class ProfilePrefabController : MonoBehaviour
         // returns to this profile.
         foreach (var item in _iconDict.Where(x => x.Key == IconIndex.金トロフィー || x.Key == IconIndex.銀トロフィー || x.Key == IconIndex.銅トロフィー).ToArray())
         {
-            item.Value.OnPress(() =>
+            item.Value.GetComponent<Button>().onClick.AddListener(() =>
             {
                 ProfileDeckParent.SetActive(false);
                 var action = GetProfileBackAction();
@@ -184,7 +184,7 @@ public partial class ProfilePrefabController : MonoBehaviour
                 // Talk is opened for team members or friends. With no friend relation, a
                 // friend-request prompt is shown. Any other status, such as a request already
                 // sent, does nothing.
-                if (_profileDto.IsTeamMember || FriendButtonController.FriendStatus.Value == Burst.Shared.Common.AppCode.FriendStatus.Friend)
+                if (_profileDto.IsTeamMember || FriendButtonController.FriendStatus.Value == Burst.Shared.Common.AppCode.FriendStatus.フレンド)
                 {
                     ProfileDeckParent.SetActive(false);
                     var targetTalk = new TalkDto()
@@ -196,9 +196,9 @@ public partial class ProfilePrefabController : MonoBehaviour
                     };
                     UITalkManager.TargetTalk = targetTalk;
                     var action = GetProfileBackAction();
-                    GlobalNavigatorController.Instance.LoadScene("TalkScene", back: () => action());
+                    GlobalNavigatorController.Instance.LoadScene("TalkScene", backAction: () => action());
                 }
-                else if (FriendButtonController.FriendStatus.Value == Burst.Shared.Common.AppCode.FriendStatus.None)
+                else if (FriendButtonController.FriendStatus.Value == Burst.Shared.Common.AppCode.FriendStatus.申請可能)
                 {
                     NoticeManager.Instance.CreateNoticeShort("フレンド申請",
                         string.Join(Environment.NewLine, "トークはフレンドか", "チームメンバーのみと行えます。", "フレンド申請しますか？"), "申請する", FriendButtonController.ExecuteApply, "キャンセル");
@@ -277,6 +277,16 @@ public partial class ProfilePrefabController : MonoBehaviour
     }
     private bool _onCompletedBackGround;
 
+    /// <summary>
+    /// 対象ユーザーのプロフィールを取得する
+    /// </summary>
+    private void RequestApi()
+    {
+        ObservableAPI.GetApiAsync<ProfileDto>(string.Format("api/ProfileApi/GetProfile?Uid={0}", _targetUid))
+            .Subscribe(data => StartCoroutine(OnSuccess(data)), ex => ApiUtil.OnFail(ex, RequestApi))
+            .AddTo(this);
+    }
+
     private IEnumerator _deckCoroutine;
 
     private IEnumerator OnSuccess(ProfileDto data)
@@ -327,15 +337,15 @@ public partial class ProfilePrefabController : MonoBehaviour
         Voice? voice = null;
 
         // Guidance for another player's profile depends on the friend status at load time; any
-        // status other than None or Target plays nothing.
+        // status other than 申請可能 or 申請中 plays nothing.
         if (_targetUid != GlobalObject.Instance.UserInfo.Uid)
         {
             switch (data.FriendStatus)
             {
-                case FriendStatus.None:
+                case FriendStatus.申請可能:
                     voice = Voice.申請ボタンをタップしてフレンド申請を行う事ができます;
                     break;
-                case FriendStatus.Target:
+                case FriendStatus.申請中:
                     voice = Voice.取り下げるボタンをタップすると申請を取り下げる事ができます;
                     break;
             }
@@ -418,7 +428,7 @@ public partial class ProfilePrefabController : MonoBehaviour
     {
         // Black when talk is allowed with no unread messages, white when there are unread
         // messages, and grey when talk is not allowed.
-        if (friendStatus == FriendStatus.Friend || _profileDto.IsTeamMember)
+        if (friendStatus == FriendStatus.フレンド || _profileDto.IsTeamMember)
         {
             _iconDict[IconIndex.トーク].GetComponent<UnityEngine.UI.Image>().color = Color.black;
 
@@ -578,10 +588,10 @@ public partial class ProfilePrefabController : MonoBehaviour
             yield return null;
         }
 
-        // Assumes the deck has a leader entry; FirstOrDefault returns null when none is marked
-        // IsLeader.
-        var deck = _profileDto.UserDeck.UserDeckDetails.FirstOrDefault(x => x.IsLeader);
-        var assetBundleStruct = CharacterAssetBundle.GetLargeCharacterAssetBundlePath(deck.UserEquipCharacter.CharacterMasterDto.Id);
+        // Assumes the deck has a leader entry, the one in Position1; FirstOrDefault returns null
+        // when none is there.
+        var deck = _profileDto.UserDeck.UserDeckDetails.FirstOrDefault(x => x.DeckPositionId == DeckPosition.Position1);
+        var assetBundleStruct = CharacterAssetBundle.GetFullAssetBundlePath(deck.UserEquipCharacter.CharacterMasterDto.Id);
         yield return AssetCache.LoadAsync<Sprite>(assetBundleStruct)
                 .OnErrorRetry((Exception ex) => { }, 10).StartAsCoroutine(x =>
                 {
@@ -619,7 +629,7 @@ public partial class ProfilePrefabController : MonoBehaviour
             GlobalObject.Instance.ProfileTargetUid = _profileDto.Uid;
             var navigator = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
             var loadBackAction = new UnityAction(GlobalSceneHistory.Back);
-            navigator.LoadScene("ProfileScene", back: loadBackAction);
+            navigator.LoadScene("ProfileScene", backAction: loadBackAction);
         };
     }
 }

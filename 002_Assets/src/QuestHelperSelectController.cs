@@ -4,7 +4,6 @@ using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Net.Api;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -33,9 +32,9 @@ public class QuestHelperSelectController : AbstractQuestSelectController
     {
         get
         {
-            // Event quests step back to the main area selection and every other type steps back to
+            // Main quests step back to the main area selection and every other type steps back to
             // the event area selection; swapping the branches changes where Back lands.
-            if (SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == Burst.Shared.Common.AppCode.QuestType.TypeEvent)
+            if (SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == Burst.Shared.Common.AppCode.QuestType.メイン)
                 return SingletonMonoBehaviour<QuestSelectManager>.Instance.MainAreaSelect;
             else
                 return SingletonMonoBehaviour<QuestSelectManager>.Instance.EventAreaSelect;

@@ -3,7 +3,6 @@ using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Net.Api;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;

@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Net.Api;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Core.Utility;
 using UnityEngine;
@@ -47,6 +46,28 @@ public class QuestModeSelectController : AbstractQuestSelectController
     public override UnityAction BackButtonAction
     {
         get { return null; }
+    }
+
+    void Awake()
+    {
+        SoloPlay.OnClickAsObservable().Subscribe(ClickSoloPlay, ClickSoloPlayError).AddTo(this);
+        MultiRecruit.OnClickAsObservable().Subscribe(ClickMultiRecruit, ClickMultiRecruitError, ClickMultiRecruitCompleted).AddTo(this);
+        MultiJoin.OnClickAsObservable().Subscribe(ClickMultiJoin, ClickMultiJoinError, ClickMultiJoinCompleted).AddTo(this);
+        StoryMovie.onClick.AddListener(ClickStoryMovie);
+    }
+
+    /// <summary>
+    /// The voice handling of AbstractQuestSelectController, for subclasses that hide OnEnable and
+    /// OnDisable.
+    /// </summary>
+    protected void OnEnableBase()
+    {
+        base.OnEnable();
+    }
+
+    protected void OnDisableBase()
+    {
+        base.OnDisable();
     }
 
     void OnEnable()

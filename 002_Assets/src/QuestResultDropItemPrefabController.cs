@@ -2,7 +2,6 @@ using System.Collections;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Tutorial;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Quest;
@@ -34,6 +33,65 @@ public class QuestResultDropItemPrefabController : MonoBehaviour
     private CoverItemType currentItemType { get; set; }
 
     private AssetBundleStruct _assetBundleStruct;
+
+    /// <summary>
+    /// Lays a cover of the given kind over the dropped item: a character icon for characters, the
+    /// item's sprite otherwise. With isOpenEvent the item shows at once, uncovered. A character's
+    /// detail opens on a long tap on the quest result screen.
+    /// </summary>
+    public void SetData(CoverItemType coverItemType, QuestRewardItemDto dropItem, Sprite texture, MonoBehaviour manager, bool isOpenEvent, bool isAllOpened)
+    {
+        CurrentItemDto = dropItem;
+        currentItemType = coverItemType;
+        EquipCategory = dropItem.EquipCategory;
+        IsAllOpened = isAllOpened;
+        IsOpened = isOpenEvent;
+        DropItemCount.text = dropItem.ItemNum > 1 ? $"x{dropItem.ItemNum}" : string.Empty;
+        if (LoadingImages)
+        {
+            LoadingImages.SetActive(false);
+        }
+
+        var cover = Instantiate(RewardIconPrefab, Vector3.zero, Quaternion.identity);
+        cover.transform.SetParent(SelfRectTransform, false);
+        // Turned off until its kind is set, since the cover picks its icon when enabled.
+        cover.SetActive(false);
+        CoverItemIconController = cover.GetComponent<CoverItemIconController>();
+        CoverItemIconController.SetCoverItemType(coverItemType);
+
+        GameObject itemObject;
+        if (EquipCategory == EquipCategory.キャラクター)
+        {
+            itemObject = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
+            itemObject.transform.SetParent(SelfRectTransform, false);
+            CharacterIconController = itemObject.GetComponent<CharacterIconController>();
+            var questResultManager = manager as QuestResultManager;
+            System.Action longTap = null;
+            if (questResultManager != null && dropItem.DetailCharacterDto != null)
+            {
+                longTap = () => questResultManager.ShowCharacterDetail(questResultManager.QuestResultTotalDrop.gameObject, dropItem.DetailCharacterDto, QuestResultManager.Panel.QuestResultTotalDrop);
+            }
+            if (dropItem.DetailCharacterDto != null)
+            {
+                CharacterIconController.Set(dropItem.DetailCharacterDto, false, null, longTap);
+            }
+            else
+            {
+                CharacterIconController.Set(dropItem.ItemId, false, null, longTap);
+            }
+            // Taps stay off until the result screen has turned every card.
+            CharacterIconController.Button.enabled = isOpenEvent;
+        }
+        else
+        {
+            itemObject = DropItemImage.gameObject;
+            DropItemImage.sprite = texture;
+            DropItemImage.enabled = texture != null;
+        }
+
+        cover.SetActive(!isOpenEvent);
+        itemObject.SetActive(isOpenEvent);
+    }
 
     public IEnumerator OnReverseAnimation()
     {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using UnityEngine;
 using UnityEngine.UI;

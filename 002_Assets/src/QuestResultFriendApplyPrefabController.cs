@@ -1,3 +1,4 @@
+using Assets.Scripts;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
@@ -47,7 +48,7 @@ public class QuestResultFriendApplyPrefabController : MonoBehaviour {
 
         switch (userDto.FriendStatus)
         {
-            case FriendStatus.None:
+            case FriendStatus.申請可能:
                 FriendStatusIcon.sprite = IconFriendApply;
                 FriendStatusIcon.color = Color.white;
 
@@ -60,7 +61,7 @@ public class QuestResultFriendApplyPrefabController : MonoBehaviour {
                 });
                 break;
 
-            case FriendStatus.MyFriend:
+            case FriendStatus.フレンド:
 
                 // With a bonus result the rank and status icon are swapped for the bonus bar,
                 // which starts from the count before this quest.
@@ -82,8 +83,8 @@ public class QuestResultFriendApplyPrefabController : MonoBehaviour {
 
             // A request already pending in either direction shows a grey apply icon and disables
             // the button.
-            case FriendStatus.Apply:
-            case FriendStatus.ApplyWaiting:
+            case FriendStatus.申請中:
+            case FriendStatus.承認待ち:
                 FriendStatusIcon.sprite = IconFriendApply;
                 FriendStatusIcon.color = Color.gray;
 

@@ -41,21 +41,21 @@ public class QuestResultLuckDropPrefabController : MonoBehaviour
         LuckValueText.text = userQuestResult.AddOnPlusLuck <= 0 ? luckValue : $"{luckValue}<color=yellow>+{userQuestResult.AddOnPlusLuck}</color>";
 
         // ラックドロップ宝箱
-        if (userQuestResult.LuckItems.Any(x => x.EquipCategory == EquipCategory.Soul))
+        if (userQuestResult.LuckItems.Any(x => x.EquipCategory == EquipCategory.キャラクター))
         {
             SoulImage.color = Color.white;
-            this.CoverItemIconController.SetCoverItemType(CoverItemType.LuckItem);
+            this.CoverItemIconController.SetCoverItemType(CoverItemType.ラックソウル);
             // The count stays blank below 2; with 2 or more it always reads "2", never the real
             // total, e.g. 3 soul items show "2".
-            SoulCount.text = userQuestResult.LuckItems.Count(x => x.EquipCategory == EquipCategory.Soul) < DisplayCount ? string.Empty : DisplayCount.ToString();
+            SoulCount.text = userQuestResult.LuckItems.Count(x => x.EquipCategory == EquipCategory.キャラクター) < DisplayCount ? string.Empty : DisplayCount.ToString();
         }
 
         // ラックドロップ宝箱以外
-        if (userQuestResult.LuckItems.Any(x => x.EquipCategory != EquipCategory.Soul))
+        if (userQuestResult.LuckItems.Any(x => x.EquipCategory != EquipCategory.キャラクター))
         {
-            // Only items in a non-Soul category reach this branch.
+            // Only items in a non-character category reach this branch.
             TresureImage.color = Color.white;
-            TresureCount.text = userQuestResult.LuckItems.Count(x => x.EquipCategory != EquipCategory.Soul) < DisplayCount ? string.Empty : DisplayCount.ToString();
+            TresureCount.text = userQuestResult.LuckItems.Count(x => x.EquipCategory != EquipCategory.キャラクター) < DisplayCount ? string.Empty : DisplayCount.ToString();
         }
     }
 }

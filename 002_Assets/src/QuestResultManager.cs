@@ -4,20 +4,15 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Language;
-using Assets.Scripts.Components.Native;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Common.Startup.Cache;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Common;
-using Burst.Shared.Dto.Device;
 using Burst.Shared.Dto.Friend;
 using Burst.Shared.Dto.Quest;
 using Burst.Shared.Dto.User;
-using DG.Tweening;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
@@ -35,8 +30,8 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
     /// <summary>
     /// Sprites
     /// </summary>
-    private readonly Dictionary<UniRx.Tuple<EquipCategory, int>, Sprite> Sprites
-        = new Dictionary<UniRx.Tuple<EquipCategory, int>, Sprite>();
+    private readonly Dictionary<Tuple<EquipCategory, int>, Sprite> Sprites
+        = new Dictionary<Tuple<EquipCategory, int>, Sprite>();
 
     /// <summary>
     /// QuestResultEvidence
@@ -162,7 +157,7 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
     {
         // Sprites are keyed by equip category and item id, so the same id under two categories
         // maps to two separate icons.
-        var tuple = UniRx.Tuple.Create(equipCategory, itemId);
+        var tuple = Tuple.Create(equipCategory, itemId);
         if (this.Sprites.ContainsKey(tuple))
         {
             sprite = this.Sprites[tuple];
@@ -185,43 +180,50 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
             yield break;
         }
 
+        // The result comes over from the battle scene in the data holder, unless it was given.
+        if (this.QuestResultDto == null)
+        {
+            this.QuestResultDto = SingletonMonoBehaviour<QuestResultDataHolder>.Instance.QuestResult;
+        }
+        this.IsMultiQuest = this.QuestResultDto.IsMultiQuest;
+
         // Asset bundles loaded for item icons are unloaded when this object is destroyed. Only
         // entries with a non-empty path are passed on, and loaded assets are left in memory
         // because isAllUnloadAssets is false.
         this.OnDestroyAsObservable().Subscribe(_ =>
             this._assetBundles
                 .Where(x => !string.IsNullOrEmpty(x.AssetBundlePath))
-                .ForEach(x => AssetBundleManager.UnloadAssetBundle(x.AssetBundlePath, isAllUnloadAssets: false, isUnloadUnusedAssets: false)));
+                .ForEach(x => AssetBundleManager.UnloadAssetBundle(x.AssetBundlePath, unloadAllLoadedObjects: false, force: false)));
 
-        // The area master id is appended only for the Japanese language setting; other languages
-        // get just "area dungeon".
-        var jpnMasterDataCaption = SingletonMonoBehaviour<LanguageManager>.Instance.IsJapan ? string.Format("（Map:{0}）", this.QuestResultDto.AreaMasterId) : "";
-        this.SubTitle.text = string.Format("{0} {1}{2}", this.QuestResultDto.AreaName, this.QuestResultDto.DungeonName, jpnMasterDataCaption);
+        // The subtitle names the quest's area.
+        this.SubTitle.text = this.QuestResultDto.QuestMaster.Name;
 
-        if (this.QuestResultDto.EquipItemStocks != null
-            && this.QuestResultDto.EquipItemStocks.Any())
+        // Icons of the dropped items, keyed by category and item id. Characters show their own
+        // icon and are never looked up.
+        var equipItemStocks = this.GetDropItems()
+            .Where(x => x.EquipCategory != EquipCategory.キャラクター)
+            .Select(x => Tuple.Create(x.EquipCategory, x.ItemId))
+            .ToArray();
+        if (equipItemStocks.Any())
         {
-            foreach (var item in this.QuestResultDto.EquipItemStocks)
+            foreach (var item in equipItemStocks)
             {
-                // Several stock entries can share one category and item id pair; each distinct
+                // Several drops can share one category and item id pair; each distinct
                 // pair is loaded only once, and later duplicates reuse the cached sprite.
-                if (this.Sprites.ContainsKey(item.Key))
+                if (this.Sprites.ContainsKey(item))
                 {
                     continue;
                 }
-                var locator = LocatorUtility.EquipItemSprite(item.Key.Item1, item.Value.EquipItemResourceId);
-                var assetBundles = LocatorUtility.GetAssetBundleStruct(locator);
+                var assetBundles = AssetBundlePath.GetItemAssetBundleStruct(item.Item1, item.Item2);
                 // Icons are loaded one at a time and all finish before the panels are built, so
                 // TryGetSprite can answer for every loaded stock item once the experience slider
                 // starts.
                 yield return
-                    AssetBundleManager.LoadAssetBundleAsync<Sprite>(
-                        assetBundles.AssetBundlePath,
-                        assetBundles.AssetName,
+                    ObservableAssetBundle.LoadAssetBundleAsync<Sprite>(assetBundles).StartAsCoroutine(
                         sprite => {
                             // A failed load runs the empty error handler, so that pair stays out
                             // of Sprites and TryGetSprite returns false for it.
-                            this.Sprites[item.Key] = sprite;
+                            this.Sprites[item] = sprite;
                             this._assetBundles.Add(assetBundles);
                         },
                         ex => { });
@@ -233,13 +235,14 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
 
         var effectObject = Instantiate(this.CharacterResultEffectPrefab);
         this.EffectController = effectObject.GetOrAddComponent<QuestResultEffectPrefabController>();
-        // The detail view's character result gets this effect controller so both share one
-        // instance created for this screen.
-        this.CharacterDetail.characterResult.effectController = this.EffectController;
 
-        // The gauge and item-get effects are loaded before the slider runs, because the slider and
-        // the drop animations play them.
-        yield return SingletonMonoBehaviour<SoundManager>.Instance.LoadSePlayer(this._systemSePrepareList);
+        // The gauge and item-get effects start loading before the slider runs, because the slider
+        // and the drop animations play them.
+        this._systemSePrepareList.ForEach(SystemSeController.Prepare);
+
+        this.QuestResultEvidence.SetData(this.QuestResultDto);
+        this.QuestResultEvidence.OnAlreadyClear();
+        this.StartCoroutine(this.QuestResultEvidence.IncrementRewardsCount());
 
         Observable.FromCoroutine<int>((observer, cancel) =>
                 this.QuestResultEvidence.ExpSliderController.OnSlideAsync(observer, cancel, this.QuestResultDto.BeforeExp, this.QuestResultDto.AfterExp, 1f))
@@ -288,6 +291,7 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
                     this.QuestResultEvidence.NextButton.GetComponent<CanvasGroup>().alpha = 1f;
                     this.QuestResultEvidence.NextButton.interactable = true;
                     SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo = this.QuestResultDto.UserInfo;
+                    this.StartCoroutine(this.QuestResultEvidence.OnClear());
                 });
     }
 
@@ -300,7 +304,7 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
         this.StartCoroutine(
             SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(new[] { this.QuestResultEvidence.gameObject },
                 new[] { this.QuestResultDamageSummary.gameObject },
-                busyEnded: () => SingletonMonoBehaviour<GlobalNavigatorSettings>.Instance.ShowGlobalHeader = true));
+                onComplete: () => SingletonMonoBehaviour<GlobalNavigatorSettings>.Instance.ShowGlobalHeader = true));
     }
 
     /// <summary>
@@ -312,7 +316,7 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
         this.StartCoroutine(
             SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(new[] { this.QuestResultDamageSummary.gameObject },
                 new[] { this.QuestResultLuckDrop.gameObject },
-                busyEnded: () => {
+                onComplete: () => {
                     this.QuestResultLuckDrop.NextButton.GetComponent<CanvasGroup>().alpha = 1f;
                     this.QuestResultLuckDrop.NextButton.interactable = true;
                 }));
@@ -421,7 +425,7 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
                 .ForEach(x =>
                 {
                     // アニメーション終了するまではボタンを触られなくしているのでここで解除する
-                    if (x.EquipCategory == EquipCategory.Character)
+                    if (x.EquipCategory == EquipCategory.キャラクター)
                     {
                         x.CharacterIconController.Button.enabled = true;
                     }
@@ -430,7 +434,7 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
             // The tutorial step is compared as int on both sides, because the user's status and
             // the tutorial state are different enum types.
             if (SingletonMonoBehaviour<GlobalObject>.Instance.IsTutorial
-                && (int)SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus == (int)TutorialStateKind.ガチャチュートリアル指示)
+                && (int)SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus == (int)TutorialState.Gacha)
             {
                 SingletonMonoBehaviour<TutorialStateManager>.Instance
                     .StartTutorial(ClientTutorialState.その他機能のチュートリアル終了);
@@ -467,7 +471,7 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
     {
         // フレンド申請なしで次のロードへ
         Action loadNew = () =>
-            SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene(this.QuestResultDto.QuestType != QuestType.Sanctuary ? "QuestSelectScene" : "SanctuaryQuestSelectScene");
+            SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene(this.QuestResultDto.QuestType != QuestType.聖域 ? "QuestSelectScene" : "SanctuaryQuestSelectScene");
 
         // フレンド申請あり
         if (this.CanGotoFriendApply)
@@ -525,6 +529,17 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
     }
 
     /// <summary>
+    /// Every item dropped to the player: normal drops, own rare drops and everyone's luck drops.
+    /// </summary>
+    private IEnumerable<QuestRewardItemDto> GetDropItems()
+    {
+        var uid = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid;
+        return new[] { GetNormalSouls(), GetNormalTreasures(), GetRareSouls(uid), GetRareTreasures(uid), GetLuckSouls(), GetLuckTreasures() }
+            .Where(x => x != null)
+            .SelectMany(x => x);
+    }
+
+    /// <summary>
     /// Normals the souls.
     /// </summary>
     /// <returns>The souls.</returns>
@@ -560,7 +575,7 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
             this.QuestResultDto.UserQuestResults
                 .SelectMany(x =>
                     x.LuckItems
-                        .Where(item => item.EquipCategory == EquipCategory.Character)
+                        .Where(item => item.EquipCategory == EquipCategory.キャラクター)
                         .Select(y => y)).ToArray();
         // ToArray never returns null, so only the empty check matters here; an empty result
         // becomes null to match the other getters.
@@ -577,7 +592,7 @@ public class QuestResultManager : SingletonMonoBehaviour<QuestResultManager>
             this.QuestResultDto.UserQuestResults
                 .SelectMany(x =>
                     x.LuckItems
-                        .Where(item => item.EquipCategory != EquipCategory.Character)
+                        .Where(item => item.EquipCategory != EquipCategory.キャラクター)
                         .Select(y => y)).ToArray();
         return list != null && list.Any() ? list : null;
     }

@@ -114,8 +114,8 @@ public class QuestResultRareDropPrefabController : MonoBehaviour
         var controller = target.GetComponent<QuestResultDropItemPrefabController>();
 
         Sprite sprite = null;
-        // CultAnimal items never look up a sprite and are shown as rare soul, with a null sprite.
-        if (item.EquipCategory != EquipCategory.CultAnimal)
+        // Characters never look up a sprite and are shown as rare soul, with a null sprite.
+        if (item.EquipCategory != EquipCategory.キャラクター)
         {
             // Falls back to UIRaidResultManager when no QuestResultManager instance is present.
             if (SingletonMonoBehaviour<QuestResultManager>.Instance)
@@ -127,7 +127,7 @@ public class QuestResultRareDropPrefabController : MonoBehaviour
                 SingletonMonoBehaviour<UIRaidResultManager>.Instance.TryGetSprite(item.EquipCategory, item.ItemId, out sprite);
             }
         }
-        var coverItemType = item.EquipCategory == EquipCategory.CultAnimal ? CoverItemType.DescendantItemRareSoul : CoverItemType.DescendantItemRareTreasure;
+        var coverItemType = item.EquipCategory == EquipCategory.キャラクター ? CoverItemType.レアソウル : CoverItemType.レア宝箱;
         controller.SetData(coverItemType, item, sprite, this, true, false);
     }
 

@@ -34,7 +34,7 @@ public class QuestResultTotalDropController : MonoBehaviour
         // In the gacha tutorial step the button goes on to the tutorial instead of the normal
         // flow.
         if (SingletonMonoBehaviour<GlobalObject>.Instance.IsTutorial &&
-            SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus == TutorialType.Gacha)
+            SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus == TutorialState.Gacha)
         {
             NextButton.OnClickResistOverlapAction(() => { SingletonMonoBehaviour<QuestResultManager>.Instance.OnNextGachaTutorial(); });
             NextButtonText.text = "次のチュートリアルへ";
@@ -73,7 +73,7 @@ public class QuestResultTotalDropController : MonoBehaviour
     {
         // Normal drops are created already opened, which puts them in the early reverse group of
         // OnDropItemReverse.
-        dropItems.ForEach(x => CreatePrefab(CoverItemType.DescendantItemNormalTreasure, x, true));
+        dropItems.ForEach(x => CreatePrefab(CoverItemType.通常宝箱, x, true));
     }
 
     /// <summary>
@@ -82,7 +82,7 @@ public class QuestResultTotalDropController : MonoBehaviour
     /// <param name="dropItems"></param>
     public void SetNormalSoulDropData(QuestRewardItemDto[] dropItems)
     {
-        dropItems.ForEach(x => CreatePrefab(CoverItemType.DescendantItemNormalSoul, x, true));
+        dropItems.ForEach(x => CreatePrefab(CoverItemType.通常ソウル, x, true));
     }
 
     /// <summary>
@@ -91,7 +91,7 @@ public class QuestResultTotalDropController : MonoBehaviour
     /// <param name="dropItems"></param>
     public void SetRareTreasureDropData(QuestRewardItemDto[] dropItems)
     {
-        dropItems.ForEach(x => CreatePrefab(CoverItemType.DescendantItemRareTreasure, x));
+        dropItems.ForEach(x => CreatePrefab(CoverItemType.レア宝箱, x));
     }
 
     /// <summary>
@@ -100,7 +100,7 @@ public class QuestResultTotalDropController : MonoBehaviour
     /// <param name="dropItems"></param>
     public void SetRareSoulDropData(QuestRewardItemDto[] dropItems)
     {
-        dropItems.ForEach(x => CreatePrefab(CoverItemType.DescendantItemRareSoul, x));
+        dropItems.ForEach(x => CreatePrefab(CoverItemType.レアソウル, x));
     }
 
     /// <summary>
@@ -109,7 +109,7 @@ public class QuestResultTotalDropController : MonoBehaviour
     /// <param name="dropItems"></param>
     public void SetLuckTreasureDropData(QuestRewardItemDto[] dropItems)
     {
-        dropItems.ForEach(x => CreatePrefab(CoverItemType.DescendantItemLuckShineTreasure, x));
+        dropItems.ForEach(x => CreatePrefab(CoverItemType.ラック宝箱, x));
     }
 
     /// <summary>
@@ -118,7 +118,7 @@ public class QuestResultTotalDropController : MonoBehaviour
     /// <param name="dropItems"></param>
     public void SetLuckSoulDropData(QuestRewardItemDto[] dropItems)
     {
-        dropItems.ForEach(x => CreatePrefab(CoverItemType.DescendantItemLuckShineSoul, x));
+        dropItems.ForEach(x => CreatePrefab(CoverItemType.ラックソウル, x));
     }
 
     /// <summary>
@@ -135,7 +135,7 @@ public class QuestResultTotalDropController : MonoBehaviour
         obj.transform.SetParent(DropItemPanel.transform, false);
 
         Sprite sprite = null;
-        if (dropItem.EquipCategory != EquipCategory.CultAnimal)
+        if (dropItem.EquipCategory != EquipCategory.キャラクター)
         {
             SingletonMonoBehaviour<QuestResultManager>.Instance.TryGetSprite(dropItem.EquipCategory, dropItem.ItemId, out sprite);
         }

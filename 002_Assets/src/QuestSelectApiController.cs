@@ -1,11 +1,12 @@
 using System;
+using System.Collections.Generic;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Net.Api;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Quest;
 using UnityEngine;
+using UniRx;
 using UnityEngine.Events;
 
 public class QuestSelectApiController : MonoBehaviour
@@ -15,6 +16,57 @@ public class QuestSelectApiController : MonoBehaviour
     public EventQuestScheduleDto EventScheduleDto { get; set; }
     public SanctuaryTopDto SanctuaryTop { get; private set; }
 
+    /// <summary>クエスト種別ごとのクエスト選択APIのパス</summary>
+    static readonly Dictionary<QuestType, string> QuestSelectPaths = new Dictionary<QuestType, string>
+    {
+        { QuestType.メイン, "api/QuestApi/GetMainQuest" },
+        { QuestType.イベント, "api/QuestApi/GetEventQuest" },
+        { QuestType.聖域, "api/QuestApi/GetSanctuaryQuest" },
+    };
+
+    /// <summary>
+    /// Loads the quests of the given type, then runs action once QuestSelectDto holds them.
+    /// </summary>
+    public void OnLoadQuest(QuestType questType, UnityAction action)
+    {
+        SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading(false);
+        ObservableAPI.GetApiAsync<QuestSelectDto>(QuestSelectPaths[questType])
+            .Subscribe(dto =>
+            {
+                QuestSelectDto = dto;
+                SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
+                if (action != null) action();
+            }, OnFail)
+            .AddTo(this);
+    }
+
+    public void OnLoadEventBanner()
+    {
+        ObservableAPI.GetApiAsync<QuestFirstBannerDto>("api/QuestApi/GetFirstBanner")
+            .Subscribe(OnLoadFirstBanner, OnLoadFirstBannerError)
+            .AddTo(this);
+    }
+
+    public void OnLoadSactuary()
+    {
+        ObservableAPI.GetApiAsync<SanctuaryTopDto>("api/QuestApi/GetSanctuaryTop")
+            .Subscribe(OnSuccessSactuary, OnFail)
+            .AddTo(this);
+    }
+
+    public void OnLoadEventSchedule(UnityAction action)
+    {
+        SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading(false);
+        ObservableAPI.GetApiAsync<EventQuestScheduleDto>("api/QuestApi/GetEventSchedule")
+            .Subscribe(dto =>
+            {
+                EventScheduleDto = dto;
+                SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
+                if (action != null) action();
+            }, OnFail)
+            .AddTo(this);
+    }
+
     /// <summary>
     /// Only the listed codes are handled; any other ErrorCode leaves SanctuaryTop unchanged and
     /// shows nothing.
@@ -23,8 +75,8 @@ public class QuestSelectApiController : MonoBehaviour
     {
         switch (dto.ErrorCode)
         {
-            case BattleApiErrorCode.BattleClose:
-            case BattleApiErrorCode.AreaClose:
+            case BattleApiErrorCode.終了済み:
+            case BattleApiErrorCode.時間外:
                 // A closed battle or area shows a notice whose single button sends the player back
                 // to the home scene.
                 NoticeManager.Instance.CreateNoticeShort("聖域クエスト",
@@ -36,7 +88,7 @@ public class QuestSelectApiController : MonoBehaviour
                 }, string.Empty, null);
                 break;
 
-            case BattleApiErrorCode.Success:
+            case BattleApiErrorCode.なし:
                 SanctuaryTop = dto;
                 break;
         }

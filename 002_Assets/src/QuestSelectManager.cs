@@ -3,35 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Common.AdMob;
-using Assets.Scripts.Components.Dialog.Shop;
-using Assets.Scripts.Components.EventSceneName;
-using Assets.Scripts.Components.EventSceneName.Common;
-using Assets.Scripts.Components.GlobalNavigatorMenu;
-using Assets.Scripts.Components.GvG.Common;
-using Assets.Scripts.Components.Instance.CharacterDetailInstance;
-using Assets.Scripts.Components.Instance.EventBanner;
-using Assets.Scripts.Components.Instance.ItemDetailInstance;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
-using Assets.Scripts.Components.Push;
 using Assets.Scripts.Components.QuestScene.Common;
-using Assets.Scripts.Components.QuestSceneName;
-using Assets.Scripts.Components.QuestSceneName.Instance;
-using Assets.Scripts.Components.RewardScene.EventItemReceiveScene.Instance;
-using Assets.Scripts.Components.RewardScene.RareTitleReceiveScene.Instance;
-using Assets.Scripts.Components.ShopScene.Instance;
-using Assets.Scripts.Components.Subgame.SnakeGameScene.Instance;
-using Assets.Scripts.Components.Subgame.StarGameScene.NormalGameType;
-using Assets.Scripts.Components.Subgame.StoryScene.Instance;
-using Assets.Scripts.Components.SummonSceneName.Common;
-using Assets.Scripts.Components.SummonSceneName.Instance;
-using Assets.Scripts.Components.TitleSceneName.Instance.MasterDataDownload;
-using Assets.Scripts.Components.TitleSceneName.Instance.ResourceDownload;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Repository;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.ScriptableObjects;
 using Burst.Shared.Common;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle;
@@ -100,7 +76,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
         {
             // The quest tutorial locks input until its first step starts, which happens after the
             // scene is shown.
-            IsQuestTutorial = (ClientTutorialState)SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus == ClientTutorialState.クエスト;
+            IsQuestTutorial = SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus == TutorialState.QuestTop;
             if (IsQuestTutorial)
                 SingletonMonoBehaviour<TutorialStateManager>.Instance.SwitchCanvasGroupInteractable(false);
         }
@@ -152,13 +128,13 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
             title = "クエスト";
             switch (SelectedQuestType)
             {
-                case QuestType.Main:
+                case QuestType.メイン:
                     title = "メインクエスト";
                     break;
-                case QuestType.Event:
+                case QuestType.イベント:
                     title = "イベントクエスト";
                     break;
-                case QuestType.Gvg:
+                case QuestType.聖域:
                     title = "聖域クエスト";
                     break;
             }
@@ -290,7 +266,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
             {
                 switch (questType)
                 {
-                    case QuestType.Event:
+                    case QuestType.イベント:
                         StartCoroutine(SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(
                             new[] { QuestTypeSelect.gameObject },
                             new[] { EventQuestSelect.gameObject },
@@ -298,7 +274,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
                             EventQuestSelect.SubTitle,
                             EventQuestSelect.BackButtonAction));
                         break;
-                    case QuestType.Main:
+                    case QuestType.メイン:
                         var action1 = new UnityAction(() =>
                         {
                             if (IsQuestTutorial)
@@ -363,7 +339,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
 
         var needApPoint = questMaster.ActionPoint;
         if (questMaster.QuestBonusRateMaster != null &&
-            questMaster.QuestBonusRateMaster.Category == BattleConstBase.QuestBonusRateCategory.AP消費削減 &&
+            questMaster.QuestBonusRateMaster.Category == BattleConstBase.QuestBonusRateCategory.消費Apx倍 &&
             questMaster.QuestBonusRateMaster.EndDate > SingletonMonoBehaviour<NtpDateTime>.Instance.Now)
             needApPoint = (int)(questMaster.ActionPoint * questMaster.QuestBonusRateMaster.BonusRate);
 
@@ -418,7 +394,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
                 // Any quest type other than Main, including Gvg, is assumed to have been reached
                 // from EventAreaSelect, so that panel is the one hidden.
                 StartCoroutine(SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(
-                    new[] { SelectedQuestType != QuestType.Main ? EventAreaSelect.gameObject : MainAreaSelect.gameObject },
+                    new[] { SelectedQuestType != QuestType.メイン ? EventAreaSelect.gameObject : MainAreaSelect.gameObject },
                     new[] { QuestHelperSelect.gameObject },
                     QuestHelperSelect.Title,
                     QuestHelperSelect.SubTitle,
@@ -430,7 +406,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
             else
             {
                 StartCoroutine(SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(
-                    new[] { SelectedQuestType != QuestType.Main ? EventAreaSelect.gameObject : MainAreaSelect.gameObject },
+                    new[] { SelectedQuestType != QuestType.メイン ? EventAreaSelect.gameObject : MainAreaSelect.gameObject },
                     new[] { QuestSelectDeckSelect.gameObject },
                     QuestSelectDeckSelect.Title,
                     QuestSelectDeckSelect.SubTitle,
@@ -440,7 +416,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
         else
         {
             StartCoroutine(SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(
-                new[] { SelectedQuestType != QuestType.Main ? EventAreaSelect.gameObject : MainAreaSelect.gameObject },
+                new[] { SelectedQuestType != QuestType.メイン ? EventAreaSelect.gameObject : MainAreaSelect.gameObject },
                 new[] { QuestSelectDeckSelect.gameObject },
                 QuestSelectDeckSelect.Title,
                 QuestSelectDeckSelect.SubTitle,
@@ -456,8 +432,8 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
     {
         if (isBanner)
         {
-            SingletonMonoBehaviour<GlobalObject>.Instance.LastSelectedQuestType = QuestType.Event + string.Empty;
-            SelectedQuestType = QuestType.Event;
+            SingletonMonoBehaviour<GlobalObject>.Instance.LastSelectedQuestType = QuestType.イベント + string.Empty;
+            SelectedQuestType = QuestType.イベント;
         }
         SingletonMonoBehaviour<GlobalObject>.Instance.LastSelectedStageName = eventStageMaster.Name;
         EventAreaSelect.EventStageMaster = eventStageMaster;
@@ -622,6 +598,24 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
         this.StartCoroutineContinue(ConnectPhotonLobby(), routine);
     }
 
+    /// <summary>
+    /// Searches the rooms carrying passCode (null: the rooms nearby, of friends or of the team)
+    /// once the lobby is entered, then shows the list.
+    /// </summary>
+    public void OnSearchRecruitRoom(string passCode)
+    {
+        SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading(false);
+        InputPassCode = passCode;
+        var switchPanel = SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(
+            new[] { QuestSelectDeckSelect.gameObject },
+            new[] { MultiJoinRecruitSelect.gameObject },
+            MultiJoinRecruitSelect.Title,
+            MultiJoinRecruitSelect.SubTitle,
+            MultiJoinRecruitSelect.BackButtonAction);
+        var endLoading = this.WaitCoroutine(new WaitForEndOfFrame(), () => SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading());
+        this.StartCoroutineContinue(ConnectPhotonLobby(), SearchRoom(), switchPanel, endLoading);
+    }
+
     public void OnJoinRecruitRoom(MultiQuestRoomParameter room)
     {
         // Nothing is recorded or shown unless the join attempt succeeds.
@@ -770,17 +764,17 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
         // sanctuary type; every other type sends the default.
         switch (SelectedQuestType)
         {
-            case QuestType.Main:
+            case QuestType.メイン:
                 stageName = QuestSelectApi.QuestSelectDto.StageMasterDtos.First(x => x.StageId == SelectedQuest.StageId).Name;
                 break;
-            case QuestType.Event:
+            case QuestType.イベント:
                 // Ticket-gated event quests look up their stage in the ticket stage list rather
                 // than the event stage list.
                 stageName = SelectedQuest.NeedTicketId == null
                 ? QuestSelectApi.QuestSelectDto.EventStageMasterDtos.First(x => x.StageId == SelectedQuest.StageId).Name
                 : QuestSelectApi.QuestSelectDto.TicketStageMasterDtos.First(x => x.StageId == SelectedQuest.StageId).Name;
                 break;
-            case QuestType.Gvg:
+            case QuestType.聖域:
                 stageName = QuestSelectApi.QuestSelectDto.EventStageMasterDtos.First(x => x.StageId == SelectedQuest.StageId).Name;
                 sanctuaryType = QuestSelectApi.SanctuaryTop.SanctuaryType;
                 break;

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Displayer;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
 using UnityEngine;
@@ -24,11 +23,11 @@ public class QuestTicketListPrefabController : MonoBehaviour
     private static readonly Dictionary<QuestTicketCategory, string> QuestTicketCategory =
         new Dictionary<QuestTicketCategory, string>
         {
-            { Burst.Shared.Common.AppCode.QuestTicketCategory.RaidAmount, "レイドの証" },
-            { Burst.Shared.Common.AppCode.QuestTicketCategory.EventQuestAmount, "聖域の証" },
+            { Burst.Shared.Common.AppCode.QuestTicketCategory.レイドの証, "レイドの証" },
+            { Burst.Shared.Common.AppCode.QuestTicketCategory.聖域の証, "聖域の証" },
         };
 
-    private static readonly CountryType[] TargetCountry = { CountryType.Japan, CountryType.USA, CountryType.UnitedKingdom, CountryType.Spain, CountryType.Italy, CountryType.China };
+    private static readonly CountryType[] TargetCountry = { CountryType.騎士の国フランベルク, CountryType.魔法の国ロモスガーデン, CountryType.野生の国アフライン, CountryType.華の国チャーリン, CountryType.和の国ジャピニオン, CountryType.機械の国アーメルバレー };
 
     private void Start()
     {

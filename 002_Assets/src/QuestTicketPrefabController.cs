@@ -1,13 +1,15 @@
+using System;
 using System.Collections.Generic;
+using Assets.Scripts.AssetBundles;
 using UnityEngine;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Displayer;
 using Assets.Scripts.Extensions.UniRx;
 using Burst.Shared.Dto.Item;
 using Burst.Shared.Dto.User;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UniRx;
+using UniRx.Triggers;
 
 public partial class QuestTicketPrefabController : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
 {
@@ -46,6 +48,44 @@ public partial class QuestTicketPrefabController : MonoBehaviour, IPointerDownHa
         {
             LoadingImages.SetActive(false);
         }
+
+        // A tap adds or removes one ticket; holding for 0.5 s repeats that every 0.1 s until the
+        // pointer is released or a limit is hit.
+        Button.OnClickAsObservable().Subscribe(_ => AddOrRemove(), ResetTapTime).AddTo(this);
+        this.UpdateAsObservable().Subscribe(RaiseTap, RaiseTap).AddTo(this);
+        OnLongPointerDownAsObservable().Subscribe(SetDoLongTap, RemoveEquipTickets).AddTo(this);
+        Observable.Interval(TimeSpan.FromSeconds(0.1f)).Select(_ => Unit.Default).Subscribe(AddOrRemove, HandleError).AddTo(this);
+    }
+
+    /// <summary>
+    /// Shows the ticket's image, loaded once per id and kept in Cached.
+    /// </summary>
+    private void GetImage(int id)
+    {
+        if (Cached.TryGetValue(id, out var sprite))
+        {
+            Image.sprite = sprite;
+            Image.enabled = true;
+            return;
+        }
+
+        if (LoadingImages)
+        {
+            LoadingImages.SetActive(true);
+        }
+        AssetBundlePath.GetQuestTicketObservable(id)
+            .Subscribe(x =>
+            {
+                Cached[id] = x;
+                if (LoadingImages)
+                {
+                    LoadingImages.SetActive(false);
+                }
+                if (!Image) return;
+                Image.sprite = x;
+                Image.enabled = true;
+            }, HandleError)
+            .AddTo(this);
     }
 
     /// <summary>

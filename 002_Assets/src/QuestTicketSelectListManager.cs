@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Displayer;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -36,6 +35,8 @@ public class QuestTicketSelectListManager : SingletonMonoBehaviour<QuestTicketSe
     void Awake()
     {
         SelectedEquipTickets = new ReactiveCollection<QuestTicketPrefabController>();
+        SelectedEquipTickets.ObserveAdd().Subscribe(OnSelectedEquipTicketAdded).AddTo(this);
+        SelectedEquipTickets.ObserveRemove().Subscribe(OnSelectedEquipTicketRemoved).AddTo(this);
 
         base.Awake();
     }

@@ -5,6 +5,8 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using Burst.Shared.Dto.Shop;
+using UniRx;
+using UnityEngine;
 
 /// <summary>
 /// チケットショップの管理クラス
@@ -32,6 +34,16 @@ public partial class QuestTicketShopManager : SingletonMonoBehaviour<QuestTicket
     private void Start()
     {
         GetCurrent();
+    }
+
+    /// <summary>
+    /// チケットショップの内容を取得する
+    /// </summary>
+    private void GetCurrent()
+    {
+        ObservableAPI.GetApiAsync<QuestTicketShopGetResultDtos>("api/ShopApi/GetQuestTicketShop")
+            .Subscribe(result => StartCoroutine(OnSuccess(result)), ex => ApiUtil.OnFail(ex, GetCurrent))
+            .AddTo(this);
     }
 
     /// <summary>

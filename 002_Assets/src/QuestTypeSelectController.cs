@@ -129,13 +129,13 @@ public class QuestTypeSelectController : AbstractQuestSelectController
 		//メインクエストボタン押下時
 		MainQuest.OnClickResistOverlapAction(() =>
 		{
-			SingletonMonoBehaviour<QuestSelectManager>.Instance.OnSelectQuestType(QuestType.Main);
+			SingletonMonoBehaviour<QuestSelectManager>.Instance.OnSelectQuestType(QuestType.メイン);
 		});
 
 		//イベントクエストボタン押下時
 		EventQuest.OnClickResistOverlapAction(() =>
 		{
-			SingletonMonoBehaviour<QuestSelectManager>.Instance.OnSelectQuestType(QuestType.Event);
+			SingletonMonoBehaviour<QuestSelectManager>.Instance.OnSelectQuestType(QuestType.イベント);
 		});
 
 		//イベント予定表ボタン押下時

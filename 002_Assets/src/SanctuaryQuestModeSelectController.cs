@@ -1,8 +1,6 @@
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.UI;
-using Assets.Scripts.Entities.QuestSelect;
 using System;
 using UniRx;
 using UnityEngine;
@@ -35,6 +33,26 @@ public class SanctuaryQuestModeSelectController : QuestModeSelectController
     public override UnityEngine.Events.UnityAction BackButtonAction
     {
         get { return null; }
+    }
+
+    private void Awake()
+    {
+        SoloPlay.OnClickAsObservable().Subscribe(OnClickSolo, OnFailSolo).AddTo(this);
+        MultiRecruit.OnClickAsObservable().Subscribe(OnClickMultiRecruit, OnFailMultiRecruit, OnCompleteMultiRecruit).AddTo(this);
+        MultiJoin.OnClickAsObservable().Subscribe(OnClickMultiSupport, OnFailMultiSupport, OnCompleteMultiSupport).AddTo(this);
+    }
+
+    /// <summary>
+    /// Shows the end of the current sanctuary and loads its background, once SanctuaryTop is known.
+    /// </summary>
+    public void Set()
+    {
+        var manager = SingletonMonoBehaviour<QuestSelectManager>.Instance;
+        EndDateText.text = manager.QuestSelectApi.SanctuaryTop.SanctuaryEndDate.ToString("MM/dd HH:mm") + "まで";
+        LoadingImagePanel.SetActive(true);
+        AssetBundlePath.GetGvGSanctuaryQuestBackgroundObservable(manager.SelectedSanctuaryType, out _assetBundleStruct)
+            .Subscribe(OnSuccess, OnFail)
+            .AddTo(this);
     }
 
     /// <summary>

@@ -73,7 +73,7 @@ public class SanctuaryQuestSelectManager : QuestSelectManager
         }
 
         SingletonMonoBehaviour<GlobalObject>.Instance.LastSelectedQuestMode = mode.ToString();
-        SelectedQuestType = Burst.Shared.Common.AppCode.QuestType.Sanctuary;
+        SelectedQuestType = Burst.Shared.Common.AppCode.QuestType.聖域;
         SelectedQuestMode = mode;
 
         // Panel switching is deferred until OnLoadQuest finishes loading sanctuary quests; solo

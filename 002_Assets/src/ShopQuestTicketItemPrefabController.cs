@@ -4,7 +4,6 @@ using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Core.WebApi.RequestResult.Shop;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Shop;
 using UnityEngine;
@@ -149,8 +148,21 @@ public partial class ShopQuestTicketItemPrefabController : MonoBehaviour
         });
 
         _questTicketShopDetailMaster = data;
+        ItemNameText.text = data.Name;
+        HasCount.Value = data.HasCount;
 
         yield return null;
+    }
+
+    /// <summary>
+    /// ダイヤでチケットと交換する
+    /// </summary>
+    private void Buy()
+    {
+        SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading(false);
+        ObservableAPI.PostApiAsync<QuestTicketShopParameter, DiamondDto>("api/ShopApi/BuyQuestTicket", new QuestTicketShopParameter { Id = _questTicketShopDetailMaster.Id })
+            .Subscribe(OnSuccessBuy, ex => ApiUtil.OnFail(ex, Buy), () => SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading())
+            .AddTo(this);
     }
 
     /// <summary>

@@ -1,11 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Application.Api;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
+using Assets.Scripts.UI;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.Friend;
 using UniRx;
@@ -172,6 +172,26 @@ public class UIFriendManager : SingletonMonoBehaviour<UIFriendManager>
         base.Awake();
     }
 
+    private void Start()
+    {
+        RequestApi();
+    }
+
+    /// <summary>
+    /// フレンド情報を取得する
+    /// </summary>
+    private void RequestApi()
+    {
+        ObservableAPI.GetApiAsync<FriendInfoDto>("api/FriendApi/GetFriendInfo")
+            .Subscribe(data =>
+            {
+                UIFriendCountController.Set(data.FriendCount, data.MaxFriendNum);
+                StartCoroutine(OnSuccess(data));
+                StartCoroutine(GlobalNavigatorController.Instance.ShowScene());
+            }, ex => ApiUtil.OnFail(ex, RequestApi))
+            .AddTo(this);
+    }
+
     /// <summary>
     /// フレンド情報取得成功時の処理
     /// リストを保持し、ボタンとパネルのイベントを登録する
@@ -185,9 +205,9 @@ public class UIFriendManager : SingletonMonoBehaviour<UIFriendManager>
         // Order must match FriendListType values (0 フレンド, 1 申請中, 2 承認待ち), because every lookup
         // indexes this list with the enum cast to int.
         _lists = new List<List<FriendUserDto>>{
-            data.Friends,
-            data.Applyings,
-            data.Receivings
+            data.FriendList.ToList(),
+            data.AppliedList.ToList(),
+            data.RequestList.ToList()
         };
 
         // Each tab button only sets CurrentType, and repeated taps within 0.5 seconds are ignored;
@@ -221,7 +241,7 @@ public class UIFriendManager : SingletonMonoBehaviour<UIFriendManager>
         );
 
         _listPanelDict.ForEach(x =>
-                x.Value.OnEnableAsObservable()
+                x.Value.transform.OnEnableAsObservable()
                     .Subscribe(_ =>
                     {
                         if (!_coroutineDict.ContainsKey((int)x.Key)) return;
@@ -255,7 +275,7 @@ public class UIFriendManager : SingletonMonoBehaviour<UIFriendManager>
         {
             // Changes the same object that is then added to the friend list, so the moved entry
             // already shows friend status.
-            if (userFriendDto != null) userFriendDto.FriendStatus = AppCode.FriendStatus.Friend;
+            if (userFriendDto != null) userFriendDto.FriendStatus = AppCode.FriendStatus.フレンド;
             // Dropping the friend tab's cached coroutine makes SetPanelView build a new one from
             // the updated list the next time that tab opens.
             _lists[(int)FriendListType.フレンド].Add(userFriendDto);

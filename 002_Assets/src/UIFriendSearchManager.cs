@@ -1,4 +1,3 @@
-using Assets.Scripts.Application.Api;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
@@ -281,6 +280,63 @@ public partial class UIFriendSearchManager : SingletonMonoBehaviour<UIFriendSear
         }
 
         SearchUser(inputText);
+    }
+
+    /// <summary>
+    /// フレンド人数を取得する
+    /// </summary>
+    private void GetFriendCount()
+    {
+        ObservableAPI.GetApiAsync<FriendCountDto>("api/FriendApi/GetFriendCount")
+            .Subscribe(data => StartCoroutine(OnSuccess(data)), ex => ApiUtil.OnFail(ex, GetFriendCount))
+            .AddTo(this);
+    }
+
+    /// <summary>
+    /// 初期表示のおすすめユーザーを取得する
+    /// </summary>
+    private void RequestApi()
+    {
+        ObservableAPI.GetApiAsync<FriendUserDto[]>("api/FriendApi/GetRecommendUsers")
+            .Subscribe(data => StartCoroutine(OnSuccess(data)), ex => ApiUtil.OnFail(ex, RequestApi))
+            .AddTo(this);
+    }
+
+    /// <summary>
+    /// おすすめユーザーを取得し直す
+    /// </summary>
+    private void GetRecommendUser()
+    {
+        ObservableAPI.GetApiAsync<FriendUserDto[]>("api/FriendApi/GetRecommendUsers")
+            .Subscribe(data =>
+            {
+                _isSearching = false;
+                DisplayText.text = "おすすめユーザー";
+                SetRecommendUser(data);
+            }, ex =>
+            {
+                _isSearching = false;
+                ApiUtil.OnFail(ex);
+            })
+            .AddTo(this);
+    }
+
+    /// <summary>
+    /// IDかニックネームでユーザーを検索する
+    /// </summary>
+    private void SearchUser(string uidOrNickname)
+    {
+        ObservableAPI.PostApiAsync<FriendSearchParameter, FriendUserDto[]>("api/FriendApi/SearchFriend", new FriendSearchParameter { FriendUidOrNickname = uidOrNickname })
+            .Subscribe(data =>
+            {
+                _isSearching = false;
+                SetSearchUser(data);
+            }, ex =>
+            {
+                _isSearching = false;
+                ApiUtil.OnFail(ex);
+            })
+            .AddTo(this);
     }
 
     /// <summary>

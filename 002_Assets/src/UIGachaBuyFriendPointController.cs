@@ -90,6 +90,16 @@ public partial class UIGachaBuyFriendPointController : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Draws the friend point gacha _count times, then shows the result scene.
+    /// </summary>
+    private void ExecuteGacha()
+    {
+        var parameter = new GachaExecuteParameter { GachaType = _gachaMaster.GachaType, OpenId = _gachaMaster.OpenId, ExecuteCount = _count, ExecuteId = _executeId };
+        ObservableAPI.PostApiAsync<GachaExecuteParameter, GachaResultDto>("api/GachaApi/Execute", parameter)
+            .Subscribe(GachaResultData.OnSuccess, ex => ApiUtil.OnFail(ex, ExecuteGacha));
+    }
+
     public void OnClick()
     {
         // This check runs before the points check, so a full box takes priority over missing

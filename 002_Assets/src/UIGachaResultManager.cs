@@ -1,8 +1,8 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.Components.Caches.Sprites;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Logging;
@@ -39,9 +39,9 @@ public partial class UIGachaResultManager : SingletonMonoBehaviour<UIGachaResult
   /// below whenever more than one item was drawn.
   /// </summary>
   private readonly IDictionary<GachaType, int> RepeatIndexDict = new Dictionary<GachaType, int> {
-    { GachaType.フレンドポイントガチャ, 0 },
-    { GachaType.ダイヤガチャ, 1 },
-    { GachaType.ワンチームボックスガチャ, 2 }
+    { GachaType.FriendPoint, 0 },
+    { GachaType.Diamond, 1 },
+    { GachaType.TeamBox, 2 }
   };
   private AssetBundleStruct _assetBundleStruct;
   private UnityAction _backAction;
@@ -82,21 +82,21 @@ public partial class UIGachaResultManager : SingletonMonoBehaviour<UIGachaResult
       /* Repeat系の更新 */
       var text = string.Empty;
       switch (GachaResultData.GachaResult.GachaType) {
-        case GachaType.ダイヤガチャ:
+        case GachaType.Diamond:
           RepeatPanels[RepeatIndexDict[GachaResultData.GachaResult.GachaType]].gameObject.SetActive(true);
           text = "現在のダイヤ所持数：" + GlobalObject.Instance.UserInfo.Diamond;
           GachaBuyButtonController.GachaMaster = GachaResultData.GachaResult.GachaMaster;
           GachaBuyButtonController.Button.interactable = false;
           GachaBuyButtonController.Button.GetComponent<CanvasGroup>().alpha = 0.5f;
           break;
-        case GachaType.フレンドポイントガチャ:
+        case GachaType.FriendPoint:
           RepeatPanels[RepeatIndexDict[GachaResultData.GachaResult.GachaType]].gameObject.SetActive(true);
           text = "現在のフレンドポイント：" + GlobalObject.Instance.UserInfo.GachaPoint;
           FriendGachaBuyButtonController.SetMulti(GachaResultData.GachaResult.GachaMaster);
           FriendGachaBuyButtonController.Button.interactable = false;
           FriendGachaBuyButtonController.Button.GetComponent<CanvasGroup>().alpha = 0.5f;
           break;
-        case GachaType.ワンチームボックスガチャ:
+        case GachaType.TeamBox:
           // Without a TeamBoxGachaDto no panel is shown, but the point text below is still set to
           // an empty string.
           if (GachaResultData.GachaResult.TeamBoxGachaDto != null) {
@@ -146,7 +146,7 @@ public partial class UIGachaResultManager : SingletonMonoBehaviour<UIGachaResult
     // non-character item shows the list and enables OK at once.
     if (GachaResultData.GachaResult.GetItems.Count() == 1) {
       Content.SetActive(false);
-      if (GachaResultData.GachaResult.GetItems.First().EquipCategory == EquipCategory.Chara) {
+      if (GachaResultData.GachaResult.GetItems.First().EquipCategory == EquipCategory.キャラクター) {
         // これspの場合は触っちゃいけない変数
         if (SingletonMonoBehaviour<GlobalObject>.Instance.IsTutorial && SingletonMonoBehaviour<TutorialStateManager>.Instance) {
           OnClickCharaIcon(GachaResultData.GachaResult.GetUserEquipCharacters.First(), () => {
@@ -182,7 +182,7 @@ public partial class UIGachaResultManager : SingletonMonoBehaviour<UIGachaResult
       controller.transform.SetParent(ScrollViewContent.transform, false);
       // Waiting one frame lets the newly parented icon initialise before SetData runs on it.
       yield return null;
-      if (item.EquipCategory == EquipCategory.Chara) {
+      if (item.EquipCategory == EquipCategory.キャラクター) {
         StartCoroutine(controller.SetData(item, 
           GachaResultData.GachaResult.GetUserEquipCharacters.FirstOrDefault(x => x.Id == item.UserEquipCharacterId && x.CharacterId == item.EquipId)));
       } else {
@@ -323,6 +323,21 @@ public partial class UIGachaResultManager : SingletonMonoBehaviour<UIGachaResult
 
   private static IEnumerator Delay() {
     yield return new WaitForSeconds(0.3f);
+  }
+
+  /// <summary>
+  /// Loads the picture of every distinct drawn item into Sprites: a character's full image, an
+  /// item's icon.
+  /// </summary>
+  private void GetSprites(IEnumerable<GachaGetItemDto> items) {
+    foreach (var key in items.Select(x => new Tuple<EquipCategory, int>(x.EquipCategory, x.EquipId)).Distinct()) {
+      var assetBundleStruct = key.Item1 == EquipCategory.キャラクター
+        ? CharacterAssetBundle.GetFullAssetBundlePath(key.Item2)
+        : AssetBundlePath.GetItemAssetBundleStruct(key.Item1, key.Item2);
+      AssetCache.LoadAsync<Sprite>(assetBundleStruct)
+        .Subscribe(x => Sprites[key] = x, ex => { })
+        .AddTo(this);
+    }
   }
 
   public void SetSprite(Image image, GachaGetItemDto item) {

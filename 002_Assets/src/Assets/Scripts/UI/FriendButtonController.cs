@@ -2,17 +2,11 @@ using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.UI;
-using Burst.Api.Friend;
-using Burst.Api.FriendFavorite;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Friend;
-using Burst.Shared.ErrorCode;
-using Burst.Shared.Param.Friend;
-using Burst.Shared.Request.Friend;
 using System.Linq;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
-using Burst.Shared.Param;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
@@ -87,6 +81,14 @@ namespace Assets.Scripts.UI
         /// アクションする時に実行するやつ
         /// </summary>
         private UnityEngine.Events.UnityAction _onClick;
+
+        private void Awake()
+        {
+            // The icon and the click handler follow the status; a tap runs the handler of the
+            // current status.
+            FriendStatus.Subscribe(GetFriendStatus).AddTo(this);
+            Button.OnClickResistOverlapAction(() => _onClick?.Invoke(), 0.5f);
+        }
 
         /// <summary>
         /// TabDataを設定
@@ -205,7 +207,7 @@ namespace Assets.Scripts.UI
         /// </summary>
         private void OnSuccesDelete()
         {
-            this.FriendStatus.Value = Burst.Shared.Common.AppCode.FriendStatus.なし;
+            this.FriendStatus.Value = Burst.Shared.Common.AppCode.FriendStatus.申請可能;
 
             if (SingletonMonoBehaviour<UIFriendManager>.Instance != null)
             {
@@ -242,7 +244,7 @@ namespace Assets.Scripts.UI
         /// </summary>
         private void OnSuccessCancel()
         {
-            this.FriendStatus.Value = Burst.Shared.Common.AppCode.FriendStatus.なし;
+            this.FriendStatus.Value = Burst.Shared.Common.AppCode.FriendStatus.申請可能;
 
             if (SingletonMonoBehaviour<UIFriendManager>.Instance != null)
             {
@@ -272,7 +274,7 @@ namespace Assets.Scripts.UI
         private void OnSuccessReject()
         {
             // Rejecting plays no voice line, unlike the other status changes.
-            this.FriendStatus.Value = Burst.Shared.Common.AppCode.FriendStatus.なし;
+            this.FriendStatus.Value = Burst.Shared.Common.AppCode.FriendStatus.申請可能;
 
             if (SingletonMonoBehaviour<UIFriendManager>.Instance != null)
             {
@@ -370,7 +372,7 @@ namespace Assets.Scripts.UI
 
             switch (status)
             {
-                case Burst.Shared.Common.AppCode.FriendStatus.なし:
+                case Burst.Shared.Common.AppCode.FriendStatus.申請可能:
                     ActionIcon.sprite = IconFriendApply;
                     ActionIcon.color = this.NormalColor;
                     this._onClick = this.OnClickApply;
@@ -397,7 +399,7 @@ namespace Assets.Scripts.UI
                     ActionIcon.color = this.ActionColor;
                     this._onClick = this.OnClickCancel;
                     break;
-                case Burst.Shared.Common.AppCode.FriendStatus.相手の申請中:
+                case Burst.Shared.Common.AppCode.FriendStatus.承認待ち:
                     ActionIcon.sprite = IconFriendApply;
                     ActionIcon.color = this.ActionColor;
                     this._onClick =this. OnClickAdd;
@@ -411,10 +413,10 @@ namespace Assets.Scripts.UI
         /// the subscription to this GameObject, so a reply that arrives after it is destroyed does
         /// not reach the success handler.
         /// </summary>
-        private void ExecuteApply()
+        public void ExecuteApply()
         {
             // フレンド申請
-            FriendApi.Request(new FriendApplyParam { FriendUid = this._friendUserDto.Uid }).ObserveOnMainThread()
+            ObservableAPI.PostApiAsync("api/FriendApi/ApplyFriend", new FriendStatusChangeParameter { TargetUid = this._friendUserDto.Uid }).ObserveOnMainThread()
                 .Subscribe(_ => this.OnSuccessApply(), ex => ApiUtil.OnFail(ex, this.ExecuteApply, false, false, null, null)).AddTo(this.gameObject);
         }
 
@@ -425,17 +427,17 @@ namespace Assets.Scripts.UI
         private void ExecuteDelete()
         {
             // フレンド削除
-            FriendApi.Request(new FriendDeleteParam { FriendUid = this._friendUserDto.Uid }).ObserveOnMainThread()
+            ObservableAPI.PostApiAsync("api/FriendApi/DeleteFriend", new FriendStatusChangeParameter { TargetUid = this._friendUserDto.Uid }).ObserveOnMainThread()
                 .Subscribe(_ => this.OnSuccesDelete(), ex => ApiUtil.OnFail(ex, this.ExecuteDelete, false, false, null, null)).AddTo(this.gameObject);
         }
 
         /// <summary>
-        /// Approval uses a separate API from request, delete and cancel, which all share FriendApi.
+        /// Approval, like every action here, posts the target's Uid to its own FriendApi path.
         /// </summary>
         private void ExecuteAdd()
         {
             // フレンド承認
-            FriendApproveApi.Request(new FriendApproveParam { FriendUid = this._friendUserDto.Uid }).ObserveOnMainThread()
+            ObservableAPI.PostApiAsync("api/FriendApi/ApproveFriend", new FriendStatusChangeParameter { TargetUid = this._friendUserDto.Uid }).ObserveOnMainThread()
                 .Subscribe(_ => this.OnSuccessAdd(), ex => ApiUtil.OnFail(ex, this.ExecuteAdd, false, false, null, null)).AddTo(this.gameObject); 
         }
 
@@ -445,7 +447,7 @@ namespace Assets.Scripts.UI
         private void ExecuteReject()
         {
             // フレンド拒否
-            FriendRejectApi.Request(new FriendRejectParam {FriendUid = this._friendUserDto.Uid })
+            ObservableAPI.PostApiAsync("api/FriendApi/RejectFriend", new FriendStatusChangeParameter { TargetUid = this._friendUserDto.Uid })
                 .ObserveOnMainThread()
                 .Subscribe(_ => this.OnSuccessReject(), ex => ApiUtil.OnFail(ex, this.ExecuteReject, false, false, null, null)).AddTo(this.gameObject);
         }
@@ -456,26 +458,26 @@ namespace Assets.Scripts.UI
         private void ExecuteCancel()
         {
             // フレンド取り下げ通信
-            FriendCancelApi.Request(new FriendCancelParam { FriendUid = this._friendUserDto.Uid })
+            ObservableAPI.PostApiAsync("api/FriendApi/CancelFriend", new FriendStatusChangeParameter { TargetUid = this._friendUserDto.Uid })
                 .ObserveOnMainThread()
                 .Subscribe(_ => OnSuccessCancel(), ex => ApiUtil.OnFail(ex, this.ExecuteCancel, false, false, null, null))
                 .AddTo(gameObject);
         }
 
         /// <summary>
-        /// Favourites use FavoriteUid instead of FriendUid. Both take the target's Uid.
+        /// Favourites take the target's Uid as the friend actions do.
         /// </summary>
         private void ExecuteAddFavorite()
         {
             // お気に入り設定通信
-            FriendFavoriteCreateApi.Request(new FriendFavoriteCreateParam { FavoriteUid = this._friendUserDto.Uid }).ObserveOnMainThread()
+            ObservableAPI.PostApiAsync("api/FriendApi/AddFavorite", new FriendStatusChangeParameter { TargetUid = this._friendUserDto.Uid }).ObserveOnMainThread()
                 .Subscribe(_ => this.OnSuccessAddFavorite(), ex => ApiUtil.OnFail(ex, this.ExecuteAddFavorite, false, false, null, null)).AddTo(this.gameObject);
         }
 
         private void ExecuteDeleteFavorite()
         {
             // お気に入り解除通信
-            FriendFavoriteDeleteApi.Request(new FriendFavoriteDeleteParam { FavoriteUid = this._friendUserDto.Uid }).ObserveOnMainThread()
+            ObservableAPI.PostApiAsync("api/FriendApi/DeleteFavorite", new FriendStatusChangeParameter { TargetUid = this._friendUserDto.Uid }).ObserveOnMainThread()
                 .Subscribe(_ => this.OnSuccesDeleteFavorite(), ex => ApiUtil.OnFail(ex, this.ExecuteDeleteFavorite, false, false, null, null)).AddTo(this.gameObject);
         }
         #endregion
