@@ -1,4 +1,3 @@
-using Assets.Scripts.Common;
 using Assets.Scripts.Core.Character;
 using Assets.Scripts.Core.Utility;
 using Burst.Shared.Dto.Character;

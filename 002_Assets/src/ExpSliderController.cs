@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Assets.Scripts.Components.Scene;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.EnumValues;
 using UniRx;

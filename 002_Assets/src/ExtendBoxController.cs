@@ -37,14 +37,14 @@ public partial class ExtendBoxController : MonoBehaviour
     }
 
     /// <summary>
-    /// Applies the server result to the cached user info; result codes other than Success and Lack
+    /// Applies the server result to the cached user info; result codes other than 成功 and Box最大の超過
     /// fall through with no notice and no change.
     /// </summary>
     private static void OnSuccess(ShopExtendBoxDto data)
     {
         switch (data.Result)
         {
-            case ExecuteExtendBoxResult.Success:
+            case ExecuteExtendBoxResult.成功:
                 // The new limit and both diamond balances come from the server, so the client
                 // never subtracts the cost itself.
                 SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.MaxCharacterCount = data.MaxCharacterCount;
@@ -62,7 +62,7 @@ public partial class ExtendBoxController : MonoBehaviour
                   "OK",
                   null);
                 break;
-            case ExecuteExtendBoxResult.Lack:
+            case ExecuteExtendBoxResult.Box最大の超過:
                 NoticeManager.Instance.CreateNoticeShort("キャラクターBOX最大",
 String.Join(Environment.NewLine, "キャラクターBOXが最大のため、", "これ以上増やすことはできません。"), "OK", null);
                 break;
@@ -79,7 +79,7 @@ String.Join(Environment.NewLine, "キャラクターBOXが最大のため、", "
         ActionPointHealer.Enable = false;
         if (!CheckDiamond()) return;
         // The cap check runs on the client before the request, e.g. a limit of 500 would become
-        // 505 and is refused; the server can still answer Lack.
+        // 505 and is refused; the server can still answer Box最大の超過.
         if (SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.MaxCharacterCount + 5 > 500)
         {
             NoticeManager.Instance.CreateNoticeShort("キャラクターBOX最大",

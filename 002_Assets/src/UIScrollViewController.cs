@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.EnumValues;
@@ -249,6 +250,17 @@ public class UIScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHan
     /// <summary>
     /// Wraps instantiation as an observable so CreateScrollView can yield on each entry in turn.
     /// </summary>
+    /// <summary>
+    /// Adds one entry after the current ones; the index is taken at the call, so several can be
+    /// added at once. The observable completes once the entry is built.
+    /// </summary>
+    public IObservable<Unit> AddData<T>(GameObject prefab, T data, Action<GameObject, T, int> action)
+    {
+        var index = ContentCount;
+        ContentCount += 1;
+        return InstantiateItemAsync(prefab, index, action, data);
+    }
+
     private IObservable<Unit> InstantiateItemAsync<T>(UnityEngine.Object obj, int index, Action<GameObject, T, int> action, T data)
     {
         return Observable.FromCoroutine<Unit>((observer, cancel) => InstantiateCoroutine(observer, cancel, obj, index, action, data));

@@ -1,7 +1,7 @@
 using System;
 using Assets.Scripts.Components.BattleScene.UIControllers;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleCore.BattleActivator;
+using static Assets.Scripts.Core.Battle.BattleCore.BattleActivator;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using System.Collections;

@@ -1,5 +1,4 @@
 using System;
-using Assets.Scripts.Common;
 using Assets.Scripts.Components.Common;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;

@@ -51,7 +51,7 @@ public class UIStateSelectController : MonoBehaviour
 
             // A remembered enemy position means a button already reselected it in InitPlayerIcon,
             // so the default selection is skipped.
-            if (EnemyPosition != DeckPosition.Unknown)
+            if (EnemyPosition != default(DeckPosition))
             {
                 return;
             }
@@ -68,7 +68,7 @@ public class UIStateSelectController : MonoBehaviour
             // プレイヤーの画像を表示
             StateButtonControllers.ForEach(x => x.InitPlayerIcon(true));
 
-            if (PlayerPosition != DeckPosition.Unknown)
+            if (PlayerPosition != default(DeckPosition))
             {
                 return;
             }
