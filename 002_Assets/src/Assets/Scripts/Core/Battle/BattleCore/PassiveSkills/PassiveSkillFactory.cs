@@ -12,7 +12,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills {
         /// <summary>
         /// Returns null when no behaviour applies, so callers must handle a null skill.
         /// </summary>
-        public static AbstractPassiveSkill CreateInstance(PassiveSkillMasterDto passiveSkillMaster01, PassiveSkillMasterDto passiveSkillMaster02, AbstractCharacterController trigger) {
+        public static AbstractPassiveSkill CreateInstance(PassiveSkillMasterDto passiveSkillMaster01, PassiveSkillMasterDto passiveSkillMaster02 = null, AbstractCharacterController trigger = null) {
             // Without a first record there is no skill, even if a second one is given.
             if (passiveSkillMaster01 == null) { //スキル01がnullならnull
                 return null;

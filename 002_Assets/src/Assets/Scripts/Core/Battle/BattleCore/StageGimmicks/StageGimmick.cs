@@ -190,7 +190,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 		}
 
 		/// <summary>ギミッククラスを作成する</summary>
-		public virtual AbstractStageGimmick Create(StageGimmickMasterDto stageGimmickMaster01, StageGimmickMasterDto stageGimmickMaster02)
+		public virtual AbstractStageGimmick Create(StageGimmickMasterDto stageGimmickMaster01, StageGimmickMasterDto stageGimmickMaster02 = null)
 		{
 			switch (stageGimmickMaster01.GimmickCategory)
 			{

@@ -7,7 +7,6 @@ using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using UniRx;
-using UniRx.Async;
 using UnityEngine;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Multiply
@@ -275,11 +274,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Multiply
         {
             // Routing depends only on the master's category, not on IsActivating, so a child that
             // is no longer activating can still be stopped.
-            if (this.StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.SuccessCountdown)
+            if (this.StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 this.Gimmick01.StopCountDown(countDown, isForced);
             }
-            if (this.StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.SuccessCountdown)
+            if (this.StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 this.Gimmick02.StopCountDown(countDown, isForced);
             }
