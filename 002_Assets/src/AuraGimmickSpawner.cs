@@ -1,7 +1,6 @@
 using Burst.Shared.Dto.Battle.Const;
 using UnityEngine;
 using System.Collections.Generic;
-using Animation;
 using Assets.Scripts.Components.Common;
 
 public class AuraGimmickSpawner : SingletonMonoBehaviour<AuraGimmickSpawner>

@@ -1,10 +1,9 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
+using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.Shared.View.Battle.Before;
-using Burst.Shared.View.MultiQuest;
 using MobageAdSDK.Unity;
 using System;
 using System.Collections;
@@ -293,7 +292,7 @@ public class BattleApiController : MonoBehaviour
     private void OnSuccess(CreateBattleParameter parameter, BattleApiModel apiResult, bool canUseAp = true)
     {
         // AP不足だった場合
-        if (canUseAp && apiResult.ErrorCode == BattleApiErrorCode.NotEnoughAp)
+        if (canUseAp && apiResult.ErrorCode == BattleApiErrorCode.スタミナ切れ)
         {
             // Stamina shortage ends loading and opens the recovery prompt instead of starting the
             // battle.
@@ -304,7 +303,7 @@ public class BattleApiController : MonoBehaviour
         }
 
         // デッキエラーだった場合
-        if (apiResult.ErrorCode == BattleApiErrorCode.DeckErrorBeforeBattle)
+        if (apiResult.ErrorCode == BattleApiErrorCode.データ不正)
         {
             // Loading ends before the notice so the dialog is not covered by the loading screen.
             SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
@@ -337,7 +336,7 @@ public class BattleApiController : MonoBehaviour
         }
 
         // バトル開始パラメータ作成に失敗していた場合
-        if (apiResult.ErrorCode == BattleApiErrorCode.CreateFail)
+        if (apiResult.ErrorCode == BattleApiErrorCode.時間外)
         {
             // Creation failure sends the player home, unlike a deck error, which returns to mode
             // selection.
@@ -455,7 +454,7 @@ public class BattleApiController : MonoBehaviour
         battleDataHolder.SetData(userId, apiResult);
 
         // 読み込んだアセットバンドルのキャッシュをクリア ＆ アンロード ※Objectの中身がアンロードされて空になるので、参照値も削除 ↑で作ったインスタンスは破壊しない
-        Assets.Scripts.AssetBundles.CharacterAssetBundle.LoadedCharacterIcons.ForEach(x => Assets.Scripts.AssetBundles.AssetBundleManager.UnloadAssetBundle(x, unloadAllLoadedObjects: true, unloadAllDependencies: true));
+        Assets.Scripts.AssetBundles.CharacterAssetBundle.LoadedCharacterIcons.ForEach(x => Assets.Scripts.AssetBundles.AssetBundleManager.UnloadAssetBundle(x, unloadAllLoadedObjects: true, force: true));
         // Unloading with all objects leaves the cached references empty, so the lists and caches
         // are cleared too.
         Assets.Scripts.AssetBundles.CharacterAssetBundle.LoadedCharacterIcons.Clear();

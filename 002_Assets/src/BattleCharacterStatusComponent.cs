@@ -85,11 +85,11 @@ public class BattleCharacterStatusComponent : MonoBehaviour
         State = this.SelfCharacter.State.Value;
         IsAlive = this.SelfCharacter.IsAlive.Value;
         BattleConstBase.CharacterAbnormalState[] abnormalStates = this.SelfCharacter.GetAbnormalStates();
-        // An empty ailment list is shown as a single None entry, so the array always has at least
+        // An empty ailment list is shown as a single 通常 entry, so the array always has at least
         // one item.
         AbnormalStates = abnormalStates.Any()
             ? abnormalStates.Select(x => x.ToString()).ToArray()
-            : new[] { BattleConstBase.CharacterAbnormalState.None.ToString() };
+            : new[] { BattleConstBase.CharacterAbnormalState.通常.ToString() };
         IsShieldBreak = this.SelfCharacter.IsShieldBreak.Value;
         BaseShieldBreakRate = this.SelfCharacter.BaseShieldBreakRate;
         ShieldBreakRate = this.SelfCharacter.ShieldBreakRate;

@@ -2,7 +2,6 @@ using System;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
 using Assets.Scripts.Core.Battle.BattleCore;
-using Burst.Shared.Dto.Battle.Core.BattleScene;
 using UnityEngine;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Components.Common;
@@ -80,7 +79,7 @@ public class BattleDataHolder : SingletonMonoBehaviour<BattleDataHolder>
         IsGvGSecond = apiResult.IsGvGSecond;
         IsTutorial = apiResult.IsTutorial;
         TurnCount = apiResult.TurnCount;
-        RaidAllPartySkillEffectIds = this.RaidAllPartySkillEffectIds;
+        RaidAllPartySkillEffectIds = apiResult.RaidAllPartySkillEffectIds;
         RaidEndDateTime = apiResult.RaidEndDateTime;
 
         // The whole API result is kept as well as the copied fields.

@@ -1,16 +1,11 @@
 using System.Collections;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Loading;
-using Assets.Scripts.Components.Models.EntryPoint;
-using Burst.Emulator.Common;
 using Burst.Shared.Dto.Raid;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.Shared.Extension;
 using Assets.Scripts.Core.Battle.BattleCore;
 using System.Linq;
 using System.Collections.Generic;
-using Assets.Scripts.Core.Battle.BattleCore.CalculationModel.Line;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using UnityEngine;
 

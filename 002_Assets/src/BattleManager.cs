@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
@@ -8,6 +9,8 @@ using Burst.Shared.Dto.Battle.Const;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UniRx;
+using AuraGimmicks = Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks;
+using Yielder = Assets.Scripts.Core.Battle.BattleCore.Yielder;
 
 public class BattleManager : SingletonMonoBehaviour<BattleManager>
 {
@@ -206,6 +209,79 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
     public IObservable<Unit> InputObservable { get; private set; }
 
     /// <summary>
+    /// <para>前のシーンから引き継いだバトルデータからバトルを組み立てる</para>
+    /// <para>リソースの読み込みが終わったら味方と1戦目の敵を生成してバトルを開始する</para>
+    /// </summary>
+    private IEnumerator Start()
+    {
+        while (!SingletonMonoBehaviour<BattleDataHolder>.Exists)
+        {
+            yield return null;
+        }
+
+        var battleDataHolder = SingletonMonoBehaviour<BattleDataHolder>.Instance;
+        var apiModel = battleDataHolder.BattleApiModel;
+
+        BattleActivator = new BattleActivator(battleDataHolder.IsMultiQuest, battleDataHolder.IsRaidBattle, battleDataHolder.IsArenaBattle,
+            battleDataHolder.IsGvGFirst, battleDataHolder.IsGvGSecond, battleDataHolder.IsTutorial);
+        Players = new AbstractCharacterController[0];
+        Enemies = new AbstractCharacterController[0];
+
+        // 敵はクエストマスタ、味方はAPIの結果から作る（ローダー類はこの2つを待っている）
+        QuestMaster = new QuestMaster(apiModel.QuestMaster);
+        battleDataHolder.QuestMaster = QuestMaster;
+        battleDataHolder.Players = apiModel.Players
+            .Select(x => (Character)BattleActivator.CreateInstance(BattleActivator.InstanceType.Character, x, BattleConstBase.PlayerType.Player))
+            .ToArray();
+
+        BattleSortingLayer = (BattleSortingLayer)BattleActivator.CreateInstance(BattleActivator.InstanceType.BattleSortingLayer);
+        Quest = (Quest)BattleActivator.CreateInstance(BattleActivator.InstanceType.Quest);
+        // 中断したバトルの再開時はターン数や記録を引き継ぐ
+        Turn = (Turn)BattleActivator.CreateInstance(BattleActivator.InstanceType.Turn, battleDataHolder.TurnCount);
+        Combo = new Combo(apiModel.MaxComboCount);
+        BurstAttackState = (BurstAttackState)BattleActivator.CreateInstance(BattleActivator.InstanceType.BurstAttackState, this, apiModel.MaxBurstAttackContinueCount);
+        BurstChainState = (BurstChainState)BattleActivator.CreateInstance(BattleActivator.InstanceType.BurstChainState,
+            BurstChainCountDown.gameObject, apiModel.MaxBurstChainRollCount, apiModel.TotalBurstChainCount, apiModel.TotalFullBurstChainCount);
+        BurstChain = (BurstChain)BattleActivator.CreateInstance(BattleActivator.InstanceType.BurstChain, BurstChainCutInParentObject);
+        ChaseAction = (ChaseAction)BattleActivator.CreateInstance(BattleActivator.InstanceType.ChaseAction, apiModel.TotalPerfectChaseActionCount);
+        AuraGimmick = (AuraGimmicks.AuraGimmick)BattleActivator.CreateInstance(BattleActivator.InstanceType.AuraGimmick,
+            apiModel.AuraGimmickCurrentCastTurn, apiModel.AuraGimmickCurrentCastTurn, apiModel.AuraEffectCounts);
+        Heart = (Heart)BattleActivator.CreateInstance(BattleActivator.InstanceType.Heart);
+        EnemyAttack = (EnemyAttack)BattleActivator.CreateInstance(BattleActivator.InstanceType.EnemyAttack);
+        EnemyBurstAttack = (EnemyBurstAttack)BattleActivator.CreateInstance(BattleActivator.InstanceType.EnemyBurstAttack);
+        EnemySkill = (EnemySkill)BattleActivator.CreateInstance(BattleActivator.InstanceType.EnemySkill);
+        Battle = (Battle)BattleActivator.CreateInstance(BattleActivator.InstanceType.Battle);
+        BattleContinueApiController = gameObject.AddComponent<BattleContinueApiController>();
+
+        // 戦場のタップ
+        InputObservable = Observable.EveryUpdate().Where(_ => Input.GetMouseButtonDown(0)).AsUnitObservable().Share();
+
+        IsReady = true;
+
+        StartCoroutine(BattleSortingLayer.Initialize());
+        Quest.PlayBgm();
+        UseApOrTicket(Quest.ShouldUseApOrTicketByStartLoading, null);
+
+        while (!SingletonMonoBehaviour<CharacterLoader>.Instance.IsReady || !BackGroundController.Instance.IsReady
+            || !IsReadyEffects || !IsReadySounds)
+        {
+            yield return null;
+        }
+
+        Players = Battle.CreateInstances(PlayerParentObjects, battleDataHolder.Players, BattleConstBase.PlayerType.Player);
+        IsReadyPlayers = true;
+
+        // 再開時は戦闘中のバトルから、それ以外は1戦目から
+        var battleMaster = apiModel.IsReStartBattle
+            ? QuestMaster.BattleMasters.FirstOrDefault(x => x.BattleStatus == BattleConstBase.BattleStatus.バトル中)
+            : null;
+        var battleCount = battleMaster != null ? battleMaster.BattleCount : 1;
+        Battle.Increment(battleCount - 1);
+        Battle.Init(battleCount, apiModel.IsReStartBattle);
+        Battle.Start();
+    }
+
+    /// <summary>
     /// <para>PvPの部分的リソース更新専用</para>
     /// <para>FriendManagerをそのまま使う</para>
     /// </summary>
@@ -222,14 +298,14 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
     /// <para>LINQで選出したコンテナを受け取る</para>
     /// <para>call from: Editor, PlayerCharacterController, PartyStatusController, Turn.Set</para>
     /// </summary>
-    public readonly Func<IEnumerable<AbstractCharacterController>, IEnumerable<AbstractCharacterController>> PlayerTargetSelector = targets => targets.Where(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.BurstChainTarget_Immune)).OrderByDescending(x => x.BasePosition.x);
+    public readonly Func<IEnumerable<AbstractCharacterController>, IEnumerable<AbstractCharacterController>> PlayerTargetSelector = targets => targets.Where(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.ステルス)).OrderByDescending(x => x.BasePosition.x);
 
     /// <summary>
     /// <para>ターゲットのデッキ位置条件を選択する関数</para>
     /// <para>LINQで選出したコンテナを受け取る</para>
     /// <para>call from: Editor, FriendController, PartyStatusController, Turn.Set</para>
     /// </summary>
-    public readonly Func<IEnumerable<AbstractCharacterController>, IEnumerable<AbstractCharacterController>> EnemyTargetSelector = targets => targets.Where(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.BurstChainTarget_Immune)).OrderBy(x => x.BasePosition.x);
+    public readonly Func<IEnumerable<AbstractCharacterController>, IEnumerable<AbstractCharacterController>> EnemyTargetSelector = targets => targets.Where(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.ステルス)).OrderBy(x => x.BasePosition.x);
 
     /// <summary>
     /// <para>ターゲットのデッキ位置条件を選択する関数</para>
@@ -244,11 +320,11 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         {
             //囮(挑発スキル)は優先
             if (targets.Any(x => x.Character.IsAlive.Value 
-                && x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Decoy)))
+                && x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.注目)))
             {
                 // When any alive decoy exists, only decoys are returned, and the
                 // BurstChainTarget_Immune filter is not applied to them.
-                return targets.Where(x => x.Character.IsAlive.Value && x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Decoy));
+                return targets.Where(x => x.Character.IsAlive.Value && x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.注目));
             }
         }
 
@@ -257,7 +333,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         // caller enumerates it, not when the selector is called.
         return targets.Where(x
                     => x.Character.IsAlive.Value
-                       && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.BurstChainTarget_Immune));
+                       && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.ステルス));
     };
 
     public bool TrySetTargetDeckPosition(DeckPosition targetDeckPosition)
@@ -344,7 +420,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
             {
                 // Sorting is reset after the frame's updates so that characters moved to the front
                 // during attacks drop back. The target cursor is then re-layered above them.
-                BattleSortingLayer.SetCharacterSortingLayer(toLargerNumber: false);
+                BattleSortingLayer.SetCharacterSortingLayer(isForced: false);
 
                 TargetController.ChanageSortingLayer();
             }
@@ -475,7 +551,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
             Players[i].OnRevive(true, null);
         }
 
-        Battle.BattleStatus.Value = BattleConstBase.BattleStatus.Damage;
+        Battle.BattleStatus.Value = BattleConstBase.BattleStatus.バトル中;
         
         // First throws if no battle master matches the current count, so QuestMaster must cover
         // every battle index.

@@ -1,12 +1,13 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Core.Battle.BattleCore;
+using Assets.Scripts.Components.Common;
 using Burst.Shared.Dto.Battle.Const;
-using Elephant;
+using UniRx;
 using UnityEngine;
 
 /// <summary>
-/// Plays the win or lose cut-in once a battle result message arrives.
+/// Plays the win or lose cut-in once the battle's status turns to a result.
 /// </summary>
 public class BattleResultCutInController : MonoBehaviour
 {
@@ -14,21 +15,29 @@ public class BattleResultCutInController : MonoBehaviour
 
     private IEnumerator Start()
     {
-        Services.WaitForMessage<BattleConstBase.BattleStatus>(
-            (int)BattleController.Result.Result, status =>
+        var battleManager = SingletonMonoBehaviour<BattleManager>.Instance;
+        // バトルの準備ができるまで待つ
+        while (battleManager.Battle == null)
+        {
+            yield return null;
+        }
+
+        BattleResultMotion = (BattleResultMotion)battleManager.BattleActivator.CreateInstance(BattleActivator.InstanceType.BattleResultMotion, this);
+        BattleResultMotion.Initialize();
+        battleManager.BattleResultCutInController = this;
+
+        battleManager.Battle.BattleStatus.Subscribe(status =>
             {
                 // Statuses other than the two below are ignored, so no cut-in plays for them.
                 switch (status)
                 {
-                    case BattleConstBase.BattleStatus.端末側で勝利した:
+                    case BattleConstBase.BattleStatus.勝利:
                         BattleResultMotion.ExecuteWin();
                         break;
-                    case BattleConstBase.BattleStatus.端末側で敗北した:
+                    case BattleConstBase.BattleStatus.敗北:
                         BattleResultMotion.ExecuteLose();
                         break;
                 }
-            });
-        // Only registers the wait; the callback runs later when the message comes.
-        yield break;
+            }).AddTo(this);
     }
 }

@@ -1,4 +1,5 @@
 using Assets.Scripts.AssetBundles;
+using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore;
 using System;
 using System.Collections;

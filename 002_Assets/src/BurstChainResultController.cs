@@ -1,17 +1,7 @@
 using UnityEngine;
-using Burst.Shared.ScreenTransition;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.PhotonNetwork;
-using Burst.Shared.Dto.Battle.Result;
-using Burst.Shared.Dto.Battle.Battle;
 using System;
-using Burst.Shared.Error;
 using UniRx;
-using Assets.Scripts.Http;
-using Assets.Scripts.Managers;
-using Burst.Shared.Dto.Base;
-using Assets.Scripts.Components.Common.ScreenTransition;
-using Burst.Shared.Dto.Battle.Common;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Login;
 using Object = System.Object;

@@ -38,8 +38,8 @@ public class CameraController : SingletonMonoBehaviour<CameraController>
 		CameraAnimation = new BattleCore.CameraAnimation(this);
 		// The base positions are set only after one frame, so they are unavailable until then.
 		yield return BattleCore.Yielder.BattleYielders.WaitForEndOfFrame();
-		CameraBasePositionPlayerSide = BattleConst.PlayerSidePositions[DeckPosition.MAIN];
-		CameraBasePositionEnemySide = BattleConst.EnemySidePositions[DeckPosition.MAIN];
+		CameraBasePositionPlayerSide = BattleConst.PlayerSidePositions[DeckPosition.Position1];
+		CameraBasePositionEnemySide = BattleConst.EnemySidePositions[DeckPosition.Position1];
 		// This is where the camera returns on every failed animation and on a forced home move.
 		CameraBasePosition = new Vector3(0f, 0.7f, -10f);
 		GetComponent<Camera>().transform.position = CameraBasePosition;
@@ -78,9 +78,9 @@ public class CameraController : SingletonMonoBehaviour<CameraController>
 		CanDispose = false;
 		_disposable = Observable.WhenAll(
 			// ズームイン
-			Observable.FromCoroutine<Unit>((observer, cancel) => CameraAnimation.ZoomCameraAsync(observer, cancel: cancel, motionType:BattleCore.CameraAnimation.MotionType.EncountBoss)),
+			Observable.FromCoroutine<Unit>((observer, cancel) => CameraAnimation.ZoomCameraAsync(observer, cancel: cancel, typeMotion:BattleCore.CameraAnimation.MotionType.EncountBoss)),
 			// ボス登場時のカメラ位置に移動
-			Observable.FromCoroutine<Unit>((observer, cancel) => CameraAnimation.ForcusBossEncountAsync(observer, cancel: cancel, position: position))
+			Observable.FromCoroutine<Unit>((observer, cancel) => CameraAnimation.ForcusBossEncountAsync(observer, cancel: cancel, bossPosition: position))
 		).Subscribe(_ => {},
 			ex =>
 			{
@@ -102,7 +102,7 @@ public class CameraController : SingletonMonoBehaviour<CameraController>
 		CanDispose = false;
 		_disposable = Observable.WhenAll(
 			// ズームイン
-			Observable.FromCoroutine<Unit>((observer, cancel) => CameraAnimation.ZoomCameraAsync(observer, cancel: cancel, motionType:BattleCore.CameraAnimation.MotionType.BurstAttack)),
+			Observable.FromCoroutine<Unit>((observer, cancel) => CameraAnimation.ZoomCameraAsync(observer, cancel: cancel, typeMotion:BattleCore.CameraAnimation.MotionType.BurstAttack)),
 			// バーストアタック時のカメラ位置に移動
 			Observable.FromCoroutine<Unit>((observer, cancel) => CameraAnimation.ForcusBurstAttackAsync(observer, cancel: cancel, position: position))
 		).Subscribe(_ => { },
@@ -297,7 +297,7 @@ public class CameraController : SingletonMonoBehaviour<CameraController>
 		}
 		_disposable = Observable.WhenAll(
 			// ズーム
-			Observable.FromCoroutine<Unit>((observer, cancel) => CameraAnimation.ZoomCameraAsync(observer, cancel : cancel,motionType: BattleCore.CameraAnimation.MotionType.Default)),
+			Observable.FromCoroutine<Unit>((observer, cancel) => CameraAnimation.ZoomCameraAsync(observer, cancel : cancel,typeMotion: BattleCore.CameraAnimation.MotionType.Default)),
 			// ホームポジション
 			Observable.FromCoroutine<Unit>((observer, cancel) => CameraAnimation.HomePositionAsync(observer, cancel: cancel))
 		).Subscribe(_ => {},

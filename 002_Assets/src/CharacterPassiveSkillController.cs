@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using Assets.Scripts.Core;
+using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.EasingFunctions;
 using Burst.Shared.Dto.Character;
 using UniRx;
@@ -102,8 +103,8 @@ public partial class CharacterPassiveSkillController : MonoBehaviour
     private IObservable<Unit> AnimationAsync()
     {
         return _currentState == State.Open
-            ? Observable.FromCoroutine(Close)
-            : Observable.FromCoroutine(Open);
+            ? Observable.FromCoroutine<Unit>(Close)
+            : Observable.FromCoroutine<Unit>(Open);
     }
 
     /// <summary>
@@ -189,6 +190,15 @@ public partial class CharacterPassiveSkillController : MonoBehaviour
 
         observer.OnNext(Unit.Default);
         observer.OnCompleted();
+    }
+
+    /// <summary>
+    /// 開閉アニメーションを始める。動いている途中のものは止める
+    /// </summary>
+    private void StartAnimation()
+    {
+        _disposable.Clear();
+        AnimationAsync().Subscribe().AddTo(_disposable);
     }
 
     private void OnTriangleClick(PointerEventData eventData)

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleCore.CameraAnimation;
+using static Assets.Scripts.Core.Battle.BattleCore.CameraAnimation;
 using UniRx;
 using UnityEngine;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
-using Effekseer;
 using UnityEngine;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;

@@ -8,6 +8,7 @@ using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Assets.Scripts.Core;
 using Assets.Scripts.Extensions;
+using EasingFunctions = Assets.Scripts.Core.EasingFunctions;
 
 /// <summary>
 /// Floating damage number shown per hit; it fades in with a small upward bounce and fades out, with
@@ -180,11 +181,11 @@ public class DamagePointEachController : MonoBehaviour
         {
             switch (_elementAffinityType)
             {
-                case BattleConstBase.ElementAffinityType.Best:
+                case BattleConstBase.ElementAffinityType.有利:
                     Image.enabled = true;
                     Image.sprite = DamageSprites[0];
                     break;
-                case BattleConstBase.ElementAffinityType.Worst:
+                case BattleConstBase.ElementAffinityType.不利:
                     Image.enabled = true;
                     Image.sprite = DamageSprites[2];
                     break;

@@ -2,12 +2,12 @@ using Assets.Scripts.Core;
 using Assets.Scripts.Core.Battle;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Battle.Core;
-using Cute;
 using System;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
+using EasingFunctions = Assets.Scripts.Core.EasingFunctions;
 
 /// <summary>
 /// Shows the running damage total. It fades and punches in, counts up to the latest total while the

@@ -31,15 +31,15 @@ public class EnemyLinkLineController : MonoBehaviour
 	private readonly Dictionary<BattleConstBase.StageGimmickEffectType, Color32> _lineColors = new Dictionary<BattleConstBase.StageGimmickEffectType, Color32>
 	{
 		{
-			BattleConstBase.StageGimmickEffectType.Coupling,
+			BattleConstBase.StageGimmickEffectType.ダメージ無し,
 			new Color32(byte.MaxValue, byte.MaxValue, byte.MaxValue, byte.MaxValue)
 		},
 		{
-			BattleConstBase.StageGimmickEffectType.SewingMonsterBackLink,
+			BattleConstBase.StageGimmickEffectType.AttackDefenseバフ,
 			new Color32(180, 0, byte.MaxValue, byte.MaxValue)
 		},
 		{
-			BattleConstBase.StageGimmickEffectType.EnemyLink,
+			BattleConstBase.StageGimmickEffectType.BurstAttackバフ,
 			ClientConst.CommonYellowColor32
 		}
 	};
@@ -49,23 +49,23 @@ public class EnemyLinkLineController : MonoBehaviour
 	private readonly Dictionary<DeckPosition, Vector3> _endPositionOffset = new Dictionary<DeckPosition, Vector3>
 	{
 		{
-			DeckPosition.Player1,
+			DeckPosition.Position1,
 			new Vector3(-0.2f, 0.81f)
 		},
 		{
-			DeckPosition.Player2,
+			DeckPosition.Position2,
 			new Vector3(0.3f, 0.8f)
 		},
 		{
-			DeckPosition.Player3,
+			DeckPosition.Position3,
 			new Vector3(0f, 0.47f)
 		},
 		{
-			DeckPosition.Enemy1,
+			DeckPosition.Position4,
 			new Vector3(-0.2f, 0.5f)
 		},
 		{
-			DeckPosition.Enemy2,
+			DeckPosition.Position5,
 			new Vector3(0f, 0.5f)
 		}
 	};

@@ -77,7 +77,7 @@ public class EvolutionEffectPrefabController : MonoBehaviour
 
         var materials = new List<int>();
         // First throws if no evolution master has the before-character's id.
-        var evolutionMaster = SingletonMonoBehaviour<UIPartyEvolutionManager>.Instance.EvolutionMasters.First(x => x.Id == beforeCharacter.CharacterMasterDto.Id);
+        var evolutionMaster = SingletonMonoBehaviour<UIPartyEvolutionManager>.Instance.EvolutionMasters.First(x => x.CharacterId == beforeCharacter.CharacterMasterDto.Id);
         // Collects only slots where both the id and the count are nonzero, in slot order; for
         // example, slots 1 and 3 filled give two materials packed into the first two controllers.
         for (int i = 0; i < 5; i++)

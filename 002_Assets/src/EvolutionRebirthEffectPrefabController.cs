@@ -1,18 +1,16 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Burst.Shared.Dto.Character;
 using UnityEngine.UI;
-using Assets.Scripts.Common;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Core.Character;
 using Assets.Scripts.Core;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.EnumValues;
-using Assets.Scripts.Models;
 using Burst.Shared.Dto.User;
 using UniRx;
-using Assets.Scripts.Localize;
 
 /// <summary>
 /// Plays the sound cues for the evolution or rebirth animation; the On* methods have no callers in

@@ -3,15 +3,15 @@ using System.Collections;
 using System.Collections.Generic;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Common;
+using Burst.Shared.Dto.User;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Flows;
 using Assets.Scripts.Core.Character;
 using Assets.Scripts.Core.EasingFunctions;
-using Assets.Scripts.Core.Sound;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -276,6 +276,89 @@ public partial class FusionEffectPrefabController : MonoBehaviour
 	public void OnFinishedEffect()
 	{
 		AudioSources[AnimationSEs[AnimationSE.最後にキラーン]].Play();
+	}
+
+	/// <summary>
+	/// 強化合成の演出を準備する
+	/// </summary>
+	public void SetFusion(UserEquipCharacterDto before, ExpDto beforeExp, UserEquipCharacterDto after, ExpDto afterExp,
+		UserEquipCharacterDto[] materials, Dictionary<int, UserEquipCharacterDto> afterStatuses)
+	{
+		_animationType = AnimationType.Fusion;
+		_beforeExp = beforeExp;
+		_afterExp = afterExp;
+		_dicStatus = afterStatuses;
+		Prepare(before, after, materials.Length);
+
+		StatusFusionController.FusionPanel.SetActive(true);
+		StatusPlusController.PlusPanel.SetActive(false);
+		StatusFusionController.Initialize(before, after);
+		ExpSliderController.SetData(beforeExp.Exp, beforeExp.NeedTotalExp, beforeExp.Level, before.Level == before.MaxLevel);
+	}
+
+	/// <summary>
+	/// プラス強化の演出を準備する
+	/// </summary>
+	public void SetPlus(UserEquipCharacterDto before, UserEquipCharacterDto after, UserEquipPlusItemDto[] plusItems)
+	{
+		_animationType = AnimationType.Plus;
+		Prepare(before, after, plusItems.Length);
+
+		StatusFusionController.FusionPanel.SetActive(false);
+		StatusPlusController.PlusPanel.SetActive(true);
+		StatusPlusController.Initialize(before, after);
+	}
+
+	/// <summary>
+	/// 両方の演出で共通の準備。素材の数だけ素材枠を出す
+	/// </summary>
+	private void Prepare(UserEquipCharacterDto before, UserEquipCharacterDto after, int materialCount)
+	{
+		_beforeCharacter = before;
+		_afterCharacter = after;
+		_skipedAnimation = false;
+		_skipedStatusAnimation = false;
+
+		Button.gameObject.SetActive(false);
+		ContinueButton.gameObject.SetActive(false);
+		LevelUp.SetActive(false);
+		PlusUp.SetActive(false);
+		DetailPanelCanvasGroup.alpha = 0f;
+		for (var i = 0; i < FusionMaterialPrefabControllers.Length; i++)
+		{
+			FusionMaterialPrefabControllers[i].gameObject.SetActive(i < materialCount);
+		}
+
+		AssetBundleManager.UnloadAssetBundle(_assetBundleStruct.AssetBundlePath);
+		CharacterAssetBundle.GetFullObservable(before.CharacterMasterDto.Id, out _assetBundleStruct)
+			.Subscribe(sprite => BaseCharacterImage.SetCharacterFullImage(sprite), ex => { })
+			.AddTo(this);
+	}
+
+	/// <summary>
+	/// 画面のタップで演出を飛ばし、結果を表示する
+	/// </summary>
+	private void AttachSkipEvent()
+	{
+		gameObject.OnPointerClickAsObservable()
+			.First()
+			.Subscribe(_ =>
+			{
+				_skipedAnimation = true;
+				_skipedStatusAnimation = true;
+				MoveDetailPanelToFinishedPosition();
+				if (_animationType == AnimationType.Fusion)
+				{
+					ExpSliderController.SetData(_afterExp.Exp, _afterExp.NeedTotalExp, _afterExp.Level, _afterCharacter.Level == _afterCharacter.MaxLevel);
+					LevelUp.SetActive(_afterCharacter.Level > _beforeCharacter.Level);
+				}
+				else
+				{
+					PlusUp.SetActive(true);
+				}
+				OnFinishedFusionAnimation();
+			})
+			.AddTo(_disposable);
 	}
 
 	private void OnDestroy()

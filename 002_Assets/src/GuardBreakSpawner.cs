@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Components.Common;
-using Cute;
 using UnityEngine;
 
 public class GuardBreakSpawner : SingletonMonoBehaviour<GuardBreakSpawner> {

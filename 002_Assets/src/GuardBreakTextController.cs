@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using UnityEngine;
 using UniRx;
+using EasingFunctions = Assets.Scripts.Core.EasingFunctions;
 
 /// <summary>
 /// GuardBreak演出用のScript

@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets.Scripts.Components.Battle;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.EasingFunctions;

@@ -44,6 +44,14 @@ public class MultiQuestPhotonRoom : Photon.PunBehaviour
         get { return this.HostUid == this._myUid; }
     }
 
+    /// <summary>
+    /// 入室中のルーム名(ホストのUid)
+    /// </summary>
+    public string RoomName
+    {
+        get { return PhotonNetwork.room.name; }
+    }
+
     public void CreateRoom(UserDeckDto userDeck, string passCode, QuestMasterDto questMaster, string stageName, GvGSanctuaryType sanctuaryType)
     {
         // Creating a room is only allowed from inside the lobby; otherwise the call is silently

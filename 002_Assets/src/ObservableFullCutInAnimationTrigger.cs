@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Common.View.Dto;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Battle.BattleCore;
@@ -24,9 +23,9 @@ public class ObservableFullCutInAnimationTrigger : ObservableTriggerBase
     private readonly Dictionary<BattleConstBase.CharacterAttackType, string> _backGroundTexts =
         new Dictionary<BattleConstBase.CharacterAttackType, string>
         {
-            {BattleConstBase.CharacterAttackType.FullBurst, "BURST ATTACK"},
-            {BattleConstBase.CharacterAttackType.FullLimit, "LIMIT ATTACK"},
-            {BattleConstBase.CharacterAttackType.FullLimitFullLimit, "MAX LIMIT"},
+            {BattleConstBase.CharacterAttackType.バーストアタック, "BURST ATTACK"},
+            {BattleConstBase.CharacterAttackType.リミットアタック, "LIMIT ATTACK"},
+            {BattleConstBase.CharacterAttackType.リミットアタックmax, "MAX LIMIT"},
         };
 
     private readonly CompositeDisposable _disposable = new CompositeDisposable();
@@ -37,9 +36,9 @@ public class ObservableFullCutInAnimationTrigger : ObservableTriggerBase
     {
         switch (attackType)
         {
-            case BattleConstBase.CharacterAttackType.FullLimit:
-            case BattleConstBase.CharacterAttackType.FullLimitFullLimit:
-            case BattleConstBase.CharacterAttackType.FullBurst:
+            case BattleConstBase.CharacterAttackType.リミットアタック:
+            case BattleConstBase.CharacterAttackType.リミットアタックmax:
+            case BattleConstBase.CharacterAttackType.バーストアタック:
                 // Only the three cases above are looked up, so every key reached here exists in
                 // the table; any other attack type goes to default and never risks a missing-key
                 // lookup.

@@ -43,10 +43,10 @@ public partial class QuestResultEffectPrefabController : MonoBehaviour
     /// </summary>
     private static readonly Dictionary<Rarity, int> _rarityObjIndexDict = new Dictionary<Rarity, int>
     {
-        { Rarity.HR, 0 },
-        { Rarity.SR, 1 },
-        { Rarity.R, 2 },
-        { Rarity.N, 3 },
+        { Rarity.SuperRarePlus, 0 },
+        { Rarity.SuperRare, 1 },
+        { Rarity.Rare, 2 },
+        { Rarity.Normal, 3 },
     };
 
     /// <summary>
@@ -147,6 +147,17 @@ public partial class QuestResultEffectPrefabController : MonoBehaviour
                 GetFullCharacterAssetBundle(item.ItemId);
             }
         }
+    }
+
+    /// <summary>
+    /// キャラクターの全身画像を読み込み、読み込めたらキャッシュに入れる
+    /// </summary>
+    private void GetFullCharacterAssetBundle(int itemId)
+    {
+        AssetBundleStruct assetBundleStruct;
+        CharacterAssetBundle.GetFullObservable(itemId, out assetBundleStruct)
+            .Subscribe(sprite => { _newFullCharacterSpriteDict[itemId] = sprite; }, ex => { });
+        _assetBundleStructs.Add(assetBundleStruct);
     }
 
     public void SetNewFullCharacterSprite(Image image, int itemId)

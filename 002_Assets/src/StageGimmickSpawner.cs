@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Collections;
 using Assets.Scripts.Components.Common;
 using Burst.Shared.Dto.Battle.Const;
 using UnityEngine;

@@ -20,7 +20,7 @@ public class UIBurstChainController : MonoBehaviour
         }
         _battleManager = SingletonMonoBehaviour<BattleManager>.Instance;
         // Animator changes are skipped while the button is inactive in the hierarchy.
-        _battleManager.BurstChainState.IsRollingChain.Subscribe(isRolling =>
+        _battleManager.BurstChainState.IsRolling.Subscribe(isRolling =>
         {
             if (!BurstChainBtn.gameObject.activeInHierarchy)
             {
@@ -35,7 +35,7 @@ public class UIBurstChainController : MonoBehaviour
 
             BurstChainBtn.GetComponent<Animator>().SetBool("IsEnd", true);
         },ex => {});
-        _battleManager.BurstChainState.IsExecutingChain.Subscribe(isExecuting =>
+        _battleManager.BurstChainState.IsExecuting.Subscribe(isExecuting =>
         {
             // The button is re-enabled only when execution ends. Disabling it is handled
             // elsewhere.
@@ -51,7 +51,7 @@ public class UIBurstChainController : MonoBehaviour
         // アニメーション終了時に確認中にする
         yield return new WaitForSeconds(1);
         // Set after a fixed one-second wait, meant to cover the first roll animation.
-        _battleManager.BurstChainState.SetIsCheckingChain(true);
+        _battleManager.BurstChainState.SetIsRolling(true);
     }
 
     public void ClickChain()

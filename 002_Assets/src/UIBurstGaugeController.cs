@@ -27,7 +27,7 @@ public class UIBurstGaugeController : MonoBehaviour
         }
         // _gaugeImg is never assigned here, so fillAmount and the sprite setters depend on it
         // being set elsewhere.
-        SingletonMonoBehaviour<BattleManager>.Instance.BpfCtrl.AddPoint.Subscribe(point =>
+        SingletonMonoBehaviour<BattleManager>.Instance.BurstAttackState.BurstGauge.BurstPoint.Subscribe(point =>
         {
             // A new point stops any running tween, which then starts from the partially reached
             // _count.

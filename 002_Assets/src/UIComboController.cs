@@ -34,7 +34,7 @@ public class UIComboController : MonoBehaviour
         {
             yield return null;
         }
-        SingletonMonoBehaviour<BattleManager>.Instance.SkillCtrl.IncrementCombo.Subscribe(count =>
+        SingletonMonoBehaviour<BattleManager>.Instance.Combo.Count.Subscribe(count =>
         {
             if (count == 0)
             {

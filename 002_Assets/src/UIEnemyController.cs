@@ -30,7 +30,7 @@ public class UIEnemyController : MonoBehaviour
         }
 
         while (battleManager.Battle == null ||
-               battleManager.Battle.Characters == null ||
+               battleManager.Enemies == null ||
                battleManager.TargetDeckPosition == null ||
                battleManager.Turn == null)
         {
@@ -131,7 +131,7 @@ public class UIEnemyController : MonoBehaviour
         // 前回のHPを保存する変数
         var beforeHitPoint = enemy.HitPoint;
 
-        enemy.OnChangedHitPoint.Select(x => x).Subscribe(hitPoint =>
+        enemy.OnChangeHitPointAsObserverable().Select(x => x).Subscribe(hitPoint =>
         {
             // 表示中の対象でない場合は処理を抜ける
             if (_targetDeckPosition != enemy.DeckPosition)

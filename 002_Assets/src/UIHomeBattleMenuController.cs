@@ -3,9 +3,7 @@ using System.Collections;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Sources.UI.Controller.Alert;
 using Burst.Shared.Dto.Home;
-using UI.Common.Systems;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -130,6 +128,14 @@ public partial class UIHomeBattleMenuController : MonoBehaviour
 			BattleButton.GetComponent<Animator>().SetBool("Badge", true);
 	    }
 	}
+
+    public void OnClickBattle()
+    {
+        // 開いている間はバッジを消す
+        BattleButton.GetComponent<Animator>().SetBool("Badge", false);
+
+        StartCoroutine(ShowCoroutine());
+    }
 
     public void OnClickClose()
     {

@@ -4,7 +4,6 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Dto.Skill.Abilities;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,5 @@
 using Assets.Scripts.Core.Battle.BattleCore;
+using Assets.Scripts.Components.Common;
 using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 

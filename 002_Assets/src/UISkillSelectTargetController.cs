@@ -85,7 +85,7 @@ public class UISkillSelectTargetController : MonoBehaviour
 		var chara = charaController.Character;
 		Sprite icon;
 		if (SingletonMonoBehaviour<BattleDataHolder>.Instance.IsGvGFirst
-			&& chara.PlayerType == BattleConstBase.PlayerType.Friend)
+			&& chara.PlayerType == BattleConstBase.PlayerType.Enemy)
 		{
 			if (!SingletonMonoBehaviour<CharacterLoader>.Instance.TryGetPartIconAsset(chara.CharacterId, chara.DeckPosition, out icon))
 			{
@@ -120,13 +120,13 @@ public class UISkillSelectTargetController : MonoBehaviour
 		// A dead target gets only the dead state, with no poison or paralysis shown.
 		if (chara.IsAlive.Value)
 		{
-			var poison = chara.GetAbnormalState(BattleConstBase.CharacterAbnormalState.Poison);
+			var poison = chara.GetAbnormalState(BattleConstBase.CharacterAbnormalState.毒);
 			if (poison != null)
 			{
 				TargetAnimation.StatePoisonStart();
 			}
 
-			var paralysis = chara.GetAbnormalState(BattleConstBase.CharacterAbnormalState.Paralysis);
+			var paralysis = chara.GetAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺);
 			if (paralysis != null)
 			{
 				TargetAnimation.StateParalyStart();

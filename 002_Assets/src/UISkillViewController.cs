@@ -7,6 +7,7 @@ using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using UnityEngine;
 using UnityEngine.UI;
+using Yielder = Assets.Scripts.Core.Battle.BattleCore.Yielder;
 
 /// <summary>
 /// Runs the skill screen: shows the skill buttons one after another, tracks the chosen skill and

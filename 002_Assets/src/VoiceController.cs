@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.Core.Extensions;
 using Assets.Scripts.Core.Sounds;
 using Assets.Scripts.Extensions;
 using UniRx;

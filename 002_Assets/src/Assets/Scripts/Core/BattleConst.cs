@@ -124,20 +124,20 @@ namespace Assets.Scripts.Core
         public static readonly Dictionary<DeckPosition, Vector3> PlayerSidePositions =
             new Dictionary<DeckPosition, Vector3>
                 {
-                    {DeckPosition.One, new Vector3(2.6f, 3.1f)},
-                    {DeckPosition.Two, new Vector3(1f, 2.5f)},
-                    {DeckPosition.Three, new Vector3(1.5f, 0.5f)},
-                    {DeckPosition.Four, new Vector3(3.10f, 1.2f)},
-                    {DeckPosition.Five, new Vector3(2.0f, 1.9f)},
+                    {DeckPosition.Position1, new Vector3(2.6f, 3.1f)},
+                    {DeckPosition.Position2, new Vector3(1f, 2.5f)},
+                    {DeckPosition.Position3, new Vector3(1.5f, 0.5f)},
+                    {DeckPosition.Position4, new Vector3(3.10f, 1.2f)},
+                    {DeckPosition.Position5, new Vector3(2.0f, 1.9f)},
                 };
 
         public static readonly Dictionary<DeckPosition, Vector3> EnemySidePositions = new Dictionary<DeckPosition, Vector3>
                                                                                         {
-                                                                                            {DeckPosition.One, new Vector3(-2.6f, 3.1f)},
-                                                                                            {DeckPosition.Two, new Vector3(-1f, 2.5f)},
-                                                                                            {DeckPosition.Three, new Vector3(-1.5f, 0.5f)},
-                                                                                            {DeckPosition.Four, new Vector3(-3.10f, 1.2f)},
-                                                                                            {DeckPosition.Five, new Vector3(-2.0f, 1.9f)},
+                                                                                            {DeckPosition.Position1, new Vector3(-2.6f, 3.1f)},
+                                                                                            {DeckPosition.Position2, new Vector3(-1f, 2.5f)},
+                                                                                            {DeckPosition.Position3, new Vector3(-1.5f, 0.5f)},
+                                                                                            {DeckPosition.Position4, new Vector3(-3.10f, 1.2f)},
+                                                                                            {DeckPosition.Position5, new Vector3(-2.0f, 1.9f)},
                                                                                         };
 
         /// <summary>
@@ -145,22 +145,22 @@ namespace Assets.Scripts.Core
         /// </summary>
         public static readonly Dictionary<DeckPosition, int> EnemyTargetingRate = new Dictionary<DeckPosition, int>
                                                                                     {
-                                                                                        {DeckPosition.One, 20},
-                                                                                        {DeckPosition.Two, 30},
-                                                                                        {DeckPosition.Three, 20},
-                                                                                        {DeckPosition.Four, 10},
-                                                                                        {DeckPosition.Five, 20},
+                                                                                        {DeckPosition.Position1, 20},
+                                                                                        {DeckPosition.Position2, 30},
+                                                                                        {DeckPosition.Position3, 20},
+                                                                                        {DeckPosition.Position4, 10},
+                                                                                        {DeckPosition.Position5, 20},
                                                                                     };
         /// <summary>
         /// Offsets are negative on x; they are given for the player side.
         /// </summary>
         public static readonly Dictionary<DeckPosition, Vector3> MeleeAttackPositionOffset = new Dictionary<DeckPosition, Vector3>
                                                                                             {
-                                                                                                {DeckPosition.One, new Vector3(-1.85f, -0.4f)},
-                                                                                                {DeckPosition.Two, new Vector3(-1.1f, -0.1f)},
-                                                                                                {DeckPosition.Three, new Vector3(-1.1f, 0.35f)},
-                                                                                                {DeckPosition.Four, new Vector3(-2.4f, 0.40f)},
-                                                                                                {DeckPosition.Five, new Vector3(-1.58f, -0.1f)}
+                                                                                                {DeckPosition.Position1, new Vector3(-1.85f, -0.4f)},
+                                                                                                {DeckPosition.Position2, new Vector3(-1.1f, -0.1f)},
+                                                                                                {DeckPosition.Position3, new Vector3(-1.1f, 0.35f)},
+                                                                                                {DeckPosition.Position4, new Vector3(-2.4f, 0.40f)},
+                                                                                                {DeckPosition.Position5, new Vector3(-1.58f, -0.1f)}
                                                                                             };
 
         /// <summary>
@@ -168,12 +168,12 @@ namespace Assets.Scripts.Core
         /// </summary>
         public static readonly Dictionary<ElementType, Color32> FullCutInColor = new Dictionary<ElementType, Color32>
         {
-                { ElementType.Fire, new Color32(255, 42, 00, 255) },
-                { ElementType.Water, new Color32(00, 85, 255, 255) },
-                { ElementType.Earth, new Color32(00, 204, 00, 255) },
-                { ElementType.Light, new Color32(135, 0, 204, 255) },
-                { ElementType.Darkness, new Color32(255, 200, 00, 255) },
-                { ElementType.Other, new Color32(60, 60, 60, 255) },
+                { ElementType.火, new Color32(255, 42, 00, 255) },
+                { ElementType.水, new Color32(00, 85, 255, 255) },
+                { ElementType.木, new Color32(00, 204, 00, 255) },
+                { ElementType.闇, new Color32(135, 0, 204, 255) },
+                { ElementType.光, new Color32(255, 200, 00, 255) },
+                { ElementType.無, new Color32(60, 60, 60, 255) },
         };
 
         /// <summary>
@@ -182,11 +182,11 @@ namespace Assets.Scripts.Core
         /// </summary>
         public static readonly Dictionary<DeckPosition, int> TargetRate = new Dictionary<DeckPosition, int>
                                                                            {
-                                                                               {DeckPosition.One, 20},
-                                                                               {DeckPosition.Two, 35},
-                                                                               {DeckPosition.Three, 20},
-                                                                               {DeckPosition.Four, 10},
-                                                                               {DeckPosition.Five, 15},
+                                                                               {DeckPosition.Position1, 20},
+                                                                               {DeckPosition.Position2, 35},
+                                                                               {DeckPosition.Position3, 20},
+                                                                               {DeckPosition.Position4, 10},
+                                                                               {DeckPosition.Position5, 15},
                                                                            };
 
         /// <summary>

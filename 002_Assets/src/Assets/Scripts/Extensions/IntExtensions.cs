@@ -141,5 +141,13 @@ namespace Assets.Scripts.Extensions
             // 32.
             return ((h1 << 5) + h1) ^ h2;
         }
+
+        /// <summary>
+        /// 端末の地域設定に依らない数字の文字列
+        /// </summary>
+        public static string BurstToString(this int source)
+        {
+            return source.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
     }
 }
