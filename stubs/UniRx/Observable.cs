@@ -133,6 +133,7 @@ namespace UniRx
         public static IObservable<T> First<T>(this IObservable<T> source) => Rx.FirstAsync(source);
 
         public static IObservable<T> First<T>(this IObservable<T> source, Func<T, bool> predicate) => Rx.FirstAsync(source, predicate);
+        public static IObservable<T> FirstOrDefault<T>(this IObservable<T> source) => Rx.FirstOrDefaultAsync(source);
 
         public static IObservable<T> Take<T>(this IObservable<T> source, int count) => Rx.Take(source, count);
 

@@ -80,6 +80,10 @@ namespace Burst.Shared.Common
             暗器 = 24,
             バズーカ = 25,
             刀 = 26,
+            // Item attacks, which the battle client reads and no weapon above stands for.
+            Item = 27,
+            AssignedItem = 28,
+            SpecialItem = 29,
         }
 
         /// <summary>

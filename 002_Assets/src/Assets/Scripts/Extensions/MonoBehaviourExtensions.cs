@@ -44,6 +44,14 @@ namespace Assets.Scripts.Extensions
             return self.StartCoroutine(Parallel(self, routines));
         }
 
+        /// <summary>
+        /// コルーチンを runner 上で同時に開始し、全て終わるまで待つ
+        /// </summary>
+        public static Coroutine StartCoroutineParallel(this IEnumerator[] routines, MonoBehaviour runner)
+        {
+            return runner.StartCoroutineParallel(routines);
+        }
+
         private static IEnumerator Parallel(MonoBehaviour self, IEnumerator[] routines)
         {
             var running = routines.Select(self.StartCoroutine).ToArray();
@@ -72,6 +80,23 @@ namespace Assets.Scripts.Extensions
                 onComplete();
             }
             yield break;
+        }
+
+        /// <summary>
+        /// コルーチンを順に一つずつ実行する
+        /// </summary>
+        public static Coroutine StartCoroutineContinue(this MonoBehaviour self, IEnumerable<IEnumerator> routines)
+        {
+            return self.StartCoroutineContinue(routines, null);
+        }
+
+        /// <summary>
+        /// 処理をコルーチンにする。action の後で yielder を待つ
+        /// </summary>
+        public static IEnumerator ConvertToCoroutine(this MonoBehaviour self, UnityAction action, YieldInstruction yielder)
+        {
+            action();
+            yield return yielder;
         }
 
         /// <summary>

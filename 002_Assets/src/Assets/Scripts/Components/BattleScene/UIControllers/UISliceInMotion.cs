@@ -5,7 +5,6 @@ using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
-using Core.Burst.Shared.Dto.Battle.Secret;
 
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,7 +25,7 @@ namespace Assets.Scripts.Components.BattleScene.UIControllers {
 			Sprite spriteView;
 			if(characterId.HasValue) {
 				// IconAssetBundlePathを生成し存在確認
-				string assetPath = CharacterAssetBundle.GetBattleIconAssetBundlePath(characterId.Value);
+				var assetPath = CharacterAssetBundle.GetBattleIconAssetBundlePath(characterId.Value);
 				if(!SingletonMonoBehaviour<CharacterLoader>.Instance.TryGetIconAsset(characterId.Value, out spriteView)) {
 					UISliceInController.StartCoroutineContinue(
 						new IEnumerator[] {

@@ -1,3 +1,4 @@
+using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Extensions;
 using UnityEngine;

@@ -43,6 +43,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         /// </summary>
         private IDisposable _disposable;
 
+        public UIBurstAlertMotion(UIBurstAlertController alertController, UIBurstGaugeController gaugeController)
+        {
+            BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
+            AlertController = alertController;
+            GaugeController = gaugeController;
+            Animator = alertController.SelfAnimator;
+        }
+
         public virtual void MoveBurstOn()
         {
             BattleManager.BurstAttackState.IsCheckingCancel = true;
@@ -188,19 +196,19 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             switch (deckPosition)
             {
-                case DeckPosition.PositionOne:
+                case DeckPosition.Position1:
                     SetFlickObject(_position1, true);
                     break;
-                case DeckPosition.PositionTwo:
+                case DeckPosition.Position2:
                     SetFlickObject(_position2, true);
                     break;
-                case DeckPosition.PositionThree:
+                case DeckPosition.Position3:
                     SetFlickObject(_position3, true);
                     break;
-                case DeckPosition.PositionFour:
+                case DeckPosition.Position4:
                     SetFlickObject(_position4, true);
                     break;
-                case DeckPosition.PositionFive:
+                case DeckPosition.Position5:
                     SetFlickObject(_position5, true);
                     break;
                 default:

@@ -39,6 +39,24 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 			get { return _attackMotions; }
 		}
 
+		public Attack(AbstractCharacterController characterController, CharacterAnimation characterAnimation, AttackMotion[] attackMotions)
+		{
+			CharacterController = characterController;
+			Character = characterController.Character;
+			CharacterAnimation = characterAnimation;
+			BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
+			_attackMotions = attackMotions;
+			// One tap per motion: RestCount falls from MaxCount to 0 as Count rises.
+			MaxCount = attackMotions.Length;
+			Count = new ReactiveProperty<int>(0);
+			RestCount = Count.Select(x => MaxCount - x).ToReadOnlyReactiveProperty();
+			MotionQueue = new Queue<AttackMotion>();
+			MotionExecuteQueue = new Queue<AttackMotion>();
+			Result = new List<AttackResultDto>();
+			LastTargetDeckPositions = new List<DeckPosition>();
+			InitializeQueue();
+		}
+
 		public virtual void InitializeCount()
 		{
 			Count.Value = 0;
@@ -113,11 +131,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
 				var attackResult = BattleArithmetic.GetAttackResultModel(arithmeticParameter);
 				var isLastHit = hitCount == motion.HitCount;
-				attackResult = BattleManager.Battle.StageGimmick.ExecuteAttackAddResultPredictAction(attackResult, true, isLastHit, CharacterAttackType.Normal);
+				attackResult = BattleManager.Battle.StageGimmick.ExecuteAttackAddResultPredictAction(attackResult, true, isLastHit, CharacterAttackType.通常攻撃);
 
-				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.ElementBarrier))
+				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.属性バリア))
 				{
-					var abnormalState = targetCharacter.Character.GetAbnormalState(CharacterAbnormalState.ElementBarrier);
+					var abnormalState = targetCharacter.Character.GetAbnormalState(CharacterAbnormalState.属性バリア);
 					if (abnormalState != null)
 					{
 						var attackCharacterController = SingletonMonoBehaviour<BattleManager>.Instance.GetAttackCharacterController(Character.DeckPosition);
@@ -125,22 +143,22 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 					}
 				}
 
-				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.PerfectDefense))
+				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.絶対防御))
 				{
-					var perfectDefenseAbnormalState = targetCharacter.Character.GetAbnormalState(CharacterAbnormalState.PerfectDefense);
+					var perfectDefenseAbnormalState = targetCharacter.Character.GetAbnormalState(CharacterAbnormalState.絶対防御);
 					if (perfectDefenseAbnormalState != null)
 					{
 						attackResult = targetCharacter.Character.ExecutePerfectDefense(attackResult, targetCharacter);
 					}
 				}
 
-				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.Reflection))
+				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.反射))
 				{
-					var reflectionAbnormalState = targetCharacter.Character.GetAbnormalState(CharacterAbnormalState.Reflection);
+					var reflectionAbnormalState = targetCharacter.Character.GetAbnormalState(CharacterAbnormalState.反射);
 					if (reflectionAbnormalState != null)
 					{
 						double returnDamagePercentage;
-						attackResult = targetCharacter.Character.CalculateReflection(reflectionAbnormalState.Value, CharacterAbnormalState.Reflection, attackResult, out returnDamagePercentage);
+						attackResult = targetCharacter.Character.CalculateReflection(reflectionAbnormalState.Value, CharacterAbnormalState.反射, attackResult, out returnDamagePercentage);
 					}
 				}
 
@@ -300,7 +318,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 			var motion = AttackMotions.First(x => x.AttackCount == attackCount);
 			var isLastHit = motion.HitCount == attackResults.First().CurrentHitCount;
 			SingletonMonoBehaviour<BattleSoundEffectManager>.Instance.PlayAttackSe(motion.SoundEffectId);
-			attackResults = attackResults.Select(x => BattleManager.Battle.StageGimmick.ExecuteAttackResultAction(x, true, isLastHit, CharacterAttackType.Normal)).ToArray();
+			attackResults = attackResults.Select(x => BattleManager.Battle.StageGimmick.ExecuteAttackResultAction(x, true, isLastHit, CharacterAttackType.通常攻撃)).ToArray();
 			for (var i = 0; i < attackResults.Length; i++)
 			{
 				var targetCharacter = BattleManager.GetTargetCharacterController(attackResults[i].TargetDeckPosition);
@@ -336,19 +354,19 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 					attackResults[i] = Character.PassiveSkill.ExeucteAttackResultEffect(attackResults[i]);
 				}
 
-				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.ElementBarrier))
+				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.属性バリア))
 				{
 					attackResults[i] = targetCharacter.Character.ExecuteElementBarrier(attackResults[i], CharacterController);
 				}
 
-				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.PerfectDefense))
+				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.絶対防御))
 				{
 					attackResults[i] =targetCharacter.Character.ExecutePerfectDefense(attackResults[i], targetCharacter);
 				}
 
-				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.Reflection))
+				if (targetCharacter.Character.HasAbnormalState(CharacterAbnormalState.反射))
 				{
-					attackResults[i] = targetCharacter.Character.ExecuteReflection(CharacterAbnormalState.Reflection, attackResults[i]);
+					attackResults[i] = targetCharacter.Character.ExecuteReflection(CharacterAbnormalState.反射, attackResults[i]);
 				}
 
 				attackResults[i] = BattleManager.AuraGimmick.OnExeucteAttackResultEffect(CharacterController, targetCharacter, attackResults[i], isLastHit);
@@ -359,7 +377,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 				{
 					targetCharacter.RemoveReserveTarget(false, attackResults[i].DeckPosition, attackResults[i].AttackCount);
                 }
-                targetCharacter.CharacterMotion.Damage(attackResults[i], CharacterAttackType.Normal);
+                targetCharacter.CharacterMotion.Damage(attackResults[i], CharacterAttackType.通常攻撃);
 				// While the target's shield is broken, every hit raises the combo and adds a
 				// combo-scaled burst bonus.
 				if (targetCharacter.Character.IsShieldBreak.Value)
@@ -384,7 +402,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 					BattleManager.BurstAttackState.BurstGauge.IncrementOverKillBonus(burstGaugeAddOnRate);
 				}
 
-				if (attackResults[i].ElementAffinityType == ElementAffinityType.Affinity)
+				if (attackResults[i].ElementAffinityType == ElementAffinityType.有利)
 				{
 					BattleManager.BurstAttackState.BurstGauge.IncrementElementBonus(burstGaugeAddOnRate);
 				}

@@ -8,8 +8,6 @@ using UniRx;
 namespace Assets.Scripts.Core.Battle.BattleCore
 {
     using Assets.Scripts.Components.Common;
-    using Assets.Scripts.Components.Common.Account;
-    using Assets.Scripts.Core.Asset;
     using Assets.Scripts.Extensions;
     using Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks;
     using Assets.Scripts.Core.Battle.BattleCore.PassiveSkills;
@@ -17,7 +15,6 @@ namespace Assets.Scripts.Core.Battle.BattleCore
     using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Battle.Const;
     using Burst.Shared.Dto.Character;
-    using Burst.Shared.DtoWeb.Response.Stamina;
     using System;
 
     // NOTE: モンスターとパーティメンバーのみ生成する
@@ -34,7 +31,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             IsEnd = new ReactiveProperty<bool>(false);
             Count = new ReactiveProperty<int>(0);
             IsPreparingNextBattle = new ReactiveProperty<bool>(false);
-            BattleStatus = new ReactiveProperty<BattleConstBase.BattleStatus>(BattleConstBase.BattleStatus.None);
+            BattleStatus = new ReactiveProperty<BattleConstBase.BattleStatus>(BattleConstBase.BattleStatus.バトル前);
             Increment();
         }
 
@@ -284,7 +281,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 battleManager.Battle.PrepareEnemyEncount();
 
                 // 演出開始
-                SingletonMonoBehaviour<UIRootManager>.Instance.TransitionController.AnimationActive();
+                SingletonMonoBehaviour<UIRootManager>.Instance.TransitionController.AnimationActive(null);
             });
 
             var uiInvisible = battleManager.ConvertToCoroutine(() =>
@@ -410,7 +407,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 // Lose.
                 if(BattleManager.Players.All(x => x.IsCompletedDead))
                 {
-                    BattleStatus.Value = BattleConstBase.BattleStatus.Lose;
+                    BattleStatus.Value = BattleConstBase.BattleStatus.敗北;
                     BattleManager.AllCharacterControllers.Where(x => x).ForEach(x => x.CharacterAnimation.Idle());
                     
                     var battleMaster = BattleManager.QuestMaster.BattleMasters.First(x => x.BattleCount == CurrentBattleCount);
@@ -425,7 +422,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             {
                 if(BattleManager.Enemies.All(x => x.IsCompletedDead))
                 {
-                    BattleStatus.Value = BattleConstBase.BattleStatus.Win;
+                    BattleStatus.Value = BattleConstBase.BattleStatus.勝利;
                     BattleManager.AllCharacterControllers.Where(x => x).ForEach(x => x.CharacterAnimation.Idle());
 
                     var battleMaster = BattleManager.QuestMaster.BattleMasters.First(x => x.BattleCount == CurrentBattleCount);
@@ -467,7 +464,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             var battleMaster = BattleManager.QuestMaster.BattleMasters.FirstOrDefault(x => x.BattleCount == battleCount);
             if (battleMaster == null) return false;
             CurrentBattleCount = battleMaster.BattleCount;
-            BattleStatus.Value = BattleConstBase.BattleStatus.Doing;
+            BattleStatus.Value = BattleConstBase.BattleStatus.バトル中;
             battleMaster.BattleStatus = BattleStatus.Value;
 
             // クエスト継続の場合ショウ終わる
@@ -559,7 +556,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 , null
                 , SingletonMonoBehaviour<BattleDataHolder>.Instance.BattleApiModel.LimitGauge != null
                     ? SingletonMonoBehaviour<BattleDataHolder>.Instance.BattleApiModel.LimitGauge.ModeType
-                    : BattleConstBase.LimitGimmickModeType.GaugeAlgorithmDd
+                    : BattleConstBase.LimitGimmickModeType.Normal
                 , SingletonMonoBehaviour<BattleDataHolder>.Instance.BattleApiModel.LimitGauge != null
                     ? SingletonMonoBehaviour<BattleDataHolder>.Instance.BattleApiModel.LimitGauge.CurrentGaugeValue
                     : 0
@@ -577,7 +574,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 // each later one.
                 if (IsLast)
                 {
-                    if (this.BattleStatus.Value == BattleConstBase.BattleStatus.Win)
+                    if (this.BattleStatus.Value == BattleConstBase.BattleStatus.勝利)
                     {
                         if (!SingletonMonoBehaviour<QuestResultController>.Instance.QuestResultMotion.IsExecuteAnimation)
                         {
@@ -620,7 +617,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             battleMaster.BattleStatus = BattleStatus.Value;
 
             //  BattleStatus.ValueがWinの場合、最終バトルもMoveNextBattle()の所に来る為、最終バトルは下記の処理を通らないように対応
-            var nextBattleMaster = BattleManager.QuestMaster.BattleMasters.FirstOrDefault(x => (x.BattleCount != CurrentBattleCount && x.BattleStatus == BattleConstBase.BattleStatus.None));
+            var nextBattleMaster = BattleManager.QuestMaster.BattleMasters.FirstOrDefault(x => (x.BattleCount != CurrentBattleCount && x.BattleStatus == BattleConstBase.BattleStatus.バトル前));
             if (nextBattleMaster == null) yield break;
 
             var battleCount = nextBattleMaster.BattleCount;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Components.Battle;
 using Assets.Scripts.Components.BattleScene.UIControllers;
 using Assets.Scripts.Core.Battle.BattleCore.Arena;
 using Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks;
@@ -7,7 +6,6 @@ using Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks.Multi;
 using Assets.Scripts.Core.Battle.BattleCore.GvGFirst;
 using Assets.Scripts.Core.Battle.BattleCore.GvGFirst.LimitGimmicks;
 using Assets.Scripts.Core.Battle.BattleCore.GvGSecond;
-using Assets.Scripts.Core.Battle.BattleCore.Interface;
 using Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks;
 using Assets.Scripts.Core.Battle.BattleCore.Multi;
 using Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Components.Battle.UI;
 using Assets.Scripts.Components.Common;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
@@ -68,7 +67,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             get
             {
-                if (CharacterController.PlayerType == BattleConstBase.PlayerType.Myself)
+                if (CharacterController.PlayerType == BattleConstBase.PlayerType.Player)
                 {
                     // Our side counts as casting while turns remain. The other side also counts as
                     // casting when it has no motion or the motion's CastTurn is zero, so it can
@@ -94,7 +93,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                        Character.IsAlive.Value &&
                        !IsCastTurn &&
                        !CharacterController.IsGuard &&
-                       !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Paralysis) &&
+                       !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺) &&
                        !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Confusion) &&
                        !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Freeze);
             }
@@ -249,7 +248,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             // バーストアタック実行中にする
             BattleManager.BurstAttackState.IsExecuting.Value = true;
             // プレイヤーの場合
-            if (CharacterController.PlayerType == BattleConstBase.PlayerType.Myself)
+            if (CharacterController.PlayerType == BattleConstBase.PlayerType.Player)
             {
                 BattleManager.BurstAttackState.AddBurstAttackExecuteList(Character.DeckPosition);
 
@@ -285,6 +284,32 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         }
 
         /// <summary>
+        ///     コマンド入力済みのバーストアタックを実行する（カットインを出し、モーションを積む）
+        /// </summary>
+        public virtual bool Execute()
+        {
+            if (!IsInputCommand)
+            {
+                return false;
+            }
+
+            IsInputCommand = false;
+            IsAlreadyExecuted = true;
+            Character.BurstAttackExecutionCount++;
+            MotionExecuteQueue.Enqueue(_burstAttackMotion);
+
+            BattleManager.BurstAttackState.BurstAttackCutIns[CharacterController.PlayerType].SetCharacter(
+                Character, Character.DeckPosition, _burstAttackMotion.Name, BattleConstBase.CharacterAttackType.バーストアタック);
+            OnAnimationPause();
+            return true;
+        }
+
+        public virtual bool SendExecute(bool isForced = false)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
         ///     攻撃モーションを準備する
         /// </summary>
         public void PrepareMotion()
@@ -313,7 +338,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             bool isLastHit = BurstAttackMotion.HitCount == attackResults.First().CurrentHitCount;
 
             // ギミック処理のリザルト置換
-            attackResults = attackResults.Select(x => BattleManager.Battle.StageGimmick.ExecuteAttackResultAction(x, true, isLastHit, BattleConstBase.CharacterAttackType.BURST))
+            attackResults = attackResults.Select(x => BattleManager.Battle.StageGimmick.ExecuteAttackResultAction(x, true, isLastHit, BattleConstBase.CharacterAttackType.バーストアタック))
                                          .ToArray();
 
             // リザルト登録
@@ -364,14 +389,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 // （絶対逃走はスルー）
                 // </summary>
                 if (targetCharacterController.Character.HasAbnormalState(
-                                BattleConstBase.CharacterAbnormalState.ElementBarrier))
+                                BattleConstBase.CharacterAbnormalState.属性バリア))
                 {
                     attackResults[i] = targetCharacterController.Character.ExecuteElementBarrier(
                         attackResults[i], CharacterController);
                 }
 
                 if (targetCharacterController.Character.HasAbnormalState(
-                                BattleConstBase.CharacterAbnormalState.PerfectDefense))
+                                BattleConstBase.CharacterAbnormalState.絶対防御))
                 {
                     attackResults[i] = targetCharacterController.Character.ExecutePerfectDefense(
                         attackResults[i], targetCharacterController);
@@ -379,14 +404,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
                 // NOTE: 反射と吸収は同時効果が出ていたら、反射が優先
                 if (targetCharacterController.Character.HasAbnormalState(
-                                BattleConstBase.CharacterAbnormalState.Reflection))
+                                BattleConstBase.CharacterAbnormalState.反射))
                 {
-                    attackResults[i] = targetCharacterController.Character.ExecuteReflection(BattleConstBase.CharacterAbnormalState.Reflection, attackResults[i]);
+                    attackResults[i] = targetCharacterController.Character.ExecuteReflection(BattleConstBase.CharacterAbnormalState.反射, attackResults[i]);
                 }
                 else if (targetCharacterController.Character.HasAbnormalState(
-                               BattleConstBase.CharacterAbnormalState.Absorption))
+                               BattleConstBase.CharacterAbnormalState.攻撃スキル吸収))
                 {
-                    attackResults[i] = targetCharacterController.Character.ExecuteAbsorption(BattleConstBase.CharacterAbnormalState.Absorption, attackResults[i]);
+                    attackResults[i] = targetCharacterController.Character.ExecuteAbsorption(BattleConstBase.CharacterAbnormalState.攻撃スキル吸収, attackResults[i]);
                 }
 
                 // The combo grows by one per result against a shield-broken target, so a
@@ -417,7 +442,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 targetCharacterController.OnBurstDamage(attackResults[i], isLastHit, true);
 
                 // ボーナスによるバーストゲージ増加
-                if (attackResults[i].ElementAffinityType == BattleConstBase.ElementAffinityType.Good)
+                if (attackResults[i].ElementAffinityType == BattleConstBase.ElementAffinityType.有利)
                 {
                     // These bonus calls pass zero, so any increase comes from the gauge itself.
                     BattleManager.BurstAttackState.BurstGauge.IncrementElementBonus(0f);
@@ -506,9 +531,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             else
             {
                 // The effect spawns at the back-3 slot on the side opposite the attacker.
-                var spawnPosition = Character.PlayerType != BattleConstBase.PlayerType.Myself
-                                        ? BattleConst.PlayerSidePositions[DeckPosition.Back3]
-                                        : BattleConst.EnemySidePositions[DeckPosition.Back3];
+                var spawnPosition = Character.PlayerType != BattleConstBase.PlayerType.Player
+                                        ? BattleConst.PlayerSidePositions[DeckPosition.Position5]
+                                        : BattleConst.EnemySidePositions[DeckPosition.Position5];
 
                 SingletonMonoBehaviour<DamageEffectSpawner>.Instance.SpawnBurstDamageEffect(
                     CharacterController,

@@ -2,7 +2,6 @@ using System.Linq;
 using Assets.Scripts.Components.Common;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.Shared.Dto.Battle.Core.Master;
 using Newtonsoft.Json;
 using UniRx;
 using UnityEngine;

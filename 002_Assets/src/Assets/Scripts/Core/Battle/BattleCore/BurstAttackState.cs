@@ -33,8 +33,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             var resourceManager = SingletonMonoBehaviour<BattleResourceManager>.Instance;
             // One cut-in is spawned per side when this object is built and reused afterwards;
             // constructing this class twice spawns them again.
-            BurstAttackCutIns.Add(PlayerType.Player, resourceManager.Spawn(resourceManager.FullCutinPlayerPrefab, resourceManager.FullCutinParent));
-            BurstAttackCutIns.Add(PlayerType.Enemy, resourceManager.Spawn(resourceManager.FullCutinEnemyPrefab, resourceManager.FullCutinParent));
+            BurstAttackCutIns.Add(PlayerType.Player, resourceManager.Spawn<ObservableFullCutInAnimationTrigger>(resourceManager.FullCutinPlayerPrefab, resourceManager.FullCutinParent));
+            BurstAttackCutIns.Add(PlayerType.Enemy, resourceManager.Spawn<ObservableFullCutInAnimationTrigger>(resourceManager.FullCutinEnemyPrefab, resourceManager.FullCutinParent));
             _isCancelBurstAttack = new ReactiveProperty<bool>(false);
             // Outside code sees only the read-only view; the flag is changed only through
             // SetCancelBurstAttack.
@@ -109,6 +109,23 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         /// Burstアタックカットインの辞書
         /// </summary>
         public readonly Dictionary<PlayerType, ObservableFullCutInAnimationTrigger> BurstAttackCutIns = new Dictionary<PlayerType, ObservableFullCutInAnimationTrigger>();
+
+        /// <summary>
+        /// バトル開始時の初期化：履歴とフラグを戻し、ゲージに合わせてバーストアタックの可否を更新する
+        /// </summary>
+        public void Initialize()
+        {
+            ResetHistory();
+            IsCheckingCancel = false;
+            IsExecuting.Value = false;
+            SetCancelBurstAttack(false);
+
+            Disposable?.Dispose();
+            // A full gauge opens the burst attacks; once one has run, the others may follow while
+            // points are left.
+            Disposable = BurstGauge.BurstPoint.Subscribe(point =>
+                CanExecute.Value = BurstGauge.IsMaxBurstGauge.Value || BurstAttackExecuteCount > 0 && point > 0);
+        }
 
         /// <summary>
         /// 指定したキャラは連結中かどうか

@@ -53,6 +53,22 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         /// <summary>Readyで使う。全てのDisposableを取得。</summary>
         private readonly CompositeDisposable _disposable;
 
+        /// <param name="target">チェイン数の順にカットインを子に持つオブジェクト</param>
+        public BurstChain(GameObject target)
+        {
+            BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
+            BurstAttackState = BattleManager.BurstAttackState;
+            BurstChainState = BattleManager.BurstChainState;
+            _disposable = new CompositeDisposable();
+            CutInDic = new Dictionary<int, BurstChainCutInController>();
+            var cutIns = target.GetComponentsInChildren<BurstChainCutInController>(true);
+            for (var i = 0; i < cutIns.Length; i++)
+            {
+                // The first cut-in is for a chain of 1, the fifth for a chain of 5.
+                CutInDic.Add(i + 1, cutIns[i]);
+            }
+        }
+
         /// <summary>
         /// 実行する。
         /// </summary>
@@ -74,6 +90,19 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             OnExecuteAnimationEvent();
 
             return true;
+        }
+
+        /// <summary>
+        /// 今の回転数で計算する
+        /// </summary>
+        public AttackResultDto[] Calculate()
+        {
+            return Calculate(BurstChainState.RollCount);
+        }
+
+        public virtual bool SendExecute(bool isForced = false)
+        {
+            throw new NotImplementedException();
         }
 
         /// <summary>
@@ -107,7 +136,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 var target = BattleManager.GetTargetCharacterController(position);
 
                 // ダメージ無効化の条件
-                if (target.Character.HasAbnormalState(CharacterAbnormalState.Sealed) == false) continue;
+                if (target.Character.HasAbnormalState(CharacterAbnormalState.絶対防御) == false) continue;
 
                 // 絶対防御のキャラはダメージ無効
                 var resultDto = chainResultDtos.First(x => x.TargetDeckPosition == target.Character.DeckPosition);
@@ -118,7 +147,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             // スタンプが影響、ダメージ無効、反射
             return chainResultDtos
-                .Select(x => BattleManager.Battle.StageGimmick.ExecuteAttackResultAction(x, false, true, CharacterAttackType.Chain))
+                .Select(x => BattleManager.Battle.StageGimmick.ExecuteAttackResultAction(x, false, true, CharacterAttackType.バーストチェイン))
                 .Where(x => x != null)
                 .ToArray();
         }

@@ -86,6 +86,24 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         /// </summary>
         public int TotalFullChainCount { get; set; }
 
+        /// <param name="target">カウントダウン表示（BurstChainCountDownController）</param>
+        /// <param name="maxRollCount">これまでの最大回転数</param>
+        /// <param name="totalCount">これまでの発動数</param>
+        /// <param name="totalFullChainCount">これまでの5チェインの発動数</param>
+        public BurstChainState(GameObject target, int maxRollCount, int totalCount, int totalFullChainCount)
+        {
+            BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
+            _chainCountDownController = target.GetComponent<BurstChainCountDownController>();
+            IsExecuting = new ReactiveProperty<bool>(false);
+            _isRolling = new ReactiveProperty<bool>(false);
+            IsRolling = _isRolling.ToReadOnlyReactiveProperty();
+            // A chain in progress keeps the turn from changing until it ends.
+            CanExecute = IsExecuting.ToReadOnlyReactiveProperty();
+            MaxRollCount = maxRollCount;
+            TotalCount = totalCount;
+            TotalFullChainCount = totalFullChainCount;
+        }
+
         /// <summary>
         /// 次に進めるか？
         /// </summary>

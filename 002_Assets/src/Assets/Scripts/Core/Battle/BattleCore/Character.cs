@@ -1,11 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Common.BattlePlayer;
-using Assets.Scripts.Common.Character.Skills;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Scene.Battle;
-using Assets.Scripts.Components.SingleScene.Info;
 using Assets.Scripts.Core.AntiMemoryPatching;
 using Assets.Scripts.Core.Battle.BattleCore.PassiveSkills;
 using Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes;
@@ -66,6 +62,84 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         private double _skillAttackUpBuff;
         private double _skillAttackDownBuff;
 
+        /// <summary>
+        /// 共有のキャラクター情報から戦闘用キャラクターを生成する
+        /// </summary>
+        public Character(BattleCharacterBase baseClass, BattleConstBase.PlayerType playerType)
+        {
+            Uid = baseClass.Uid;
+            PlayerType = playerType;
+            CharacterId = baseClass.CharacterId;
+            BurstAttackId = baseClass.BurstAttackId;
+            UniqueId = baseClass.UniqueId;
+            CharacterName = baseClass.Name;
+            Rarity = baseClass.Rarity;
+            DeckPosition = baseClass.DeckPosition;
+            ElementType = baseClass.ElementType;
+            WeaponType = baseClass.WeaponType;
+            SkillExecutionCount = baseClass.SkillExecutionCount;
+            BurstAttackExecutionCount = baseClass.BurstAttackExecutionCount;
+            CriticalCount = baseClass.CriticalCount;
+            IsOverKilled = baseClass.IsOverKilled;
+            KilledType = baseClass.KilledType;
+            TotalAddDamagePoint = baseClass.TotalAddDamagePoint;
+            BaseShieldBreakRate = baseClass.BaseShieldBreakRate;
+            ShieldBreakRate = baseClass.ShieldBreakRate;
+            AbnormalState = baseClass.AbnormalState;
+            AbnormalStateEffects = baseClass.AbnormalStateEffects ?? new Dictionary<BattleConstBase.CharacterAbnormalState, AbnormalStateStruct>();
+            HealAbnormalStateEffects = baseClass.HealAbnormalStateEffects ?? new List<BattleConstBase.CharacterAbnormalState>();
+            AntiAbnormalState = baseClass.AntiAbnormalState;
+
+            _hitPoint = new SecureInt(baseClass.HitPoint);
+            BaseMaxHitPoint = new SecureInt(baseClass.BaseMaxHitPoint);
+            MaxHitPoint = new SecureInt(baseClass.MaxHitPoint);
+            BaseDefense = new SecureInt(baseClass.BaseDefense);
+            Defense = new SecureInt(baseClass.Defense);
+            BaseAttackPower = new SecureInt(baseClass.BaseAttackPower);
+            AttackPower = new SecureInt(baseClass.AttackPower);
+
+            _attackPowerUpBuff = baseClass.AttackPowerUpBuff;
+            _attackPowerDownBuff = baseClass.AttackPowerDownBuff;
+            _attackPowerBuffEffects = baseClass.AttackPowerBuffEffects ?? new List<AbnormalStateStruct>();
+            _defenseUpBuff = baseClass.DefenseUpBuff;
+            _defenseDownBuff = baseClass.DefenseDownBuff;
+            _defenseBuffEffects = baseClass.DefenseBuffEffects ?? new List<AbnormalStateStruct>();
+            _burstAttackUpBuff = baseClass.BurstAttackUpBuff;
+            _burstAttackDownBuff = baseClass.BurstAttackDownBuff;
+            _burstAttackBuffEffects = baseClass.BurstAttackBuffEffects ?? new List<AbnormalStateStruct>();
+            _skillAttackUpBuff = baseClass.SkillAttackUpBuff;
+            _skillAttackDownBuff = baseClass.SkillAttackDownBuff;
+            _skillAttackBuffEffects = baseClass.SkillAttackBuffEffects ?? new List<AbnormalStateStruct>();
+
+            GoldDropRate = baseClass.GoldDropRate;
+            DropGold = baseClass.DropGold;
+            CharacterDropRate = baseClass.CharacterDropRate;
+            DroppedRareCharacterUserId = baseClass.DroppedRareCharacterUserId;
+            IsDroppedCharacter = baseClass.IsDroppedCharacter;
+            IsDroppedRareCharacter = baseClass.IsDroppedRareCharacter;
+            TreasureDropRate = baseClass.TreasureDropRate;
+            DroppedRareTreasureUserId = baseClass.DroppedRareTreasureUserId;
+            IsDroppedTreasure = baseClass.IsDroppedTreasure;
+            IsDroppedRareTreasure = baseClass.IsDroppedRareTreasure;
+            DroppedOverKillRareTreasureUserId = baseClass.DroppedOverKillRareTreasureUserId;
+            IsOverKillDroppedTreasure = baseClass.IsOverKillDroppedTreasure;
+            IsOverKillDroppedRareTreasure = baseClass.IsOverKillDroppedRareTreasure;
+            IsBoss = baseClass.IsBoss;
+            DeadCount = baseClass.DeadCount;
+
+            Skill = baseClass.Skill;
+            PassiveSkillMasters = baseClass.PassiveSkills;
+            AttackMotions = (baseClass.AttackMotions ?? new AttackMotionBase[0]).Select(x => new AttackMotion(x)).ToArray();
+            BurstAttackMotion = baseClass.BurstAttackMotion != null
+                ? new BurstAttackMotion(baseClass.BurstAttackMotion, baseClass.BurstAttackMotion.FirstCastTurn, baseClass.BurstAttackMotion.CastTurn)
+                : null;
+
+            State = new ReactiveProperty<BattleConstBase.CharacterState>(baseClass.State);
+            IsAlive = State.Select(x => x != BattleConstBase.CharacterState.死).ToReadOnlyReactiveProperty();
+            IsShieldBreak = new ReactiveProperty<bool>(baseClass.IsShieldBreak);
+            EffectedSkills = new List<AbstractSkillEffect>();
+            SkillReviveAction = ExecuteRevival;
+        }
 
         private BattleSkillMasterDto ConvertToBattleSkillMasterDto()
         {
@@ -285,9 +359,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             if (bonus < 0)
             {
                 //攻撃力アップを発見したら削除
-                if (_attackPowerBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.AttackPowerUp))
+                if (_attackPowerBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃Up))
                 {
-                    var up = _attackPowerBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.AttackPowerUp);
+                    var up = _attackPowerBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃Up);
                     _attackPowerBuffEffects.Remove(up);
                 }
 
@@ -297,7 +371,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 if (effectTurn > 0)
                 {
                     _attackPowerBuffEffects.Add(
-                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.AttackPowerDown)
+                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.攻撃Down)
                     {
                         ExecutionPlayerType = executionPlayerType,
                         EffectTurn = effectTurn,
@@ -307,16 +381,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     });
                 }
                 if (SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog != null)
-                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.AttackPowerDown, CharacterName, PlayerType == BattleConstBase.PlayerType.Own);
+                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃Down, CharacterName, PlayerType == BattleConstBase.PlayerType.Player);
 
                 return;
             }
             else if (bonus > 0)
             {
                 //攻撃力ダウンを発見したら削除
-                if (_attackPowerBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.AttackPowerDown))
+                if (_attackPowerBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃Down))
                 {
-                    var down = _attackPowerBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.AttackPowerDown);
+                    var down = _attackPowerBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃Down);
                     _attackPowerBuffEffects.Remove(down);
                 }
 
@@ -324,7 +398,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 if (effectTurn > 0)
                 {
                     _attackPowerBuffEffects.Add(
-                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.AttackPowerUp)
+                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.攻撃Up)
                     {
                         ExecutionPlayerType = executionPlayerType,
                         EffectTurn = effectTurn,
@@ -334,7 +408,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     });
                 }
                 if (SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog != null)
-                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.AttackPowerUp, CharacterName, PlayerType == BattleConstBase.PlayerType.Own);
+                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃Up, CharacterName, PlayerType == BattleConstBase.PlayerType.Player);
                 return;
             }
         }
@@ -351,9 +425,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             if (bonus < 0)
             {
                 //防御力アップを発見したら削除
-                if (_defenseBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.DefenseUp))
+                if (_defenseBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.防御Up))
                 {
-                    var up = _defenseBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.DefenseUp);
+                    var up = _defenseBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.防御Up);
                     _defenseBuffEffects.Remove(up);
                 }
 
@@ -361,7 +435,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 if (effectTurn > 0)
                 {
                     _defenseBuffEffects.Add(
-                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.DefenseDown)
+                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.防御Down)
                     {
                         ExecutionPlayerType = executionPlayerType,
                         EffectTurn = effectTurn,
@@ -371,15 +445,15 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     });
                 }
                 if (SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog != null)
-                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.DefenseDown, CharacterName, PlayerType == BattleConstBase.PlayerType.Own);
+                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.防御Down, CharacterName, PlayerType == BattleConstBase.PlayerType.Player);
                 return;
             }
             else if (bonus > 0)
             {
                 //防御力ダウンを発見したら削除
-                if (_defenseBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.DefenseDown))
+                if (_defenseBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.防御Down))
                 {
-                    var down = _defenseBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.DefenseDown);
+                    var down = _defenseBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.防御Down);
                     _defenseBuffEffects.Remove(down);
                 }
 
@@ -387,7 +461,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 if (effectTurn > 0)
                 {
                     _defenseBuffEffects.Add(
-                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.DefenseUp)
+                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.防御Up)
                     {
                         ExecutionPlayerType = executionPlayerType,
                         EffectTurn = effectTurn,
@@ -397,7 +471,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     });
                 }
                 if (SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog != null)
-                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.DefenseUp, CharacterName, PlayerType == BattleConstBase.PlayerType.Own);
+                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.防御Up, CharacterName, PlayerType == BattleConstBase.PlayerType.Player);
                 return;
             }
         }
@@ -414,9 +488,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             if (bonus < 0)
             {
                 //攻撃力アップを発見したら削除
-                if (_burstAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.BurstAttackUp))
+                if (_burstAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.バーストダメージUp))
                 {
-                    var up = _burstAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.BurstAttackUp);
+                    var up = _burstAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.バーストダメージUp);
                     _burstAttackBuffEffects.Remove(up);
                 }
 
@@ -424,7 +498,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 if (effectTurn > 0)
                 {
                     _burstAttackBuffEffects.Add(
-                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.BurstAttackDown)
+                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.バーストダメージDown)
                     {
                         ExecutionPlayerType = executionPlayerType,
                         EffectTurn = effectTurn,
@@ -434,16 +508,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     });
                 }
                 if (SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog != null)
-                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.BurstAttackDown, CharacterName, PlayerType == BattleConstBase.PlayerType.Own);
+                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.バーストダメージDown, CharacterName, PlayerType == BattleConstBase.PlayerType.Player);
 
                 return;
             }
             else if (bonus > 0)
             {
                 //攻撃力ダウンを発見したら削除
-                if (_burstAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.BurstAttackDown))
+                if (_burstAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.バーストダメージDown))
                 {
-                    var down = _burstAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.BurstAttackDown);
+                    var down = _burstAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.バーストダメージDown);
                     _burstAttackBuffEffects.Remove(down);
                 }
 
@@ -451,7 +525,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 if (effectTurn > 0)
                 {
                     _burstAttackBuffEffects.Add(
-                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.BurstAttackUp)
+                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.バーストダメージUp)
                     {
                         ExecutionPlayerType = executionPlayerType,
                         EffectTurn = effectTurn,
@@ -461,7 +535,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     });
                 }
                 if (SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog != null)
-                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.BurstAttackUp, CharacterName, PlayerType == BattleConstBase.PlayerType.Own);
+                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.バーストダメージUp, CharacterName, PlayerType == BattleConstBase.PlayerType.Player);
 
                 return;
             }
@@ -479,9 +553,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             if (bonus < 0)
             {
                 //スキル攻撃力ダウンを発見したら削除
-                if (_skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.SkillAttackDown))
+                if (_skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルDown))
                 {
-                    var up = _skillAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.SkillAttackDown);
+                    var up = _skillAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルDown);
                     _skillAttackBuffEffects.Remove(up);
                 }
 
@@ -489,7 +563,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 if (effectTurn > 0)
                 {
                     _skillAttackBuffEffects.Add(
-                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.SkillAttackDown)
+                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.攻撃スキルDown)
                     {
                         ExecutionPlayerType = executionPlayerType,
                         EffectTurn = effectTurn,
@@ -499,16 +573,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     });
                 }
                 if (SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog != null)
-                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.SkillAttackDown, CharacterName, PlayerType == BattleConstBase.PlayerType.Own);
+                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキルDown, CharacterName, PlayerType == BattleConstBase.PlayerType.Player);
 
                 return;
             }
             else if (bonus > 0)
             {
                 //スキル攻撃力アップを発見したら削除
-                if (_skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.SkillAttackUp))
+                if (_skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルUp))
                 {
-                    var down = _skillAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.SkillAttackUp);
+                    var down = _skillAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルUp);
                     _skillAttackBuffEffects.Remove(down);
                 }
 
@@ -516,7 +590,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 if (effectTurn > 0)
                 {
                     _skillAttackBuffEffects.Add(
-                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.SkillAttackUp)
+                    new AbnormalStateStruct(BattleConstBase.CharacterAbnormalState.攻撃スキルUp)
                     {
                         ExecutionPlayerType = executionPlayerType,
                         EffectTurn = effectTurn,
@@ -527,7 +601,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     });
                 }
                 if (SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog != null)
-                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.SkillAttackUp, CharacterName, PlayerType == BattleConstBase.PlayerType.Own);
+                    SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキルUp, CharacterName, PlayerType == BattleConstBase.PlayerType.Player);
 
                 return;
             }
@@ -572,22 +646,22 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             switch (abnormalState)
             {
-                case BattleConstBase.CharacterAbnormalState.AttackPowerUp:
-                    return _attackPowerBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.AttackPowerUp);
-                case BattleConstBase.CharacterAbnormalState.AttackPowerDown:
-                    return _attackPowerBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.AttackPowerDown);
-                case BattleConstBase.CharacterAbnormalState.DefenseUp:
-                    return _defenseBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.DefenseUp);
-                case BattleConstBase.CharacterAbnormalState.DefenseDown:
-                    return _defenseBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.DefenseDown);
-                case BattleConstBase.CharacterAbnormalState.BurstAttackUp:
-                    return _burstAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.BurstAttackUp);
-                case BattleConstBase.CharacterAbnormalState.BurstAttackDown:
-                    return _burstAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.BurstAttackDown);
-                case BattleConstBase.CharacterAbnormalState.SkillAttackUp:
-                    return _skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.SkillAttackUp);
-                case BattleConstBase.CharacterAbnormalState.SkillAttackDown:
-                    return _skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.SkillAttackDown);
+                case BattleConstBase.CharacterAbnormalState.攻撃Up:
+                    return _attackPowerBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃Up);
+                case BattleConstBase.CharacterAbnormalState.攻撃Down:
+                    return _attackPowerBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃Down);
+                case BattleConstBase.CharacterAbnormalState.防御Up:
+                    return _defenseBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.防御Up);
+                case BattleConstBase.CharacterAbnormalState.防御Down:
+                    return _defenseBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.防御Down);
+                case BattleConstBase.CharacterAbnormalState.バーストダメージUp:
+                    return _burstAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.バーストダメージUp);
+                case BattleConstBase.CharacterAbnormalState.バーストダメージDown:
+                    return _burstAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.バーストダメージDown);
+                case BattleConstBase.CharacterAbnormalState.攻撃スキルUp:
+                    return _skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルUp);
+                case BattleConstBase.CharacterAbnormalState.攻撃スキルDown:
+                    return _skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルDown);
                 default:
                     // Flag states are tested against the bit mask. Buff states are judged by
                     // tracked entries, not by the modifier values.
@@ -601,7 +675,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             abnormalStates.ForEach(x => RemoveAbnormalState(x, true, true));
             // RemoveAbnormalState with isExpired true adds nothing to HealAbnormalStateEffects. It
             // is still cleared afterwards so that no earlier heal records survive initialisation.
-            AbnormalState = BattleConstBase.CharacterAbnormalState.None;
+            AbnormalState = BattleConstBase.CharacterAbnormalState.通常;
             HealAbnormalStateEffects.Clear();
         }
 
@@ -610,12 +684,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             // These removals are not expired, so each state is recorded in
             // HealAbnormalStateEffects even if the character did not have it. Buff values and
             // entries are reset for the listed down states.
-            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.Plague, true, false);
-            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.Pray, true, false);
-            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.AttackPowerDown, true, false);
-            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.DefenseDown, true, false);
-            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.BurstAttackDown, true, false);
-            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.Silence, true, false);
+            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.毒, true, false);
+            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺, true, false);
+            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃Down, true, false);
+            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.防御Down, true, false);
+            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.バーストダメージDown, true, false);
+            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙, true, false);
             RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.Falter, true, false);
             RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.Explosion, true, false);
         }
@@ -634,8 +708,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             switch (abnormalState)
             {
-                case BattleConstBase.CharacterAbnormalState.Plague:
-                case BattleConstBase.CharacterAbnormalState.Pray:
+                case BattleConstBase.CharacterAbnormalState.毒:
+                case BattleConstBase.CharacterAbnormalState.麻痺:
                     // An anti-state blocks Plague and Pray before any log or effect.
                     if (HasAntiAbnormalState(abnormalState))
                         return;
@@ -656,16 +730,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                         });
                     }
                     break;
-                case BattleConstBase.CharacterAbnormalState.Critical:
-                case BattleConstBase.CharacterAbnormalState.PerfectDefense:
-                case BattleConstBase.CharacterAbnormalState.Reflection:
+                case BattleConstBase.CharacterAbnormalState.クリティカルUp:
+                case BattleConstBase.CharacterAbnormalState.絶対防御:
+                case BattleConstBase.CharacterAbnormalState.反射:
                 case BattleConstBase.CharacterAbnormalState.LimitBreakUp:
                 case BattleConstBase.CharacterAbnormalState.LimitBreakDown:
-                case BattleConstBase.CharacterAbnormalState.Absorption:
-                case BattleConstBase.CharacterAbnormalState.ReflectionPlague:
-                case BattleConstBase.CharacterAbnormalState.AbsorptionPlague:
-                case BattleConstBase.CharacterAbnormalState.ElementReflection:
-                case BattleConstBase.CharacterAbnormalState.ElementBarrier:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキル吸収:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキル反射:
+                case BattleConstBase.CharacterAbnormalState.バーストダメージ吸収:
+                case BattleConstBase.CharacterAbnormalState.バーストダメージ反射:
+                case BattleConstBase.CharacterAbnormalState.属性バリア:
                     AbnormalState |= abnormalState;
                     // Zero turns still creates an entry here, unlike Plague and Pray. LimitBreakUp
                     // and LimitBreakDown replace each other's entry, but the other's flag bit
@@ -688,10 +762,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                         });
                     }
                     break;
-                case BattleConstBase.CharacterAbnormalState.GuardShield:
-                case BattleConstBase.CharacterAbnormalState.Silence:
+                case BattleConstBase.CharacterAbnormalState.バリア:
+                case BattleConstBase.CharacterAbnormalState.沈黙:
                 case BattleConstBase.CharacterAbnormalState.Falter:
-                case BattleConstBase.CharacterAbnormalState.Revival:
+                case BattleConstBase.CharacterAbnormalState.復活:
                 case BattleConstBase.CharacterAbnormalState.Explosion:
                     AbnormalState |= abnormalState;
                     // These states always get an entry, whatever the turn count.
@@ -705,24 +779,24 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                         TriggerEffectId = triggerEffectId
                     });
                     break;
-                case BattleConstBase.CharacterAbnormalState.AttackPowerUp:
-                case BattleConstBase.CharacterAbnormalState.AttackPowerDown:
-                case BattleConstBase.CharacterAbnormalState.DefenseUp:
-                case BattleConstBase.CharacterAbnormalState.DefenseDown:
-                case BattleConstBase.CharacterAbnormalState.BurstAttackUp:
-                case BattleConstBase.CharacterAbnormalState.BurstAttackDown:
-                case BattleConstBase.CharacterAbnormalState.SkillAttackUp:
-                case BattleConstBase.CharacterAbnormalState.SkillAttackDown:
+                case BattleConstBase.CharacterAbnormalState.攻撃Up:
+                case BattleConstBase.CharacterAbnormalState.攻撃Down:
+                case BattleConstBase.CharacterAbnormalState.防御Up:
+                case BattleConstBase.CharacterAbnormalState.防御Down:
+                case BattleConstBase.CharacterAbnormalState.バーストダメージUp:
+                case BattleConstBase.CharacterAbnormalState.バーストダメージDown:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキルUp:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキルDown:
                     // Buff states are applied through the Add*Buff methods, so here they return
                     // early without logging.
                     return;
             }
 
             if (SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog != null)
-                SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(abnormalState, CharacterName, PlayerType == BattleConstBase.PlayerType.Own);
+                SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAbnormalState(abnormalState, CharacterName, PlayerType == BattleConstBase.PlayerType.Player);
 
-            if (abnormalState == BattleConstBase.CharacterAbnormalState.Plague ||
-                abnormalState == BattleConstBase.CharacterAbnormalState.Pray)
+            if (abnormalState == BattleConstBase.CharacterAbnormalState.毒 ||
+                abnormalState == BattleConstBase.CharacterAbnormalState.麻痺)
             {
                 // The effect is spawned only when a timed entry exists, which needs effectTurn
                 // above zero.
@@ -733,12 +807,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             }
 
             // The UI indicator is shown only for non-Other characters.
-            if (PlayerType == BattleConstBase.PlayerType.Other)
+            if (PlayerType == BattleConstBase.PlayerType.Enemy)
                 return;
 
-            if (abnormalState == BattleConstBase.CharacterAbnormalState.Plague ||
-                abnormalState == BattleConstBase.CharacterAbnormalState.Pray ||
-                abnormalState == BattleConstBase.CharacterAbnormalState.Silence ||
+            if (abnormalState == BattleConstBase.CharacterAbnormalState.毒 ||
+                abnormalState == BattleConstBase.CharacterAbnormalState.麻痺 ||
+                abnormalState == BattleConstBase.CharacterAbnormalState.沈黙 ||
                 abnormalState == BattleConstBase.CharacterAbnormalState.Explosion)
             {
                 SingletonMonoBehaviour<UIRootManager>.Instance.OnAbnormalState(DeckPosition, abnormalState, true);
@@ -764,33 +838,33 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             switch (abnormalState)
             {
-                case BattleConstBase.CharacterAbnormalState.Plague:
-                case BattleConstBase.CharacterAbnormalState.Pray:
-                case BattleConstBase.CharacterAbnormalState.Silence:
+                case BattleConstBase.CharacterAbnormalState.毒:
+                case BattleConstBase.CharacterAbnormalState.麻痺:
+                case BattleConstBase.CharacterAbnormalState.沈黙:
                 case BattleConstBase.CharacterAbnormalState.Explosion:
                     // This path needs CharacterController to be set, unlike AddAbnormalState,
                     // which checks it.
                     SingletonMonoBehaviour<UIRootManager>.Instance.OnAbnormalState(DeckPosition, abnormalState, false);
                     CharacterController.CharacterMotion.DeleteAbnormalEffect(abnormalState);
                     break;
-                case BattleConstBase.CharacterAbnormalState.AttackPowerUp:
-                case BattleConstBase.CharacterAbnormalState.AttackPowerDown:
+                case BattleConstBase.CharacterAbnormalState.攻撃Up:
+                case BattleConstBase.CharacterAbnormalState.攻撃Down:
                     // Without isBuffReset, a buff is dropped from the bit mask only. Its modifier
                     // and tracked entries stay.
                     if (!isBuffReset) break;
 
-                    if (abnormalState == BattleConstBase.CharacterAbnormalState.AttackPowerUp)
+                    if (abnormalState == BattleConstBase.CharacterAbnormalState.攻撃Up)
                         _attackPowerUpBuff = 0;
                     else
                         _attackPowerDownBuff = 0;
 
                     _attackPowerBuffEffects.RemoveAll(x => x.AbnormalState == abnormalState);
                     break;
-                case BattleConstBase.CharacterAbnormalState.DefenseUp:
-                case BattleConstBase.CharacterAbnormalState.DefenseDown:
+                case BattleConstBase.CharacterAbnormalState.防御Up:
+                case BattleConstBase.CharacterAbnormalState.防御Down:
                     if (!isBuffReset) break;
 
-                    if (abnormalState == BattleConstBase.CharacterAbnormalState.DefenseUp)
+                    if (abnormalState == BattleConstBase.CharacterAbnormalState.防御Up)
                         _defenseUpBuff = 0;
                     else
                         _defenseDownBuff = 0;
@@ -798,22 +872,22 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     _defenseBuffEffects.RemoveAll(x => x.AbnormalState == abnormalState);
 
                     break;
-                case BattleConstBase.CharacterAbnormalState.BurstAttackUp:
-                case BattleConstBase.CharacterAbnormalState.BurstAttackDown:
+                case BattleConstBase.CharacterAbnormalState.バーストダメージUp:
+                case BattleConstBase.CharacterAbnormalState.バーストダメージDown:
                     if (!isBuffReset) break;
 
-                    if (abnormalState == BattleConstBase.CharacterAbnormalState.BurstAttackUp)
+                    if (abnormalState == BattleConstBase.CharacterAbnormalState.バーストダメージUp)
                         _burstAttackUpBuff = 0;
                     else
                         _burstAttackDownBuff = 0;
 
                     _burstAttackBuffEffects.RemoveAll(x => x.AbnormalState == abnormalState);
                     break;
-                case BattleConstBase.CharacterAbnormalState.SkillAttackUp:
-                case BattleConstBase.CharacterAbnormalState.SkillAttackDown:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキルUp:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキルDown:
                     if (!isBuffReset) break;
 
-                    if (abnormalState == BattleConstBase.CharacterAbnormalState.SkillAttackUp)
+                    if (abnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルUp)
                         _skillAttackUpBuff = 0;
                     else
                         _skillAttackDownBuff = 0;
@@ -864,31 +938,31 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             var states = Enum.GetValues(AbnormalState.GetType())
                             .Cast<BattleConstBase.CharacterAbnormalState>()
-                            .Where(state => state != BattleConstBase.CharacterAbnormalState.None &&
+                            .Where(state => state != BattleConstBase.CharacterAbnormalState.通常 &&
                                             (this.AbnormalState & state) == state)
                             .ToList();
 
             // Buff states come from the summed modifiers, so an up and down of equal size cancel
             // to 1.0 and neither is listed.
             if (this.AttackPowerBuff > 1)
-                states.Add(BattleConstBase.CharacterAbnormalState.AttackPowerUp);
+                states.Add(BattleConstBase.CharacterAbnormalState.攻撃Up);
             else if (this.AttackPowerBuff < 1)
-                states.Add(BattleConstBase.CharacterAbnormalState.AttackPowerDown);
+                states.Add(BattleConstBase.CharacterAbnormalState.攻撃Down);
 
             if (this.DefenseBuff > 1)
-                states.Add(BattleConstBase.CharacterAbnormalState.DefenseUp);
+                states.Add(BattleConstBase.CharacterAbnormalState.防御Up);
             else if (this.DefenseBuff < 1)
-                states.Add(BattleConstBase.CharacterAbnormalState.DefenseDown);
+                states.Add(BattleConstBase.CharacterAbnormalState.防御Down);
 
             if (this.SkillAttackBuff > 1)
-                states.Add(BattleConstBase.CharacterAbnormalState.SkillAttackUp);
+                states.Add(BattleConstBase.CharacterAbnormalState.攻撃スキルUp);
             else if (this.SkillAttackBuff < 1)
-                states.Add(BattleConstBase.CharacterAbnormalState.SkillAttackDown);
+                states.Add(BattleConstBase.CharacterAbnormalState.攻撃スキルDown);
 
             if (this.BurstAttackBuff > 1)
-                states.Add(BattleConstBase.CharacterAbnormalState.BurstAttackUp);
+                states.Add(BattleConstBase.CharacterAbnormalState.バーストダメージUp);
             else if (this.BurstAttackBuff < 1)
-                states.Add(BattleConstBase.CharacterAbnormalState.BurstAttackDown);
+                states.Add(BattleConstBase.CharacterAbnormalState.バーストダメージDown);
 
             return states.ToArray();
         }
@@ -904,7 +978,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             // 攻撃力アップ
             {
-                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.AttackPowerUp;
+                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.攻撃Up;
                 RemoveAbnormalState(abnormalState, false, true);
 
                 if (_attackPowerBuffEffects.Any(x => x.AbnormalState == abnormalState))
@@ -940,7 +1014,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             //攻撃力ダウン
             {
-                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.AttackPowerDown;
+                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.攻撃Down;
                 RemoveAbnormalState(abnormalState, false, true);
 
                 if (_attackPowerBuffEffects.Any(x => x.AbnormalState == abnormalState))
@@ -969,7 +1043,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             // 防御力アップ
             {
-                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.DefenseUp;
+                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.防御Up;
                 RemoveAbnormalState(abnormalState, false, true);
 
                 if (_defenseBuffEffects.Any(x => x.AbnormalState == abnormalState))
@@ -997,7 +1071,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             // 防御力ダウン
             {
-                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.DefenseDown;
+                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.防御Down;
                 RemoveAbnormalState(abnormalState, false, true);
 
                 if (_defenseBuffEffects.Any(x => x.AbnormalState == abnormalState))
@@ -1025,7 +1099,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             // バーストアタック攻撃力アップ
             {
-                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.BurstAttackUp;
+                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.バーストダメージUp;
                 RemoveAbnormalState(abnormalState, false, true);
 
                 if (_burstAttackBuffEffects.Any(x => x.AbnormalState == abnormalState))
@@ -1053,7 +1127,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             // バーストアタック攻撃力ダウン
             {
-                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.BurstAttackDown;
+                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.バーストダメージDown;
                 RemoveAbnormalState(abnormalState, false, true);
 
                 if (_burstAttackBuffEffects.Any(x => x.AbnormalState == abnormalState))
@@ -1081,7 +1155,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             // スキル攻撃力アップ
             {
-                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.SkillAttackUp;
+                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.攻撃スキルUp;
                 RemoveAbnormalState(abnormalState, false, true);
 
                 if (_skillAttackBuffEffects.Any(x => x.AbnormalState == abnormalState))
@@ -1109,7 +1183,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             // スキル攻撃力ダウン
             {
-                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.SkillAttackDown;
+                BattleConstBase.CharacterAbnormalState abnormalState = BattleConstBase.CharacterAbnormalState.攻撃スキルDown;
                 RemoveAbnormalState(abnormalState, false, true);
 
                 if (_skillAttackBuffEffects.Any(x => x.AbnormalState == abnormalState))
@@ -1151,7 +1225,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         /// </summary>
         private static void ExecuteRevival(AbstractCharacterController characterController)
         {
-            AbnormalStateStruct? state = characterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.Revival);
+            AbnormalStateStruct? state = characterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.復活);
             if (state != null)
             {
                 bool battleResult;
@@ -1160,7 +1234,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 characterController.Character.AddHitPoint(characterController.Character.MaxHitPoint.Get() * state.Value.EffectValue / 100, out battleResult);
                 characterController.OnRevive(); //蘇生モーション
                 //異常状態を解除 
-                characterController.Character.RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.Revival, false, true);
+                characterController.Character.RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.復活, false, true);
             }
         }
 
@@ -1197,7 +1271,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 return attackResult;
             }
 
-            AbnormalStateStruct? abnormalState = target.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.PerfectDefense);
+            AbnormalStateStruct? abnormalState = target.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.絶対防御);
             if (abnormalState == null)
                 return attackResult;
 
@@ -1210,21 +1284,21 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
         private bool CanExecuteElementBarrier(AbstractCharacterController attacker, out AbnormalStateStruct? abnormalState)
         {
-            abnormalState = GetAbnormalState(BattleConstBase.CharacterAbnormalState.ElementBarrier);
+            abnormalState = GetAbnormalState(BattleConstBase.CharacterAbnormalState.属性バリア);
             if (abnormalState == null)
                 return false;
 
-            bool isAntiElementBarrier = attacker.Character.HasAntiAbnormalState(BattleConstBase.CharacterAbnormalState.ElementBarrier);
+            bool isAntiElementBarrier = attacker.Character.HasAntiAbnormalState(BattleConstBase.CharacterAbnormalState.属性バリア);
             // Each element's barrier is skipped by one opposing element (Fire by Wind, Wind by
             // Dirt, Dirt by Fire, Water by Light, Light by Water). Any attacker holding the
             // ElementBarrier anti-state also skips it. Elements not listed never get a barrier.
             switch (this.ElementType)
             {
-                case ElementType.Fire: return attacker.Character.ElementType != ElementType.Wind && !isAntiElementBarrier;
-                case ElementType.Wind: return attacker.Character.ElementType != ElementType.Dirt && !isAntiElementBarrier;
-                case ElementType.Dirt: return attacker.Character.ElementType != ElementType.Fire && !isAntiElementBarrier;
-                case ElementType.Water: return attacker.Character.ElementType != ElementType.Light && !isAntiElementBarrier;
-                case ElementType.Light: return attacker.Character.ElementType != ElementType.Water && !isAntiElementBarrier;
+                case ElementType.火: return attacker.Character.ElementType != ElementType.水 && !isAntiElementBarrier;
+                case ElementType.水: return attacker.Character.ElementType != ElementType.木 && !isAntiElementBarrier;
+                case ElementType.木: return attacker.Character.ElementType != ElementType.火 && !isAntiElementBarrier;
+                case ElementType.闇: return attacker.Character.ElementType != ElementType.光 && !isAntiElementBarrier;
+                case ElementType.光: return attacker.Character.ElementType != ElementType.闇 && !isAntiElementBarrier;
                 default: return false;
             }
         }
@@ -1276,6 +1350,26 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             return result;
         }
 
+        /// <summary>
+        /// 吸収：ダメージの一部を受けずに自分のHPに変える
+        /// </summary>
+        public AttackResultDto ExecuteAbsorption(BattleConstBase.CharacterAbnormalState state, AttackResultDto result)
+        {
+            if (result.EffectPoint == 0) return result;
+
+            AbnormalStateStruct? abnormalState = GetAbnormalState(state);
+            if (abnormalState == null) return result;
+
+            SingletonMonoBehaviour<SkillSpawner>.Instance.SpawnTriggerSkillEffect(abnormalState.Value.TriggerEffectId, CharacterController);
+
+            int healPoint;
+            result = CalculateAbsorption(abnormalState.Value, state, result, out healPoint);
+            // healPoint carries the sign of the damage, so the absorbed share is healed as -healPoint.
+            bool isDied;
+            AddHitPoint(-healPoint, out isDied);
+            return result;
+        }
+
         public AttackResultDto CalculateReflection(AbnormalStateStruct abnormalState, BattleConstBase.CharacterAbnormalState state,
                                                     AttackResultDto result, out double reflectPoint)
         {
@@ -1301,9 +1395,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             // Zero damage skips reflection entirely, so no trigger effect is spawned and no
             // counter-damage is queued.
             if (result.EffectPoint == 0) return result;
-            if (state != BattleConstBase.CharacterAbnormalState.Reflection &&
-                state != BattleConstBase.CharacterAbnormalState.ReflectionPlague &&
-                state != BattleConstBase.CharacterAbnormalState.ElementReflection)
+            if (state != BattleConstBase.CharacterAbnormalState.反射 &&
+                state != BattleConstBase.CharacterAbnormalState.攻撃スキル反射 &&
+                state != BattleConstBase.CharacterAbnormalState.バーストダメージ反射)
             {
                 return result;
             }
@@ -1345,23 +1439,23 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                         IsOverKill = false,
                         IsCritical = false,
                         IsShieldBreak = false,
-                        ElementAffinityType = BattleConstBase.ElementAffinityType.Normal,
+                        ElementAffinityType = BattleConstBase.ElementAffinityType.普通,
 
                         EffectPoint = result.EffectPoint,
-                        EffectedStatus = BattleConstBase.StatusType.CurrentHitPoint
+                        EffectedStatus = BattleConstBase.StatusType.HitPoint
                     };
                     dmgDto.AddDamageAction(isDied =>
                     {
                         if (isDied)
                         {
-                            attacker.CharacterMotion.Died(target, BattleConstBase.CharacterAttackType.Normal, true);
+                            attacker.CharacterMotion.Died(target, BattleConstBase.CharacterAttackType.通常攻撃, true);
                         }
                         else
                         {
                             attacker.CharacterMotion.DamageBackward();
                         }
                     });
-                    attacker.CharacterMotion.Damage(dmgDto, BattleConstBase.CharacterAttackType.Normal);
+                    attacker.CharacterMotion.Damage(dmgDto, BattleConstBase.CharacterAttackType.通常攻撃);
                 },
                 yielder: BattleYielders.WaitForSeconds(1.5f)));
             return result;
@@ -1411,7 +1505,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             get
             {
-                AbnormalStateStruct? state = GetAbnormalState(BattleConstBase.CharacterAbnormalState.Critical);
+                AbnormalStateStruct? state = GetAbnormalState(BattleConstBase.CharacterAbnormalState.クリティカルUp);
 
                 // The base critical window is 2, and a Critical effect adds its EffectValue. For
                 // example, EffectValue 3 gives 5.
@@ -1448,7 +1542,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
         public bool IsAbnormalState
         {
-            get { return AbnormalState != BattleConstBase.CharacterAbnormalState.None; }
+            get { return AbnormalState != BattleConstBase.CharacterAbnormalState.通常; }
         }
 
         /// <summary>
@@ -1477,7 +1571,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 //生存なし、死亡する
                 if (IsAlive.Value)
                 {
-                    State.Value = BattleConstBase.CharacterState.Dead;
+                    State.Value = BattleConstBase.CharacterState.死;
                     DeadCount++;
                     RevivalCount = 0;
                     // When the dead character was the current target, the battle manager is asked

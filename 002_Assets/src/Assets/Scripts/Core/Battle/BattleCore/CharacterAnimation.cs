@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
-using Assets.Scripts.Core.CharacterGroup;
 using Assets.Scripts.Core.EasingFunctions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
@@ -81,6 +80,15 @@ namespace Assets.Scripts.Core.Battle.BattleCore {
         public float BurstChainDamageBackwardEndTime;
 
         protected State AnimationState { get; set; }
+
+        public CharacterAnimation(AbstractCharacterController characterController) {
+            CharacterController = characterController;
+            CharacterGameObject = characterController.gameObject;
+            Animator = characterController.GetComponent<Animator>();
+            // The animator parameters are named as the enum members.
+            ParameterStrings = Enum.GetValues(typeof(AnimatorParameter)).Cast<AnimatorParameter>().ToDictionary(x => x, x => x.ToString());
+            AnimationState = State.Idle;
+        }
 
         public bool IsIdle {
             get { return AnimationState == State.Idle; }
@@ -507,7 +515,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore {
                 // until Revive reactivates the parent.
                 CharacterController.OnEnableRenderer();
             }
-            if (CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Immortal)) {
+            if (CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.復活)) {
                 yield return BattleYielders.WaitForEndOfFrame();
                 if (cancel.IsCancellationRequested) {
                     yield break;

@@ -181,7 +181,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     Vector3 playerOffset;
 
                     // ターゲットが中央と右列の位置の場合
-                    if (target.Character.DeckPosition == DeckPosition.MiddlePosition || target.Character.DeckPosition == DeckPosition.RightPosition)
+                    if (target.Character.DeckPosition == DeckPosition.Position5 || target.Character.DeckPosition == DeckPosition.Position2)
                     {
                         playerOffset = new Vector3(-0.6f, -0.1f);
                     }
@@ -190,7 +190,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                         playerOffset = new Vector3(0.2f, -0.1f);
                     }
 
-                    Vector3 playerRangedAttackPosition = BattleConst.PlayerSidePositions[DeckPosition.CenterPosition];
+                    Vector3 playerRangedAttackPosition = BattleConst.PlayerSidePositions[DeckPosition.Position5];
                     return new Vector3(playerRangedAttackPosition.x, BattleConst.EnemySidePositions[CharacterController.Attack.Motion.TargetCharacters.First().Character.DeckPosition].y) + playerOffset;
                 }
 
@@ -212,7 +212,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     Vector3 enemyOffset;
 
                     // ターゲットが中央と右列の位置の場合
-                    if (target.Character.DeckPosition == DeckPosition.MiddlePosition || target.Character.DeckPosition == DeckPosition.RightPosition)
+                    if (target.Character.DeckPosition == DeckPosition.Position5 || target.Character.DeckPosition == DeckPosition.Position2)
                     {
                         enemyOffset = new Vector3(0.6f, -0.1f);
                     }
@@ -221,7 +221,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                         enemyOffset = new Vector3(-0.2f, -0.1f);
                     }
 
-                    Vector3 enemyRangedAttackPosition = BattleConst.EnemySidePositions[DeckPosition.CenterPosition];
+                    Vector3 enemyRangedAttackPosition = BattleConst.EnemySidePositions[DeckPosition.Position5];
                     return new Vector3(enemyRangedAttackPosition.x, BattleConst.PlayerSidePositions[CharacterController.Attack.Motion.TargetCharacters.First().Character.DeckPosition].y) + enemyOffset;
                 }
 
@@ -618,6 +618,104 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             }
         }
 
+        /// <summary>
+        /// 倒れる：ドロップ、死亡エフェクトとログの後、死亡演出が終わると IsCompletedDead になる
+        /// </summary>
+        public virtual void Died(AbstractCharacterController attacker = null, CharacterAttackType attackType = CharacterAttackType.その他, bool isDropItem = false)
+        {
+            if (CharacterController.IsDeadAction || CharacterAnimation.IsDied)
+            {
+                return;
+            }
+
+            CharacterController.IsDeadAction = true;
+            HideShieldBreakText();
+
+            if (isDropItem)
+            {
+                DropItem();
+            }
+
+            if (Character.IsBoss)
+            {
+                SingletonMonoBehaviour<BattleSoundEffectManager>.Instance.PlayBossDeadSe();
+            }
+            else
+            {
+                SingletonMonoBehaviour<BattleSoundEffectManager>.Instance.PlayDeadSe();
+            }
+
+            SpawnDeadParticle();
+            SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogDead(Character.CharacterName, Character.PlayerType == PlayerType.Player);
+
+            Observable.FromCoroutine<Unit>((observer, cancel) => CharacterAnimation.DiedAsync(observer, cancel))
+                .Subscribe(_ => OnDiedEnd(), ex => OnDiedEnd());
+        }
+
+        private void OnDiedEnd()
+        {
+            CharacterController.IsDeadAction = false;
+            // A character revived during the death sequence (Immortal) is not counted as dead.
+            CharacterController.IsCompletedDead = !Character.IsAlive.Value;
+        }
+
+        /// <summary>
+        /// ターン開始時の状態異常の効果（毎ターン回復、毒、麻痺）を実行し、効果ターンを減らす
+        /// </summary>
+        public IEnumerator ExecuteAbnormalStateEffect(CharacterAbnormalState abnormalState, PlayerType turnSide)
+        {
+            var state = Character.GetAbnormalState(abnormalState);
+            var isPlayer = Character.PlayerType == PlayerType.Player;
+            var battleLog = SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog;
+            switch (abnormalState)
+            {
+                case CharacterAbnormalState.毎ターン回復:
+                    if (state != null)
+                    {
+                        bool isDied;
+                        // EffectValue is a percent of max HP, e.g. 10 heals 100 of 1000.
+                        var healPoint = Character.AddHitPoint(Character.MaxHitPoint.Get() * state.Value.EffectValue / 100, out isDied);
+                        SingletonMonoBehaviour<BattleSoundEffectManager>.Instance.PlayHealSe();
+                        ShowDamagePoint(new AttackResultDto(Character.DeckPosition, Character.PlayerType, 1, 1)
+                        {
+                            EffectPoint = healPoint,
+                            EffectedStatus = StatusType.HitPoint
+                        });
+                    }
+                    break;
+                case CharacterAbnormalState.毒:
+                    if (state != null)
+                    {
+                        // At least 1 damage: 5% of 10 max HP still takes 1.
+                        var damage = Math.Max(1, Character.MaxHitPoint.Get() * state.Value.EffectValue / 100);
+                        bool isDied;
+                        var damagePoint = Character.AddHitPoint(-damage, out isDied);
+                        battleLog.CreateLogPoisonDamege(Character.CharacterName, -damagePoint, isPlayer);
+                        ShowDamagePoint(new AttackResultDto(Character.DeckPosition, Character.PlayerType, 1, 1)
+                        {
+                            EffectPoint = damagePoint,
+                            EffectedStatus = StatusType.HitPoint
+                        });
+                        if (isDied)
+                        {
+                            Character.KilledType = CharacterAttackType.状態異常;
+                            Died(null, CharacterAttackType.状態異常, true);
+                        }
+                        else
+                        {
+                            yield return CharacterController.StartCoroutine(CharacterAnimation.PoisonDamageBackward());
+                        }
+                    }
+                    break;
+                case CharacterAbnormalState.麻痺:
+                    battleLog.CreateLogParalysisSkip(Character.CharacterName, isPlayer);
+                    break;
+            }
+
+            Character.DecrementAbnormalStateEffect(abnormalState, turnSide);
+            yield return null;
+        }
+
         public virtual void SpawnDeadParticle()
         {
             SingletonMonoBehaviour<DamageEffectSpawner>.Instance.SpawnDeadParticle(CharacterController, SingletonMonoBehaviour<BattleResourceManager>.Instance.DeadParticle);
@@ -640,7 +738,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 CharacterController.Attack.InitializeQueue();
             }
 
-            Character.State.Value = CharacterState.Normal;
+            Character.State.Value = CharacterState.通常;
 
             // Cast turns are reset only on a continue and only for player characters, because of
             // CanSkillRecastByRevive and CanBurstAttackRecastByRevive.
@@ -713,7 +811,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             // that adds to the gauge; in every other case the rate is 0.
             float burstGaugeRate =
                 attacker != null &&
-                attackType == CharacterAttackType.Attack &&
+                attackType == CharacterAttackType.通常攻撃 &&
                 attacker.Character.PassiveSkill != null &&
                 attacker.Character.PassiveSkill.ShouldAddOnBurstGauge
                     ? attacker.Character.PassiveSkill.GetBurstGaugeAddOnRate
@@ -749,7 +847,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             }
 
             // ダメージを与えたという表示を出す
-            if (attackType == CharacterAttackType.Treasure)
+            if (attackType == CharacterAttackType.その他)
             {
                 SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAttack(
                     attacker.Character.CharacterName,
@@ -818,7 +916,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             var damagePoint = CharacterController.Character.AddHitPoint(attackResult.EffectPoint, out var isDefeat);
             if (isDefeat)
             {
-                CharacterController.Character.KilledType = CharacterAttackType.BurstAttack;
+                CharacterController.Character.KilledType = CharacterAttackType.バーストアタック;
             }
 
             BattleManager.Battle.LimitGimmick.IncrementCurrentGaugeValue(-damagePoint, this.Character.PlayerType, true);
@@ -836,7 +934,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             {
                 if (!CharacterController.Character.IsShieldBreak.Value && Character.IsAlive.Value)
                 {
-                    ShieldAttack(attackResult, CharacterAttackType.BurstAttack);
+                    ShieldAttack(attackResult, CharacterAttackType.バーストアタック);
 
                     // Unlike Damage, burst damage also postpones death while ReserveTargetList
                     // still holds entries.
@@ -844,7 +942,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                         !CharacterController.ReserveTargetList.Any() &&
                         !CharacterController.IsDeadAction)
                     {
-                        Died(attacker, CharacterAttackType.BurstAttack, true);
+                        Died(attacker, CharacterAttackType.バーストアタック, true);
                     }
                 }
             }
@@ -872,7 +970,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             var damagePoint = CharacterController.Character.AddHitPoint(attackResult.EffectPoint, out var isDefeat);
             if (isDefeat)
             {
-                CharacterController.Character.KilledType = CharacterAttackType.ChaseAction;
+                CharacterController.Character.KilledType = CharacterAttackType.チェイスアクション;
             }
 
             BattleManager.Battle.LimitGimmick.IncrementCurrentGaugeValue(-damagePoint, this.Character.PlayerType, true);
@@ -888,7 +986,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 if (!CharacterController.IsDeadAction)
                 {
                     AbstractCharacterController attacker = BattleManager.GetAttackCharacterController(attackResult.DeckPosition);
-                    Died(attacker, CharacterAttackType.ChaseAction, true);
+                    Died(attacker, CharacterAttackType.チェイスアクション, true);
                 }
             }
             else
@@ -919,7 +1017,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             var damagePoint = CharacterController.Character.AddHitPoint(attackResult.EffectPoint, out var isDefeat);
             if (isDefeat)
             {
-                CharacterController.Character.KilledType = CharacterAttackType.BurstChain;
+                CharacterController.Character.KilledType = CharacterAttackType.バーストチェイン;
             }
 
             BattleManager.Battle.LimitGimmick.IncrementCurrentGaugeValue(-damagePoint, this.Character.PlayerType, true);
@@ -995,13 +1093,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             int effectId;
             switch (abnormalState)
             {
-                case CharacterAbnormalState.Poison:
+                case CharacterAbnormalState.毒:
                     // Each state keeps at most one effect instance; a second request while one
                     // exists is ignored.
                     if (_poison != null) return;
                     effectId = 220021;
                     break;
-                case CharacterAbnormalState.Paralysis:
+                case CharacterAbnormalState.麻痺:
                     if (_paralysis != null) return;
                     effectId = 220022;
                     break;
@@ -1063,7 +1161,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                              });
 
                 //保持しておく.
-                if (abnormalState == CharacterAbnormalState.Poison)
+                if (abnormalState == CharacterAbnormalState.毒)
                 {
                     _poison = instance;
                 }
@@ -1078,12 +1176,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             switch (abnormalState)
             {
-                case CharacterAbnormalState.Poison:
+                case CharacterAbnormalState.毒:
                     if (_poison == null) return;
                     UnityEngine.Object.Destroy(_poison);
                     _poison = null;
                     break;
-                case CharacterAbnormalState.Paralysis:
+                case CharacterAbnormalState.麻痺:
                     if (_paralysis == null) return;
                     UnityEngine.Object.Destroy(_paralysis);
                     _paralysis = null;
@@ -1091,7 +1189,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             }
         }
 
-        public void ShowShieldBreakText(bool isJustBreak)
+        public void ShowShieldBreakText(bool isJustBreak = false)
         {
             // The break text is not shown for dead characters or during the turn of the
             // character's own side.

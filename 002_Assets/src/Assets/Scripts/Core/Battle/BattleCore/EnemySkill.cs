@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleCore.Event;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
@@ -132,7 +131,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             // A Player-type skill counts as targetable whenever any enemy exists; other skills
             // need at least one enemy that CanTarget accepts.
             BattleManager.Enemies
-                .Where(x => x.Skill != null && x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.Stun) && x.Skill.CanExecute && BattleManager.Enemies.Any(y => x.Skill != null && (x.Skill.SkillMaster.TargetType == BattleConst.TargetType.Player || x.Skill.CanTarget(x, y))))
+                .Where(x => x.Skill != null && x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.Stun) && x.Skill.CanExecute && BattleManager.Enemies.Any(y => x.Skill != null && (x.Skill.SkillMaster.TargetType == BattleConst.TargetType.Ally || x.Skill.CanTarget(x, y))))
                 .ForEach(x =>
                          {
                              if (DrawExecuteSkill())

@@ -93,8 +93,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 targetHealPoints.ForEach(x =>
                 {
                     var player = BattleManager.Players.First(p => p.Character.DeckPosition == x.Key);
-                    var healPointController = player.DisplayComponents.StateControllerPool.PopHealPointController();
-                    healPointController.OnHeal(player, x.Value)
+                    var healPointController = SingletonMonoBehaviour<DamagePointSpawner>.Instance.SpawnHealPoint(player);
+                    healPointController.ShowHideAsync(x.Value)
                         .Subscribe(_ => { }, ex =>
                         {
                             // On error the popup runs its hide callback so it can return to its

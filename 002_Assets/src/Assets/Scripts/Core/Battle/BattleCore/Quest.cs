@@ -32,7 +32,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             // True once no battle is still Initial or Move; with no battles at all it is also
             // true.
-            get { return !BattleManager.QuestMaster.BattleMasters.Any(x => x.BattleStatus == BattleConstBase.BattleStatus.Initial || x.BattleStatus == BattleConstBase.BattleStatus.Move); }
+            get { return !BattleManager.QuestMaster.BattleMasters.Any(x => x.BattleStatus == BattleConstBase.BattleStatus.バトル前 || x.BattleStatus == BattleConstBase.BattleStatus.バトル中); }
         }
 
         public virtual void PlayBgm()
@@ -41,16 +41,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             // over 3 seconds.
             switch (BattleManager.QuestMaster.QuestType)
             {
-                case QuestType.EventQuest:
-                    BgmController.Play(BattleManager.QuestMaster.IsLastArea ? BGM.バトル終盤のテーマ : BGM.バトルログ堀り, 3f);
+                case QuestType.イベント:
+                    BgmController.Play(BattleManager.QuestMaster.IsLastArea ? BGM.イベント用のバトルボス : BGM.イベント用のバトル, 3f);
                     break;
-                case QuestType.MainQuest:
-                    BgmController.Play(BattleManager.QuestMaster.IsLastArea ? BGM.ボスバトル終盤のテーマ : BGM.ボスバトルログ掘り, 3f);
+                case QuestType.メイン:
+                    BgmController.Play(BattleManager.QuestMaster.IsLastArea ? BGM.通常バトルボス : BGM.通常バトル, 3f);
                     break;
                 // Raid quests share the main quest music, for both the last area and the other
                 // areas.
-                case QuestType.RaidQuest:
-                    BgmController.Play(BattleManager.QuestMaster.IsLastArea ? BGM.ボスバトル終盤のテーマ : BGM.ボスバトルログ掘り, 3f);
+                case QuestType.レイド:
+                    BgmController.Play(BattleManager.QuestMaster.IsLastArea ? BGM.通常バトルボス : BGM.通常バトル, 3f);
                     break;
             }
         }
@@ -135,7 +135,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             // Any error code except Success ends here with a dialog, and its only button returns
             // to quest select with the home music.
-            if (apiResult.ErrorCode != BattleApiErrorCode.Success)
+            if (apiResult.ErrorCode != BattleApiErrorCode.なし)
             {
                 // エラーメッセージをダイアログで表示
                 NoticeManager.Instance.CreateNotice(

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Common.Constants;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Skills;
 using Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes;
@@ -80,8 +79,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             CastTurn.Value <= 0 &&
             CharacterController.Character.IsAlive.Value &&
             !CharacterController.IsGuard &&
-            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.STUN) &&
-            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.FROZEN) && // 凍結時に行動させない
+            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Stun) &&
+            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Freeze) && // 凍結時に行動させない
             !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.BIND);
 
         // スキルを実行中かどうか
@@ -91,7 +90,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         /// 詠唱ターン削減可能かどうか
         /// </summary>
         public bool CanDecrementCastTurn => IsCastTurn &&
-            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.FROZEN) &&
+            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Freeze) &&
             !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.BIND);
 
         public bool DrawExecution()
@@ -132,7 +131,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 CharacterController.PlayerType, SkillMaster.Name, null, CharacterController.Character.CharacterId,
                 CharacterController.Character.DeckPosition, true, true, true);
             SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogSkill(CharacterController.Character.CharacterName,
-                SkillMaster.Name, SkillMaster.Description, CharacterController.PlayerType == BattleConstBase.PlayerType.PLAYER,
+                SkillMaster.Name, SkillMaster.Description, CharacterController.PlayerType == BattleConstBase.PlayerType.Player,
                 SkillMaster.IsAllParty);
 
             // 詠唱失敗していてもスキルモーションは流して問題ない
@@ -214,7 +213,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             _isExecuting.Value = false;
 
             // Enemy skills also release their slot in the enemy skill queue.
-            if (CharacterController.PlayerType != BattleConstBase.PlayerType.PLAYER)
+            if (CharacterController.PlayerType != BattleConstBase.PlayerType.Player)
             {
                 BattleManager.EnemySkill.Exit(CharacterController.Character.DeckPosition);
             }

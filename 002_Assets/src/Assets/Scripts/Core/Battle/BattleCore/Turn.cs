@@ -8,11 +8,6 @@ using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.GvG;
 using Burst.Shared.Dto.Raid;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Common.Extensions;
-using Assets.Scripts.Components.Scene.GvG.Logic;
-using Assets.Scripts.Components.Scene.Raid.Logic;
-using Assets.Scripts.Components.Scene.Raid.UI;
-using Assets.Scripts.Core.Battle.BattleCore.Gimmick;
 using Assets.Scripts.Core.Battle.BattleCore.Skills;
 using Assets.Scripts.Extensions;
 using UniRx;
@@ -257,16 +252,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 {
                     this.BattleManager.Players
                         .Where(
-                            x => x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Scared))
+                            x => x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺))
                         .ForEach(x =>
                             SingletonMonoBehaviour<UIRootManager>.Instance.OnAbnormalState(x.Character.DeckPosition,
-                                BattleConstBase.CharacterAbnormalState.Scared, true));
+                                BattleConstBase.CharacterAbnormalState.麻痺, true));
 
                     this.BattleManager.Players
-                        .Where(x => x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Poison))
+                        .Where(x => x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.毒))
                         .ForEach(x =>
                             SingletonMonoBehaviour<UIRootManager>.Instance.OnAbnormalState(x.Character.DeckPosition,
-                                BattleConstBase.CharacterAbnormalState.Poison, true));
+                                BattleConstBase.CharacterAbnormalState.毒, true));
                 }));
 
             commandList.Add(this.BattleManager.ConvertToCoroutine(() =>
@@ -376,10 +371,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 {
                     BattleConstBase.CharacterAbnormalState.Confusion,
                     BattleConstBase.CharacterAbnormalState.Speedy,
-                    BattleConstBase.CharacterAbnormalState.Silent,
+                    BattleConstBase.CharacterAbnormalState.沈黙,
                     BattleConstBase.CharacterAbnormalState.ArmorMelt,
                     BattleConstBase.CharacterAbnormalState.MagicCircleImpossible,
-                    BattleConstBase.CharacterAbnormalState.SkillBanish,
+                    BattleConstBase.CharacterAbnormalState.スキル封印,
                     BattleConstBase.CharacterAbnormalState.Cheers,
                     BattleConstBase.CharacterAbnormalState.Guts,
                     BattleConstBase.CharacterAbnormalState.Blessing,
@@ -395,12 +390,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     .ForEach(x => x.Character.DecrementAbnormalStateEffect(abnormalStates, playerType));
 
                 var healers = this.BattleManager.Players
-                    .Where(x => x.Character.IsAlive.Value && x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Heal)).ToArray();
+                    .Where(x => x.Character.IsAlive.Value && x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.毎ターン回復)).ToArray();
                 if (healers.Any())
                 {
                     healers.ForEach(
                         x => x.StartCoroutine(
-                            x.CharacterMotion.ExecuteAbnormalStateEffect(BattleConstBase.CharacterAbnormalState.Heal,
+                            x.CharacterMotion.ExecuteAbnormalStateEffect(BattleConstBase.CharacterAbnormalState.毎ターン回復,
                                 playerType)));
 
                     // The heal effects run in parallel on each character's own coroutine, and one
@@ -414,13 +409,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     var poisoners = this.BattleManager.Players.Where(x => x.Character.IsAlive.Value &&
                                                                           x.Character.HasAbnormalState(
                                                                               BattleConstBase.CharacterAbnormalState
-                                                                                  .Poison)).ToArray();
+                                                                                  .毒)).ToArray();
                     if (poisoners.Any())
                     {
                         poisoners.ForEach(
                             x => x.StartCoroutine(
                                 x.CharacterMotion.ExecuteAbnormalStateEffect(
-                                    BattleConstBase.CharacterAbnormalState.Poison, PlayerType.Enemy)));
+                                    BattleConstBase.CharacterAbnormalState.毒, PlayerType.Enemy)));
 
                         yield return BattleYielders.WaitForSeconds(1.5f);
                     }
@@ -432,13 +427,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     var poisoners = this.BattleManager.Players.Where(x => x.Character.IsAlive.Value &&
                                                                           x.Character.HasAbnormalState(
                                                                               BattleConstBase.CharacterAbnormalState
-                                                                                  .Scared)).ToArray();
+                                                                                  .麻痺)).ToArray();
                     if (poisoners.Any())
                     {
                         poisoners.ForEach(
                             x => x.StartCoroutine(
                                 x.CharacterMotion.ExecuteAbnormalStateEffect(
-                                    BattleConstBase.CharacterAbnormalState.Scared, PlayerType.Enemy)));
+                                    BattleConstBase.CharacterAbnormalState.麻痺, PlayerType.Enemy)));
 
                         yield return BattleYielders.WaitForSeconds(1.5f);
                     }
@@ -478,10 +473,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 {
                     BattleConstBase.CharacterAbnormalState.Confusion,
                     BattleConstBase.CharacterAbnormalState.Speedy,
-                    BattleConstBase.CharacterAbnormalState.Silent,
+                    BattleConstBase.CharacterAbnormalState.沈黙,
                     BattleConstBase.CharacterAbnormalState.ArmorMelt,
                     BattleConstBase.CharacterAbnormalState.MagicCircleImpossible,
-                    BattleConstBase.CharacterAbnormalState.SkillBanish,
+                    BattleConstBase.CharacterAbnormalState.スキル封印,
                     BattleConstBase.CharacterAbnormalState.Cheers,
                     BattleConstBase.CharacterAbnormalState.Guts,
                     BattleConstBase.CharacterAbnormalState.Blessing,
@@ -496,13 +491,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
                 var healers = this.BattleManager.Enemies.Where(x => x.Character.IsAlive.Value &&
                                                                     x.Character.HasAbnormalState(
-                                                                        BattleConstBase.CharacterAbnormalState.Heal))
+                                                                        BattleConstBase.CharacterAbnormalState.毎ターン回復))
                     .ToArray();
                 if (healers.Any())
                 {
                     healers.ForEach(
                         x => x.StartCoroutine(
-                            x.CharacterMotion.ExecuteAbnormalStateEffect(BattleConstBase.CharacterAbnormalState.Heal,
+                            x.CharacterMotion.ExecuteAbnormalStateEffect(BattleConstBase.CharacterAbnormalState.毎ターン回復,
                                 playerType)));
 
                     yield return BattleYielders.WaitForSeconds(1.5f);
@@ -512,14 +507,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     var poisoners = this.BattleManager.Enemies.Where(x => x.Character.IsAlive.Value &&
                                                                           x.Character.HasAbnormalState(
                                                                               BattleConstBase.CharacterAbnormalState
-                                                                                  .Poison)).ToArray();
+                                                                                  .毒)).ToArray();
                     if (poisoners.Any())
                     {
 
                         poisoners.ForEach(
                             x => x.StartCoroutine(
                                 x.CharacterMotion.ExecuteAbnormalStateEffect(
-                                    BattleConstBase.CharacterAbnormalState.Poison, PlayerType.Player)));
+                                    BattleConstBase.CharacterAbnormalState.毒, PlayerType.Player)));
 
                         yield return BattleYielders.WaitForSeconds(1.5f);
                     }
@@ -528,14 +523,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 {
                     var poisoners = this.BattleManager.Enemies.Where(x => x.Character.IsAlive.Value &&
                                                                    x.Character.HasAbnormalState(
-                                                                       BattleConstBase.CharacterAbnormalState.Scared)).ToArray();
+                                                                       BattleConstBase.CharacterAbnormalState.麻痺)).ToArray();
 
                     if (poisoners.Any())
                     {
                         poisoners.ForEach(
                             x => x.StartCoroutine(
                                 x.CharacterMotion.ExecuteAbnormalStateEffect(
-                                    BattleConstBase.CharacterAbnormalState.Scared, PlayerType.Player)));
+                                    BattleConstBase.CharacterAbnormalState.麻痺, PlayerType.Player)));
 
                         yield return BattleYielders.WaitForSeconds(1.5f);
                     }
@@ -569,7 +564,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
                     // Dead or scared attackers get their motion queue cleared, so they get no
                     // action this turn.
-                    if (!x.Character.IsAlive.Value || x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Scared))
+                    if (!x.Character.IsAlive.Value || x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺))
                     {
                         x.Attack.ResetMotionQueue();
                     }
@@ -638,10 +633,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 // count attackers that are dead.
                 var existNormalStateCharacter =
                     this.BattleManager
-                    .GetAttackCharacterController(x => !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Scared)).Any();
+                    .GetAttackCharacterController(x => !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺)).Any();
 
                 var deckPositions = this.BattleManager.GetAttackCharacterController(x =>
-                    x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Scared))
+                    x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺))
                     .Select(x => x.Character.DeckPosition).ToArray();
                 SingletonMonoBehaviour<UIRootManager>.Instance.OnInitTurn(deckPositions);
 

@@ -275,6 +275,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         }
 
         /// <summary>
+        /// レイドメンバーのログ。レイド以外には無い
+        /// </summary>
+        public virtual List<string> GetRaidMemberLogList()
+        {
+            return new List<string>();
+        }
+
+        /// <summary>
         /// バトル開始ログを作成
         /// </summary>
         /// <param name="battleCount">バトル数</param>
@@ -294,76 +302,76 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             switch (state)
             {
-                case BattleConstBase.CharacterAbnormalState.Poison:
+                case BattleConstBase.CharacterAbnormalState.毒:
                     return $"{targetName}が毒になった！";
                 // 麻痺.
-                case BattleConstBase.CharacterAbnormalState.Paralysis:
+                case BattleConstBase.CharacterAbnormalState.麻痺:
                     return $"{targetName}が麻痺になった！";
                 // ATKUP効果.
-                case BattleConstBase.CharacterAbnormalState.Attack:
+                case BattleConstBase.CharacterAbnormalState.攻撃Up:
                     return $"{targetName}のATKが上昇した！";
                 // ATKDOWN効果.
-                case BattleConstBase.CharacterAbnormalState.AttackDown:
+                case BattleConstBase.CharacterAbnormalState.攻撃Down:
                     return $"{targetName}のATKが減少した！";
                 // DEFUP効果.
-                case BattleConstBase.CharacterAbnormalState.Defence:
+                case BattleConstBase.CharacterAbnormalState.防御Up:
                     return $"{targetName}のDEFが上昇した！";
                 // DEFDOWN効果.
-                case BattleConstBase.CharacterAbnormalState.DefenceDown:
+                case BattleConstBase.CharacterAbnormalState.防御Down:
                     return $"{targetName}のDEFが減少した！";
                 // クリティカル発生確率UP.
-                case BattleConstBase.CharacterAbnormalState.CriticalUp:
+                case BattleConstBase.CharacterAbnormalState.クリティカルUp:
                     return $"{targetName}のクリティカル発生確率が上昇した！";
                 // バーストアタックの威力UP.
-                case BattleConstBase.CharacterAbnormalState.BurstAtkUp:
+                case BattleConstBase.CharacterAbnormalState.バーストダメージUp:
                     return $"{targetName}のバーストアタックの威力が上昇した！";
                 // バーストアタックの威力DOWN.
-                case BattleConstBase.CharacterAbnormalState.BurstAtkDown:
+                case BattleConstBase.CharacterAbnormalState.バーストダメージDown:
                     return $"{targetName}のバーストアタックの威力が減少した！";
                 // 完全障壁状態.
-                case BattleConstBase.CharacterAbnormalState.NoDamage:
+                case BattleConstBase.CharacterAbnormalState.絶対防御:
                     return $"{targetName}が全ての攻撃を受け付けなくなった！";
                 // 継続回復.
-                case BattleConstBase.CharacterAbnormalState.Healing:
+                case BattleConstBase.CharacterAbnormalState.毎ターン回復:
                     return $"{targetName}のHPが毎ターン回復する様になった！";
                 // バースト沈黙
-                case BattleConstBase.CharacterAbnormalState.BurstSealed:
+                case BattleConstBase.CharacterAbnormalState.バースト封印:
                     return $"{targetName}のバーストアタックが封印された！";
                 // アビリティ沈黙.
-                case BattleConstBase.CharacterAbnormalState.AbilitySealed:
+                case BattleConstBase.CharacterAbnormalState.スキル封印:
                     return $"{targetName}のスキルが封印された！";
                 // ダメージ分散防御.
-                case BattleConstBase.CharacterAbnormalState.ReductionDefence:
+                case BattleConstBase.CharacterAbnormalState.反射:
                     return $"{targetName}が受けたダメージの一部を反射する様になった！";
                 // ヘイト集中.
-                case BattleConstBase.CharacterAbnormalState.Provocation:
+                case BattleConstBase.CharacterAbnormalState.注目:
                     return $"{targetName}が相手の攻撃対象を集中する様になった！";
                 // 攻撃対象ランダム変更.
-                case BattleConstBase.CharacterAbnormalState.GetSkipped:
+                case BattleConstBase.CharacterAbnormalState.ステルス:
                     return $"{targetName}に攻撃が来ない様になった！";
                 // アビリティ攻撃力UP.
-                case BattleConstBase.CharacterAbnormalState.AbilityAttack:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキルUp:
                     return $"{targetName}の攻撃スキルの威力が上昇した！";
                 // アビリティ攻撃力DOWN.
-                case BattleConstBase.CharacterAbnormalState.AbilityAttackDown:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキルDown:
                     return $"{targetName}の攻撃スキルの威力が減少した！";
                 // アビリティダメージを吸収.
-                case BattleConstBase.CharacterAbnormalState.AbsorbAbilityDamage:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキル吸収:
                     return $"{targetName}が攻撃スキルのダメージを一部吸収する様になった！";
                 // アビリティダメージを反射.
-                case BattleConstBase.CharacterAbnormalState.ReflectAbilityDamage:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキル反射:
                     return $"{targetName}が攻撃スキルのダメージを一部反射する様になった！";
                 // バーストアタック ダメージ吸収.
-                case BattleConstBase.CharacterAbnormalState.AbsorbBurstDamage:
+                case BattleConstBase.CharacterAbnormalState.バーストダメージ吸収:
                     return $"{targetName}がバーストアタックのダメージを一部吸収する様になった！";
                 // バーストアタック ダメージ反射.
-                case BattleConstBase.CharacterAbnormalState.ReflectBurstDamage:
+                case BattleConstBase.CharacterAbnormalState.バーストダメージ反射:
                     return $"{targetName}がバーストアタックのダメージを一部反射する様になった！";
                 // 戦闘不能からの復帰
-                case BattleConstBase.CharacterAbnormalState.Back:
+                case BattleConstBase.CharacterAbnormalState.復活:
                     return $"{targetName}が戦闘に復帰した！";
                 // 即死沈黙
-                case BattleConstBase.CharacterAbnormalState.Dying:
+                case BattleConstBase.CharacterAbnormalState.沈黙:
                     return $"{targetName}が沈黙になった！";
                 default:
                     return $"{targetName}が状態異常になった！";

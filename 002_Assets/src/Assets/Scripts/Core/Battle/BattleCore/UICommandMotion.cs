@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
-using Assets.Scripts.Components.Audio.Effect;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -91,6 +90,23 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         /// イベント有効
         /// </summary>
         public bool IsEnabledButtonEvent { get; private set; }
+
+        public UICommandMotion(UICommandController commandController, UICommandAnimation uiAnimation)
+        {
+            CommandController = commandController;
+            UiAnimation = uiAnimation;
+            UiRootManager = UIRootManager.Instance;
+            BattleManager = BattleManager.Instance;
+            // An empty deck slot has no character.
+            CharacterController = commandController.CharacterController;
+            Character = commandController.Character;
+            if (CharacterController != null)
+            {
+                MaxAttackNum = CharacterController.Attack.MaxCount;
+                AttackNum = CharacterController.Attack.RestCount.Value;
+            }
+            IsEnabledButtonEvent = true;
+        }
 
         /// <summary>
         /// キャラクターアイコン取得
@@ -301,10 +317,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     CommandController.CastTurnGameObject.SetActive(false);
                     CommandController.IsCastTime = false;
                 }
-                else if (Character.HasAbnormalState(CharacterAbnormalState.Silence) ||
+                else if (Character.HasAbnormalState(CharacterAbnormalState.沈黙) ||
                     Character.HasAbnormalState(CharacterAbnormalState.Weak))
                 {
-                    var silence = Character.GetAbnormalState(CharacterAbnormalState.Silence);
+                    var silence = Character.GetAbnormalState(CharacterAbnormalState.沈黙);
                     var weak = Character.GetAbnormalState(CharacterAbnormalState.Weak);
 
                     if (silence == null && weak == null)
@@ -495,7 +511,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             //攻撃できる状態かの判定
             if (AttackNum == 0 || this.CharacterController == null || !this.Character.IsAlive.Value ||
                 this.BattleManager.GetTargetCharacterController(x => x.Character.IsAlive.Value).All(
-                        x => x.Character.HasAbnormalState(CharacterAbnormalState.VanishPerceive)))
+                        x => x.Character.HasAbnormalState(CharacterAbnormalState.ステルス)))
             {
                 return;
             }
@@ -594,7 +610,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             if (this.CharacterController == null ||
                 this.IsShield ||
                 !this.Character.IsAlive.Value ||
-                this.Character.GetAbnormalState(CharacterAbnormalState.Paralysis) != null)
+                this.Character.GetAbnormalState(CharacterAbnormalState.麻痺) != null)
             {
                 // Empty, guarding, dead or paralysed characters are never enabled, even with
                 // isForced set.
@@ -698,11 +714,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             // States other than Poison and Paralysis have no effect here.
             switch (abnormalState)
             {
-                case CharacterAbnormalState.Poison:
+                case CharacterAbnormalState.毒:
                     this.UiAnimation.StatePoisonStart();
                     break;
 
-                case CharacterAbnormalState.Paralysis:
+                case CharacterAbnormalState.麻痺:
                     //行動停止になるので防御状態を解除する
                     if (this.IsShield)
                     {
@@ -724,11 +740,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             switch (abnormalState)
             {
-                case CharacterAbnormalState.Poison:
+                case CharacterAbnormalState.毒:
                     this.UiAnimation.StatePoisonEnd();
                     break;
 
-                case CharacterAbnormalState.Paralysis:
+                case CharacterAbnormalState.麻痺:
                     this.UiAnimation.StateParalyEnd();
 
                     // 攻撃開始前であれば

@@ -49,29 +49,29 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {            
             switch (deckPosition)
             {
-                case DeckPosition.First:
+                case DeckPosition.Position1:
                     {
                         SetFlickObject(_position1,true,true);
                         break;
                     }
-                case DeckPosition.Second:
+                case DeckPosition.Position2:
                     {
                         // Second slot is at the far left, so only the right arrow shows.
                         SetFlickObject(_position2,false,true);
                         break;
                     }
-                case DeckPosition.Third:
+                case DeckPosition.Position3:
                     {
                         SetFlickObject(_position3,true,true);
                         break;
                     }
-                case DeckPosition.Fourth:
+                case DeckPosition.Position4:
                     {
                         // Fourth slot is at the far right, so only the left arrow shows.
                         SetFlickObject(_position4,true,false);                        
                         break;
                     }
-                case DeckPosition.Fifth:
+                case DeckPosition.Position5:
                     {
                         SetFlickObject(_position5,true,true);
                         break;

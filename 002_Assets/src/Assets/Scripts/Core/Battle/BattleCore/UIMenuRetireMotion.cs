@@ -39,5 +39,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 LoadHome,
                 "キャンセル");
         }
+
+        /// <summary>
+        /// 一時中断。中断できるバトル（レイド、聖戦）だけが行う
+        /// </summary>
+        public virtual void OnClickEscape()
+        {
+        }
     }
 }

@@ -39,10 +39,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 SelectController.SkillSelectIcon.sprite = SelectController.SelectOff;
                 SelectController.SkillCountText.text = string.Empty;
             }
-            else if (CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Unconscious)
+            else if (CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Stun)
                 || CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.UnconsciousByBossSkill))//気絶
             {
-                var characterUnusableState = CharacterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.Unconscious);
+                var characterUnusableState = CharacterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.Stun);
                 var characterUnusableState1 = CharacterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.UnconsciousByBossSkill);
                 // HasAbnormalState was true, yet both lookups may come back empty; the button is
                 // then left as it was and IsReady stays unchanged.
