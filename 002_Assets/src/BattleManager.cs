@@ -210,13 +210,14 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
 
     /// <summary>
     /// <para>前のシーンから引き継いだバトルデータからバトルを組み立てる</para>
-    /// <para>リソースの読み込みが終わったら味方と1戦目の敵を生成してバトルを開始する</para>
+    /// <para>シーンの各コントローラーが参照できるよう、Startより前に行う</para>
     /// </summary>
-    private IEnumerator Start()
+    private new void Awake()
     {
-        while (!SingletonMonoBehaviour<BattleDataHolder>.Exists)
+        base.Awake();
+        if (Instance != this)
         {
-            yield return null;
+            return;
         }
 
         var battleDataHolder = SingletonMonoBehaviour<BattleDataHolder>.Instance;
@@ -257,6 +258,15 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         InputObservable = Observable.EveryUpdate().Where(_ => Input.GetMouseButtonDown(0)).AsUnitObservable().Share();
 
         IsReady = true;
+    }
+
+    /// <summary>
+    /// <para>リソースの読み込みが終わったら味方と1戦目の敵を生成してバトルを開始する</para>
+    /// </summary>
+    private IEnumerator Start()
+    {
+        var battleDataHolder = SingletonMonoBehaviour<BattleDataHolder>.Instance;
+        var apiModel = battleDataHolder.BattleApiModel;
 
         StartCoroutine(BattleSortingLayer.Initialize());
         Quest.PlayBgm();

@@ -25,8 +25,7 @@ public class UIBurstGaugeController : MonoBehaviour
         {
             yield return null;
         }
-        // _gaugeImg is never assigned here, so fillAmount and the sprite setters depend on it
-        // being set elsewhere.
+        _gaugeImg = GetComponent<Image>();
         SingletonMonoBehaviour<BattleManager>.Instance.BurstAttackState.BurstGauge.BurstPoint.Subscribe(point =>
         {
             // A new point stops any running tween, which then starts from the partially reached
