@@ -40,9 +40,29 @@ public class BaseCharacterPrefabController : MonoBehaviour {
 
     private SkillMasterDto _skillMaster = new SkillMasterDto();
 
+    private void Start()
+    {
+        var icon = Instantiate(CharacterIconPrefab);
+        icon.transform.SetParent(CharacterIconParent, false);
+        _characterIconController = icon.GetComponent<CharacterIconController>();
+
+        _plusHpBlink = PlusHpText.GetComponent<BlinkWithAlphaController>();
+        _plusAttackBlink = PlusAttackText.GetComponent<BlinkWithAlphaController>();
+        _plusDefenseBlink = PlusDefenseText.GetComponent<BlinkWithAlphaController>();
+    }
+
     /// <summary>
-    /// Fills the panel from _baseUserEquipCharacter. Nothing shown assigns
-    /// _characterIconController, so this loop waits until something else sets it.
+    /// ベースキャラクターを表示する
+    /// </summary>
+    public void Set(UserEquipCharacterDto data)
+    {
+        _baseUserEquipCharacter = data;
+        StartCoroutine(SetCoroutine());
+    }
+
+    /// <summary>
+    /// Fills the panel from _baseUserEquipCharacter. Start creates _characterIconController, so a
+    /// Set made before Start waits here until it exists.
     /// </summary>
     private IEnumerator SetCoroutine()
     {
@@ -54,9 +74,7 @@ public class BaseCharacterPrefabController : MonoBehaviour {
 
         // キャラクターアイコン
         _characterIconController.Set   (_baseUserEquipCharacter
-                                        , example: false
-                                        , disableOverlapClick: null
-                                        , onClickAction: null);
+                                        , showAbilityPower: false);
 
         // 加算ステータスの点滅解除
         _blinkStartControllers.Clear();
@@ -256,7 +274,7 @@ public class BaseCharacterPrefabController : MonoBehaviour {
     public void Reset()
     {
         // キャラクターアイコン
-        _characterIconController.Set(null, example: false, disableOverlapClick: null, onClickAction: null);
+        _characterIconController.Set(null, showAbilityPower: false);
 
         // ステータス
         HpText.text = string.Empty;

@@ -42,6 +42,15 @@ public class BlinkButtonController : MonoBehaviour
     private readonly Color _hideColor = new Color(255, 255, 255, 0);
 
     /// <summary>
+    /// アニメーション開始
+    /// </summary>
+    public void StartAnimation()
+    {
+        DisposeAndNew();
+        _disposable.Add(AnimationAsync().RepeatSafe().Subscribe().AddTo(this));
+    }
+
+    /// <summary>
     /// アニメーション停止
     /// </summary>
     public void StopAnimation()

@@ -37,6 +37,15 @@ public class BlinkWithAlphaController : MonoBehaviour
     }
 
     /// <summary>
+    /// アニメーション開始
+    /// </summary>
+    public void StartAnimation()
+    {
+        StopAnimation();
+        _animationDisposable = AnimationAsync().RepeatSafe().Subscribe().AddTo(this);
+    }
+
+    /// <summary>
     /// アニメーション停止
     /// </summary>
     public void StopAnimation()

@@ -5,7 +5,6 @@ using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
-using Burst.Shared.Dto.Skill;
 using UniRx;
 using UniRx.Triggers;
 using UnityEngine;
@@ -267,15 +266,6 @@ public partial class CharacterDetailPrefabController : MonoBehaviour
             })
             .AddTo(this);
 
-        // 端末のbackKeyを受け取る
-        NativeUtil.OnBackKeyPressed()
-            .Subscribe(x =>
-            {
-                GlobalSceneHistory.Back();
-            })
-            .AddTo(this);
-
-
         // ステータスタイプ切替
         this.StatusTypeChangeButton.OnPointerClickAsObservable()
             .Where(x =>
@@ -307,15 +297,6 @@ public partial class CharacterDetailPrefabController : MonoBehaviour
 
 
 
-        SceneHistoryManager.BeforeReturnSceneObservable()
-           .Subscribe(x =>
-           {
-               // Stops SetCoroutine and the image load before leaving the scene, so they don't
-               // keep running.
-               StopAllCoroutines();
-           })
-           .AddTo(this);
-
         yield return null;
     }
 
@@ -323,7 +304,7 @@ public partial class CharacterDetailPrefabController : MonoBehaviour
     /// <summary>
     ///     更新イベント
     /// </summary>
-    public void Set(UserEquipCharacterDto data, UnityAction backAction, bool showLock, CharacterStatusType[] statusTypes = null)
+    public void Set(UserEquipCharacterDto data, UnityAction backAction, bool showLock = true, CharacterStatusType[] statusTypes = null)
     {
         // Returns at once. The image, stats and lock button are filled in over later frames.
         StartCoroutine(this.SetCoroutine(data, backAction, showLock, statusTypes));
@@ -338,11 +319,10 @@ public partial class CharacterDetailPrefabController : MonoBehaviour
         this._hasAction = false;
 
         var characterMasterDto = this._userEquipCharacter.CharacterMasterDto;
-        this._assetBundleStruct = AssetBundleUtil.GetCharacterFullImageStruct(characterMasterDto.AssetBundlePath, characterMasterDto.BaseName);
-
-        // Sets the default types and starting index from the master. A non-null statusTypes
-        // argument replaces only the array, and the index stays as set here.
-        GameUtil.SetStatusTypes(characterMasterDto, out this._statusTypes, out this._currentStatusIndex);
+        // Every status type is offered by default, starting at the character's own. A non-null
+        // statusTypes argument replaces only the array, and the index stays as set here.
+        this._statusTypes = (CharacterStatusType[])System.Enum.GetValues(typeof(CharacterStatusType));
+        this._currentStatusIndex = System.Array.IndexOf(this._statusTypes, data.CharacterStatusType);
 
         if (statusTypes != null)
         {
@@ -350,7 +330,7 @@ public partial class CharacterDetailPrefabController : MonoBehaviour
         }
 
         // 画像の読み込み
-        yield return this.CharacterImage.LoadSprite(this._assetBundleStruct.AssetBundlePath, this._assetBundleStruct.BaseName)
+        yield return CharacterAssetBundle.GetFullObservable(characterMasterDto.Id, out this._assetBundleStruct)
             .StartAsCoroutine(x =>
             {
                 // The loading images are hidden only when the sprite loads. On failure they stay
@@ -366,10 +346,14 @@ public partial class CharacterDetailPrefabController : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
 
         this.SetStatus();
+        this.SetDetails();
 
-        // When leaving through the level slider, every running blink is stopped and the list
-        // emptied before backAction runs.
-        this.CharacterLevelSliderController.Set(this._userEquipCharacter.Lv, () =>
+        // When leaving through the header's back button, every running blink is stopped and the
+        // list emptied before backAction runs.
+        this.CharacterLevelSliderController.Set(this._userEquipCharacter, this._userEquipCharacter.Exp);
+        var backButton = SingletonMonoBehaviour<GlobalNavigatorController>.Instance.BackButton;
+        backButton.onClick.RemoveAllListeners();
+        backButton.onClick.AddListener(() =>
         {
             this._blinkWithAlphaControllers.ForEach(y =>
             {
@@ -396,6 +380,7 @@ public partial class CharacterDetailPrefabController : MonoBehaviour
             }
 
             // ExecuteApi sends the request. The lock state and icon change only in OnSuccess.
+            this.LockButton.onClick.RemoveListener(this.ExecuteApi);
             this.LockButton.onClick.AddListener(this.ExecuteApi);
         }
     }

@@ -1,7 +1,6 @@
 using System.Collections;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.EventActions;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Party;
 using UnityEngine;
@@ -72,9 +71,9 @@ public class CharacterExchangeItemPrefabController : MonoBehaviour
             // click. The 2f argument is passed to OnClickResistOverlapAction with the handler.
             SingletonMonoBehaviour<CharacterExchangeManager>.Instance
                 .SwitchToCharacterList(
-                    className: data.DetailId,
+                    detailId: data.DetailId,
                     needLuck: data.NeedLuck,
-                    canSelectRarity: data.CanSelectNeedRarity,
+                    canSelectNeedRarity: data.CanSelectNeedRarity,
                     canSelectCount: data.CanSelectCount
                 );
         }, 2f);

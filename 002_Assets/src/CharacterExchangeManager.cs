@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Factories;
 using Assets.Scripts.Core.Utility;
 using UnityEngine;
 using Burst.Shared.Dto.Character;
@@ -57,17 +56,13 @@ public partial class CharacterExchangeManager : SingletonMonoBehaviour<Character
 
     private IEnumerator Start()
     {
-        // Equipment data is refreshed before anything is read from GlobalObject, so the character
-        // lists below start from current values.
-        yield return StartCoroutine(SingletonMonoBehaviour<GlobalObject>.Instance.UpdateUserData(Configuration.UpdateUserDataSectionType.UserEquipItem));
-
         // The player's sort settings are saved here and put back in OnDestroy, because this screen
         // forces character display and default order while it is open.
         _currentSortDisplay = SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.Value;
         _currentSortType = SingletonMonoBehaviour<GlobalObject>.Instance.NowSortType;
 
-        SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.Value = SortDisplay.Character;
-        SingletonMonoBehaviour<GlobalObject>.Instance.NowSortType = SortType.Default;
+        SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.Value = SortDisplay.入手順;
+        SingletonMonoBehaviour<GlobalObject>.Instance.NowSortType = SortType.降順;
         SingletonMonoBehaviour<GlobalObject>.Instance.SortUserEquipCharacters();
 
         _characterDetailPrefabController = CharacterDetailPrefab.GetComponent<CharacterDetailPrefabController>();
@@ -113,6 +108,7 @@ public partial class CharacterExchangeManager : SingletonMonoBehaviour<Character
         });
 
         GetCurrent();
+        yield break;
     }
 
     private IEnumerator OnSuccess(CharacterExchangeGetResultDto result)

@@ -4,10 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.View.InGame.CharacterIcon;
 using Assets.Scripts.Core;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Extensions.CommonObservable;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.User;
@@ -310,45 +308,45 @@ public class CharacterIconManager : SingletonMonoBehaviour<CharacterIconManager>
             x.SetSelectIcon(userEquipIndex + 1);
         });
     }
-    protected override void DoOnSingletonSceneChanged()
+    private void Start()
     {
         // Box usage is redrawn when either the maximum or the owned count changes, so both
         // watchers write the same text.
-        CommonSubscriptionDisposables.AddSubscription(GlobalObject.Instance.UserInfo.ObserveEveryValueChanged(x => x.MaxCharacterCount).Subscribe(_ =>
+        GlobalObject.Instance.UserInfo.ObserveEveryValueChanged(x => x.MaxCharacterCount).Subscribe(_ =>
         {
             if (BoxInfoText == null) return;
 
             BoxInfoText.text = $"キャラ BOX：<color=white>{GlobalObject.Instance.UserEquipCharacterCount.Value}</color>/{GlobalObject.Instance.UserInfo.MaxCharacterCount}";
-        }));
+        }).AddTo(this);
 
-        CommonSubscriptionDisposables.AddSubscription(GlobalObject.Instance.UserEquipCharacterCount.ObserveEveryValueChanged(x => x.Value).Subscribe(_ =>
+        GlobalObject.Instance.UserEquipCharacterCount.ObserveEveryValueChanged(x => x.Value).Subscribe(_ =>
         {
             if (BoxInfoText == null) return;
 
             BoxInfoText.text = $"キャラ BOX：<color=white>{GlobalObject.Instance.UserEquipCharacterCount.Value}</color>/{GlobalObject.Instance.UserInfo.MaxCharacterCount}";
-        }));
+        }).AddTo(this);
 
         // ソート絞り込み画面を開く
-        CommonSubscriptionDisposables.AddSubscription(SortInfoButton.OnClickAsObservable().Subscribe(_ =>
+        SortInfoButton.OnClickAsObservable().Subscribe(_ =>
         {
             CharacterIconSortManager.Instance.Create();
             // Registers the close so going back shuts the sort screen.
             GlobalSceneHistory.AddAction(() => { CharacterIconSortManager.Instance.Close(); });
-        }));
+        }).AddTo(this);
 
-        CommonSubscriptionDisposables.AddSubscription(GlobalObject.Instance.ElementTypeConditionReactiveProperty.Subscribe(param =>
+        GlobalObject.Instance.ElementTypeConditionReactiveProperty.Subscribe(param =>
         {
             SetDisplayText();
-        }));
+        }).AddTo(this);
 
-        CommonSubscriptionDisposables.AddSubscription(GlobalObject.Instance.SortConditionReactiveProperty.Subscribe(param =>
+        GlobalObject.Instance.SortConditionReactiveProperty.Subscribe(param =>
         {
             SetDisplayText();
-        }));
+        }).AddTo(this);
 
-        CommonSubscriptionDisposables.AddSubscription(GlobalObject.Instance.SortDisplayReactiveProperty.Subscribe(param =>
+        GlobalObject.Instance.SortDisplayReactiveProperty.Subscribe(param =>
         {
             SetDisplayText();
-        }));
+        }).AddTo(this);
     }
 }

@@ -37,7 +37,7 @@ public class CharacterNameController : MonoBehaviour
         CharacterTypePanel.SetActive(true);
         CharacterTypeText.text = "タイプ：" + characterType;
 
-        LuckText.text = CharacterUtil.GetLuckString(characterRank, plusLuck, isDetail: true);
+        LuckText.text = CharacterUtil.GetLuckString(characterRank, plusLuck, withColor: true);
 
         var children = CharacterRankGroup.GetChildren(false);
         // Old stars are removed first so calling Set again does not stack stars; a rank of 0 or
@@ -65,7 +65,7 @@ public class CharacterNameController : MonoBehaviour
         CostPanel.SetActive(true);
         CostText.text = cost.ToString();
 
-        LuckText.text = CharacterUtil.GetLuckString(characterRank, plusLuck, isDetail: true);
+        LuckText.text = CharacterUtil.GetLuckString(characterRank, plusLuck, withColor: true);
 
         var children = CharacterRankGroup.GetChildren(false);
         foreach (var child in children) { Destroy(child); }

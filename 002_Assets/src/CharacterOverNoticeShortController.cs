@@ -1,7 +1,6 @@
 using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
-using UniRx.Diagnostics;
 using UnityEngine;
 
 /// <summary>  

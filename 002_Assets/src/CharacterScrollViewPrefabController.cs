@@ -22,7 +22,7 @@ public class CharacterScrollViewPrefabController : MonoBehaviour
     /// Icon id to (icon object, parent group index); ids come from _indexForGrouping and are never
     /// reused within one preparation.
     /// </summary>
-    private readonly Dictionary<int, UniRx.Tuple<GameObject, int>> _characterIcons = new Dictionary<int, UniRx.Tuple<GameObject, int>>();
+    private readonly Dictionary<int, Tuple<GameObject, int>> _characterIcons = new Dictionary<int, Tuple<GameObject, int>>();
 
     public Text HeaderText;
 
@@ -125,7 +125,7 @@ public class CharacterScrollViewPrefabController : MonoBehaviour
     /// </summary>
     public int AddCharacterIcon(GameObject characterIcon, int parentIndex)
     {
-        _characterIcons.Add(_indexForGrouping, new UniRx.Tuple<GameObject, int>(characterIcon, parentIndex));
+        _characterIcons.Add(_indexForGrouping, new Tuple<GameObject, int>(characterIcon, parentIndex));
         return _indexForGrouping++;
     }
 

@@ -52,7 +52,7 @@ public class EvolutionCharacterPrefabController : MonoBehaviour
 
         // Old stars are removed before new ones are added. Destroy takes effect at the end of the
         // frame, so the old stars briefly sit beside the new ones.
-        var characters = RankStarParent.GetChildren();
+        var characters = RankStarParent.GetChildren(false);
 
         foreach (var chara in characters)
         {
@@ -99,7 +99,7 @@ public class EvolutionCharacterPrefabController : MonoBehaviour
 
         LevelText.text = string.Format("<color=white>1</color> / {0}", Burst.Shared.Dto.Common.CharacterStatusManager.GetMaxLevel(character.Rarity));
 
-        var characters = RankStarParent.GetChildren();
+        var characters = RankStarParent.GetChildren(false);
 
         foreach (var chara in characters)
         {

@@ -173,7 +173,7 @@ public class EvolutionConfirmPrefabController : MonoBehaviour
     void SetEvolutionItems(int characterId)
     {
         // First throws if no evolution master matches this character id.
-        var evolutionMaster = SingletonMonoBehaviour<UIPartyEvolutionManager>.Instance.EvolutionMasters.First(x => x.Id == characterId);
+        var evolutionMaster = SingletonMonoBehaviour<UIPartyEvolutionManager>.Instance.EvolutionMasters.First(x => x.CharacterId == characterId);
 
         _evolutionMaterialPrefabControllers.ForEach(x => x.Reset());
 

@@ -20,12 +20,12 @@ public class EvolutionItemListPrefabController : MonoBehaviour
     private readonly Dictionary<ElementType, EvolutionItemPrefabController> _controllers = new Dictionary<ElementType, EvolutionItemPrefabController>();
 
     private static readonly ElementType[] TargetElement = {
-        ElementType.Fire,
-        ElementType.Water,
-        ElementType.Thunder,
-        ElementType.Soil,
-        ElementType.Light,
-        ElementType.Dark
+        ElementType.火,
+        ElementType.水,
+        ElementType.木,
+        ElementType.無,
+        ElementType.光,
+        ElementType.闇
     };
 
     void Start()

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Extensions.ABData;
 using Assets.Scripts.Extensions.UniRx;
 using Burst.Shared.Dto.User;
 using UniRx;
@@ -192,7 +191,7 @@ public partial class EvolutionItemPrefabController : MonoBehaviour, IPointerDown
         _raiseTime = null;
     }
     
-    public UniRx.IObservable<Unit> OnLongPointerDownAsObservable()
+    public IObservable<Unit> OnLongPointerDownAsObservable()
     {
         return _onLongPointerDown ?? (_onLongPointerDown = new Subject<Unit>());
     }

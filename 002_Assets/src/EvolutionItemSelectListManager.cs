@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using UniRx;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Extensions.System.Collections.Generic;
 
 /// <summary>
 /// EvolutionItemPrefabControllerのリストを管理する
@@ -53,6 +52,14 @@ public class EvolutionItemSelectListManager : SingletonMonoBehaviour<EvolutionIt
     private void Awake() {
         SelectedEvolutionItems = new ReactiveCollection<EvolutionItemPrefabController>();
         base.Awake();
+    }
+
+    /// <summary>
+    /// Each add or remove refreshes the counts and selectability of the icons of its element.
+    /// </summary>
+    private void Start() {
+        SelectedEvolutionItems.ObserveAdd().Subscribe(x => SelectedEvolutionItemsValueChanged(x.Value, ValueChangedType.Add)).AddTo(this);
+        SelectedEvolutionItems.ObserveRemove().Subscribe(x => SelectedEvolutionItemsValueChanged(x.Value, ValueChangedType.Remove)).AddTo(this);
     }
 
     /// <summary>

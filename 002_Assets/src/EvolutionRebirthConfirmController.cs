@@ -3,12 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Burst.Shared.Dto.Character;
-using Microsoft.Practices.ServiceLocation;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Api.Master;
-using Assets.Scripts.Api.User;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.EasingFunctions;
@@ -132,25 +129,21 @@ public partial class EvolutionRebirthConfirmController : MonoBehaviour
         {
             // The evolvable character ids are fetched once and cached for the life of this
             // component.
-            _possibleEvolutionCharacterIds = ServiceLocator.Current.GetInstance<IUserEvolveApi>()
-                .GetPossibleEvolutionMaster()
-                .EvolutionMasters
+            _possibleEvolutionCharacterIds = manager.EvolutionMasters
                 .Select(x => x.CharacterId)
                 .ToArray();
         }
-        inEvolution = _possibleEvolutionCharacterIds.Contains(baseEquipCharacter.EquipCharacterId);
+        inEvolution = _possibleEvolutionCharacterIds.Contains(baseEquipCharacter.CharacterId);
 
         //転化対象に調査中のキャラが含まれるかをチェック
         if (_possibleRebirthCharacterIds == null)
         {
             // Fetched once and cached, the same as the evolution ids.
-            _possibleRebirthCharacterIds = (ServiceLocator.Current.GetInstance<IUserRebirthApi>()
-                .GetPossibleRebirthMaster()
-                .RebirthMasters
+            _possibleRebirthCharacterIds = manager.RebirthMasters
                 .Select(x => x.CharacterId)
-                .ToArray());
+                .ToArray();
         }
-        inRebirth = _possibleRebirthCharacterIds.Contains(baseEquipCharacter.EquipCharacterId);
+        inRebirth = _possibleRebirthCharacterIds.Contains(baseEquipCharacter.CharacterId);
 
         //基準キャラ 進化と転化の両方に含まれない場合
         if (!inEvolution && !inRebirth)
@@ -159,40 +152,28 @@ public partial class EvolutionRebirthConfirmController : MonoBehaviour
             yield break;
         }
         
-        // The scroll view is reinitialized before pages are added, so the added pages replace
-        // those from the previous character.
-        yield return (this.UIScrollViewController.Initialize());
+        // The scroll view is cleared before pages are added, so the added pages replace those
+        // from the previous character. Evolution is added before Rebirth, so when both exist
+        // Evolution is the first page.
+        this.UIScrollViewController.ClearContents();
+        var transformTypes = new List<TransformType>();
+        if (inEvolution) transformTypes.Add(TransformType.Evolution);
+        if (inRebirth) transformTypes.Add(TransformType.Rebirth);
+        yield return StartCoroutine(this.UIScrollViewController.CreateScrollView(transformTypes, this.ConfirmPrefab, this.SetDataToScrollView, ScrollViewType.Horizontal));
 
-        // Evolution is added before Rebirth, so when both exist Evolution is the first page, the
-        // one SetIndex(0) shows.
-        if (inEvolution)
+        foreach (var controller in this._prefabControllers.ToArray())
         {
-            var evolutionController = SingletonMonoBehaviour<ResourcesManager>.Instance
-                .AssignGameObject(this.ConfirmPrefab.gameObject, this.UIScrollViewController.Grid.transform)
-                .GetComponent<EvolutionRebirthConfirmPrefabController>();
-            evolutionController.gameObject.name = "Evolution";
-            yield return (this.UIScrollViewController.Add(evolutionController.gameObject));
-            this.SetDataToScrollView(evolutionController.gameObject, TransformType.Evolution, (int)this.UIScrollViewController.CurrentIndex.Value);
-
-            evolutionController.SetUIData(this, manager.HomeCharacter, baseEquipCharacter, null);
-        }
-
-        if (inRebirth)
-        {
-            var rebirthController = SingletonMonoBehaviour<ResourcesManager>.Instance
-                .AssignGameObject(this.ConfirmPrefab.gameObject, this.UIScrollViewController.Grid.transform)
-                .GetComponent<EvolutionRebirthConfirmPrefabController>();
-            rebirthController.gameObject.name = "Rebirth";
-            yield return (this.UIScrollViewController.Add(rebirthController.gameObject));
-            this.SetDataToScrollView(rebirthController.gameObject, TransformType.Rebirth, (int)this.UIScrollViewController.CurrentIndex.Value);
-
-            rebirthController.SetUIData(this, manager.HomeCharacter, baseEquipCharacter, null);
+            yield return StartCoroutine(controller.Value.Set(baseEquipCharacter, controller.Key));
         }
 
         if (doInitPosition)
         {
-            this.UIScrollViewController.SetIndex(0);
+            this.UIScrollViewController.ResetPosition();
         }
+
+        // The shown page's figures are filled in once every page is ready.
+        this.CurrentTransformType = (TransformType)this.UIScrollViewController.CurrentContent.Value;
+        this.SetInfomation(true);
     }
 
     private void SwitchExecuteButton()

@@ -3,11 +3,13 @@ using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
+using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Common;
 using Burst.Shared.Dto.User;
 using UnityEngine;
 using UnityEngine.UI;
+using UniRx;
 
 public class EvolutionRebirthConfirmPrefabController : MonoBehaviour
 {
@@ -57,6 +59,51 @@ public class EvolutionRebirthConfirmPrefabController : MonoBehaviour
 
 	private Voice? _alertVoice = null;
 	private System.IDisposable _voiceDisposable;
+
+	/// <summary>
+	/// Creates the child views that Set waits for, one material slot per parent.
+	/// </summary>
+	private void Start()
+	{
+		_beforeCharacterIconController = CreateChild<CharacterIconController>(CharacterIconPrefab, BeforeCharacterIconParent);
+		_afterCharacterIconController = CreateChild<CharacterIconController>(CharacterIconPrefab, AfterCharacterIconParent);
+		_characterAttackMotionController = CreateChild<CharacterAttackMotionController>(CharacterAttackMotionPrefab, CharacterAttackMotionParent);
+		_characterBurstController = CreateChild<CharacterBurstController>(CharacterBurstPrefab, CharacterBurstParent);
+		_characterPassiveSkillController = CreateChild<CharacterPassiveSkillController>(CharacterPassiveSkillPrefab, CharacterPassiveSkillParent);
+		_characterSkillController = CreateChild<CharacterSkillController>(CharacterSkillPrefab, CharacterSkillParent);
+
+		var positions = (MaterialPosition[])System.Enum.GetValues(typeof(MaterialPosition));
+		for (var i = 0; i < positions.Length && i < MaterialPrefabParents.Length; i++)
+		{
+			_materialPrefabControllers[positions[i]] = CreateChild<EvolutionRebirthMaterialPrefabController>(MaterialPrefab, MaterialPrefabParents[i]);
+		}
+
+		Observable.EveryUpdate().Select(_ => Unit.Default).Subscribe(Rotate).AddTo(this);
+	}
+
+	private T CreateChild<T>(GameObject prefab, Transform parent) where T : Component
+	{
+		var child = Instantiate(prefab);
+		child.transform.SetParent(parent, false);
+		return child.GetComponent<T>();
+	}
+
+	/// <summary>
+	/// Plays the voice of the check that failed last in Set, if it has one.
+	/// </summary>
+	public void PlayAlertVoice()
+	{
+		if (_alertVoice == null)
+		{
+			return;
+		}
+
+		if (_voiceDisposable != null)
+		{
+			_voiceDisposable.Dispose();
+		}
+		_voiceDisposable = gameObject.PlayVoiceAsync(_alertVoice.Value).Subscribe(_ => { }, ex => { }).AddTo(this);
+	}
 
     /// <summary>
     /// 各コントローラーの準備ができるまで待ってから表示を設定する

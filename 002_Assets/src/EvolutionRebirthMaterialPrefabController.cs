@@ -7,8 +7,6 @@ using UnityEngine.UI;
 using System.Linq;
 using Assets.Scripts.Extensions;
 using UnityEngine.Events;
-using Assets.Scripts.Common;
-using Assets.Scripts.Common.Character;
 
 /// <summary>
 /// One material slot, showing either an evolution item with its counts or a rebirth character with

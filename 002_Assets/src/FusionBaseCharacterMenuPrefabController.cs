@@ -27,6 +27,16 @@ public class FusionBaseCharacterMenuPrefabController : MonoBehaviour
         _characterIconController = characterIconController.GetComponent<CharacterIconController>();
     }
 
+    public void Set(UserEquipCharacterDto data)
+    {
+        StartCoroutine(SetCoroutine(data));
+    }
+
+    public void Reset()
+    {
+        StartCoroutine(ResetCoroutine());
+    }
+
     /// <summary>
     /// 合成のベースキャラクターのデータをセットする
     /// </summary>

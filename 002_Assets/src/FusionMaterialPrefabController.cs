@@ -3,7 +3,6 @@ using Burst.Shared.Dto.User;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Character;
-using Assets.Scripts.Core.Limiters.Caches;
 using Assets.Scripts.EnumValues;
 using UniRx;
 using UnityEngine;

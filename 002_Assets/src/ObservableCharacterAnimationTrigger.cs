@@ -2,7 +2,7 @@ using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
-using Assets.Scripts.Core.BattleConst;
+using static Assets.Scripts.Core.BattleConst;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Battle.Const;
 using UniRx;

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Const;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
@@ -43,6 +42,61 @@ public class PartyDeckDetailPrefabController : MonoBehaviour
 	private PartyDeckPrefabController _parentPartyDeckPrefabController;
 
 	private AssetBundleStruct _assetBundleStruct;
+
+	/// <summary>
+	/// Shows one slot of the deck; data is null for an empty slot. The leader is marked in deck 1
+	/// only, where the leader can be changed.
+	/// </summary>
+	public void Set(UserDeckDetailDto data, PartyDeckPrefabController parent, Burst.Shared.Common.AppCode.DeckPosition deckPosition)
+	{
+		_parentPartyDeckPrefabController = parent;
+		DeckPosition = deckPosition;
+		UserDeckDetail = data;
+
+		var isLeader = data != null && parent.DeckId == 1 && data.EquipCharacterId == SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.LeaderEquipId;
+		SetLeaderIcon(isLeader);
+		SetCanSelectText(isLeader);
+
+		if (data == null || data.UserEquipCharacter == null)
+		{
+			CharacterImage.enabled = false;
+			LoadingImageSetterParent.SetActive(false);
+			Element.ChangeNone();
+			AttackIcons.ForEach(x => x.enabled = false);
+			CharacterLevelSliderController.Reset();
+			RarityText.text = LevelText.text = CostText.text = HpText.text = OffenseText.text = DefenseText.text = string.Empty;
+			return;
+		}
+
+		var character = data.UserEquipCharacter;
+		var master = character.CharacterMasterDto;
+
+		CharacterImage.enabled = false;
+		LoadingImageSetterParent.SetActive(true);
+		CharacterAssetBundle.GetFullObservable(master.Id, out _assetBundleStruct)
+			.Subscribe(x =>
+			{
+				LoadingImageSetterParent.SetActive(false);
+				CharacterImage.SetCharacterFullImage(x);
+				CharacterImage.enabled = true;
+			}, ex => { })
+			.AddTo(this);
+
+		Element.ChangeElementIcon(master.Element);
+		// One icon per attack of the character's combo, e.g. three attacks light the first three.
+		for (var i = 0; i < AttackIcons.Length; i++)
+		{
+			AttackIcons[i].enabled = i < master.AttackCount;
+		}
+		CharacterLevelSliderController.Set(character, character.Exp);
+
+		RarityText.text = $"★{master.Rarity}";
+		LevelText.text = character.Level >= character.MaxLevel ? "<color=yellow>MAX</color>" : string.Format("{0}/{1}", character.Level, character.MaxLevel);
+		CostText.text = master.Cost.ToString();
+		HpText.text = (character.HitPoint + character.PlusHitPoint).ToString();
+		OffenseText.text = (character.AttackPower + character.PlusAttack).ToString();
+		DefenseText.text = (character.Defense + character.PlusDefense).ToString();
+	}
 
 	public void SetLeaderIcon(bool isActive)
 	{

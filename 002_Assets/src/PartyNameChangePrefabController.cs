@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Content;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Party;
@@ -81,7 +80,7 @@ public class PartyNameChangePrefabController : MonoBehaviour {
 
 	private void ExecuteNameChange()
 	{
-		PartyApi.ChangeName(_param).Subscribe(_ => OnSuccess(), ex => ApiUtil.OnFail(ex));
+		ObservableAPI.PostApiAsync("api/PartyApi/ChangeName", _param).Subscribe(_ => OnSuccess(), ex => ApiUtil.OnFail(ex));
 	}
 
 	private void OnSuccess()

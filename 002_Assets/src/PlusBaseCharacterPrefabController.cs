@@ -1,3 +1,4 @@
+using Assets.Scripts.Components.Common;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,6 +43,20 @@ public class PlusBaseCharacterPrefabController : MonoBehaviour {
 	//--------------------------------------------------
 	//初期化
 	//--------------------------------------------------
+	private void Start()
+	{
+		var icon = Instantiate(CharacterIconPrefab);
+		icon.transform.SetParent(CharacterIconParent, false);
+		_characterIconController = icon.GetComponent<CharacterIconController>();
+	}
+
+	public void Set(UserEquipCharacterDto data)
+	{
+		_baseUserEquipCharacter = data;
+		_skillMaster = data.CharacterMasterDto.SkillMasterDto;
+		StartCoroutine(SetCoroutine());
+	}
+
 	private IEnumerator SetCoroutine()
 	{
 		// The icon may not exist yet, so drawing waits a frame at a time until it does.

@@ -5,9 +5,7 @@ using UnityEngine.UI;
 using UniRx;
 using UnityEngine.EventSystems;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Extensions.System;
 using Assets.Scripts.Extensions.UniRx;
-using Assets.Scripts.Utils;
 using Burst.Shared.Dto.User;
 
 /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Extensions.System.Collections.Generic;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
 

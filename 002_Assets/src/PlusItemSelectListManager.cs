@@ -43,6 +43,13 @@ public class PlusItemSelectListManager : SingletonMonoBehaviour<PlusItemSelectLi
 		base.Awake();
 	}
 
+	private void Start()
+	{
+		// Each add or remove refreshes the counts and selectability of the icons of its category.
+		SelectedPlusItems.ObserveAdd().Subscribe(x => SelectedPlusItemsValueChanged(x.Value, ValueChangedType.Add)).AddTo(this);
+		SelectedPlusItems.ObserveRemove().Subscribe(x => SelectedPlusItemsValueChanged(x.Value, ValueChangedType.Remove)).AddTo(this);
+	}
+
 	public bool Add(PlusItemIconPrefabController controller)
 	{
 		// Count is the number of selected entries per item id, not the summed ItemCount; each
@@ -131,8 +138,8 @@ public class PlusItemSelectListManager : SingletonMonoBehaviour<PlusItemSelectLi
 				.Select(x => new { Category = x.Key, Total = x.Sum(y => y.UserEquipPlusItem.PlusItemMaster.PlusNum) }).ToArray();
 			switch (category)
 			{
-				case PlusItemCategory.HP:
-					var plusHp = categoryCounts.FirstOrDefault(x => x.Category == PlusItemCategory.HP)?.Total ?? 0;
+				case PlusItemCategory.Hpプラス:
+					var plusHp = categoryCounts.FirstOrDefault(x => x.Category == PlusItemCategory.Hpプラス)?.Total ?? 0;
 					_hpPlusItemIconPrefabControllers.ForEach(x =>
 					{
 						var plusItemId = x.UserEquipPlusItem.PlusItemMaster.Id;
@@ -147,8 +154,8 @@ public class PlusItemSelectListManager : SingletonMonoBehaviour<PlusItemSelectLi
 						x.UpdateDisplay(count, (baseCharacter.PlusHitPoint + plusHp < baseCharacterMaster.MaxPlusHp) && count != 0 && selectCount < MaxSelectItemEachCount);
 					});
 					break;
-				case PlusItemCategory.ATTACK:
-					var plusAttack = categoryCounts.FirstOrDefault(x => x.Category == PlusItemCategory.ATTACK)?.Total ?? 0;
+				case PlusItemCategory.Atkプラス:
+					var plusAttack = categoryCounts.FirstOrDefault(x => x.Category == PlusItemCategory.Atkプラス)?.Total ?? 0;
 					_attackPlusItemIconPrefabControllers.ForEach(x =>
 					{
 						var plusItemId = x.UserEquipPlusItem.PlusItemMaster.Id;
@@ -157,8 +164,8 @@ public class PlusItemSelectListManager : SingletonMonoBehaviour<PlusItemSelectLi
 						x.UpdateDisplay(count, (baseCharacter.PlusAttack + plusAttack < baseCharacterMaster.MaxPlusAttack) && count != 0 && selectCount < MaxSelectItemEachCount);
 					});
 					break;
-				case PlusItemCategory.DEFENSE:
-					var plusDefense = categoryCounts.FirstOrDefault(x => x.Category == PlusItemCategory.DEFENSE)?.Total ?? 0;
+				case PlusItemCategory.Defプラス:
+					var plusDefense = categoryCounts.FirstOrDefault(x => x.Category == PlusItemCategory.Defプラス)?.Total ?? 0;
 					_defensePlusItemIconPrefabControllers.ForEach(x =>
 					{
 						var plusItemId = x.UserEquipPlusItem.PlusItemMaster.Id;
@@ -167,8 +174,8 @@ public class PlusItemSelectListManager : SingletonMonoBehaviour<PlusItemSelectLi
 						x.UpdateDisplay(count, (baseCharacter.PlusDefense + plusDefense < baseCharacterMaster.MaxPlusDefense) && count != 0 && selectCount < MaxSelectItemEachCount);
 					});
 					break;
-				case PlusItemCategory.SKILL:
-					var plusSkill = categoryCounts.FirstOrDefault(x => x.Category == PlusItemCategory.SKILL)?.Total ?? 0;
+				case PlusItemCategory.Skillプラス:
+					var plusSkill = categoryCounts.FirstOrDefault(x => x.Category == PlusItemCategory.Skillプラス)?.Total ?? 0;
 					_skillPlusItemIconPrefabControllers.ForEach(x =>
 					{
 						var plusItemId = x.UserEquipPlusItem.PlusItemMaster.Id;
@@ -204,19 +211,19 @@ public class PlusItemSelectListManager : SingletonMonoBehaviour<PlusItemSelectLi
 				var max = 0;
 				switch (x.UserEquipPlusItem.PlusItemMaster.Category)
 				{
-					case PlusItemCategory.HP:
+					case PlusItemCategory.Hpプラス:
 						has = baseCharacter.PlusHitPoint;
 						max = baseCharacterMaster.MaxPlusHp;
 						break;
-					case PlusItemCategory.ATTACK:
+					case PlusItemCategory.Atkプラス:
 						has = baseCharacter.PlusAttack;
 						max = baseCharacterMaster.MaxPlusAttack;
 						break;
-					case PlusItemCategory.DEFENSE:
+					case PlusItemCategory.Defプラス:
 						has = baseCharacter.PlusDefense;
 						max = baseCharacterMaster.MaxPlusDefense;
 						break;
-					case PlusItemCategory.SKILL:
+					case PlusItemCategory.Skillプラス:
 						has = baseCharacter.SkillLevel;
 						// Without a skill master the cap is 0, so skill icons start unselectable.
 						max = baseCharacterMaster.SkillMasterDto?.MaxLevel ?? 0;
@@ -238,16 +245,16 @@ public class PlusItemSelectListManager : SingletonMonoBehaviour<PlusItemSelectLi
 		var item = controller.UserEquipPlusItem.PlusItemMaster;
 		switch (item.Category)
 		{
-			case PlusItemCategory.HP:
+			case PlusItemCategory.Hpプラス:
 				_hpPlusItemIconPrefabControllers.Add(controller);
 				break;
-			case PlusItemCategory.ATTACK:
+			case PlusItemCategory.Atkプラス:
 				_attackPlusItemIconPrefabControllers.Add(controller);
 				break;
-			case PlusItemCategory.DEFENSE:
+			case PlusItemCategory.Defプラス:
 				_defensePlusItemIconPrefabControllers.Add(controller);
 				break;
-			case PlusItemCategory.SKILL:
+			case PlusItemCategory.Skillプラス:
 				_skillPlusItemIconPrefabControllers.Add(controller);
 				break;
 		}

@@ -3,22 +3,17 @@ using System.Collections;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Boomlagoon.JSON;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Common;
 using Burst.Shared.Dto.Quest;
-using Burst.Shared.Dto.Room;
 using Burst.Shared.Dto.User;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Assets.Scripts.EnumValues;
-using Assets.Scripts.Utils;
 using ExitGames.Client.Photon;
-using Interfaces;
 using Object = System.Object;
 using UniRx;
-using Burst.Shared.Constants;
 
 public class QuestSelectDeckSelectController : AbstractQuestSelectController
 {
@@ -76,9 +71,9 @@ public class QuestSelectDeckSelectController : AbstractQuestSelectController
             switch (SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestMode)
             {
                 case QuestMode.マルチ募集:
-                    // Special quests return to main area selection. All other quest types return
+                    // Main quests return to main area selection. All other quest types return
                     // to event area selection.
-                    return SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.SPECIAL_QUEST
+                    return SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.メイン
                         ? SingletonMonoBehaviour<QuestSelectManager>.Instance.MainAreaSelect
                         : (AbstractQuestSelectController) SingletonMonoBehaviour<QuestSelectManager>.Instance.EventAreaSelect;
                 case QuestMode.マルチ参加:
@@ -88,7 +83,7 @@ public class QuestSelectDeckSelectController : AbstractQuestSelectController
                     // A solo run with no helper returns straight to area selection and skips the
                     // helper selection screen.
                     if(SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedHelper == null)
-                        return SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.SPECIAL_QUEST
+                        return SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.メイン
                             ? SingletonMonoBehaviour<QuestSelectManager>.Instance.MainAreaSelect
                             : (AbstractQuestSelectController) SingletonMonoBehaviour<QuestSelectManager>.Instance.EventAreaSelect;
                     return SingletonMonoBehaviour<QuestSelectManager>.Instance.QuestHelperSelect;
@@ -149,12 +144,12 @@ public class QuestSelectDeckSelectController : AbstractQuestSelectController
         NearSearchButton.OnClickAsObservable().Subscribe(_ =>
         {
             PlayingVoice.Dispose();
-            SingletonMonoBehaviour<QuestSelectManager>.Instance.OnSelectDeck(ScrollView.CurrentContent.Value + 1,QuestSelectManager.MultiJoinType.ルーム検索);
+            SingletonMonoBehaviour<QuestSelectManager>.Instance.OnSelectDeck(ScrollView.CurrentContent.Value + 1,QuestSelectManager.MultiJoinType.近くの募集);
         });
 
         PassCodeSearchButton.OnClickAsObservable().Subscribe(_ =>
         {
-            SingletonMonoBehaviour<QuestSelectManager>.Instance.OnSelectDeck(ScrollView.CurrentContent.Value + 1, QuestSelectManager.MultiJoinType.近くの募集);
+            SingletonMonoBehaviour<QuestSelectManager>.Instance.OnSelectDeck(ScrollView.CurrentContent.Value + 1, QuestSelectManager.MultiJoinType.ルーム検索);
         });
 
 
@@ -219,6 +214,17 @@ public class QuestSelectDeckSelectController : AbstractQuestSelectController
 
     
 
+    /// <summary>
+    /// Joining a recruitment offers the near and pass code searches; the other modes start with
+    /// the execute button.
+    /// </summary>
+    private void CreateButton()
+    {
+        var isJoin = SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestMode == QuestMode.マルチ参加;
+        RecruitButtonPanel.SetActive(isJoin);
+        ExecuteButton.gameObject.SetActive(!isJoin);
+    }
+
     #region UIスクロールビューに与えるメソッド
 
     public void SetElementData(GameObject target, UserDeckDto userDeck, int index)
@@ -245,99 +251,21 @@ public class QuestSelectDeckSelectController : AbstractQuestSelectController
     private void SetUserStatusAndName()
     {
         // _currentContent must be a valid index into the built elements, or ElementAt throws.
-        PartyName.text = ScrollView.GetElementsAt().ElementAt(_currentContent).PartyName;
-        var secondTime = 0D;
-        QuestMasterDto questMaster = null;
-        // A stage can have several quest masters. The one with the lowest MinimumLevel is shown.
-        // If none matches, the labels keep their previous text.
-        if (SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.SPECIAL_QUEST)
-        {
-            var questStageMaster =
-                SingletonMonoBehaviour<QuestSelectManager>.Instance.GlobalObject.QuestMasters.Where(
-                    x =>
-                        x.SpecialQuestStageId ==
-                        SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedSpecialQuestStage.SpecialQuestStageId)
-                    .OrderBy(x => x.MinimumLevel)
-                    .FirstOrDefault();
-            if (questStageMaster != null)
-            {
-                questMaster = questStageMaster;
-                secondTime = SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedSpecialQuestStage.EventTime;
-            }
-        }
-        else if (SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.ARENA_QUEST)
-        {
-            questMaster =
-                        SingletonMonoBehaviour<QuestSelectManager>.Instance.GlobalObject.QuestMasters.Where(
-                            x =>
-                                x.ArenaQuestStageId ==
-                                SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedArenaQuestStage.ArenaQuestStageId)
-                            .OrderBy(x => x.MinimumLevel)
-                            .FirstOrDefault();
-        }
-        else if (SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.EVENT_QUEST)
-        {
-            var questStageMaster =
-                SingletonMonoBehaviour<QuestSelectManager>.Instance.GlobalObject.QuestMasters.Where(
-                    x =>
-                        x.EventQuestStageId ==
-                        SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedEventQuestStage.EventQuestStageId)
-                    .OrderBy(x => x.MinimumLevel)
-                    .FirstOrDefault();
-            if (questStageMaster != null)
-            {
-                questMaster = questStageMaster;
-                secondTime = SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedEventQuestStage.EventTime;
-            }
-        }
-        else if (SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.EX_QUEST)
-        {
-            questMaster = SingletonMonoBehaviour<QuestSelectManager>.Instance.GlobalObject.QuestMasters.Where(
-            x =>
-                x.ExQuestStageId ==
-                SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedExQuestStage.ExQuestStageId)
-            .OrderBy(x => x.MinimumLevel)
-            .FirstOrDefault();
-        }
-        else if (SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType == QuestType.CONTINUOUS_QUEST)
-        {
-            questMaster = SingletonMonoBehaviour<QuestSelectManager>.Instance.GlobalObject.QuestMasters.Where(
-            x =>
-                x.ContinuousQuestStageId ==
-                SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedStageId)
-            .OrderBy(x => x.MinimumLevel)
-            .FirstOrDefault();
-        }
-        else
-        {
-            questMaster = SingletonMonoBehaviour<QuestSelectManager>.Instance.GlobalObject.QuestMasters.Where(
-            x =>
-                x.AreaQuestStageId ==
-                SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedStageId)
-            .OrderBy(x => x.MinimumLevel)
-            .FirstOrDefault();
-        }
+        var userDeck = SingletonMonoBehaviour<QuestSelectManager>.Instance.GlobalObject.UserDecks.ElementAt(_currentContent);
+        PartyName.text = userDeck.Name;
+        StartCoroutine(IncrementStatus(userDeck));
 
+        // If no quest is chosen, the labels keep their previous text.
+        var questMaster = SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuest;
         if (questMaster != null)
         {
-            StageTitle.text = questMaster.Title;
-
-            // The area title is placed before the stage title. If no area matches, FirstOrDefault
-            // gives null and only the stage title remains.
-            QuestTitle.text = SingletonMonoBehaviour<GlobalObject>.Instance.QuestAreaMasters.Where(
-                x => x.QuestAreaId == questMaster.QuestAreaId).Select(x => x.Title).FirstOrDefault() + questMaster.Title;
+            StageTitle.text = SingletonMonoBehaviour<GlobalObject>.Instance.LastSelectedStageName;
+            QuestTitle.text = questMaster.Name;
 
             // Unity's bool conversion skips this when no label is assigned.
             if (UsedActionPoint)
             {
-                if (secondTime > 0)
-                {
-                    UsedActionPoint.text = string.Format("AP {0} 消費", questMaster.ActionPoint);
-                }
-                else
-                {
-                    UsedActionPoint.text = string.Format("AP {0} 消費", questMaster.ActionPoint);
-                }
+                UsedActionPoint.text = string.Format("AP {0} 消費", questMaster.ActionPoint);
             }
         }
     }

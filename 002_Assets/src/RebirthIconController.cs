@@ -1,4 +1,3 @@
-using AssetBundles;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.EasingFunctions;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Net.Protocol;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
@@ -42,7 +41,7 @@ public partial class UIAutoSellSettingsManager : MonoBehaviour
 
         // One toggle is created per flag, in the order of _autoSellFlags, so the index in
         // SetDataToScrollView matches the flag.
-        StartCoroutine(UIScrollViewController.CreateScrollView(enableRequests, SettingsTogglePrefab, SetDataToScrollView));
+        StartCoroutine(UIScrollViewController.CreateScrollView(enableRequests, SettingsTogglePrefab, SetDataToScrollView, ScrollViewType.Vertical));
     }
 
     private void SetDataToScrollView(GameObject targetObj, bool isEnabled, int index)

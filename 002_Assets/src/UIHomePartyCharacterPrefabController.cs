@@ -1,16 +1,14 @@
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.Components.Attribute;
-using Assets.Scripts.Core.LogProvider;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Api.User;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
 using System.Collections;
+using UniRx;
 using UnityEngine;
 
 /// <summary>
-/// One party slot on the home screen: shows the character's artwork, or its upgraded artwork, with
-/// a loading indicator until a sprite arrives.
+/// One party slot on the home screen: shows the character's artwork, with a loading indicator
+/// until a sprite arrives.
 /// </summary>
 public class UIHomePartyCharacterPrefabController : MonoBehaviour
 {
@@ -30,46 +28,31 @@ public class UIHomePartyCharacterPrefabController : MonoBehaviour
 
     public IEnumerator Set(UserDeckDetailDto data, int currentPosition)
     {
-        ElementType = data.Element;
         CurrentPosition = currentPosition;
         UserDeckDetail = data;
+
+        // An empty slot shows no character and takes no element colours.
+        if (data == null || data.UserEquipCharacter == null)
+        {
+            ElementType = ElementType.なし;
+            LoadingImages.SetActive(false);
+            CharacterImage.enabled = false;
+            yield break;
+        }
+
+        var characterMaster = data.UserEquipCharacter.CharacterMasterDto;
+        ElementType = characterMaster.Element;
         LoadingImages.SetActive(true);
 
-        // 素のアバターか、キャラクターバージョンアップのアバターなのかを判断して、アバターを取得する
-        var isVersionUp = data.CharacterVersionUpId != 0 && data.CharacterVersionUpLv != 0;
-
-        // The upgraded avatar is used only when both the upgrade id and the upgrade level are
-        // nonzero.
-        var avatarId = isVersionUp ? data.CharacterVersionUpAvatarId : data.AvatarId;
-        // Only this bundle's path is kept, so OnDestroy unloads this one; the full-image bundle is
-        // not tracked.
-        yield return _assetBundleStruct = AssetBundleManager.LoadAsset(typeof(Sprite),
-            AssetBundleUtility.UnitAvatar(AvatarPartsList.ToAvatarType(avatarId)),
-            "UnitAvatar" + AvatarPartsList.ToAvatarType(avatarId),
-            x =>
+        // Only this bundle's path is kept, so OnDestroy unloads this one.
+        yield return CharacterAssetBundle.GetFullObservable(characterMaster.Id, out _assetBundleStruct)
+            .StartAsCoroutine(x =>
             {
                 LoadingImages.SetActive(false);
                 CharacterImage.SetCharacterFullImage(x, HomeCharacterImageMagnification);
+                CharacterImage.enabled = true;
             },
-            ex => Log.Info(LogCategory.UI, ex.Message)
-            );
-
-
-        // Loaded after the avatar, so when both succeed the full illustration replaces the avatar
-        // sprite.
-        if (isVersionUp && data.CharacterVersionUpIllustId != 0)
-        {
-            yield return AssetBundleManager.LoadAsset(typeof(Sprite),
-                AssetBundleUtility.UnitFullImage(CharacterVersionUpsList.ToCvUnitFullImageType(data.CharacterVersionUpIllustId)),
-                "UnitFullImage" + CharacterVersionUpsList.ToCvUnitFullImageType(data.CharacterVersionUpIllustId),
-                x =>
-                {
-                    LoadingImages.SetActive(false);
-                    CharacterImage.SetCharacterFullImage(x, HomeCharacterImageMagnification);
-                },
-                ex => Log.Info(LogCategory.UI, ex.Message)
-            );
-        }
+            ex => Debug.Log(ex.Message));
     }
 
     /// <summary>

@@ -1,3 +1,5 @@
+using Assets.Scripts.Components.Common;
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -5,8 +7,6 @@ using System.Linq;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Models;
-using Assets.Scripts.Models.Apis;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.User;
 using UnityEngine;
@@ -16,8 +16,6 @@ using UniRx;
 using UnityEngine.SceneManagement;
 using Debug = UnityEngine.Debug;
 using Assets.Scripts.EnumValues;
-using Assets.Scripts.Common.Exceptions;
-using Assets.Scripts.Successors.Home.UI;
 
 /// <summary>
 /// Carousel of four character slots. Slot numbers 1 to 4 key into _positions, and each controller's

@@ -1,8 +1,7 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Audio;
-using Assets.Scripts.Core.ExtensionMethods;
 using Burst.Shared.Dto.Character;
+using Burst.Shared.Dto.Party;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -58,44 +57,46 @@ public class UIPartyCharacterListManager : SingletonMonoBehaviour<UIPartyCharact
         CharacterDetail
     }
 
+    private void Start()
+    {
+        StartCoroutine(OnSuccess());
+    }
+
     /// <summary>
     /// 初期化
     /// </summary>
     private IEnumerator OnSuccess()
     {
-        // Equip characters must be fetched before the fade-out, since the list and the unread loop
-        // read FetchedEquipCharacters.
-        yield return StartCoroutine(SingletonMonoBehaviour<ApiConnection>.Instance.FetchEquipCharacters(CharacterSortName.SortOrder, SingletonMonoBehaviour<GlobalObject>.Instance));
+        ListPanel.SetActive(true);
+        // A single detail panel is created once, starts hidden, and is reused for every character.
+        var characterDetail = Instantiate(CharacterDetailPrefab);
+        characterDetail.SetActive(false);
+        characterDetail.transform.SetParent(CharacterDetailParent, false);
+        _characterDetailPrefabController = characterDetail.GetComponent<CharacterDetailPrefabController>();
 
-        Observable.FromCoroutine(() => StateController.Instance.BlackScreenMarkerByStateUntilFadeOut("Party")).Take(1).Subscribe((a) =>
+        // 新規キャラ表示
+        var unreadCharacters = SingletonMonoBehaviour<GlobalObject>.Instance.UserEquipCharacters.Where(x => x.Unread).ToArray();
+        if (unreadCharacters.Length > 0)
         {
-            ListPanel.SetActive(true);
-            // The detail controller is looked up here and is null until this callback runs.
-            // SwitchPanel depends on it, so icons cannot open details any earlier.
-            _characterDetailPrefabController = CharacterDetailParent.GetComponent<CharacterDetailPrefabController>();
-            _characterDetailPrefabController.InitForSubPartyCharDetail();
+            // The read marks are sent without waiting; errors from the request are swallowed, so a
+            // failed clear never blocks the page.
+            var parameter = new PartyCharacterReadParameter { UserEquipCharacterIds = unreadCharacters.Select(x => x.Id).ToArray() };
+            ObservableAPI.PostApiAsync("api/PartyApi/ReadCharacters", parameter)
+                .Subscribe(_ => { }, ex => { });
+        }
+        // The local flags are cleared straight away without waiting for the request.
+        foreach (var x in unreadCharacters)
+        {
+            x.Unread = false;
+        }
+        // SkipLatestValueOnSubscribe keeps the current sort value from starting a reload on
+        // subscribe, because ResetDisplay is called directly just after.
+        SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.SkipLatestValueOnSubscribe().Subscribe(_ => ResetDisplay()).AddTo(this);
 
-            // 新規キャラ表示
-            foreach (var x in SingletonMonoBehaviour<GlobalObject>.Instance.FetchedEquipCharacters.Where(x => x.Unread))
-            {
-                // /api/news/gets を通らないとき、ここで未読を消す
-                Observable.FromCoroutine(() => SingletonMonoBehaviour<ApiConnection>.Instance.RequestUnReadClear(x.Id))
-                    .Subscribe(_ => { }, ex => { });
-                // The local flag is cleared straight away without waiting for the request. Errors
-                // from the request are swallowed, so a failed clear never blocks the page.
-                x.Unread = false;
-            }
-            // SkipLatestValueOnSubscribe keeps the current sort value from starting a reload on
-            // subscribe, because ResetDisplay is called directly just after.
-            SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.SkipLatestValueOnSubscribe().Subscribe(_ => ResetDisplay());
+        ResetDisplay();
 
-            ResetDisplay();
-
-            StateController.PageUpdateCompleted("Party");
-            StateController.Instance.SetView(StateController.View.Party);
-
-            SingletonMonoBehaviour<GlobalNavigatorSettings>.Instance.ShowGlobalFooter = true;
-        });
+        SingletonMonoBehaviour<GlobalNavigatorSettings>.Instance.ShowGlobalFooter = true;
+        yield return StartCoroutine(SingletonMonoBehaviour<GlobalNavigatorController>.Instance.ShowScene());
     }
 
     /// <summary>

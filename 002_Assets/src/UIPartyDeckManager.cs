@@ -1,8 +1,6 @@
 using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Api;
-using Assets.Scripts.Core.Dto;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Party;
@@ -229,7 +227,7 @@ public partial class UIPartyDeckManager : SingletonMonoBehaviour<UIPartyDeckMana
     {
         // On failure, ApiUtil.OnFail receives this method as its retry callback. A retry resends
         // the same ParamPosition, so it must not be rebuilt between attempts.
-        AppApi.PartyChange(ParamPosition)
+        ObservableAPI.PostApiAsync("api/PartyApi/ChangeMember", ParamPosition)
             .Subscribe(_ => OnSuccessChangePosition(), ex => ApiUtil.OnFail(ex, RequestApiPositionChange));
     }
 
@@ -316,7 +314,7 @@ public partial class UIPartyDeckManager : SingletonMonoBehaviour<UIPartyDeckMana
         switch (nextPanel)
         {
             case PartyDeckPanel.Party:
-                StartCoroutine(SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(new[]{ _currentPanel }, new[] { PartyPanel }, SingletonMonoBehaviour<GlobalNavigatorSettings>.Instance.PageTitle, string.Empty, headerButtonCallback:() =>
+                StartCoroutine(SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(new[]{ _currentPanel }, new[] { PartyPanel }, SingletonMonoBehaviour<GlobalNavigatorSettings>.Instance.PageTitle, string.Empty, onStart:() =>
                 {
                     _currentPanel = PartyPanel;
                     SingletonMonoBehaviour<GlobalNavigatorSettings>.Instance.ShowGlobalFooter = true;
@@ -342,12 +340,12 @@ public partial class UIPartyDeckManager : SingletonMonoBehaviour<UIPartyDeckMana
             case PartyDeckPanel.CharacterDetail:
                 // The footer is hidden while character detail is open and shown again when
                 // returning to the party panel.
-                StartCoroutine(SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(new[]{ _currentPanel }, new[]{ _characterDetailPrefabController.gameObject }, "キャラクター詳細", string.Empty, headerButtonCallback: () =>
+                StartCoroutine(SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(new[]{ _currentPanel }, new[]{ _characterDetailPrefabController.gameObject }, "キャラクター詳細", string.Empty, onStart: () =>
                 {
                     _currentPanel = _characterDetailPrefabController.gameObject;
                     SingletonMonoBehaviour<GlobalNavigatorSettings>.Instance.ShowGlobalFooter = false;
                 },
-                foldCompleteCallback: () =>
+                onBeforeFadeIn: () =>
                 {
                     // The panel is filled only after the fold animation ends. Its close callback
                     // switches back to the party panel.
@@ -389,7 +387,7 @@ public partial class UIPartyDeckManager : SingletonMonoBehaviour<UIPartyDeckMana
             }
             // After the member change scene closes, this party scene is loaded again, so Start
             // rebuilds the view from the global deck data.
-            SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("PartyMemberChangeScene", action:() =>
+            SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("PartyMemberChangeScene", backAction:() =>
             {
                 SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("PartyDeckScene");
             });
@@ -524,8 +522,8 @@ public partial class UIPartyDeckManager : SingletonMonoBehaviour<UIPartyDeckMana
         PositionChangeButton.onClick.AddListener(OnClickPositionChange);
         LeaderChangeButton.onClick.AddListener(OnClickLeaderChange);
         PartyNameChangeButton.onClick.AddListener(OnClickPartyNameChange);
-        // PartyName is seeded from the user info before any panel can read it.
-        PartyNameText.text = PartyName.Value = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.PartyName;
+        // PartyName is seeded from the shown deck before any panel can read it.
+        PartyNameText.text = PartyName.Value = SingletonMonoBehaviour<GlobalObject>.Instance.UserDecks.First(x => x.DeckId == CurrentDeckId.Value).Name;
 
         CurrentMode.Subscribe(currentMode =>
         {
@@ -585,7 +583,7 @@ public partial class UIPartyDeckManager : SingletonMonoBehaviour<UIPartyDeckMana
     public void ChangeLeader()
     {
         // The retry resends the same ParamLeader object, in the same way as the position change.
-        AppApi.PartyChangeLeader(ParamLeader)
+        ObservableAPI.PostApiAsync("api/PartyApi/ChangeLeader", ParamLeader)
             .Subscribe(a => OnSuccessChangeLeader(), ex => ApiUtil.OnFail(ex, ChangeLeader));
     }
 
@@ -597,7 +595,6 @@ public partial class UIPartyDeckManager : SingletonMonoBehaviour<UIPartyDeckMana
         // that position is empty, and the next line then dereferences it.
         var userEquipCharacter = userDeck.UserDeckDetails.FirstOrDefault(x => (int) x.DeckPositionId == ParamLeader.NextPositionId);
         SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.LeaderEquipId = userEquipCharacter.EquipCharacterId;
-        SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.LeaderCharacter = userEquipCharacter.UserEquipCharacter;
 
         Observable.NextFrame().Subscribe(a => { }, ex => { }, () =>
         {

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Scene;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
@@ -11,8 +10,6 @@ using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Common;
 using Burst.Shared.Dto.Party;
 using Burst.Shared.Dto.User;
-using Burst.Spirare.StaticData.Helper.Extension;
-using NLog;
 using UniLinq;
 using UniRx;
 using UnityEngine;
@@ -141,7 +138,7 @@ public class UIPartyEvolutionManager : SingletonMonoBehaviour<UIPartyEvolutionMa
         };
 
         SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading();
-        ObservableWWW
+        ObservableAPI
             .PostApiAsync<PartyCharacterReadParameter, PartyEvolutionDto>(
             "api/PartyApi/GetEvolutionList",
             param)
@@ -173,7 +170,7 @@ public class UIPartyEvolutionManager : SingletonMonoBehaviour<UIPartyEvolutionMa
 
         // Only characters whose master Id appears in the evolution masters are listed;
         // TrimedByConditionCharacters supplies the player's current filtering.
-        CanEvolutionCharacterIds = EvolutionMasters.Select(x => x.Id).ToArray();
+        CanEvolutionCharacterIds = EvolutionMasters.Select(x => x.CharacterId).ToArray();
         _canEvolutionCharacters = GlobalObject.Instance.TrimedByConditionCharacters
             .Where(x => CanEvolutionCharacterIds.Contains(x.CharacterMasterDto.Id))
             .ToArray();
@@ -225,8 +222,8 @@ public class UIPartyEvolutionManager : SingletonMonoBehaviour<UIPartyEvolutionMa
                 if (_raidAttendEquipIds != null && _raidAttendEquipIds.Contains(data.Id))
                 {
                     NoticeManager.Instance.CreateNoticeShort(
-                        title: "進化できません",
-                        text: string.Join(Environment.NewLine,
+                        titleText: "進化できません",
+                        detailText: string.Join(Environment.NewLine,
                             "レイドバトルで使用中のため、",
                             "現在は進化を行うことができません。"));
                     return;
@@ -276,7 +273,7 @@ public class UIPartyEvolutionManager : SingletonMonoBehaviour<UIPartyEvolutionMa
     {
         // サーバーへ送信
         SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading();
-        ObservableWWW
+        ObservableAPI
             .PostApiAsync<PartyEvolutionParameter, PartyEvolutionResult>(
             "api/PartyApi/Evolution",
             _param)
@@ -386,7 +383,8 @@ public class UIPartyEvolutionManager : SingletonMonoBehaviour<UIPartyEvolutionMa
                 UIScrollViewController.CreateScrollView(
                     _canEvolutionCharacters.Paginate(MaxDisplayNum, _currentPage),
                     CharacterIconPrefab,
-                    SetDataToScrollView));
+                    SetDataToScrollView,
+                    ScrollViewType.Vertical));
         }
         else
         {
@@ -429,10 +427,11 @@ public class UIPartyEvolutionManager : SingletonMonoBehaviour<UIPartyEvolutionMa
                                     UIScrollViewController.CreateScrollView(
                                         GlobalObject.Instance.UserEquipCharacters,
                                         CharacterIconPrefab,
-                                        SetDataToScrollView));
+                                        SetDataToScrollView,
+                                        ScrollViewType.Vertical));
                             }
 
-                            SingletonMonoBehaviour<CharacterIconManager>.Instance.UpdateFixBaseCharacter();
+                            SingletonMonoBehaviour<CharacterIconManager>.Instance.UpdateFixBaseCharacter(false);
                         }));
                 break;
             case Panel.CharacterDetail:

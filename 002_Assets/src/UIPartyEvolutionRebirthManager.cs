@@ -182,17 +182,17 @@ public partial class UIPartyEvolutionRebirthManager : SingletonMonoBehaviour<UIP
             if (_raidAttendEquipIds != null && _raidAttendEquipIds.Contains(data.Id))
             {
                 var message = string.Join(Environment.NewLine, new[] { "レイドバトルで使用中のため、", "現在は進化を行うことができません。" });
-                NoticeManager.Instance.CreateNoticeShort(title: "進化できません", message: message);
+                NoticeManager.Instance.CreateNoticeShort(titleText: "進化できません", detailText: message);
             }
             else if (_arenaAttendEquipIds != null && _arenaAttendEquipIds.Contains(data.Id))
             {
                 var message = string.Join(Environment.NewLine, new[] { "アリーナバトルで使用中のため、", "現在は進化を行うことができません。" });
-                NoticeManager.Instance.CreateNoticeShort(title: "進化できません", message: message);
+                NoticeManager.Instance.CreateNoticeShort(titleText: "進化できません", detailText: message);
             }
             else if (_gvgAttendEquipIds != null && _gvgAttendEquipIds.Contains(data.Id))
             {
                 var message = string.Join(Environment.NewLine, new[] { "聖戦で使用中のため、", "現在は進化を行うことができません。" });
-                NoticeManager.Instance.CreateNoticeShort(title: "進化できません", message: message);
+                NoticeManager.Instance.CreateNoticeShort(titleText: "進化できません", detailText: message);
             }
             else
             {

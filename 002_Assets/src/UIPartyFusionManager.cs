@@ -324,7 +324,7 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 	{
 		if (GlobalObject.Instance.IsTutorial)
 		{
-			GlobalObject.Instance.TutorialUser.TutorialStatus = TutorialState.強化合成完了;
+			GlobalObject.Instance.TutorialUser.TutorialStatus = TutorialState.PartyMemberChange;
 		}
 		UserEquipCharacterDto baseCharacter = SingletonMonoBehaviour<CharacterIconManager>.Instance.BaseCharacter.Value;
 		baseCharacter.Level = result.AfterCharacter.Level;
@@ -353,8 +353,8 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 			x.PlusDefense = baseCharacter.PlusDefense;
 			x.AdjustStatus();
 		});
-		// Any result other than StrongSuccess plays the normal success animation.
-		AnimationParameter animationParameter = (result.FusionResult != FusionResult.StrongSuccess) ? AnimationParameter.Success : AnimationParameter.StrongSuccess;
+		// Any result other than 大成功 plays the normal success animation.
+		AnimationParameter animationParameter = (result.FusionResult != FusionResult.大成功) ? AnimationParameter.FusionSuccess : AnimationParameter.FusionGreatSuccess;
 		string clipName = ClientConst.AnimationClipNames.GetValueOrDefault(animationParameter, string.Empty);
 		this.AnimationClip = this.AnimationClips.FirstOrDefault((AnimationClip x) => x.name == clipName);
 		string trigger;

@@ -1,6 +1,4 @@
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Displays.Components;
-using Assets.Scripts.Components.Displays.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using System;
@@ -51,7 +49,7 @@ public class UIPartyItemManager : SingletonMonoBehaviour<UIPartyItemManager>
     {
         // On failure ApiUtil.OnFail receives RequestApi itself as the retry action, so a retry
         // issues a fresh request with a new subscription.
-        GetPartyItemApi.Request()
+        ObservableAPI.GetApiAsync<PartyItemDto>("api/PartyApi/GetItemList")
             .Subscribe(x => StartCoroutine(OnSuccess(x)),
                 (ex) => ApiUtil.OnFail(ex, RequestApi));
     }
@@ -68,12 +66,12 @@ public class UIPartyItemManager : SingletonMonoBehaviour<UIPartyItemManager>
         {
             // The coroutine starts before SwitchButton, so the highlight changes at once while the
             // list is still being built.
-            StartCoroutine(CreateScrollViewEvolutionItem(EvolutionItemCategory.Evolution));
+            StartCoroutine(CreateScrollViewEvolutionItem(EvolutionItemCategory.進化アイテム));
             SwitchButton(ButtonType.Evolution);
         });
         SanctuaryEvolutionItemButton.OnClickResistOverlapAction(delegate
         {
-            StartCoroutine(CreateScrollViewEvolutionItem(EvolutionItemCategory.SanctuaryEvolution));
+            StartCoroutine(CreateScrollViewEvolutionItem(EvolutionItemCategory.聖域アイテム));
             SwitchButton(ButtonType.SanctuaryEvolution);
         });
         PlusItemButton.OnClickResistOverlapAction(delegate
@@ -94,14 +92,14 @@ public class UIPartyItemManager : SingletonMonoBehaviour<UIPartyItemManager>
     {
         // Any category other than Evolution falls back to the sanctuary title and to the sanctuary
         // list below.
-        GlobalNavigatorSettings.Instance.PageTitle = category == EvolutionItemCategory.Evolution
+        GlobalNavigatorSettings.Instance.PageTitle = category == EvolutionItemCategory.進化アイテム
             ? "進化アイテム一覧"
             : "聖域進化アイテム一覧";
         // The title is updated and awaited before the list is rebuilt, so the new heading appears
         // before the entries.
         yield return StartCoroutine(GlobalNavigatorController.Instance.SetTitle());
         yield return StartCoroutine(UIScrollViewController.CreateScrollView<UserEquipEvolutionItemListDto>(
-                category == EvolutionItemCategory.Evolution ? Items.UserEquipEvolutionItemList : Items.UserEquipSanctuaryEvolutionList,
+                category == EvolutionItemCategory.進化アイテム ? Items.UserEquipEvolutionItemList : Items.UserEquipSanctuaryEvolutionList,
                 EvolutionItemListPrefab, SetDataToScrollView, ScrollViewType.Vertical));
         // _isIdle is set back to true only after the list is finished, and the plus item tab does
         // the same. Nothing shown here ever sets it to false.

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -56,10 +57,10 @@ public partial class UIPartyMemberChangeManager : SingletonMonoBehaviour<UIParty
     // 定数: デッキのポジション一覧
     private static readonly DeckPosition[] Positions =
     {
-        DeckPosition.First,
-        DeckPosition.Second,
-        DeckPosition.Third,
-        DeckPosition.Fourth,
+        DeckPosition.Position1,
+        DeckPosition.Position2,
+        DeckPosition.Position3,
+        DeckPosition.Position4,
     };
 
     // 定数: Blinkの色の組み合わせ
@@ -227,25 +228,18 @@ public partial class UIPartyMemberChangeManager : SingletonMonoBehaviour<UIParty
         characterIconController.SetInPartyIcon(isInParty || isArenaParty);
         characterIconController.Set(data, showAbilityPower: true, clicked: () =>
         {
-            NavigatorExtension.TutorialResister(() =>
+            // A slot is picked first; the tapped character then goes into it.
+            var selected = PartyMemberSelectListManager.SelectedUserDeckDetail.Value;
+            if (selected == null) return;
+            // Picking a character who already sits in another slot shows an error instead of
+            // adding them twice.
+            if (CurrentUserDeckDetails.Any(x => x.EquipCharacterId == data.Id && x.DeckPositionId != selected.DeckPositionId))
             {
-                NavigatorExtension.Motion(PlayMotion.SE_CHARADecision);
-                // Picking a character who already sits in a slot shows an error instead of adding
-                // them twice; the subscription is tied to the list's CompositeDisposable.
-                PartyMemberSelectListManager.CurrentUserDeckDetails
-                    .Where(x => x.EquipCharacterId == data.Id)
-                    .Subscribe(z =>
-                        {
-                            NoticeManager.Instance.Error("パーティを変更する場合は解除する必要があります。", null, "閉じる");
-                        }, ex => { })
-                    .AddTo(PartyMemberSelectListManager.CompositeDisposable);
+                NoticeManager.Instance.Error("パーティを変更する場合は解除する必要があります。", null, "閉じる");
+                return;
+            }
 
-                if (characterIconController.IsNew)
-                {
-                    PartyCharacterController.Instance.StopAudioVoice();
-                }
-                PartyCharacterController.Instance.PartyCharacterAnimation(data.MasterCharacterId, 53);
-            });
+            ChangeMember(data);
         }, longTap: () => 
         {
             // Long tap does nothing during the tutorial, so the details panel cannot be opened
@@ -384,7 +378,7 @@ public partial class UIPartyMemberChangeManager : SingletonMonoBehaviour<UIParty
 
         if (SingletonMonoBehaviour<GlobalObject>.Instance.IsTutorial)
         {
-            SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus = TutorialState.EditParty_End;
+            SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus = TutorialState.QuestTop;
         }
 
         var userEquipCharacters = SingletonMonoBehaviour<GlobalObject>.Instance.UserEquipCharacters;
@@ -553,40 +547,40 @@ public partial class UIPartyMemberChangeManager : SingletonMonoBehaviour<UIParty
             if (ClientConst.GroupingSortDisplays.Contains(SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.Value))
             {
                 yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                   data: CharacterScrollView.GetGroupingDataByCurrentPage(UIScrollViewController.CurrentPage),
+                   source: CharacterScrollView.GetGroupingDataByCurrentPage(UIScrollViewController.CurrentPage),
                    prefab: CharacterScrollView.CharacterIconGroupingPrefab,
-                   dataToController: SetDataToScrollViewGrouping,
-                   type: ScrollViewType.Vertical));
+                   action: SetDataToScrollViewGrouping,
+                   typeScrollView: ScrollViewType.Vertical));
             }
             else
             {
                 yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                   data: CharacterScrollView.TrimedCharacters.Paginate(perPage: 50, page: UIScrollViewController.CurrentPage),
+                   source: CharacterScrollView.TrimedCharacters.Paginate(pageSize: 50, page: UIScrollViewController.CurrentPage),
                    prefab: CharacterScrollView.CharacterIconPrefab,
-                   dataToController: SetDataToScrollView,
-                   type: ScrollViewType.Vertical));
+                   action: SetDataToScrollView,
+                   typeScrollView: ScrollViewType.Vertical));
             }
         } else
         {
             if (ClientConst.GroupingSortDisplays.Contains(SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.Value))
             {
                 yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                    data: CharacterScrollView.GetGroupingDataByCurrentPage(UIScrollViewController.CurrentPage),
+                    source: CharacterScrollView.GetGroupingDataByCurrentPage(UIScrollViewController.CurrentPage),
                     prefab: CharacterScrollView.CharacterIconGroupingPrefab,
-                    dataToController: SetDataToScrollViewGrouping,
-                    type: ScrollViewType.VerticalPager,
-                    moveRight: MoveRight,
-                    moveLeft: MoveLeft));
+                    action: SetDataToScrollViewGrouping,
+                    typeScrollView: ScrollViewType.VerticalPager,
+                    rightButtonAction: MoveRight,
+                    leftButtonAction: MoveLeft));
             }
             else
             {
                 yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                    data: CharacterScrollView.TrimedCharacters.Paginate(perPage: 50, page: UIScrollViewController.CurrentPage),
+                    source: CharacterScrollView.TrimedCharacters.Paginate(pageSize: 50, page: UIScrollViewController.CurrentPage),
                     prefab: CharacterScrollView.CharacterIconPrefab,
-                    dataToController: SetDataToScrollView,
-                    type: ScrollViewType.VerticalPager,
-                    moveRight: MoveRight,
-                    moveLeft: MoveLeft));
+                    action: SetDataToScrollView,
+                    typeScrollView: ScrollViewType.VerticalPager,
+                    rightButtonAction: MoveRight,
+                    leftButtonAction: MoveLeft));
             }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
@@ -175,7 +176,7 @@ public partial class UIPartyPlusManager : SingletonMonoBehaviour<UIPartyPlusMana
         }
 
         // 選択不可
-        if (data.CharacterMasterDto.CharacterUseType != CharacterUseType.All)
+        if (data.CharacterMasterDto.CharacterUseType != CharacterUseType.Normal)
         {
             characterIconController.CanvasGroup.alpha = 0.5f;
         }
@@ -184,7 +185,7 @@ public partial class UIPartyPlusManager : SingletonMonoBehaviour<UIPartyPlusMana
         {
             // Checks run in a fixed order, so a character failing several rules shows only the
             // first message; raid and guild war lists are skipped while still null.
-            if (data.CharacterMasterDto.CharacterUseType != CharacterUseType.All)
+            if (data.CharacterMasterDto.CharacterUseType != CharacterUseType.Normal)
             {
                 NoticeManager.Instance.Error("ベースには選択できないキャラクターです。");
                 return;
@@ -278,9 +279,9 @@ public partial class UIPartyPlusManager : SingletonMonoBehaviour<UIPartyPlusMana
         });
 
         // エフェクト表示の後、リストから選択アイテムを削除する
-        var animationType = result.FusionResult == FusionResult.Success
-            ? AnimationParameter.Success
-            : AnimationParameter.Fail;
+        var animationType = result.FusionResult == FusionResult.成功
+            ? AnimationParameter.PlusSuccess
+            : AnimationParameter.PlusGreatSuccess;
 
         var clipName = ClientConst.AnimationClipNames.GetValueOrDefault(animationType, string.Empty);
         AnimationClip = AnimationClips.FirstOrDefault(x => x.name == clipName);
@@ -333,16 +334,16 @@ public partial class UIPartyPlusManager : SingletonMonoBehaviour<UIPartyPlusMana
         // Categories outside these four change the gold but no stat preview.
         switch (addedPlusItem.PlusItemMaster.Category)
         {
-            case PlusItemCategory.HitPoint:
+            case PlusItemCategory.Hpプラス:
                 _plusHitPoint += addedPlusItem.PlusItemMaster.PlusNum;
                 break;
-            case PlusItemCategory.Attack:
+            case PlusItemCategory.Atkプラス:
                 _plusAttack += addedPlusItem.PlusItemMaster.PlusNum;
                 break;
-            case PlusItemCategory.Defense:
+            case PlusItemCategory.Defプラス:
                 _plusDefense += addedPlusItem.PlusItemMaster.PlusNum;
                 break;
-            case PlusItemCategory.Skill:
+            case PlusItemCategory.Skillプラス:
                 _plusSkillLevel += addedPlusItem.PlusItemMaster.PlusNum;
                 break;
         }
@@ -356,16 +357,16 @@ public partial class UIPartyPlusManager : SingletonMonoBehaviour<UIPartyPlusMana
 
         switch (removedPlusItem.PlusItemMaster.Category)
         {
-            case PlusItemCategory.HitPoint:
+            case PlusItemCategory.Hpプラス:
                 _plusHitPoint -= removedPlusItem.PlusItemMaster.PlusNum;
                 break;
-            case PlusItemCategory.Attack:
+            case PlusItemCategory.Atkプラス:
                 _plusAttack -= removedPlusItem.PlusItemMaster.PlusNum;
                 break;
-            case PlusItemCategory.Defense:
+            case PlusItemCategory.Defプラス:
                 _plusDefense -= removedPlusItem.PlusItemMaster.PlusNum;
                 break;
-            case PlusItemCategory.Skill:
+            case PlusItemCategory.Skillプラス:
                 _plusSkillLevel -= removedPlusItem.PlusItemMaster.PlusNum;
                 break;
         }

@@ -111,14 +111,6 @@ public partial class UIPartySellManager : SingletonMonoBehaviour<UIPartySellMana
 
         ExecuteButton.onClick.AddListener(CheckAlreadyFusion);
 
-        // When the global navigator resets the character display, both the icon manager and the
-        // totals here are cleared, keeping the shown gold and count matched to an empty selection.
-        GlobalNavigatorController.Instance.OnResetDisplayAsUserEquipCharacterObserver.Subscribe(x =>
-        {
-            CharacterIconManager.Instance.Reset();
-            ResetInfomation();
-        }).AddTo(this);
-
         #region キャラクターリストの表示
 
         // The scroll view must be prepared before MaxPage and CurrentPage are read, since both

@@ -1,3 +1,4 @@
+using Assets.Scripts.Components.Common;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

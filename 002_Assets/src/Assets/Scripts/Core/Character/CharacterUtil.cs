@@ -23,15 +23,15 @@ namespace Assets.Scripts.Core.Character
             int maxLuck = CharacterStatusManager.GetMaxLuck(rarity);
             switch ((Rarity)rarity)
             {
-                case Rarity.R: 
-                case Rarity.SR: 
-                case Rarity.SSR:
-                case Rarity.UR:
-                case Rarity.LR:
+                case Rarity.Normal: 
+                case Rarity.NormalPlus: 
+                case Rarity.Rare:
+                case Rarity.RarePlus:
+                case Rarity.SuperRare:
                     // These rarities show the number even when maxed (yellow instead of blue);
                     // withColor false gives just the number.
                     return withColor ? maxLuck > luck ? string.Format("<color=#00A0FF>{0}</color>", luck) : string.Format("<color=yellow>{0}</color>", luck) : luck.ToString();
-                case Rarity.PSR:
+                case Rarity.SuperRarePlus:
                     // PSR shows "MAX" in place of the number once the cap is reached, with or
                     // without color.
                     return withColor ? maxLuck > luck ? string.Format("<color=#00A0FF>{0}</color>", luck) : "<color=yellow>MAX</color>" : maxLuck > luck ? luck.ToString() : "MAX";
