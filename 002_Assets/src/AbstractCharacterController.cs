@@ -105,7 +105,7 @@ public abstract class AbstractCharacterController : MonoBehaviour
     public List<PredictRestHitPoint> PredictRestHitPoints { get; private set; }
 
     /// <summary>
-    /// 攻撃終了後に順に実行する処理
+    /// 攻撃終了後に順に実行する処理（ターンの終わりに Turn が流す）
     /// </summary>
     public List<IEnumerator> AttackEndRoutines { get; private set; }
 
@@ -381,7 +381,7 @@ public abstract class AbstractCharacterController : MonoBehaviour
     }
 
     /// <summary>
-    /// 全ての攻撃モーションが終わった後、基準位置へ戻り攻撃終了処理を行う
+    /// 全ての攻撃モーションが終わった後、基準位置へ戻る
     /// </summary>
     protected virtual void OnAttackMotionEnd()
     {
@@ -393,13 +393,6 @@ public abstract class AbstractCharacterController : MonoBehaviour
 
         _isAttackMoving = false;
         CharacterAnimation.Idle();
-
-        if (AttackEndRoutines.Any())
-        {
-            var routines = AttackEndRoutines.ToArray();
-            AttackEndRoutines.Clear();
-            BattleManager.StartCoroutineContinue(routines);
-        }
     }
 
     /// <summary>

@@ -79,6 +79,35 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             IsActivating.Value = false;
             _autoController.gameObject.SetActive(CanExecute);
+
+            // While auto is on, every player's remaining attacks are fired on the player's turn,
+            // and a burst attack too when that setting is on and the gauge allows it.
+            Observable.EveryUpdate()
+                .Where(_ => IsActivating.Value && _battleManager.IsReady && _battleManager.Turn.IsPlayer.Value)
+                .TakeUntilDestroy(_autoController)
+                .Subscribe(_ =>
+                {
+                    ExecuteAttack();
+                    if (IsActivatingBurstAttack.Value && _battleManager.BurstAttackState.CanExecute.Value)
+                    {
+                        ExecuteBurstAttack();
+                    }
+                })
+                .AddTo(_disposables);
+        }
+
+        /// <summary>
+        /// オートの切り替え
+        /// </summary>
+        public virtual void ChangeActivating()
+        {
+            if (!CanClick)
+            {
+                return;
+            }
+
+            IsActivating.Value = !IsActivating.Value;
+            _autoController.ChangeSprite(IsActivating.Value);
         }
 
         private void ExecuteAttack()

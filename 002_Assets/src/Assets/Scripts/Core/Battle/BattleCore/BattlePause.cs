@@ -1,4 +1,5 @@
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine;
 
 namespace Assets.Scripts.Core.Battle.BattleCore
@@ -26,6 +27,22 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             get { return true; }
         }
         public bool IsActivating { get; protected set; }
+
+        /// <summary>
+        /// アプリが中断されたら一時停止し、画面がタップされたら再開する
+        /// </summary>
+        public virtual void Initialize()
+        {
+            UiPauseController.OnApplicationPauseAsObservable()
+                .Where(isPause => isPause && !IsActivating)
+                .Subscribe(_ => Pause())
+                .AddTo(UiPauseController);
+
+            Observable.EveryUpdate()
+                .Where(_ => IsActivating && Input.GetMouseButtonDown(0))
+                .Subscribe(_ => Resume())
+                .AddTo(UiPauseController);
+        }
 
         private void Pause()
         {

@@ -655,6 +655,42 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
         public bool IsExecutingAttackEndRoutines { get; private set; }
 
+        /// <summary>
+        /// 毎フレーム：ターンが終わったら、攻撃後に予約された処理を流し、勝敗を判定し、
+        /// 決着していなければターンを切り替える
+        /// </summary>
+        public virtual void LateUpdate()
+        {
+            if (this.IsChanging.Value || this.IsExecutingAttackEndRoutines ||
+                this.BattleManager.Battle.IsEnd.Value || this.BattleManager.Battle.IsPreparingNextBattle.Value)
+            {
+                return;
+            }
+
+            if (!this.IsEnd)
+            {
+                return;
+            }
+
+            var controllers = this.BattleManager.AllCharacterControllers.Where(x => x).ToArray();
+            var routines = controllers.SelectMany(x => x.AttackEndRoutines).ToList();
+            if (routines.Any())
+            {
+                controllers.ForEach(x => x.AttackEndRoutines.Clear());
+                this.IsExecutingAttackEndRoutines = true;
+                this.BattleManager.StartCoroutineContinue(routines, () => this.IsExecutingAttackEndRoutines = false);
+                return;
+            }
+
+            if (this.BattleManager.Battle.IsJudgeEnd)
+            {
+                this.BattleManager.Battle.JudgeEnd();
+                return;
+            }
+
+            Change();
+        }
+
         public void OnShow()
         {
             SingletonMonoBehaviour<UIRootManager>.Instance.UiDropController.OnHide();
