@@ -279,6 +279,23 @@ public class BattleApiController : MonoBehaviour
                 })); // 失敗時
     }
 
+    /// <summary>
+    /// バトルAPI読み込み（チュートリアルバトル）
+    /// 戦うクエストはサーバーがチュートリアルの進み具合から決める
+    /// </summary>
+    public void OnTutorialLoad()
+    {
+        var parameter = new CreateBattleParameter { IsTutorial = true };
+        var retryAction = new UnityAction(OnTutorialLoad);
+
+        SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading();
+        StartCoroutine(
+            _globalNavigator.CreateBattleParameterToServer(
+                parameter,
+                model => { OnSuccess(parameter, model, false); }, // 成功時
+                ex => { ApiUtil.OnFail(ex, retryAction, true); })); // 失敗時
+    }
+
     #endregion
 
     #region onSuccess

@@ -143,6 +143,14 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
     public Heart Heart { get; private set; }
 
     /// <summary>
+    /// 現在のバトルの終了フラグ
+    /// </summary>
+    public IReactiveProperty<bool> IsEnd
+    {
+        get { return Battle.IsEnd; }
+    }
+
+    /// <summary>
     /// <para>アーマチャー(ユーザー&エネミー)、3Dユニット(ユーザー&エネミー)の状態を評価します</para>
     /// </summary>
     public bool IsAttackEnd

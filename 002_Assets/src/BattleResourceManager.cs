@@ -104,6 +104,11 @@ public class BattleResourceManager : SingletonMonoBehaviour<BattleResourceManage
 
     public GameObject DragonDeadParticle;
 
+    /// <summary>
+    /// リソースの読み込み状況を表示するテキストのプレハブ
+    /// </summary>
+    public GameObject UILoadedResource;
+
     #endregion
 
     /// <summary>

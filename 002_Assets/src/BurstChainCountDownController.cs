@@ -99,6 +99,17 @@ public class BurstChainCountDownController : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// カウントダウン終了：カウントを消してリザルトを表示
+	/// </summary>
+	/// <param name="rollCount">ロール数</param>
+	/// <param name="damage">ダメージ合計</param>
+	public void OnCountDownAnimationEnd(int rollCount, int damage)
+	{
+		CountText.transform.parent.gameObject.SetActive(false);
+		BurstChainResult.SetBurstChainResult(rollCount, damage);
+	}
+
 	private void OnDestroy()
 	{
 		// Completing the subject lets subscribers end their subscriptions when this object is

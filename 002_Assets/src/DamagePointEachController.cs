@@ -46,6 +46,48 @@ public class DamagePointEachController : MonoBehaviour
     #endregion
 
 
+    #region Unity Life Cycle
+
+    private void Awake()
+    {
+        CanvasGroup = GetComponent<CanvasGroup>();
+        Image = GetComponent<Image>();
+        Text = GetComponentInChildren<Text>();
+    }
+
+    #endregion
+
+
+    #region public Method
+
+    /// <summary>
+    /// 1ヒット分のダメージを表示し、消えたらプールに戻る
+    /// </summary>
+    public void DrawDamagePoint(int damage, bool isCritical, bool isMiss, BattleConstBase.ElementAffinityType elementAffinityType)
+    {
+        _damage = damage;
+        _isCritical = isCritical;
+        _isMiss = isMiss;
+        _elementAffinityType = elementAffinityType;
+
+        InitGameObject();
+        // ダメージは負の値で来るので正にして表示する
+        Text.text = Math.Abs(_damage).ToString();
+        SetSprite();
+
+        FadeInAsync()
+            .SelectMany(_ => FadeOutAsync())
+            .Subscribe(_ =>
+            {
+                gameObject.SetActive(false);
+                DamagePointSpawner.Instance.AddUsedPointEach(this);
+            }, ex => { })
+            .AddTo(this);
+    }
+
+    #endregion
+
+
     #region private Method
 
     private IObservable<Unit[]> FadeInAsync()

@@ -51,6 +51,43 @@ public class DamagePointTotalController : MonoBehaviour
     }
 
     private bool _isFirstAttack = true;
+
+    /// <summary>
+    /// 1ヒット分のダメージを合計に加えて表示する。表示中の合計があればそこへ加える
+    /// </summary>
+    public static void ShowDamagePoint(AttackResultDto attackResult, Vector3 position, AbstractCharacterController characterController)
+    {
+        if (!RunningInstance || !RunningInstance.gameObject.activeSelf)
+        {
+            RunningInstance = DamagePointSpawner.Instance.SpawnPointTotal(characterController);
+        }
+
+        RunningInstance.AddDamagePoint(attackResult);
+    }
+
+    /// <summary>
+    /// 最初のヒットはフェードインしてから、以降は数字を増やしてから文字を戻す
+    /// </summary>
+    private void AddDamagePoint(AttackResultDto attackResult)
+    {
+        _attackResultModel = attackResult;
+        // ダメージは負の値で来るので正にして足す
+        _actualDamage += Math.Abs(attackResult.EffectPoint);
+        _disposable.Clear();
+
+        var increment = Observable.FromCoroutine<Unit>(IncrementAsync)
+            .SelectMany(_ => Observable.FromCoroutine<Unit>(ScaleDownAsync));
+        if (_isFirstAttack)
+        {
+            _isFirstAttack = false;
+            Text.enabled = true;
+            Image.enabled = true;
+            increment = FadeInAsync().SelectMany(_ => increment);
+        }
+
+        increment.Subscribe(_ => { }, ex => { }).AddTo(_disposable);
+    }
+
     #region Editor method
 
     public void OnResetCombo()

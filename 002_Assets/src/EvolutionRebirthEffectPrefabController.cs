@@ -8,6 +8,7 @@ using Assets.Scripts.Extensions;
 using Assets.Scripts.Core.Character;
 using Assets.Scripts.Core;
 using Assets.Scripts.AssetBundles;
+using Assets.Scripts.Core.Sounds;
 using Assets.Scripts.EnumValues;
 using Burst.Shared.Dto.User;
 using UniRx;
@@ -67,6 +68,52 @@ public class EvolutionRebirthEffectPrefabController : MonoBehaviour
     {
         GlobalSceneHistory.Reset();
         SingletonMonoBehaviour<GlobalSceneHistory>.Instance.BackKeyEnabled = false;
+    }
+
+    /// <summary>
+    /// 進化・転生の演出を準備する。ボタンで結果画面へ進む
+    /// </summary>
+    public void Set(int beforeCharacterId, UserEquipCharacterDto afterCharacter, TransformType transformType)
+    {
+        Button.OnClickResistOverlapAction(() =>
+        {
+            SingletonMonoBehaviour<UIPartyEvolutionRebirthManager>.Instance.SwitchToResult(afterCharacter);
+        });
+
+        // 背景、周りの影、中央の影の順に色を付ける
+        var colors = BackgroundColors[transformType];
+        BackgroundImage.color = colors.Item1;
+        new[] { ShadeRight, ShadeLeft, ShadeOver, ShadeUnder1, ShadeUnder2 }.ForEach(x => x.color = colors.Item2);
+        new[] { ShadeCenterOver, ShadeCenterUnder }.ForEach(x => x.color = colors.Item3);
+
+        CharacterAssetBundle.GetFullObservable(beforeCharacterId, out _assetBundleStruct)
+            .Subscribe(x =>
+            {
+                BeforeCharacterImage.sprite = x;
+                BeforeCharacterImage.enabled = true;
+            }, _ => { })
+            .AddTo(gameObject);
+
+        CharacterAssetBundle.GetFullObservable(afterCharacter.CharacterMasterDto.Id, out _assetBundleStruct)
+            .Subscribe(x =>
+            {
+                AfterCharacterImages.ForEach(image =>
+                {
+                    image.sprite = x;
+                    image.enabled = true;
+                });
+            }, _ => { })
+            .AddTo(gameObject);
+
+        AudioSources.ForEach(x => x.outputAudioMixerGroup = SingletonMonoBehaviour<GlobalAudioMixer>.Instance.AnimationSeGroup);
+        foreach (var animationSE in AnimationSEs)
+        {
+            var i = animationSE.Value;
+            AssetBundleStruct assetBundleStruct;
+            SoundAssetBundleUtil.GetAnimationSeObservable(animationSE.Key, out assetBundleStruct)
+                .Subscribe(audioClip => { AudioSources[i].clip = audioClip; }, _ => { })
+                .AddTo(gameObject);
+        }
     }
 
     public void OnAppearMaterials()

@@ -143,6 +143,27 @@ public class GuardBreakTextController : MonoBehaviour
     }
 
     /// <summary>
+    /// 表示する。ブレイクした瞬間なら拡大してから元の大きさに戻す
+    /// </summary>
+    public void OnShow(Vector3 position, bool isJustBreak)
+    {
+        _disposable.Clear();
+        transform.position = position;
+        gameObject.SetActive(true);
+
+        if (!isJustBreak)
+        {
+            transform.localScale = new Vector3(BaseScale, BaseScale, transform.localScale.z);
+            return;
+        }
+
+        Observable.FromCoroutine<Unit>(ScaleToUpAsync)
+            .SelectMany(_ => Observable.FromCoroutine<Unit>(ScaleToDownAsync))
+            .Subscribe(_ => { }, ex => { })
+            .AddTo(_disposable);
+    }
+
+    /// <summary>
     /// Clearing first ends the running subscriptions, so nothing keeps writing the scale on the
     /// hidden object. The container stays usable, unlike after the Dispose in OnDestroy.
     /// </summary>

@@ -114,6 +114,58 @@ public partial class HeartController : MonoBehaviour
     }
 
     /// <summary>
+    /// ハートドロップ演出：敵の足元へ落ちる動きを始め、続けてフェードインする
+    /// </summary>
+    /// <param name="enemy">ハートを落とした敵</param>
+    public IEnumerator OnDrop(AbstractCharacterController enemy)
+    {
+        var startPosition = Heart.transform.position;
+        var endPosition = enemy.transform.parent.position + new Vector3(Random.Range(-0.6f, 0.6f), Random.Range(-0.3f, 0.0f));
+        Observable.FromCoroutine<Unit>((observer, cancel) => DropAsync(observer, cancel, startPosition, endPosition))
+            .Subscribe(_ => { }, ex => { })
+            .AddTo(_disposables);
+
+        yield return StartCoroutine(OnFadeIn());
+    }
+
+    /// <summary>
+    /// ドロップ演出1番目の落下演出
+    /// </summary>
+    private IEnumerator DropAsync(System.IObserver<Unit> observer, CancellationToken cancel, Vector3 startPosition, Vector3 endPosition)
+    {
+        var startTime = Time.time;
+        var currentTime = Time.time;
+
+        var easingFunctionX = EasingFunctionFactory.Create(EaseType.Linear);
+        var easingFunctionY = EasingFunctionFactory.Create(EaseType.EaseOutBounce);
+
+        while (currentTime < startTime + DropTime)
+        {
+            if (cancel.IsCancellationRequested)
+            {
+                yield break;
+            }
+
+            var percentage = (currentTime - startTime) / DropTime;
+            Heart.transform.position = new Vector3(
+                easingFunctionX.Calculate(startPosition.x, endPosition.x, percentage),
+                easingFunctionY.Calculate(startPosition.y, endPosition.y, percentage));
+
+            currentTime += Time.deltaTime;
+            yield return null;
+        }
+
+        if (cancel.IsCancellationRequested)
+        {
+            yield break;
+        }
+
+        Heart.transform.position = endPosition;
+        observer.OnNext(Unit.Default);
+        observer.OnCompleted();
+    }
+
+    /// <summary>
     /// ドロップ演出2番目のフェードイン演出
     /// </summary>
     /// <returns>Task</returns>

@@ -79,6 +79,44 @@ public partial class QuestResultEffectPrefabController : MonoBehaviour
             }, ex => { });
     }
 
+    /// <summary>
+    /// リザルト画面に置いたときの準備。効果音を読み込んで隠しておく
+    /// </summary>
+    public void Allocate()
+    {
+        GetSEs();
+        gameObject.SetActive(false);
+    }
+
+    /// <summary>
+    /// 新しく手に入れたキャラクターの演出を始める。全身画像が無ければ読み込んでから表示する
+    /// </summary>
+    public void SetDataStartAnimation(QuestRewardItemDto newCharacter, CoverItemType dropType)
+    {
+        _newCharacterDto = newCharacter;
+        _dropType = dropType;
+        gameObject.SetActive(true);
+        StartCoroutine(StartAnimationAsync());
+    }
+
+    private System.Collections.IEnumerator StartAnimationAsync()
+    {
+        if (_newFullCharacterSpriteDict == null)
+        {
+            _newFullCharacterSpriteDict = new Dictionary<int, Sprite>();
+        }
+
+        if (!_newFullCharacterSpriteDict.ContainsKey(_newCharacterDto.ItemId))
+        {
+            AssetBundleStruct assetBundleStruct;
+            yield return CharacterAssetBundle.GetFullObservable(_newCharacterDto.ItemId, out assetBundleStruct)
+                .StartAsCoroutine(sprite => { _newFullCharacterSpriteDict[_newCharacterDto.ItemId] = sprite; }, ex => { });
+            _assetBundleStructs.Add(assetBundleStruct);
+        }
+
+        SetNewItem();
+    }
+
     public void SetNewItem()
     {
         _isResultEffectEnd = false;
