@@ -1,4 +1,4 @@
-using Assets.Scripts.Core.UI;
+using Assets.Scripts.Components.Common;
 using System.Collections;
 using System.Collections.Generic;
 using UniRx;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.EasingFunctions;
@@ -29,6 +30,30 @@ public partial class ActionPointPanelController : MonoBehaviour, IPointerDownHan
 		DisposeAndNew();
 		CanvasGroup.alpha = 0;
 		CanvasGroup.gameObject.SetActive(false);
+	}
+
+	/// <summary>
+	/// While pressed, the panel fades in with the time left until AP is full.
+	/// </summary>
+	public void OnPointerDown(PointerEventData eventData)
+	{
+		DisposeAndNew();
+		_isShowing = true;
+		var timeSpan = SingletonMonoBehaviour<GlobalObject>.Instance.CalcHealActionPointTimeSpan();
+		UpperText.text = "AP全回復まで";
+		BottomText.text = timeSpan <= TimeSpan.Zero ? "全回復済み" : timeSpan.ToRemainingTimeString();
+		ShowAsync().Subscribe().AddTo(_disposable);
+	}
+
+	public void OnPointerUp(PointerEventData eventData)
+	{
+		if (!_isShowing) {
+			return;
+		}
+
+		DisposeAndNew();
+		_isShowing = false;
+		HideAsync().Subscribe().AddTo(_disposable);
 	}
 
 	private IObservable<Unit> ShowAsync()

@@ -1,9 +1,9 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
-using Burst.Client.Back;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Login;
 using UniRx;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -42,7 +43,7 @@ public class ComebackLoginBonusListController : MonoBehaviour
         }
 
         // 進行状況を格納したクラスリストを渡す
-        yield return StartCoroutine(UIScrollViewController.CreateScrollView(itemList, LoginBonusItemPrefab, SetDataToScrollView));
+        yield return StartCoroutine(UIScrollViewController.CreateScrollView(itemList, LoginBonusItemPrefab, SetDataToScrollView, ScrollViewType.Vertical));
 
         // ユーザー操作可能に
         SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();

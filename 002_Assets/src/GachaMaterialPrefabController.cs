@@ -25,7 +25,7 @@ public class GachaMaterialPrefabController : MonoBehaviour
         _iconType = iconType;
 
         gameObject.SetActive(true);
-        if (equipCategory == EquipCategory.Soul)
+        if (equipCategory == EquipCategory.キャラクター)
         {
             ItemBoxImage.gameObject.SetActive(false);
             SetSoulIcon();
@@ -58,16 +58,16 @@ public class GachaMaterialPrefabController : MonoBehaviour
     {
         switch (_iconType)
         {
-            case CoverItemType.ChoJyoMitsu:
+            case CoverItemType.通常ソウル:
                 SoulImage.sprite = NormalSoul;
                 break;
-            case CoverItemType.SuperChoJyoMitsu:
+            case CoverItemType.レアソウル:
                 SoulImage.sprite = RareSoul;
                 break;
-            case CoverItemType.UltraSuperChoJyoMitsu:
+            case CoverItemType.激レアソウル:
                 SoulImage.sprite = SuperRareSoul;
                 break;
-            case CoverItemType.LuckyJyoMitsu:
+            case CoverItemType.ラックソウル:
                 SoulImage.sprite = LuckSoul;
                 break;
         }

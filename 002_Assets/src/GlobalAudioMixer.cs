@@ -1,3 +1,4 @@
+using Assets.Scripts.Core.ClientCache;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
 using UnityEngine;
@@ -30,12 +31,12 @@ public class GlobalAudioMixer : SingletonMonoBehaviour<GlobalAudioMixer>
         get
         {
             // The values are in decibels; without a saved value, BGM defaults to -8 dB.
-            return PlayerPrefs.HasKey(SettingPlayerPrefsKeys.BgmVolume) ?
-                PlayerPrefs.GetFloat(SettingPlayerPrefsKeys.BgmVolume) : -8;
+            return PlayerPrefs.HasKey(PlayerPrefsKey.SettingBgmVolume) ?
+                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingBgmVolume) : -8;
         }
         set
         {
-            PlayerPrefs.SetFloat(SettingPlayerPrefsKeys.BgmVolume, value);
+            PlayerPrefs.SetFloat(PlayerPrefsKey.SettingBgmVolume, value);
             // The parameter name must match the one exposed on the mixer, or the change is not
             // heard.
             Mixer.SetFloat("BGMVolume", value);
@@ -46,12 +47,12 @@ public class GlobalAudioMixer : SingletonMonoBehaviour<GlobalAudioMixer>
     {
         get
         {
-            return PlayerPrefs.HasKey(SettingPlayerPrefsKeys.SeVolume) ?
-                PlayerPrefs.GetFloat(SettingPlayerPrefsKeys.SeVolume) : -10;
+            return PlayerPrefs.HasKey(PlayerPrefsKey.SettingSeVolume) ?
+                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingSeVolume) : -10;
         }
         set
         {
-            PlayerPrefs.SetFloat(SettingPlayerPrefsKeys.SeVolume, value);
+            PlayerPrefs.SetFloat(PlayerPrefsKey.SettingSeVolume, value);
             Mixer.SetFloat("SEVolume", value);
         }
     }
@@ -60,12 +61,12 @@ public class GlobalAudioMixer : SingletonMonoBehaviour<GlobalAudioMixer>
     {
         get
         {
-            return PlayerPrefs.HasKey(SettingPlayerPrefsKeys.VoiceVolume) ?
-                PlayerPrefs.GetFloat(SettingPlayerPrefsKeys.VoiceVolume) : -6;
+            return PlayerPrefs.HasKey(PlayerPrefsKey.SettingVoiceVolume) ?
+                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingVoiceVolume) : -6;
         }
         set
         {
-            PlayerPrefs.SetFloat(SettingPlayerPrefsKeys.VoiceVolume, value);
+            PlayerPrefs.SetFloat(PlayerPrefsKey.SettingVoiceVolume, value);
             Mixer.SetFloat("VoiceVolume", value);
         }
     }
@@ -74,12 +75,12 @@ public class GlobalAudioMixer : SingletonMonoBehaviour<GlobalAudioMixer>
     {
         get
         {
-            return PlayerPrefs.HasKey(SettingPlayerPrefsKeys.BattleSeVolume) ?
-                PlayerPrefs.GetFloat(SettingPlayerPrefsKeys.BattleSeVolume) : -10;
+            return PlayerPrefs.HasKey(PlayerPrefsKey.SettingBattleSeVolume) ?
+                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingBattleSeVolume) : -10;
         }
         set
         {
-            PlayerPrefs.SetFloat(SettingPlayerPrefsKeys.BattleSeVolume, value);
+            PlayerPrefs.SetFloat(PlayerPrefsKey.SettingBattleSeVolume, value);
             Mixer.SetFloat("BattleSEVolume", value);
         }
     }
@@ -89,21 +90,21 @@ public class GlobalAudioMixer : SingletonMonoBehaviour<GlobalAudioMixer>
         get
         {
             // Sound counts as on until a setting has been saved.
-            return !PlayerPrefs.HasKey(SettingPlayerPrefsKeys.SettingSoundActive) ||
-                   PlayerPrefs.GetInt(SettingPlayerPrefsKeys.SettingSoundActive).ToBool();
+            return !PlayerPrefs.HasKey(PlayerPrefsKey.SettingSoundActive) ||
+                   PlayerPrefs.GetInt(PlayerPrefsKey.SettingSoundActive).ToBool();
         }
 
         set
         {
             if (value)
             {
-                PlayerPrefs.SetInt(SettingPlayerPrefsKeys.SettingSoundActive, 1);
+                PlayerPrefs.SetInt(PlayerPrefsKey.SettingSoundActive, 1);
                 // Only the master channel is muted, so the per-channel levels survive muting.
                 Mixer.SetFloat("MasterVolume", DefaultMasterVolume);
             }
             else
             {
-                PlayerPrefs.SetInt(SettingPlayerPrefsKeys.SettingSoundActive, 0);
+                PlayerPrefs.SetInt(PlayerPrefsKey.SettingSoundActive, 0);
                 Mixer.SetFloat("MasterVolume", MuteVolume);
             }
         }

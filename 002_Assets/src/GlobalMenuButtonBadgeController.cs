@@ -1,8 +1,5 @@
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Consts;
-using Assets.Scripts.DataStores;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Scenes.Battle.DataStores;
 using System.Linq;
 using UniRx;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Linq;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Burst.Shared.Dto.Shop;
-using Burst.Shared.WebApi.Shop;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,6 +17,28 @@ public class LimitedShopItemPrefabController : MonoBehaviour {
 
     private ShopDetail _shopDetail;
     private AssetBundleStruct _assetBundleStruct;
+
+    /// <summary>
+    /// Shows name, price and the sale's end, loads the item's image, and turns the buy button off
+    /// for a product that can't be bought or once it has been bought here.
+    /// </summary>
+    public IEnumerator Set(ShopDetail shopDetail, DateTime endDate) {
+        _shopDetail = shopDetail;
+        Description.text = string.Join(Environment.NewLine, new[] { shopDetail.Name, string.Format("{0}円", shopDetail.Price), string.Format("{0:yyyy/MM/dd HH:mm}まで", endDate) });
+        BuyButton.interactable = shopDetail.CanPurchase == Burst.Shared.Common.AppCode.CanPurchaseResult.購入可能;
+        LimitedShopManager.Instance.PurchasedProductId.ObserveAdd()
+            .Where(x => x.Value == shopDetail.ProductId)
+            .Subscribe(_ => BuyButton.interactable = false)
+            .AddTo(this);
+
+        LoadingImageSetter.SetActive(true);
+        yield return AssetBundlePath.GetAssetBundleObservable((Burst.Shared.Common.AppCode.EquipCategory)shopDetail.EquipCategory, shopDetail.EquipId, out _assetBundleStruct)
+            .StartAsCoroutine(x => {
+                ItemImage.sprite = x;
+                ItemImage.enabled = true;
+            }, ex => { });
+        LoadingImageSetter.SetActive(false);
+    }
 
     /// <summary>
     /// When the shop is closed, loading is ended and the user is sent home instead of purchasing.

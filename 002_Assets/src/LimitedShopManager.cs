@@ -6,7 +6,6 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Shop;
-using Burst.Shared.WebApi.Shop;
 using Prime31;
 using UniRx;
 using UnityEngine;
@@ -16,6 +15,10 @@ public class LimitedShopManager : UIShopManager {
     private static LimitedShopManager _instance;
     public UniRx.ReactiveCollection<string> PurchasedProductId = new UniRx.ReactiveCollection<string>();
     
+    protected override string ProductListApiPath {
+        get { return "api/ShopApi/GetLimitedShop"; }
+    }
+
     protected override void SetDataToScrollView(GameObject targetObj, ShopDetail shopDetail, int index) {
         var limitedShopPrefabController = targetObj.GetComponentInChildren<LimitedShopPrefabController>();
         StartCoroutine(limitedShopPrefabController.Set(shopDetail, ShopDto.EndDate));

@@ -116,7 +116,7 @@ public class LimitedShopPrefabController : MonoBehaviour
                 LoadingImageSetterParent.SetActive(false);
                 Image.sprite = x;
                 Image.enabled = true;
-            }, _shopDetail.VersionNo));
+            }));
 
         // Runs only after the image coroutine finishes, so the item child is filled in after the
         // banner.

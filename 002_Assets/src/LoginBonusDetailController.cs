@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,6 +9,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UniRx;
 using Assets.Scripts.Components.Common;
+using UniRx.Triggers;
 
 public partial class LoginBonusDetailController : MonoBehaviour
 {
@@ -47,6 +49,43 @@ public partial class LoginBonusDetailController : MonoBehaviour
         SingletonMonoBehaviour<GlobalSceneHistory>.Instance.BackKeyEnabled = false;
         CanvasGroup.alpha = 1.0f;
         Animator.SetTrigger(AnimatorParameter.IsShow.ToString());
+    }
+
+    protected void Start()
+    {
+        gameObject.OnPointerClickAsObservable().Subscribe(OnClickScreen);
+    }
+
+    /// <summary>
+    /// 獲得したアイテムを一つずつポップアップで見せる。全て閉じたら画面を消し、待っているホームの通知を一つ流す
+    /// </summary>
+    protected IEnumerator ShowGetItemPopup()
+    {
+        var manager = LoginBonusManager.Instance;
+        foreach (var reward in GetItemList.Where(x => x.IsReceived).ToArray())
+        {
+            // Rewards with a description use the long popup, which has room for it.
+            var confirm = string.IsNullOrEmpty(reward.Description) ? manager.ShortConfirmController : manager.LongConfirmController;
+            LoginBonusRewardItemAssetBundle assetBundle = null;
+            yield return manager
+                .GetLoginBonusRewardItemAssetBundleObservable(Tuple.Create(reward.Item.EquipCategory, reward.Item.ItemId))
+                .StartAsCoroutine(x => assetBundle = x);
+            confirm.gameObject.SetActive(true);
+            confirm.Init();
+            confirm.CreateText(reward);
+            yield return StartCoroutine(confirm.SetImage(reward, assetBundle));
+            // The popup's hide animation deactivates it once OK or back closes it.
+            while (confirm.gameObject.activeSelf)
+            {
+                yield return null;
+            }
+        }
+
+        Animator.SetTrigger(AnimatorParameter.IsHide.ToString());
+        if (0 < SingletonMonoBehaviour<GlobalObject>.Instance.HomeNoticeActions.Count)
+        {
+            SingletonMonoBehaviour<GlobalObject>.Instance.HomeNoticeActions.Pop()();
+        }
     }
 
     /// <summary>
@@ -136,9 +175,9 @@ public partial class LoginBonusDetailController : MonoBehaviour
     public IEnumerator ShowGetIcon()
     {
         yield return new WaitForSeconds(1);
-        foreach (var itemData in GetItemList.Where(x => x.BonusType != LoginBonusType.MonthlyPassReward))
+        foreach (var itemData in GetItemList.Where(x => x.BonusType != LoginBonusType.マンスリーパス))
         {
-            if (itemData.BonusType == LoginBonusType.Already)
+            if (itemData.BonusType == LoginBonusType.継続)
             {
                 TotalController.Get(true);
             }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
@@ -33,7 +34,7 @@ public class LoginBonusManager : SingletonMonoBehaviour<LoginBonusManager>
     public IEnumerator InstantiateItems(LoginBonusDto dto)
     {
         if (!ComebackDetailController.Controllers.Any() &&
-            dto.ContinuousRewardDtos.First().BonusType == LoginBonusType.ComebackRecovery)
+            dto.ContinuousRewardDtos.First().BonusType == LoginBonusType.カムバック限定)
         {
             yield return StartCoroutine(this.ComebackDetailController.Instantiate(dto));
         }
@@ -45,7 +46,7 @@ public class LoginBonusManager : SingletonMonoBehaviour<LoginBonusManager>
         this.LoginBonusDto = dto;
         // The bonus type of the first continuous reward alone decides which detail dialog opens.
         // An empty list throws here.
-        if (dto.ContinuousRewardDtos.First().BonusType == LoginBonusType.ComebackRecovery)
+        if (dto.ContinuousRewardDtos.First().BonusType == LoginBonusType.カムバック限定)
         {
             this.ComebackDetailController.gameObject.SetActive(true);
             StartCoroutine(this.ComebackDetailController.Create());
@@ -56,6 +57,12 @@ public class LoginBonusManager : SingletonMonoBehaviour<LoginBonusManager>
             StartCoroutine(this.DetailController.Create());
         }
 
+    }
+
+    /// <summary>カムバックログインボーナスの報酬一覧を取得</summary>
+    public IDisposable GetComebackObservable(Action<List<LoginBonusRewardDto>> onSuccess, Action<Exception> onError)
+    {
+        return ObservableAPI.GetApiAsync<List<LoginBonusRewardDto>>("api/LoginBonusApi/GetComebackList").Subscribe(onSuccess, onError);
     }
 
     /// <summary>ログインボーナス報酬アイテムアセットバンドルのObservable戻り値</summary>
@@ -76,19 +83,20 @@ public class LoginBonusManager : SingletonMonoBehaviour<LoginBonusManager>
         GameObject x = null;
         Sprite s = null;
         LoginBonusRewardItemAssetBundle bundle;
-        if (item.Item1 == EquipCategory.Currency)
+        AssetBundleStruct assetBundleStruct;
+        if (item.Item1 == EquipCategory.無料ダイヤ)
         {
-            yield return StartCoroutine(AssetLoader.Instance.LoadDiamondItem((y) => { x = y; }));
+            yield return AssetBundlePath.GetDiamondWithAnimationObservable(out assetBundleStruct).StartAsCoroutine((y) => { x = y; }, ex => { });
             bundle = new LoginBonusRewardItemAssetBundle { EquipCategory = item.Item1, EquipId = item.Item2, DiamondPrefab = x };
             // Unloads with false, so the loaded prefab and sprite stay usable after their bundle
             // is released.
-            AssetBundleManager.UnloadAssetBundle(AssetLoader.DiamondItemAssetBundle.AssetBundlePath, false);
+            AssetBundleManager.UnloadAssetBundle(assetBundleStruct.AssetBundlePath, false);
         }
         else
         {
-            yield return StartCoroutine(AssetLoader.Instance.LoadItem(item, (y) => { s = y; }));
+            yield return AssetBundlePath.GetAssetBundleObservable(item.Item1, item.Item2, out assetBundleStruct).StartAsCoroutine((y) => { s = y; }, ex => { });
             bundle = new LoginBonusRewardItemAssetBundle { EquipCategory = item.Item1, EquipId = item.Item2, ItemSprite = s };
-            AssetBundleManager.UnloadAssetBundle(item.Item2.ToItemType().GetItemAssetBundleName(item.Item2), false);
+            AssetBundleManager.UnloadAssetBundle(assetBundleStruct.AssetBundlePath, false);
 
         }
         // Emits even when the loader callback never set a value. A null prefab or sprite then
@@ -111,7 +119,7 @@ public class LoginBonusManager : SingletonMonoBehaviour<LoginBonusManager>
         var diamond = animators.FirstOrDefault(x => x.gameObject.name == "Diamond");
 
         // ダイヤ、有償ダイヤ
-        if (item.EquipCategory == EquipCategory.Currency || item.EquipCategory == EquipCategory.CashCurrency)
+        if (item.EquipCategory == EquipCategory.無料ダイヤ || item.EquipCategory == EquipCategory.有料ダイヤ)
         {
             // 既に存在している場合
             if (diamond != null)

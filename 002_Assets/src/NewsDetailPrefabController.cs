@@ -1,7 +1,6 @@
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Repositories;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
@@ -23,6 +22,35 @@ public class NewsDetailPrefabController : MonoBehaviour
     public Text BodyText;
 
     private AssetBundleStruct _assetBundleStruct;
+
+    /// <summary>
+    /// A banner item shows its banner, which opens the scene the item names when there is one.
+    /// </summary>
+    public void Set(NewsDto data)
+    {
+        var isBanner = data.PrefabType == Burst.Shared.Common.AppCode.NewsPrefabType.Banner;
+        NormalPanel.SetActive(!isBanner);
+        BannerPanel.SetActive(isBanner);
+        CategoryText.text = data.Category.ToString();
+        DateText.text = data.StartDate.ToString("yyyy 年 MM 月 dd 日 HH:mm 配信");
+        TitleText.text = data.Title;
+        DescriptionText.text = data.Description;
+        BodyText.text = data.Body;
+
+        Banner.onClick.RemoveAllListeners();
+        if (!isBanner)
+        {
+            return;
+        }
+
+        var image = Banner.GetComponent<Image>();
+        AssetBundlePath.GetNewsBannerObservable(data.Id, out _assetBundleStruct)
+            .Subscribe(sprite => image.sprite = sprite, ex => { });
+        if (!string.IsNullOrEmpty(data.SceneName))
+        {
+            Banner.onClick.AddListener(() => SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene(data.SceneName));
+        }
+    }
 
     private void OnDestroy()
     {

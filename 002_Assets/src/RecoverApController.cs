@@ -3,6 +3,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.Shop;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 using ExecuteRecoveryApResult = Burst.Shared.Common.AppCode.ExecuteRecoveryApResult;
@@ -10,6 +11,34 @@ using ExecuteRecoveryApResult = Burst.Shared.Common.AppCode.ExecuteRecoveryApRes
 public partial class RecoverApController : MonoBehaviour
 {
     public Button Button;
+
+    private void Start()
+    {
+        Button.onClick.AddListener(RequestApi);
+    }
+
+    /// <summary>
+    /// Asks before spending diamonds; closing the notice either way ends the confirmation, and OK
+    /// goes on to ExecuteRecoveryAp.
+    /// </summary>
+    public void ConfirmRecoveryAp()
+    {
+        NoticeManager.Instance.CreateNoticeShort("AP回復",
+            string.Join(Environment.NewLine, $"ダイヤを<color=yellow>{AppCode.RecoveryApDiamond}個</color>消費して", "APを全回復しますか？"),
+            "OK",
+            () =>
+                {
+                    ConfirmAgent_OnCompleteAction(UniRx.Unit.Default);
+                    ExecuteRecoveryAp();
+                },
+            "キャンセル",
+            () => ConfirmAgent_OnCompleteAction(UniRx.Unit.Default));
+    }
+
+    private void ExecuteRecoveryAp()
+    {
+        ObservableAPI.GetApiAsync<ShopRecoverApDto>("api/ShopApi/RecoverAp").Subscribe(OnSuccess, ApiAgent_OnError);
+    }
 
     /// <summary>
     /// Same 3-diamond threshold and shop prompt as the box extension; the two must change together
@@ -37,7 +66,7 @@ public partial class RecoverApController : MonoBehaviour
     {
         switch (data.Result)
         {
-            case ExecuteRecoveryApResult.Success:
+            case ExecuteRecoveryApResult.成功:
                 // Adds a full MaxActionPoint on top of current AP instead of setting it to the
                 // maximum, e.g. 20 AP with a maximum of 100 becomes 120.
                 SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.ActionPoint += SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.MaxActionPoint;
@@ -48,7 +77,7 @@ public partial class RecoverApController : MonoBehaviour
                 break;
             // Full means the server refused because AP was already full; the diamond balance is
             // left unchanged here.
-            case ExecuteRecoveryApResult.Full:
+            case ExecuteRecoveryApResult.Ap満タン:
                 NoticeManager.Instance.CreateNoticeShort("AP満タン",
 String.Join(Environment.NewLine, "APが<color=yellow>全回復状態</color>ですので", "回復しませんでした。"), "OK", NoticeManager.Instance.OnClickCancel);
                 break;

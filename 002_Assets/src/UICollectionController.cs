@@ -1,11 +1,8 @@
 using System;
 using System.Collections;
 using System.Linq;
-using Assets.Scripts.Components.CardPrefab;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Api.Repository;
-using Assets.Scripts.Core.DtoWrapper;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
@@ -38,6 +35,27 @@ public partial class UICollectionController : MonoBehaviour {
 			GlobalObject.Instance.UserInfo.Uid;
 		RequestApi();
 	}
+	private void OnEnable() {
+		Set();
+	}
+
+	private void RequestApi() {
+		ObservableAPI.GetApiAsync<CollectionItemDto[]>(string.Format("api/ProfileApi/GetCollection?Uid={0}", _targetUid))
+			.Subscribe(OnRequestSuccess, OnFail);
+	}
+
+	/// <summary>
+	/// 図鑑のキャラクター詳細を開く
+	/// </summary>
+	public void RequestDetail(int characterId) {
+		if (_detailObj == null) {
+			_detailObj = Instantiate(CharacterDetailPrefab);
+			_detailObj.transform.SetParent(DetailPanel.transform, false);
+		}
+		ObservableAPI.GetApiAsync<UserCollectionDto>(string.Format("api/ProfileApi/GetCollectionDetail?Uid={0}&CharacterId={1}", _targetUid, characterId))
+			.Subscribe(OnSuccessDetail, OnFailDetail);
+	}
+
 	/// <summary>
 	/// The count text and page state are set before Display runs, because Display reads _maxPage
 	/// and _currentPage.
@@ -86,7 +104,7 @@ public partial class UICollectionController : MonoBehaviour {
 				new[] { DetailPanel },
 				"キャラクター詳細",
 				string.Empty,
-				onClicked2: () => {
+				onBeforeFadeIn: () => {
 					// The detail prefab is filled only in the SwitchPanel callback, after the
 					// panels have switched.
 					var controller = _detailObj.GetComponent<CharacterDetailPrefabController>();

@@ -1,20 +1,14 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.ApiResponse;
-using Assets.Scripts.Core.Context;
-using Assets.Scripts.Core.OnlineMatching;
 using Assets.Scripts.Core.Utility;
 using System;
 using System.Linq;
 using Assets.Scripts.Core.Logging;
-using Security;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Core.ErrorHandling;
-using Assets.Scripts.Core.ErrorHandling.Exceptions;
 using Assets.Scripts.Extensions;
-using UportUtils;
+using Burst.Shared.Dto.Contact;
 
 public partial class UIContactManager : SingletonMonoBehaviour<UIContactManager>
 {
@@ -62,6 +56,40 @@ public partial class UIContactManager : SingletonMonoBehaviour<UIContactManager>
 
     private bool _toInquiryFromOpinion;
 
+    /// <summary>
+    /// Help and FAQ open the help scene, whose back button returns here; from Help the inquiry
+    /// panel opens again.
+    /// </summary>
+    private void Start()
+    {
+        TopOpinionButton.OnClickResistOverlapAction(ButtonOnOpinionClickListener);
+        OpinionButton.OnClickResistOverlapAction(ButtonOnOpinionFromInquiryClickListener);
+        InquiryButton.OnClickResistOverlapAction(ButtonOnInquiryClickListener);
+        InquirySendButton.OnClickResistOverlapAction(OnInquirySendButtonClickListener);
+        OpinionSendButton.OnClickResistOverlapAction(SendOpinion);
+        HelpButton.AddListenerForNavigate(OnInquiryButtonClickListener, "HelpScene", OnHelpButtonClickListener);
+        PopularQuestionButton.AddListenerForNavigate(OnPopularQuestionPondButtonClickListener, "HelpScene", OnPopularQuestionButtonClickListener);
+
+        ChangeInquirySendButtonEnabled(IsNotEmpty(OpinionInputField.text));
+        OpinionInputField.onValueChanged.AsObservable().Select(IsNotEmpty).Subscribe(ChangeInquirySendButtonEnabled);
+
+        if (GlobalObject.Instance.ContactShowInquiry)
+        {
+            GlobalObject.Instance.ContactShowInquiry = false;
+            SwitchPanel(Panel.Inquiry);
+        }
+        else
+        {
+            SwitchPanel(Panel.Select);
+        }
+    }
+
+    private void SendOpinion()
+    {
+        ObservableAPI.PostApiAsync("api/ContactApi/SendOpinion", new OpinionParamter { Opinion = OpinionInputField.text })
+            .Subscribe(SendOpinionOnNext, SendOpinionOnError);
+    }
+
     /// <summary>送信成功時の処理</summary>
     private void OnSuccess()
     {
@@ -89,7 +117,7 @@ public partial class UIContactManager : SingletonMonoBehaviour<UIContactManager>
             case Panel.Select:
                 // Every panel switch hides the other two panels and shows one, so exactly one of
                 // the three stays visible.
-                StartCoroutine(GlobalNavigatorController.Instance.SwitchPanel(new[] { OpinionPanel, InquiryPanel }, new[] { SelectPanel }, "ご意見・お問い合わせ", backUnityAction: () =>
+                StartCoroutine(GlobalNavigatorController.Instance.SwitchPanel(new[] { OpinionPanel, InquiryPanel }, new[] { SelectPanel }, "ご意見・お問い合わせ", backButtonAction: () =>
                 {
                     // Back from the select panel leaves the contact screen for the home scene with
                     // the menu shown, unlike the post-send path which hides it.
@@ -112,10 +140,10 @@ public partial class UIContactManager : SingletonMonoBehaviour<UIContactManager>
                 // Cleared here so a later plain entry to the opinion panel goes back to the select
                 // panel.
                 _toInquiryFromOpinion = false;
-                StartCoroutine(GlobalNavigatorController.Instance.SwitchPanel(new[] { SelectPanel, InquiryPanel }, new[] { OpinionPanel }, "ご意見BOX", backUnityAction: panel1Action));
+                StartCoroutine(GlobalNavigatorController.Instance.SwitchPanel(new[] { SelectPanel, InquiryPanel }, new[] { OpinionPanel }, "ご意見BOX", backButtonAction: panel1Action));
                 break;
             case Panel.Inquiry:
-                StartCoroutine(GlobalNavigatorController.Instance.SwitchPanel(new[] { SelectPanel, OpinionPanel }, new[] { InquiryPanel }, "お問い合わせ", backUnityAction: () => { SwitchPanel(Panel.Select); }));
+                StartCoroutine(GlobalNavigatorController.Instance.SwitchPanel(new[] { SelectPanel, OpinionPanel }, new[] { InquiryPanel }, "お問い合わせ", backButtonAction: () => { SwitchPanel(Panel.Select); }));
                 break;
         }
     }

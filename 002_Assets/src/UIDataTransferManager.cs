@@ -6,11 +6,10 @@ using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Domain.ModelsApi;
 using Assets.Scripts.EnumValues;
-using Assets.Scripts.Components.System;
 using Burst.Shared.Dto.Top;
 using Burst.Shared.Dto.DataTransfer;
+using UniRx;
 
 public partial class UIDataTransferManager : SingletonMonoBehaviour<UIDataTransferManager>
 {
@@ -106,7 +105,7 @@ public partial class UIDataTransferManager : SingletonMonoBehaviour<UIDataTransf
 		var prevAction = nextPanel == MenuPanel
 			? (UnityEngine.Events.UnityAction)(() => {
 			GlobalObject.Instance.HomeShowMenu = true;
-			GlobalNavigatorController.Instance.LoadScene(SceneNameKind.HomeScene);
+			GlobalNavigatorController.Instance.LoadScene("HomeScene");
 		})
 			:(() => {
 			SwitchPanel(MenuPanel, "データ引き継ぎ");
@@ -123,6 +122,23 @@ public partial class UIDataTransferManager : SingletonMonoBehaviour<UIDataTransf
 		// This is updated only after the switch coroutine has started with the old panel, so the
 		// transition hides the panel that was showing before.
 		_currentPanel = nextPanel;
+	}
+
+	void CreateCode ()
+	{
+		ObservableAPI.GetApiAsync<CreateCodeResultDto> ("api/DataTransferApi/CreateCode")
+			.Subscribe (OnSuccessCreateCode, ex => ApiUtil.OnFail (ex, CreateCode));
+	}
+
+	void ExecuteTransferApi (long code)
+	{
+		var param = new DataTransferParameter {
+			Code = code,
+			Password = Password.text,
+			DeviceToken = PushNotificationRegisterMonoBehaviour.DeviceToken
+		};
+		ObservableAPI.PostApiAsync<DataTransferParameter, TopDto> ("api/DataTransferApi/Transfer", param)
+			.Subscribe (OnSuccessDataTransfer, ex => ApiUtil.OnFail (ex, () => ExecuteTransferApi (code)));
 	}
 
 	void OnSuccessCreateCode (CreateCodeResultDto data)
@@ -154,6 +170,6 @@ public partial class UIDataTransferManager : SingletonMonoBehaviour<UIDataTransf
 				"引き継ぎが完了致しました。",
 				"アプリを再起動します。"
 			}),
-			"再起動", () => GlobalNavigatorController.Instance.LoadScene (SceneNameKind.HomeScene), string.Empty);
+			"再起動", () => GlobalNavigatorController.Instance.LoadScene ("HomeScene"), string.Empty);
 	}
 }

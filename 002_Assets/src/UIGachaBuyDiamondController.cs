@@ -24,6 +24,30 @@ public partial class UIGachaBuyDiamondController : MonoBehaviour
     private AssetBundleStruct _assetBundleStruct;
     private string _executeId;
 
+    private void Start()
+    {
+        // Ignores repeated clicks within 0.5 seconds so the dialog is not opened twice.
+        Button.OnClickResistOverlapAction(OnClick, 0.5f);
+        AssetBundlePath.GetDiamondWithAnimationObservable(out _assetBundleStruct)
+            .Subscribe(x => Instantiate(x).transform.SetParent(DiamondParent, false), ex => { });
+    }
+
+    /// <summary>
+    /// A retry sends the same execute id, so the server can tell it from a new draw.
+    /// </summary>
+    private void ExecuteGacha()
+    {
+        var param = new GachaExecuteParameter
+        {
+            GachaType = GachaMaster.GachaType,
+            OpenId = GachaMaster.OpenId,
+            ExecuteCount = ExecuteCount,
+            ExecuteId = _executeId
+        };
+        ObservableAPI.PostApiAsync<GachaExecuteParameter, GachaResultDto>("api/GachaApi/Execute", param)
+            .Subscribe(GachaResultData.OnSuccess, ex => ApiUtil.OnFail(ex, ExecuteGacha));
+    }
+
     public void OnClick()
     {
         // Total cost is the per-draw cost times the draw count, so 10 draws at 30 each come to

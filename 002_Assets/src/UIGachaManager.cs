@@ -60,7 +60,7 @@ public partial class UIGachaManager : SingletonMonoBehaviour<UIGachaManager>
                 GachaBuyButtonControllers.ForEach(x => x.Button.enabled = false);
                 DetailButton.enabled = false;
                 break;
-            case GachaType.Friend:
+            case GachaType.FriendPoint:
                 GlobalNavigatorSettings.Instance.PageTitle = "フレンドガチャ";
                 break;
             default:
@@ -78,6 +78,33 @@ public partial class UIGachaManager : SingletonMonoBehaviour<UIGachaManager>
         RequestApi();
     }
 
+    /// <summary>
+    /// The buy buttons get the master of the gacha shown: diamond buttons take it as is, the
+    /// friend point buttons are a single draw and a multi draw, in that order.
+    /// </summary>
+    private void RequestApi()
+    {
+        ObservableAPI.GetApiAsync<GachaDto>(string.Format("api/GachaApi/Get?GachaType={0}", (int)GachaType))
+            .Subscribe(data =>
+            {
+                if (data != null)
+                {
+                    GachaMaster = data.GachaMaster;
+                    DiamondPanel.SetActive(GachaType == GachaType.Diamond);
+                    FriendPointPanel.SetActive(GachaType == GachaType.FriendPoint);
+                    CurrentFriendPointPanel.SetActive(GachaType == GachaType.FriendPoint);
+                    CurrentFriendPointText.text = GlobalObject.Instance.UserInfo.GachaPoint.ToString();
+                    GachaBuyButtonControllers.ForEach(x => x.GachaMaster = data.GachaMaster);
+                    if (GachaType == GachaType.FriendPoint)
+                    {
+                        FriendGachaBuyButtonControllers[0].Set(data.GachaMaster);
+                        FriendGachaBuyButtonControllers[1].SetMulti(data.GachaMaster);
+                    }
+                }
+                StartCoroutine(OnSuccess(data));
+            }, ex => ApiUtil.OnFail(ex, RequestApi));
+    }
+
     private IEnumerator OnSuccess(GachaDto data)
     {
         var gacha = data;
@@ -92,7 +119,7 @@ public partial class UIGachaManager : SingletonMonoBehaviour<UIGachaManager>
         // Errors are swallowed, so the buttons are enabled below even if some banners fail to
         // load.
         yield return Observable.StartAsCoroutine(
-            gacha.GetPickupPrefabAssets().Select(x => _uiScrollViewController.AddData(PickupPrefab, x, SetDataToScrollView)).WhenAll(),
+            gacha.ImageIds.Select(x => _uiScrollViewController.AddData(PickupPrefab, x, SetDataToScrollView)).WhenAll(),
             _ => { },
             ex => { });
 
@@ -144,8 +171,8 @@ public partial class UIGachaManager : SingletonMonoBehaviour<UIGachaManager>
         LoadingImages.SetActive(true);
 
         var assetBundleStruct = AssetBundlePath.GachaDetail(assetBundleName);
-        yield return Observable.StartAsCoroutine(assetBundleStruct
-            .LoadAssetBundleAsync<GameObject>()
+        yield return Observable.StartAsCoroutine(ObservableAssetBundle
+            .LoadAssetBundleAsync<GameObject>(assetBundleStruct)
             .Where(prefab => prefab && DetailPanel)
             , prefab =>
             {

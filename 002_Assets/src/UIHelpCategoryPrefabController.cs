@@ -1,5 +1,6 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
+using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Help;
 using UnityEngine;
 using UnityEngine.UI;

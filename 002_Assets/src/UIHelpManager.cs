@@ -5,9 +5,7 @@ using System.Xml.Serialization;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Enum;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Core.Webview;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Help;
 using UniRx;
@@ -45,6 +43,29 @@ public partial class UIHelpManager : SingletonMonoBehaviour<UIHelpManager>
 	void Start()
 	{
 		RequestApi();
+	}
+
+	/// <summary>
+	/// Arriving from Contact, the back buttons lead back there through the action the scene was
+	/// loaded with; by FAQ, the FAQ category (1) opens at once.
+	/// </summary>
+	private void RequestApi()
+	{
+		_transitionFromContact = GlobalObject.Instance.TransitionFromContact;
+		_fromContactBackAction = SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SubscribedBackButtonAction;
+		GlobalObject.Instance.TransitionFromContact = TransitionFromContact.None;
+		ObservableAPI.GetApiAsync<HelpDto[]>("api/HelpApi/Get")
+			.Subscribe(x => StartCoroutine(OnSuccessShow(x)), ex => ApiUtil.OnFail(ex, RequestApi));
+	}
+
+	private IEnumerator OnSuccessShow(HelpDto[] data)
+	{
+		yield return StartCoroutine(OnSuccess(data));
+		var faq = data.FirstOrDefault(x => x.Category == 1);
+		if (_transitionFromContact == TransitionFromContact.Faq && faq != null)
+		{
+			ShowSubCategory(faq.Name, faq.HelpDetails);
+		}
 	}
 
 	private IEnumerator OnSuccess(HelpDto[] data)
@@ -193,7 +214,7 @@ public partial class UIHelpManager : SingletonMonoBehaviour<UIHelpManager>
 				var categoryUnityAction = (_transitionFromContact != TransitionFromContact.Help)
 					? new UnityAction(() =>
 						 {
-							 SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene(SceneManeger.SceneType.HomeScene.ToString());
+							 SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("HomeScene");
 						 }
 					)
 					: _fromContactBackAction;
@@ -219,7 +240,7 @@ public partial class UIHelpManager : SingletonMonoBehaviour<UIHelpManager>
 						   titleText,
 						   string.Empty,
 						   subCategoryUnityAction,
-						   beforeFadeIn: beforeFadeIn));
+						   onBeforeFadeIn: beforeFadeIn));
 				break;
 			// Only hides the sub-category panel; the detail page is added to Parent later by
 			// LoadHelpDetail.
@@ -233,7 +254,7 @@ public partial class UIHelpManager : SingletonMonoBehaviour<UIHelpManager>
 						titleText,
 						string.Empty,
 						Back,
-						beforeFadeIn: beforeFadeIn));
+						onBeforeFadeIn: beforeFadeIn));
 				break;
 		}
 	}
@@ -278,7 +299,7 @@ public partial class UIHelpManager : SingletonMonoBehaviour<UIHelpManager>
 	/// </summary>
 	protected override void OnDestroy()
 	{
-		GlobalSceneHistory.AddHistory(SceneManeger.SceneType.HelpScene.ToString(), null);
+		GlobalSceneHistory.AddHistory("HelpScene", null);
 
 		base.OnDestroy();
 	}

@@ -1,12 +1,9 @@
 using System;
 
-using Assets.Scripts.API;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Core.Webview;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Model.Webview;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.Help;
 using Burst.Shared.Dto.Quest;

@@ -3,7 +3,6 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
-using Assets.Scripts.EnumValues.Scene;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Common;
 using UniRx;
@@ -126,6 +125,33 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 		RequestApi();
 	}
 
+	private void RequestApi()
+	{
+		ObservableAPI.GetApiAsync<Burst.Shared.Dto.Home.HomeDto>("api/HomeApi/Get").Subscribe(delegate(Burst.Shared.Dto.Home.HomeDto data)
+		{
+			StartCoroutine(OnSuccess(data));
+		}, delegate(System.Exception ex)
+		{
+			ApiUtil.OnFail(ex, RequestApi);
+		});
+	}
+
+	/// <summary>
+	/// Once Home is shown, the queued voices play in order and the latest queued notice opens;
+	/// the login bonus screen opens the next one when it closes.
+	/// </summary>
+	private void OnCompleteShowScene()
+	{
+		if (_playVoices.Count > 0)
+		{
+			base.gameObject.PlayVoiceAsync(_playVoices.ToArray()).Subscribe();
+		}
+		if (0 < SingletonMonoBehaviour<GlobalObject>.Instance.HomeNoticeActions.Count)
+		{
+			SingletonMonoBehaviour<GlobalObject>.Instance.HomeNoticeActions.Pop()();
+		}
+	}
+
 	private System.Collections.IEnumerator OnSuccess(Burst.Shared.Dto.Home.HomeDto data)
 	{
 		if (data == null)
@@ -174,18 +200,18 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 			ClientTutorialState state;
 			switch (SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus)
 			{
-			case Burst.Shared.Common.AppCode.TutorialState.ホームからダイヤガチャへサブメニュー開く:
+			case Burst.Shared.Common.AppCode.TutorialState.Gacha:
 				state = ClientTutorialState.ホームからダイヤガチャへサブメニュー開く;
 				break;
-			case Burst.Shared.Common.AppCode.TutorialState.ホームから強化合成へサブメニュー開く:
+			case Burst.Shared.Common.AppCode.TutorialState.PartyFusion:
 				state = ClientTutorialState.ホームから強化合成へサブメニュー開く;
 				break;
 			// This tutorial step goes straight to PartyFusionScene without showing Home, so Ready
 			// stays false.
-			case Burst.Shared.Common.AppCode.TutorialState.パーティ強化に進む:
+			case Burst.Shared.Common.AppCode.TutorialState.PartyMemberChange:
 				SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("PartyFusionScene");
 				yield break;
-			case Burst.Shared.Common.AppCode.TutorialState.バトルメニュー:
+			case Burst.Shared.Common.AppCode.TutorialState.QuestTop:
 				state = ClientTutorialState.ホームのバトルメニュー開く;
 				break;
 			// Any tutorial state not listed is treated as inconsistent data, and the player is

@@ -1,12 +1,6 @@
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.Components.Attribute;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Confirmation;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.BackAction;
-using Assets.Scripts.Core.BeaconProvider;
-using Assets.Scripts.Core.Cryptography;
-using Assets.Scripts.Core.LogProvider;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using System.Collections;

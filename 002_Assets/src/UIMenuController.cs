@@ -28,7 +28,7 @@ public class UIMenuController : AbstractUIMenuController
             (SingletonMonoBehaviour<BattleDataHolder>.Instance.IsTutorial &&
              SingletonMonoBehaviour<GlobalObject>.Instance.IsTutorial &&
              SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus ==
-             TutorialUser.TutorialStatusIndex.Menu))
+             Burst.Shared.Common.AppCode.TutorialState.Battle))
         {
             // A named method is passed instead of a lambda so the queued action stays valid during
             // cleanup before the game ends.

@@ -3,7 +3,6 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Dto.Battle.Const.TalkSkillDataDtos;
 using Burst.Shared.Dto.Quest;
 using UnityEngine;
 using UnityEngine.UI;

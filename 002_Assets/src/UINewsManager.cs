@@ -1,11 +1,13 @@
+using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Repositories;
+using Assets.Scripts.Core;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
+using System.Linq;
 using Burst.Shared.Dto.News;
 using UnityEngine.SceneManagement;
 
@@ -48,6 +50,34 @@ public partial class UINewsManager : SingletonMonoBehaviour<UINewsManager>
         // The list is filled in a coroutine, so rows appear over frames rather than within this
         // call.
         StartCoroutine(OnSuccessCoroutine(data));
+    }
+
+    private void RequestApi()
+    {
+        ObservableAPI.GetApiAsync<NewsDto[]>("api/NewsApi/Get")
+            .Subscribe(OnSuccess, ex => ApiUtil.OnFail(ex, RequestApi));
+    }
+
+    /// <summary>
+    /// The read-all button is dimmed while nothing is unread, then the list is built.
+    /// </summary>
+    private IEnumerator OnSuccessCoroutine(NewsDto[] data)
+    {
+        UnreadNewsIds.Clear();
+        data.Where(x => !x.IsRead).ForEach(x => UnreadNewsIds.Add(x.Id));
+        UnreadNewsIds.ObserveCountChanged(true).Subscribe(count =>
+        {
+            ReadAllButton.interactable = 0 < count;
+            _readAllButtonCanvasGroup.alpha = 0 < count ? 1f : 0.5f;
+        }).AddTo(gameObject);
+
+        yield return StartCoroutine(UIScrollViewController.CreateScrollView(data, NewsPrefab, SetDataToScrollView, ScrollViewType.Vertical));
+    }
+
+    private void ReadAll()
+    {
+        ObservableAPI.GetApiAsync("api/NewsApi/ReadAll")
+            .Subscribe(_ => OnSuccessReadAll(), ex => ApiUtil.OnFail(ex, ReadAll));
     }
 
     private void SetDataToScrollView(GameObject targetObj, NewsDto data, int index)

@@ -1,6 +1,7 @@
 using System;
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.Repositories;
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
@@ -27,6 +28,51 @@ public class UINewsPrefabController : MonoBehaviour
     private NewsDto _newsDto;
 
     private AssetBundleStruct _assetBundleStruct;
+
+    /// <summary>
+    /// Fills the row in the layout its type names; a tap marks the item read and opens its detail.
+    /// </summary>
+    public void Set(NewsDto data)
+    {
+        _newsDto = data;
+        SwitchPanel(data.PrefabType);
+        if (data.PrefabType == AppCode.NewsPrefabType.Normal)
+        {
+            NormalCategoryText.text = data.Category.ToString();
+            NormalTitleText.text = data.Title;
+            NormalDescriptionText.text = data.Description;
+        }
+        else
+        {
+            BannerCategoryText.text = data.Category.ToString();
+            BannerImage.enabled = false;
+            AssetBundlePath.GetNewsBannerObservable(data.Id, out _assetBundleStruct)
+                .Subscribe(sprite =>
+                {
+                    BannerImage.sprite = sprite;
+                    BannerImage.enabled = true;
+                }, ex => { });
+        }
+        SetIsRead(data.IsRead);
+        Button.OnClickResistOverlapAction(OnClick, 2f);
+    }
+
+    private void OnClick()
+    {
+        if (_newsDto.IsRead)
+        {
+            SingletonMonoBehaviour<UINewsManager>.Instance.ShowDetail(_newsDto);
+            return;
+        }
+
+        ObservableAPI.PostApiAsync("api/NewsApi/Read", new NewsParameter { Id = _newsDto.Id })
+            .Subscribe(_ =>
+            {
+                SetIsRead(true);
+                SingletonMonoBehaviour<UINewsManager>.Instance.UnreadNewsIds.Remove(_newsDto.Id);
+                SingletonMonoBehaviour<UINewsManager>.Instance.ShowDetail(_newsDto);
+            }, ex => ApiUtil.OnFail(ex, OnClick));
+    }
 
     public void SetIsRead(bool isRead)
     {

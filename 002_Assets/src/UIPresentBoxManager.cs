@@ -1,16 +1,11 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Api.WebApi;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Movie;
-using Assets.Scripts.Components.Owner;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.PresentBox;
-using Burst.Shared.Network.ApiRequest.PresentBox;
-using Burst.Shared.Network.ApiResponse.PresentBox;
 using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
@@ -73,7 +68,69 @@ public partial class UIPresentBoxManager : SingletonMonoBehaviour<UIPresentBoxMa
 
     void Start()
     {
+        SwitchPanelButton.OnClickResistOverlapAction(() => SwitchPanel(_currentPanel == PresentBoxPanel.NotYet ? PresentBoxPanel.Received : PresentBoxPanel.NotYet));
+        GetMultiButton.OnClickResistOverlapAction(RequestGetMulti);
+        // Scrolling near the end of the list loads the next, older page.
+        Scrollbar.onValueChanged.AsObservable()
+            .Where(x => x < LoadingStartValue && !_isLoading && !_isNoData && _minDisplayedId.HasValue)
+            .Subscribe(_ => RequestNextPage())
+            .AddTo(gameObject);
         RequestApi();
+    }
+
+    private void RequestApi()
+    {
+        SwitchPanel(PresentBoxPanel.NotYet);
+    }
+
+    private void RequestWhenSwitchPanel(bool received)
+    {
+        _isLoading = true;
+        ObservableAPI.PostApiAsync<PresentListParameter, PresentDto[]>("api/PresentBoxApi/GetList", new PresentListParameter { IsReceived = received })
+            .Subscribe(x =>
+            {
+                _isLoading = false;
+                StartCoroutine(OnSuccessSwitchPanel(x));
+            }, ex =>
+            {
+                _isLoading = false;
+                ApiUtil.OnFail(ex, () => RequestWhenSwitchPanel(received));
+            });
+    }
+
+    /// <summary>
+    /// Asks for the page older than the lowest Id shown; an empty page means the list is complete.
+    /// </summary>
+    private void RequestNextPage()
+    {
+        _isLoading = true;
+        var param = new PresentListParameter { IsReceived = _currentPanel == PresentBoxPanel.Received, MinDisplayedId = _minDisplayedId };
+        ObservableAPI.PostApiAsync<PresentListParameter, PresentDto[]>("api/PresentBoxApi/GetList", param)
+            .Subscribe(x => StartCoroutine(OnSuccessNextPage(x)), ex =>
+            {
+                _isLoading = false;
+                ApiUtil.OnFail(ex, RequestNextPage);
+            });
+    }
+
+    private IEnumerator OnSuccessNextPage(PresentDto[] data)
+    {
+        if (data.Any())
+        {
+            _minDisplayedId = data.Min(x => x.Id);
+            yield return StartCoroutine(UIScrollViewController.CreateScrollView(data, ContentPrefab, SetDataToScrollView, ScrollViewType.Vertical));
+        }
+        else
+        {
+            _isNoData = true;
+        }
+        _isLoading = false;
+    }
+
+    private void RequestGetMulti()
+    {
+        ObservableAPI.GetApiAsync<PresentReceiveResultDto>("api/PresentBoxApi/ReceiveAll")
+            .Subscribe(OnSuccessGetMulti, ex => ApiUtil.OnFail(ex, RequestGetMulti));
     }
 
     /// <summary>
@@ -211,7 +268,7 @@ public partial class UIPresentBoxManager : SingletonMonoBehaviour<UIPresentBoxMa
                 // With no data only the empty panel shows, so no rows are built.
                 if (!isExistData) return;
                 
-                StartCoroutine(UIScrollViewController.CreateScrollView(_presentDto, ContentPrefab, SetDataToScrollView));
+                StartCoroutine(UIScrollViewController.CreateScrollView(_presentDto, ContentPrefab, SetDataToScrollView, ScrollViewType.Vertical));
             }));
 
         // Runs after the panel switch coroutine completes.

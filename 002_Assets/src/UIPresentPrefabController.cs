@@ -6,10 +6,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Pages.Shops;
 using Burst.Shared.Dto.PresentBox;
-using Burst.Shared.Network.ApiRequest.PresentBox;
-using Burst.Shared.Network.ApiResponse.PresentBox;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -35,8 +32,8 @@ public partial class UIPresentPrefabController : MonoBehaviour
     /// Static caches keyed by a pair of ints, shared by every row and cleared by
     /// UIPresentBoxManager.OnDestroy.
     /// </summary>
-    public static readonly Dictionary<UniRx.Tuple<int, int>, Sprite> CachedSprite = new Dictionary<UniRx.Tuple<int, int>, Sprite>();
-    public static readonly Dictionary<UniRx.Tuple<int, int>, GameObject> CachedGameObject = new Dictionary<UniRx.Tuple<int, int>, GameObject>();
+    public static readonly Dictionary<Tuple<int, int>, Sprite> CachedSprite = new Dictionary<Tuple<int, int>, Sprite>();
+    public static readonly Dictionary<Tuple<int, int>, GameObject> CachedGameObject = new Dictionary<Tuple<int, int>, GameObject>();
 
     public void Set(PresentDto data, UIPresentBoxManager.PresentBoxPanel currentPage, int index)
     {
@@ -81,6 +78,70 @@ public partial class UIPresentPrefabController : MonoBehaviour
         }
         
         Display(_presentDto.EquipCategory, _presentDto.EquipId);
+    }
+
+    private void GetPresent()
+    {
+        ObservableAPI.PostApiAsync<PresentParameter, PresentReceiveResultDto>("api/PresentBoxApi/Receive", new PresentParameter { Id = _presentDto.Id })
+            .Subscribe(OnSuccess, ex => ApiUtil.OnFail(ex, GetPresent));
+    }
+
+    /// <summary>
+    /// Shows the item's icon: diamonds as the animated diamond under ItemParent, the rest as a
+    /// sprite. Each loaded icon is cached for the other rows.
+    /// </summary>
+    private void Display(int equipCategory, int equipId)
+    {
+        var key = Tuple.Create(equipCategory, equipId);
+        var category = (Burst.Shared.Common.AppCode.EquipCategory)equipCategory;
+        LoadingImageSetter.SetActive(true);
+        ItemImage.enabled = false;
+
+        if (category == Burst.Shared.Common.AppCode.EquipCategory.無料ダイヤ || category == Burst.Shared.Common.AppCode.EquipCategory.有料ダイヤ)
+        {
+            GameObject prefab;
+            if (CachedGameObject.TryGetValue(key, out prefab))
+            {
+                ShowGameObject(prefab);
+                return;
+            }
+            AssetBundlePath.GetDiamondWithAnimationObservable(out _assetBundleStruct)
+                .Subscribe(x =>
+                {
+                    CachedGameObject[key] = x;
+                    ShowGameObject(x);
+                }, ex => LoadingImageSetter.SetActive(false));
+        }
+        else
+        {
+            Sprite sprite;
+            if (CachedSprite.TryGetValue(key, out sprite))
+            {
+                ShowSprite(sprite);
+                return;
+            }
+            AssetBundlePath.GetAssetBundleObservable(category, equipId, out _assetBundleStruct)
+                .Subscribe(x =>
+                {
+                    CachedSprite[key] = x;
+                    ShowSprite(x);
+                }, ex => LoadingImageSetter.SetActive(false));
+        }
+        SingletonMonoBehaviour<UIPresentBoxManager>.Instance.AssetBundlePaths.Add(_assetBundleStruct.AssetBundlePath);
+    }
+
+    private void ShowGameObject(GameObject prefab)
+    {
+        var obj = Instantiate(prefab);
+        obj.transform.SetParent(ItemParent, false);
+        LoadingImageSetter.SetActive(false);
+    }
+
+    private void ShowSprite(Sprite sprite)
+    {
+        ItemImage.sprite = sprite;
+        ItemImage.enabled = true;
+        LoadingImageSetter.SetActive(false);
     }
 
     /// <summary>

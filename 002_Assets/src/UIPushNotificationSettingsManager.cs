@@ -1,17 +1,15 @@
 using System;
-using Assets.Scripts.Controller;
 using Assets.Scripts.Core.Utility;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Dto.Api.User;
 using Assets.Scripts.Extensions;
 using System.Collections.Generic;
 using Assets.Scripts.Core;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.User;
 using System.Linq;
-using Assets.Scripts.Domain.ModelsApi;
+using UniRx;
 using PushNotificationCategory = Burst.Shared.Common.AppCode.PushNotificationCategory;
 
 public class UIPushNotificationSettingsManager : MonoBehaviour
@@ -20,6 +18,28 @@ public class UIPushNotificationSettingsManager : MonoBehaviour
 	public UIScrollViewController UIScrollViewController;
 	public GameObject SettingsTogglePrefab;
 	readonly List<SettingsTogglePrefabController> _controllerList = new List<SettingsTogglePrefabController> ();
+
+	void Start ()
+	{
+		RequestApi ();
+		Button.OnClickResistOverlapAction (RequestUpdateApi);
+	}
+
+	void RequestApi ()
+	{
+		ObservableAPI.GetApiAsync<UserPushNotificationConfigDto[]> ("api/UserInfoApi/GetPushNotificationConfig")
+			.Subscribe (OnSuccess, ex => ApiUtil.OnFail (ex, RequestApi));
+	}
+
+	/// <summary>
+	/// Sends every category's setting as the toggles now hold it.
+	/// </summary>
+	void RequestUpdateApi ()
+	{
+		var configs = _controllerList.Select (x => x.ConfigDto).ToArray ();
+		ObservableAPI.PostApiAsync ("api/UserInfoApi/UpdatePushNotificationConfig", configs)
+			.Subscribe (_ => OnSuccessUpdate (), ex => ApiUtil.OnFail (ex, RequestUpdateApi));
+	}
 
 	/// <summary>
 	/// A null or empty config list leaves the scroll view unbuilt.
@@ -43,17 +63,17 @@ public class UIPushNotificationSettingsManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Only the Reward and GvgMatching toggles are mirrored locally after a successful update; a
+	/// Only the ApFullRecovery and GvG toggles are mirrored locally after a successful update; a
 	/// category that is absent leaves its stored value unchanged.
 	/// </summary>
 	void OnSuccessUpdate ()
 	{
-		var rewardNotification = _controllerList.FirstOrDefault (x => x.ConfigDto.Category == PushNotificationCategory.Reward);
+		var rewardNotification = _controllerList.FirstOrDefault (x => x.ConfigDto.Category == PushNotificationCategory.ApFullRecovery);
 		if (rewardNotification != null) {
 			PlayerPrefs.SetInt ("mgbDKTLwVynK=dUa", rewardNotification.ConfigDto.NotificationEnabled.ToInt ());
 		}
 
-		var gvgNotification = _controllerList.FirstOrDefault (x => x.ConfigDto.Category == PushNotificationCategory.GvgMatching);
+		var gvgNotification = _controllerList.FirstOrDefault (x => x.ConfigDto.Category == PushNotificationCategory.GvG);
 		if (gvgNotification != null) {
 			var gvgNotificationEnabled = gvgNotification.ConfigDto.NotificationEnabled;
 			PlayerPrefs.SetInt ("8u9gDdY83/mYR8a3", gvgNotificationEnabled.ToInt ());

@@ -8,12 +8,14 @@ using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using Burst.Shared;
-using Burst.Shared.Constants;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Shop;
 using Burst.Shared.NotGaming.Dto;
 using Mobage.Ad;
 using Mobage.Core.Base.Common;
 using Prime31;
+using Prime31.GoogleIABRx;
+using UniRx.Triggers;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -80,6 +82,34 @@ public partial class UIShopManager : MonoBehaviour
 
     #region クラス
 
+    /// <summary>
+    /// 商品一覧を取得するAPI
+    /// </summary>
+    protected virtual string ProductListApiPath
+    {
+        get { return "api/ShopApi/Get"; }
+    }
+
+    /// <summary>
+    /// The store's answers come as events on this object. A purchase left unconsumed (the app
+    /// stopped before the server granted it) is reported and consumed while nothing is being
+    /// bought.
+    /// </summary>
+    private void Start()
+    {
+        gameObject.OnQueryInventorySucceededAsObservable().Subscribe(OnQueryInventorySucceeded, OnQueryInventoryError).AddTo(gameObject);
+        gameObject.OnQueryInventoryFailedAsObservable().Subscribe(OnQueryInventoryFailed).AddTo(gameObject);
+        gameObject.OnPurchaseFailedAsObservable().Subscribe(OnPurchaseCancelled).AddTo(gameObject);
+        gameObject.OnPurchaseSucceededAsObservable().Subscribe(OnPurchaseSucceeded, OnPurchaseSucceededError).AddTo(gameObject);
+        this.UpdateAsObservable().Where(IsNotBuying).Where(HasNotConsumedProduct).Subscribe(ConsumeRemainingProducts).AddTo(gameObject);
+        GetProductList();
+    }
+
+    private void GetProductList()
+    {
+        ObservableAPI.GetApiAsync<ShopDto>(ProductListApiPath).Subscribe(OnSuccess, OnGetProductListFailed);
+    }
+
     protected void OnSuccess(ShopDto data)
     {
         ShopDto = data;
@@ -98,7 +128,7 @@ public partial class UIShopManager : MonoBehaviour
         GlobalObject.Instance.UserInfo.PaidDiamond += result.AdditionalDiamond;
 
         NoticeManager.Instance.CreateNotice("購入完了", string.Format("ダイヤが<color=yellow>{0}個</color>増えました。", result.AdditionalDiamond), "OK", null);
-        if (shopDetail.EquipCategory == EquipCategory.MonthlyPass)
+        if (shopDetail.EquipCategory == (int)EquipCategory.マンスリーパス)
         {
             HasMonthlyPass = true;
             GlobalObject.Instance.UserInfo.MonthlyPassExpire = result.MonthlyPassExpire;
@@ -318,7 +348,7 @@ public partial class UIShopManager : MonoBehaviour
         }
     }
 
-    void OnQueryInventorySucceeded(UniRx.Tuple<List<GooglePurchase>, List<GoogleSkuInfo>> tuple)
+    void OnQueryInventorySucceeded(Tuple<List<GooglePurchase>, List<GoogleSkuInfo>> tuple)
     {
         RegisterIABBillingProduct(tuple.Item2);
         StartCoroutine(OnSuccessAndroidCoroutine(tuple.Item2));
@@ -364,7 +394,7 @@ public partial class UIShopManager : MonoBehaviour
         NoticeManager.Instance.CreateNotice("エラーが発生しました。", "商品の取得でエラーが発生しました。", "リトライ", GetProductList);
     }
 
-    static void OnPurchaseCancelled(UniRx.Tuple<string, int> tuple)
+    static void OnPurchaseCancelled(Tuple<string, int> tuple)
     {
         GlobalNavigatorController.Instance.EndLoading();
         NoticeManager.Instance.CreateNotice("キャンセルされました", "購入がキャンセルされました。", "閉じる", null);

@@ -3,9 +3,7 @@ using System;
 using UnityEngine.UI;
 using Assets.Scripts;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Components.UI.MenuBase;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Raid;
 using Assets.Scripts.Core;
 using UniRx;
 

@@ -1,16 +1,11 @@
-using Burst.Shared.Common.ApiParam;
 using Burst.Shared.Dto.Profile;
 using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Common;
-using Assets.Scripts.Core.Models.Api;
-using Assets.Scripts.Core.Models.Api.Profile.Trophy;
 using Assets.Scripts.Core.Utility;
 using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Assets.Scripts.Helpers;
 using UniRx;
 
 /// <summary>
@@ -33,6 +28,27 @@ public partial class UITrophyController : MonoBehaviour
 	public string TargetNickname;
 
 	private int _targetUid;
+
+	/// <summary>
+	/// The profile sets ProfileTargetUid before opening this panel; zero means the player's own.
+	/// </summary>
+	private void OnEnable()
+	{
+		_targetUid = GlobalObject.Instance.ProfileTargetUid != 0 ?
+			GlobalObject.Instance.ProfileTargetUid :
+			GlobalObject.Instance.UserInfo.Uid;
+		GetTrophy();
+	}
+
+	private void GetTrophy()
+	{
+		ObservableAPI.GetApiAsync<TrophyDto>(string.Format("api/ProfileApi/GetTrophy?Uid={0}", _targetUid))
+			.Subscribe(x =>
+			{
+				OnSuccess(x);
+				OnLoadingCompleted();
+			}, OnFail);
+	}
 
 	/// <summary>
 	/// Nickname and categories are stored before the category area is built, since that area reads

@@ -9,9 +9,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Common;
-using Assets.Scripts.Core.Models.Api;
-using Assets.Scripts.Core.Models.Api.Profile.Trophy;
 using UniRx;
 
 /// <summary>
@@ -45,6 +42,14 @@ public class UITrophyDetailController : MonoBehaviour
 
 	private GameObject _loadingImageObj;
 
+	private void Start()
+	{
+		AllButton.OnClickAsObservable().Where(CanShowAll).Subscribe(OnClickAllButton);
+		GoldButton.OnClickAsObservable().Where(CanShowGold).Subscribe(OnClickGoldButton);
+		SilverButton.OnClickAsObservable().Where(CanShowSilver).Subscribe(OnClickSilverButton);
+		BronzeButton.OnClickAsObservable().Where(CanShowBronze).Subscribe(OnClickBronzeButton);
+	}
+
 	/// <summary>
 	/// 詳細画面を設定する.
 	/// </summary>
@@ -62,9 +67,9 @@ public class UITrophyDetailController : MonoBehaviour
 		this.AllCountText.text = string.Format("{0}/{1}", this._userTrophys.Count(x => x.IsGet), this._userTrophys.Count());
 		// Each grade shows earned/total within that grade; the All count covers every grade, so it
 		// can exceed the sum of the three only if other grades exist.
-		this.GoldCountText.text = string.Format("{0}/{1}", this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.Gold && x.IsGet), this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.Gold));
-		this.SilverCountText.text = string.Format("{0}/{1}", this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.Silver && x.IsGet), this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.Silver));
-		this.BronzeCountText.text = string.Format("{0}/{1}", this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.Bronze && x.IsGet), this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.Bronze));
+		this.GoldCountText.text = string.Format("{0}/{1}", this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.金 && x.IsGet), this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.金));
+		this.SilverCountText.text = string.Format("{0}/{1}", this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.銀 && x.IsGet), this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.銀));
+		this.BronzeCountText.text = string.Format("{0}/{1}", this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.銅 && x.IsGet), this._userTrophys.Count(x => x.TrophyMaster.TrophyGrade == TrophyGrade.銅));
 
 		StartCoroutine(this.CreateScrollView(this._userTrophys));
 	}
@@ -117,7 +122,7 @@ public class UITrophyDetailController : MonoBehaviour
 	private void OnClickGoldButton(Unit unit)
 	{
 		// The filter is lazy and is evaluated by the scroll view while it builds rows.
-		StartCoroutine(this.CreateScrollView(this._userTrophys.Where(x => x.TrophyMaster.TrophyGrade == TrophyGrade.Gold)));
+		StartCoroutine(this.CreateScrollView(this._userTrophys.Where(x => x.TrophyMaster.TrophyGrade == TrophyGrade.金)));
 	}
 
 	private bool CanShowSilver(Unit unit)
@@ -130,7 +135,7 @@ public class UITrophyDetailController : MonoBehaviour
 	/// </summary>
 	private void OnClickSilverButton(Unit unit)
 	{
-		StartCoroutine(this.CreateScrollView(this._userTrophys.Where(x => x.TrophyMaster.TrophyGrade == TrophyGrade.Silver)));
+		StartCoroutine(this.CreateScrollView(this._userTrophys.Where(x => x.TrophyMaster.TrophyGrade == TrophyGrade.銀)));
 	}
 
 	private bool CanShowBronze(Unit unit)
@@ -143,6 +148,6 @@ public class UITrophyDetailController : MonoBehaviour
 	/// </summary>
 	private void OnClickBronzeButton(Unit unit)
 	{
-		StartCoroutine(this.CreateScrollView(this._userTrophys.Where(x => x.TrophyMaster.TrophyGrade == TrophyGrade.Bronze)));
+		StartCoroutine(this.CreateScrollView(this._userTrophys.Where(x => x.TrophyMaster.TrophyGrade == TrophyGrade.銅)));
 	}
 }

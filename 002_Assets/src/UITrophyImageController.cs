@@ -34,15 +34,15 @@ public class UITrophyImageController : MonoBehaviour
 		// A grade outside these three leaves the current sprite in place.
 		switch (type)
 		{
-			case TrophyGrade.Bronze:
+			case TrophyGrade.銅:
 				this._trophyImage.sprite = getFlg ? this.TrophyBronzeOn : this.TrophyBronzeOff;
 				break;
 
-			case TrophyGrade.Silver:
+			case TrophyGrade.銀:
 				this._trophyImage.sprite = getFlg ? this.TrophySilverOn : this.TrophySilverOff;
 				break;
 
-			case TrophyGrade.Gold:
+			case TrophyGrade.金:
 				this._trophyImage.sprite = getFlg ? this.TrophyGoldOn : this.TrophyGoldOff;
 				break;
 		}

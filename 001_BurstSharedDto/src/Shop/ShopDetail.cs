@@ -40,6 +40,15 @@ namespace Burst.Shared.Dto.Shop
         /// <summary>アイテムセット名</summary>
         public string[] ItemSetNames { get; set; }
 
+        /// <summary>期間限定ショップの画像のパス</summary>
+        public string LimitedImagePath { get; set; }
+
+        /// <summary>ガチャ排出の回数</summary>
+        public int DropGachaNum { get; set; }
+
+        /// <summary>ガチャ排出のレアリティ</summary>
+        public int DropGachaRarity { get; set; }
+
         /// <summary>
         /// トークン生成時の検証対象プロパティ
         /// </summary>

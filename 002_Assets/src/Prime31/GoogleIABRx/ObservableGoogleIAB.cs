@@ -1,5 +1,6 @@
 namespace Prime31.GoogleIABRx
 {
+    using System;
     using System.Collections.Generic;
     using Assets.Scripts.Extensions;
     using Prime31Rx.Triggers;
@@ -98,6 +99,7 @@ namespace Prime31.GoogleIABRx
 
 namespace UniRx.Triggers
 {
+    using System;
     using UnityEngine;
     using UnityEngine.EventSystems;
 

@@ -1,5 +1,6 @@
 namespace Prime31Rx.Triggers
 {
+    using System;
     using System.Collections.Generic;
     using Prime31;
     using Assets.Scripts.Extensions.UniRx;

@@ -1,5 +1,3 @@
-using Burst.Shared.Response;
-
 namespace Assets.Scripts.Core.ShopUtil
 {
     public static class ShopUtil
