@@ -24,6 +24,14 @@ namespace Assets.Scripts.Extensions
         }
 
         /// <summary>
+        /// 押されたらシーンを読み込む。backAction はそのシーンの戻るボタンで呼ばれる
+        /// </summary>
+        public static void OnClickLoadScene(this Button btn, string sceneName, UnityAction backAction)
+        {
+            btn.AddListenerForNavigate(null, sceneName, backAction);
+        }
+
+        /// <summary>
         /// A null action leaves the click with no effect.
         /// </summary>
         public static void AddListenerForWait(this Button btn, Action action)
