@@ -738,5 +738,30 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         public virtual bool IsPreparingReadyNextBattle { get; protected set; }
         
         public virtual AbstractCharacterController EntityBossController { get; set; }
+
+        public virtual void SendReadySelfNextBattle()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveReadySelfNextBattle(int readyUid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveReadySelfNextBattle()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void SendReadyAllNextBattle()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveReadyAllNextBattle(int currentBattleCount, int playerUserId, int orderNumber)
+        {
+            throw new NotImplementedException();
+        }
     }
 } 

@@ -268,5 +268,15 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("HomeScene");
             });
         }
+
+        public virtual void SendContinue()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveContinue()
+        {
+            throw new NotImplementedException();
+        }
     }
 }

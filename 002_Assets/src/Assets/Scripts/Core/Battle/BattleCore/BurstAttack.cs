@@ -691,5 +691,20 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             IsAlreadyExecuted = false;
             Result.Clear();
         }
+
+        public virtual void ReceiveExecute(AbstractCharacterController[] targetCharacters)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void SendCalculate()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveCalculate(AttackResultDto[] attackResults)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

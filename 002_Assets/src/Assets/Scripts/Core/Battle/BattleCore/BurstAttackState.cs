@@ -180,5 +180,15 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         /// プレイヤーの完全オートの状態を監視して、ボタン制御などを行うクラス
         /// </summary>
         protected IDisposable Disposable;
+
+        public virtual void SendCancelBurstAttack()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveCancelBurstAttack(int cancelUid)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

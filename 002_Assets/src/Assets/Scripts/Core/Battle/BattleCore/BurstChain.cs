@@ -378,5 +378,50 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         public virtual bool IsPreparingReady { get; protected set; }
 
         public virtual bool IsPreparingIncrementRollCount { get; protected set; }
+
+        public virtual void SendReadyExecute()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveReadyExecute(int readyUid)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveReadyExecute()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveExecute(AbstractCharacterController[] targetCharacter)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void SendIncrementRollCount()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveIncrementRollCount(int readyUid, int rollCount)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveIncrementRollCount()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void SendCalculate()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveCalculate(int rollCount, AttackResultDto[] attackResults)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

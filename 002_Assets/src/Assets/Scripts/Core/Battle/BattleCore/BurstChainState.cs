@@ -193,5 +193,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             RestRollingTime = 0;
             BurstChainExecuteCharacters = null;
         }
+
+        public virtual void SetRollCount(int rollCount)
+        {
+            throw new System.NotImplementedException();
+        }
     }
 }

@@ -631,6 +631,19 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             CharacterController.IsDeadAction = true;
             HideShieldBreakText();
 
+            // An enemy defeated fills the burst gauge; a normal attack by an attacker whose passive
+            // adds to the gauge fills it at that rate.
+            if (Character.PlayerType == PlayerType.Enemy)
+            {
+                BattleManager.BurstAttackState.BurstGauge.IncrementKillBonus(
+                    attacker != null &&
+                    attackType == CharacterAttackType.通常攻撃 &&
+                    attacker.Character.PassiveSkill != null &&
+                    attacker.Character.PassiveSkill.ShouldAddOnBurstGauge
+                        ? attacker.Character.PassiveSkill.GetBurstGaugeAddOnRate
+                        : 0f);
+            }
+
             if (isDropItem)
             {
                 DropItem();

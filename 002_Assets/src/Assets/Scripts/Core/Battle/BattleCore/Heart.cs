@@ -125,5 +125,30 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         }
 
         public virtual bool IsPreparingReady { get; set; }
+
+        public virtual void SendReadySelfAbsorbeHeart()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveReadySelfAbsorbeHeart(int readyUserId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveReadySelfAbsorbeHeart()
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void SendReadyAllAbsorbeHeart(DeckPosition[] targets)
+        {
+            throw new NotImplementedException();
+        }
+
+        public virtual void ReceiveReadyAllAbsorbeHeart(DeckPosition[] targets)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

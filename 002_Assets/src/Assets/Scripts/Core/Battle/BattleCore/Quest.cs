@@ -261,5 +261,21 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 ex => ApiUtil.OnFail(ex, retryAction: () => OnLoadResult(parameter))
             );
         }
+
+        /// <summary>
+        /// アリーナ結果用のパラメータ作成
+        /// </summary>
+        public virtual ArenaResultParameter CreateArenaResultParameter(BattleConstBase.BattleStatus battleStatus, bool isRetired = false)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// API(サーバ)からアリーナのリザルト結果を取得する
+        /// </summary>
+        public virtual void OnLoadArenaResult(ArenaResultParameter parameter)
+        {
+            throw new NotImplementedException();
+        }
     }
 }

@@ -218,5 +218,20 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 BattleManager.EnemySkill.Exit(CharacterController.Character.DeckPosition);
             }
         }
+
+        public virtual void SendExecute(DeckPosition[] targets, BattleConstBase.PlayerType playerType, bool canExecute)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void ReceiveExecute(AbstractCharacterController[] targets, bool canExecute)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void ReceiveCalculate(AttackResultDto result)
+        {
+            throw new System.NotImplementedException();
+        }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Burst.Shared.Dto.Battle.Const;
+using UniRx;
 
 namespace Assets.Scripts.Core.Battle.BattleCore
 {
@@ -13,6 +14,19 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         protected readonly BattleManager BattleManager;
         protected readonly UIRootManager UIRootManager;
         protected readonly List<string> BattleLogList = new List<string>();
+
+        /// <summary>
+        /// Made once the battle manager is ready: each battle, each player turn and each enemy
+        /// turn starts a line of the log.
+        /// </summary>
+        public UIBattleLog()
+        {
+            BattleManager = BattleManager.Instance;
+            UIRootManager = UIRootManager.Instance;
+            BattleManager.Battle.Count.Subscribe(CreateLogBattleChange);
+            BattleManager.Turn.Count.Subscribe(CreateLogTurnCount);
+            BattleManager.Turn.TurnSide.Subscribe(OnEnemyTurn);
+        }
 
         /// <summary>
         /// フリーメッセージ.

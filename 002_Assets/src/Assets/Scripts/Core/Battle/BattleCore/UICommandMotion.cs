@@ -763,5 +763,15 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         public virtual void Start()
         {
         }
+
+        public virtual void SendExecuteGuard(DeckPosition deckPosition)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void ReceiveExecuteGuard()
+        {
+            throw new System.NotImplementedException();
+        }
     }
 }
