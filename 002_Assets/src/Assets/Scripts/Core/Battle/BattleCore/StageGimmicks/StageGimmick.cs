@@ -293,5 +293,65 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 
 		/// <summary>入室待ちか確認する</summary>
 		public virtual bool IsPreparingReady { get; set; }
+
+		/// <summary>ギミック発動の送信</summary>
+		public virtual void SendExecuteTurnChangeRoutine(int stageGimmickId, PlayerType playerType, int[] masterDeckPositions = null, bool isFlag = false)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		/// <summary>ターンチェンジ時の受信</summary>
+		public virtual IEnumerator ReceiveExecuteTurnChangeRoutine(Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion.StageGimmickExecution stageGimmickExecution)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		/// <summary>発動終了を通知する</summary>
+		public virtual void SendReadyStageGimmick(int stageGimmickId)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		/// <summary>発動終了を受け取る</summary>
+		public virtual void ReceiveReadyStageGimmick(int readyUserId, int stageGimmickId)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		/// <summary>ホストが発動終了判定をする</summary>
+		public virtual void ReceiveReadyStageGimmick()
+		{
+			throw new System.NotImplementedException();
+		}
+
+		/// <summary>ホストが判定終了の通知を送る</summary>
+		public virtual void SendCompleteStageGimmick()
+		{
+			throw new System.NotImplementedException();
+		}
+
+		/// <summary>ゲストがホストの判定終了の通知を受け取る</summary>
+		public virtual void ReceiveCompleteStageGimmick()
+		{
+			throw new System.NotImplementedException();
+		}
+
+		/// <summary>カウントダウンギミック発動時</summary>
+		public virtual void ReceiveCountDownSuccess(DeckPosition deckPosition)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		/// <summary>カウントダウンギミック発動が停止</summary>
+		public virtual void ReceiveCountDownStop(DeckPosition deckPosition)
+		{
+			throw new System.NotImplementedException();
+		}
+
+		/// <summary>発動されたステージギミックの処理を実行する</summary>
+		public virtual void ReceiveExecuteTarget(Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion.StageGimmickExecution stageGimmickExecution)
+		{
+			throw new System.NotImplementedException();
+		}
 	}
 }

@@ -151,14 +151,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.AreaEffect
                             // waits 1.5 seconds, then plays the effect and applies Stop for 2. The
                             // character is recorded straight away, so a second hit in the same
                             // attack does not queue it again.
-                            damagePlayer.AttackEndRoutines.Add(SingletonMonoBehaviour<BattleManager>.Instance.ConvertToCoroutine(() =>
+                            damagePlayer.AttackEndRoutines.Add(SingletonMonoBehaviour<BattleManager>.Instance.WaitCoroutine(BattleYielders.WaitForSeconds(1.5f), () =>
                                 {
                                     _stageGimmickSpawner.SpawnEffect(_effectId, damagePlayer, Vector3.zero);
                                     var effectCategory = StageGimmickMaster.GimmickEffectType != StageGimmickEffectType.毒 ? 0 : 10;
                                     damagePlayer.Character.AddAbnormalState(CharacterAbnormalState.麻痺, PlayerType.Enemy, 2, effectCategory, _effectId, _effectId);
-                                },
-                                                                                                                null,
-                                                                                                                BattleYielders.WaitForSeconds(1.5f)));
+                                }));
                         };
                     break;
 
