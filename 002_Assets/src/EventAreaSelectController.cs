@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Quest;
@@ -123,7 +124,7 @@ public partial class EventAreaSelectController : AbstractQuestSelectController
 			
         // Waits for the scroll view to finish, so the panel steps below run after every row
         // exists.
-        yield return StartCoroutine(ScrollView.CreateScrollView(eventmasters, AreaSelectPrefab, SetElementData));
+        yield return StartCoroutine(ScrollView.CreateScrollView(eventmasters, AreaSelectPrefab, SetElementData, ScrollViewType.Vertical));
         
 		// Moving the panel to the last sibling keeps it below all generated rows. It is shown only
 		// when the stage has rebirth details.

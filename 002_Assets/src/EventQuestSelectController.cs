@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using Burst.Shared.Dto.Quest;
 using UnityEngine;
@@ -81,7 +82,7 @@ public class EventQuestSelectController : AbstractQuestSelectController {
         if (eventStageMasters.Any())
         {
             NotFound.SetActive(false);
-            StartCoroutine(ScrollView.CreateScrollView(eventStageMasters, EventQuestStageSelectPrefab, SetElementData));
+            StartCoroutine(ScrollView.CreateScrollView(eventStageMasters, EventQuestStageSelectPrefab, SetElementData, ScrollViewType.Vertical));
         }
         else
         {

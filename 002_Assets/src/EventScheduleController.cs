@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Linq;
 using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
 using Assets.Scripts.Components.QuestScene.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
@@ -75,7 +76,7 @@ public class EventScheduleController : AbstractQuestSelectController
         gameObject.SetActive(true);
         yield return new WaitForEndOfFrame();
 
-        StartCoroutine(ScrollView.CreateScrollView(dtos, EventSchedulePrefab, SetElementData));
+        StartCoroutine(ScrollView.CreateScrollView(dtos, EventSchedulePrefab, SetElementData, ScrollViewType.Vertical));
     }
 
     void SetElementData(GameObject target, EventQuestScheduleDetailDto dto, int index)

@@ -54,7 +54,7 @@ public class QuestHelperSelectController : AbstractQuestSelectController
             .Where(x => x.LeaderCharacter != null).ToArray();
         // Rows are built by the scroll view coroutine, so they are not all present when Start
         // returns.
-        StartCoroutine(ScrollView.CreateScrollView(helpersQuest, HelperSelectPrefab, SetElementData));
+        StartCoroutine(ScrollView.CreateScrollView(helpersQuest, HelperSelectPrefab, SetElementData, ScrollViewType.Vertical));
     }
 
     void SetElementData(GameObject target, Burst.Shared.Dto.Quest.QuestHelperDto helper, int index)

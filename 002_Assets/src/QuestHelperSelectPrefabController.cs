@@ -61,7 +61,7 @@ public class QuestHelperSelectPrefabController : MonoBehaviour
         // The icon goes first among its siblings so it sits before any children the prefab already
         // has.
         obj.transform.SetAsFirstSibling();
-        characterIcon.Set(helper.LeaderCharacter, true, longTapAction, null);
+        characterIcon.Set(helper.LeaderCharacter, true, null, () => longTapAction());
         characterIcon.DescriptionText.gameObject.SetActive(true);
         characterIcon.DescriptionText.text = characterIcon.GetDescription(SortDisplay.Lv);
         // 情報

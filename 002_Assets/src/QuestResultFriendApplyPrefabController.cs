@@ -41,7 +41,7 @@ public class QuestResultFriendApplyPrefabController : MonoBehaviour {
         var obj = (GameObject)Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
         obj.transform.SetParent(ParenCharacterIcon, false);
 		var characterIcon = obj.GetComponent<CharacterIconController>();
-		characterIcon.SetData(userDto.LeaderCharacter.CharacterMasterDto.Id, userDto.LeaderCharacter.CharacterMasterDto.Element, true, longTapAction);
+		characterIcon.SetData(userDto.LeaderCharacter.CharacterMasterDto.Id, userDto.LeaderCharacter.CharacterMasterDto.Element, true, () => longTapAction());
 
         UserName.text = userDto.NickName;
         UserRank.text = $"Rank<color=White>{userDto.Rank}</color>";

@@ -99,7 +99,7 @@ public class QuestResultRareDropPrefabController : MonoBehaviour
                 scrollView.ClearContents();
                 // The wait coroutine runs before the list coroutine, delaying list creation by at
                 // least one frame after the contents are cleared.
-                var screenCoroutine = scrollView.CreateScrollView(items, QuestResultDropItemPrefab, SetDetailElementData);
+                var screenCoroutine = scrollView.CreateScrollView(items, QuestResultDropItemPrefab, SetDetailElementData, ScrollViewType.Vertical);
                 this.StartCoroutineContinue(this.WaitCoroutine(new WaitForEndOfFrame()), screenCoroutine);
             }
 

@@ -1,3 +1,4 @@
+using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
@@ -90,7 +91,7 @@ public partial class UIFriendSearchManager : SingletonMonoBehaviour<UIFriendSear
                     // 検索結果一覧を作成する
                     UserListScrollViewController.ClearContents();
                     StartCoroutine(UserListScrollViewController.CreateScrollView(_friendSearchResults, FriendUserPrefab,
-                        SetDataToScrollView));
+                        SetDataToScrollView, ScrollViewType.Vertical));
                 }));
         }, 1f);
 
@@ -179,7 +180,7 @@ public partial class UIFriendSearchManager : SingletonMonoBehaviour<UIFriendSear
             yield break;
         }
 
-        StartCoroutine(UIScrollViewController.CreateScrollView(data, FriendUserPrefab, SetDataToScrollView));
+        StartCoroutine(UIScrollViewController.CreateScrollView(data, FriendUserPrefab, SetDataToScrollView, ScrollViewType.Vertical));
     }
 
     /// <summary>スクロールビュー時のコールバック</summary>
