@@ -119,6 +119,11 @@ public abstract class AbstractCharacterController : MonoBehaviour
         get { return SingletonMonoBehaviour<BattleManager>.Instance; }
     }
 
+    private static CameraController BattleCamera
+    {
+        get { return SingletonMonoBehaviour<CameraController>.Instance; }
+    }
+
     public bool IsInitialized { get; private set; }
 
     /// <summary>
@@ -277,14 +282,13 @@ public abstract class AbstractCharacterController : MonoBehaviour
             })
             .AddTo(_disposables);
 
-        var camera = SingletonMonoBehaviour<CameraController>.Instance;
-        trigger.OnCameraHorizontalFixedShakeAsObservable().Subscribe(_ => camera.OnHorizontalFixedShake()).AddTo(_disposables);
-        trigger.OnCameraVerticalFixedShakeAsObservable().Subscribe(_ => camera.OnVerticalFixedShake()).AddTo(_disposables);
-        trigger.OnVerticalHorizontalFixedShakeAsObservable().Subscribe(camera.OnVerticalHorizontalFixedShake).AddTo(_disposables);
-        trigger.OnBurstAttackHomePositionCameraAsObservable().Subscribe(_ => camera.OnHomePosition()).AddTo(_disposables);
-        trigger.OnBurstAttackForwardCameraAsObservable().Subscribe(_ => camera.OnForwardPosition()).AddTo(_disposables);
-        trigger.OnBurstAttackBackwardCameraAsObservable().Subscribe(_ => camera.OnBackwardPosition(PlayerType)).AddTo(_disposables);
-        trigger.OnSlowStartAnimationEventAsObservable().Subscribe(BattleManager.AnimationSlowStart).AddTo(_disposables);
+        trigger.OnCameraHorizontalFixedShakeAsObservable().Subscribe(_ => BattleCamera.OnHorizontalFixedShake()).AddTo(_disposables);
+        trigger.OnCameraVerticalFixedShakeAsObservable().Subscribe(_ => BattleCamera.OnVerticalFixedShake()).AddTo(_disposables);
+        trigger.OnVerticalHorizontalFixedShakeAsObservable().Subscribe(x => BattleCamera.OnVerticalHorizontalFixedShake(x)).AddTo(_disposables);
+        trigger.OnBurstAttackHomePositionCameraAsObservable().Subscribe(_ => BattleCamera.OnHomePosition()).AddTo(_disposables);
+        trigger.OnBurstAttackForwardCameraAsObservable().Subscribe(_ => BattleCamera.OnForwardPosition()).AddTo(_disposables);
+        trigger.OnBurstAttackBackwardCameraAsObservable().Subscribe(_ => BattleCamera.OnBackwardPosition(PlayerType)).AddTo(_disposables);
+        trigger.OnSlowStartAnimationEventAsObservable().Subscribe(x => BattleManager.AnimationSlowStart(x)).AddTo(_disposables);
         trigger.OnSlowEndAnimationEventAsObservable().Subscribe(_ => BattleManager.AnimationSlowEnd()).AddTo(_disposables);
         trigger.OnBurstAttackAuraSeAnimationEventAsObservable()
             .Subscribe(_ => SingletonMonoBehaviour<BattleSoundEffectManager>.Instance.PlayAuraSe())
@@ -580,7 +584,7 @@ public abstract class AbstractCharacterController : MonoBehaviour
     /// </summary>
     public void OnVerticalHorizontalFixedShake(int shakeType)
     {
-        SingletonMonoBehaviour<CameraController>.Instance.OnVerticalHorizontalFixedShake((CameraAnimation.ShakeType)shakeType);
+        BattleCamera.OnVerticalHorizontalFixedShake((CameraAnimation.ShakeType)shakeType);
     }
 
     public void OnAnimationPause()
