@@ -1,7 +1,5 @@
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Debugs;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Views.Arena.Popup;
 using Burst.Shared.Dto.Arena;
 using UnityEngine;
 

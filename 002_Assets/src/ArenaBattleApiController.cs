@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.ItemIcon;
-using Assets.Scripts.Core.Debugs;
 using Assets.Scripts.Core.Utility;
 using Burst.Shared.Dto.Battle.Core;
 using UniRx;
@@ -21,12 +19,11 @@ public partial class ArenaBattleApiController : MonoBehaviour
         // restarted with the same result, after which this run still carries on past the yield.
         yield return AssetBundleManager.Initialize()
             .OnErrorRetry((Exception ex) => { }, 3, TimeSpan.FromSeconds(2))
-            .Subscribe(_ => { },
+            .StartAsCoroutine(_ => { },
                 ex =>
                 {
                     ApiUtil.OnFail(ex, () => StartCoroutine(CreateBattleDataHolder(apiResult)), true, false);
-                })
-            .StartAsCoroutine();
+                });
 
         // The holder is created after bundle initialization, so the battle data is only built once
         // the bundle system is ready.

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
@@ -41,13 +42,13 @@ public class ArenaResultDamageSummaryController : MonoBehaviour
         // bar is measured against 1200.
         var maxDamage = playerMaxDamage <= enemyMaxDamage ? enemyMaxDamage : playerMaxDamage;
 
-        CreateDamageSummary(Burst.Shared.Dto.Battle.Const.BattleConstBase.PlayerType.Owner, maxDamage, playerDamages);
+        CreateDamageSummary(Burst.Shared.Dto.Battle.Const.BattleConstBase.PlayerType.Player, maxDamage, playerDamages);
         CreateDamageSummary(Burst.Shared.Dto.Battle.Const.BattleConstBase.PlayerType.Enemy, maxDamage, enemyDamages);
     }
 
     private void CreateDamageSummary(Burst.Shared.Dto.Battle.Const.BattleConstBase.PlayerType playerType, int maxDamage, Dictionary<Burst.Shared.Common.AppCode.DeckPosition, DamagePointSummaryDto> damages)
     {
-        var parent = playerType == Burst.Shared.Dto.Battle.Const.BattleConstBase.PlayerType.Owner ? ParentPlayerObject : ParentEnemyObject;
+        var parent = playerType == Burst.Shared.Dto.Battle.Const.BattleConstBase.PlayerType.Player ? ParentPlayerObject : ParentEnemyObject;
 
         foreach (var position in damages.Keys)
         {

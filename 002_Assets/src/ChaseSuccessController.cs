@@ -209,4 +209,16 @@ public class ChaseSuccessController : MonoBehaviour
         gameObject.SetActive(false);
         SingletonMonoBehaviour<ChaseActionSpawner>.Instance.AddUsedSuccess(this);
     }
+
+    /// <summary>
+    /// 成功演出: フェードイン、待機、フェードアウトの後に再利用キューに戻す
+    /// </summary>
+    public void OnShow()
+    {
+        FadeInAsync()
+            .SelectMany(_ => Observable.Timer(TimeSpan.FromSeconds(IdleTime)))
+            .SelectMany(_ => FadeOutAsync())
+            .Subscribe(_ => OnPlayCompleted(), OnPlayError)
+            .AddTo(this);
+    }
 }

@@ -99,7 +99,7 @@ public class MultiJoinRecruitSelectController : AbstractQuestSelectController
         if(rooms != null && rooms.Values.Any())
         {
             NotFoundPanel.SetActive(false);
-            yield return StartCoroutine(ScrollView.CreateScrollView(rooms.Values, MultiJoinRecruitSelectPrefab, SetElementData));
+            yield return StartCoroutine(ScrollView.CreateScrollView(rooms.Values, MultiJoinRecruitSelectPrefab, SetElementData, ScrollViewType.Vertical));
 
             // Only one voice subscription is held at a time; the previous one is disposed before
             // it is replaced.

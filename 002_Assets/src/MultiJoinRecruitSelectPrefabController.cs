@@ -34,7 +34,7 @@ public class MultiJoinRecruitSelectPrefabController : MonoBehaviour
         chara.transform.SetParent(ParentCharacterIcon, false);
         chara.transform.SetAsFirstSibling();
         var characterIconController = chara.GetComponent<CharacterIconController>();
-        characterIconController.Set(room.LeaderCharacter, false, null, longTapAction);
+        characterIconController.Set(room.LeaderCharacter, false, null, longTapAction == null ? null : new System.Action(longTapAction));
         // Tapping joins the given room; a long tap on the icon runs the detail action passed in by
         // the list.
         SelfButton.OnClickResistOverlapAction(() => {

@@ -1,4 +1,5 @@
 using System.Linq;
+using Assets.Scripts.Components.Common;
 using PhotonWrapper;
 using UniRx;
 
@@ -164,7 +165,7 @@ public class MultiQuestPhotonLobby : Photon.PunBehaviour
         var passCode = Assets.Scripts.Components.Common.SingletonMonoBehaviour<QuestSelectManager>.Instance.InputPassCode;
         var isSanctuary =
             Assets.Scripts.Components.Common.SingletonMonoBehaviour<QuestSelectManager>.Instance.SelectedQuestType ==
-            Burst.Shared.Common.AppCode.QuestType.Sanctuary;
+            Burst.Shared.Common.AppCode.QuestType.聖域;
         var friendUids = Assets.Scripts.Components.Common.SingletonMonoBehaviour<GlobalObject>.Instance.FriendUids ??
                          new int[] { };
         // The threshold is inclusive: a room exactly _canSearchMeter away still counts as nearby.
@@ -193,8 +194,8 @@ public class MultiQuestPhotonLobby : Photon.PunBehaviour
             .Where(x => x.param.PassCode == passCode)
             .Where(x =>
                 !isSanctuary
-                    ? x.param.QuestMaster.QuestType != Burst.Shared.Common.AppCode.QuestType.Sanctuary
-                    : x.param.QuestMaster.QuestType == Burst.Shared.Common.AppCode.QuestType.Sanctuary &&
+                    ? x.param.QuestMaster.QuestType != Burst.Shared.Common.AppCode.QuestType.聖域
+                    : x.param.QuestMaster.QuestType == Burst.Shared.Common.AppCode.QuestType.聖域 &&
                       x.param.SanctuaryType ==
                       Assets.Scripts.Components.Common.SingletonMonoBehaviour<QuestSelectManager>.Instance.
                           SelectedSanctuaryType)

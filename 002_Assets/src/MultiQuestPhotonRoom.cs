@@ -4,18 +4,13 @@ using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Constant;
 using Assets.Scripts.Core.Serialization;
-using Assets.Scripts.Core.UI;
-using Assets.Scripts.Dto;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Dto.Battle.ValueObject;
 using Burst.Shared.Dto.MultiQuest;
 using Burst.Shared.Dto.Quest;
 using Burst.Shared.Dto.User;
-using Burst.Shared.Dto.User.Shop;
 using ExitGames.Client.Photon;
 using PhotonWrapper;
 using UniRx;
@@ -42,6 +37,14 @@ public class MultiQuestPhotonRoom : Photon.PunBehaviour
     public bool IsHost
     {
         get { return this.HostUid == this._myUid; }
+    }
+
+    private void Awake()
+    {
+        // The lobby sits on the same object (RequireComponent); the own Uid is what IsHost and the
+        // RoomUserDto compare against.
+        this._lobby = GetComponent<MultiQuestPhotonLobby>();
+        this._myUid = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid;
     }
 
     /// <summary>

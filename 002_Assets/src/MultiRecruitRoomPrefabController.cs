@@ -78,7 +78,7 @@ public partial class MultiRecruitRoomPrefabController : MonoBehaviour
         }
 
         // A long tap is only enabled when an action is supplied.
-        CharacterIcon.Set(displayCharacterDto, longTapAction != null, longTapAction);
+        CharacterIcon.Set(displayCharacterDto, longTapAction != null, longTapAction == null ? null : new System.Action(longTapAction));
         CharacterIcon.DescriptionText.gameObject.SetActive(true);
         CharacterIcon.DescriptionText.text = CharacterIcon.GetDescription(SortDisplay.Lv);
 

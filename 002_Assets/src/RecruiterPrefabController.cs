@@ -2,7 +2,6 @@ using System.Collections;
 using System.Linq;
 
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.SingletonBase;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Team;
 
@@ -35,7 +34,7 @@ public class RecruiterPrefabController : MonoBehaviour
   /// Waits until Start has created the icon controller, since Set can be started before Start runs;
   /// throws if no member has IsMaster set.
   /// </summary>
-  public IEnumerator Set(RecruitmentBoardDto data, bool isEnabledButton) {
+  public IEnumerator Set(RecruitmentBoardDto data, bool isEnabledButton = false) {
     while (_characterIconController == null) {
       yield return null;
     }

@@ -1,10 +1,7 @@
 using System;
-using Assets.Scripts.Common.Tool;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Common.Animations;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Common.Tool;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -26,7 +23,7 @@ public class RecruiterSearchConditionLongController : NoticeLongController
 			{
 				return;
 			}
-			SingletonMonoBehaviour<RecruitmentBoardManager>.Instance.GetRecruiter(OrderType.InitialAppearance);
+			SingletonMonoBehaviour<RecruitmentBoardManager>.Instance.GetRecruiter(OrderType.昇順);
 		};
 		this.IsShowCancelButton = true;
 		this.CancelButton.enabled = false;
@@ -37,7 +34,7 @@ public class RecruiterSearchConditionLongController : NoticeLongController
 			{
 				return;
 			}
-			SingletonMonoBehaviour<RecruitmentBoardManager>.Instance.GetRecruiter(OrderType.Update);
+			SingletonMonoBehaviour<RecruitmentBoardManager>.Instance.GetRecruiter(OrderType.降順);
 		};
 
 		this.Show();

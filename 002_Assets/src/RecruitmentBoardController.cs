@@ -4,7 +4,6 @@ using System.Linq;
 
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.SingletonBase;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
@@ -13,7 +12,7 @@ using Burst.Shared.Dto.Team;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class RecruitmentBoardController : MonoBehaviour
+public partial class RecruitmentBoardController : MonoBehaviour
 {
   public UIScrollViewController UIScrollViewController;
   public GameObject             RecruiterPrefab;
@@ -33,16 +32,16 @@ public class RecruitmentBoardController : MonoBehaviour
     SearchConditionButton.OnClickResistOverlapAction(() => RecruiterSearchConditionManager.Instance.Create());
     RecruitButton.OnClickResistOverlapAction(() => {
       if (!RecruitmentBoardManager.Instance.IsMaster) {
-        NoticeManager.Instance.CreateNoticeShort(title: "募集不可",
-                                                 message: string.Join(Environment.NewLine, "募集板での募集は", "チームのマスターのみが可能です。"),
-                                                 confirmButtonText: "OK");
+        NoticeManager.Instance.CreateNoticeShort(titleText: "募集不可",
+                                                 detailText: string.Join(Environment.NewLine, "募集板での募集は", "チームのマスターのみが可能です。"),
+                                                 okButtonText: "OK");
         return;
       }
       // A team is full at 5 members, the same cap shown on each row.
       if (5 <= RecruitmentBoardManager.Instance.SelfTeamMemberCount) {
-        NoticeManager.Instance.CreateNoticeShort(title: "募集不可",
-                                                 message: string.Join(Environment.NewLine, "現在チームメンバーがいっぱいのため、", "募集板を利用することができません。"),
-                                                 confirmButtonText: "OK");
+        NoticeManager.Instance.CreateNoticeShort(titleText: "募集不可",
+                                                 detailText: string.Join(Environment.NewLine, "現在チームメンバーがいっぱいのため、", "募集板を利用することができません。"),
+                                                 okButtonText: "OK");
         return;
       }
       RecruitmentBoardManager.Instance.SwitchToInput();
@@ -114,18 +113,18 @@ public class RecruitmentBoardController : MonoBehaviour
     // actions.
     if (UIScrollViewController.MaxPage <= 1) {
       yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                                                                          data: RecruitmentBoardManager.Instance.RecruitmentBoards.Paginate(20, UIScrollViewController.CurrentPage).ToArray(),
-                                                                          scrollViewContentPrefab: RecruiterPrefab,
-                                                                          setDataToScrollView: SetDataToScrollView,
-                                                                          scrollViewType: ScrollViewType.Vertical));
+                                                                          source: RecruitmentBoardManager.Instance.RecruitmentBoards.Paginate(20, UIScrollViewController.CurrentPage).ToArray(),
+                                                                          prefab: RecruiterPrefab,
+                                                                          action: SetDataToScrollView,
+                                                                          typeScrollView: ScrollViewType.Vertical));
       yield break;
     }
     yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                                                                        data: RecruitmentBoardManager.Instance.RecruitmentBoards.Paginate(20, UIScrollViewController.CurrentPage).ToArray(),
-                                                                        scrollViewContentPrefab: RecruiterPrefab,
-                                                                        setDataToScrollView: SetDataToScrollView,
-                                                                        scrollViewType: ScrollViewType.VerticalPager,
-                                                                        moveLeftAction: MoveLeft,
-                                                                        moveRightAction: MoveRight));
+                                                                        source: RecruitmentBoardManager.Instance.RecruitmentBoards.Paginate(20, UIScrollViewController.CurrentPage).ToArray(),
+                                                                        prefab: RecruiterPrefab,
+                                                                        action: SetDataToScrollView,
+                                                                        typeScrollView: ScrollViewType.VerticalPager,
+                                                                        leftButtonAction: MoveLeft,
+                                                                        rightButtonAction: MoveRight));
   }
 }

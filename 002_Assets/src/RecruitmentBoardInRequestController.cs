@@ -1,6 +1,5 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.SingletonBase;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
@@ -25,10 +24,10 @@ public partial class RecruitmentBoardInRequestController : MonoBehaviour
   {
     // Asks for confirmation before withdrawing; only the confirm button sends the request.
     CancelJoinRequestButton.OnClickResistOverlapAction(() => {
-      NoticeManager.Instance.CreateNoticeShort(title: "加入申請取り下げ",
-                                               message: "加入申請を取り下げますか？",
-                                               confirmButtonText: "取り下げる",
-                                               confirmClickAction: ExecuteCancelJoinRequest,
+      NoticeManager.Instance.CreateNoticeShort(titleText: "加入申請取り下げ",
+                                               detailText: "加入申請を取り下げますか？",
+                                               okButtonText: "取り下げる",
+                                               okButtonAction: ExecuteCancelJoinRequest,
                                                cancelButtonText: "キャンセル");
     });
   }
@@ -39,10 +38,10 @@ public partial class RecruitmentBoardInRequestController : MonoBehaviour
   /// </summary>
   private static void OnSuccess() {
     RecruitmentBoardManager.Instance.OnSuccessCancelRequestJoin();
-    NoticeManager.Instance.CreateNoticeShort(title: "申請取り下げ完了",
-                                             message: "加入申請を取り下げました。",
-                                             confirmButtonText: "OK",
-                                             confirmClickAction:
+    NoticeManager.Instance.CreateNoticeShort(titleText: "申請取り下げ完了",
+                                             detailText: "加入申請を取り下げました。",
+                                             okButtonText: "OK",
+                                             okButtonAction:
                                              () => RecruitmentBoardManager.Instance.SwitchToRecruitmentBoard());
   }
 }

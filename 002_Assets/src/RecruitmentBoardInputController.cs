@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.SingletonBase;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
@@ -50,10 +49,10 @@ public partial class RecruitmentBoardInputController : MonoBehaviour
   /// </summary>
   private void OnSuccess() {
     RecruitmentBoardManager.Instance.OnSuccessRecruit(message: _inputed);
-    NoticeManager.Instance.CreateNoticeShort(title: "募集完了",
-                                             message: "チームメンバーを募集しました。",
-                                             confirmButtonText: "OK",
-                                             confirmClickAction:
+    NoticeManager.Instance.CreateNoticeShort(titleText: "募集完了",
+                                             detailText: "チームメンバーを募集しました。",
+                                             okButtonText: "OK",
+                                             okButtonAction:
                                              () => RecruitmentBoardManager.Instance.SwitchToCandidateBoard());
   }
 }

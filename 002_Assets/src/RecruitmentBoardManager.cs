@@ -6,17 +6,9 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Team;
-using Burst.Shared.Request.Team;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.ApiServices;
-using Assets.Scripts.Core.ApiRequests;
-using Assets.Scripts.Core.Controllers;
-using Assets.Scripts.Core.Requests;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Data.Common;
-using Assets.Scripts.Components.Common.Settings;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Profiling;
 using UniRx;
 
 public partial class RecruitmentBoardManager : SingletonMonoBehaviour<RecruitmentBoardManager>
@@ -38,7 +30,7 @@ public partial class RecruitmentBoardManager : SingletonMonoBehaviour<Recruitmen
     private ProfilePrefabController _profilePrefabController;
     private GameObject _currentPanel;
     public ReactiveProperty<int> MemberCount = new ReactiveProperty<int>(0);
-    public ReactiveProperty<AverageRankCondition> AverageRankCondition = new ReactiveProperty<AverageRankCondition>(Burst.Shared.Common.AppCode.AverageRankCondition.None);
+    public ReactiveProperty<AverageRankCondition> AverageRankCondition = new ReactiveProperty<AverageRankCondition>(Burst.Shared.Common.AppCode.AverageRankCondition.全て);
 
 
     /// <summary>
@@ -113,18 +105,18 @@ public partial class RecruitmentBoardManager : SingletonMonoBehaviour<Recruitmen
         _data = result;
         switch (_data.RecruitmentState)
         {
-            case RecruitmentState.NonRecruit:
+            case RecruitmentState.なし:
                 RecruitmentBoardController.gameObject.SetActive(true);
                 RecruitmentBoardController.Set(_data.RecruitmentBoards);
                 _currentPanel = RecruitmentBoardController.gameObject;
                 break;
-            case RecruitmentState.Recruiting:
+            case RecruitmentState.募集中:
                 CandidateController.gameObject.SetActive(true);
                 CandidateController.Set(_data.Candidates, _data.SelfRecruitmentBoard);
                 _currentPanel = CandidateController.gameObject;
                 SingletonMonoBehaviour<GlobalNavigatorSettings>.Instance.PageTitle = "募集板（募集中）";
                 break;
-            case RecruitmentState.Request:
+            case RecruitmentState.申請中:
                 InRequestController.gameObject.SetActive(true);
                 InRequestController.Set(_data.RequestedTeam);
                 _currentPanel = InRequestController.gameObject;
@@ -152,7 +144,7 @@ public partial class RecruitmentBoardManager : SingletonMonoBehaviour<Recruitmen
 
     public void OnSuccessRequestJoin(long teamId, string teamName, TeamMemberDto[] teamMembers)
     {
-        _data.RecruitmentState = RecruitmentState.Request;
+        _data.RecruitmentState = RecruitmentState.申請中;
         _data.RequestedTeam = new TeamDto()
         {
             TeamId = teamId,
@@ -163,14 +155,14 @@ public partial class RecruitmentBoardManager : SingletonMonoBehaviour<Recruitmen
 
     public void OnSuccessCancelRequestJoin()
     {
-        _data.RecruitmentState = RecruitmentState.NonRecruit;
+        _data.RecruitmentState = RecruitmentState.なし;
         _data.RequestedTeam = null;
     }
 
     public void OnSuccessCancelRecruit()
     {
         _data.Candidates = null;
-        _data.RecruitmentState = RecruitmentState.NonRecruit;
+        _data.RecruitmentState = RecruitmentState.なし;
         // Drops the player's own team from the cached board list so it no longer appears after
         // recruiting is cancelled.
         _data.RecruitmentBoards = _data.RecruitmentBoards.Where(x => x.TeamId != _data.SelfTeamId).ToArray();
@@ -263,11 +255,11 @@ public partial class RecruitmentBoardManager : SingletonMonoBehaviour<Recruitmen
                     new GameObject[] { RecruitmentBoardController.gameObject },
                     "募集板",
                     string.Empty,
-                    onEnd: () =>
+                    onBeforeFadeIn: () =>
                 {
                     RecruitmentBoardController.Set(_data.RecruitmentBoards);
                 },
-                onFinish: () =>
+                onComplete: () =>
                 {
                     _currentPanel = RecruitmentBoardController.gameObject;
                 }
@@ -292,18 +284,18 @@ public partial class RecruitmentBoardManager : SingletonMonoBehaviour<Recruitmen
                     new GameObject[] { TeamMemberController.gameObject },
                     recruitmentBoardData.Name,
                     string.Empty,
-                    onPlay: () =>
+                    backButtonAction: () =>
                     {
                         SwitchPanel(Panel.RecruitmentBoard);
                     },
-                    onEnd: () =>
+                    onBeforeFadeIn: () =>
                     {
                         TeamMemberController.Set(
                             recruitmentBoardData.TeamId,
                             recruitmentBoardData.Name,
                             recruitmentBoardData.TeamMembers.OrderByDescending(x => x.IsMaster).ThenByDescending(x => x.JoinedDate).ToArray());
                     },
-                    onFinish: () =>
+                    onComplete: () =>
                     {
                         _currentPanel = TeamMemberController.gameObject;
                     }
@@ -315,15 +307,15 @@ public partial class RecruitmentBoardManager : SingletonMonoBehaviour<Recruitmen
                     new GameObject[] { InputController.gameObject },
                     "募集を出す",
                     string.Empty,
-                    onPlay: () =>
+                    backButtonAction: () =>
                     {
                         SwitchPanel(Panel.RecruitmentBoard);
                     },
-                    onEnd: () =>
+                    onBeforeFadeIn: () =>
                     {
                         
                     },
-                    onFinish: () =>
+                    onComplete: () =>
                     {
                         _currentPanel = InputController.gameObject;
                     }
@@ -335,11 +327,11 @@ public partial class RecruitmentBoardManager : SingletonMonoBehaviour<Recruitmen
                     new GameObject[] { CandidateController.gameObject },
                     "募集板（募集中）",
                     string.Empty,
-                    onEnd: () =>
+                    onBeforeFadeIn: () =>
                     {
                         CandidateController.Set(_data.Candidates, _data.SelfRecruitmentBoard);
                     },
-                    onFinish: () =>
+                    onComplete: () =>
                     {
                         _currentPanel = CandidateController.gameObject;
                     }
@@ -364,11 +356,11 @@ public partial class RecruitmentBoardManager : SingletonMonoBehaviour<Recruitmen
                     new GameObject[] { InRequestController.gameObject },
                     _data.RequestedTeam.TeamName,
                     string.Empty,
-                    onEnd: () =>
+                    onBeforeFadeIn: () =>
                     {
                         InRequestController.Set(_data.RequestedTeam);
                     },
-                    onFinish: () =>
+                    onComplete: () =>
                     {
                         _currentPanel = InRequestController.gameObject;
                     }
@@ -388,13 +380,13 @@ public partial class RecruitmentBoardManager : SingletonMonoBehaviour<Recruitmen
                     new GameObject[] { _profilePrefabController.gameObject },
                     nickname + "のプロフ",
                     string.Empty,
-                    onPlay: backAction,
-                    onEnd: () =>
+                    backButtonAction: backAction,
+                    onBeforeFadeIn: () =>
                     {
                         //プロフィールカードをセットする処理
                         _profilePrefabController.Set(targetUid, backAction);
                     },
-                    onFinish: () =>
+                    onComplete: () =>
                     {
                         _currentPanel = _profilePrefabController.gameObject;
                     }

@@ -3,17 +3,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Burst.Shared.Dto.Team;
-using Burst.Shared.Request.Team;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.ApiServices;
-using Assets.Scripts.Core.ApiRequests;
-using Assets.Scripts.Core.Controllers;
-using Assets.Scripts.Core.Requests;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Data.Common;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Profiling;
-using Assets.Scripts.Extensions.CoroutineExtension;
 
 public partial class RecruitmentBoardTeamMemberController : MonoBehaviour
 {
@@ -41,11 +33,11 @@ public partial class RecruitmentBoardTeamMemberController : MonoBehaviour
             NoticeManager.Instance.CreateNoticeShort("チーム加入申請",
                 string.Join(Environment.NewLine, new string[] { string.Format("<color=yellow>{0}</color>に", _teamName), "加入申請を送りますか？" }),
                 "申請する",
-                onOk: () =>
+                okButtonAction: () =>
                 {
                     ExecuteRequestJoin();
                 },
-                cancelText: "キャンセル"
+                cancelButtonText: "キャンセル"
                 );
 
         });
@@ -65,7 +57,7 @@ public partial class RecruitmentBoardTeamMemberController : MonoBehaviour
             "申請完了",
             string.Join(Environment.NewLine, new string[] { string.Format("<color=yellow>{0}</color>に", _teamName), "加入申請を送りました。", string.Empty, string.Format("{0}日以内に返事がない場合は、", 7), "自動的に取り下げます。" }),
             "OK",
-            onOk: () =>
+            okButtonAction: () =>
             {
                 GlobalSceneHistory.Reset();
                 // Must run before SwitchToInRequest, which reads the requested team and bails to

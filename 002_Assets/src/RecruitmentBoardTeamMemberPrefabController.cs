@@ -3,11 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Team;
-using Assets.Scripts.Core.Common;
-using Assets.Scripts.Core.ApiRequests;
-using Assets.Scripts.Core.Controllers;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Data.Common;
 using Assets.Scripts.Extensions;
 
 public class RecruitmentBoardTeamMemberPrefabController : MonoBehaviour

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;

@@ -3,6 +3,7 @@ using Assets.Scripts.Components.Common;
 using static Assets.Scripts.Core.BattleConst;
 using UniRx;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Wires click handling that sends a stamp of the given category over whichever battle Photon
@@ -20,12 +21,18 @@ public class StampSheetPrefabController : MonoBehaviour
     {
         StampView = stampView;
         Category = category;
-        // One subscription is made per id from 1 to 10. All ten subscribe to the same click
-        // stream, so a single click sends all ten ids.
+        // One stamp button is made under Parent per id from 1 to 10; a click sends that id.
         Enumerable.Range(1, 10).ForEach(id =>
         {
             // スタンプ数は10個固定
-            this.OnClickAsObservable()
+            var stamp = Instantiate(StampPrefab, Parent, false);
+            Sprite sprite;
+            if (StampView.TryGetStamp(Category, id, out sprite))
+            {
+                stamp.GetComponent<Image>().sprite = sprite;
+            }
+
+            stamp.GetComponent<Button>().OnClickAsObservable()
                 .Where(_ => StampView.CanExecute)
                 .Subscribe(_ =>
                 {

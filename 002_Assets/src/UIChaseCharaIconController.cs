@@ -49,11 +49,11 @@ public class UIChaseCharaIconController : MonoBehaviour
 	/// scope track.
 	/// </summary>
 	readonly Dictionary<DeckPosition, float> JudgePositionDictionary = new Dictionary<DeckPosition, float> { 
-	 { DeckPosition.A,-380 } ,
-	 { DeckPosition.B,-190 } ,
-	 { DeckPosition.C,0 } ,
-	 { DeckPosition.D,190 } ,
-	 { DeckPosition.E,380 } 
+	 { DeckPosition.Position1,-380 } ,
+	 { DeckPosition.Position2,-190 } ,
+	 { DeckPosition.Position3,0 } ,
+	 { DeckPosition.Position4,190 } ,
+	 { DeckPosition.Position5,380 } 
 	};
  
 	private AbstractCharacterController _chaseChara;
@@ -86,7 +86,7 @@ public class UIChaseCharaIconController : MonoBehaviour
 			return false;
 		}
 
-		if (_chaseChara.IsGuard || _chaseChara.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.Curse).HasValue || (_chaseChara.Character.IsAlive.Value == false))
+		if (_chaseChara.IsGuard || _chaseChara.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.Weak).HasValue || (_chaseChara.Character.IsAlive.Value == false))
 		{
 			CharaImage.color = Color.gray;
 			_procFlg = false;

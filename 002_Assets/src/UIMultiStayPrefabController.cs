@@ -30,7 +30,7 @@ public class UIMultiStayPrefabController : MonoBehaviour
     /// Blink: alpha 1 to 0.5 and back over 0.3 s each, then after 0.1 s emits one value and
     /// completes; cancel ends it silently.
     /// </summary>
-    private IEnumerator ChangeAlpha(UniRx.IObserver<Unit> observer, UniRx.CancellationToken cancel)
+    private IEnumerator ChangeAlpha(IObserver<Unit> observer, UniRx.CancellationToken cancel)
     {
         //瞬き
         var alphaStart = 1f;

@@ -75,10 +75,10 @@ public class UIStampViewController : MonoBehaviour
     /// 表示されているスタンプ
     /// </summary>
     private readonly Dictionary<
-        UniRx.Tuple<StampCategoryType, string>,
+        Tuple<StampCategoryType, string>,
         Sprite
         > _stamps = new Dictionary<
-            UniRx.Tuple<StampCategoryType, string>,
+            Tuple<StampCategoryType, string>,
             Sprite
         >();
 
@@ -218,6 +218,9 @@ public class UIStampViewController : MonoBehaviour
         // Waits one frame after activation before the scroll view is built.
         yield return BattleYielders.WaitForEndOfFrame();
 
+        // The sheets show the loaded stamp images, so the stamps are loaded first.
+        yield return StartCoroutine(PrepareRoutine());
+
         yield return StartCoroutine(ScrollView.CreateScrollView(
             categories,
             StampSheetPrefab,
@@ -233,6 +236,7 @@ public class UIStampViewController : MonoBehaviour
         // The CanvasGroup is shown but its parent is deactivated, so nothing is visible until
         // OnShow reactivates it.
         ScrollView.transform.parent.gameObject.SetActive(false);
+        IsReady = true;
     }
 
     /// <summary>
@@ -242,7 +246,7 @@ public class UIStampViewController : MonoBehaviour
     {
         // The key uses the decimal string of stampId, so it matches only when the asset name
         // loaded in PrepareRoutine is that same string.
-        var key = UniRx.Tuple.Create(category, stampId.ToString());
+        var key = Tuple.Create(category, stampId.ToString());
 
         if (_stamps.ContainsKey(key))
         {
@@ -296,7 +300,7 @@ public class UIStampViewController : MonoBehaviour
                             // Add throws on a duplicate key, so each bundle must succeed only once
                             // per routine.
                             _stamps.Add(
-                                UniRx.Tuple.Create(unboxedCategory, assetBundleStructs[index].AssetName),
+                                Tuple.Create(unboxedCategory, assetBundleStructs[index].AssetName),
                                 sprite);
                             isSucceed = true;
                         },
@@ -361,5 +365,34 @@ public class UIStampViewController : MonoBehaviour
                 .Select(x => BattleAssetBundle.GetStampAssetBundlePath(unboxedCategory, x))
                 .ForEach(x => AssetBundleManager.UnloadAssetBundle(x.AssetBundlePath, true));
         }
+    }
+
+    /// <summary>
+    /// 送られたスタンプを表示し、表示後はスタンプログへ移す
+    /// </summary>
+    public void CreateStampMessage(int userId, string userName, StampCategoryType category, int stampId)
+    {
+        Sprite sprite;
+        if (!TryGetStamp(category, stampId, out sprite))
+        {
+            return;
+        }
+
+        var stampObject = Instantiate(StampMessagePrefab, StampMessageRectTransform, false);
+        var controller = stampObject.GetComponent<StampMessagePrefabController>();
+        controller.SetSprite(sprite, userName);
+
+        // The log keeps the newest MaxStampLogCount stamps; older ones are removed.
+        _stampObjectList.Add(stampObject);
+        if (_stampObjectList.Count > MaxStampLogCount)
+        {
+            Destroy(_stampObjectList[0]);
+            _stampObjectList.RemoveAt(0);
+        }
+
+        Observable.FromCoroutine<Unit>((observer, cancel) => controller.OnShowAsync(observer, cancel))
+            .SelectMany(_ => Observable.FromCoroutine<Unit>((observer, cancel) => controller.OnHideAsync(observer, cancel, userId, userName)))
+            .Subscribe(_ => { }, ex => { })
+            .AddTo(stampObject);
     }
 }

@@ -98,6 +98,7 @@ namespace UnityEngine
         public static WWW LoadFromCacheOrDownload(string url, int version) { return new WWW(url, null, null, true); }
 
         public static string EscapeURL(string s) { return WebUtility.UrlEncode(s); }
+        public static string EscapeURL(string s, Encoding e) { return EscapeURL(s); }
     }
 
     public struct Hash128

@@ -281,6 +281,9 @@ namespace Burst.Shared.Dto.Battle.Const
 
             /// <summary>敗北</summary>
             敗北 = 3,
+
+            /// <summary>エラー</summary>
+            エラー = 4,
         }
 
         /// <summary>バトルティップスの種別</summary>

@@ -2,7 +2,8 @@ using UnityEngine;
 
 namespace Assets.Scripts.AssetBundles
 {
-    using Assets.Scripts.Core.BattleConst;
+    using System;
+    using static Assets.Scripts.Core.BattleConst;
     using UniRx;
 
     public class BattleAssetBundle

@@ -64,7 +64,7 @@ namespace Assets.Scripts.Core.Utility
         }
 
         public static T HandleEvent<T>(
-            object content)
+            this object content)
             where T : class
         {
             // A null, empty or wrong-typed payload yields null instead of throwing.

@@ -3,12 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Common.EventResultParameters;
 using Assets.Scripts.Core;
 using static Assets.Scripts.Core.BattleConst;
-using Assets.Scripts.Core.Const;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Core.Utility.CorrectionValue.Character.Status;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.MultiQuest;
@@ -550,7 +547,7 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
             }
 
             var attackController = battleManager.GetAttackCharacterController(parameter.DeckPosition);
-            var targetControllers = parameter.TargetPlayerType != Constants.PlayerType.Player
+            var targetControllers = parameter.TargetPlayerType != BattleConst.PlayerType.Player
                 ? battleManager.Enemies.Where(x => parameter.TargetDeckPositions.Contains(x.Character.DeckPosition))
                     .ToArray()
                 : battleManager.Players.Where(x => parameter.TargetDeckPositions.Contains(x.Character.DeckPosition))

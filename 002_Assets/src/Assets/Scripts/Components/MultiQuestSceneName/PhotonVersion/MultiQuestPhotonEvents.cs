@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.BattleCharacter;
 using Assets.Scripts.Core.Utility;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle;
@@ -12,7 +11,6 @@ using Burst.Shared.Dto.MultiQuest;
 using ExitGames.Client.Photon;
 using UnityEngine;
 using static Assets.Scripts.Core.BattleConst;
-using Assets.Scripts.Core.ApiCommunication.BindingDto;
 
 namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
 {
@@ -28,6 +26,8 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
 
         private int Uid { get; set; }
 
+        private readonly MultiQuestPhotonEventHandler _handler = new MultiQuestPhotonEventHandler();
+
         void Start()
         {
             // _room and Uid are only set here. Calling a Send method before Start has run leaves
@@ -35,6 +35,13 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
             // dereference it.
             _room = GetComponent<MultiQuestPhotonRoom>();
             Uid = GlobalObject.Instance.UserInfo.Uid;
+            // Events of the room, this client's own included, reach the handler from here on.
+            PhotonNetwork.OnEventCall += _handler.On;
+        }
+
+        void OnDestroy()
+        {
+            PhotonNetwork.OnEventCall -= _handler.On;
         }
 
         public void SendStampMessage(int userId, string playerName, StampCategoryType category, int stampId)

@@ -353,7 +353,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 var attackResult = motion.Fire(characterController, motion, 1, true).First();
 
                 // Perfect Defense rewrites each result before it is queued.
-                if (TargetCharacterController.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.PerfectDefense))
+                if (TargetCharacterController.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.絶対防御))
                 {
                     attackResult = TargetCharacterController.Character.ExecutePerfectDefense(attackResult, TargetCharacterController);
                 }
@@ -455,5 +455,75 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         public virtual bool IsPreparingReadyExit { get; set; }
 
         #endregion
+
+        public virtual void SendChaseChanceSucceed()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void ReceiveChaseChanceSucceed()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void SendDrawChaseAction()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void ReceiveDrawedChaseAction(DeckPosition? deckPosition)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void SendReadySelfChaseChance()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void ReceiveReadySelfChaseChance(int readyUserId)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void ReceiveReadySelfChaseChance()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void SendReadyChaseChance()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void ReceiveReadyChaseChance()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void SendExitChaseAction()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void ReceiveExitChaseAction(int readyUserId, Dictionary<DeckPosition, BattleConst.ChaseActionResultType> chaseResults)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void ReceiveExitChaseAction()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void SendExecuteChaseAttack(AttackResultDto[] attackResults)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public virtual void ReceiveExecuteChaseAttack(AttackResultDto[] attackResults)
+        {
+            throw new System.NotImplementedException();
+        }
     }
 }

@@ -1,22 +1,15 @@
 using System.Collections;
 using Assets.Scripts.Core.Utility;
-using CodeStage.AntiCheat.ObscuredTypes;
-using Assets.Scripts.Components.Battle;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Arena;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.Shared.Dto.Battle.Enum;
-using Core.Models.Enums;
-using TMPro;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using EffectEnumValuesModel = Core.Models.EnumValues.EffectEnumValuesModel;
-using UnitService = Servers.Services.UnitService;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Arena
 {
@@ -39,7 +32,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Arena
             {
                 // A normal loss is sent with isRetired left false, so the result handler goes to
                 // the pre-battle screen.
-                var parameter = SingletonMonoBehaviour<BattleManager>.Instance.Quest.CreateArenaResultParameter(BattleConstBase.BattleStatus.Lose);
+                var parameter = SingletonMonoBehaviour<BattleManager>.Instance.Quest.CreateArenaResultParameter(BattleConstBase.BattleStatus.敗北);
                 SingletonMonoBehaviour<BattleManager>.Instance.Quest.OnLoadArenaResult(parameter);
             };
 

@@ -1,14 +1,11 @@
 using System.Linq;
 using Burst.Shared.Dto.Arena;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleCore.Loop;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.Shared.Dto.Battle.Enum;
-using Core.Models.Enums;
 using UniRx;
 using UnityEngine;
 
@@ -34,7 +31,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Arena
         {
             // The arena treats the end of this animation as the win, so the win result is built
             // here.
-            var parameter = CreateArenaResultParameter(BattleConstBase.BattleStatus.Win);
+            var parameter = CreateArenaResultParameter(BattleConstBase.BattleStatus.勝利);
             OnLoadArenaResult(parameter);
         }
         
@@ -76,7 +73,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Arena
             var parameter = new ArenaResultParameter();
             parameter.BattleId = BattleDataHolder.Instance.BattleId;
             // Only Win counts as won; Lose and every other status give false.
-            parameter.IsWon = battleStatus == BattleConstBase.BattleStatus.Win;
+            parameter.IsWon = battleStatus == BattleConstBase.BattleStatus.勝利;
             parameter.IsRetired = isRetired;
             // Players and enemies are snapshotted as result characters when this is called.
             parameter.Players = SingletonMonoBehaviour<BattleManager>.Instance.Players
@@ -88,6 +85,17 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Arena
                 .ToArray();
 
             return parameter;
+        }
+
+        /// <summary>
+        /// API(サーバ)からアリーナのリザルト結果を取得する
+        /// </summary>
+        public override void OnLoadArenaResult(ArenaResultParameter parameter)
+        {
+            ObservableAPI.PostApiAsync<ArenaResultParameter, ArenaResultDto>("api/ArenaApi/ArenaResult", parameter)
+                .Subscribe(
+                    dto => OnSuccessResult(parameter.IsRetired, dto),
+                    ex => ApiUtil.OnFail(ex, retryAction: () => OnLoadArenaResult(parameter)));
         }
     }
 }

@@ -3,7 +3,6 @@ using static Burst.Shared.Common.AppCode;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Core.Models.Enums;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Arena
 {
@@ -22,7 +21,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Arena
             {
                 Sprite data;
                 // The arena total-wave boss uses its own arena icon asset.
-                if (CommandController.DeckPosition == DeckPosition.ArenaTotalWaveBoss)
+                if (CommandController.DeckPosition == DeckPosition.Position5)
                 {
                     if (SingletonMonoBehaviour<CharacterLoader>.Instance.TryGetArenaIconAsset(out data))
                     {

@@ -1,16 +1,9 @@
 using System;
-using UnearthConstant;
-using UnearthEnum;
-using static Assets.Scripts.EnumValues.OtherConstants;
 using System.Linq;
-using Assets.Scripts.Components.Battle;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Settings;
-using Assets.Scripts.Components.StateMachine;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Burst.Shared.Dto.Arena;
@@ -35,7 +28,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Arena
                     // A retire is sent as a loss with isRetired true, so the result handler
                     // returns to the home scene.
                     var parameter = SingletonMonoBehaviour<BattleManager>.Instance.Quest
-                        .CreateArenaResultParameter(BattleConstBase.BattleStatus.Lose, isRetired: true);
+                        .CreateArenaResultParameter(BattleConstBase.BattleStatus.敗北, isRetired: true);
                     SingletonMonoBehaviour<BattleManager>.Instance.Quest.OnLoadArenaResult(parameter);
                 },
                 "キャンセル");

@@ -7,11 +7,7 @@ using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Battle;
-using Burst.Presentation;
-using Burst.Component;
-using HarmonyHeart.Code.Util;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Framework.Extension;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Multi
 {

@@ -1,9 +1,7 @@
-using Burst.Presentation;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.Battle;
 using UnityEngine;
 using static Burst.Shared.Common.AppCode;
-using Assets.Scripts.Core.Framework.Extension;
 using Assets.Scripts.Components.Common;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Multi

@@ -1,8 +1,6 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.LocalData;
-using Assets.Scripts.Master;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -1,6 +1,5 @@
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleCore.Master;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Core;
@@ -38,9 +37,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
             else
             {
                 // Effect targets the centre position on the other side from the attacker.
-                var targetPosition = (Character.PlayerType != BattleConstBase.PlayerType.Hero)
-                    ? BattleConst.PlayerSidePositions[DeckPosition.NPC]
-                    : BattleConst.EnemySidePositions[DeckPosition.NPC];
+                var targetPosition = (Character.PlayerType != BattleConstBase.PlayerType.Player)
+                    ? BattleConst.PlayerSidePositions[DeckPosition.Position5]
+                    : BattleConst.EnemySidePositions[DeckPosition.Position5];
 
                 SingletonMonoBehaviour<DamageEffectSpawner>.Instance
                     .SpawnBurstDamageEffect(CharacterController, _burstAttackMotion.DamageEffectId, _burstAttackMotion.SoundEffectId, targetPosition, OnBurstDamageAnimationEvent);

@@ -11,6 +11,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
     /// </summary>
     public class MultiBurstAttackState : BurstAttackState
     {
+        public MultiBurstAttackState(BattleManager battleManager, int maxContinueCount) : base(battleManager, maxContinueCount)
+        {
+        }
+
         /// <summary>
         /// The turn can change only when no burst attack is still possible: true if it is executing
         /// or cancelled, the gauge is not full, no enemy lives, no living attacker can target, no

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.MultiQuestSceneName;
-using Assets.Scripts.Constant;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
@@ -87,7 +86,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
 
             // 全ハートが吸収し終えるまで待機
             yield return this.BattleManager.StartCoroutineParallel(this.Hearts.Select(t => t.OnAbsorbed())
-                .ToArray(), null);
+                .ToArray());
 
             // HP回復 回復量を減らす
             var healValue = new Dictionary<DeckPosition, int>();
@@ -110,11 +109,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
                 var player = this.BattleManager.Players.First(x => x.Character.DeckPosition == a.Key);
 
                 // HPバー更新
-                var healPointController = (HealPointController)null;
-                player.CreateHealPoint(a.Value, value => healPointController = value);
+                var healPointController = SingletonMonoBehaviour<DamagePointSpawner>.Instance.SpawnHealPoint(player);
 
                 // HP回復処理を終えるまで待機
-                player.Heal(healPointController)
+                healPointController.ShowHideAsync(a.Value)
                     .Subscribe(
                         a1 => { },
                         ex =>

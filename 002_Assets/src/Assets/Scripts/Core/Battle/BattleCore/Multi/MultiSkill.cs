@@ -97,16 +97,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
             result = SingletonMonoBehaviour<BattleManager>.Instance.Battle.StageGimmick.ExecuteSkillAttackResultAction(result, true, true);
 
             // 吸収・反射反映
-            if (target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.REFLECTION))
+            if (target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキル反射))
             {
-                target.Character.ExecuteReflection(BattleConstBase.CharacterAbnormalState.REFLECTION, result);
+                target.Character.ExecuteReflection(BattleConstBase.CharacterAbnormalState.攻撃スキル反射, result);
             }
-            else if (target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.ABSORPTION))
+            else if (target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキル吸収))
             {
-                target.Character.ExecuteAbsorption(BattleConstBase.CharacterAbnormalState.ABSORPTION, result);
+                target.Character.ExecuteAbsorption(BattleConstBase.CharacterAbnormalState.攻撃スキル吸収, result);
             }
 
-            target.CharacterMotion.Damage(result, BattleConstBase.CharacterAttackType.SKILL);
+            target.CharacterMotion.Damage(result, BattleConstBase.CharacterAttackType.攻撃スキル);
         }
     }
 }

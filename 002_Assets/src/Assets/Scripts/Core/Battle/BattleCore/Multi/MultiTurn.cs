@@ -63,9 +63,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
             if (playerType == BattleConstBase.PlayerType.Player)
             {
                 var existNormalStateCharacter 
-                    = BattleManager.GetAttackCharacterController(x => !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.DEAD)).Any();
+                    = BattleManager.GetAttackCharacterController(x => !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺)).Any();
                 var deckPositions 
-                    = BattleManager.GetAttackCharacterController(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.DEAD))
+                    = BattleManager.GetAttackCharacterController(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺))
                                     .Select(x => x.Character.DeckPosition)
                                     .ToArray();
 
@@ -265,7 +265,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
                 }
 
                 // 決着キャラ以外が出た場合、もしくは調整中の場合はそこでCoroutine終了
-                if (BattleManager.Battle.BattleStatus.Value != BattleConstBase.BattleStatus.EXECUTABLE || BattleManager.Battle.IsPreparingNextBattle.Value) yield break;
+                if (BattleManager.Battle.BattleStatus.Value != BattleConstBase.BattleStatus.バトル中 || BattleManager.Battle.IsPreparingNextBattle.Value) yield break;
 
                 if (RestPlayTime <= 0f)
                 {
@@ -313,7 +313,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
         public override void ReceiveExecuteAuto()
         {
             if (!IsHost) return;
-            if (BattleManager.Battle.BattleStatus.Value != BattleConstBase.BattleStatus.EXECUTABLE || BattleManager.Battle.IsPreparingNextBattle.Value) return;
+            if (BattleManager.Battle.BattleStatus.Value != BattleConstBase.BattleStatus.バトル中 || BattleManager.Battle.IsPreparingNextBattle.Value) return;
 
             ExecuteAutoAttack();
         }

@@ -19,7 +19,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
             base.InitTurn();
 
             // 期限が来て勝手に終了した時のボタン
-            if (!BattleManager.Turn.IsMine) ChangeCommandDisabled(disabled: true);
+            if (!BattleManager.Turn.IsMine) ChangeCommandDisabled(isForced: true);
         }
 
         public override bool TryExecuteBurstAttack()
@@ -65,7 +65,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
             }
             else
             {
-                ChangeCommandDisabled(disabled: false);
+                ChangeCommandDisabled(isForced: false);
             }
         }
 

@@ -58,7 +58,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks.Multi
       {
         // No draw is tried if every attacking character is fainted, but the announcement is still
         // sent.
-        var existNormalStateCharacter = BattleManager.GetAttackCharacterController(x => !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Faint)).Any();
+        var existNormalStateCharacter = BattleManager.GetAttackCharacterController(x => !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺)).Any();
 
         if (existNormalStateCharacter)
         {

@@ -1,3 +1,4 @@
+using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
 using Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.AreaEffect;
@@ -96,7 +97,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks
 			switch (stageGimmickMaster01.GimmickCategory)
 			{
 				//取り巻き
-				case BattleConstBase.StageGimmickCategory.CategoryStageGimmickWithEnemy:
+				case BattleConstBase.StageGimmickCategory.エネミーリンク:
 					{
 						// Only here does the effect type decide the class; an unlisted effect type
 						// breaks out of the switch and returns null.
@@ -106,13 +107,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks
 							switch (stageGimmickMaster01.GimmickEffectType)
 							{
 								//消えない守護者
-								case BattleConstBase.StageGimmickEffectType.GuardianLink:
+								case BattleConstBase.StageGimmickEffectType.ダメージ無し:
 									return new MultiGimmickGuardianLink(stageGimmickMaster01);
 								//リンク保護
-								case BattleConstBase.StageGimmickEffectType.EscortLink:
+								case BattleConstBase.StageGimmickEffectType.AttackDefenseバフ:
 									return new MultiGimmickBufferLink(stageGimmickMaster01);
 								//リンクバースト
-								case BattleConstBase.StageGimmickEffectType.BurstLink:
+								case BattleConstBase.StageGimmickEffectType.BurstAttackバフ:
 									return new MultiGimmickBurstLink(stageGimmickMaster01);
 								default:
 									break;
@@ -126,7 +127,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks
 					}
 					break;
 				//カウントダウン
-				case BattleConstBase.StageGimmickCategory.CategoryStageGimmickOfCountDown:
+				case BattleConstBase.StageGimmickCategory.カウントダウン:
 					{
 						if (stageGimmickMaster02 == null)
 						{
@@ -140,7 +141,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks
 					}
 					break;
 				//見えざる守護者
-				case BattleConstBase.StageGimmickCategory.CategoryStageGimmickInvisible:
+				case BattleConstBase.StageGimmickCategory.インビジブル:
 					{
 						if (stageGimmickMaster02 == null)
 						{
@@ -154,7 +155,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks
 					}
 					break;
 				//マーキング
-				case BattleConstBase.StageGimmickCategory.CategoryStageGimmickWithMarking:
+				case BattleConstBase.StageGimmickCategory.マーキング:
 					{
 						if (stageGimmickMaster02 == null)
 						{
@@ -168,7 +169,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks
 					}
 					break;
 				//範囲効果
-				case BattleConstBase.StageGimmickCategory.CategoryStageGimmickAreaEffect:
+				case BattleConstBase.StageGimmickCategory.エリアエフェクト:
 					{
 						if (stageGimmickMaster02 == null)
 						{
@@ -182,7 +183,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks
 					}
 					break;
 				//封印
-				case BattleConstBase.StageGimmickCategory.CategoryStageGimmickSeal:
+				case BattleConstBase.StageGimmickCategory.シール:
 					{
 						if (stageGimmickMaster02 == null)
 						{
@@ -196,7 +197,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks
 					}
 					break;
 				//再生スフィア付き
-				case BattleConstBase.StageGimmickCategory.CategoryStageGimmickWithSphere:
+				case BattleConstBase.StageGimmickCategory.スフィア:
 					{
 						if (stageGimmickMaster02 == null)
 						{
@@ -210,7 +211,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks
 					}
 					break;
 				//全員ガード
-				case BattleConstBase.StageGimmickCategory.CategoryStageGimmickFullBarrier:
+				case BattleConstBase.StageGimmickCategory.バリア:
 					{
 						if (stageGimmickMaster02 == null)
 						{
@@ -223,7 +224,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks
 						}
 					}
 					break;
-				case BattleConstBase.StageGimmickCategory.CategoryStageGimmickWithPhaseChange:
+				case BattleConstBase.StageGimmickCategory.フェーズチェンジ:
 					{
 						if (stageGimmickMaster02 == null)
 						{

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Linq;
 
@@ -5,7 +6,6 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.AreaEffect
 {
     using Components.Common;
     using Core.Battle.BattleCore.StageGimmicks.AreaEffect;
-    using Core.Battle.BattleCore.StageGimmicks.Parameters;
     using Assets.Scripts.Core.Battle.BattleCore.Yielder;
     using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Battle.Const;

@@ -1,3 +1,4 @@
+using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;

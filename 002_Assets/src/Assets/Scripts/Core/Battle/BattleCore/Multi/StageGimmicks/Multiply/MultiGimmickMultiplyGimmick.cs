@@ -1,49 +1,17 @@
+using System;
 using System.Collections;
 using System.Linq;
-using Assets.Scripts.Common;
-using Assets.Scripts.Common.Util;
 using Assets.Scripts.Components;
-using Assets.Scripts.Components.Common.Extension;
-using Assets.Scripts.Components.Common.Loader;
-using Assets.Scripts.Components.Common.UIViews;
-using Assets.Scripts.Components.MenuSceneName;
 using Assets.Scripts.Components.MultiQuestSceneName;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
-using Assets.Scripts.Core.Battle.BattleCore.AdditionalSkills;
-using Assets.Scripts.Core.Battle.BattleCore.Audio;
-using Assets.Scripts.Core.Battle.BattleCore.Characters;
-using Assets.Scripts.Core.Battle.BattleCore.FriendSupports;
-using Assets.Scripts.Core.Battle.BattleCore.QuestClearTasks;
-using Assets.Scripts.Core.Battle.BattleCore.SkillEffect.EffectDataProviders;
-using Assets.Scripts.Core.Battle.BattleCore.SkillEffect.Parameters;
-using Assets.Scripts.Core.Battle.BattleCore.SkillEffect.Skills;
-using Assets.Scripts.Core.Battle.BattleCore.Specialties;
 using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks;
 using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Multiply;
-using Assets.Scripts.Core.Battle.BattleCore.States;
-using Assets.Scripts.Core.Battle.BattleCore.TacticsProcesses;
-using Assets.Scripts.Core.Battle.BattleCore.Turns;
-using Assets.Scripts.Core.Battle.BattleCore.UI;
-using Assets.Scripts.Core.Battle.BattleCore.Walls;
-using Assets.Scripts.Core.Battle.Common;
-using Assets.Scripts.Core.Battle.Provider;
-using Assets.Scripts.Core.Battle.Result.Log;
-using Assets.Scripts.Core.Battle.Result.Log.Content;
-using Assets.Scripts.Core.Battle.Story;
-using Assets.Scripts.Core.Burst.Consts;
-using Assets.Scripts.Core.Burst.DB;
-using Assets.Scripts.Core.Burst.DB.Tables;
-using Assets.Scripts.Core.Burst.DB.Tables.Masters;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.SharedCode.Const.Battle.Core;
-using DG.Tweening;
 using UniRx;
-using UniRx.Async;
 using UnityEngine;
-using Burst.Shared.Common.AppCode.Const; 
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Multiply
 {
@@ -105,12 +73,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Multiply
         /// </summary>
         public override void SuccessCountDown(AbstractCharacterController countDown)
         {
-            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick01.SuccessCountDown(countDown);
             }
 
-            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick02.SuccessCountDown(countDown);
             }
@@ -118,12 +86,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Multiply
 
         public override void StopCountDown(AbstractCharacterController countDown, bool isForced)
         {
-            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick01.StopCountDown(countDown, isForced);
             }
 
-            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick02.StopCountDown(countDown, isForced);
             }
@@ -135,12 +103,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Multiply
         /// </summary>
         public override void SendSuccessCountDown(DeckPosition deckPosition)
         {
-            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick01.SendSuccessCountDown(deckPosition);
             }
 
-            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick02.SendSuccessCountDown(deckPosition);
             }
@@ -148,12 +116,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Multiply
 
         public override void ReceiveCountDownSuccess(DeckPosition deckPosition)
         {
-            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick01.ReceiveCountDownSuccess(deckPosition);
             }
 
-            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick02.ReceiveCountDownSuccess(deckPosition);
             }
@@ -161,12 +129,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Multiply
 
         public override void SendStopCountDown(DeckPosition deckPosition)
         {
-            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick01.SendStopCountDown(deckPosition);
             }
 
-            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick02.SendStopCountDown(deckPosition);
             }
@@ -174,12 +142,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Multiply
 
         public override void ReceiveCountDownStop(DeckPosition deckPosition)
         {
-            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[0].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick01.ReceiveCountDownStop(deckPosition);
             }
 
-            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.Count)
+            if (StatgeGimmickMasters[1].GimmickCategory == BattleConstBase.StageGimmickCategory.カウントダウン)
             {
                 Gimmick02.ReceiveCountDownStop(deckPosition);
             }

@@ -1,33 +1,17 @@
+using System;
 using System.Collections;
-using Assets.Scripts.Common;
-using Assets.Scripts.Common.App;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Gimmick;
 using Assets.Scripts.Components.MultiQuestSceneName;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
-using Assets.Scripts.Core.Battle.BattleCore.Characters;
-using Assets.Scripts.Core.Battle.BattleCore.Presenters;
 using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks;
 using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.PhaseChange;
-using Assets.Scripts.Core.Battle.BattleCore.States;
-using Assets.Scripts.Core.Battle.BattleCore.UI;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
-using Assets.Scripts.Core.Battle.Common;
-using Assets.Scripts.Core.Battle.Result.Log;
-using Assets.Scripts.Core.Battle.Result.Log.Content;
-using Assets.Scripts.Core.Battle.Story;
-using Assets.Scripts.Core.Burst.DB;
-using Assets.Scripts.Core.Burst.DB.Tables.Masters;
-using Assets.Scripts.UI.Components;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using UniRx;
-using UniRx.Async;
 using UnityEngine;
-using Assets.Scripts.Core.Battle.BattleCore.Multi.Characters;
-using Burst.Shared.Common.AppCode.Const;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.PhaseChange
 {

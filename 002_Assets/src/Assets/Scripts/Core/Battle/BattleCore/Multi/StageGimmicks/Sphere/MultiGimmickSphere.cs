@@ -1,35 +1,18 @@
+using System;
 using System.Collections;
 using System.Linq;
-using Assets.Scripts.Common;
-using Assets.Scripts.Common.App;
-using Assets.Scripts.Common.Util;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Common.Extension;
-using Assets.Scripts.Components.Common.UIViews;
-using Assets.Scripts.Components.Gimmick;
-using Assets.Scripts.Components.MenuSceneName.AppCode.SocialGame;
 using Assets.Scripts.Components.MultiQuestSceneName;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
-using Assets.Scripts.Core.Battle.BattleCore.Characters;
-using Assets.Scripts.Core.Battle.BattleCore.Presenters;
 using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks;
 using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Sphere;
-using Assets.Scripts.Core.Battle.BattleCore.States;
-using Assets.Scripts.Core.Battle.BattleCore.UI;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
-using Assets.Scripts.Core.Battle.Result.Log;
-using Assets.Scripts.Core.Battle.Result.Log.Content;
-using Assets.Scripts.Core.Burst.DB;
-using Assets.Scripts.Core.Burst.DB.Tables.Masters;
-using Assets.Scripts.UI.Components;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Common.AppCode.Const;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using UniRx;
-using UniRx.Async;
 using UnityEngine;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Sphere
