@@ -2,9 +2,9 @@ using System;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
+using Burst.Shared.Dto.Home;
 using static Burst.Shared.Common.AppCode;
 using UniRx;
-using UniRx.Diagnostics;
 using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
@@ -42,6 +42,21 @@ public class EventNoticeGachaPrefabController : MonoBehaviour
         // Reads a field that stays at its default if no load ever set it, so the path may be null
         // here.
         AssetBundleManager.UnloadAssetBundle(_assetBundleStruct.AssetBundlePath, false, false);
+    }
+
+    #endregion
+
+    #region Public Method
+
+    /// <summary>
+    /// Shows the gacha's title and end date, and loads its pickup image.
+    /// </summary>
+    public void Set(EventNoticeGachaDto data)
+    {
+        TitleText.text = data.Title;
+        DateText.text = string.Format("～ {0}", data.EndDate.ToString("MM/dd HH:mm"));
+        AssetBundlePath.GetGachaPickupObservable(GachaType.Diamond, data.ImageId, out _assetBundleStruct)
+            .Subscribe(OnSpriteLoaded, OnSpriteLoadError);
     }
 
     #endregion

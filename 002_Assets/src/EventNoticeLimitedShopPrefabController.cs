@@ -1,4 +1,5 @@
 using Assets.Scripts.AssetBundles;
+using Burst.Shared.Dto.Home;
 using static Burst.Shared.Common.AppCode;
 using UniRx;
 using UnityEngine;
@@ -35,6 +36,22 @@ public class EventNoticeLimitedShopPrefabController : MonoBehaviour
     {
         // Runs even if no image was loaded, with whatever path the struct holds.
         AssetBundleManager.UnloadAssetBundle(_assetBundleStruct.AssetBundlePath, false, false);
+    }
+
+    #endregion
+
+    #region Public Method
+
+    /// <summary>
+    /// Shows the shop's title, end date and items, and loads its image.
+    /// </summary>
+    public void Set(EventNoticeLimitedShopDto data)
+    {
+        TitleText.text = data.Title;
+        DateText.text = string.Format("～ {0}", data.EndDate.ToString("MM/dd HH:mm"));
+        DetailText.text = string.Join(System.Environment.NewLine, data.ItemNames ?? new string[0]);
+        AssetBundlePath.GetLimitedShopImageObservable(data.ImageId, out _assetBundleStruct)
+            .Subscribe(OnSpriteLoaded, ex => Image.enabled = false);
     }
 
     #endregion

@@ -10,7 +10,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Button = UnityEngine.UI.Button;
-using Core = Assets.Scripts.Core;
+using Assets.Scripts.Core.EasingFunctions;
 using System.Collections;
 
 public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorController>
@@ -628,7 +628,7 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
 	
 	private IEnumerator UpTitlePanelCoroutine()
 	{
-		var function = Core.EasingFunctions.EasingFunctionFactory.Create(Core.EasingFunctions.EaseType.EaseInExpo);
+		var function = EasingFunctionFactory.Create(EaseType.EaseInExpo);
 		
 		var startTime = Time.time;
 		while (this.TitlePanel.transform.localPosition.y < this._defaultTitlePanelLocalPositionY)
@@ -651,7 +651,7 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
 			yield break;
 		}
 
-		var function = Core.EasingFunctions.EasingFunctionFactory.Create(Core.EasingFunctions.EaseType.EaseOutExpo);
+		var function = EasingFunctionFactory.Create(EaseType.EaseOutExpo);
 
 		var startTime = Time.time;
 		while (this.TitlePanel.transform.localPosition.y > this._defaultTitlePanelLocalPositionY - _dropHeight)
@@ -667,7 +667,7 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
 
 	private IEnumerator UpSubTitlePanelCoroutine()
 	{
-        var function = Core.EasingFunctions.EasingFunctionFactory.Create(Core.EasingFunctions.EaseType.EaseInExpo);
+        var function = EasingFunctionFactory.Create(EaseType.EaseInExpo);
 
         var startTime = Time.time;
         while (this.SubTitlePanel.transform.localPosition.y < this._defaultSubTitlePanelLocalPositionY)
@@ -688,7 +688,7 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
             yield break;
 		}
 
-		var function = Core.EasingFunctions.EasingFunctionFactory.Create(Core.EasingFunctions.EaseType.EaseOutExpo);
+		var function = EasingFunctionFactory.Create(EaseType.EaseOutExpo);
 
         var startTime = Time.time;
         while (this.SubTitlePanel.transform.localPosition.y > _defaultSubTitlePanelLocalPositionY - this._dropHeight * 2)
@@ -706,7 +706,7 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
     
 	#region Fade Canvas
 	
-	public UniRx.IObservable<Unit> FadeInCanvasGroup()
+	public IObservable<Unit> FadeInCanvasGroup()
     {
         return ShowCanvasParallel().ToObservable();
     }
@@ -754,10 +754,10 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
 
 	    // The "Animation" preference defaults to on. When it is off, the group is left at alpha 1
 	    // with no tween.
-	    if (PlayerPrefsExtension2.GetBool("Animation", true))
+	    if (PlayerPrefsExtensions.GetBool("Animation", true))
         {
             bool isComplete = false;
-            canvasGroup.Show().Subscribe(x => isComplete = true);
+            canvasGroup.Show(); isComplete = true;
             while (!isComplete)
             {
                 yield return null;
@@ -776,7 +776,7 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
 			yield break;
 		}
 		bool isComplete = false;
-        canvasGroup.Hide().Subscribe(x => isComplete = true);
+        canvasGroup.Hide(); isComplete = true;
 		while (!isComplete)
 		{
 			yield return null;
@@ -801,5 +801,23 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
             () => { Prime31.EtceteraAndroid.openReviewPageInPlayStore(false); },
             "今はしない");
         PlayerPrefs.SetInt("5acisB61H%&/6Y#J", 1);
+    }
+
+    /// <summary>
+    /// バトル開始パラメータをサーバーへ送り、バトル情報を受け取る
+    /// </summary>
+    public IEnumerator CreateBattleParameterToServer(Burst.Shared.Dto.Battle.CreateBattleParameter parameter, Action<Burst.Shared.Dto.Battle.Core.BattleApiModel> onSuccess, Action<Exception> onError)
+    {
+        yield return ObservableAPI.PostApiAsync<Burst.Shared.Dto.Battle.CreateBattleParameter, Burst.Shared.Dto.Battle.Core.BattleApiModel>("api/BattleApi/CreateBattle", parameter)
+            .StartAsCoroutine(onSuccess, onError);
+    }
+
+    /// <summary>
+    /// マルチクエストのバトル開始パラメータをサーバーへ送り、バトル情報を受け取る
+    /// </summary>
+    public IEnumerator CreateBattleParameterMultiQuestToServer(Burst.Shared.Dto.Battle.CreateBattleParameter parameter, Action<Burst.Shared.Dto.Battle.Core.BattleApiModel> onSuccess, Action<Exception> onError)
+    {
+        yield return ObservableAPI.PostApiAsync<Burst.Shared.Dto.Battle.CreateBattleParameter, Burst.Shared.Dto.Battle.Core.BattleApiModel>("api/BattleApi/CreateMultiQuestBattle", parameter)
+            .StartAsCoroutine(onSuccess, onError);
     }
 }

@@ -179,7 +179,7 @@ public class GlobalNavigatorSubMenuManager : SingletonMonoBehaviour<GlobalNaviga
 
 		DiamondGachaButton.OnClickAsObservable().Subscribe(a => GlobalObject.Instance.GachaType = GachaType.Diamond);
 
-		FriendPointGachaButton.OnClickAsObservable().Subscribe(a => GlobalObject.Instance.GachaType = GachaType.Friend);
+		FriendPointGachaButton.OnClickAsObservable().Subscribe(a => GlobalObject.Instance.GachaType = GachaType.FriendPoint);
 
 		TradeButton.OnClickAsObservable().Subscribe(a =>
 		{
@@ -432,7 +432,7 @@ public class GlobalNavigatorSubMenuManager : SingletonMonoBehaviour<GlobalNaviga
 
 		// Voice.AZ_Empty means no voice line is played.
 		if (_voice != Voice.AZ_Empty) {
-			SoundManager.Instance.PlayVoice(_voice);
+			gameObject.PlayVoiceAsync(_voice).Subscribe();
 		}
 
 		var canvas = targetObj.GetComponentInChildren<Canvas>();

@@ -14,10 +14,8 @@ using Mobage;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
-using FlexibleAppSettings = Burst.Shared.Dto.Configuration.FlexibleAppSettings;
 using Home = Burst.Shared.Dto.Home;
 using Team = Burst.Shared.Dto.Team;
-using Assets.Scripts.Models;
 using FlexibleAppSettingsItem = Burst.Shared.Dto.Configuration.FlexibleAppSettingsItem;
 
 /// <summary>
@@ -139,7 +137,7 @@ public class GlobalObject : SingletonMonoBehaviour<GlobalObject> {
 	public bool IsTutorial {
 		get {
 			// A missing tutorial record counts as still being in the tutorial.
-			return TutorialUser == null || TutorialUser.TutorialStatus != TutorialStatus.チュートリアル終了;
+			return TutorialUser == null || TutorialUser.TutorialStatus != TutorialState.End;
 		}
 	}
 	public TutorialUserDto TutorialUser { get; set; }
@@ -227,10 +225,10 @@ public class GlobalObject : SingletonMonoBehaviour<GlobalObject> {
 	/// ガチャを引くときのタイプ
 	/// 無料・ジェム・チケットのどれか
 	/// </summary>
-	private GachaType _gachaType = GachaType.ジェム;
+	private GachaType _gachaType = GachaType.Diamond;
 	public GachaType GachaType { get { return _gachaType; } set { _gachaType = value; } }
 
-	public UITimelineListManager.TimelineListType? TimelineListType { get; set; }
+	public TimelineListType? TimelineListType { get; set; }
 
 	/// <summary>
 	/// 経験値マスター
@@ -293,10 +291,10 @@ public class GlobalObject : SingletonMonoBehaviour<GlobalObject> {
 				default:
 					return result.ToArray();
 				case SortCondition.強化用:
-					return result.Where(x => x.CharacterMasterDto.CharacterUseType == CharacterUseType.強化用).ToArray();
+					return result.Where(x => x.CharacterMasterDto.CharacterUseType == CharacterUseType.Fusion).ToArray();
 				case SortCondition.売却用:
 					return
-						result.Where(x => x.CharacterMasterDto.CharacterUseType == CharacterUseType.売却用).ToArray();
+						result.Where(x => x.CharacterMasterDto.CharacterUseType == CharacterUseType.Sell).ToArray();
 				case SortCondition.鍵つき:
 					return result.Where(x => x.Lock).ToArray();
 			}
@@ -344,7 +342,7 @@ public class GlobalObject : SingletonMonoBehaviour<GlobalObject> {
 
 		return m
 				.Paginate(pageSize, currentPage)
-				.GroupBy(x => UniRx.Tuple.Create(x.CharacterMasterDto.SkillMasterDto.DispOrder, x.CharacterMasterDto.SkillMasterDto.Name))
+				.GroupBy(x => Tuple.Create(x.CharacterMasterDto.SkillMasterDto.DispOrder, x.CharacterMasterDto.SkillMasterDto.Name))
 				.Select(x =>
 				{
 					var request = new CharacterIconGroupingStruct();
@@ -413,7 +411,7 @@ public class GlobalObject : SingletonMonoBehaviour<GlobalObject> {
 
 		return m
 				.Paginate(pageSize, currentPage)
-				.GroupBy(x => UniRx.Tuple.Create(x.PassiveSkillMaster.DispOrder, x.PassiveSkillMaster.Name))
+				.GroupBy(x => Tuple.Create(x.PassiveSkillMaster.DispOrder, x.PassiveSkillMaster.Name))
 				.Select(x =>
 				{
 					var request = new CharacterIconGroupingStruct();
@@ -749,6 +747,16 @@ public class GlobalObject : SingletonMonoBehaviour<GlobalObject> {
         ElementTypeConditionReactiveProperty.Value = ElementType.なし;
         SortConditionReactiveProperty.Value = SortCondition.なし;
     }
+
+    /// <summary>
+    /// サーバーと同期した現在時刻
+    /// </summary>
+    public DateTime ServerTime { get { return NtpDateTime.Instance.Now; } }
+
+    /// <summary>
+    /// 端末の現在時刻
+    /// </summary>
+    public DateTime AppTime { get { return DateTime.Now; } }
 
     public TimeSpan CalcHealActionPointTimeSpan()
     {

@@ -17,7 +17,7 @@ public class GlobalSceneHistory : SingletonMonoBehaviour<GlobalSceneHistory>
   /// </summary>
   private class SceneOrAction
   {
-    internal UniRx.Tuple<string, object> Scene { get; set; }
+    internal Tuple<string, object> Scene { get; set; }
 
     internal Action Action { get; set; }
   }
@@ -52,7 +52,7 @@ public class GlobalSceneHistory : SingletonMonoBehaviour<GlobalSceneHistory>
   /// </summary>
   public static void AddHistory(string sceneName, object parameter = null)
   {
-    SceneOrActions.Push(new SceneOrAction { Scene = UniRx.Tuple.Create(sceneName, parameter) });
+    SceneOrActions.Push(new SceneOrAction { Scene = Tuple.Create(sceneName, parameter) });
   }
 
   /// <summary>

@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets.Scripts.Common.Util;
 using Assets.Scripts.Components.Common;
 using UnityEngine;
 using UnityEngine.EventSystems;

@@ -45,6 +45,50 @@ public class NoticeLongController : MonoBehaviour
 
     private bool _backKeyEnabledWhenOpen;
 
+    /// <summary>
+    /// Fills in the texts and actions and shows the notice from its top; a button shows only when
+    /// it has a text. While a cancel button shows, the back key cancels.
+    /// </summary>
+    public void Create(string titleText, string detailText, string okButtonText, UnityEngine.Events.UnityAction okButtonAction, string cancelButtonText, UnityEngine.Events.UnityAction cancelButtonAction, bool isScrollbarEnabled)
+    {
+        this.TitleText.text = titleText;
+        this.DetailText.text = detailText;
+        this.OKButtonText.text = okButtonText;
+        this.CancelButtonText.text = cancelButtonText;
+        this.OKButtonAction = okButtonAction;
+        this.CancelButtonAction = cancelButtonAction;
+        this.IsShowOKButton = !string.IsNullOrEmpty(okButtonText);
+        this.IsShowCancelButton = !string.IsNullOrEmpty(cancelButtonText);
+        this.OKButton.gameObject.SetActive(this.IsShowOKButton);
+        this.CancelButton.gameObject.SetActive(this.IsShowCancelButton);
+        this.OKButton.onClick.RemoveAllListeners();
+        this.OKButton.onClick.AddListener(OnClickOk);
+        this.CancelButton.onClick.RemoveAllListeners();
+        this.CancelButton.onClick.AddListener(OnClickCancel);
+        this.ScrollRect.vertical = isScrollbarEnabled;
+        this.ScrollRect.verticalNormalizedPosition = 1f;
+        this._doAction = false;
+        this._action = null;
+
+        if (this.IsShowCancelButton)
+        {
+            GlobalSceneHistory.AddAction(() => Hide(CancelButtonAction));
+        }
+
+        Show();
+        this.Animator.Play(AnimationNameEnable);
+    }
+
+    public void OnClickOk()
+    {
+        if (this.IsShowCancelButton)
+        {
+            GlobalSceneHistory.DeleteLatestHistory();
+        }
+        _action = OKButtonAction;
+        OnHide();
+    }
+
     public void OnClickCancel()
     {
         if (this.IsShowCancelButton)

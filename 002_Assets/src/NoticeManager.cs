@@ -1,9 +1,7 @@
-using Assets.Scripts.Common.Tool;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
 using System;
 using System.Collections;
-using Assets.Scripts.Events;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
@@ -93,7 +91,7 @@ public class NoticeManager : MonoBehaviour
         }
     }
 
-    public void CreateNoticeShort(string titleText, string detailText , bool isHide , UnityAction completeAction = null)
+    public void CreateNoticeShort(string titleText, string detailText , bool isHide = true, UnityAction completeAction = null)
     {
         // The complete action runs one end-of-frame after the short notice has been created.
         this.StartCoroutineContinue(

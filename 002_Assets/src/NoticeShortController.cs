@@ -52,6 +52,65 @@ public class NoticeShortController : MonoBehaviour
 
     private bool _backKeyEnabledWhenOpen;
 
+    /// <summary>
+    /// Fills in the texts and actions; a button shows only when it has a text. While a cancel
+    /// button shows, the back key cancels; otherwise the back key is off until the notice hides.
+    /// With isHide the notice shows for 2 s and hides again, with no button.
+    /// </summary>
+    public void Create(string titleText, string detailText, string okButtonText, UnityAction okButtonAction, string cancelButtonText, UnityAction cancelButtonAction, string otherButtonText, UnityAction otherButtonAction, bool isHide)
+    {
+        this.TitleText.text = titleText;
+        this.DetailText.text = detailText;
+        this.OKButtonText.text = okButtonText;
+        this.CancelButtonText.text = cancelButtonText;
+        this.OtherButtonText.text = otherButtonText;
+        this.OKButtonAction = okButtonAction;
+        this.CancelButtonAction = cancelButtonAction;
+        this.OtherButtonAction = otherButtonAction;
+        this._isShowOkButton = !isHide && !string.IsNullOrEmpty(okButtonText);
+        this._isShowCancelButton = !isHide && !string.IsNullOrEmpty(cancelButtonText);
+        this._isShowOtherButton = !isHide && !string.IsNullOrEmpty(otherButtonText);
+        this.OkButton.gameObject.SetActive(this._isShowOkButton);
+        this.CancelButton.gameObject.SetActive(this._isShowCancelButton);
+        this.OtherButton.gameObject.SetActive(this._isShowOtherButton);
+        this.OkButton.onClick.RemoveAllListeners();
+        this.OkButton.onClick.AddListener(OnClickOk);
+        this.CancelButton.onClick.RemoveAllListeners();
+        this.CancelButton.onClick.AddListener(OnClickCancel);
+        this.OtherButton.onClick.RemoveAllListeners();
+        this.OtherButton.onClick.AddListener(OnClickOtherButton);
+        this._doAction = false;
+        this._action = null;
+
+        this._backKeyEnabledWhenOpen = GlobalSceneHistory.Instance && GlobalSceneHistory.Instance.BackKeyEnabled;
+        if (this._isShowCancelButton)
+        {
+            GlobalSceneHistory.AddAction(() => Hide(CancelButtonAction));
+        }
+        else if (this._backKeyEnabledWhenOpen)
+        {
+            GlobalSceneHistory.Instance.BackKeyEnabled = false;
+        }
+
+        if (isHide)
+        {
+            StartCoroutine(ShowAndHide());
+            return;
+        }
+        Show();
+        OnButtonActive();
+    }
+
+    public void OnClickOk()
+    {
+        if (this._isShowCancelButton)
+        {
+            GlobalSceneHistory.DeleteLatestHistory();
+        }
+        _action = OKButtonAction;
+        Hide();
+    }
+
     public void OnClickCancel()
     {
         if (this._isShowCancelButton)

@@ -393,20 +393,20 @@ public static class ObservableAPI
                     {
                         switch ((ApiErrorCode) data.ApiErrorCode)
                         {
-                            case ApiErrorCode.Handled:
+                            case ApiErrorCode.None:
                                 observer.OnError(new ApiHandledErrorException(data.ErrorMessage));
                                 break;
                             case ApiErrorCode.Maintenance:
                                 observer.OnError(new ApiMaintenanceException(data.ErrorMessage));
                                 break;
-                            case ApiErrorCode.ForcedUpdate:
+                            case ApiErrorCode.VersionUpdate:
                                 // The forced-update URL must be stored before OnError, so handlers
                                 // that catch ApiForcedUpdateException can read it; if the header
                                 // is absent it is set to an empty string.
                                 ApiUtil.ForcedUpdateUrl = !www.responseHeaders.ContainsKey("X-FORCEDUPDATEURL") ? string.Empty : www.responseHeaders["X-FORCEDUPDATEURL"];
                                 observer.OnError(new ApiForcedUpdateException(data.ErrorMessage));
                                 break;
-                            case ApiErrorCode.SERVERRECYCLING:
+                            case ApiErrorCode.ServerRecycling:
                                 observer.OnError(new ServerRecyclingException(data.ErrorMessage));
                                 break;
                             default:
@@ -415,7 +415,7 @@ public static class ObservableAPI
                                 // "エラーコード[42]".
                                 switch ((ApiErrorCode)data.ApiErrorCode)
                                 {
-                                    case ApiErrorCode.RedirectToTop:
+                                    case ApiErrorCode.RedirectTop:
                                         observer.OnError(new ApiRedirectTopException(data.ErrorMessage));
                                         break;
                                     case ApiErrorCode.UserDataTransferred:
@@ -504,23 +504,23 @@ public static class ObservableAPI
                     {
                         switch ((ApiErrorCode)data.ApiErrorCode)
                         {
-                            case ApiErrorCode.Handled:
+                            case ApiErrorCode.None:
                                 observer.OnError(new ApiHandledErrorException(data.ErrorMessage));
                                 break;
                             case ApiErrorCode.Maintenance:
                                 observer.OnError(new ApiMaintenanceException(data.ErrorMessage));
                                 break;
-                            case ApiErrorCode.ForcedUpdate:
+                            case ApiErrorCode.VersionUpdate:
                                 ApiUtil.ForcedUpdateUrl = !www.responseHeaders.ContainsKey("X-FORCEDUPDATEURL") ? string.Empty : www.responseHeaders["X-FORCEDUPDATEURL"];
                                 observer.OnError(new ApiForcedUpdateException(data.ErrorMessage));
                                 break;
-                            case ApiErrorCode.SERVERRECYCLING:
+                            case ApiErrorCode.ServerRecycling:
                                 observer.OnError(new ServerRecyclingException(data.ErrorMessage));
                                 break;
                             default:
                                 switch ((ApiErrorCode)data.ApiErrorCode)
                                 {
-                                    case ApiErrorCode.RedirectToTop:
+                                    case ApiErrorCode.RedirectTop:
                                         observer.OnError(new ApiRedirectTopException(data.ErrorMessage));
                                         break;
                                     case ApiErrorCode.UserDataTransferred:

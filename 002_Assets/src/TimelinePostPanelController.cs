@@ -571,27 +571,6 @@ public partial class TimelinePostPanelController : MonoBehaviour
 }
 
 /// <summary>
-/// タイムラインのパラメーター
-/// </summary>
-public class TimelineSceneParams
-{
-    /// <summary>
-    /// 指定ユーザーID;
-    /// </summary>
-    public int? TargetUid { get; set; }
-
-    /// <summary>
-    /// 背景ダブルクリック時の動作
-    /// </summary>
-    public UnityEngine.Events.UnityAction BackAction { get; set; }
-
-    /// <summary>
-    /// チームタイムラインの場合は、true
-    /// </summary>
-    public bool IsTeam { get; set; }
-}
-
-/// <summary>
 /// タイムライン投稿時のパラメーター
 /// </summary>
 public class TimelinePostParams

@@ -39,20 +39,6 @@ public class UITimelineListManager : SingletonMonoBehaviour<UITimelineListManage
     public GameObject ListMenuPanel;
     
     /// <summary>
-    /// タイムラインリストタイプ
-    /// </summary>
-    public enum TimelineListType
-    {
-        /// <summary>
-        /// The order of these values is the index into Buttons and ListPanelControllers, so
-        /// reordering them changes which button shows which panel.
-        /// </summary>
-        人気,
-        フレンドとチーム,
-        新着
-    }
-    
-    /// <summary>
     /// 現在のタイムラインリストタイプ
     /// </summary>
     public TimelineListType CurrentType;

@@ -46,7 +46,7 @@ public class UITimelineListPanelController : MonoBehaviour
     /// <summary>
     /// リストのタイプ
     /// </summary>
-    public UITimelineListManager.TimelineListType Type;
+    public TimelineListType Type;
     
     /// <summary>
     /// 取得できるデータないときにでる文字(フレンド)
@@ -82,13 +82,13 @@ public class UITimelineListPanelController : MonoBehaviour
         // ApiUrl value set there.
         switch (Type)
         {
-            case UITimelineListManager.TimelineListType.人気:
+            case TimelineListType.人気:
                 ApiUrl = "api/TimelineApi/GetRankingList/";
                 break;
-            case UITimelineListManager.TimelineListType.フレンドとチーム:
+            case TimelineListType.フレンドとチーム:
                 ApiUrl = "api/TimelineApi/GetFriendAndTeamList/";
                 break;
-            case UITimelineListManager.TimelineListType.新着:
+            case TimelineListType.新着:
                 ApiUrl = "api/TimelineApi/GetNewArrivalList/";
                 break;
         }

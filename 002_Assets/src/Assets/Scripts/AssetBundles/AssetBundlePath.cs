@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Core;
@@ -59,12 +60,12 @@ namespace Assets.Scripts.AssetBundles {
     /// </summary>
     private static readonly Dictionary<GvGSanctuaryType, string> GvGBossImageDict =
       new Dictionary<GvGSanctuaryType, string> {
-        {GvGSanctuaryType.Light, "1024light"},
-        {GvGSanctuaryType.Darkness, "1024darkness"},
-        {GvGSanctuaryType.Wood, "1024wood"},
-        {GvGSanctuaryType.Water, "1024water"},
-        {GvGSanctuaryType.Fire, "1024fire"},
-        {GvGSanctuaryType.God, "1024nothing"},
+        {GvGSanctuaryType.光の聖域, "1024light"},
+        {GvGSanctuaryType.闇の聖域, "1024darkness"},
+        {GvGSanctuaryType.木の聖域, "1024wood"},
+        {GvGSanctuaryType.水の聖域, "1024water"},
+        {GvGSanctuaryType.火の聖域, "1024fire"},
+        {GvGSanctuaryType.無の聖域, "1024nothing"},
       };
 
     /// <summary>
@@ -74,42 +75,42 @@ namespace Assets.Scripts.AssetBundles {
     /// </summary>
     public static AssetBundleStruct GetItemAssetBundleStruct(EquipCategory equipCategory, int equipId) {
       switch (equipCategory) {
-        // Gold and Diamond both map to the frameless diamond asset.
-        case EquipCategory.Gold:
+        // Free and paid diamonds both map to the frameless diamond asset.
+        case EquipCategory.無料ダイヤ:
           return new AssetBundleStruct {
             AssetBundlePath = CommonItems,
             AssetName = "DiamondNoFrame"
           };
-        case EquipCategory.Diamond:
+        case EquipCategory.有料ダイヤ:
           // 枠なし用に追加
           return new AssetBundleStruct {
             AssetBundlePath = CommonItems,
             AssetName = "DiamondNoFrame"
           };
-        // Friendship maps to the framed gold icon.
-        case EquipCategory.Friendship:
+        // ゴルド maps to the framed gold icon.
+        case EquipCategory.ゴルド:
           return Gold(ImageWithFrame.On);
-        case EquipCategory.FriendPoint:
+        case EquipCategory.フレンドポイント:
           return FriendPoint(ImageWithFrame.On);
 
-        case EquipCategory.PartyCost:
+        case EquipCategory.パーティコスト:
           return PartyCost;
-        case EquipCategory.Avatar:
-          // For Avatar, equipId is passed through as the character id.
+        case EquipCategory.キャラクター:
+          // For キャラクター, equipId is passed through as the character id.
           return CharacterAssetBundle.GetIconAssetBundlePath(equipId);
-        case EquipCategory.Evolution:
+        case EquipCategory.強化アイテム:
           return PlusItem(equipId);
-        case EquipCategory.QuestTicket:
+        case EquipCategory.チケット:
           return QuestTicket(equipId);
-        // Evolution maps to the plus-item bundle, while Evolution2 maps to the evolution-item
+        // 強化アイテム maps to the plus-item bundle, while 進化アイテム maps to the evolution-item
         // bundle.
-        case EquipCategory.Evolution2:
+        case EquipCategory.進化アイテム:
           return EvolutionItem(equipId);
-        case EquipCategory.RaidCoin:
+        case EquipCategory.レイドトークン:
           return RaidCash(equipId);
-        case EquipCategory.CharacterBox:
+        case EquipCategory.キャラクター所持上限:
           return CharacterBox;
-        case EquipCategory.SetItem:
+        case EquipCategory.アイテムセット:
           return SetItems;
         default:
           return DefaultPresent();
@@ -663,10 +664,10 @@ namespace Assets.Scripts.AssetBundles {
       // "gacha//{imageId}". For example, imageId 12 would give "gacha//12".
       var directory = string.Empty;
       switch (gachaType) {
-        case GachaType.dia:
+        case GachaType.Diamond:
           directory = "dia";
           break;
-        case GachaType.friend:
+        case GachaType.FriendPoint:
           directory = "friend";
           break;
       }
@@ -687,6 +688,17 @@ namespace Assets.Scripts.AssetBundles {
     public static IObservable<Sprite> GetGachaPickupObservable(GachaType gachaType, int imageId, out AssetBundleStruct assetBundleStruct, IProgress<float> progress = null) {
       assetBundleStruct = GachaPickup(gachaType, imageId);
       return ObservableAssetBundle.LoadAssetBundleAsync<Sprite>(assetBundleStruct);
+    }
+
+    /// <summary>
+    /// 期間限定ショップ画像。読み込めたスプライトを onLoaded に渡す
+    /// </summary>
+    public static System.Collections.IEnumerator ShopBattlePassImage(string imagePath, Action<Sprite> onLoaded) {
+      var assetBundleStruct = new AssetBundleStruct {
+        AssetBundlePath = $"shop/limited/{imagePath}",
+        AssetName = imagePath
+      };
+      yield return ObservableAssetBundle.LoadAssetBundleAsync<Sprite>(assetBundleStruct).StartAsCoroutine(onLoaded, ex => { });
     }
 
     /// <summary>
@@ -761,22 +773,22 @@ namespace Assets.Scripts.AssetBundles {
       // "profile/" with an empty asset name.
       var assetBundleStructName = string.Empty;
       switch (elementType) {
-        case ElementType.dark:
+        case ElementType.闇:
           assetBundleStructName = "dark";
           break;
-        case ElementType.light:
+        case ElementType.光:
           assetBundleStructName = "light";
           break;
-        case ElementType.tree:
+        case ElementType.木:
           assetBundleStructName = "tree";
           break;
-        case ElementType.water:
+        case ElementType.水:
           assetBundleStructName = "water";
           break;
-        case ElementType.fire:
+        case ElementType.火:
           assetBundleStructName = "fire";
           break;
-        case ElementType.vacuity:
+        case ElementType.無:
           assetBundleStructName = "vacuity";
           break;
       }

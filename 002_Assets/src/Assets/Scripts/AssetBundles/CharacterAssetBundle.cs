@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using static Burst.Shared.Common.AppCode;
 using UniRx;

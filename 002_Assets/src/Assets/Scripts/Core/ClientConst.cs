@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using static Burst.Shared.Common.AppCode;
@@ -227,13 +228,13 @@ namespace Assets.Scripts.Core {
         /// <summary>
         /// 属性に紐づく配色の定義
         /// </summary>
-        public static Dictionary<ElementType, UniRx.Tuple<Color32, Color32>> ElementBackgroundColorways = new Dictionary<ElementType, UniRx.Tuple<Color32, Color32>> {
-            {ElementType.Fire, new UniRx.Tuple<Color32, Color32>(new Color32(255, 30, 30, 255), new Color32(200, 0, 0, 255))},
-            {ElementType.Water, new UniRx.Tuple<Color32, Color32>(new Color32(0, 100, 255, 255), new Color32(0, 0, 255, 255))},
-            {ElementType.Tree, new UniRx.Tuple<Color32, Color32>(new Color32(130, 230, 0, 255), new Color32(100, 200, 0, 255))},
-            {ElementType.Dark, new UniRx.Tuple<Color32, Color32>(new Color32(170, 0, 200, 255), new Color32(110, 0, 130, 255))},
-            {ElementType.Light, new UniRx.Tuple<Color32, Color32>(new Color32(255, 255, 0, 255), new Color32(255, 220, 0, 255))},
-            {ElementType.Colorless, new UniRx.Tuple<Color32, Color32>(new Color32(120, 120, 120, 255), new Color32(90, 90, 90, 255))},
+        public static Dictionary<ElementType, Tuple<Color32, Color32>> ElementBackgroundColorways = new Dictionary<ElementType, Tuple<Color32, Color32>> {
+            {ElementType.火, new Tuple<Color32, Color32>(new Color32(255, 30, 30, 255), new Color32(200, 0, 0, 255))},
+            {ElementType.水, new Tuple<Color32, Color32>(new Color32(0, 100, 255, 255), new Color32(0, 0, 255, 255))},
+            {ElementType.木, new Tuple<Color32, Color32>(new Color32(130, 230, 0, 255), new Color32(100, 200, 0, 255))},
+            {ElementType.闇, new Tuple<Color32, Color32>(new Color32(170, 0, 200, 255), new Color32(110, 0, 130, 255))},
+            {ElementType.光, new Tuple<Color32, Color32>(new Color32(255, 255, 0, 255), new Color32(255, 220, 0, 255))},
+            {ElementType.無, new Tuple<Color32, Color32>(new Color32(120, 120, 120, 255), new Color32(90, 90, 90, 255))},
         };
 
         /// <summary>
@@ -245,13 +246,13 @@ namespace Assets.Scripts.Core {
         /// 属性を表示する際の文言定義
         /// </summary>
         public static readonly Dictionary<ElementType, string> ElementTypeConditionLabels = new Dictionary<ElementType, string> {
-            {ElementType.All, string.Empty},
-            {ElementType.Fire, "火"},
-            {ElementType.Water, "水"},
-            {ElementType.Tree, "木"},
-            {ElementType.Dark, "闇"},
-            {ElementType.Light, "光"},
-            {ElementType.Colorless, "無"},
+            {ElementType.なし, string.Empty},
+            {ElementType.火, "火"},
+            {ElementType.水, "水"},
+            {ElementType.木, "木"},
+            {ElementType.闇, "闇"},
+            {ElementType.光, "光"},
+            {ElementType.無, "無"},
         };
 
         /// <summary>
@@ -295,12 +296,12 @@ namespace Assets.Scripts.Core {
         /// プッシュ通知定義
         /// </summary>
         public static readonly Dictionary<PushNotificationCategory, string> PushNotificationNames = new Dictionary<PushNotificationCategory, string> {
-            {PushNotificationCategory.Message, "トーク"},
-            {PushNotificationCategory.Friend, string.Join(System.Environment.NewLine, new [] { "フレンド", "申請" })},
-            {PushNotificationCategory.AuthPoint, "AP全回復"},
-            {PushNotificationCategory.Event, string.Join(System.Environment.NewLine, new [] { "イベント", "開始" })},
-            {PushNotificationCategory.Raid, "レイド開始"},
-            {PushNotificationCategory.Timeline, "自分のタイムライン"},
+            {PushNotificationCategory.Talk, "トーク"},
+            {PushNotificationCategory.FriendApply, string.Join(System.Environment.NewLine, new [] { "フレンド", "申請" })},
+            {PushNotificationCategory.ApFullRecovery, "AP全回復"},
+            {PushNotificationCategory.EventStart, string.Join(System.Environment.NewLine, new [] { "イベント", "開始" })},
+            {PushNotificationCategory.RaidStartToTeamMember, "レイド開始"},
+            {PushNotificationCategory.UserTimeline, "自分のタイムライン"},
             {PushNotificationCategory.TeamTimeline, "チームタイムライン"},
             {PushNotificationCategory.GvG, "聖戦"},
         };
@@ -309,24 +310,24 @@ namespace Assets.Scripts.Core {
         /// 自動売却設定定義
         /// </summary>
         public static readonly Dictionary<AutoSellFlags, string> AutoSellNames = new Dictionary<AutoSellFlags, string> {
-            {AutoSellFlags.N1 , "★１キャラ"},
-            {AutoSellFlags.N2 , "★２キャラ"},
-            {AutoSellFlags.N3 , "★３キャラ"},
-            {AutoSellFlags.GoldenBoar , "金ブタ"},
+            {AutoSellFlags.星1キャラ , "★１キャラ"},
+            {AutoSellFlags.星2キャラ , "★２キャラ"},
+            {AutoSellFlags.星3キャラ , "★３キャラ"},
+            {AutoSellFlags.金ブタ , "金ブタ"},
         };
 
         /// <summary>
         /// 進化アイテム定義
         /// </summary>
         public static readonly Dictionary<EvolutionItemCategory, Dictionary<int, string>> EvolutionItemNames = new Dictionary<EvolutionItemCategory, Dictionary<int, string>> {
-            {EvolutionItemCategory.Evolution, new Dictionary<int, string> {
+            {EvolutionItemCategory.進化アイテム, new Dictionary<int, string> {
                 {1, "進化の砂"},
                 {2, "進化の石"},
                 {3, "進化の岩石"},
                 {4, "進化の結晶"},
                 {5, "進化の隕石"},
             }},
-            {EvolutionItemCategory.Transformation, new Dictionary<int, string> {
+            {EvolutionItemCategory.聖域アイテム, new Dictionary<int, string> {
                 {1, "進化の勾玉"},
                 {2, "進化の鏡"},
                 {3, "進化の剣"},

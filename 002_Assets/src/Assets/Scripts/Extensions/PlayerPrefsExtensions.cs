@@ -20,6 +20,14 @@ namespace Assets.Scripts.Extensions
 		}
 
 		/// <summary>
+		/// bool を取得（1 で保存されていれば true）。キーが無ければ defaultValue
+		/// </summary>
+		public static bool GetBool(string key, bool defaultValue)
+		{
+			return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetInt(key) == 1 : defaultValue;
+		}
+
+		/// <summary>
 		/// クラスを取得
 		/// </summary>
 		/// <param name="key">キー</param>

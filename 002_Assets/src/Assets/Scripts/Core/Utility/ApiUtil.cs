@@ -210,6 +210,16 @@ namespace Assets.Scripts.Core.Utility
             }
         }
 
+        /// <summary>
+        /// APIへPOSTし、結果をonSuccessへ、失敗をonErrorへ渡す
+        /// </summary>
+        public static System.IDisposable Post<TParameter, TResult>(ApiUrl.Api<TParameter, TResult> api, TParameter parameter, System.Action<TResult> onSuccess, System.Action<System.Exception> onError)
+            where TParameter : class
+            where TResult : class
+        {
+            return ObservableAPI.PostApiAsync<TParameter, TResult>(api.Path, parameter).Subscribe(onSuccess, onError);
+        }
+
         public static void ShowNoticeForcedUpdate()
         {
             NoticeManager.Instance.CreateNotice(

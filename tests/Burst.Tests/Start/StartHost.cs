@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Assets.Scripts.Configuration;
+using GameServer;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Burst.Tests.Start
+{
+    /// <summary>
+    /// The host's part at the start, for tests: one game server stand-in for the test run on a
+    /// free port (asset-bundle URLs are kept once built, so the port stays the same), the
+    /// settings pointed at it, a fresh Unity stand-in and the Startup scene's root objects.
+    /// </summary>
+    internal static class StartHost
+    {
+        private static StandInServer _server;
+
+        public static string DataRoot { get; } = Path.Combine(Here(), "data");
+
+        private static string ResourcesRoot { get; } = Path.GetFullPath(Path.Combine(Here(), "..", "..", "..", "002_Assets", "Resources"));
+
+        public static StandInServer Server
+        {
+            get { return _server ?? (_server = new StandInServer(DataRoot, 0)); }
+        }
+
+        /// <summary>A fresh player and PlayerPrefs, the server answering from dataRoot.</summary>
+        public static void Begin(string dataRoot)
+        {
+            Player.Reset();
+            Player.ResourcesRoot = ResourcesRoot;
+            Player.ClockRate = 1;
+            Player.PersistentDataPath = Path.Combine(Path.GetTempPath(), "burst-start-" + Guid.NewGuid().ToString("N"));
+            Serve(dataRoot);
+        }
+
+        /// <summary>The server answering from dataRoot, the settings pointing at it.</summary>
+        public static void Serve(string dataRoot)
+        {
+            Server.DataRoot = dataRoot;
+            var settings = ClientSettings.Instance;
+            settings.AndroidApiUrl = Server.BaseUrl;
+            settings.NotGamingApiUrl = Server.BaseUrl + "notgaming/";
+            settings.AssetBundleUrl = Server.BaseUrl + "assetbundles/";
+        }
+
+        /// <summary>As stubs/UnityPlayer creates them.</summary>
+        public static void CreateStartupScene()
+        {
+            new GameObject("GlobalObject").AddComponent<GlobalObject>();
+            var navigator = new GameObject("GlobalNavigator");
+            navigator.AddComponent<Canvas>();
+            var canvasGroup = navigator.AddComponent<CanvasGroup>();
+            navigator.AddComponent<GlobalNavigatorController>().GlobalNavigatorCanvasGroup = canvasGroup;
+            navigator.AddComponent<GlobalSceneHistory>();
+            var notices = new GameObject("NoticeManager");
+            notices.transform.SetParent(navigator.transform, false);
+            notices.AddComponent<NoticeManager>().GlobalNavigatorCanvasGroup = canvasGroup;
+            new GameObject("Loading").AddComponent<Loading>();
+            new GameObject("StartupInitializer").AddComponent<StartupInitializer>();
+        }
+
+        private static string Here([CallerFilePath] string sourceFile = null)
+        {
+            return Path.GetDirectoryName(sourceFile);
+        }
+    }
+}
