@@ -94,7 +94,7 @@ public class RebirthDetailOverNoticeLongController : NoticeLongController
     icon.SetIconAlpha(EquipCharacterDtos.Any(x => x.CharacterId == dto.RebirthCharacterId));
   }
 
-  private UnityAction GetLongTapAction(GameObject target, QuestRebirthMaterialDto[] materialDtos)
+  private System.Action GetLongTapAction(GameObject target, QuestRebirthMaterialDto[] materialDtos)
   {
     // On long tap, hands this entry's position and materials to the rebirth icon popup.
     return () =>
