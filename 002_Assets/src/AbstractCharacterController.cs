@@ -145,13 +145,14 @@ public abstract class AbstractCharacterController : MonoBehaviour
     }
 
     /// <summary>
-    /// 攻撃し終えた（攻撃回数を使い切り、モーションも終わった）
+    /// 攻撃し終えた（攻撃回数を使い切り、モーションも終わった）。倒れている、気絶しているキャラクターは攻撃しない
     /// </summary>
     public bool IsAttackEnd
     {
         get
         {
             return !Character.IsAlive.Value ||
+                   Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Stun) ||
                    Attack.RestCount.Value <= 0 && !Attack.IsExecuting && !_isAttackMoving;
         }
     }
