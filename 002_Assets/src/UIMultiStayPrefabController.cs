@@ -15,6 +15,17 @@ public class UIMultiStayPrefabController : MonoBehaviour
 
     private IDisposable _disposableDot;
 
+    /// <summary>
+    /// 放置アラートの瞬きを、StopAnimation されるまで繰り返す
+    /// </summary>
+    public void StartAnimation()
+    {
+        _disposableDot = Observable.FromCoroutine<Unit>(ChangeAlpha)
+            .RepeatSafe()
+            .Subscribe(_ => { }, ex => { })
+            .AddTo(this);
+    }
+
     public IEnumerator StopAnimation()
     {
         if (_disposableDot == null)

@@ -142,6 +142,12 @@ public partial class UITeamRecruitManager : SingletonMonoBehaviour<UITeamRecruit
 
     #region Receiver
 
+    public void OnReceiveJoin(TeamPhotonPlayerProperties data)
+    {
+        // An applicant joined the room: shown as the waiting user.
+        SetTeamUserPrefab(data);
+    }
+
     public void OnReceiveLeaveSearcher()
     {
         if (_isReject)

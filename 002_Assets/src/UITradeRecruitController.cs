@@ -64,6 +64,15 @@ public class UITradeRecruitController : UITradeAbstractController
         });
     }
 
+	/// <summary>
+	/// 参加してきたユーザーを表示する（null で募集中の空き表示に戻す）
+	/// </summary>
+	public void SetTradeUserPrefab(TradePhotonPlayerProperties data)
+	{
+		StartCoroutine(TradeUserPrefabController.Set(data));
+		StatusText.SetActive(data != null);
+	}
+
     /// <summary>
     /// Only when the local player is alone in the room is the room left and TradeScene reloaded.
     /// TradePhotonEvents.Cancel is called in every case.
