@@ -8,7 +8,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills
 {
 	public class SkillEffectFactory
 	{
-		public static AbstractSkillEffect CreateInstance(BattleSkillMasterDto skillMaster, AbstractCharacterController trigger)
+		public static AbstractSkillEffect CreateInstance(BattleSkillMasterDto skillMaster, AbstractCharacterController trigger = null)
 		{
 			switch(skillMaster.Category)
 			{
