@@ -1,7 +1,9 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
+using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Arena;
 using UnityEngine;
 using UnityEngine.UI;
@@ -53,6 +55,42 @@ public class UIArenaTopController : MonoBehaviour
     #endregion
 
     #region Unity Method
+
+    /// <summary>
+    /// Fills the top page from the arena data once ArenaApiController has it, and wires the buttons.
+    /// </summary>
+    private IEnumerator Start()
+    {
+        var manager = SingletonMonoBehaviour<UIArenaTopManager>.Instance;
+        while (manager.ApiController.ArenaDto == null)
+        {
+            yield return null;
+        }
+
+        var arenaDto = manager.ApiController.ArenaDto;
+        _userArenaDto = arenaDto.UserArenaDto;
+        SetArenaTitle(arenaDto.ArenaMasterDto.ArenaRankName);
+        SetPartyLimit(arenaDto.ArenaMasterDto.LimitRarity, arenaDto.ArenaMasterDto.LimitDeckCost);
+        SetArenaTicket(_userArenaDto.ArenaQuestTicketDto.QuestTicketMaster.Name, _userArenaDto.ArenaQuestTicketDto.ItemCount);
+
+        // The arena party's characters by slot; an empty slot shows no character.
+        for (var i = 0; i < CharacterIconPrefabs.Length; i++)
+        {
+            var detail = arenaDto.UserArenaDeckDetailDtos.FirstOrDefault(x => (int)x.DeckPositionId == i + 1);
+            CharacterIconPrefabs[i].GetComponent<CharacterIconController>().Set(detail == null ? null : detail.UserEquipCharacter);
+        }
+
+        RankListButton.OnClickResistOverlapAction(manager.OnShowArenaRankReward);
+        MemberChangeButton.OnClickResistOverlapAction(() =>
+        {
+            // The member change screen edits the arena party under the arena's limits.
+            SingletonMonoBehaviour<GlobalObject>.Instance.ArenaMasterDto = arenaDto.ArenaMasterDto;
+            SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("PartyMemberChangeScene");
+        });
+        BattleStartButton.OnClickResistOverlapAction(manager.OnClickBattleStart);
+
+        yield return StartCoroutine(CreateTips());
+    }
 
     private IEnumerator CreateTips()
     {
