@@ -205,6 +205,27 @@ public class CharacterIconController : MonoBehaviour, IPointerDownHandler, IPoin
     }
 
     /// <summary>
+    /// 強化合成: 素材選択中は素材にできないキャラ（編成中・ロック中）を半透明にする
+    /// </summary>
+    public void SetAdditionalForFusion()
+    {
+        var manager = SingletonMonoBehaviour<CharacterIconManager>.Instance;
+        // The alpha set for choosing the base (a fully enhanced character is dimmed) comes back
+        // when the base is chosen again.
+        var baseChoiceAlpha = CanvasGroup.alpha;
+        SetAdditional(() => manager.IsFixedBaseCharacter.Subscribe(isFixed =>
+        {
+            if (!isFixed)
+            {
+                CanvasGroup.alpha = baseChoiceAlpha;
+                return;
+            }
+            var blocked = UserEquipCharacter != null && (_isInParty || UserEquipCharacter.Lock);
+            CanvasGroup.alpha = blocked ? 0.5f : 1f;
+        }));
+    }
+
+    /// <summary>
     /// 表示項目に応じた説明文
     /// </summary>
     public string GetDescription(SortDisplay sortDisplay)

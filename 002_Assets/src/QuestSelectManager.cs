@@ -69,6 +69,10 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
     public int SelectedDeckId { get; set; }
     public string InputPassCode { get; set; }
     public GvGSanctuaryType SelectedSanctuaryType { get; protected set; }
+    /// <summary>
+    /// True while a request runs; the deck select screen turns the back button and key off then.
+    /// </summary>
+    public ReactiveProperty<bool> IsProcessing { get; } = new BoolReactiveProperty();
 
     private IEnumerator Start()
     {

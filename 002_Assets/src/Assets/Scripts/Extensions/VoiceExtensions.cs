@@ -26,6 +26,14 @@ namespace Assets.Scripts.Extensions
             return Observable.FromCoroutine<Unit>((observer, cancel) => VoiceController.PlayAsync(observer, cancel, voices, delay, span));
         }
 
+        /// <summary>
+        /// 音声を一度流す。止めるのは StopVoice
+        /// </summary>
+        public static void PlayVoiceOneShot(this GameObject gameObject, Voice voice)
+        {
+            gameObject.PlayVoiceAsync(voice).Subscribe(_ => { }, ex => { });
+        }
+
         public static void StopVoice(this GameObject gameObject)
         {
             VoiceController.Stop();
