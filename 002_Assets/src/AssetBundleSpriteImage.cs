@@ -59,7 +59,7 @@ public class AssetBundleSpriteImage : MonoBehaviour
         // Unloads whenever a path was set, even if the load never finished.
         if (!string.IsNullOrEmpty(AssetBundlePath))
         {
-            AssetBundleManager.UnloadAssetBundle(AssetBundlePath, unloadAllLoadedObjects: false, keepManifestAssetBundle: false);
+            AssetBundleManager.UnloadAssetBundle(AssetBundlePath, false, false);
         }
     }
 }

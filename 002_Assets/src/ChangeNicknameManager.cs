@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using Assets.Scripts.API;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
@@ -32,7 +31,7 @@ public partial class ChangeNicknameManager : MonoBehaviour {
 			//絵文字の判定
 			if (InputField.text.Trim().HasEmoji())
 			{
-				NoticeManager.Instance.Error("絵文字は使えません。", closeButtonText: "閉じる");
+				NoticeManager.Instance.Error("絵文字は使えません。", okButtonText: "閉じる");
 				return;
 			}
 
@@ -42,7 +41,7 @@ public partial class ChangeNicknameManager : MonoBehaviour {
 			if (string.IsNullOrEmpty(nickName))
 			{
 				//ニックネーム入力かダイアログ表示（入力）待ち状態
-				NoticeManager.Instance.Error("ニックネームを入力してください。", closeButtonText: "閉じる");
+				NoticeManager.Instance.Error("ニックネームを入力してください。", okButtonText: "閉じる");
 				return;
 			}
 
@@ -51,7 +50,7 @@ public partial class ChangeNicknameManager : MonoBehaviour {
 			if (_userInfo.Nickname == nickName)
 			{
 				//ニックネーム入力かダイアログ表示（入力）待ち状態
-				NoticeManager.Instance.Error("変更されていないため、変更処理を行いません。", closeButtonText: "閉じる");
+				NoticeManager.Instance.Error("変更されていないため、変更処理を行いません。", okButtonText: "閉じる");
 				return;
 			}
 

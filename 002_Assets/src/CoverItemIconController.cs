@@ -38,10 +38,10 @@ public class CoverItemIconController : MonoBehaviour
     /// </summary>
     readonly Dictionary<CoverItemType, string> _parameterStrings = new Dictionary<CoverItemType, string>
     {
-        { CoverItemType.NormalSoul, "IsNormal" },
-        { CoverItemType.RareSoul, "IsRare" },
-        { CoverItemType.LuckSoul, "IsLuck" },
-        { CoverItemType.SuperRareSoul, "IsSuperRare" },
+        { CoverItemType.通常ソウル, "IsNormal" },
+        { CoverItemType.レアソウル, "IsRare" },
+        { CoverItemType.ラックソウル, "IsLuck" },
+        { CoverItemType.激レアソウル, "IsSuperRare" },
     };
 
     public void SetCoverItemType(CoverItemType coverItemType)
@@ -61,25 +61,25 @@ public class CoverItemIconController : MonoBehaviour
     {
         switch (coverItemType)
         {
-            case CoverItemType.NormalTreasure:
+            case CoverItemType.通常宝箱:
                 DropIconImage.sprite = NormalTreasure;
                 break;
-            case CoverItemType.NormalSoul:
+            case CoverItemType.通常ソウル:
                 DropIconImage.sprite = NormalSoul;
                 break;
-            case CoverItemType.RareTreasure:
+            case CoverItemType.レア宝箱:
                 DropIconImage.sprite = RareTreasure;
                 break;
-            case CoverItemType.RareSoul:
+            case CoverItemType.レアソウル:
                 DropIconImage.sprite = RareSoul;
                 break;
-            case CoverItemType.LuckTreasure:
+            case CoverItemType.ラック宝箱:
                 DropIconImage.sprite = LuckTreasure;
                 break;
-            case CoverItemType.LuckSoul:
+            case CoverItemType.ラックソウル:
                 DropIconImage.sprite = LuckSoul;
                 break;
-            case CoverItemType.SuperRareSoul:
+            case CoverItemType.激レアソウル:
                 DropIconImage.sprite = SuperRareSoul;
                 break;
         }
@@ -91,17 +91,17 @@ public class CoverItemIconController : MonoBehaviour
     {
         switch (coverItemType)
         {
-            case CoverItemType.NormalTreasure:
-            case CoverItemType.RareTreasure:
-            case CoverItemType.LuckTreasure:
+            case CoverItemType.通常宝箱:
+            case CoverItemType.レア宝箱:
+            case CoverItemType.ラック宝箱:
                 // Treasure kinds turn the Animator off so that it does not overwrite the static
                 // sprite.
                 SelfAnimator.enabled = false;
                 break;
-            case CoverItemType.NormalSoul:
-            case CoverItemType.RareSoul:
-            case CoverItemType.LuckSoul:
-            case CoverItemType.SuperRareSoul:
+            case CoverItemType.通常ソウル:
+            case CoverItemType.レアソウル:
+            case CoverItemType.ラックソウル:
+            case CoverItemType.激レアソウル:
                 SelfAnimator.enabled = true;
                 SelfAnimator.SetTrigger(_parameterStrings[coverItemType]);
                 break;

@@ -6,6 +6,11 @@ public class GlobalNavigatorOverlayManager : SingletonMonoBehaviour<GlobalNaviga
     public AgeVerificationPanelController AgeVerificationPanelController;
 
     /// <summary>
+    /// 並べ替え・絞り込みパネル
+    /// </summary>
+    public GameObject SortSelectPanel;
+
+    /// <summary>
     /// Closes the age panel on every scene load; if no panel is assigned, nothing is done.
     /// </summary>
     void OnLevelWasLoaded()
@@ -31,5 +36,13 @@ public class GlobalNavigatorOverlayManager : SingletonMonoBehaviour<GlobalNaviga
         {
             AgeVerificationPanelController.gameObject.SetActive(false);
         }
+    }
+
+    /// <summary>
+    /// 並べ替え・絞り込みパネルを開閉する
+    /// </summary>
+    public void SetActiveSortSelectPanel(bool isActive)
+    {
+        SortSelectPanel.SetActive(isActive);
     }
 }

@@ -1,9 +1,5 @@
 using System;
-using Assets.Scripts.Common.Entities;
-using Assets.Scripts.Component.Popup;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Scenes.Extra;
-using Assets.Scripts.Components.Views.AssetBundleScene;
 using Assets.Scripts.Extensions;
 using UniRx;
 using UnityEngine;

@@ -2,9 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.Components.Common.ResourceCache;
 using Assets.Scripts.Extensions.UniRx;
-using Assets.Scripts.Utils;
 
 public class ItemPrefabController: MonoBehaviour {
     /// <summary>
@@ -27,11 +25,26 @@ public class ItemPrefabController: MonoBehaviour {
     /// </summary>
     private AssetBundleStruct _assetBundleStruct;
     
+    /// <summary>
+    /// 報酬の種類と ID のアイコンを表示する
+    /// </summary>
+    public void Set(Burst.Shared.Common.AppCode.EquipCategory category, int itemId, out AssetBundleStruct assetBundleStruct) {
+        LoadingImageSetter.SetActive(true);
+        AssetBundlePath.GetAssetBundlePathAndNameObservable(AssetBundlePath.GetItemAssetBundleStruct(category, itemId), out assetBundleStruct)
+                       .Subscribe(x => {
+                           if (!Image) return;
+                           LoadingImageSetter.SetActive(false);
+                           Image.sprite = x;
+                           Image.enabled = true;
+                       }, ex => { })
+                       .AddTo(this);
+    }
+
     private void Start() {
         // Observable.Empty emits no values, so this Subscribe body never runs; only the completion
         // and finally path does.
         Observable.Empty<GameObject>()
-                  .FinallyIfInitialized(_assetBundleStruct.Unload)
+                  .Finally(() => AssetBundleManager.UnloadAssetBundle(_assetBundleStruct.AssetBundlePath))
                   .Subscribe(x => {
                       LoadingImageSetter.SetActive(false);
                       var item = Instantiate(x);
@@ -41,11 +54,9 @@ public class ItemPrefabController: MonoBehaviour {
                       ItemParent.gameObject.SetActive(true);
                   });
 
-        // The assignment inside the call stores the struct before FinallyIfInitialized reads it
-        // for unloading.
-        AssetBundleResourcesCache.Instance.LoadAllAssetsAsync<Sprite>(_assetBundleStruct =
-            new AssetBundleStruct(AssetBundlePath.Resources.Icons(CacheFileName.Items, "DiamondS"), hashAddQuery: true))
-                                  .FinallyIfInitialized(_assetBundleStruct.Unload)
+        // The out argument stores the struct before Finally reads it for unloading.
+        AssetBundlePath.GetDiamondObservable(out _assetBundleStruct)
+                                  .Finally(() => AssetBundleManager.UnloadAssetBundle(_assetBundleStruct.AssetBundlePath))
                                   .Subscribe(x => {
                                       // The load finishes later, so the Image may already be
                                       // destroyed by then; Unity's null check covers that.

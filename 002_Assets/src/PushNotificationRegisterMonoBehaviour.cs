@@ -56,19 +56,15 @@ public class PushNotificationRegisterMonoBehaviour : MonoBehaviour
                 case PushNotificationCategory.Talk:
                     SingletonMonoBehaviour<GlobalNavigatorSubMenuManager>.Instance.TalkButton.GetComponent<ButtonBalloonController>().Set("新着あり");
                     break;
-                case PushNotificationCategory.FriendRequest:
+                case PushNotificationCategory.FriendApply:
                     SingletonMonoBehaviour<GlobalNavigatorSubMenuManager>.Instance.FriendListButton.GetComponent<ButtonBalloonController>().Set("新着あり");
                     break;
 				case PushNotificationCategory.TeamTimeline:
 					SingletonMonoBehaviour<GlobalNavigatorSubMenuManager>.Instance.TeamTimelineButton.GetComponent<ButtonBalloonController>().Set("新着あり");
 					break;
-                case PushNotificationCategory.GvgBattleEntry:
+                case PushNotificationCategory.GvG:
                     break;
-                case PushNotificationCategory.GcmEndTest:
-                    break;
-                case PushNotificationCategory.SleepPetAutoSellReminder:
-                    break;
-                case PushNotificationCategory.Receiver:
+                case PushNotificationCategory.Test:
                     break;
             }
         }

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using UnityEngine;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Controllers;
-using Assets.Scripts.Data.Common;
 using Assets.Scripts.Extensions;
 using UniRx;
 using UnityEngine.UI;
@@ -30,11 +28,11 @@ public partial class ResetPlayerManager : MonoBehaviour
                     "タップしてください。"
                 }),
                 "初期化する",
-                onOk: () =>
+                okButtonAction: () =>
                 {
                     ReConfirm();
                 },
-                cancelText: "キャンセル"
+                cancelButtonText: "キャンセル"
             );
         });
 
@@ -53,11 +51,11 @@ public partial class ResetPlayerManager : MonoBehaviour
                     "本当に宜しいですか？"
                 }),
                 "初期化する",
-                onOk: () =>
+                okButtonAction: () =>
                 {
                     Execute();
                 },
-                cancelText: "キャンセル"
+                cancelButtonText: "キャンセル"
             );
     }
     /// <summary>

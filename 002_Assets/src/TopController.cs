@@ -5,6 +5,8 @@ using UnityEngine.EventSystems;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using UniRx;
+using UniRx.Triggers;
+using Assets.Scripts.Extensions;
 using Assets.Scripts.Core;
 using Burst.Shared.Dto.Gacha;
 
@@ -31,6 +33,16 @@ public class TopController : TopAbstractController
         Init();
     }
 
+    private void Start()
+    {
+        _globalObject = SingletonMonoBehaviour<GlobalObject>.Instance;
+
+        // A tap anywhere on the title moves on.
+        gameObject.GetOrAddComponent<ObservablePointerClickTrigger>().OnPointerClickAsObservable()
+            .Subscribe(OnClick)
+            .AddTo(this);
+    }
+
     /// <summary>
     /// Tutorial players are routed by their saved tutorial step; everyone else goes straight to the
     /// home scene.
@@ -39,8 +51,6 @@ public class TopController : TopAbstractController
     {
         FlyingBirdPrefab.SetActive(false);
 
-        // _globalObject is never assigned in the shown code, so this branch depends on it being
-        // set elsewhere before a click.
         if (_globalObject.IsTutorial)
         {
             SingletonMonoBehaviour<TopManager>.Instance.GoToTarget();

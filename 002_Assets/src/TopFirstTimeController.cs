@@ -154,7 +154,7 @@ public class TopFirstTimeController : TopAbstractController
     /// </summary>
     private void RequestApi(UserDeviceParameter param)
     {
-        ObservableAPI.GetApiAsync<TopDto>("api/TopApi/CreateTutorialUser", param)
+        ObservableAPI.PostApiAsync<UserDeviceParameter, TopDto>("api/TopApi/CreateTutorialUser", param)
             .Subscribe(result =>
             {
                 // Throwing inside the handler sends the error away from the success path, so

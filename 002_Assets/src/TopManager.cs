@@ -11,8 +11,8 @@ using Burst.Shared.Dto.GlobalNavigator;
 using Burst.Shared.Dto.Startup;
 using Burst.Shared.Dto.Top;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Core.Dto.Gacha;
 using UnityEngine.UI;
+using Assets.Scripts.Configuration;
 
 /// <summary>
 /// Scene-level coordinator for the title screen: starts asset bundles, loads settings, decides
@@ -63,14 +63,16 @@ public class TopManager : SingletonMonoBehaviour<TopManager>
 
     private IEnumerator Start()
     {
-        // UIManager.Loader is filled elsewhere; waiting one frame at a time avoids using it before
+        _globalObject = SingletonMonoBehaviour<GlobalObject>.Instance;
+
+        // The navigator comes with the scene; waiting one frame at a time avoids using it before
         // it exists.
-        while (UIManager.Loader == null)
+        while (SingletonMonoBehaviour<GlobalNavigatorController>.Instance == null)
         {
             yield return null;
         }
 
-        UIManager.Loader.EnableLoader();
+        SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading(true);
 
         // Asset bundles must be initialised before the startup request and before anything loads
         // bundles.
@@ -78,9 +80,11 @@ public class TopManager : SingletonMonoBehaviour<TopManager>
 
         RequestStartupApi();
 
-        SoundManagerInstance.PlaySe(SE.バードサウンド);
+        SystemSeController.Play(SystemSE.バードサウンド);
 
         BgmController.Play(BGM.メインテーマ);
+
+        CheckNewInstall();
     }
 
     private IEnumerator InitializeAssetBundle()
@@ -89,7 +93,7 @@ public class TopManager : SingletonMonoBehaviour<TopManager>
         // automatic retry, and its callback restarts the whole initialisation.
         yield return AssetBundleManager.Initialize()
             .OnErrorRetry((Exception ex) => { }, 3, TimeSpan.FromSeconds(2))
-            .StartAsCoroutine(_ => { }, ex => ApiUtil.OnFail(ex, () => { StartCoroutine(InitializeAssetBundle()); }, isNoRetry: true));
+            .StartAsCoroutine(_ => { }, ex => ApiUtil.OnFail(ex, () => { StartCoroutine(InitializeAssetBundle()); }, canRetryOnly: true));
     }
 
     public void CheckNewInstall()
@@ -154,31 +158,29 @@ public class TopManager : SingletonMonoBehaviour<TopManager>
         // Always moves away from the title panel, whichever controller is current.
         var currentObj = TopController;
         TopAbstractController nextObj;
-        // _globalObject is never assigned in the shown code, so this and the other uses depend on
-        // it being set elsewhere.
         var state = _globalObject.TutorialUser.TutorialStatus;
 
         switch (state)
         {
-            case TutorialState.CreatingMyCard:
-            case TutorialState.CreateMyCard:
+            case TutorialState.DownloadResource:
+            case TutorialState.DownloadResourceTransfer:
                 nextObj = TutorialDownloadController;
                 break;
 
-            case TutorialState.ChoosingMyCard:
+            case TutorialState.SelectCharacter:
                 nextObj = TutorialCharacterSelectController;
                 break;
 
-            case TutorialState.CompletedCharacterSelection:
+            case TutorialState.Battle:
                 nextObj = TutorialStartController;
                 break;
 
             // This step leaves the title scene instead of switching panels.
-            case TutorialState.StartTutorial:
+            case TutorialState.PartyMemberChange:
                 SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("PartyFusionScene");
                 return;
 
-            case TutorialState.文章橋なまえ未記入:
+            case TutorialState.InputNickname:
                 nextObj = TutorialNicknameController;
                 break;
 
@@ -266,7 +268,7 @@ public class TopManager : SingletonMonoBehaviour<TopManager>
             .Subscribe(dto =>
             {
                 SingletonMonoBehaviour<GlobalObject>.Instance.SettingsItem = dto.FlexibleAppSettingsItem;
-            }, ex => ApiUtil.OnFail(ex, () => RequestStartupApi(), isNoRetry: true));
+            }, ex => ApiUtil.OnFail(ex, () => RequestStartupApi(), canRetryOnly: true));
     }
 
     private void DownloadUserData()
@@ -277,22 +279,22 @@ public class TopManager : SingletonMonoBehaviour<TopManager>
                 Password = SingletonMonoBehaviour<GlobalObject>.Instance.DevicePassword
             };
 
-        ObservableAPI.GetApiAsync<TopDto>("api/TopApi/Get", param)
+        ObservableAPI.PostApiAsync<UserDeviceParameter, TopDto>("api/TopApi/Get", param)
             .Subscribe(data =>
             {
                 // Only logs a warning for non-production environments; other values fall through.
-                switch (data.Env)
+                switch (ClientSettings.GetEnvironment())
                 {
-                    case EnvType.Dev:
-                        DEBUG.LogWarning("開発環境で起動しています");
+                    case "Dev":
+                        EditorOnly.LogWarning("開発環境で起動しています");
                         break;
 
-                    case EnvType.Stg:
-                        DEBUG.LogWarning("ステージング環境で起動しています");
+                    case "Stg":
+                        EditorOnly.LogWarning("ステージング環境で起動しています");
                         break;
                 }
 
                 OnDownloaded(data);
-            }, ex => ApiUtil.OnFail(ex, () => { DownloadUserData(); }, isNoRetry: true));
+            }, ex => ApiUtil.OnFail(ex, () => { DownloadUserData(); }, canRetryOnly: true));
     }
 }

@@ -6,6 +6,7 @@ using Assets.Scripts.Extensions;
 using UniRx; // Unity上での非同期処理を書きやすくするライブラリ
 using UnityEngine;
 using UnityEngine.UI;
+using EasingFunctions = Assets.Scripts.Core.EasingFunctions;
 
 /// <summary>
 /// バトル中のゴールド量を管理するクラス。
@@ -74,6 +75,49 @@ public class UIGoldCountController : MonoBehaviour
         // Zero-padded to six digits, e.g. 1234 shows as "001234"; values above 999999 show all
         // their digits.
         GoldLabel.text = string.Format("{0:000000}", Gold);
+    }
+
+    /// <summary>
+    /// 数え上げを待っている獲得ゴールド。先頭が数え上げ中
+    /// </summary>
+    private readonly System.Collections.Generic.Queue<int> _pendingGold = new System.Collections.Generic.Queue<int>();
+
+    /// <summary>
+    /// 実行中の拡大縮小
+    /// </summary>
+    private IDisposable _scaleSubscription;
+
+    /// <summary>
+    /// 獲得したゴールドを加算する。数え上げは先の分が終わってから順に行い、画像は獲得のたびに拡大してから縮小する
+    /// </summary>
+    public void AddGold(int addGold)
+    {
+        _pendingGold.Enqueue(addGold);
+        // Each count starts from the total the one before it reached, so no gain is lost.
+        if (_pendingGold.Count == 1)
+        {
+            Observable.FromCoroutine(IncrementPendingAsync).Subscribe().AddTo(_disposable);
+        }
+
+        // A new gain cuts the running scale-up short; the scale-down starts from that size.
+        if (_scaleSubscription != null) _scaleSubscription.Dispose();
+        _scaleSubscription = Observable.FromCoroutine<Unit>((observer, cancel) => ScaleUpAsync(observer, cancel))
+            .SelectMany(_ => Observable.FromCoroutine<Unit>((observer, cancel) => ScaleDownAsync(observer, cancel)))
+            .Subscribe(_ => { }, ex => { })
+            .AddTo(_disposable);
+    }
+
+    /// <summary>
+    /// 待っている獲得ゴールドを順に数え上げる
+    /// </summary>
+    private IEnumerator IncrementPendingAsync()
+    {
+        while (_pendingGold.Count > 0)
+        {
+            yield return Observable.FromCoroutine<Unit>((observer, cancel) => IncrementAsync(observer, cancel, _pendingGold.Peek()))
+                .ToYieldInstruction(false);
+            _pendingGold.Dequeue();
+        }
     }
 
     /// <summary>

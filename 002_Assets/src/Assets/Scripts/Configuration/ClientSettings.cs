@@ -15,6 +15,7 @@ namespace Assets.Scripts.Configuration
 		public string Environment;
 		public string CustomUrlScheme;
 		public string AdSdkUrlScheme;
+		public string UnityCloudAppId;
 		public bool UseGzipForWww;
 		public bool UseGzipForPhoton;
 		public bool OverrideLocation;

@@ -9,5 +9,6 @@ namespace Assets.Scripts.EnumValues
         スターゲット = 3,
         ゲージ,
         フリック,
+        バードサウンド,
     }
 }

@@ -45,6 +45,7 @@ namespace Assets.Scripts.Core.Sounds
             { Assets.Scripts.EnumValues.SystemSE.アイテムゲット, "itemget" },
             { Assets.Scripts.EnumValues.SystemSE.ゲージ, "gauge" },
             { Assets.Scripts.EnumValues.SystemSE.フリック, "flick" },
+            { Assets.Scripts.EnumValues.SystemSE.バードサウンド, "bird" },
         };
         private static readonly Dictionary<Assets.Scripts.EnumValues.AnimationSE, string> AnimationSEs = new Dictionary<EnumValues.AnimationSE, string>
         {
