@@ -152,7 +152,7 @@ public abstract class AbstractCharacterController : MonoBehaviour
         get
         {
             return !Character.IsAlive.Value ||
-                   Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Stun) ||
+                   Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺) ||
                    Attack.RestCount.Value <= 0 && !Attack.IsExecuting && !_isAttackMoving;
         }
     }

@@ -355,9 +355,9 @@ public class MultiQuestPhotonRoom : Photon.PunBehaviour
                 //ホストが切断された。
                 this.IsLeftHostUser = true;
 
-                // When the battle is already in its error state, any open notice is dropped and
+                // When the battle is already lost, any open notice is dropped and
                 // the home scene loads after 3 seconds instead of showing another notice.
-                if (SingletonMonoBehaviour<BattleManager>.Instance.Battle.BattleStatus.Value == Burst.Shared.Dto.Battle.Const.BattleConstBase.BattleStatus.エラー)
+                if (SingletonMonoBehaviour<BattleManager>.Instance.Battle.BattleStatus.Value == Burst.Shared.Dto.Battle.Const.BattleConstBase.BattleStatus.敗北)
                 {
                     NoticeManager.Instance.HideIfActive();
                     battle.StartCoroutine(battle.WaitCoroutine(new WaitForSeconds(3f),

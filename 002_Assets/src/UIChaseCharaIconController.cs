@@ -86,7 +86,7 @@ public class UIChaseCharaIconController : MonoBehaviour
 			return false;
 		}
 
-		if (_chaseChara.IsGuard || _chaseChara.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.Weak).HasValue || (_chaseChara.Character.IsAlive.Value == false))
+		if (_chaseChara.IsGuard || _chaseChara.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺).HasValue || (_chaseChara.Character.IsAlive.Value == false))
 		{
 			CharaImage.color = Color.gray;
 			_procFlg = false;

@@ -462,8 +462,8 @@ public class UICommandController : MonoBehaviour, IBeginDragHandler, IDragHandle
     /// <param name="addFlg">状態異常追加・削除のフラグ</param>
     public void OnChangeState(BattleConstBase.CharacterAbnormalState abnormalState, bool addFlg)
     {
-        if (abnormalState == BattleConstBase.CharacterAbnormalState.Seal || 
-            abnormalState == BattleConstBase.CharacterAbnormalState.BurstAttackSeal)
+        if (abnormalState == BattleConstBase.CharacterAbnormalState.毒 || 
+            abnormalState == BattleConstBase.CharacterAbnormalState.麻痺)
         {
             if (addFlg)
             {

@@ -143,27 +143,6 @@ namespace Burst.Shared.Dto.Battle.Const
             /// existing bit. The long base leaves room for bits up to 2^62.
             /// </summary>
             バリア = 33554432,
-            // The client reads these states, which none of the members above stands for.
-            Stun = 67108864,
-            UnconsciousByBossSkill = 134217728,
-            Confusion = 268435456,
-            Freeze = 536870912,
-            BIND = 1073741824,
-            Explosion = 2147483648,
-            Falter = 4294967296,
-            Weak = 8589934592,
-            Speedy = 17179869184,
-            ArmorMelt = 34359738368,
-            MagicCircleImpossible = 68719476736,
-            CtSealed = 137438953472,
-            Cheers = 274877906944,
-            Guts = 549755813888,
-            Blessing = 1099511627776,
-            BurstAttackCastTime = 2199023255552,
-            TeamBuff = 4398046511104,
-            PoisonAbsorb = 8796093022208,
-            LimitBreakUp = 17592186044416,
-            LimitBreakDown = 35184372088832,
         }
 
         #endregion キャラクター関連
@@ -281,9 +260,6 @@ namespace Burst.Shared.Dto.Battle.Const
 
             /// <summary>敗北</summary>
             敗北 = 3,
-
-            /// <summary>エラー</summary>
-            エラー = 4,
         }
 
         /// <summary>バトルティップスの種別</summary>
@@ -500,6 +476,8 @@ namespace Burst.Shared.Dto.Battle.Const
             スフィア = 10,
             /// <summary>フルオーラ</summary>
             フルオーラ = 11,
+            /// <summary>Read by the raid client, which runs it with the area effect</summary>
+            PositionHpEffect = 12,
         }
 
         /// <summary>ステージギミック適用メンバー</summary>

@@ -94,8 +94,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                        !IsCastTurn &&
                        !CharacterController.IsGuard &&
                        !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺) &&
-                       !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Confusion) &&
-                       !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Freeze);
+                       !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.バースト封印) &&
+                       !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙);
             }
         }
 
@@ -108,8 +108,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             {
                 // Paralysis still lets the countdown advance. Confusion and freeze stop it.
                 return IsCastTurn &&
-                       !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Confusion) &&
-                       !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Freeze);
+                       !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.バースト封印) &&
+                       !Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙);
             }
         }
 
@@ -404,14 +404,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
                 // NOTE: 反射と吸収は同時効果が出ていたら、反射が優先
                 if (targetCharacterController.Character.HasAbnormalState(
-                                BattleConstBase.CharacterAbnormalState.反射))
+                                BattleConstBase.CharacterAbnormalState.バーストダメージ反射))
                 {
-                    attackResults[i] = targetCharacterController.Character.ExecuteReflection(BattleConstBase.CharacterAbnormalState.反射, attackResults[i]);
+                    attackResults[i] = targetCharacterController.Character.ExecuteReflection(BattleConstBase.CharacterAbnormalState.バーストダメージ反射, attackResults[i]);
                 }
                 else if (targetCharacterController.Character.HasAbnormalState(
-                               BattleConstBase.CharacterAbnormalState.攻撃スキル吸収))
+                               BattleConstBase.CharacterAbnormalState.バーストダメージ吸収))
                 {
-                    attackResults[i] = targetCharacterController.Character.ExecuteAbsorption(BattleConstBase.CharacterAbnormalState.攻撃スキル吸収, attackResults[i]);
+                    attackResults[i] = targetCharacterController.Character.ExecuteAbsorption(BattleConstBase.CharacterAbnormalState.バーストダメージ吸収, attackResults[i]);
                 }
 
                 // The combo grows by one per result against a shield-broken target, so a

@@ -690,8 +690,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.防御Down, true, false);
             RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.バーストダメージDown, true, false);
             RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙, true, false);
-            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.Falter, true, false);
-            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.Explosion, true, false);
+            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.スキル封印, true, false);
+            RemoveAbnormalState(BattleConstBase.CharacterAbnormalState.バースト封印, true, false);
         }
 
         /// <summary>
@@ -733,25 +733,25 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 case BattleConstBase.CharacterAbnormalState.クリティカルUp:
                 case BattleConstBase.CharacterAbnormalState.絶対防御:
                 case BattleConstBase.CharacterAbnormalState.反射:
-                case BattleConstBase.CharacterAbnormalState.LimitBreakUp:
-                case BattleConstBase.CharacterAbnormalState.LimitBreakDown:
-                case BattleConstBase.CharacterAbnormalState.攻撃スキル吸収:
-                case BattleConstBase.CharacterAbnormalState.攻撃スキル反射:
+                case BattleConstBase.CharacterAbnormalState.注目:
+                case BattleConstBase.CharacterAbnormalState.ステルス:
                 case BattleConstBase.CharacterAbnormalState.バーストダメージ吸収:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキル反射:
+                case BattleConstBase.CharacterAbnormalState.攻撃スキル吸収:
                 case BattleConstBase.CharacterAbnormalState.バーストダメージ反射:
                 case BattleConstBase.CharacterAbnormalState.属性バリア:
                     AbnormalState |= abnormalState;
-                    // Zero turns still creates an entry here, unlike Plague and Pray. LimitBreakUp
-                    // and LimitBreakDown replace each other's entry, but the other's flag bit
+                    // Zero turns still creates an entry here, unlike Plague and Pray. 注目 and
+                    // ステルス replace each other's entry, but the other's flag bit
                     // stays set.
                     if (effectTurn >= 0)
                     {
                         //新しい効果に上書き
                         AbnormalStateEffects.Remove(abnormalState);
-                        if (abnormalState == BattleConstBase.CharacterAbnormalState.LimitBreakUp)
-                            AbnormalStateEffects.Remove(BattleConstBase.CharacterAbnormalState.LimitBreakDown);
-                        else if (abnormalState == BattleConstBase.CharacterAbnormalState.LimitBreakDown)
-                            AbnormalStateEffects.Remove(BattleConstBase.CharacterAbnormalState.LimitBreakUp);
+                        if (abnormalState == BattleConstBase.CharacterAbnormalState.注目)
+                            AbnormalStateEffects.Remove(BattleConstBase.CharacterAbnormalState.ステルス);
+                        else if (abnormalState == BattleConstBase.CharacterAbnormalState.ステルス)
+                            AbnormalStateEffects.Remove(BattleConstBase.CharacterAbnormalState.注目);
                         AbnormalStateEffects.Add(abnormalState, new AbnormalStateStruct(abnormalState)
                         {
                             ExecutionPlayerType = executionPlayerType,
@@ -762,11 +762,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                         });
                     }
                     break;
-                case BattleConstBase.CharacterAbnormalState.バリア:
+                case BattleConstBase.CharacterAbnormalState.毎ターン回復:
                 case BattleConstBase.CharacterAbnormalState.沈黙:
-                case BattleConstBase.CharacterAbnormalState.Falter:
+                case BattleConstBase.CharacterAbnormalState.スキル封印:
                 case BattleConstBase.CharacterAbnormalState.復活:
-                case BattleConstBase.CharacterAbnormalState.Explosion:
+                case BattleConstBase.CharacterAbnormalState.バースト封印:
                     AbnormalState |= abnormalState;
                     // These states always get an entry, whatever the turn count.
                     AbnormalStateEffects.Remove(abnormalState);
@@ -813,7 +813,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             if (abnormalState == BattleConstBase.CharacterAbnormalState.毒 ||
                 abnormalState == BattleConstBase.CharacterAbnormalState.麻痺 ||
                 abnormalState == BattleConstBase.CharacterAbnormalState.沈黙 ||
-                abnormalState == BattleConstBase.CharacterAbnormalState.Explosion)
+                abnormalState == BattleConstBase.CharacterAbnormalState.バースト封印)
             {
                 SingletonMonoBehaviour<UIRootManager>.Instance.OnAbnormalState(DeckPosition, abnormalState, true);
             }
@@ -841,7 +841,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 case BattleConstBase.CharacterAbnormalState.毒:
                 case BattleConstBase.CharacterAbnormalState.麻痺:
                 case BattleConstBase.CharacterAbnormalState.沈黙:
-                case BattleConstBase.CharacterAbnormalState.Explosion:
+                case BattleConstBase.CharacterAbnormalState.バースト封印:
                     // This path needs CharacterController to be set, unlike AddAbnormalState,
                     // which checks it.
                     SingletonMonoBehaviour<UIRootManager>.Instance.OnAbnormalState(DeckPosition, abnormalState, false);

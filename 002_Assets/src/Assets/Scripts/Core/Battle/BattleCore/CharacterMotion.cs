@@ -860,7 +860,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             }
 
             // ダメージを与えたという表示を出す
-            if (attackType == CharacterAttackType.その他)
+            if (attackType == CharacterAttackType.攻撃スキル)
             {
                 SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAttack(
                     attacker.Character.CharacterName,

@@ -123,7 +123,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             Initialize();
 
             // A chance is only offered if at least one attacker is not Weak.
-            var existNormalStateCharacter = BattleManager.GetAttackCharacterController(x => !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.Weak)).Any();
+            var existNormalStateCharacter = BattleManager.GetAttackCharacterController(x => !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.麻痺)).Any();
 
             if ((ChaseExclamationController != null) && ChaseExclamationController.gameObject.activeSelf)
             {
@@ -317,7 +317,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             }
 
             // Allies in an abnormal state or guarding are not counted
-            if (BattleManager.Players.Where(x => (x.Character.IsAlive.Value) && (x.IsGuard == false) && !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.Weak))
+            if (BattleManager.Players.Where(x => (x.Character.IsAlive.Value) && (x.IsGuard == false) && !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.麻痺))
                 .All(x => chaseResults.ContainsKey(x.Character.DeckPosition) && chaseResults.All(result => result.Value == BattleConst.ChaseActionResultType.Great)))
             {
                 TotalPerfectCount++;

@@ -34,7 +34,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             {
                 return !BattleManager.Turn.IsChanging.Value
                     && !BattleManager.Turn.IsPlayer.Value
-                    && BattleManager.Enemies.Where(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.Stun)).Any(x => !x.IsAttackEnd)
+                    && BattleManager.Enemies.Where(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.麻痺)).Any(x => !x.IsAttackEnd)
                     && !BattleManager.EnemySkill.CanExecute
                     && !IsExecuting
                     && !BattleManager.Battle.IsJudgeEnd
@@ -62,7 +62,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             // consumed and returns true.
             _turnResults[turnCount] = true;
 
-            var enemies = BattleManager.Enemies.Where(x => x.Character.IsAlive.Value && x.Attack.RestCount.Value > 0 && !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.Stun) && !x.IsAttackEnd).ToArray();
+            var enemies = BattleManager.Enemies.Where(x => x.Character.IsAlive.Value && x.Attack.RestCount.Value > 0 && !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.麻痺) && !x.IsAttackEnd).ToArray();
 
             // IsExecuting stays true here, because no Exit will come to clear it.
             if (!enemies.Any())

@@ -131,7 +131,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             // A Player-type skill counts as targetable whenever any enemy exists; other skills
             // need at least one enemy that CanTarget accepts.
             BattleManager.Enemies
-                .Where(x => x.Skill != null && x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.Stun) && x.Skill.CanExecute && BattleManager.Enemies.Any(y => x.Skill != null && (x.Skill.SkillMaster.TargetType == BattleConst.TargetType.Ally || x.Skill.CanTarget(x, y))))
+                .Where(x => x.Skill != null && x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.麻痺) && x.Skill.CanExecute && BattleManager.Enemies.Any(y => x.Skill != null && (x.Skill.SkillMaster.TargetType == BattleConst.TargetType.Ally || x.Skill.CanTarget(x, y))))
                 .ForEach(x =>
                          {
                              if (DrawExecuteSkill())

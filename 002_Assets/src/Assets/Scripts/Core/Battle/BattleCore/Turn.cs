@@ -369,19 +369,19 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 // appears in the enemy branch below, so the two must be kept in step.
                 var abnormalStates = new[]
                 {
-                    BattleConstBase.CharacterAbnormalState.Confusion,
-                    BattleConstBase.CharacterAbnormalState.Speedy,
+                    BattleConstBase.CharacterAbnormalState.バースト封印,
+                    BattleConstBase.CharacterAbnormalState.クリティカルUp,
                     BattleConstBase.CharacterAbnormalState.沈黙,
-                    BattleConstBase.CharacterAbnormalState.ArmorMelt,
-                    BattleConstBase.CharacterAbnormalState.MagicCircleImpossible,
+                    BattleConstBase.CharacterAbnormalState.絶対防御,
+                    BattleConstBase.CharacterAbnormalState.ステルス,
                     BattleConstBase.CharacterAbnormalState.スキル封印,
-                    BattleConstBase.CharacterAbnormalState.Cheers,
-                    BattleConstBase.CharacterAbnormalState.Guts,
-                    BattleConstBase.CharacterAbnormalState.Blessing,
-                    BattleConstBase.CharacterAbnormalState.BurstAttackCastTime,
-                    BattleConstBase.CharacterAbnormalState.CtSealed,
-                    BattleConstBase.CharacterAbnormalState.TeamBuff,
-                    BattleConstBase.CharacterAbnormalState.PoisonAbsorb,
+                    BattleConstBase.CharacterAbnormalState.注目,
+                    BattleConstBase.CharacterAbnormalState.反射,
+                    BattleConstBase.CharacterAbnormalState.属性バリア,
+                    BattleConstBase.CharacterAbnormalState.バーストダメージ吸収,
+                    BattleConstBase.CharacterAbnormalState.攻撃スキル反射,
+                    BattleConstBase.CharacterAbnormalState.バーストダメージ反射,
+                    BattleConstBase.CharacterAbnormalState.攻撃スキル吸収,
                 };
 
                 // The countdown runs over every controller, not only living ones and not only this
@@ -471,19 +471,19 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
                 var abnormalStates = new[]
                 {
-                    BattleConstBase.CharacterAbnormalState.Confusion,
-                    BattleConstBase.CharacterAbnormalState.Speedy,
+                    BattleConstBase.CharacterAbnormalState.バースト封印,
+                    BattleConstBase.CharacterAbnormalState.クリティカルUp,
                     BattleConstBase.CharacterAbnormalState.沈黙,
-                    BattleConstBase.CharacterAbnormalState.ArmorMelt,
-                    BattleConstBase.CharacterAbnormalState.MagicCircleImpossible,
+                    BattleConstBase.CharacterAbnormalState.絶対防御,
+                    BattleConstBase.CharacterAbnormalState.ステルス,
                     BattleConstBase.CharacterAbnormalState.スキル封印,
-                    BattleConstBase.CharacterAbnormalState.Cheers,
-                    BattleConstBase.CharacterAbnormalState.Guts,
-                    BattleConstBase.CharacterAbnormalState.Blessing,
-                    BattleConstBase.CharacterAbnormalState.BurstAttackCastTime,
-                    BattleConstBase.CharacterAbnormalState.CtSealed,
-                    BattleConstBase.CharacterAbnormalState.TeamBuff,
-                    BattleConstBase.CharacterAbnormalState.PoisonAbsorb,
+                    BattleConstBase.CharacterAbnormalState.注目,
+                    BattleConstBase.CharacterAbnormalState.反射,
+                    BattleConstBase.CharacterAbnormalState.属性バリア,
+                    BattleConstBase.CharacterAbnormalState.バーストダメージ吸収,
+                    BattleConstBase.CharacterAbnormalState.攻撃スキル反射,
+                    BattleConstBase.CharacterAbnormalState.バーストダメージ反射,
+                    BattleConstBase.CharacterAbnormalState.攻撃スキル吸収,
                 };
 
                 this.BattleManager.AllCharacterControllers

@@ -318,10 +318,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     CommandController.IsCastTime = false;
                 }
                 else if (Character.HasAbnormalState(CharacterAbnormalState.沈黙) ||
-                    Character.HasAbnormalState(CharacterAbnormalState.Weak))
+                    Character.HasAbnormalState(CharacterAbnormalState.バースト封印))
                 {
                     var silence = Character.GetAbnormalState(CharacterAbnormalState.沈黙);
-                    var weak = Character.GetAbnormalState(CharacterAbnormalState.Weak);
+                    var weak = Character.GetAbnormalState(CharacterAbnormalState.バースト封印);
 
                     if (silence == null && weak == null)
                     {

@@ -39,11 +39,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 SelectController.SkillSelectIcon.sprite = SelectController.SelectOff;
                 SelectController.SkillCountText.text = string.Empty;
             }
-            else if (CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Stun)
-                || CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.UnconsciousByBossSkill))//気絶
+            else if (CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.スキル封印)
+                || CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙))//気絶
             {
-                var characterUnusableState = CharacterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.Stun);
-                var characterUnusableState1 = CharacterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.UnconsciousByBossSkill);
+                var characterUnusableState = CharacterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.スキル封印);
+                var characterUnusableState1 = CharacterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙);
                 // HasAbnormalState was true, yet both lookups may come back empty; the button is
                 // then left as it was and IsReady stays unchanged.
                 if (characterUnusableState == null && characterUnusableState1 == null)

@@ -96,7 +96,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
             {
                 // The chase is rolled only if at least one attacker is not in the Fear state and
                 // the aura gimmick is not active.
-                var existNormalStateCharacter = this.BattleManager.GetAttackCharacterController(x => !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.Weak)).Any();
+                var existNormalStateCharacter = this.BattleManager.GetAttackCharacterController(x => !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.麻痺)).Any();
                 if (ChaseExclamationController != null && ChaseExclamationController.gameObject.activeSelf)
                 {
                     ChaseExclamationController.gameObject.SetActive(false);

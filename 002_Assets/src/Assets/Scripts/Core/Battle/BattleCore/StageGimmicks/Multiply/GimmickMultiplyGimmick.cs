@@ -216,7 +216,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Multiply
             if (this.Gimmick01.IsActivating && canExecuteGimmick01)
             {
                 // A child runs only while at least one attack character is alive and not stunned.
-                if (this.BattleManager.GetAttackCharacterController(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Stun)).Any())
+                if (this.BattleManager.GetAttackCharacterController(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺)).Any())
                 {
                     // The children always receive false for isBattleStart, whatever the caller
                     // passed.
@@ -227,7 +227,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Multiply
             {
                 // The living, non-stunned check is repeated, because Gimmick01's turn routine may
                 // have killed or stunned the last such character.
-                if (this.BattleManager.GetAttackCharacterController(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Stun)).Any())
+                if (this.BattleManager.GetAttackCharacterController(x => x.Character.IsAlive.Value && !x.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺)).Any())
                 {
                     yield return this.BattleManager.StartCoroutine(this.Gimmick02.OnChangePalyerTurn(false, stageGimmickId));
                 }
