@@ -26,27 +26,27 @@ public class GvGBossImagePrefabController : MonoBehaviour
     /// </summary>
     private static readonly Dictionary<GvGSanctuaryType, string> DescriptionDict = new Dictionary<GvGSanctuaryType, string>() {
         {
-            GvGSanctuaryType.Sanctuary_1,
+            GvGSanctuaryType.光の聖域,
             string.Join(Environment.NewLine, "シャイナー率いる閃光の守護騎士団。", "攻守ともに優れ、", "聖なる光の力で暗黒を打ち払う。")
         },
         {
-            GvGSanctuaryType.Sanctuary_2,
+            GvGSanctuaryType.闇の聖域,
             string.Join(Environment.NewLine, "ダークライド率いる暗黒の守護騎士団。", "影の世界に生き、", "全てを飲み込む漆黒の闇をもたらす。")
         },
         {
-            GvGSanctuaryType.Sanctuary_3,
+            GvGSanctuaryType.木の聖域,
             string.Join(Environment.NewLine, "フォレスティ率いる緑風の守護騎士団。", "大地に根付く精霊の力を味方に、", "絶大なる癒しの力で戦場を生き抜く。")
         },
         {
-            GvGSanctuaryType.Sanctuary_4,
+            GvGSanctuaryType.水の聖域,
             string.Join(Environment.NewLine, "スプレッド率いる奔流の守護騎士団。", "狙撃のスペシャリストで構成され、", "激流の様に剛弾を浴びせる。")
         },
         {
-            GvGSanctuaryType.Sanctuary_5,
+            GvGSanctuaryType.火の聖域,
             string.Join(Environment.NewLine, "ヒノマル率いる炎火の守護騎士団。", "静かに燃える闘争心を持ち、己が正義の下、", "不忠の輩に天誅を下す。")
         },
         {
-            GvGSanctuaryType.Sanctuary_6,
+            GvGSanctuaryType.無の聖域,
             string.Join(Environment.NewLine, "アイアンボルト率いる鋼の守護騎士団。", "鉄の様に硬い心を持ち、", "聖域を脅かす者に裁きの鉄槌を与える。")
         },
     };

@@ -49,8 +49,8 @@ public class GvGFirstRoundApiController : MonoBehaviour
         // FirstRoundDto.
         switch (dto.ErrorCode)
         {
-            case BattleApiErrorCode.BaseError1:
-            case BattleApiErrorCode.BaseErrorSession:
+            case BattleApiErrorCode.データ不正:
+            case BattleApiErrorCode.時間外:
                 NoticeManager.Instance.CreateNoticeShort(
                     "聖戦 予選",
                     dto.ErrorMessage,
@@ -61,7 +61,7 @@ public class GvGFirstRoundApiController : MonoBehaviour
                     });
                 break;
 
-            case BattleApiErrorCode.Success0:
+            case BattleApiErrorCode.なし:
                 // On a reload after the finals entry has opened, the qualifying round is over, so
                 // the player is sent back to the GvG top instead of receiving the new data.
                 if (isReload && dto.IsSecondBattleEntry)
@@ -173,9 +173,9 @@ public class GvGFirstRoundApiController : MonoBehaviour
         // server.
         switch (dto.ErrorCode)
         {
-            case BattleApiErrorCode.BaseError1:
-            case BattleApiErrorCode.BaseErrorSession:
-            case BattleApiErrorCode.BaseError4:
+            case BattleApiErrorCode.データ不正:
+            case BattleApiErrorCode.時間外:
+            case BattleApiErrorCode.全滅:
                 NoticeManager.Instance.CreateNoticeShort(
                     isRequest ? "依頼失敗" : "取り下げ失敗",
                     dto.ErrorMessage,
@@ -185,7 +185,7 @@ public class GvGFirstRoundApiController : MonoBehaviour
                         SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.MainController.OnClickReload();
                     });
                 break;
-            case BattleApiErrorCode.Success0:
+            case BattleApiErrorCode.なし:
                 NoticeManager.Instance.CreateNoticeShort(
                     isRequest ? "回復依頼" : "依頼取り下げ",
                     isRequest ? string.Join(Environment.NewLine, "チームメンバーに", "回復を依頼しました。") :
@@ -236,8 +236,8 @@ public class GvGFirstRoundApiController : MonoBehaviour
     {
         switch (dto.ErrorCode)
         {
-            case BattleApiErrorCode.BaseError1:
-            case BattleApiErrorCode.BaseError4:
+            case BattleApiErrorCode.データ不正:
+            case BattleApiErrorCode.全滅:
                 NoticeManager.Instance.CreateNoticeShort(
                     "回復失敗",
                     dto.ErrorMessage,
@@ -249,7 +249,7 @@ public class GvGFirstRoundApiController : MonoBehaviour
                 break;
             // In this path only a session error leaves for the GvG top; other errors reload the
             // round screen.
-            case BattleApiErrorCode.BaseErrorSession:
+            case BattleApiErrorCode.時間外:
                 NoticeManager.Instance.CreateNoticeShort(
                     "回復失敗",
                     dto.ErrorMessage,
@@ -259,7 +259,7 @@ public class GvGFirstRoundApiController : MonoBehaviour
                         SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("GvGTopScene");
                     });
                 break;
-            case BattleApiErrorCode.Success0:
+            case BattleApiErrorCode.なし:
                 // Accepting a recovery changes the diamond balance, so the cached values are taken
                 // from the server response.
                 SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.FreeDiamond = dto.Diamond.FreeDiamond;

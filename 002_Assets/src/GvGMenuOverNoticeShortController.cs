@@ -38,7 +38,7 @@ public class GvGMenuOverNoticeShortController : NoticeShortController
         }
 
         if (// 最終報酬受取済み以外の時
-            (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.PreviousGvGMasterDto != null && SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.PreviousGvGMasterDto.Status == GvGStatus.final) ||
+            (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.PreviousGvGMasterDto != null && SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.PreviousGvGMasterDto.Status == GvGStatus.本戦集計完了) ||
             // 未参加チームの時
             SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGTeamInfoDtos == null ||
             !SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGTeamInfoDtos.Any())

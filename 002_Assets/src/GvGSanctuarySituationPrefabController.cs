@@ -93,7 +93,7 @@ public class GvGSanctuarySituationPrefabController : MonoBehaviour
         // Outside the Open phase, a sanctuary with no first stage master entry is greyed out and
         // left without a click action, and the team lookup below is skipped.
         if (
-            this._status != GvGStatus.Open
+            this._status != GvGStatus.本戦集計完了
             && dto.GvGFirstStageMasterDtos.All(x => x.SanctuaryType != sanctuaryType)
         )
         {
@@ -130,8 +130,8 @@ public class GvGSanctuarySituationPrefabController : MonoBehaviour
 
         switch (this._status)
         {
-            case GvGStatus.Open:
-            case GvGStatus.Sleep:
+            case GvGStatus.本戦集計完了:
+            case GvGStatus.なし:
                 TextPanels[0].SetActive(true);
                 TextPanels[1].SetActive(false);
                 DetailIcon.enabled = false;
@@ -163,8 +163,8 @@ public class GvGSanctuarySituationPrefabController : MonoBehaviour
 
                 break;
 
-            case GvGStatus.PrepareFirstRound:
-            case GvGStatus.FirstRound:
+            case GvGStatus.予選開催前:
+            case GvGStatus.予選開催中:
                 // 予選通過か
                 TextPanels[0].SetActive(false);
                 TextPanels[1].SetActive(true);
@@ -194,7 +194,7 @@ public class GvGSanctuarySituationPrefabController : MonoBehaviour
 
                 break;
 
-            case GvGStatus.ResultFirstRound:
+            case GvGStatus.本戦開催前:
                 // 本戦出場チーム
                 TextPanels[0].SetActive(false);
                 TextPanels[1].SetActive(true);
@@ -220,8 +220,8 @@ public class GvGSanctuarySituationPrefabController : MonoBehaviour
                                      };
 
                 break;
-            case GvGStatus.SecondRound:
-            case GvGStatus.Result:
+            case GvGStatus.本戦開催中:
+            case GvGStatus.本戦集計中:
                 // 本戦出場チーム
                 TextPanels[0].SetActive(false);
                 TextPanels[1].SetActive(true);

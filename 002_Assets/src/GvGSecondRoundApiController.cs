@@ -32,14 +32,14 @@ public partial class GvGSecondRoundApiController : MonoBehaviour {
         // SecondRoundDto unchanged.
         switch (dto.ErrorCode) {
             // 二度押し
-            case BattleApiErrorCode.AlreadyExecuted:
+            case BattleApiErrorCode.終了済み:
             // 不正処理エラー
-            case BattleApiErrorCode.Failed:
+            case BattleApiErrorCode.データ不正:
                 NoticeManager.Instance.CreateNoticeShort("聖戦 本戦", dto.ErrorMessage, "確認", () => {
                     SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("GvGTopScene");
                 });
                 break;
-            case BattleApiErrorCode.Success:
+            case BattleApiErrorCode.なし:
                 // キャッシュファースト対応で本戦画面に直接戦況を持たせたいので、コールバックではなく引数とします
                 SecondRoundDto = dto;
                 break;
@@ -87,11 +87,11 @@ public partial class GvGSecondRoundApiController : MonoBehaviour {
     private void OnSuccessRecovery(UserGvGSecondRoundRecoveryDto dto, string nickName) {
         switch (dto.ErrorCode) {
             // 二度押し
-            case BattleApiErrorCode.AlreadyExecuted:
+            case BattleApiErrorCode.終了済み:
             // 不正処理エラー
-            case BattleApiErrorCode.Failed:
+            case BattleApiErrorCode.データ不正:
             // 時間外
-            case BattleApiErrorCode.TimeOut:
+            case BattleApiErrorCode.時間外:
                 // On a rejected recovery the second round scene is reloaded first, and the GvG top
                 // scene is loaded from that load's callback.
                 NoticeManager.Instance.CreateNoticeShort("回復失敗", dto.ErrorMessage, "確認", () => {
@@ -101,7 +101,7 @@ public partial class GvGSecondRoundApiController : MonoBehaviour {
                         });
                 });
                 break;
-            case BattleApiErrorCode.Success:
+            case BattleApiErrorCode.なし:
                 // The gem counts are copied from the server response instead of being subtracted
                 // locally, so the displayed balance matches what the server charged.
                 SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.FreeDiamond = dto.Diamond.FreeDiamond;
@@ -139,15 +139,15 @@ public partial class GvGSecondRoundApiController : MonoBehaviour {
         // Failed lock the screen and leave it.
         switch (dto.ErrorCode) {
             //二度押し・不正処理エラー
-            case BattleApiErrorCode.AlreadyExecuted:
-            case BattleApiErrorCode.Failed:
+            case BattleApiErrorCode.終了済み:
+            case BattleApiErrorCode.データ不正:
                 //ステータスを操作不可に
                 SingletonMonoBehaviour<UIGvGSecondRoundManager>.Instance.IsReady = false;
                 NoticeManager.Instance.CreateNoticeShort("聖戦 本戦", dto.ErrorMessage, "確認", () => {
                     SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("GvGTopScene");
                 });
                 return;
-            case BattleApiErrorCode.Continue:
+            case BattleApiErrorCode.なし:
             default:
                 //戦況表示のリロード
                 if (dto.SelfTeamGvGDto != null)

@@ -53,13 +53,13 @@ public class GvGSecondRoundBattleApiController : MonoBehaviour {
         switch (apiResult.ErrorCode) {
             // Each error path ends the loading overlay before showing its notice, because the
             // success path leaves the overlay open while it moves to the next scene.
-            case BattleApiErrorCode.Failed:// 不正値等
+            case BattleApiErrorCode.データ不正:// 不正値等
                 SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
                 NoticeManager.Instance.CreateNoticeShort("バトル失敗", apiResult.ErrorMessage, "OK", () => {
                     SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("GvGTopScene");
                 });
                 return;
-            case BattleApiErrorCode.TimeOut://時間外
+            case BattleApiErrorCode.時間外://時間外
                 SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
                 NoticeManager.Instance.CreateNoticeShort("バトル失敗", apiResult.ErrorMessage, "OK", () => {
                     // On TimeOut the second round scene is reloaded first, and the GvG top scene
@@ -69,7 +69,7 @@ public class GvGSecondRoundBattleApiController : MonoBehaviour {
                     });
                 });
                 return;
-            case BattleApiErrorCode.AlreadyExecuted:// 二度押し
+            case BattleApiErrorCode.終了済み:// 二度押し
                 SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
                 NoticeManager.Instance.CreateNoticeShort("バトル失敗", apiResult.ErrorMessage, "OK", () => {
                     // A double submission goes back to the home scene and switches the music to

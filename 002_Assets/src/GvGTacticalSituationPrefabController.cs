@@ -41,11 +41,11 @@ public class GvGTacticalSituationPrefabController : MonoBehaviour
     /// </summary>
     private readonly Dictionary<DeckPosition, int> _sortingOrders = new Dictionary<DeckPosition, int>
     {
-        {DeckPosition.First, 300},
-        {DeckPosition.Second, 200},
-        {DeckPosition.Third, 400},
-        {DeckPosition.Fourth, 100},
-        {DeckPosition.Fifth, 500}
+        {DeckPosition.Position1, 300},
+        {DeckPosition.Position2, 200},
+        {DeckPosition.Position3, 400},
+        {DeckPosition.Position4, 100},
+        {DeckPosition.Position5, 500}
     };
 
     /// <summary>

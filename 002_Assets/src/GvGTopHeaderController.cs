@@ -251,7 +251,7 @@ public partial class GvGTopHeaderController : MonoBehaviour
                     CountDownTextPanel, TimeTexts,
                     () =>
                     {
-                        SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus = GvGStatus.予選開催;
+                        SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus = GvGStatus.予選開催中;
                         SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopController.SanctuarySelectButtonText.text = "戦場に向かう";
                         SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopController.SetInteractableSanctuarySelectButton(true);
                     });

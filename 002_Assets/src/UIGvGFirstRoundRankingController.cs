@@ -74,15 +74,15 @@ public class UIGvGFirstRoundRankingController : UIAbstractGvGTopController
         // ranking type's int value, because RequestApi passes rankingType to SetMenuButton.
         this.MenuButtons[0].OnClickResistOverlapAction(() =>
         {
-            this.RequestApi(UIGvGTopManager.Instance.TopDto.GvGMasterDto.Id, (int)GvGFirstRankingType.All, (int)CurrentSanctuaryType);
+            this.RequestApi(UIGvGTopManager.Instance.TopDto.GvGMasterDto.Id, (int)GvGFirstRankingType.TOP, (int)CurrentSanctuaryType);
         }, 2);
         this.MenuButtons[1].OnClickResistOverlapAction(() =>
         {
-            this.RequestApi(UIGvGTopManager.Instance.TopDto.GvGMasterDto.Id, (int)GvGFirstRankingType.Pass, (int)CurrentSanctuaryType);
+            this.RequestApi(UIGvGTopManager.Instance.TopDto.GvGMasterDto.Id, (int)GvGFirstRankingType.通過ライン付近, (int)CurrentSanctuaryType);
         }, 2);
         this.MenuButtons[2].OnClickResistOverlapAction(() =>
         {
-            this.RequestApi(UIGvGTopManager.Instance.TopDto.GvGMasterDto.Id, (int)GvGFirstRankingType.MySelf, (int)CurrentSanctuaryType);
+            this.RequestApi(UIGvGTopManager.Instance.TopDto.GvGMasterDto.Id, (int)GvGFirstRankingType.自分のチーム付近, (int)CurrentSanctuaryType);
         }, 2);
     }
 
@@ -155,7 +155,7 @@ public class UIGvGFirstRoundRankingController : UIAbstractGvGTopController
         {
             return () =>
             {
-                this.RequestApi(UIGvGTopManager.Instance.TopDto.GvGMasterDto.Id, (int) GvGFirstRankingType.All, (int)CurrentSanctuaryType);
+                this.RequestApi(UIGvGTopManager.Instance.TopDto.GvGMasterDto.Id, (int) GvGFirstRankingType.TOP, (int)CurrentSanctuaryType);
             };
         }
     }
@@ -265,13 +265,13 @@ public class UIGvGFirstRoundRankingController : UIAbstractGvGTopController
 
         switch ((GvGFirstRankingType)rankingType)
         {
-            case GvGFirstRankingType.All:
+            case GvGFirstRankingType.TOP:
                 i = 0;
                 break;
-            case GvGFirstRankingType.Pass:
+            case GvGFirstRankingType.通過ライン付近:
                 i = System.Array.IndexOf(UIGvGTopManager.Instance.ApiController.TeamRankingDtos, UIGvGTopManager.Instance.ApiController.TeamRankingDtos.LastOrDefault(x => x.IsPassed));
                 break;
-            case GvGFirstRankingType.MySelf:
+            case GvGFirstRankingType.自分のチーム付近:
                 i = System.Array.IndexOf(UIGvGTopManager.Instance.ApiController.TeamRankingDtos, UIGvGTopManager.Instance.ApiController.TeamRankingDtos.FirstOrDefault(x => x.TeamId == UIGvGTopManager.Instance.TopDto.TeamGvGDto.TeamId));
                 break;
             default:

@@ -89,6 +89,6 @@ public class UIGvGFirstRoundWarSituationController : UIAbstractGvGFirstRoundCont
         // 下半分の自陣聖地
         // 現在のランキング情報が存在したらハチマキポイント（エントリーしたチーム数から）
         FirstSituationPrefabController.SetFirstRound(teamGvgDto, teamGvgDto.CurrentRankingDto == null ? 0 : teamGvgDto.CurrentRankingDto.EntryTeamCountInFirstRound);
-        SecondSituationPrefabController.SetSecondRound(teamGvgDto, GvGStatus.SecondRound);
+        SecondSituationPrefabController.SetSecondRound(teamGvgDto, GvGStatus.本戦開催中);
     }
 }

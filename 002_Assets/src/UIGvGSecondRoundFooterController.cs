@@ -122,17 +122,17 @@ public class UIGvGSecondRoundFooterController : MonoBehaviour
 
         Target1TurnButton.OnClickResistOverlapAction(() =>
         {
-            SingletonMonoBehaviour<UIGvGSecondRoundManager>.Instance.OnClickBattleStart(GvGAttackTurnCountType.TURN_1);
+            SingletonMonoBehaviour<UIGvGSecondRoundManager>.Instance.OnClickBattleStart(GvGAttackTurnCountType.一ターン仕掛ける);
         }, 2f);
 
         Target3TurnButton.OnClickResistOverlapAction(() =>
         {
-            SingletonMonoBehaviour<UIGvGSecondRoundManager>.Instance.OnClickBattleStart(GvGAttackTurnCountType.TURN_3);
+            SingletonMonoBehaviour<UIGvGSecondRoundManager>.Instance.OnClickBattleStart(GvGAttackTurnCountType.三ターン仕掛ける);
         }, 2f);
 
         Target5TurnButton.OnClickResistOverlapAction(() =>
         {
-            SingletonMonoBehaviour<UIGvGSecondRoundManager>.Instance.OnClickBattleStart(GvGAttackTurnCountType.TURN_5);
+            SingletonMonoBehaviour<UIGvGSecondRoundManager>.Instance.OnClickBattleStart(GvGAttackTurnCountType.五ターン仕掛ける);
         }, 2f);
     }
 

@@ -75,13 +75,13 @@ public class UIGvGSecondRoundResultController : MonoBehaviour
         var maxEnemyDamage = enemyDamages.Max(x => x.Value.TotalDamagePoint);
         // Example: a player max of 800 and an enemy max of 1,200 give 1,200 for every bar.
         var maxDamage = maxPlayerDamage > maxEnemyDamage ? maxPlayerDamage : maxEnemyDamage;
-        CreateDamageSummary(BattleConstBase.PlayerType.Human, maxDamage, playerDamages);
-        CreateDamageSummary(BattleConstBase.PlayerType.AI, maxDamage, enemyDamages);
+        CreateDamageSummary(BattleConstBase.PlayerType.Player, maxDamage, playerDamages);
+        CreateDamageSummary(BattleConstBase.PlayerType.Enemy, maxDamage, enemyDamages);
     }
 
     private void CreateDamageSummary(BattleConstBase.PlayerType playerType, int maxDamage, Dictionary<DeckPosition, DamagePointSummaryDto> damages)
     {
-        var parentObject = playerType == BattleConstBase.PlayerType.Human ? ParentPlayerObject : ParentEnemyObject;
+        var parentObject = playerType == BattleConstBase.PlayerType.Player ? ParentPlayerObject : ParentEnemyObject;
 
         foreach (var position in damages.Keys)
         {

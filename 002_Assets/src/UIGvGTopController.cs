@@ -74,7 +74,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
             }
 
             // 予選で負けた場合 && IsPassedFirstRound != null
-            if ((int) topDto.GvGStatus >= (int) GvGStatus.FirstRoundPassedDisplay
+            if ((int) topDto.GvGStatus >= (int) GvGStatus.本戦開催前
                 && topDto.TeamGvGDto.IsPassedFirstRound != null && topDto.TeamGvGDto.IsPassedFirstRound == false)
             {
                 IsEnabledButton = false;
@@ -109,7 +109,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
             // null.
             switch (topDto.GvGStatus)
             {
-                case GvGStatus.FirstRoundStandBy: // 予選開始前
+                case GvGStatus.予選開催前: // 予選開始前
                     if (topDto.NextGvGMasterDto == null)
                     {
                         HeaderTitleText = "次回開催は未定です。";
@@ -124,14 +124,14 @@ public class UIGvGTopController : UIAbstractGvGTopController
                             topDto.NextGvGMasterDto.SecondEndDate.ToString("HH:mm"));
                         // SanctuaryType None means no sanctuary has been picked yet, so the button
                         // asks for a choice.
-                        ButtonText = (topDto.TeamGvGDto.SanctuaryType == GvGSanctuaryType.None)
+                        ButtonText = (topDto.TeamGvGDto.SanctuaryType == GvGSanctuaryType.なし)
                             ? "挑戦する聖域を選択"
                             : string.Format("{0}にエントリー中", topDto.TeamGvGDto.SanctuaryType);
                         Type = GvGTopUIType.予選開催前;
                     }
 
                     break;
-                case GvGStatus.FirstRoundStart: // 予選表示期間
+                case GvGStatus.予選開催中: // 予選表示期間
                     GlobalHeaderTitleText = "聖戦 予選";
                     HeaderTitleText = "予選 開催中";
                     ButtonText = "戦場へ向かう";
@@ -146,7 +146,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
 
                     Type = GvGTopUIType.予選開催中;
                     break;
-                case GvGStatus.FirstRoundAggregating: // 予選集計中
+                case GvGStatus.予選集計中: // 予選集計中
                     GlobalHeaderTitleText = "予選 集計中";
                     HeaderTitleText = "現在予選の結果を集計中";
                     ButtonText = "戦場へ向かう";
@@ -158,7 +158,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
                         "集計完了まで、しばらくお待ちください。");
                     Type = GvGTopUIType.予選集計中;
                     break;
-                case GvGStatus.FirstRoundPassedDisplay: // 予選通過バナー表示可
+                case GvGStatus.本戦開催前: // 予選通過バナー表示可
                     ButtonText = "参戦パーティを設定";
                     HeaderTitleText = string.Format("本戦開催は本日 {0} ～ {1}",
                         topDto.GvGMasterDto.SecondStartDate.ToString("HH:mm"),
@@ -175,13 +175,13 @@ public class UIGvGTopController : UIAbstractGvGTopController
 
                     Type = GvGTopUIType.予選通過;
                     break;
-                case GvGStatus.SecondRoundStart: // 聖戦 本戦 開戦中
+                case GvGStatus.本戦開催中: // 聖戦 本戦 開戦中
                     GlobalHeaderTitleText = "聖戦 本戦";
                     HeaderTitleText = "本戦 開催中";
                     ButtonText = "戦場へ向かう";
                     Type = GvGTopUIType.本戦開催中;
                     break;
-                case GvGStatus.SecondRoundAggregating: // 本戦終了→集計中
+                case GvGStatus.本戦集計中: // 本戦終了→集計中
                     GlobalHeaderTitleText = "聖戦終了";
                     HeaderTitleText = "現在本戦の結果を集計中";
                     ButtonText = "戦場へ向かう";
@@ -193,7 +193,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
                         "集計完了まで、しばらくお待ちください。");
                     Type = GvGTopUIType.本戦集計中;
                     break;
-                case GvGStatus.SecondRoundAggregated: // 本戦終了 集計完了
+                case GvGStatus.本戦集計完了: // 本戦終了 集計完了
                     HeaderTitleText = "聖戦終了";
                     ButtonText = "次へ";
                     IsEnabledUnlockText = true;
@@ -220,7 +220,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
                     }
 
                     break;
-                case GvGStatus.GvGEnded: // 聖戦終了
+                case GvGStatus.なし: // 聖戦終了
                     HeaderTitleText = "次回開催は未定です。";
                     ButtonText = "挑戦する聖域を選択";
                     IsEnabledButton = false;
@@ -357,7 +357,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
         WebSocketManager.Instance.IsRankingStart = false;
 
         // ステータス集計完了後
-        if (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus == GvGStatus.SecondRoundAggregated)
+        if (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus == GvGStatus.本戦集計完了)
         {
             // The over notice appears only once the NTP time is past the final round's end date.
             if (SingletonMonoBehaviour<NtpDateTime>.Instance.Now > SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.SecondEndDate)
@@ -370,7 +370,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
         {
             switch (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus)
             {
-                case GvGStatus.FirstRoundStandBy:
+                case GvGStatus.予選開催前:
                     // Entry stays open up to and including FirstEntryEndDate, judged by NTP time
                     // rather than device time.
                     if (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.NextGvGMasterDto.FirstEntryEndDate >= SingletonMonoBehaviour<NtpDateTime>.Instance.Now)
@@ -385,8 +385,8 @@ public class UIGvGTopController : UIAbstractGvGTopController
                     }
 
                     break;
-                case GvGStatus.FirstRoundStart:
-                case GvGStatus.FirstRoundPassedDisplay:
+                case GvGStatus.予選開催中:
+                case GvGStatus.本戦開催前:
                     // Cleared before leaving so tearing down the top screen does not switch the
                     // music.
                     SingletonMonoBehaviour<UIGvGTopManager>.Instance.IsChangeBgmWhenDestroy = false;
@@ -395,7 +395,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
                     SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("GvGFirstRoundScene", 0f,
                         () => SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("GvGTopScene", 0f, null));
                     break;
-                case GvGStatus.SecondRoundStart:
+                case GvGStatus.本戦開催中:
                     // A win already set while the final round is running is treated as a walkover,
                     // so no battle scene is opened.
                     if (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.TeamGvGDto.IsWonInSecondRound == true)
@@ -416,10 +416,10 @@ public class UIGvGTopController : UIAbstractGvGTopController
                     }
 
                     break;
-                case GvGStatus.SecondRoundAggregated:
+                case GvGStatus.本戦集計完了:
                     // Sets the status locally back to stand-by and rebuilds, so after "next" the
                     // result screen becomes the entry screen without a server call.
-                    SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus = GvGStatus.FirstRoundStandBy;
+                    SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus = GvGStatus.予選開催前;
                     SingletonMonoBehaviour<UIGvGTopManager>.Instance.ReCreateTop(this);
                     break;
             }
@@ -492,9 +492,9 @@ public class UIGvGTopController : UIAbstractGvGTopController
             // When the countdown ends, the status is set to SecondRoundStart locally and the
             // button is re-enabled, but only for a team with a sanctuary. The status switch is
             // what makes the button open the final-round scene.
-            if (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.TeamGvGDto.SanctuaryType != GvGSanctuaryType.None)
+            if (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.TeamGvGDto.SanctuaryType != GvGSanctuaryType.なし)
             {
-              SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus = GvGStatus.SecondRoundStart;
+              SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus = GvGStatus.本戦開催中;
               SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopController.SanctuarySelectButtonText.text = "戦場に向かう";
               SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopController.SetInteractableSanctuarySelectButton(true);
             }
@@ -508,7 +508,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
         // Only the first page, the status text, gets the ranking layout, and only for an entered
         // team during the first round or after failing it.
         if (index == 0 && SingletonMonoBehaviour<UIGvGTopManager>.Instance.IsJoinCurrentGvG == true &&
-            (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus == GvGStatus.FirstRoundStart ||
+            (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus == GvGStatus.予選開催中 ||
             _topUISettings.Type == GvGTopUIType.予選不通過))
         {
             script.SetTextAndRanking(desc);

@@ -26,12 +26,12 @@ public class UIGvGTopManager : SingletonMonoBehaviour<UIGvGTopManager>
     public bool IsChangeBgmWhenDestroy = true;
     public static readonly GvGSanctuaryType[] DisplayTypes = new[]
                                                             {
-                                                                GvGSanctuaryType.祭壇,
-                                                                GvGSanctuaryType.聖域,
-                                                                GvGSanctuaryType.神殿,
-                                                                GvGSanctuaryType.祠,
-                                                                GvGSanctuaryType.神域,
-                                                                GvGSanctuaryType.奈落
+                                                                GvGSanctuaryType.光の聖域,
+                                                                GvGSanctuaryType.闇の聖域,
+                                                                GvGSanctuaryType.木の聖域,
+                                                                GvGSanctuaryType.水の聖域,
+                                                                GvGSanctuaryType.火の聖域,
+                                                                GvGSanctuaryType.無の聖域
                                                             };
     public Burst.Shared.Dto.GvG.GvGTopDto TopDto
     {
@@ -50,7 +50,7 @@ public class UIGvGTopManager : SingletonMonoBehaviour<UIGvGTopManager>
             if (!this.IsOpenGvG)
                 return null;
 
-            return this.TopDto.TeamGvGDto.SanctuaryType != GvGSanctuaryType.未選択;
+            return this.TopDto.TeamGvGDto.SanctuaryType != GvGSanctuaryType.なし;
         }
     }
 

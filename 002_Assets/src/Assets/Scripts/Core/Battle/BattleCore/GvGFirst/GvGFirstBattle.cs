@@ -179,11 +179,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
             var entityBossCharacter = (Character)BattleManager.BattleActivator.CreateInstance(BattleActivator.InstanceType.Character, enemyCharacterMaster, BattleConstBase.PlayerType.Enemy);
             // The boss starts at full hit points and normal state regardless of earlier data.
             entityBossCharacter.HitPoint = entityBossCharacter.MaxHitPoint.Get();
-            entityBossCharacter.State.Value = BattleConstBase.CharacterState.Normal;
+            entityBossCharacter.State.Value = BattleConstBase.CharacterState.通常;
 
             // The boss must exist before the parts are created, because part positions are read
             // from the boss's colliders.
-            EntityBossController = CreateInstance(parentObjects[(int)DeckPosition.Entity], entityBossCharacter, playerType);
+            EntityBossController = CreateInstance(parentObjects[(int)DeckPosition.Position5], entityBossCharacter, playerType);
             EntityBossController.BasePosition = _entityBossPosition;
             EntityBossController.transform.parent.position = _entityBossPosition;
 
@@ -223,7 +223,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
             // turn of zero.
             return (Core.Battle.BattleCore.LimitGimmicks.LimitGimmick)BattleManager.BattleActivator.CreateInstance(BattleActivator.InstanceType.LimitGimmick, battleMaster.LimitGimmickMaster,
                 EntityBossController,
-                BattleDataHolder.Instance.BattleApiModel.LimitGauge == null ? BattleConstBase.LimitGimmickModeType.None : BattleDataHolder.Instance.BattleApiModel.LimitGauge.ModeType,
+                BattleDataHolder.Instance.BattleApiModel.LimitGauge == null ? BattleConstBase.LimitGimmickModeType.Normal : BattleDataHolder.Instance.BattleApiModel.LimitGauge.ModeType,
                 BattleDataHolder.Instance.BattleApiModel.LimitGauge == null ? 0 : BattleDataHolder.Instance.BattleApiModel.LimitGauge.CurrentGaugeValue,
                 BattleDataHolder.Instance.BattleApiModel.LimitGauge == null ? 0 : BattleDataHolder.Instance.BattleApiModel.LimitGauge.CurrentCastTurn);
         }

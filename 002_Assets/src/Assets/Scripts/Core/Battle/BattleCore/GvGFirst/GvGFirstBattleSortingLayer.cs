@@ -45,7 +45,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
                 // On the enemy turn the boss is sorted with the players, using a y just 0.1 above
                 // the entity slot's position, and indices start at 0.
                 var sortTarget = BattleManager.Players.ToDictionary(x => x, y => y.transform.parent.position.y);
-                sortTarget.Add(BattleManager.Battle.EntityBossController, BattleConst.PlayerSidePositions[DeckPosition.Entity].y + 0.1f);
+                sortTarget.Add(BattleManager.Battle.EntityBossController, BattleConst.PlayerSidePositions[DeckPosition.Position5].y + 0.1f);
                 var sortedTarget = sortTarget.OrderByDescending(x => x.Value).Select(x => x.Key).ToArray();
                 for (var index = 0; index < sortedTarget.Length; index++)
                 {

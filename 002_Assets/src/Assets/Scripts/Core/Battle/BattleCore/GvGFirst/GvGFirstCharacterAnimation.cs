@@ -25,7 +25,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
         {
             // A part is any enemy boss other than the entity boss itself; the entity boss and
             // ordinary characters fall through to base behaviour.
-            _isPart = characterController.PlayerType == BattleConstBase.PlayerType.EnemyBoss && !characterController.Equals(SingletonMonoBehaviour<BattleManager>.Instance.Battle.EntityBossController);
+            _isPart = characterController.PlayerType == BattleConstBase.PlayerType.Enemy && !characterController.Equals(SingletonMonoBehaviour<BattleManager>.Instance.Battle.EntityBossController);
             _isEntityBoss = characterController.Equals(SingletonMonoBehaviour<BattleManager>.Instance.Battle.EntityBossController);
 
             _battleManager = SingletonMonoBehaviour<BattleManager>.Instance;
@@ -34,20 +34,20 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
             // changes; all five positions must be present or the indexers below throw.
             IsEnabledIsDamageParameters = new Dictionary<DeckPosition, bool>()
             {
-                {DeckPosition.FirstPosition, false},
-                {DeckPosition.SecondPosition, false},
-                {DeckPosition.ThirdPosition, false},
-                {DeckPosition.FourthPosition, false},
-                {DeckPosition.FifthPosition, false},
+                {DeckPosition.Position1, false},
+                {DeckPosition.Position2, false},
+                {DeckPosition.Position3, false},
+                {DeckPosition.Position4, false},
+                {DeckPosition.Position5, false},
             };
 
             IsEnabledIsDeadParameters = new Dictionary<DeckPosition, bool>()
             {
-                {DeckPosition.FirstPosition, false},
-                {DeckPosition.SecondPosition, false},
-                {DeckPosition.ThirdPosition, false},
-                {DeckPosition.FourthPosition, false},
-                {DeckPosition.FifthPosition, false},
+                {DeckPosition.Position1, false},
+                {DeckPosition.Position2, false},
+                {DeckPosition.Position3, false},
+                {DeckPosition.Position4, false},
+                {DeckPosition.Position5, false},
             };
         }
 
@@ -59,15 +59,15 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
         {
             switch (deckPosition)
             {
-                case DeckPosition.FirstPosition:
+                case DeckPosition.Position1:
                     return AnimatorParameter.IsDamagePart1;
-                case DeckPosition.SecondPosition:
+                case DeckPosition.Position2:
                     return AnimatorParameter.IsDamagePart2;
-                case DeckPosition.ThirdPosition:
+                case DeckPosition.Position3:
                     return AnimatorParameter.IsDamagePart3;
-                case DeckPosition.FourthPosition:
+                case DeckPosition.Position4:
                     return AnimatorParameter.IsDamagePart4;
-                case DeckPosition.FifthPosition:
+                case DeckPosition.Position5:
                     return AnimatorParameter.IsDamagePart5;
             }
 
@@ -79,15 +79,15 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
         {
             switch (deckPosition)
             {
-                case DeckPosition.FirstPosition:
+                case DeckPosition.Position1:
                     return AnimatorParameter.IsDeadPart1;
-                case DeckPosition.SecondPosition:
+                case DeckPosition.Position2:
                     return AnimatorParameter.IsDeadPart2;
-                case DeckPosition.ThirdPosition:
+                case DeckPosition.Position3:
                     return AnimatorParameter.IsDeadPart3;
-                case DeckPosition.FourthPosition:
+                case DeckPosition.Position4:
                     return AnimatorParameter.IsDeadPart4;
-                case DeckPosition.FifthPosition:
+                case DeckPosition.Position5:
                     return AnimatorParameter.IsDeadPart5;
             }
 

@@ -59,7 +59,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
         private void OnSuccessResult(GvGFirstRoundBattleResultDto apiResult)
         {
             // A common error shows a failure notice and returns to the guild top scene.
-            if (apiResult.ErrorCode == Burst.Shared.Common.AppCode.BattleApiErrorCode.Common)
+            if (apiResult.ErrorCode == Burst.Shared.Common.AppCode.BattleApiErrorCode.データ不正)
             {
                 NoticeManager.Instance.CreateNoticeShort("失敗", apiResult.ErrorMessage, "OK",
                     () =>

@@ -36,8 +36,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
                 // Only player skills that target the whole party or a single one are sent; others
                 // stay local.
                 if (SkillMaster.IsAllParty ||
-                    (SkillMaster.TargetType == BattleConstBase.TargetType.One &&
-                     SkillMaster.Category == BattleConstBase.SkillCategory.Single))
+                    (SkillMaster.TargetType == BattleConstBase.TargetType.Ally &&
+                     SkillMaster.Category == BattleConstBase.SkillCategory.状態異常))
                 {
                     SingletonMonoBehaviour<GvGFirstRoundPhotonManager>.Instance.Events.SendExecuteSkill(SkillMaster, canExecute);
                 }

@@ -183,7 +183,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
             var skillEffects = skill.Fire(skillTargets, canExecute);
 
             SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(
-                BattleConstBase.PlayerType.Friend,
+                BattleConstBase.PlayerType.Player,
                 roomUser.UserName + "が",
                 skillMaster.Name + "を発動",
                 roomUser.LeaderCharacterId <= 0 ? (int?)null : roomUser.LeaderCharacterId);
@@ -251,7 +251,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
                     () =>
                     {
                         SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(
-                            BattleConstBase.PlayerType.Friend,
+                            BattleConstBase.PlayerType.Player,
                             $"{userName}の攻撃",
                             null,
                             leaderCharacterId);
@@ -297,7 +297,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
         private IEnumerator UpdateEnemyTurnResult(int leaderCharacterId, string userName, Dictionary<DeckPosition, int> playerTurnResult, long raidTimeStamp)
         {
             SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(
-                BattleConstBase.PlayerType.Friend,
+                BattleConstBase.PlayerType.Player,
                 $"{userName}の攻撃",
                 null,
                 leaderCharacterId);
@@ -334,19 +334,19 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
                     // The limit gauge is raised only when a remote result kills an enemy. Plain
                     // damage from remote results does not add to it.
                     this.BattleManager.Battle.LimitGimmick.IncrementCurrentGaugeValue(offsetHitPoint, BattleConstBase.PlayerType.Enemy, false);
-                    var attackResult = new AttackResultDto(DeckPosition.Friend1, BattleConstBase.PlayerType.Friend, 1, 1)
+                    var attackResult = new AttackResultDto(DeckPosition.Position1, BattleConstBase.PlayerType.Player, 1, 1)
                     {
                         IsCritical = false,
                         IsMiss = false,
                         IsOverKill = false,
-                        ElementAffinityType = BattleConstBase.ElementAffinityType.Normal,
+                        ElementAffinityType = BattleConstBase.ElementAffinityType.普通,
                         EffectPoint = offsetHitPoint
                     };
                     enemyCharacterController.CharacterMotion.ShowDamagePoint(attackResult);
                     enemyCharacterController.Character.HitPoint = playerTurnResult[deckPosition];
                     // State, death count and retargeting are set here, before the animation plays.
                     // The animation is only visual.
-                    enemyCharacterController.Character.State.Value = BattleConstBase.CharacterState.Died;
+                    enemyCharacterController.Character.State.Value = BattleConstBase.CharacterState.死;
                     enemyCharacterController.Character.DeadCount += 1;
 
                     // If the current target has just died, another target is picked so the player
@@ -361,17 +361,17 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
                 else if (enemyCharacterController.Character.HitPoint <= 0 && playerTurnResult[deckPosition] > 0)
                 {
                     enemyCharacterController.Character.HitPoint = playerTurnResult[deckPosition];
-                    enemyCharacterController.Character.State.Value = BattleConstBase.CharacterState.Alive;
+                    enemyCharacterController.Character.State.Value = BattleConstBase.CharacterState.通常;
                     animationTypess.Add(deckPosition, AnimationTypes.Revive);
                 }
                 else if (offsetHitPoint < 0)
                 {
-                    var attackResult = new AttackResultDto(DeckPosition.Friend1, BattleConstBase.PlayerType.Friend, 1, 1)
+                    var attackResult = new AttackResultDto(DeckPosition.Position1, BattleConstBase.PlayerType.Player, 1, 1)
                     {
                         IsCritical = false,
                         IsMiss = false,
                         IsOverKill = false,
-                        ElementAffinityType = BattleConstBase.ElementAffinityType.Normal,
+                        ElementAffinityType = BattleConstBase.ElementAffinityType.普通,
                         EffectPoint = offsetHitPoint
                     };
                     enemyCharacterController.CharacterMotion.ShowDamagePoint(attackResult);
@@ -513,17 +513,17 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
 
                 if (this.BattleManager.Enemies[i].Character.HitPoint > 0 && enemyHpAndRevival.HitPoint <= 0)
                 {
-                    var attackResult = new AttackResultDto(DeckPosition.Friend1, BattleConstBase.PlayerType.Friend, 1, 1)
+                    var attackResult = new AttackResultDto(DeckPosition.Position1, BattleConstBase.PlayerType.Player, 1, 1)
                     {
                         IsCritical = false,
                         IsMiss = false,
                         IsOverKill = false,
-                        ElementAffinityType = BattleConstBase.ElementAffinityType.Normal,
+                        ElementAffinityType = BattleConstBase.ElementAffinityType.普通,
                         EffectPoint = offsetHitPoint
                     };
                     this.BattleManager.Enemies[i].CharacterMotion.ShowDamagePoint(attackResult);
                     this.BattleManager.Enemies[i].Character.HitPoint = enemyHpAndRevival.HitPoint;
-                    this.BattleManager.Enemies[i].Character.State.Value = BattleConstBase.CharacterState.Died;
+                    this.BattleManager.Enemies[i].Character.State.Value = BattleConstBase.CharacterState.死;
                     this.BattleManager.Enemies[i].Character.DeadCount += 1;
 
                     if (SingletonMonoBehaviour<BattleManager>.Instance.TargetDeckPosition.Value == deckPosition)
@@ -536,17 +536,17 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
                 else if (this.BattleManager.Enemies[i].Character.HitPoint <= 0 && enemyHpAndRevival.HitPoint > 0)
                 {
                     this.BattleManager.Enemies[i].Character.HitPoint = enemyHpAndRevival.HitPoint;
-                    this.BattleManager.Enemies[i].Character.State.Value = BattleConstBase.CharacterState.Alive;
+                    this.BattleManager.Enemies[i].Character.State.Value = BattleConstBase.CharacterState.通常;
                     animationTypess.Add(deckPosition, AnimationTypes.Revive);
                 }
                 else if (offsetHitPoint < 0)
                 {
-                    var attackResult = new AttackResultDto(DeckPosition.Friend1, BattleConstBase.PlayerType.Friend, 1, 1)
+                    var attackResult = new AttackResultDto(DeckPosition.Position1, BattleConstBase.PlayerType.Player, 1, 1)
                     {
                         IsCritical = false,
                         IsMiss = false,
                         IsOverKill = false,
-                        ElementAffinityType = BattleConstBase.ElementAffinityType.Normal,
+                        ElementAffinityType = BattleConstBase.ElementAffinityType.普通,
                         EffectPoint = offsetHitPoint
                     };
                     this.BattleManager.Enemies[i].CharacterMotion.ShowDamagePoint(attackResult);

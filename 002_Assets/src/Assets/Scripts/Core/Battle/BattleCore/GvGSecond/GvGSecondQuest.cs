@@ -82,7 +82,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
                 PlayerDamagePointSummaries = BattleManager.Players.ToDictionary(x => x.Character.DeckPosition, y => new DamagePointSummaryDto {
                     Character = new Burst.Shared.Dto.Common.ItemDto {
                         Uid         = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid,
-                        EquipCategory = EquipCategory.Card,
+                        EquipCategory = EquipCategory.キャラクター,
                         ElementType = y.Character.ElementType,
                         ItemId      = y.Character.CharacterId,
                         Name        = y.Character.CharacterName
@@ -93,7 +93,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
                 EnemyDamagePointSummaries = BattleManager.Enemies.ToDictionary(x => x.Character.DeckPosition, y => new DamagePointSummaryDto {
                     Character = new Burst.Shared.Dto.Common.ItemDto {
                         Uid         = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid,
-                        EquipCategory = EquipCategory.Card,
+                        EquipCategory = EquipCategory.キャラクター,
                         ElementType = y.Character.ElementType,
                         ItemId      = y.Character.CharacterId,
                         Name        = y.Character.CharacterName
@@ -112,7 +112,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
         /// </summary>
         private void OnSuccessResult(Burst.Shared.Dto.GvG.GvGSecondRoundBattleResultDto apiResult)
         {
-            if (apiResult.ErrorCode != BattleApiErrorCode.Success)
+            if (apiResult.ErrorCode != BattleApiErrorCode.なし)
             {
                 NoticeManager.Instance.CreateNotice(
                     "エラー",

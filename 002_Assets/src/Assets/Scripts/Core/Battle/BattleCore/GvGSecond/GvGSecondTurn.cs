@@ -61,7 +61,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
                         y => y.HitPoint)
                 },
                 {
-                    BattleConstBase.PlayerType.Enermy,
+                    BattleConstBase.PlayerType.Enemy,
                     battleMaster.Enemies.ToDictionary(
                         x => x.DeckPosition,
                         y => y.HitPoint)
@@ -76,7 +76,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
                         y => y.BurstAttackMotion?.FirstCastTurn ?? 0)
                 },
                 {
-                    BattleConstBase.PlayerType.Enermy,
+                    BattleConstBase.PlayerType.Enemy,
                     battleMaster.Enemies.ToDictionary(
                         x => x.DeckPosition,
                         y => y.BurstAttackMotion?.FirstCastTurn ?? 0)
@@ -91,7 +91,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
                         y => y.Skill?.FirstCastTurn ?? 0)
                 },
                 {
-                    BattleConstBase.PlayerType.Enermy,
+                    BattleConstBase.PlayerType.Enemy,
                     battleMaster.Enemies.ToDictionary(
                         x => x.DeckPosition,
                         y => y.Skill?.FirstCastTurn ?? 0)
@@ -106,7 +106,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
                         y => y.RevivalCount)
                 },
                 {
-                    BattleConstBase.PlayerType.Enermy,
+                    BattleConstBase.PlayerType.Enemy,
                     battleMaster.Enemies.ToDictionary(
                         x => x.DeckPosition,
                         y => y.RevivalCount)
@@ -165,7 +165,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
         private IEnumerator UpdateEnemyStatus(GvGSecondRoundBattleTurnResultDto result, Action complete)
         {
             // 失敗
-            if (result.ErrorCode == BattleApiErrorCode.BossBattleEnd)
+            if (result.ErrorCode == BattleApiErrorCode.終了済み)
             {
                 NoticeManager.Instance.CreateNoticeShort(
                     "失敗",
@@ -182,7 +182,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
             }
 
             // 終了ターン
-            if (result.ErrorCode == BattleApiErrorCode.LastTurnEnd)
+            if (result.ErrorCode == BattleApiErrorCode.時間外)
             {
                 NoticeManager.Instance.CreateNoticeShort(
                     "失敗",
@@ -231,18 +231,18 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
                         // Hit points set by the server have no real attacker, so a fixed player
                         // slot with plain, non-critical flags is used only to show the damage
                         // number.
-                        var attackResult = new AttackResultDto(DeckPosition.Player1st, BattleConstBase.PlayerType.Player, 1, 1)
+                        var attackResult = new AttackResultDto(DeckPosition.Position1, BattleConstBase.PlayerType.Player, 1, 1)
                         {
                             IsCritical = false,
                             IsMiss = false,
                             IsOverKill = false,
-                            ElementAffinityType = BattleConstBase.ElementAffinityType.None,
+                            ElementAffinityType = BattleConstBase.ElementAffinityType.普通,
                             EffectPoint = offsetHitPoint,
                         };
                         BattleManager.Enemies[i].CharacterMotion.ShowDamagePoint(attackResult);
                         BattleManager.Enemies[i].Character.HitPoint = resultEnemy.HitPoint;
 
-                        BattleManager.Enemies[i].Character.State.Value = BattleConstBase.CharacterState.Dead;
+                        BattleManager.Enemies[i].Character.State.Value = BattleConstBase.CharacterState.死;
                         ++BattleManager.Enemies[i].Character.DeadCount;
                         // A dead enemy can no longer be the target, so another target is chosen
                         // while one is still alive.
@@ -255,17 +255,17 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
                     else if (BattleManager.Enemies[i].Character.HitPoint <= 0 && resultEnemy.HitPoint > 0)
                     {
                         BattleManager.Enemies[i].Character.HitPoint = resultEnemy.HitPoint;
-                        BattleManager.Enemies[i].Character.State.Value = BattleConstBase.CharacterState.Idle;
+                        BattleManager.Enemies[i].Character.State.Value = BattleConstBase.CharacterState.通常;
                         animationTypess.Add(deckPosition, AnimationTypes.Revive);
                     }
                     else if (offsetHitPoint < 0)
                     {
-                        var attackResult = new AttackResultDto(DeckPosition.Player1st, BattleConstBase.PlayerType.Player, 1, 1)
+                        var attackResult = new AttackResultDto(DeckPosition.Position1, BattleConstBase.PlayerType.Player, 1, 1)
                         {
                             IsCritical = false,
                             IsMiss = false,
                             IsOverKill = false,
-                            ElementAffinityType = BattleConstBase.ElementAffinityType.None,
+                            ElementAffinityType = BattleConstBase.ElementAffinityType.普通,
                             EffectPoint = offsetHitPoint,
                         };
                         BattleManager.Enemies[i].CharacterMotion.ShowDamagePoint(attackResult);
@@ -343,28 +343,28 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
             _beforeHitPoints[BattleConstBase.PlayerType.Player] = BattleManager.Players.ToDictionary(
                 x => x.Character.DeckPosition,
                 y => y.Character.HitPoint);
-            _beforeHitPoints[BattleConstBase.PlayerType.Enermy] = BattleManager.Enemies.ToDictionary(
+            _beforeHitPoints[BattleConstBase.PlayerType.Enemy] = BattleManager.Enemies.ToDictionary(
                 x => x.Character.DeckPosition,
                 y => y.Character.HitPoint);
 
             _beforeBurstCastTurns[BattleConstBase.PlayerType.Player] = BattleManager.Players.ToDictionary(
                 x => x.Character.DeckPosition,
                 y => y.BurstAttack?.CastTurn.Value ?? 0);
-            _beforeBurstCastTurns[BattleConstBase.PlayerType.Enermy] = BattleManager.Enemies.ToDictionary(
+            _beforeBurstCastTurns[BattleConstBase.PlayerType.Enemy] = BattleManager.Enemies.ToDictionary(
                 x => x.Character.DeckPosition,
                 y => y.BurstAttack?.CastTurn.Value ?? 0);
 
             _beforeSkillCastTurns[BattleConstBase.PlayerType.Player] = BattleManager.Players.ToDictionary(
                 x => x.Character.DeckPosition,
                 y => y.Skill?.CastTurn.Value ?? 0);
-            _beforeSkillCastTurns[BattleConstBase.PlayerType.Enermy] = BattleManager.Enemies.ToDictionary(
+            _beforeSkillCastTurns[BattleConstBase.PlayerType.Enemy] = BattleManager.Enemies.ToDictionary(
                 x => x.Character.DeckPosition,
                 y => y.Skill?.CastTurn.Value ?? 0);
 
             _beforeRevivalCounts[BattleConstBase.PlayerType.Player] = BattleManager.Players.ToDictionary(
                 x => x.Character.DeckPosition,
                 y => y.Character.RevivalCount);
-            _beforeRevivalCounts[BattleConstBase.PlayerType.Enermy] = BattleManager.Enemies.ToDictionary(
+            _beforeRevivalCounts[BattleConstBase.PlayerType.Enemy] = BattleManager.Enemies.ToDictionary(
                 x => x.Character.DeckPosition,
                 y => y.Character.RevivalCount);
 

@@ -51,7 +51,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst.LimitGimmicks
         {
             switch (limitGimmickMaster.GimmickCategory)
             {
-                case BattleConstBase.RaidLimitGimmickCategory.ElementAttack:
+                case BattleConstBase.RaidLimitGimmickCategory.属性攻撃:
                     return new GvGFirstLimitGimmickElementAttack(limitGimmickMaster, bossConroller, currentMode, currentGaugeValue, currentCastTurn);
                 default:
                     throw new ArgumentException("Bad Parameter:" + limitGimmickMaster.GimmickCategory);

@@ -30,7 +30,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst.LimitGimmicks.ElementAt
         /// </summary>
         protected override bool CanDecrementCurrentCastTurn
         {
-            get { return CurrentMode != BattleConstBase.LimitGimmickModeType.Executing; }
+            get { return CurrentMode != BattleConstBase.LimitGimmickModeType.Rest; }
         }
 
         public override int CurrentHitCount { get { return _currentHitCount; } }
@@ -58,7 +58,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst.LimitGimmicks.ElementAt
             {
                 //プレイヤーの攻撃補正値を集計して、その値を使用する
                 var result = BattleManager.Enemies.Where(x => x.Character.IsAlive.Value).Sum(x => x.Character.AttackPowerBuff);
-                return CurrentMode == BattleConstBase.LimitGimmickModeType.Boosted ? result + BoostBuff : result;
+                return CurrentMode == BattleConstBase.LimitGimmickModeType.Boost ? result + BoostBuff : result;
             }
         }
 
@@ -73,16 +73,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst.LimitGimmicks.ElementAt
                 return new AttackMotionBase
                 {
                     AttackCount = 1,
-                    HitCount = CurrentMode == BattleConstBase.LimitGimmickModeType.Boosted ? SingletonMonoBehaviour<BattleDataHolder>.Instance.BattleApiModel.GvGFirstApiModel.SuperLimitHitCount : SingletonMonoBehaviour<BattleDataHolder>.Instance.BattleApiModel.GvGFirstApiModel.LimitHitCount,
+                    HitCount = CurrentMode == BattleConstBase.LimitGimmickModeType.Boost ? SingletonMonoBehaviour<BattleDataHolder>.Instance.BattleApiModel.GvGFirstApiModel.SuperLimitHitCount : SingletonMonoBehaviour<BattleDataHolder>.Instance.BattleApiModel.GvGFirstApiModel.LimitHitCount,
                     IsRanged = true,
-                    DamagePercentage = CurrentMode == BattleConstBase.LimitGimmickModeType.Boosted ? LimitGimmickMaster.SuperLimitAttackEffectValue : LimitGimmickMaster.LimitAttackEffectValue,
+                    DamagePercentage = CurrentMode == BattleConstBase.LimitGimmickModeType.Boost ? LimitGimmickMaster.SuperLimitAttackEffectValue : LimitGimmickMaster.LimitAttackEffectValue,
                 };
             }
         }
 
         protected override void ExecuteLimitAnimation()
         {
-            if (CurrentMode == BattleConstBase.LimitGimmickModeType.Boosted)
+            if (CurrentMode == BattleConstBase.LimitGimmickModeType.Boost)
             {
                 BattleManager.Battle.EntityBossController.CharacterAnimation.SuperLimitAttackStart();
                 return;
