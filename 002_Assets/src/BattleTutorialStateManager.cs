@@ -429,7 +429,7 @@ public partial class BattleTutorialStateManager : SingletonMonoBehaviour<BattleT
                 // Only an attack from the 角 position lowers the shield-break gauge until the break
                 // step is reached. The method returns true to say the tutorial has decided, and
                 // `result` then carries the actual decision.
-                result = attackPosition == DeckPosition.角;
+                result = attackPosition == DeckPosition.Position1;
                 return true;
             }
         }

@@ -38,8 +38,8 @@ public class CameraController : SingletonMonoBehaviour<CameraController>
 		CameraAnimation = new BattleCore.CameraAnimation(this);
 		// The base positions are set only after one frame, so they are unavailable until then.
 		yield return BattleCore.Yielder.BattleYielders.WaitForEndOfFrame();
-		CameraBasePositionPlayerSide = BattleConst.PlayerSidePositions[DeckPosition.Position1];
-		CameraBasePositionEnemySide = BattleConst.EnemySidePositions[DeckPosition.Position1];
+		CameraBasePositionPlayerSide = BattleConst.PlayerSidePositions[DeckPosition.Position5];
+		CameraBasePositionEnemySide = BattleConst.EnemySidePositions[DeckPosition.Position5];
 		// This is where the camera returns on every failed animation and on a forced home move.
 		CameraBasePosition = new Vector3(0f, 0.7f, -10f);
 		GetComponent<Camera>().transform.position = CameraBasePosition;

@@ -50,7 +50,7 @@ public class InvitedUserPrefabController : MonoBehaviour
 			{
 				// Bronze overwrites, so only the Bronze condition with the highest id is shown;
 				// Silver and Gold accumulate.
-				case Burst.Shared.Common.AppCode.InviteConditionCategory.Bronze:
+				case Burst.Shared.Common.AppCode.InviteConditionCategory.クエストであるステージまで全てクリア:
 					condition1 = string.Format(
 						"{0}：{1}",
 						condition.ShortDescription,
@@ -58,7 +58,7 @@ public class InvitedUserPrefabController : MonoBehaviour
 							? string.Format("<color={0}>達成</color>", "#FFDC00")
 							: string.Format("<color={0}>未達成</color>", "white"));
 					break;
-				case Burst.Shared.Common.AppCode.InviteConditionCategory.Silver:
+				case Burst.Shared.Common.AppCode.InviteConditionCategory.招待した人とフレンドとなる:
 					condition2 += string.Format(
 						"{0}：{1}",
 						condition.ShortDescription,
@@ -66,7 +66,7 @@ public class InvitedUserPrefabController : MonoBehaviour
 							? string.Format("<color={0}>達成</color>", "#FFDC00")
 							: string.Format("<color={0}>未達成</color>", "white"));
 					break;
-				case Burst.Shared.Common.AppCode.InviteConditionCategory.Gold:
+				case Burst.Shared.Common.AppCode.InviteConditionCategory.招待した人とマルチする:
 					// The full-width space before the text separates this entry from any earlier
 					// one on the same line.
 					condition2 += string.Format(

@@ -27,7 +27,7 @@ public class QuestTicketListPrefabController : MonoBehaviour
             { Burst.Shared.Common.AppCode.QuestTicketCategory.聖域の証, "聖域の証" },
         };
 
-    private static readonly CountryType[] TargetCountry = { CountryType.騎士の国フランベルク, CountryType.魔法の国ロモスガーデン, CountryType.野生の国アフライン, CountryType.華の国チャーリン, CountryType.和の国ジャピニオン, CountryType.機械の国アーメルバレー };
+    private static readonly CountryType[] TargetCountry = { CountryType.和の国ジャピニオン, CountryType.機械の国アーメルバレー, CountryType.騎士の国フランベルク, CountryType.野生の国アフライン, CountryType.魔法の国ロモスガーデン, CountryType.華の国チャーリン };
 
     private void Start()
     {

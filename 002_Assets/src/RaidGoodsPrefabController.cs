@@ -83,15 +83,15 @@ public class RaidGoodsPrefabController : MonoBehaviour
 		{
 			// Card amounts are labelled as gold, while the three rate categories are shown as an
 			// added bonus; any other category is shown as a plain count.
-			case EquipCategory.Card:
+			case EquipCategory.ゴルド:
 				return string.Format("{0} ゴルド", itemNum);
-			case EquipCategory.Exp:
+			case EquipCategory.クエスト経験値:
 				return string.Format("{0} EXP", itemNum);
-			case EquipCategory.Coin:
+			case EquipCategory.フレンドポイント:
 				return string.Format("{0} ポイント", itemNum);
-			case EquipCategory.Speed:
-			case EquipCategory.ItemDropAddingRate:
-			case EquipCategory.RebirthRateAddingRate:
+			case EquipCategory.パーティコスト:
+			case EquipCategory.フレンド上限:
+			case EquipCategory.キャラクター所持上限:
 				return string.Format("+ {0} 追加", itemNum);
 			default:
 				return string.Format("{0} 個", itemNum);

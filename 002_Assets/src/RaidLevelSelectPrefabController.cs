@@ -55,7 +55,7 @@ public partial class RaidLevelSelectPrefabController : UnityEngine.MonoBehaviour
             AlertText.text = "未開放";
         }
         else if (
-            (Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState != RaidTutorialState.BossTutorial1) &&
+            (Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState != RaidTutorialState.RaidTop) &&
             (usedTicketCount > firstTicket.ItemCount)
         )
         {

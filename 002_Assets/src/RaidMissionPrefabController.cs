@@ -65,7 +65,7 @@ public class RaidMissionPrefabController : UnityEngine.MonoBehaviour
                 $"{dto.NeedStageName}{Environment.NewLine}「{dto.NeedAreaName}」{Environment.NewLine}クリアで開放";
         }
         else if (
-            (Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState != RaidTutorialState.BossTutorial1) &&
+            (Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState != RaidTutorialState.RaidTop) &&
             (dto.QuestTicketNum > firstTicket.ItemCount)
         )
         {

@@ -33,7 +33,7 @@ public partial class ShareBingoIconPrefabController : MonoBehaviour
 		// to the mission detail.
 		Button.OnClickResistOverlapAction (() => {
 			switch (_shareBingoQuestDetail.ShareBingoQuestStatus) {
-				case ShareBingoQuestStatus.Close:
+				case ShareBingoQuestStatus.未開封:
 					if (_isOpened) {
 						NoticeManager.Instance.CreateNoticeShort ("本日開封済み", string.Join (Environment.NewLine, new[] {
 							"パネルを開けられるのは",
@@ -45,9 +45,9 @@ public partial class ShareBingoIconPrefabController : MonoBehaviour
 							ExecuteOpen, "キャンセル", NoticeManager.Instance.OnClickCancel);
 					}
 					break;
-				case ShareBingoQuestStatus.Progress:
-				case ShareBingoQuestStatus.Reward:
-				case ShareBingoQuestStatus.Resutl:
+				case ShareBingoQuestStatus.開封済み:
+				case ShareBingoQuestStatus.クリア済み:
+				case ShareBingoQuestStatus.ビンゴ:
 					SingletonMonoBehaviour<UIShareBingoManager>.Instance.SwitchPanel (UIShareBingoManager.Panel.MissionDetail, _shareBingoQuestDetail);
 					break;
 			}
@@ -70,16 +70,16 @@ public partial class ShareBingoIconPrefabController : MonoBehaviour
 		_shareBingoQuestDetail = data;
 		_isOpened = isOpened;
 		switch (_shareBingoQuestDetail.ShareBingoQuestStatus) {
-			case ShareBingoQuestStatus.Close:
+			case ShareBingoQuestStatus.未開封:
 				ProgressImage.sprite = ProgressSprites [0];
 				break;
-			case ShareBingoQuestStatus.Progress:
+			case ShareBingoQuestStatus.開封済み:
 				ProgressImage.sprite = ProgressSprites [1];
 				break;
-			case ShareBingoQuestStatus.Reward:
+			case ShareBingoQuestStatus.クリア済み:
 				ProgressImage.sprite = ProgressSprites [2];
 				break;
-			case ShareBingoQuestStatus.Resutl:
+			case ShareBingoQuestStatus.ビンゴ:
 				// Resutl shares the Reward sprite and also starts the endless bingo blink loop.
 				ProgressImage.sprite = ProgressSprites [2];
 				StartCoroutine (BingoShow ());
@@ -90,7 +90,7 @@ public partial class ShareBingoIconPrefabController : MonoBehaviour
 	void OnSuccess (ShareBingoOpenResult result)
 	{
 		// A successful open moves the panel to Progress locally without reloading from the server.
-		_shareBingoQuestDetail.ShareBingoQuestStatus = ShareBingoQuestStatus.Progress;
+		_shareBingoQuestDetail.ShareBingoQuestStatus = ShareBingoQuestStatus.開封済み;
 		ProgressImage.sprite = ProgressSprites [1];
 		_shareBingoQuestDetail.OpenedUid = result.OpenedUid;
 		_shareBingoQuestDetail.OpenedNickname = result.Nickname;

@@ -58,7 +58,7 @@ public class TimelineCommentPrefabController : MonoBehaviour
         _parentController = parentController;
 
         // 活動の場合は背景色を変更
-        if (parentController.Entry.EntryCategory == TimelineEntryCategory.Activity)
+        if (parentController.Entry.EntryCategory == TimelineEntryCategory.アクティビティ)
         {
             BackgroundImage.color = _activityBackgroundColor;
         }
@@ -96,7 +96,7 @@ public class TimelineCommentPrefabController : MonoBehaviour
         
         // Returning here leaves AttachPanel in its prefab state, since it is only switched on
         // below.
-        if (_comment.AttachmentCategory ==  TimelineAttachmentCategory.None)
+        if (_comment.AttachmentCategory ==  TimelineAttachmentCategory.なし)
         {
             // 添付ファイルが無ければ終わり
             return;

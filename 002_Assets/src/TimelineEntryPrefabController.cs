@@ -69,7 +69,7 @@ public class TimelineEntryPrefabController : MonoBehaviour
 
         try
         {
-            if (data.EntryCategory == AppCode.TimelineEntryCategory.活動)
+            if (data.EntryCategory == AppCode.TimelineEntryCategory.アクティビティ)
             {
                 NicknameBackgroundImage.color = ActivitySubBackgroundColor;
                 MainBackgroundImage.color = ActivityMainBackgroundColor;
@@ -181,7 +181,7 @@ public class TimelineEntryPrefabController : MonoBehaviour
         var shardEntry = Entry.ShareEntry;
 
         // Only share-category entries show the share panel.
-        if (Entry.EntryCategory != AppCode.TimelineEntryCategory.シェア)
+        if (Entry.EntryCategory != AppCode.TimelineEntryCategory.シェアした投稿)
         {
             yield break;
         }
@@ -409,7 +409,7 @@ public class TimelineEntryPrefabController : MonoBehaviour
                 case "ShareCountText":
                     // The share count is hidden for team timelines and for share entries. Nothing
                     // here shows it again, so later updates leave it hidden.
-                    if (IsTeam || Entry.EntryCategory == AppCode.TimelineEntryCategory.シェア)
+                    if (IsTeam || Entry.EntryCategory == AppCode.TimelineEntryCategory.シェアした投稿)
                     {
                         textComponent.gameObject.SetActive(false);
                     }

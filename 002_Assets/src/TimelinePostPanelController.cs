@@ -417,7 +417,7 @@ public partial class TimelinePostPanelController : MonoBehaviour
         {
             AttachmentCharacter = detailDtos
         };
-        CurrentAttachmentCategory = TimelineAttachmentCategory.Character;
+        CurrentAttachmentCategory = TimelineAttachmentCategory.キャラ;
         CurrentPreviewType.Value = TimelinePostPanelController.PreviewType.キャラクター;
         CharacterListPanel.SetActive(false);
         AttachmentPanel.SetActive(false);
@@ -440,7 +440,7 @@ public partial class TimelinePostPanelController : MonoBehaviour
         {
             AttachmentDeck = detailDtos
         };
-        CurrentAttachmentCategory = TimelineAttachmentCategory.Deck;
+        CurrentAttachmentCategory = TimelineAttachmentCategory.パーティ;
         CurrentPreviewType.Value = TimelinePostPanelController.PreviewType.パーティ;
         DeckListPanel.SetActive(false);
         AttachmentPanel.SetActive(false);
@@ -463,7 +463,7 @@ public partial class TimelinePostPanelController : MonoBehaviour
         // so a post carries at most one attachment, and a shared post cannot get one.
         if (previewType == PreviewType.何もなし)
         {
-            CurrentAttachmentCategory = TimelineAttachmentCategory.None;
+            CurrentAttachmentCategory = TimelineAttachmentCategory.なし;
             CharacterAttachButton.enabled = true;
             DeckAttachButton.enabled = true;
             CharacterAttachButton.GetComponent<CanvasGroup>().alpha = 1;

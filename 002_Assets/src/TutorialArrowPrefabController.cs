@@ -46,10 +46,10 @@ public class TutorialArrowPrefabController : MonoBehaviour
 
         switch (deckPosition)
         {
-            case DeckPosition.Left:
+            case DeckPosition.Position1:
                 CurrentTransform.localPosition = new Vector2(0F, -240F);
                 break;
-            case DeckPosition.Command:
+            case DeckPosition.Position3:
                 CurrentTransform.localPosition = new Vector2(0, -440);
                 break;
             // A position with no spot defined hides the arrow, and the next call turns it back on.
@@ -66,16 +66,16 @@ public class TutorialArrowPrefabController : MonoBehaviour
 
         switch (deckPosition)
         {
-            case DeckPosition.Left:
+            case DeckPosition.Position1:
                 CurrentTransform.localPosition = new Vector2(-350F, 590F);
                 break;
-            case DeckPosition.Central:
+            case DeckPosition.Position2:
                 CurrentTransform.localPosition = new Vector2(-140F, 540F);
                 break;
-            case DeckPosition.Right:
+            case DeckPosition.Position3:
                 CurrentTransform.localPosition = new Vector2(-200F, 260F);
                 break;
-            case DeckPosition.Bench:
+            case DeckPosition.Position4:
                 CurrentTransform.localPosition = new Vector2(-400F, 340F);
                 break;
             default:

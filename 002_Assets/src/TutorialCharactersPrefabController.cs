@@ -89,7 +89,7 @@ public class TutorialCharactersPrefabController : MonoBehaviour, IBeginDragHandl
             TutorialCharacterPrefabControllers[i].Set(tutorialCharacter, (int) position);
 
             //初回は表示するキャラクターデータを表示しておく
-            if (position == DeckPosition.Head)
+            if (position == DeckPosition.Position1)
             {
                 var elementType = tutorialCharacter.CharacterMaster.Element;
                 Tuple<Color32, Color32> item2;
@@ -327,7 +327,7 @@ public class TutorialCharactersPrefabController : MonoBehaviour, IBeginDragHandl
             controller.transform.localPosition = new Vector3(positionX, positionY, positionZ);
             controller.transform.localScale = new Vector3(scale, scale, scale);
             Tuple<Color32, Color32> endBackgroundColor;
-            if (controller.CurrentPosition == (int) DeckPosition.Head &&
+            if (controller.CurrentPosition == (int) DeckPosition.Position1 &&
                 ClientConst.ElementBackgroundColorways.TryGetValue(controller.ElementType,
                     out endBackgroundColor))
             {
@@ -348,7 +348,7 @@ public class TutorialCharactersPrefabController : MonoBehaviour, IBeginDragHandl
 
         // Only the card that ends in the front slot becomes the selected character and updates the
         // status panel.
-        if (controller.CurrentPosition == (int)DeckPosition.Head)
+        if (controller.CurrentPosition == (int)DeckPosition.Position1)
         {
             Tuple<Color32, Color32> endBackgroundColor;
             if (ClientConst.ElementBackgroundColorways.TryGetValue(controller.ElementType, out endBackgroundColor)

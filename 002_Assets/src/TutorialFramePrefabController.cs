@@ -222,25 +222,25 @@ public class TutorialFramePrefabController : MonoBehaviour
 
         switch (deckPosition)
         {
-            case DeckPosition.Main1:
+            case DeckPosition.Position1:
                 CurrenTransforms[0].localPosition = new Vector2(-340f, 420f);
                 CurrenTransforms[0].gameObject.SetActive(true);
                 StartCoroutine(OnCanvasSwitch(CurrentCanvasGroups[0]));
                 break;
 
-            case DeckPosition.Main2:
+            case DeckPosition.Position2:
                 CurrenTransforms[0].localPosition = new Vector2(-140f, 360f);
                 CurrenTransforms[0].gameObject.SetActive(true);
                 StartCoroutine(OnCanvasSwitch(CurrentCanvasGroups[0]));
                 break;
 
-            case DeckPosition.Main3:
+            case DeckPosition.Position3:
                 CurrenTransforms[0].localPosition = new Vector2(-210f, 80f);
                 CurrenTransforms[0].gameObject.SetActive(true);
                 StartCoroutine(OnCanvasSwitch(CurrentCanvasGroups[0]));
                 break;
 
-            case DeckPosition.Main4:
+            case DeckPosition.Position4:
                 CurrenTransforms[0].localPosition = new Vector2(-410f, 160f);
                 CurrenTransforms[0].gameObject.SetActive(true);
                 StartCoroutine(OnCanvasSwitch(CurrentCanvasGroups[0]));

@@ -54,7 +54,7 @@ public partial class TutorialStartController : TopAbstractController
 	{
 		var disposable = new CompositeDisposable();
 
-		if (Assets.Scripts.Components.Common.SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus == TutorialState.開始許諾)
+		if (Assets.Scripts.Components.Common.SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus == TutorialState.Battle)
 		{
 			// When this key exists, the player is only offered a skip: the battle button is hidden
 			// and no voice guidance plays.
@@ -131,7 +131,7 @@ public partial class TutorialStartController : TopAbstractController
 		SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("HomeScene");
 		SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Gold = result.Gold;
 		SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.FreeDiamond = result.FreeDiamond;
-		SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus = TutorialState.完了;
+		SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus = TutorialState.End;
 		Destroy(SingletonMonoBehaviour<TutorialStateManager>.Instance.gameObject);
 	}
 

@@ -26,7 +26,7 @@ public class TutorialStartPrefabController : MonoBehaviour
         // prefab.
         switch (SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus)
         {
-            case TutorialState.その他機能:
+            case TutorialState.Gacha:
                 BalloonText.text = string.Join(Environment.NewLine,
                     new List<string>
                     {
@@ -37,7 +37,7 @@ public class TutorialStartPrefabController : MonoBehaviour
                 break;
 
 
-            case TutorialState.終了:
+            case TutorialState.End:
                 BalloonText.text = string.Join(Environment.NewLine,
                     new List<string>
                     {

@@ -105,7 +105,7 @@ public partial class TutorialTransferController : TopAbstractController
 		SingletonMonoBehaviour<GlobalObject>.Instance.Set(result.TutorialUser, result.UserInfo, result.UserDecks, result.UserEquipCharacters);
 		// After a transfer the status is always set to nickname input, whatever status the server
 		// returned.
-		SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus = Burst.Shared.Common.AppCode.TutorialState.ニックネーム入力;
+		SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus = Burst.Shared.Common.AppCode.TutorialState.InputNickname;
 
 		// GoToNext runs only when the player presses OK. The next controller is
 		// TutorialDownloadController.

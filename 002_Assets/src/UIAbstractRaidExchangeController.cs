@@ -30,7 +30,7 @@ public abstract class UIAbstractRaidExchangeController : MonoBehaviour
     public void OnEnable()
     {
         Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidExchangeManager>.Instance.Display = CurrentDisplay;
-        if (Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidExchangeManager>.Instance.RaidState == RaidTutorialState.Tutorial)
+        if (Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidExchangeManager>.Instance.RaidState == RaidTutorialState.RaidExchange)
         {
             //チュートリアル時は音声なし
             return;

@@ -29,7 +29,7 @@ public abstract class UIAbstractRaidModeController : MonoBehaviour
     public void OnEnable()
     {
         Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidModeManager>.Instance.Display = CurrentDisplay;
-        if (Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState == RaidTutorialState.Tutorial)
+        if (Assets.Scripts.Components.Common.SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState == RaidTutorialState.RaidTop)
         {
             return;
         }

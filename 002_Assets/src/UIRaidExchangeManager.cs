@@ -114,7 +114,7 @@ public partial class UIRaidExchangeManager : SingletonMonoBehaviour<UIRaidExchan
                         {
                             // The prize selection tutorial only follows when the server reported
                             // the exchange tutorial state.
-                            if (RaidState == RaidTutorialState.レイド交換所)
+                            if (RaidState == RaidTutorialState.RaidExchange)
                                 TutorialStateManager.Instance.StartTutorial(ClientTutorialState.レイド景品選択);
                         }));
         }
@@ -175,7 +175,7 @@ public partial class UIRaidExchangeManager : SingletonMonoBehaviour<UIRaidExchan
     private IEnumerator OnSuccess(RaidExchangeSelectDto data)
     {
         RaidState = data.RaidState;
-        if (RaidState == RaidTutorialState.レイド交換所)
+        if (RaidState == RaidTutorialState.RaidExchange)
         {
             // During the tutorial, input is blocked before the view is built and the scene is
             // shown.
@@ -191,7 +191,7 @@ public partial class UIRaidExchangeManager : SingletonMonoBehaviour<UIRaidExchan
         yield return StartCoroutine(GlobalNavigatorController.Instance.ShowScene());
 
         //! チュートリアル：レイド交換所
-        if (RaidState == RaidTutorialState.レイド交換所)
+        if (RaidState == RaidTutorialState.RaidExchange)
             TutorialStateManager.Instance.StartTutorial(ClientTutorialState.レイド交換所);
     }
 

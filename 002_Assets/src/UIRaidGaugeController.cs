@@ -48,9 +48,9 @@ public partial class UIRaidGaugeController : MonoBehaviour
     /// </summary>
     private readonly Dictionary<BattleConstBase.LimitGimmickModeType, Color32> _modeTypeDefaultColors = new Dictionary<BattleConstBase.LimitGimmickModeType, Color32>
     {
-	{ BattleConstBase.LimitGimmickModeType.NORMAL, new Color32(255, 255, 255, 255) },
-	{ BattleConstBase.LimitGimmickModeType.BOOST,  new Color32(255, 255, 0, 255) },
-	{ BattleConstBase.LimitGimmickModeType.REST,   new Color32(0, 180, 255, 255) }
+	{ BattleConstBase.LimitGimmickModeType.Normal, new Color32(255, 255, 255, 255) },
+	{ BattleConstBase.LimitGimmickModeType.Boost,  new Color32(255, 255, 0, 255) },
+	{ BattleConstBase.LimitGimmickModeType.Rest,   new Color32(0, 180, 255, 255) }
     };
 
     /// <summary>
@@ -59,9 +59,9 @@ public partial class UIRaidGaugeController : MonoBehaviour
     /// </summary>
     private readonly Dictionary<BattleConstBase.LimitGimmickModeType, Color32> _modeTypeFlashColors = new Dictionary<BattleConstBase.LimitGimmickModeType, Color32>
     {
-	{ BattleConstBase.LimitGimmickModeType.NORMAL, new Color32(150, 150, 150, 255) },
-	{ BattleConstBase.LimitGimmickModeType.BOOST,  new Color32(150, 150, 0, 255) },
-	{ BattleConstBase.LimitGimmickModeType.REST,   new Color32(0, 106, 150, 255) }
+	{ BattleConstBase.LimitGimmickModeType.Normal, new Color32(150, 150, 150, 255) },
+	{ BattleConstBase.LimitGimmickModeType.Boost,  new Color32(150, 150, 0, 255) },
+	{ BattleConstBase.LimitGimmickModeType.Rest,   new Color32(0, 106, 150, 255) }
     };
 
     private BattleManager BattleManager { get; set; }
@@ -288,12 +288,12 @@ public partial class UIRaidGaugeController : MonoBehaviour
     {
 	switch (modeType)
 	{
-	    case BattleConstBase.LimitGimmickModeType.BOOST:
+	    case BattleConstBase.LimitGimmickModeType.Boost:
 		// Getting the title also starts or stops the gauge flash as a side effect, so calling this
 		// alone changes the animation.
 		StartLimitGaugeAnimation();
 		return "BOOST";
-	    case BattleConstBase.LimitGimmickModeType.REST:
+	    case BattleConstBase.LimitGimmickModeType.Rest:
 		StartCoroutine(StopLimitGaugeAnimation());
 		return "REST";
 	    default:
@@ -310,11 +310,11 @@ public partial class UIRaidGaugeController : MonoBehaviour
     {
 	switch (modeType)
 	{
-	    case BattleConstBase.LimitGimmickModeType.NORMAL:
-	    case BattleConstBase.LimitGimmickModeType.REST:
+	    case BattleConstBase.LimitGimmickModeType.Normal:
+	    case BattleConstBase.LimitGimmickModeType.Rest:
 		LimitGaugeSliderBg.value = endValue;
 		break;
-	    case BattleConstBase.LimitGimmickModeType.BOOST:
+	    case BattleConstBase.LimitGimmickModeType.Boost:
 		// In BOOST the roles are swapped and the value is mirrored. With min 0 and max 100, an end
 		// value of 30 puts the foreground at 70, so the bar drains instead of filling.
 		LimitGaugeSliderFg.value = LimitGaugeSliderFg.maxValue - endValue + LimitGaugeSliderFg.minValue;
@@ -331,11 +331,11 @@ public partial class UIRaidGaugeController : MonoBehaviour
     {
 	switch (modeType)
 	{
-	    case BattleConstBase.LimitGimmickModeType.NORMAL:
-	    case BattleConstBase.LimitGimmickModeType.REST:
+	    case BattleConstBase.LimitGimmickModeType.Normal:
+	    case BattleConstBase.LimitGimmickModeType.Rest:
 		LimitGaugeSliderFg.value = currentValue;
 		break;
-	    case BattleConstBase.LimitGimmickModeType.BOOST:
+	    case BattleConstBase.LimitGimmickModeType.Boost:
 		// Mirrors the value the same way onto the background slider in BOOST mode.
 		LimitGaugeSliderBg.value = (LimitGaugeSliderBg.maxValue - currentValue) + LimitGaugeSliderBg.minValue;
 		break;

@@ -76,7 +76,7 @@ public partial class UIRaidHostDeckController : UIAbstractRaidModeController
 
         // The bonus applies only to a Raid-category rate whose end date is still after the NTP
         // time.
-        if (master.QuestBonusRateMaster != null && master.QuestBonusRateMaster.Category == BattleConstBase.QuestBonusRateCategory.Raid && master.QuestBonusRateMaster.EndDate > SingletonMonoBehaviour<NtpDateTime>.Instance.Now)
+        if (master.QuestBonusRateMaster != null && master.QuestBonusRateMaster.Category == BattleConstBase.QuestBonusRateCategory.消費証x倍 && master.QuestBonusRateMaster.EndDate > SingletonMonoBehaviour<NtpDateTime>.Instance.Now)
         {
             // The cost is scaled by BonusRate and truncated, e.g. 5 tickets at rate 0.5 gives 2.
             use = (int)(use * master.QuestBonusRateMaster.BonusRate);
@@ -169,7 +169,7 @@ public partial class UIRaidHostDeckController : UIAbstractRaidModeController
                 // Back navigation is locked while a request is in flight; the hardware back key is
                 // locked only when the raid tutorial is not Complete.
                 SingletonMonoBehaviour<GlobalNavigatorController>.Instance.BackButton.interactable = !isRequested;
-                if (SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState != AppCode.RaidTutorialState.Complete)
+                if (SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState != AppCode.RaidTutorialState.End)
                 {
                     SingletonMonoBehaviour<GlobalSceneHistory>.Instance.BackKeyEnabled = !isRequested;
                 }

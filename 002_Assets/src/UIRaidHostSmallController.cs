@@ -145,15 +145,15 @@ public partial class UIRaidHostSmallController : UIAbstractRaidModeController
             // GuildOrFriend; with neither on, the room is Public, even if AllShared is off.
             if (FriendOrTeamShared.isOn)
             {
-                return BattleConstBase.RaidRoomSharedType.GuildOrFriend;
+                return BattleConstBase.RaidRoomSharedType.フレンド＿チームのみ;
             }
 
             if (NotShared.isOn)
             {
-                return BattleConstBase.RaidRoomSharedType.Private;
+                return BattleConstBase.RaidRoomSharedType.公開しない;
             }
 
-            return BattleConstBase.RaidRoomSharedType.Public;
+            return BattleConstBase.RaidRoomSharedType.全公開;
         }
     }
 

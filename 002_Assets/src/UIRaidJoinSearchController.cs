@@ -74,22 +74,22 @@ public class UIRaidJoinSearchController : MonoBehaviour
         // elements.
         switch ((CountryType) SelectedElement)
         {
-            case CountryType.Hikari:
+            case CountryType.騎士の国フランベルク:
                 element = "光";
                 break;
-            case CountryType.Yami:
+            case CountryType.魔法の国ロモスガーデン:
                 element = "闇";
                 break;
-            case CountryType.Moku:
+            case CountryType.野生の国アフライン:
                 element = "木";
                 break;
-            case CountryType.Mizu:
+            case CountryType.華の国チャーリン:
                 element = "水";
                 break;
-            case CountryType.Hi:
+            case CountryType.和の国ジャピニオン:
                 element = "火";
                 break;
-            case CountryType.Nashi:
+            case CountryType.機械の国アーメルバレー:
                 element = "無";
                 break;
             default:

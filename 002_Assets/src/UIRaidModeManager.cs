@@ -33,10 +33,10 @@ public partial class UIRaidModeManager : SingletonMonoBehaviour<UIRaidModeManage
     public readonly Dictionary<BattleConstBase.RaidQuestAreas, int> RaidMemberCounts =
         new Dictionary<BattleConstBase.RaidQuestAreas, int>
         {
-            { BattleConstBase.RaidQuestAreas.Easy, 4 },
-            { BattleConstBase.RaidQuestAreas.Normal, 6 },
-            { BattleConstBase.RaidQuestAreas.Hard, 8 },
-            { BattleConstBase.RaidQuestAreas.VeryHard, 10 },
+            { BattleConstBase.RaidQuestAreas.初級, 4 },
+            { BattleConstBase.RaidQuestAreas.中級, 6 },
+            { BattleConstBase.RaidQuestAreas.上級, 8 },
+            { BattleConstBase.RaidQuestAreas.超級, 10 },
         };
     public enum RaidDisplay
     {
@@ -99,16 +99,16 @@ public partial class UIRaidModeManager : SingletonMonoBehaviour<UIRaidModeManage
         var result = string.Empty;
         switch (areaId)
         {
-            case (int) BattleConstBase.RaidQuestAreas.Easy:
+            case (int) BattleConstBase.RaidQuestAreas.初級:
                 result = "EASY";
                 break;
-            case (int) BattleConstBase.RaidQuestAreas.Normal:
+            case (int) BattleConstBase.RaidQuestAreas.中級:
                 result = "NORMAL";
                 break;
-            case (int) BattleConstBase.RaidQuestAreas.Hard:
+            case (int) BattleConstBase.RaidQuestAreas.上級:
                 result = "HARD";
                 break;
-            case (int) BattleConstBase.RaidQuestAreas.VeryHard:
+            case (int) BattleConstBase.RaidQuestAreas.超級:
                 result = "VERY HARD";
                 break;
         }
@@ -152,7 +152,7 @@ public partial class UIRaidModeManager : SingletonMonoBehaviour<UIRaidModeManage
                 SingletonMonoBehaviour<GlobalNavigatorController>.Instance.ShowScene(),
                 this.ConvertToCoroutine(() =>
                 {
-                    if (this.RaidState == RaidTutorialState.ChRaidTutorialSelect)
+                    if (this.RaidState == RaidTutorialState.RaidTop)
                         SingletonMonoBehaviour<TutorialStateManager>.Instance.StartTutorial(ClientTutorialState.レイドモード選択);
                 })
             });
@@ -269,12 +269,12 @@ public partial class UIRaidModeManager : SingletonMonoBehaviour<UIRaidModeManage
                 new[] { panelController.NextController.gameObject },
                 panelController.NextController.Title,
                 panelController.NextController.SubTitle,
-                this.RaidState == RaidTutorialState.ChRaidTutorialSelect ?
+                this.RaidState == RaidTutorialState.RaidTop ?
                 null : panelController.NextController.BackButtonAction,
                 null, null,
                 () =>
                 {
-                    if (this.RaidState == RaidTutorialState.ChRaidTutorialSelect)
+                    if (this.RaidState == RaidTutorialState.RaidTop)
                     {
                         SingletonMonoBehaviour<TutorialStateManager>.Instance.StartTutorial(ClientTutorialState.レイドチュートリアル);
                     }
@@ -557,7 +557,7 @@ public partial class UIRaidModeManager : SingletonMonoBehaviour<UIRaidModeManage
 
     private IEnumerator LoadBattleScene(BattleApiModel response)
     {
-        if (RaidState == RaidTutorialState.ChRaidTutorialSelect)
+        if (RaidState == RaidTutorialState.RaidTop)
         {
             SingletonMonoBehaviour<TutorialStateManager>.Instance.SwitchCanvasGroupInteractable(true);
         }

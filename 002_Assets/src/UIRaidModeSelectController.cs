@@ -107,7 +107,7 @@ public class UIRaidModeSelectController : UIAbstractRaidModeController
     private void Awake()
     {
         // During the tutorial state all three entry buttons are disabled.
-        if (SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState == RaidTutorialState.チュートリアル)
+        if (SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState == RaidTutorialState.RaidTop)
         {
             HostButton.interactable = JoinButton.interactable = ExchangeButton.interactable = false;
         }
@@ -143,7 +143,7 @@ public class UIRaidModeSelectController : UIAbstractRaidModeController
     /// </summary>
     private static bool Validate()
     {
-        if (SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState == RaidTutorialState.チュートリアル) return true;
+        if (SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidState == RaidTutorialState.RaidTop) return true;
         if (SingletonMonoBehaviour<GlobalObject>.Instance.UserEquipCharacters.Count() <= SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.MaxCharacterCount)
         {
             return true;

@@ -41,20 +41,20 @@ public class UIRaidRecordResultController : MonoBehaviour
 
         // Each record looks up its reward by category; FirstOrDefault yields null when the
         // category is absent, and CreateRecordBonus then skips that row.
-        var hp0QuestRewardItemDto = raidResultDto.RecordTreasureItems.FirstOrDefault(x => x.RewardCategory == Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidQuestRewardCategory.MemberHp0);
-        var damageTopQuestRewardItemDto = raidResultDto.RecordTreasureItems.FirstOrDefault(x => x.RewardCategory == Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidQuestRewardCategory.MemberDamageTop);
-        var lastHitQuestRewardItemDto = raidResultDto.RecordTreasureItems.FirstOrDefault(x => x.RewardCategory == Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidQuestRewardCategory.MemberLastHit);
+        var hp0QuestRewardItemDto = raidResultDto.RecordTreasureItems.FirstOrDefault(x => x.RewardCategory == Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidQuestRewardCategory.ホストレコード報酬);
+        var damageTopQuestRewardItemDto = raidResultDto.RecordTreasureItems.FirstOrDefault(x => x.RewardCategory == Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidQuestRewardCategory.マックスレコード報酬);
+        var lastHitQuestRewardItemDto = raidResultDto.RecordTreasureItems.FirstOrDefault(x => x.RewardCategory == Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidQuestRewardCategory.ラストレコード報酬);
 
         // The HP0 record is credited to the member whose JoinUid matches the host uid, not to a
         // flag on the member.
         var battleMemberDto = raidBattleDto.BattleMemberDtos.FirstOrDefault(x => x.JoinUid == raidBattleDto.HostUid);
-        CreateRecordBonus(battleMemberDto, hp0QuestRewardItemDto, RaidRecordType.Hp0);
+        CreateRecordBonus(battleMemberDto, hp0QuestRewardItemDto, RaidRecordType.ホストボーナス);
 
         var maxDamageMemberDto = raidBattleDto.BattleMemberDtos.FirstOrDefault(x => x.MvpFlg == true);
-        CreateRecordBonus(maxDamageMemberDto, damageTopQuestRewardItemDto, RaidRecordType.MaxDamage);
+        CreateRecordBonus(maxDamageMemberDto, damageTopQuestRewardItemDto, RaidRecordType.マックスダメージボーナス);
 
         var lastHitMember = raidBattleDto.BattleMemberDtos.FirstOrDefault(x => x.LastAtkFlg == true);
-        CreateRecordBonus(lastHitMember, lastHitQuestRewardItemDto, RaidRecordType.LastHit);
+        CreateRecordBonus(lastHitMember, lastHitQuestRewardItemDto, RaidRecordType.ラストアタックボーナス);
         var uid = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid;
 
         // Null-conditional access keeps a missing member from throwing; a null JoinUid never

@@ -53,13 +53,13 @@ public class UIRaidResultManager : SingletonMonoBehaviour<UIRaidResultManager>
     public readonly Dictionary<RaidRecordType, string> RaidBonusTexts = new Dictionary<RaidRecordType, string>
     {
         {
-            RaidRecordType.Host, "ホストボーナス"
+            RaidRecordType.ホストボーナス, "ホストボーナス"
         },
         {
-            RaidRecordType.MaxDamage, "マックスダメージボーナス"
+            RaidRecordType.マックスダメージボーナス, "マックスダメージボーナス"
         },
         {
-            RaidRecordType.LastAttack, "ラストアタックボーナス"
+            RaidRecordType.ラストアタックボーナス, "ラストアタックボーナス"
         }
     };
 
@@ -321,7 +321,7 @@ public class UIRaidResultManager : SingletonMonoBehaviour<UIRaidResultManager>
         {
             RaidTotalDropResultPanel.PrefabControllers.ForEach(x =>
             {
-                if (x.EquipCategory == EquipCategory.Character)
+                if (x.EquipCategory == EquipCategory.キャラクター)
                 {
                     x.CharacterIconController.Button.enabled = true;
                 }

@@ -74,7 +74,7 @@ public class UIRaidTotalDropResultController : MonoBehaviour
     {
         dropItems.ForEach(x =>
         {
-            CreatePrefab(CoverItemType.ScrollSmallGold, x, isAllOpened:true);
+            CreatePrefab(CoverItemType.通常宝箱, x, isAllOpened:true);
         });
     }
 
@@ -82,7 +82,7 @@ public class UIRaidTotalDropResultController : MonoBehaviour
     {
         dropItems.ForEach(x =>
         {
-            CreatePrefab(CoverItemType.KeySmallGold, x, isAllOpened: true);
+            CreatePrefab(CoverItemType.通常ソウル, x, isAllOpened: true);
         });
     }
 
@@ -96,7 +96,7 @@ public class UIRaidTotalDropResultController : MonoBehaviour
         // wave.
         dropItems.ForEach(x =>
         {
-            CreatePrefab(CoverItemType.ScrollSmallSilver, x);
+            CreatePrefab(CoverItemType.レア宝箱, x);
         });
     }
 
@@ -108,7 +108,7 @@ public class UIRaidTotalDropResultController : MonoBehaviour
     {
         dropItems.ForEach(x =>
         {
-            CreatePrefab(CoverItemType.KeySmallSilver, x);
+            CreatePrefab(CoverItemType.レアソウル, x);
         });
     }
 
@@ -120,7 +120,7 @@ public class UIRaidTotalDropResultController : MonoBehaviour
     {
         dropItems.ForEach(x =>
         {
-            CreatePrefab(CoverItemType.ScrollSmallBronze, x);
+            CreatePrefab(CoverItemType.ラック宝箱, x);
         });
     }
 
@@ -132,7 +132,7 @@ public class UIRaidTotalDropResultController : MonoBehaviour
     {
         dropItems.ForEach(x =>
         {
-            CreatePrefab(CoverItemType.KeySmallBronze, x);
+            CreatePrefab(CoverItemType.ラックソウル, x);
         });
     }
 
@@ -151,7 +151,7 @@ public class UIRaidTotalDropResultController : MonoBehaviour
         // TryGetSprite finds nothing.
         Sprite texture = null;
         //ガチャは対応しない
-        if (dropItem.EquipCategory != EquipCategory.Gacha)
+        if (dropItem.EquipCategory != EquipCategory.キャラクター)
         {
             SingletonMonoBehaviour<UIRaidResultManager>.Instance.TryGetSprite(dropItem.EquipCategory, dropItem.ItemId, out texture);
         }

@@ -77,7 +77,7 @@ public partial class UIShareBingoManager : SingletonMonoBehaviour<UIShareBingoMa
         // Only an array skips the Progress filter; any other sequence keeps just details in
         // Progress status.
         var shareBingoQuestDetails = shareBingoQuestDetail as ShareBingoQuestDetailDto[] ?? shareBingoQuestDetail.Where(x => 
-                x.ShareBingoQuestStatus == ShareBingoQuestStatus.Progress).ToArray();
+                x.ShareBingoQuestStatus == ShareBingoQuestStatus.開封済み).ToArray();
         if (shareBingoQuestDetail == null || !shareBingoQuestDetails.Any()) {
             yield break;
         }

@@ -143,7 +143,7 @@ public class UIStateButtonController : MonoBehaviour
 
         // GvGだったら後攻プレイヤーのコマだけ少し違う
         if (SingletonMonoBehaviour<BattleDataHolder>.Instance.IsGvGFirst &&
-            chara.PlayerType == Burst.Shared.Dto.Battle.Const.BattleConstBase.PlayerType.Player)
+            chara.PlayerType == Burst.Shared.Dto.Battle.Const.BattleConstBase.PlayerType.Enemy)
         {
             if (!SingletonMonoBehaviour<CharacterLoader>.Instance.TryGetPartIconAsset(chara.CharacterId, chara.DeckPosition, out sprite))
             {

@@ -323,7 +323,7 @@ public partial class UITimelineController : MonoBehaviour
         {
             TargetUid = GlobalObject.Instance.TimelineSceneParams.TargetUid,
             IsTeam = GlobalObject.Instance.TimelineSceneParams.IsTeam,
-            AttachmentCategory = TimelineAttachmentCategory.None,
+            AttachmentCategory = TimelineAttachmentCategory.なし,
             PostType = TimelinePostPanelController.PostType.投稿する,
 
         };

@@ -37,7 +37,7 @@ public partial class UITradeConfirmController : UITradeAbstractController
 				case TradeItemType.Character:
 					controller = UITradeManager.Instance.UITradeCharacterController;
 					break;
-				case TradeItemType.Ducat:
+				case TradeItemType.Gold:
 					controller = UITradeManager.Instance.UITradeGoldController;
 					break;
 				case TradeItemType.EvolutionItem:

@@ -75,25 +75,25 @@ public partial class UITradeManager : SingletonMonoBehaviour<UITradeManager>
 			// matching case, or a null payload, reads as not selected.
 			switch (TradeItem.TradeItemType)
 			{
-				case TradeItemType.キャラ:
+				case TradeItemType.Character:
 					if (TradeItem.TradeCharacters != null)
 					{
 						return true;
 					}
 					break;
-				case TradeItemType.ゴールド:
+				case TradeItemType.Gold:
 					if (TradeItem.TradeGold != null)
 					{
 						return true;
 					}
 					break;
-				case TradeItemType.EXPアイテム:
+				case TradeItemType.EvolutionItem:
 					if (TradeItem.TradeEvolutionItems != null)
 					{
 						return true;
 					}
 					break;
-				case TradeItemType.クエストチケット:
+				case TradeItemType.QuestTicket:
 					if (TradeItem.TradeQuestTickets != null)
 					{
 						return true;
@@ -120,25 +120,25 @@ public partial class UITradeManager : SingletonMonoBehaviour<UITradeManager>
 
 			switch (TargetTradeItem.TradeItemType)
 			{
-				case TradeItemType.キャラ:
+				case TradeItemType.Character:
 					if (TargetTradeItem.TradeCharacters != null)
 					{
 						return true;
 					}
 					break;
-				case TradeItemType.ゴールド:
+				case TradeItemType.Gold:
 					if (TargetTradeItem.TradeGold != null)
 					{
 						return true;
 					}
 					break;
-				case TradeItemType.EXPアイテム:
+				case TradeItemType.EvolutionItem:
 					if (TargetTradeItem.TradeEvolutionItems != null)
 					{
 						return true;
 					}
 					break;
-				case TradeItemType.クエストチケット:
+				case TradeItemType.QuestTicket:
 					if (TargetTradeItem.TradeQuestTickets != null)
 					{
 						return true;
@@ -280,19 +280,19 @@ public partial class UITradeManager : SingletonMonoBehaviour<UITradeManager>
 		// unchanged. Payloads of other types from an earlier offer are not cleared here.
 		switch (targetSelectItem.TradeItemType)
 		{
-			case TradeItemType.キャラ:
+			case TradeItemType.Character:
 				TargetTradeItem.TradeItemType = targetSelectItem.TradeItemType;
 				TargetTradeItem.TradeCharacters = targetSelectItem.TradeCharacters;
 				break;
-			case TradeItemType.ゴールド:
+			case TradeItemType.Gold:
 				TargetTradeItem.TradeItemType = targetSelectItem.TradeItemType;
 				TargetTradeItem.TradeGold = targetSelectItem.TradeGold;
 				break;
-			case TradeItemType.EXPアイテム:
+			case TradeItemType.EvolutionItem:
 				TargetTradeItem.TradeItemType = targetSelectItem.TradeItemType;
 				TargetTradeItem.TradeEvolutionItems = targetSelectItem.TradeEvolutionItems;
 				break;
-			case TradeItemType.クエストチケット:
+			case TradeItemType.QuestTicket:
 				TargetTradeItem.TradeItemType = targetSelectItem.TradeItemType;
 				TargetTradeItem.TradeQuestTickets = targetSelectItem.TradeQuestTickets;
 				break;
@@ -356,16 +356,16 @@ public partial class UITradeManager : SingletonMonoBehaviour<UITradeManager>
 		// the item panel for the same type reopens.
 		switch (TradeItem.TradeItemType)
 		{
-			case TradeItemType.キャラ:
+			case TradeItemType.Character:
 				TradeItem.TradeCharacters = null;
 				break;
-			case TradeItemType.ゴールド:
+			case TradeItemType.Gold:
 				TradeItem.TradeGold = null;
 				break;
-			case TradeItemType.EXPアイテム:
+			case TradeItemType.EvolutionItem:
 				TradeItem.TradeEvolutionItems = null;
 				break;
-			case TradeItemType.クエストチケット:
+			case TradeItemType.QuestTicket:
 				TradeItem.TradeQuestTickets = null;
 				break;
 		}
@@ -375,16 +375,16 @@ public partial class UITradeManager : SingletonMonoBehaviour<UITradeManager>
 	{
 		switch (TargetTradeItem.TradeItemType)
 		{
-			case TradeItemType.キャラ:
+			case TradeItemType.Character:
 				TargetTradeItem.TradeCharacters = null;
 				break;
-			case TradeItemType.ゴールド:
+			case TradeItemType.Gold:
 				TargetTradeItem.TradeGold = null;
 				break;
-			case TradeItemType.EXPアイテム:
+			case TradeItemType.EvolutionItem:
 				TargetTradeItem.TradeEvolutionItems = null;
 				break;
-			case TradeItemType.クエストチケット:
+			case TradeItemType.QuestTicket:
 				TargetTradeItem.TradeQuestTickets = null;
 				break;
 		}

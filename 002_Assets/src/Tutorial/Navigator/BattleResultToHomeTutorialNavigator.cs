@@ -21,7 +21,7 @@ namespace Tutorial.Navigator {
             BalloonController.SetClickAction(data => {
                 // Resets the balloon to its parent's origin before the start panel shows.
                 BalloonController.CurrenTransform.localPosition = Vector3.zero;
-                SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus = TutorialState.BattleResultToHome;
+                SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus = TutorialState.Gacha;
                 StartController.gameObject.SetActive(true);
                 Caller.StartCoroutine(GlobalNavigatorController.ShowCanvasCoroutine(StartController.CurrentCanvasGroup));
             })

@@ -27,12 +27,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
         public override void SendExecute(AbstractCharacterController[] targets, bool canExecute)
         {
             // 味方のカード使用を送信
-            if (CharacterController.PlayerType == Burst.Shared.Dto.Battle.Const.BattleConstBase.PlayerType.Ally)
+            if (CharacterController.PlayerType == Burst.Shared.Dto.Battle.Const.BattleConstBase.PlayerType.Player)
             {
                 // 効果が全体の場合は、指定されたターゲットを選択してスキル発動
                 if (SkillMaster.IsAllParty ||
-                    SkillMaster.TargetType == Burst.Shared.Dto.Battle.Const.BattleConstBase.TargetType.Party &&
-                    SkillMaster.Category == Burst.Shared.Dto.Battle.Const.BattleConstBase.SkillCategory.Buf)
+                    SkillMaster.TargetType == Burst.Shared.Dto.Battle.Const.BattleConstBase.TargetType.Ally &&
+                    SkillMaster.Category == Burst.Shared.Dto.Battle.Const.BattleConstBase.SkillCategory.状態異常)
                 {
                     SingletonMonoBehaviour<RaidBattlePhotonManager>.Instance.Events.SendExecuteSkill(SkillMaster,
                         canExecute);

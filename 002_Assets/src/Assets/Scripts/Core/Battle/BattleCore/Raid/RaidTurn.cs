@@ -298,7 +298,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
 
                     // The attacker fields are fixed placeholders. Only EffectPoint affects the
                     // damage popup.
-                    var attackResult = new AttackResultDto(DeckPosition.TopLeft,
+                    var attackResult = new AttackResultDto(DeckPosition.Position1,
                                                            PlayerType.Player,
                                                            1,
                                                            1)
@@ -306,14 +306,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                                            IsCritical           = false,
                                            IsMiss               = false,
                                            IsOverKill           = false,
-                                           ElementAffinityType  = ElementAffinityType.None,
+                                           ElementAffinityType  = ElementAffinityType.普通,
                                            EffectPoint          = offsetHitPoint
                                        };
 
                     enemyCharacterController.CharacterMotion.ShowDamagePoint(attackResult);
                     enemyCharacterController.Character.HitPoint = playerTurnResult[deckPosition];
                     enemyCharacterController.Character.State.Value =
-                        CharacterState.Died;
+                        CharacterState.死;
 
                     enemyCharacterController.Character.DeadCount += 1;
 
@@ -326,13 +326,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                 {
                     enemyCharacterController.Character.HitPoint = playerTurnResult[deckPosition];
                     enemyCharacterController.Character.State.Value =
-                        CharacterState.Alive;
+                        CharacterState.通常;
 
                     animationTypess.Add(deckPosition, AnimationTypes.Revive);
                 }
                 else if (offsetHitPoint < 0)
                 {
-                    var attackResult = new AttackResultDto(DeckPosition.TopLeft,
+                    var attackResult = new AttackResultDto(DeckPosition.Position1,
                                                            PlayerType.Player,
                                                            1,
                                                            1)
@@ -340,7 +340,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                                            IsCritical           = false,
                                            IsMiss               = false,
                                            IsOverKill           = false,
-                                           ElementAffinityType  = ElementAffinityType.None,
+                                           ElementAffinityType  = ElementAffinityType.普通,
                                            EffectPoint          = offsetHitPoint
                                        };
 
@@ -513,7 +513,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
 
                 if (BattleManager.Enemies[i].Character.HitPoint > 0 && updateResult.HitPoint <= 0)
                 {
-                    var attackResult = new AttackResultDto(DeckPosition.TopLeft,
+                    var attackResult = new AttackResultDto(DeckPosition.Position1,
                                                            PlayerType.Player,
                                                            1,
                                                            1)
@@ -521,14 +521,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                                            IsCritical           = false,
                                            IsMiss               = false,
                                            IsOverKill           = false,
-                                           ElementAffinityType  = ElementAffinityType.None,
+                                           ElementAffinityType  = ElementAffinityType.普通,
                                            EffectPoint          = offsetHitPoint
                                        };
 
                     BattleManager.Enemies[i].CharacterMotion.ShowDamagePoint(attackResult);
                     BattleManager.Enemies[i].Character.HitPoint = updateResult.HitPoint;
                     BattleManager.Enemies[i].Character.State.Value =
-                        CharacterState.Died;
+                        CharacterState.死;
 
                     BattleManager.Enemies[i].Character.DeadCount += 1;
 
@@ -541,13 +541,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                 {
                     BattleManager.Enemies[i].Character.HitPoint = updateResult.HitPoint;
                     BattleManager.Enemies[i].Character.State.Value =
-                        CharacterState.Alive;
+                        CharacterState.通常;
 
                     animationTypess.Add(deckPosition, AnimationTypes.Revive);
                 }
                 else if (offsetHitPoint < 0)
                 {
-                    var attackResult = new AttackResultDto(DeckPosition.TopLeft,
+                    var attackResult = new AttackResultDto(DeckPosition.Position1,
                                                            PlayerType.Player,
                                                            1,
                                                            1)
@@ -555,7 +555,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                                            IsCritical           = false,
                                            IsMiss               = false,
                                            IsOverKill           = false,
-                                           ElementAffinityType  = ElementAffinityType.None,
+                                           ElementAffinityType  = ElementAffinityType.普通,
                                            EffectPoint          = offsetHitPoint
                                        };
 
@@ -717,7 +717,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                     yield return BattleYielders.WaitForSeconds(1.0f);
                     // The Alive state is set after the motion ends, 1.6 seconds after the
                     // animation starts.
-                    enemyCharacterController.Character.State.Value = CharacterState.Alive;
+                    enemyCharacterController.Character.State.Value = CharacterState.通常;
 
                     break;
             }

@@ -59,11 +59,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks
             // and cast-turn values.
             switch (limitGimmickMaster.GimmickCategory)
             {
-                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickCategory.ElementAttack:
+                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickCategory.属性攻撃:
                     return new RaidLimitGimmickElementAttack(limitGimmickMaster, bossConroller, currentMode, currentGaugeValue, currentCastTurn);
-                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickCategory.DecrementStatus:
+                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickCategory.ステータス減算:
                     return new RaidLimitGimmickDecrementStatus(limitGimmickMaster, bossConroller, currentMode, currentGaugeValue, currentCastTurn);
-                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickCategory.AbnormalState:
+                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickCategory.状態異常:
                     return new RaidLimitGimmickAbnormalState(limitGimmickMaster, bossConroller, currentMode, currentGaugeValue, currentCastTurn);
                 default:
                     // An unknown category throws during construction instead of running the battle

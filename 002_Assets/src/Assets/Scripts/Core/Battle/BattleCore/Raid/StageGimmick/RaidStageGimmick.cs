@@ -22,21 +22,21 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.StageGimmick
         {
             switch (stageGimmickMaster.GimmickCategory)
             {
-                case BattleConstBase.StageGimmickCategory.EnemyLink:
+                case BattleConstBase.StageGimmickCategory.エネミーリンク:
                     switch (stageGimmickMaster.GimmickEffectType)
                     {
-                        case BattleConstBase.StageGimmickEffectType.GuardianLink:
+                        case BattleConstBase.StageGimmickEffectType.ダメージ無し:
                             ActivatingStageGimmick = new GimmickGuardianLink(stageGimmickMaster);
                             break;
-                        case BattleConstBase.StageGimmickEffectType.BufferLink:
+                        case BattleConstBase.StageGimmickEffectType.AttackDefenseバフ:
                             ActivatingStageGimmick = new GimmickBufferLink(stageGimmickMaster);
                             break;
-                        case BattleConstBase.StageGimmickEffectType.BurstLink:
+                        case BattleConstBase.StageGimmickEffectType.BurstAttackバフ:
                             ActivatingStageGimmick = new GimmickBurstLink(stageGimmickMaster);
                             break;
                     }
                     break;
-                case BattleConstBase.StageGimmickCategory.AreaEffect:
+                case BattleConstBase.StageGimmickCategory.エリアエフェクト:
                 // Position HP effects share the area effect implementation.
                 case BattleConstBase.StageGimmickCategory.PositionHpEffect:
                     ActivatingStageGimmick = new GimmickAreaEffect(stageGimmickMaster);

@@ -150,7 +150,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.PhaseChange
         public override void OnExtinct(BattleConstBase.StageGimmickCategory stageGimmickCategory, int? attackCharacterId, DeckPosition? deckPosition, bool isMine)
         {
             this.IsExtinct = true;
-            // The slice-in is shown with PlayerType.None and no specific side.
+            // The slice-in is shown on the player side, whose attack ended the gimmick.
             OnExtinctionGimmickSliceIn(BattleConstBase.PlayerType.Player, this.StageGimmickMaster.SliceTitle, attackCharacterId, deckPosition, true, isMine);
         }
 

@@ -19,7 +19,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.AbnormalState
             // Only in Combination mode does the boss gain BoostBuff: as defence on the player's
             // turn when it is the target, and as attack on the enemy turn when it is the attacker.
             AttackCalculateAction = parameter => {
-                if (CurrentMode != BattleConstBase.LimitGimmickModeType.Combination)
+                if (CurrentMode != BattleConstBase.LimitGimmickModeType.Boost)
                 {
                     return;
                 }
@@ -50,7 +50,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.AbnormalState
 
         public override Vector3 LimitAttackEffectPosition
         {
-            get { return BattleConst.EnemySidePositions[Burst.Shared.Common.AppCode.DeckPosition.DepPos5]; }
+            get { return BattleConst.EnemySidePositions[Burst.Shared.Common.AppCode.DeckPosition.Position5]; }
         }
 
         protected override void Fire()
@@ -58,28 +58,28 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.AbnormalState
             switch (LimitGimmickMaster.GimmickEffectType)
             {
                 // 自軍全体の状態異常
-                case BattleConstBase.RaidLimitGimmickEffectType.AllOwnerAbnormalState:
+                case BattleConstBase.RaidLimitGimmickEffectType.毒:
                     SingletonMonoBehaviour<BattleManager>.Instance.Players.Where(x => x.Character.IsAlive.Value).ForEach(x =>
                     {
                         // Combination mode uses the Super values and every other mode uses the
                         // Limit ones.
-                        var followPower = CurrentMode != BattleConstBase.LimitGimmickModeType.Combination ? LimitGimmickMaster.LimitAttackEffectTurn : LimitGimmickMaster.SuperLimitAttackEffectTurn;
-                        var effectValue = CurrentMode != BattleConstBase.LimitGimmickModeType.Combination ? LimitGimmickMaster.LimitAttackEffectValue : LimitGimmickMaster.SuperLimitAttackEffectValue;
+                        var followPower = CurrentMode != BattleConstBase.LimitGimmickModeType.Boost ? LimitGimmickMaster.LimitAttackEffectTurn : LimitGimmickMaster.SuperLimitAttackEffectTurn;
+                        var effectValue = CurrentMode != BattleConstBase.LimitGimmickModeType.Boost ? LimitGimmickMaster.LimitAttackEffectValue : LimitGimmickMaster.SuperLimitAttackEffectValue;
                         // Poison lasts one turn longer than the master value, for example 3
                         // becomes 4; the sleep branch adds no turn.
                         followPower++;
-                        x.Character.AddAbnormalState(BattleConstBase.CharacterAbnormalState.Poizon, BattleConstBase.PlayerType.Player, followPower, effectValue, 200021, 210021);
+                        x.Character.AddAbnormalState(BattleConstBase.CharacterAbnormalState.毒, BattleConstBase.PlayerType.Player, followPower, effectValue, 200021, 210021);
                     });
                     break;
 
                 // 敵軍全体の状態異常
-                case BattleConstBase.RaidLimitGimmickEffectType.AllEnemeyAbnormalState:
+                case BattleConstBase.RaidLimitGimmickEffectType.属性バリア:
                     SingletonMonoBehaviour<BattleManager>.Instance.Enemies.Where(x => x.Character.IsAlive.Value).ForEach(x =>
                     {
-                        var followPower = CurrentMode != BattleConstBase.LimitGimmickModeType.Combination ? LimitGimmickMaster.LimitAttackEffectTurn : LimitGimmickMaster.SuperLimitAttackEffectTurn;
-                        var effectValue = CurrentMode != BattleConstBase.LimitGimmickModeType.Combination ? LimitGimmickMaster.LimitAttackEffectValue : LimitGimmickMaster.SuperLimitAttackEffectValue;
+                        var followPower = CurrentMode != BattleConstBase.LimitGimmickModeType.Boost ? LimitGimmickMaster.LimitAttackEffectTurn : LimitGimmickMaster.SuperLimitAttackEffectTurn;
+                        var effectValue = CurrentMode != BattleConstBase.LimitGimmickModeType.Boost ? LimitGimmickMaster.LimitAttackEffectValue : LimitGimmickMaster.SuperLimitAttackEffectValue;
                         // PlayerType.Player is also passed when sleep goes on enemies.
-                        x.Character.AddAbnormalState(BattleConstBase.CharacterAbnormalState.Sleep, BattleConstBase.PlayerType.Player, followPower, effectValue, _effectId, _effectId);
+                        x.Character.AddAbnormalState(BattleConstBase.CharacterAbnormalState.属性バリア, BattleConstBase.PlayerType.Player, followPower, effectValue, _effectId, _effectId);
                     });
                     break;
             }

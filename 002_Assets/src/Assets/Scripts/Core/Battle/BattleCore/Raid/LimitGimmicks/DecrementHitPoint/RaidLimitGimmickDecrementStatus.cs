@@ -15,7 +15,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.DecrementHitP
             base(limitGimmickMaster, bossConroller, currentMode, currentGaugeValue, currentCastTurn)
         {
             AttackCalculateAction = parameter => {
-                if (CurrentMode != BattleConstBase.LimitGimmickModeType.Combination)
+                if (CurrentMode != BattleConstBase.LimitGimmickModeType.Boost)
                 {
                     return;
                 }
@@ -39,7 +39,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.DecrementHitP
 
         public override Vector3 LimitAttackEffectPosition
         {
-            get { return BattleConst.PlayerSidePositions[Burst.Shared.Common.AppCode.DeckPosition.DepPos5]; }
+            get { return BattleConst.PlayerSidePositions[Burst.Shared.Common.AppCode.DeckPosition.Position5]; }
         }
 
         protected override void Fire()
@@ -47,7 +47,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.DecrementHitP
             switch (LimitGimmickMaster.GimmickEffectType)
             {
                 // プレイヤー全体最大HPのX%低下
-                case BattleConstBase.RaidLimitGimmickEffectType.AllOwnerDecHpPow:
+                case BattleConstBase.RaidLimitGimmickEffectType.HitPoint:
                     // The array is fixed before damage, so a target that dies during the loop is
                     // still processed.
                     var players = BattleManager.Players.Where(x => x.Character.IsAlive.Value).ToArray();
@@ -55,7 +55,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.DecrementHitP
                     {
                         var parameter = Calculate(target);
                         // In SuperLimit mode Calculate returns null, and that null goes to Damage.
-                        target.CharacterMotion.Damage(parameter, BattleConstBase.CharacterAttackType.Normal);
+                        target.CharacterMotion.Damage(parameter, BattleConstBase.CharacterAttackType.通常攻撃);
                         target.CharacterMotion.DamageLongBackward();
                     }
                     break;
@@ -67,12 +67,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.DecrementHitP
         private AttackResultDto Calculate(AbstractCharacterController target)
         {
             // 覚醒以下だったら計算自体をしない。
-            if (CurrentMode == BattleConstBase.LimitGimmickModeType.SuperLimit)
+            if (CurrentMode == BattleConstBase.LimitGimmickModeType.Boost)
             {
                 return null;
             }
 
-            var effectValue = CurrentMode != BattleConstBase.LimitGimmickModeType.Combination ? LimitGimmickMaster.LimitAttackEffectValue : LimitGimmickMaster.SuperLimitAttackEffectValue;
+            var effectValue = CurrentMode != BattleConstBase.LimitGimmickModeType.Boost ? LimitGimmickMaster.LimitAttackEffectValue : LimitGimmickMaster.SuperLimitAttackEffectValue;
             // The damage is negative and a share of max HP; with max HP 1000 and value 30 it is
             // -300. Integer division rounds toward zero.
             var value = (-target.Character.MaxHitPoint.Get()) * effectValue / 100;
@@ -85,15 +85,15 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.DecrementHitP
                 IsOverKill = false,
                 IsRanged = false,
                 IsShieldBreak = false,
-                EffectedStatus = BattleConstBase.StatusType.CurrentHitPoint,
+                EffectedStatus = BattleConstBase.StatusType.HitPoint,
                 EffectPoint = value,
                 TargetDeckPosition = target.Character.DeckPosition,
                 ShieldBreakRate = target.Character.ShieldBreakRate,
-                ElementAffinityType = BattleConstBase.ElementAffinityType.None,
+                ElementAffinityType = BattleConstBase.ElementAffinityType.普通,
                 AttackFrameCount = Time.frameCount
             };
 
-            if (target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.PervectDefense))
+            if (target.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.絶対防御))
             {
                 // Perfect defense may replace the result, so the flag reset and damage action
                 // below apply to the returned object.
@@ -111,7 +111,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.DecrementHitP
                 {
                     // A kill counts as Super outside Combination mode and as UnionBurst in
                     // Combination mode.
-                    var defeatType = CurrentMode != BattleConstBase.LimitGimmickModeType.Combination ? BattleConstBase.CharacterAttackType.Super : BattleConstBase.CharacterAttackType.UnionBurst;
+                    var defeatType = CurrentMode != BattleConstBase.LimitGimmickModeType.Boost ? BattleConstBase.CharacterAttackType.リミットアタック : BattleConstBase.CharacterAttackType.リミットアタックmax;
                     target.CharacterMotion.Died(BossController, defeatType, true);
                 }
                 else

@@ -62,7 +62,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.ElementAttack
         }
 
         /// <summary>制限攻撃エフェクトのポジション</summary>
-        public override Vector3 LimitAttackEffectPosition => BattleConst.PlayerSidePositions[Burst.Shared.Common.AppCode.DeckPosition.Center];
+        public override Vector3 LimitAttackEffectPosition => BattleConst.PlayerSidePositions[Burst.Shared.Common.AppCode.DeckPosition.Position5];
         
         /// <summary>
         /// 発動します
@@ -73,12 +73,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.ElementAttack
             // gimmick fires with no damage.
             switch (LimitGimmickMaster.GimmickEffectType)
             {
-                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.Fire:
-                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.Water:
-                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.Wind:
-                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.Moon:
-                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.Light:
-                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.Darkness:
+                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.火属性:
+                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.水属性:
+                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.木属性:
+                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.無属性:
+                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.光属性:
+                case Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidLimitGimmickEffectType.闇属性:
                     {
                         // The living list is taken once, before any damage, so a member who dies
                         // partway through does not change which members are hit in this volley.
@@ -88,7 +88,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.ElementAttack
                             // Calculate returns null in Submit mode, and Damage is still called
                             // with that result.
                             var result = Calculate(playerEnemies[i]);
-                            playerEnemies[i].CharacterMotion.Damage(result, Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAttackType.Normal);
+                            playerEnemies[i].CharacterMotion.Damage(result, Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAttackType.通常攻撃);
                             // The long backward motion plays for every hit member, apart from the
                             // death or short backward motion queued by the damage action.
                             playerEnemies[i].CharacterMotion.DamageLongBackward();
@@ -128,7 +128,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.ElementAttack
         private AttackResultDto Calculate(AbstractCharacterController target)
         {
             // Submit mode yields no result at all instead of a zero-damage one.
-            if (CurrentMode == Burst.Shared.Dto.Battle.Const.BattleConstBase.LimitGimmickModeType.Submit)
+            if (CurrentMode == Burst.Shared.Dto.Battle.Const.BattleConstBase.LimitGimmickModeType.Rest)
             {
                 return null;
             }
@@ -171,11 +171,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.ElementAttack
             var result = BattleArithmetic.GetAttackResultModel(parameter);
             // Element barrier runs before perfect defense, so perfect defense acts on the result
             // the barrier has already reduced.
-            if (target.Character.HasAbnormalState(Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAbnormalState.ElementBarrier))
+            if (target.Character.HasAbnormalState(Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAbnormalState.属性バリア))
             {
                 result = target.Character.ExecuteElementBarrier(result, BossController);
             }
-            if (target.Character.HasAbnormalState(Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAbnormalState.PerfectDefense))
+            if (target.Character.HasAbnormalState(Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAbnormalState.絶対防御))
             {
                 result = target.Character.ExecutePerfectDefense(result, target);
             }
@@ -193,7 +193,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.ElementAttack
                     // The attack type sent with the death follows the mode at the moment of the
                     // hit: Boost counts as a super limit skill, any other mode as a plain limit
                     // skill.
-                    var attackType = CurrentMode == Burst.Shared.Dto.Battle.Const.BattleConstBase.LimitGimmickModeType.Boost ? Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAttackType.SuperLimitSkill : Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAttackType.LimitSkill;
+                    var attackType = CurrentMode == Burst.Shared.Dto.Battle.Const.BattleConstBase.LimitGimmickModeType.Boost ? Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAttackType.リミットアタックmax : Burst.Shared.Dto.Battle.Const.BattleConstBase.CharacterAttackType.リミットアタック;
                     target.CharacterMotion.Died(BossController, attackType, true);
                 }
                 else
