@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Prime31;
+using Prime31.GCM;
+using UniRx;
 using UnityEngine;
 using Assets.Scripts.Components.Common;
 using static Burst.Shared.Common.AppCode;
@@ -34,6 +36,21 @@ public class PushNotificationRegisterMonoBehaviour : MonoBehaviour
             _deviceToken = value;
             PlayerPrefs.SetString("QFFufAzw-ueoa0=*", value);
         }
+    }
+
+    /// <summary>
+    /// プッシュ通知に登録し、得たトークンを保存する。受信した通知はメニューのラベルに反映する
+    /// </summary>
+    private void Start()
+    {
+        gameObject.OnRegistrationSucceededAsObservable()
+            .Subscribe(registrationId => DeviceToken = registrationId)
+            .AddTo(this);
+        gameObject.OnNotificationReceivedAsObservable()
+            .Subscribe(HandleReceivedObjects)
+            .AddTo(this);
+
+        GoogleCloudMessaging.register(GcmSenderId);
     }
 
 	/// <summary>

@@ -107,6 +107,22 @@ public class UIScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHan
     public int MaxPage { get; set; }
 
     /// <summary>
+    /// Takes the scroll rect on this object, the content's rect and grid, the swipe thresholds and
+    /// a hidden trash can that cleared entries are parked under.
+    /// </summary>
+    private void Awake()
+    {
+        _scrollRect = GetComponent<ScrollRect>();
+        _scrollViewContentRectTransform = ScrollViewContent.GetComponent<RectTransform>();
+        _scrollViewContentGridLayoutGroup = ScrollViewContent.GetComponent<GridLayoutGroup>();
+        _swipeXThreshold = SwipeXThreshold;
+        _swipeYThreshold = SwipeYThreshold;
+        _trashCan = new GameObject("TrashCan");
+        _trashCan.transform.SetParent(transform, false);
+        _trashCan.SetActive(false);
+    }
+
+    /// <summary>
     /// Resets only when the type is set and listed. Content x is kept, and y returns to the top.
     /// </summary>
     private void OnEnable()
@@ -125,6 +141,7 @@ public class UIScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHan
                                            ScrollViewType typeScrollView, UnityAction leftButtonAction = null, UnityAction rightButtonAction = null)
     {
         IsMoving.Value = false;
+        _scrollViewType = typeScrollView;
 
         // アイテムの表示
         var items = source.ToArray();
@@ -288,6 +305,8 @@ public class UIScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHan
         // ドットがPrefabにないなら
         if (ScrollViewDotGroup == null)
         {
+            observer.OnNext(Unit.Default);
+            observer.OnCompleted();
             yield break;
         }
 

@@ -123,6 +123,14 @@ namespace UnityEngine.StandIn
                     Messages.Send(mb, message);
         }
 
+        // The device leaves the app (true) or comes back to it (false): OnApplicationPause to every active script.
+        public static void Pause(bool paused)
+        {
+            foreach (var mb in behaviours.ToList())
+                if (!mb.destroyed && mb.isActiveAndEnabled && Messages.Has(mb, "OnApplicationPause"))
+                    Messages.Send(mb, "OnApplicationPause", paused);
+        }
+
         // Steps frames until done() answers true (true) or the real-time timeout passes (false).
         public static bool RunUntil(Func<bool> done, double timeoutSeconds = 10)
         {

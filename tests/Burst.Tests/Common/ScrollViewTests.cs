@@ -1,0 +1,177 @@
+using System.Collections.Generic;
+using System.Linq;
+using Assets.Scripts.Core;
+using Burst.Shared.Dto.Character;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+using static Burst.Shared.Common.AppCode;
+
+namespace Burst.Tests.Common
+{
+    public class ScrollViewTests : CommonHost
+    {
+        private readonly UIScrollViewController _view;
+        private readonly List<string> _filled = new List<string>();
+
+        public ScrollViewTests()
+        {
+            Begin();
+            // As the scenes hold it: the view sits on its content, which has the size fitter.
+            var go = new GameObject("ScrollView");
+            go.SetActive(false);
+            go.AddComponent<ContentSizeFitter>();
+            _view = go.AddComponent<UIScrollViewController>();
+            _view.ScrollViewContent = go;
+            go.SetActive(true);
+            new GameObject("SystemSeController").AddComponent<SystemSeController>();
+        }
+
+        private bool Build(ScrollViewType type, params string[] items)
+        {
+            var done = false;
+            _view.StartCoroutine(Run());
+            IEnumerator<object> Run()
+            {
+                yield return _view.StartCoroutine(_view.CreateScrollView(items, new GameObject("Row"), (row, item, index) => _filled.Add(row.name + ":" + item + ":" + index), type));
+                done = true;
+            }
+            return Player.RunUntil(() => done, 10);
+        }
+
+        private GameObject[] Rows()
+        {
+            return Enumerable.Range(0, _view.transform.childCount).Select(i => _view.transform.GetChild(i).gameObject)
+                .Where(x => int.TryParse(x.name, out _)).ToArray();
+        }
+
+        private string[] Dots()
+        {
+            return Enumerable.Range(0, _view.ScrollViewDotGroup.transform.childCount)
+                .Select(i => _view.ScrollViewDotGroup.transform.GetChild(i))
+                .Select(x => x.name + (x.GetComponent<Image>().color == Color.yellow ? "*" : "")).ToArray();
+        }
+
+        [Fact]
+        public void VerticalListBuildsARowPerItemInOrderWithItsDot()
+        {
+            Assert.True(Build(ScrollViewType.Vertical, "火", "水", "木"), "list not built");
+
+            Assert.Equal(new[] { "0:火:0", "1:水:1", "2:木:2" }, _filled);
+            Assert.Equal(3, _view.ContentCount);
+            Assert.Equal(new[] { "0", "1", "2" }, Rows().Select(x => x.name));
+            Assert.Equal(new[] { "0*", "1", "2" }, Dots());
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>A list without a dot group still builds every row (it stopped after the first).</summary>
+        [Fact]
+        public void ListWithoutDotsBuildsEveryRow()
+        {
+            _view.ScrollViewDotGroup = null;
+
+            Assert.True(Build(ScrollViewType.Vertical, "火", "水", "木"), "list not built");
+
+            Assert.Equal(3, _filled.Count);
+        }
+
+        [Fact]
+        public void ClearingParksTheRowsAndDotsHiddenAndGoesBackToTheFirst()
+        {
+            Assert.True(Build(ScrollViewType.Horizontal, "a", "b", "c"), "carousel not built");
+            _view.MoveRight();
+            Assert.Equal(1, _view.CurrentContent.Value);
+
+            var rows = Rows();
+            _view.ClearContents();
+
+            Assert.Equal(3, rows.Length);
+            Assert.Equal(0, _view.CurrentContent.Value);
+            Assert.Empty(Rows());
+            Assert.Equal(0, _view.ScrollViewDotGroup.transform.childCount);
+            Assert.All(rows, x => Assert.False(x.activeSelf));
+            Assert.All(rows, x => Assert.Equal("TrashCan", x.transform.parent.name));
+        }
+
+        /// <summary>The carousel steps right, wrapping round to the first, and the dot follows.</summary>
+        [Fact]
+        public void CarouselStepsRoundWithTheCurrentDot()
+        {
+            Assert.True(Build(ScrollViewType.Horizontal, "a", "b", "c"), "carousel not built");
+            var seen = new List<int>();
+            for (var i = 0; i < 3; i++)
+            {
+                _view.MoveRight();
+                seen.Add(_view.CurrentContent.Value);
+                Assert.True(Player.RunUntil(() => !_view.IsMoving.Value, 5), "still moving");
+            }
+
+            Assert.Equal(new[] { 1, 2, 0 }, seen);
+            Assert.Equal(new[] { "0*", "1", "2" }, Dots());
+        }
+
+        /// <summary>
+        /// A pager turns its page on a swipe of at least 120 pixels across that strays no more
+        /// than 80 up or down.
+        /// </summary>
+        [Theory]
+        [InlineData(-130f, 0f, "right")]
+        [InlineData(-120f, 80f, "right")]
+        [InlineData(130f, -20f, "left")]
+        [InlineData(-119f, 0f, "")]
+        [InlineData(-130f, 81f, "")]
+        public void PagerTurnsOnAWideFlatSwipe(float x, float y, string turned)
+        {
+            var pages = "";
+            var done = false;
+            _view.StartCoroutine(Run());
+            IEnumerator<object> Run()
+            {
+                yield return _view.StartCoroutine(_view.CreateScrollView(new[] { 1 }, new GameObject("Row"), (row, item, index) => { }, ScrollViewType.VerticalPager, () => pages += "left", () => pages += "right"));
+                done = true;
+            }
+            Assert.True(Player.RunUntil(() => done, 10), "pager not built");
+
+            var drag = new PointerEventData(null) { delta = new Vector2(x, y) };
+            _view.OnBeginDrag(drag);
+            _view.OnDrag(drag);
+            _view.OnEndDrag(drag);
+
+            Assert.Equal(turned, pages);
+        }
+
+        /// <summary>
+        /// What the sort and filter panel sets: the element and use filters pick the characters,
+        /// and the order button sorts by the shown value, lowest first or highest first.
+        /// </summary>
+        [Fact]
+        public void SortPanelConditionsFilterAndOrderTheCharacters()
+        {
+            UserEquipCharacterDto Chara(long id, ElementType element, CharacterUseType use, int attack)
+            {
+                return new UserEquipCharacterDto { Id = id, AttackPower = attack, CharacterMasterDto = new CharacterMasterDto { Id = (int)id, Element = element, CharacterUseType = use } };
+            }
+            var global = GlobalObject.Instance;
+            global.UserEquipCharacters = new[]
+            {
+                Chara(1, ElementType.火, CharacterUseType.Fusion, 300),
+                Chara(2, ElementType.水, CharacterUseType.Fusion, 500),
+                Chara(3, ElementType.火, CharacterUseType.Sell, 100),
+                Chara(4, ElementType.火, CharacterUseType.Fusion, 200),
+            };
+
+            global.ElementTypeConditionReactiveProperty.Value = ElementType.火;
+            global.SortConditionReactiveProperty.Value = SortCondition.強化用;
+            global.SortDisplayReactiveProperty.Value = SortDisplay.攻撃力;
+            global.SortOrderByUserEquipCharacters();
+            var lowestFirst = global.TrimedByConditionCharacters.Select(x => x.Id).ToArray();
+            global.SortOrderByDecendingUserEquipCharacters();
+            var highestFirst = global.TrimedByConditionCharacters.Select(x => x.Id).ToArray();
+
+            Assert.Equal(new long[] { 4, 1 }, lowestFirst);
+            Assert.Equal(new long[] { 1, 4 }, highestFirst);
+        }
+    }
+}
