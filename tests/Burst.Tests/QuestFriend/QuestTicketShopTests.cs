@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using Burst.Tests.Start;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Burst.Tests.QuestFriend
+{
+    /// <summary>
+    /// The quest ticket shop: its tickets from the server, one exchange a day for diamonds, and a
+    /// shortage sent to the diamond shop.
+    /// </summary>
+    public class QuestTicketShopTests : IDisposable
+    {
+        private readonly ConcurrentQueue<string> _requests = new ConcurrentQueue<string>();
+        private readonly Action<string, string, int> _record;
+
+        public QuestTicketShopTests()
+        {
+            _record = (method, path, status) => _requests.Enqueue($"{method} {path} {status}");
+            StartHost.Server.Requested += _record;
+        }
+
+        public void Dispose()
+        {
+            StartHost.Server.Requested -= _record;
+            Player.Reset();
+        }
+
+        private static ShopQuestTicketItemPrefabController[] OpenShop()
+        {
+            QuestFriendHost.Begin();
+            new GameObject("QuestTicketShop").AddComponent<QuestTicketShopManager>();
+            ShopQuestTicketItemPrefabController[] items = null;
+            Assert.True(Player.RunUntil(() => (items = UnityEngine.Object.FindObjectsOfType<ShopQuestTicketItemPrefabController>())
+                .Count(x => !string.IsNullOrEmpty(x.ItemNameText.text)) == 2, 10), "no tickets");
+            return items.OrderBy(x => x.ItemNameText.text).ToArray();
+        }
+
+        [Fact]
+        public void ATicketIsExchangedForDiamondsOnceADay()
+        {
+            var ticket = OpenShop().Single(x => x.ItemNameText.text == "勇気の洞窟チケット");
+            Assert.Equal("所持数：<color=white>2</color>", ticket.HasCountText.text);
+            var notice = NoticeManager.Instance.NoticeShortController;
+
+            ticket.Button.onClick.Invoke();
+            Assert.Equal("交換確認", notice.TitleText.text);
+            notice.OkButton.onClick.Invoke();
+            notice.OnHideEnd();
+
+            Assert.True(Player.RunUntil(() => notice.TitleText.text == "交換完了", 10), "no exchange");
+            Assert.Contains("POST /api/ShopApi/BuyQuestTicket 200", _requests);
+            Assert.Equal(2, GlobalObject.Instance.UserInfo.Diamond);
+            Assert.Equal("所持数：<color=white>3</color>", ticket.HasCountText.text);
+
+            notice.OkButton.onClick.Invoke();
+            notice.OnHideEnd();
+            Player.RunUntil(() => false, 3.1);
+            ticket.Button.onClick.Invoke();
+            Assert.Equal("交換不可", notice.TitleText.text);
+            Assert.Single(_requests, x => x.Contains("BuyQuestTicket"));
+            Assert.Empty(Player.Exceptions);
+        }
+
+        [Fact]
+        public void TooFewDiamondsOfferTheDiamondShopInstead()
+        {
+            var ticket = OpenShop().Single(x => x.ItemNameText.text == "勇気の塔チケット");
+
+            ticket.Button.onClick.Invoke();
+
+            var notice = NoticeManager.Instance.NoticeShortController;
+            Assert.Equal("ダイヤ不足", notice.TitleText.text);
+            Assert.Contains("ダイヤ所持数：<color=yellow>5</color>", notice.DetailText.text);
+            Assert.DoesNotContain(_requests, x => x.Contains("BuyQuestTicket"));
+        }
+    }
+}
