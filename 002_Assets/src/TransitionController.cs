@@ -18,6 +18,14 @@ public class TransitionController : MonoBehaviour
     }
 
     /// <summary>
+    /// シーンを覆っているトランジションを終える
+    /// </summary>
+    public void StartImage()
+    {
+        gameObject.SetActive(false);
+    }
+
+    /// <summary>
     /// Not called in this class; it is private and presumably invoked by name, as from an animation
     /// event.
     /// </summary>

@@ -8,6 +8,7 @@ using Assets.Scripts.Extensions;
 using System.Collections.Generic;
 using System.Linq;
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine.UI;
 using Burst.Shared.Dto.Battle.Const;
 
@@ -171,6 +172,16 @@ public class UIRootManager : SingletonMonoBehaviour<UIRootManager>
             yield return null;
         }
 
+        // The resources, the auto command, the battle log, the stamps and the transition come
+        // with the ready battle manager, as its battle kind makes them.
+        BattleResource = SingletonMonoBehaviour<BattleResourceManager>.Instance;
+        var activator = SingletonMonoBehaviour<BattleManager>.Instance.BattleActivator;
+        AutoCommand = (AutoCommand)activator.CreateInstance(BattleActivator.InstanceType.AutoCommand, UiAutoController);
+        IsReadyAutoCommand = true;
+        BattleLog = (UIBattleLog)activator.CreateInstance(BattleActivator.InstanceType.UIBattleLog);
+        if (IsEnabledStamp) StampView = BattleResource.Spawn<UIStampViewController>(BattleResource.UIStampViewPrefab, BattleResource.FrontCanvas);
+        TransitionController = GetComponentInChildren<TransitionController>(true);
+
         // The loading text is spawned after the battle manager is ready, because the resource
         // manager it uses is used only after that point.
         var text = BattleResource.Spawn<Text>(BattleResource.UILoadedResource, FullScreenForeGrand.transform);
@@ -201,19 +212,19 @@ public class UIRootManager : SingletonMonoBehaviour<UIRootManager>
         if (TransitionController) TransitionController.StartImage();
 
         // プレイヤーのターンかフラグ
-        SingletonMonoBehaviour<BattleManager>.Instance.Turn.IsPlayerTurn.Subscribe(isPlayer =>
+        SingletonMonoBehaviour<BattleManager>.Instance.Turn.IsPlayer.Subscribe(isPlayer =>
         {
             IsPlayerTurnFlg = isPlayer;
         }, ex => { });
 
         // バトル演出の実行中フラグ
-        SingletonMonoBehaviour<BattleManager>.Instance.Turn.IsExecutingPresentation.Subscribe(isExecuting =>
+        SingletonMonoBehaviour<BattleManager>.Instance.BurstAttackState.IsExecuting.Subscribe(isExecuting =>
         {
             IsExecutingFlg = isExecuting;
         }, ex => { });
 
         // バーストの中止フラグ
-        SingletonMonoBehaviour<BattleManager>.Instance.Turn.IsBurstCancel.Subscribe(isCancel =>
+        SingletonMonoBehaviour<BattleManager>.Instance.BurstAttackState.IsCancelBurstAttack.Subscribe(isCancel =>
         {
             IsBurstCancelFlg = isCancel;
 
@@ -244,6 +255,8 @@ public class UIRootManager : SingletonMonoBehaviour<UIRootManager>
                 x.OnChangeCommandDisabled();
             });
         }, ex => { });
+
+        IsReady = true;
     }
 
     public void OnInitTurn(DeckPosition[] deckPositions)
