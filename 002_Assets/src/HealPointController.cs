@@ -63,6 +63,20 @@ public class HealPointController : MonoBehaviour
         ).TakeUntilDisable(this);
     }
 
+    /// <summary>
+    /// Shows the number once; HideCompleteAction runs when it has faded, or at once if showing fails.
+    /// </summary>
+    public void Init(int healPoint)
+    {
+        ShowHideAsync(healPoint).Subscribe(_ => { }, ex =>
+        {
+            if (HideCompleteAction != null)
+            {
+                HideCompleteAction();
+            }
+        });
+    }
+
     IEnumerator OnMoveUpAsync(IObserver<Unit> observer, CancellationToken cancel)
     {
         var startTime = Time.time;

@@ -27,6 +27,14 @@ public class RaidBattlePhotonRoom : Photon.PunBehaviour
     public Dictionary<DeckPosition, RaidRoomUserDto> FixedUsers { get; set; }
     public bool IsHost { get { return HostUid == _myUid; } }
 
+    private void Awake()
+    {
+        // The lobby sits on the same object (RequireComponent); the own Uid is what IsHost and the
+        // RaidRoomUserDto compare against.
+        _lobby = GetComponent<RaidBattlePhotonLobby>();
+        _myUid = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid;
+    }
+
 
     /// <summary>
     /// Only works from inside the lobby; otherwise returns silently without any notice, so callers
@@ -223,7 +231,7 @@ public class RaidBattlePhotonRoom : Photon.PunBehaviour
         // The leader's battle icon is only downloaded while a battle scene is active.
         if (SingletonMonoBehaviour<BattleManager>.Instance)
         {
-            StartCoroutine(SingletonMonoBehaviour<CharacterLoader>.Instance.DownLoadSpriteIcon(null, new[] { CharacterAssetBundle.GetBattleIconAssetBundlePath(dto.LeaderCharacterId) }));
+            StartCoroutine(SingletonMonoBehaviour<CharacterLoader>.Instance.DownLoadSpriteIcon(null, new[] { CharacterAssetBundle.GetBattleIconAssetBundlePath(dto.LeaderCharacterId) }, false));
         }
     }
 

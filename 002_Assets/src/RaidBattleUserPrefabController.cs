@@ -17,7 +17,7 @@ public class RaidBattleUserPrefabController : MonoBehaviour
 	public Slider HpSlider;
 	public GameObject EscapeLabel;
 
-	public void SetUserData(UserRaidBattleMemberDto dto,int ranking, UnityAction longTapAction) {
+	public void SetUserData(UserRaidBattleMemberDto dto,int ranking, System.Action longTapAction) {
 		var iconObject = (GameObject)Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
 		iconObject.transform.SetParent(CharaIconArea.transform, false);
 		var controller = iconObject.GetComponent<CharacterIconController>();

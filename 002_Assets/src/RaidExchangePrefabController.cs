@@ -1,8 +1,8 @@
-using AssetBundles;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Raid;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -31,6 +31,29 @@ public class RaidExchangePrefabController : MonoBehaviour
 	{
 		// 交換ボタンのイベント登録
 		CurrentButton.OnClickResistOverlapAction(() => OnClick());
+	}
+
+	/// <summary>
+	/// 通貨の名前、所持数、今週の獲得数（通常とランキング）とアイコンを表示する
+	/// </summary>
+	public void SetData(RaidCashMasterDto masterDto)
+	{
+		CashId = masterDto.Id;
+		CashNameLabel.text = masterDto.Name;
+		CashCountLabel.text = string.Format("{0}/{1}", masterDto.TotalCashCount, masterDto.CashLimitCount);
+		CashWeekLabel.text = string.Format("{0}/{1}", masterDto.NormalWeekCashCount, masterDto.NormalWeekLimit);
+		CashRankingLabel.text = string.Format("{0}/{1}", masterDto.RankingWeekCashCount, masterDto.RankingWeekLimit);
+
+		LoadingImages.SetActive(true);
+		AssetBundlePath.GetRaidCashObservable(masterDto.Id, out _assetBundleStruct)
+			.Subscribe(sprite =>
+			{
+				if (CashImage) CashImage.sprite = sprite;
+				if (LoadingImages) LoadingImages.SetActive(false);
+			}, ex =>
+			{
+				if (LoadingImages) LoadingImages.SetActive(false);
+			});
 	}
 
 	/// <summary>

@@ -1,18 +1,13 @@
 using System;
 using System.Linq;
-using AssetBundles;
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.Common;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.ImageEffects;
-using Burst.App.Client.TextDatas.Common;
-using Burst.Shared.Border;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Raid;
 using Burst.Shared.Dto.Shop;
 using Burst.Shared.Dto.User;
-using Ionic.Zlib;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -72,6 +67,39 @@ public class RaidGoodsPrefabController : MonoBehaviour
 
 		//ボタンのイベント登録
 		CurrentButton.OnClickResistOverlapAction(() => OnClick());
+	}
+
+	/// <summary>
+	/// 景品を表示する。キャラクターはアイコン（長押しで詳細）、それ以外はアイテムの画像と個数
+	/// </summary>
+	public void SetData(RaidExchangeMasterDto masterDto, Action longTapAction)
+	{
+		ExchangeMasterDto = masterDto;
+		GoodsPriceLabel.text = string.Format("{0} {1}", SingletonMonoBehaviour<UIRaidExchangeManager>.Instance.CurrentCash.Name, masterDto.Price);
+
+		if (masterDto.GoodsCharacterDto != null)
+		{
+			var master = masterDto.GoodsCharacterDto.CharacterMasterDto;
+			GoodsName = master.Name;
+			GoodsTitleLabel.text = master.Name;
+			GoodsNameLabel.text = string.Empty;
+			GoodsImage.gameObject.SetActive(false);
+			var iconObject = (GameObject)Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
+			iconObject.transform.SetParent(CharaGameObject.transform, false);
+			iconObject.GetComponent<CharacterIconController>().SetData(master.Id, master.Element, longTapAction != null, longTapAction);
+			return;
+		}
+
+		var item = masterDto.GoodsItemDto;
+		GoodsName = item.Name;
+		GoodsTitleLabel.text = item.Name;
+		GoodsNameLabel.text = GetGoodsText(item.EquipCategory, item.ItemNum);
+		_assetBundleStruct = AssetBundlePath.GetItemAssetBundleStruct(item.EquipCategory, item.ItemId);
+		ObservableAssetBundle.LoadAssetBundleAsync<Sprite>(_assetBundleStruct)
+			.Subscribe(sprite =>
+			{
+				if (GoodsImage) GoodsImage.sprite = sprite;
+			}, ex => { });
 	}
 
 	/// <summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using AssetBundles;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
@@ -45,17 +44,17 @@ public partial class RaidJoinPrefabController : MonoBehaviour
 	/// </summary>
 	public void SetData(UserRaidBattleDto dto)
 	{
-		var raidMaster = dto.RaidQuestMasterDto;
-		SetBossCharacterIconImage(raidMaster.BossCharacterId);
+		var raidMaster = dto.RaidMasterDto;
+		SetBossCharacterIconImage(raidMaster.RaidBossId);
 		//ホストの名前を取得
 		var hostMemberDto = dto.BattleMemberDtos.FirstOrDefault(x => x.JoinUid == dto.HostUid);
 		var hostUserName = hostMemberDto == null ? string.Empty : hostMemberDto.NickName;
 		NameLabel.text = string.Format("ホスト：<color=white>{0}</color>", hostUserName);
 		//ロードに必要な情報をセット
-		SetQuestNameAndJoinCount(dto.BattleMemberDtos.Count(), Constant.RaidQuestJoinMax, raidMaster.Name);
-		var ticketMaster = SingletonMonoBehaviour<UIRaidModeManager>.Instance.CurrentTicketDto.FirstOrDefault(x => x.QuestTicketMaster.Id == raidMaster.QuestTicketId);
+		SetQuestNameAndJoinCount(dto.BattleMemberDtos.Count(), SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidMemberCounts[(Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidQuestAreas)raidMaster.AreaId], raidMaster.Name);
+		var ticketMaster = SingletonMonoBehaviour<UIRaidModeManager>.Instance.UserTicketList.FirstOrDefault(x => x.QuestTicketMaster.Id == raidMaster.QuestTicketId);
 		//必要なチケット枚数は最小
-		var usedTicketCount = raidMaster.QuestTicketCount;
+		var usedTicketCount = raidMaster.QuestTicketNum;
 		// FirstOrDefault returns null when the player holds no ticket of this type, and
 		// ticketMaster is read here without a check.
 		SetTicketLabel(ticketMaster.QuestTicketMaster.Name, usedTicketCount);
@@ -63,11 +62,11 @@ public partial class RaidJoinPrefabController : MonoBehaviour
 		SetEnemyTimeLimitAndHitPoint(dto.MaxEnemyHp, dto.CurrentEnemyHp, dto.TimeLimit);
 		// AreaId is 1-based and indexes the four level sprites, so only values from 1 to 4 are
 		// valid.
-		SetLevelImage(LevelSpriteList[raidMaster.AreaId - 1], ticketMaster.ItemCount , raidMaster.QuestTicketCount,false);
+		SetLevelImage(LevelSpriteList[raidMaster.AreaId - 1], ticketMaster.ItemCount , raidMaster.QuestTicketNum,false);
 		CurrentButton.OnClickResistOverlapAction(() =>
 		{
-			//ホストのUIDを見て状況をチェック
-			if (UserSettings.LastRaidBattleInfo.FirstOrDefault(x=>x.HostUid == dto.HostUid) == null)
+			//自分が既にこのバトルに参加しているかをチェック
+			if (dto.BattleMemberDtos.All(x => x.JoinUid != SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid))
 			{  
 				//フレンドとして画面遷移
 				SingletonMonoBehaviour<UIRaidModeManager>.Instance.OnClickFriendSelect(dto);

@@ -2,7 +2,7 @@ using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Raid;
-using Ionic.Zlib;
+using UniRx;
 using UnityEngine.UI;
 
 /// <summary>
@@ -25,6 +25,32 @@ public class RaidLargePrefabController : UnityEngine.MonoBehaviour
     {
         this.LoadingImages.SetActive(false);
         this.CurrentButton.OnClickResistOverlapAction(this.OnClick, 2f);
+    }
+
+    /// <summary>
+    /// ステージ（国）ごとのバナー。どのクエストも未開放なら開放条件を出して押せなくする
+    /// </summary>
+    public void SetLargeData(RaidQuestMasterDto[] dtos)
+    {
+        var dto = dtos[0];
+        _stageId = dto.StageId;
+        QuestLabel.text = dto.Name;
+
+        var isOpen = System.Array.Exists(dtos, x => x.IsDisplay);
+        CurrentButton.interactable = isOpen;
+        AlertPanel.SetActive(!isOpen);
+        AlertLabel.text = isOpen ? string.Empty : string.Format("{0}{1}「{2}」{1}クリアで開放", dto.NeedStageName, System.Environment.NewLine, dto.NeedAreaName);
+
+        LoadingImages.SetActive(true);
+        AssetBundlePath.GetRaidQuestBannerCountryObservable((int)dto.CountryId, out _assetBundleStruct)
+            .Subscribe(sprite =>
+            {
+                if (BannerImage) BannerImage.sprite = sprite;
+                if (LoadingImages) LoadingImages.SetActive(false);
+            }, ex =>
+            {
+                if (LoadingImages) LoadingImages.SetActive(false);
+            });
     }
 
     public void OnClick()

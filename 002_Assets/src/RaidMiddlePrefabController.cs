@@ -61,7 +61,7 @@ public partial class RaidMiddlePrefabController : UnityEngine.MonoBehaviour
     /// A single 0.2-second fade of GuerrillaLabel in real time, so it is not affected by timeScale.
     /// It emits one Unit and then completes.
     /// </summary>
-    private IEnumerator OnBlinkAsync(UniRx.IObserver<Unit> observer, UniRx.CancellationToken cancel, UnityEngine.Color startColor, UnityEngine.Color endColor)
+    private IEnumerator OnBlinkAsync(IObserver<Unit> observer, CancellationToken cancel, UnityEngine.Color startColor, UnityEngine.Color endColor)
     {
         var startTime = Time.realtimeSinceStartup;
         var currentTime = Time.realtimeSinceStartup;

@@ -1,6 +1,7 @@
 using System.Collections;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Core.EasingFunctions;
+using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.User;
 using UniRx;
 using UnityEngine;
@@ -32,6 +33,27 @@ public class RaidTicketPrefabController : MonoBehaviour
         if (!ShowButton) return;
         this.gameObject.transform.localPosition = new Vector3(gameObject.transform.localPosition.x,
             _defaultLocalPositionY);
+    }
+
+    /// <summary>
+    /// 所持している証の枚数と画像を並べる（枠の数まで）
+    /// </summary>
+    public void SetData(UserEquipQuestTicketDto[] tickets)
+    {
+        if (ShowButton) ShowButton.OnClickResistOverlapAction(OnClickShow);
+        if (tickets == null) return;
+
+        for (var i = 0; i < tickets.Length && i < QuestTicket.Length && i < QuestTicketNum.Length; i++)
+        {
+            var index = i;
+            QuestTicketNum[index].text = tickets[index].ItemCount.ToString();
+            AssetBundlePath.GetQuestTicketObservable(tickets[index].QuestTicketMaster.Id, out _assetBundleStruct)
+                .Subscribe(sprite =>
+                {
+                    if (QuestTicket[index]) QuestTicket[index].sprite = sprite;
+                    if (index < LoadingImages.Length && LoadingImages[index]) LoadingImages[index].SetActive(false);
+                }, ex => { });
+        }
     }
 
     private void OnClickShow()

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;

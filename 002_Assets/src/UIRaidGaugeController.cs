@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore;
-using Assets.Scripts.Core.Battle.BattleCore.Battle;
 using Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks;
 using Assets.Scripts.Core.EasingFunctions;
 using Burst.Shared.Dto.Battle.Const;
@@ -75,7 +74,7 @@ public partial class UIRaidGaugeController : MonoBehaviour
 	BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
 
 	//ボス設定
-	var characters = Assets.Scripts.Core.Battle.BattleCore.Character.EnumerateIgnoreNull(BattleManager.BattleActivator.CharacterControllers.Select(x => x.Character).ToArray()).ToArray();
+	var characters = BattleManager.Enemies.Where(x => x != null).Select(x => x.Character).ToArray();
 	// Must run before the first gauge values are set, or those values would be clamped to the
 	// sliders' inspector range.
 	SetSliderMinMaxValue();
@@ -111,26 +110,24 @@ public partial class UIRaidGaugeController : MonoBehaviour
 	var limitGimmick = BattleManager.Battle.LimitGimmick.ActivatingLimitGimmick as AbstractLimitGimmick;
 	var modeType = limitGimmick.CurrentMode;
 	SetModeType(modeType);
-	SetSliderEndValue(modeType, limitGimmick.GaugeValue);
-	SetSliderCurrentValue(modeType, limitGimmick.GaugeValue);
+	SetSliderEndValue(modeType, limitGimmick.CurrentGaugeValue.Value);
+	SetSliderCurrentValue(modeType, limitGimmick.CurrentGaugeValue.Value);
 
-	// Only reacts when the cast-turn event is for the local user and that user is a boss player.
-	// Item2 is read as a turn count.
-	BossStatusAnalyze.OnCurrentCastTurn
-.Where(x => x.Item1.Equals(BattleDataHolder.UserId) && BossStatusAnalyze.IsPlayerBoss(x.Item1))
+	// Follows the limit gimmick's cast turns left until its limit attack.
+	limitGimmick.CurrentCastTurn
 			 .Subscribe(x =>
 			  {
 			      Color color = _modeTypeDefaultColors[_currentMode];
 			      for (var i = 0; i < LimitDotImages.Length; i++)
 			      {
-				  // Dot i stays lit only while Item2 + i < 4. For example, Item2 = 2 lights dots 0
-				  // and 1 and blackens dot 2.
-				  LimitDotImages[i].color = (x.Item2 + i) >= 4 ? Color.black : color;
+				  // Dot i stays lit only while x + i < 4. For example, x = 2 lights dots 0 and 1
+				  // and blackens dot 2.
+				  LimitDotImages[i].color = (x + i) >= 4 ? Color.black : color;
 			      }
 
 			      // With one turn or fewer left the dots flash; otherwise any running flash is
 			      // stopped.
-			      if (x.Item2 <= 1)
+			      if (x <= 1)
 			      {
 				  StartLimitDotAnimation();
 			      }
@@ -145,12 +142,12 @@ public partial class UIRaidGaugeController : MonoBehaviour
 	{
 	    // Samples the value before yielding, so a change during the frame is caught by comparing
 	    // against the fresh value.
-	    var currentValue = (int)limitGimmick.GaugeValue;
+	    var currentValue = limitGimmick.CurrentGaugeValue.Value;
 	    yield return null;
 
 	    var isMoveNextMode = limitGimmick.CurrentMode != modeType;
 	    // When the mode changes, the bar first slides to full before it resets for the new mode.
-	    var endValue = isMoveNextMode ? (int)LimitGaugeSliderFg.maxValue : (int)limitGimmick.GaugeValue;
+	    var endValue = isMoveNextMode ? (int)LimitGaugeSliderFg.maxValue : limitGimmick.CurrentGaugeValue.Value;
 	    if (!isMoveNextMode && endValue == currentValue)
 		continue;
 
@@ -205,7 +202,7 @@ public partial class UIRaidGaugeController : MonoBehaviour
     /// <param name="observer"></param>
     /// <param name="cancel"></param>
     /// <returns></returns>
-    private IEnumerator OnSlideGaugeAsync(UniRx.IObserver<Unit> observer, CancellationToken cancel, int endValue)
+    private IEnumerator OnSlideGaugeAsync(IObserver<Unit> observer, CancellationToken cancel, int endValue)
     {
 	var startTime = Time.time;
 	var currentTime = Time.time;
@@ -393,7 +390,7 @@ public partial class UIRaidGaugeController : MonoBehaviour
     /// <param name="observer"></param>
     /// <param name="cancel"></param>
     /// <returns></returns>
-    private IEnumerator ChangeLimitGaugeColor(UniRx.IObserver<Unit> observer, CancellationToken cancel)
+    private IEnumerator ChangeLimitGaugeColor(IObserver<Unit> observer, CancellationToken cancel)
     {
 	// A single pulse of the foreground gauge: default to flash colour over 0.15 s, back over 0.15
 	// s, then a 0.1 s hold.
@@ -511,7 +508,7 @@ public partial class UIRaidGaugeController : MonoBehaviour
     /// <param name="observer"></param>
     /// <param name="cancel"></param>
     /// <returns></returns>
-    private IEnumerator ChangeLimitDotColor(UniRx.IObserver<Unit> observer, CancellationToken cancel)
+    private IEnumerator ChangeLimitDotColor(IObserver<Unit> observer, CancellationToken cancel)
     {
 	// Same pulse as the gauge flash, applied to all dots together, including dots already
 	// blackened.

@@ -2,11 +2,9 @@ using System;
 using System.Collections;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Directing;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Models.Extensions;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Quest;
@@ -55,7 +53,7 @@ public partial class UIRaidHostDeckController : UIAbstractRaidModeController
 
     public override UIRaidModeManager.RaidDisplay CurrentDisplay
     {
-        get { return SingletonMonoBehaviour<UIRaidModeManager>.Instance.Display != UIRaidModeManager.RaidDisplay.RaidHostFriend ? UIRaidModeManager.RaidDisplay.RaidHostDeckCoop : UIRaidModeManager.RaidDisplay.RaidHostDeck; }
+        get { return SingletonMonoBehaviour<UIRaidModeManager>.Instance.Display != UIRaidModeManager.RaidDisplay.RaidHostFriend ? UIRaidModeManager.RaidDisplay.RaidJoinDeck : UIRaidModeManager.RaidDisplay.RaidHostDeck; }
     }
 
     public override Voice[] CurrentVoice
@@ -136,20 +134,20 @@ public partial class UIRaidHostDeckController : UIAbstractRaidModeController
                     {
                         // While quest data is being requested the deck list is reset and the
                         // ticket label is left untouched.
-                        ScrollView.InitializeContents();
+                        ScrollView.ClearContents();
                         return;
                     }
 
                     var manager = SingletonMonoBehaviour<UIRaidModeManager>.Instance;
 
-                    // A new raid is looked up by stage and type; a resumed raid by area. First()
-                    // throws if no master matches.
+                    // A new raid is looked up by stage and type; a joined raid uses its own master.
+                    // First() throws if no master matches.
                     var master = manager.CurrentRaidBattleDto == null
-                        ? SingletonMonoBehaviour<GlobalObject>.Instance.CurrentRaidQuestMasterDtos.First(x => x.StageId == manager.StageId && x.TypeId == manager.TypeId)
-                        : SingletonMonoBehaviour<GlobalObject>.Instance.CurrentRaidQuestMasterDtos.First(x => x.AreaId == manager.AreaId);
+                        ? manager.RaidMasterList.First(x => x.StageId == manager.StageId && x.TypeId == manager.TypeId)
+                        : manager.CurrentRaidBattleDto.RaidMasterDto;
 
                     var ticket =
-                        SingletonMonoBehaviour<GlobalObject>.Instance.UserEquipQuestTicketDto.FirstOrDefault(
+                        manager.UserTicketList.FirstOrDefault(
                             x => x.QuestTicketMaster.Id == master.QuestTicketId);
 
                     // Whole seconds counting down from the ticket count; the label is set only
@@ -174,17 +172,6 @@ public partial class UIRaidHostDeckController : UIAbstractRaidModeController
                     SingletonMonoBehaviour<GlobalSceneHistory>.Instance.BackKeyEnabled = !isRequested;
                 }
             });
-
-        // 助っ人削除時に選択中のデッキ情報が消えるのでクッション
-        if (SingletonMonoBehaviour<GlobalObject>.Instance.CurrentRaidQuestHelperDto != null)
-        {
-            SingletonMonoBehaviour<GlobalObject>.Instance.CurrentQuestHelperDto =
-                SingletonMonoBehaviour<GlobalObject>.Instance.CurrentRaidQuestHelperDto;
-            SingletonMonoBehaviour<GlobalObject>.Instance.CurrentRaidQuestHelperDto = null;
-        }
-
-        SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SideMenu.SwitchingButtonsShow(
-            (int)SelectQuestState.Helper);
 
         // Throws if the current deck id has no deck with members; the status animation needs at
         // least one member.

@@ -1,6 +1,5 @@
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Directing;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using Burst.Shared.Dto.Quest;

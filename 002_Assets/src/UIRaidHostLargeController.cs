@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.UI.Controls;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
@@ -63,7 +62,7 @@ public class UIRaidHostLargeController : UIAbstractRaidModeController
         var groupDtos = SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidMasterList.GroupBy(x => x.StageId);
         // The scroll view is built in a coroutine, so buttons appear over later frames rather than
         // within Start.
-        StartCoroutine(ScrollView.CreateScrollView(groupDtos, RaidLargeBtnPrefab, SetDataToScrollView));
+        StartCoroutine(ScrollView.CreateScrollView(groupDtos, RaidLargeBtnPrefab, SetDataToScrollView, ScrollViewType.Vertical));
 
         // Ticket counts are read once here; later changes to UserTicketList are not reflected
         // unless SetData is called again.

@@ -1,14 +1,11 @@
 using System;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Config;
-using Assets.Scripts.Core.Loader.Controller;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
-using Cache;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

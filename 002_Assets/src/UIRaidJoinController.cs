@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Controllers;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
@@ -102,14 +101,14 @@ public partial class UIRaidJoinController : UIAbstractRaidModeController
         // OnSuccessRaidJoin.
         if (RaidBattleList != null && RaidBattleList.Any())
         {
-            StartCoroutine(ScrollView.CreateScrollView(RaidBattleList, RaidJoinBtnPrefab, SetDataToScrollView));
+            StartCoroutine(ScrollView.CreateScrollView(RaidBattleList, RaidJoinBtnPrefab, SetDataToScrollView, ScrollViewType.Vertical));
         }
     }
 
     private void SetDataToScrollView(GameObject targetObj, UserRaidBattleDto battleDto, int index)
     {
         var largePrefabController = targetObj.GetComponentInChildren<RaidJoinPrefabController>();
-        largePrefabController.SetRaidJoinData(battleDto);
+        largePrefabController.SetData(battleDto);
         // Controllers are tracked here as each button is created so the next CreateButton can
         // destroy them.
         _controllers.Add(largePrefabController);

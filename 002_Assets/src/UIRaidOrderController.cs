@@ -2,13 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore;
-using Assets.Scripts.Core.Battle.BattleCore.Battle;
-using Assets.Scripts.Core.Domain.Boss;
 using Assets.Scripts.Core.EasingFunctions;
 using Burst.Shared.Dto.Battle;
 using Burst.Shared.Dto.Battle.Const;
-using Burst.Shared.Dto.Battle.Dto;
-using Burst.Util;
 using UnityEngine;
 
 public class UIRaidOrderController : MonoBehaviour

@@ -3,12 +3,10 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.CommonModules;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Common.AppCode.EquipClass;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Quest;
@@ -107,7 +105,8 @@ public class UIRaidResultManager : SingletonMonoBehaviour<UIRaidResultManager>
         // that created this screen.
         ResultDto = RaidResultDataHolder.Instance.QuestResult;
 
-        yield return Administrator.instance.PrepareSE(_systemSePrepareList).ToYieldInstruction(false);
+        // The gauge and item-get effects start loading before the slider and drops play them.
+        _systemSePrepareList.ForEach(SystemSeController.Prepare);
 
         var effectPrefab = Resources.Load<GameObject>("Prefabs/Results/QuestResult/QuestResultEffectPrefab");
         var objEffectPrefab = Instantiate(effectPrefab);
@@ -117,7 +116,7 @@ public class UIRaidResultManager : SingletonMonoBehaviour<UIRaidResultManager>
 
         CharacterDetail = Instantiate(CharacterDetailPrefab).GetComponent<CharacterDetailPrefabController>();
         CharacterDetail.transform.SetParent(transform);
-        CharacterDetail.Allocate();
+        CharacterDetail.gameObject.SetActive(false);
 
         // 報酬アイコンのロード
         var uid = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid;
@@ -140,31 +139,22 @@ public class UIRaidResultManager : SingletonMonoBehaviour<UIRaidResultManager>
             }
             loadedKeys.Add(key);
 
-            var assetBundlePath = AssetBundlePath.GetEquipIconPath(reward.EquipCategory, reward.ItemId);
-            var assetBundle = AssetBundleManager.LoadAssetBundle(assetBundlePath);
-            var assetBundleStruct = new AssetBundleStruct
-            {
-                AssetBundlePath = assetBundlePath,
-                AssetBundle = assetBundle
-            };
+            var assetBundleStruct = AssetBundlePath.GetItemAssetBundleStruct(reward.EquipCategory, reward.ItemId);
 
             // Loads one icon at a time. On failure the key is not cached and TryGetSprite returns
             // false for it.
-            yield return assetBundle
-                .DownloadDataAsset<Sprite>(AssetBundleDataName.GetEquipIconDataName(reward.EquipCategory, reward.ItemId))
-                .Do(sprite =>
+            yield return ObservableAssetBundle.LoadAssetBundleAsync<Sprite>(assetBundleStruct)
+                .StartAsCoroutine(sprite =>
                 {
                     Sprites[key] = sprite;
                     _assetBundles.Add(assetBundleStruct);
-                })
-                .ToYieldInstruction(false);
+                }, ex => { });
         }
 
-        // 初期化
-        RaidQuestResultPanel.Initialize(ResultDto);
-        RaidRankingResultPanel.Initialize(ResultDto);
-        RaidTotalDropResultPanel.Initialize(ResultDto);
-        QuestResultFriendApply.Initialize(ResultDto);
+        // 初期化 (the ranking, drop and friend panels read ResultDto from this manager themselves)
+        RaidQuestResultPanel.SetData(ResultDto);
+        RaidQuestResultPanel.OnAlreadyClear();
+        StartCoroutine(RaidQuestResultPanel.IncrementRewardsCount());
 
         // Animates experience from before to after over one second. On error the rank-up notice is
         // skipped, but the Next button and user info are still updated.
@@ -213,6 +203,8 @@ public class UIRaidResultManager : SingletonMonoBehaviour<UIRaidResultManager>
                     RaidQuestResultPanel.NextButton.interactable = true;
                     // Stored last because the comparisons above need the old values.
                     SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo = ResultDto.UserInfo;
+                    // Missions cleared in this battle light their stars and show their rewards.
+                    StartCoroutine(RaidQuestResultPanel.OnClear());
                 });
     }
 
@@ -513,7 +505,7 @@ public class UIRaidResultManager : SingletonMonoBehaviour<UIRaidResultManager>
     {
         // Runs again after OnClickResultEnd has already destroyed the holder and started the BGM.
         // The holder check keeps the second pass harmless.
-        GlobalSceneHistory.AddHistory(AppScenes.HomeScene.ToString());
+        GlobalSceneHistory.AddHistory("HomeScene");
 
         if (RaidResultDataHolder.Instance)
         {

@@ -56,7 +56,7 @@ public class UIRaidTotalDropResultController : MonoBehaviour
         // the state after rewards.
         SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo = SingletonMonoBehaviour<UIRaidResultManager>.Instance.ResultDto.UserInfo;
 
-        _voiceDisposable = gameObject.PlayVoiceAsync(Assets.Scripts.EnumValues.Voice.あなたのレイドクエスト戦果はこちらです, 0f)
+        _voiceDisposable = gameObject.PlayVoiceAsync(Assets.Scripts.EnumValues.Voice.あなたのクエスト戦果はこちらです, 0f)
             .First()
             .Subscribe(_ => {}, ex => {});
     }

@@ -93,6 +93,13 @@ public class UISliceInController : MonoBehaviour {
 		}
 	}
 
+	/// <summary>
+	/// 他のプレイヤーの攻撃やスキルのスライスイン（レイド・聖戦）。そのプレイヤーのリーダーを出す
+	/// </summary>
+	public void CreateSliceIn(BattleConstBase.PlayerType playerType, string firstLineText, string secondLineText, int? characterId) {
+		CreateSliceIn(playerType, firstLineText, secondLineText, characterId, null, true, false);
+	}
+
 	#region プレイヤースライス生成処理関連
 
 	private void CreatePlayerSliceIn(BattleConstBase.PlayerType playerType, string firstLineText, string secondLineText, int? characterId, bool positive, bool isMine, bool shouldShowCharacter) {

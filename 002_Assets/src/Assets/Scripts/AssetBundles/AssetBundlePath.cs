@@ -765,6 +765,20 @@ namespace Assets.Scripts.AssetBundles {
     }
 
     /// <summary>
+    /// レイドのお知らせバナー
+    /// </summary>
+    /// <param name="assetBundleStruct"></param>
+    /// <param name="progress"></param>
+    /// <returns></returns>
+    public static IObservable<Sprite> GetRaidNoticeBannerObservable(out AssetBundleStruct assetBundleStruct, IProgress<float> progress = null) {
+      assetBundleStruct = new AssetBundleStruct {
+        AssetBundlePath = "raid/banner",
+        AssetName = "AnnounceRaid"
+      };
+      return ObservableAssetBundle.LoadAssetBundleAsync<Sprite>(assetBundleStruct);
+    }
+
+    /// <summary>
     /// 主画面のキャラ背中のエフェクト
     /// </summary>
     /// <returns></returns>

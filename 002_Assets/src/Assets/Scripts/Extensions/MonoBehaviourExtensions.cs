@@ -52,6 +52,23 @@ namespace Assets.Scripts.Extensions
             return runner.StartCoroutineParallel(routines);
         }
 
+        /// <summary>
+        /// コルーチンを同時に開始し、全て終わったら onComplete を呼ぶ
+        /// </summary>
+        public static Coroutine StartCoroutineParallel(this MonoBehaviour self, IEnumerable<IEnumerator> routines, UnityAction onComplete)
+        {
+            return self.StartCoroutine(Parallel(self, routines.ToArray(), onComplete));
+        }
+
+        private static IEnumerator Parallel(MonoBehaviour self, IEnumerator[] routines, UnityAction onComplete)
+        {
+            yield return self.StartCoroutine(Parallel(self, routines));
+            if (onComplete != null)
+            {
+                onComplete();
+            }
+        }
+
         private static IEnumerator Parallel(MonoBehaviour self, IEnumerator[] routines)
         {
             var running = routines.Select(self.StartCoroutine).ToArray();
@@ -97,6 +114,18 @@ namespace Assets.Scripts.Extensions
         {
             action();
             yield return yielder;
+        }
+
+        /// <summary>
+        /// 処理をコルーチンにする。before を待ってから action を呼び、after を待つ
+        /// (generic so that a call passing two nulls still means the onComplete/onError overload)
+        /// </summary>
+        public static IEnumerator ConvertToCoroutine<TYield>(this MonoBehaviour self, UnityAction action, TYield before, TYield after)
+            where TYield : YieldInstruction
+        {
+            yield return before;
+            action();
+            yield return after;
         }
 
         /// <summary>

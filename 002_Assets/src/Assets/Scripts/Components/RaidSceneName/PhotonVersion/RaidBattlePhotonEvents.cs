@@ -13,6 +13,19 @@ namespace Assets.Scripts.Components.RaidSceneName.PhotonVersion
     [RequireComponent(typeof(RaidBattlePhotonRoom))]
     public class RaidBattlePhotonEvents : MonoBehaviour
     {
+        private readonly RaidBattlePhotonEventHandler _handler = new RaidBattlePhotonEventHandler();
+
+        void Start()
+        {
+            // Events of the room reach the handler from here on.
+            PhotonNetwork.OnEventCall += _handler.On;
+        }
+
+        void OnDestroy()
+        {
+            PhotonNetwork.OnEventCall -= _handler.On;
+        }
+
         /// <summary>
         /// スタンプメッセージ送信
         /// </summary>

@@ -565,6 +565,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     : 0);
         }
 
+        /// <summary>
+        /// 一緒に戦うプレイヤーのリーダーを読み込む。レイドと聖戦だけが行う
+        /// </summary>
+        public virtual void LoadFriendLeaderAsset(List<int> characterIds)
+        {
+        }
+
         public void LateUpdate()
         {
             if (IsEnd.Value)

@@ -224,6 +224,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             throw new System.NotImplementedException();
         }
 
+        /// <summary>
+        /// スキル使用を他のプレイヤーへ送る（レイド・聖戦）
+        /// </summary>
+        public virtual void SendExecute(AbstractCharacterController[] targets, bool canExecute)
+        {
+            throw new System.NotImplementedException();
+        }
+
         public virtual void ReceiveExecute(AbstractCharacterController[] targets, bool canExecute)
         {
             throw new System.NotImplementedException();

@@ -297,6 +297,18 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         }
 
         /// <summary>
+        /// レイドで自分が作ったログ。レイド以外には無い
+        /// </summary>
+        public virtual List<string> GetRaidLogList()
+        {
+            return new List<string>();
+        }
+
+        public virtual void ClearRaidLogList()
+        {
+        }
+
+        /// <summary>
         /// バトル開始ログを作成
         /// </summary>
         /// <param name="battleCount">バトル数</param>

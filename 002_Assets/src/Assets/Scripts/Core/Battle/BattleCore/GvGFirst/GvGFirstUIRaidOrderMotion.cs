@@ -1,6 +1,5 @@
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.GvG.First.Api.Raid.GvGFirstJoin;
 using Burst.Shared.Dto.Raid;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst

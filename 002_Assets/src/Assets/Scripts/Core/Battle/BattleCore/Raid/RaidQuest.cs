@@ -7,6 +7,7 @@ using Burst.Shared.Dto.Raid;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
+using static UnityEngine.Object;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Raid
 {
@@ -78,6 +79,17 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
         {
             // The second argument is passed as 3.0f to BgmController.Play.
             BgmController.Play(BGM.レイドバトル, 3.0f);
+        }
+
+        /// <summary>
+        /// API(サーバ)からレイドのリザルト結果を取得する
+        /// </summary>
+        public override void OnLoadResult(Burst.Shared.Dto.Quest.QuestResultParameter parameter)
+        {
+            ObservableAPI.PostApiAsync<Burst.Shared.Dto.Quest.QuestResultParameter, RaidBattleResultDto>("api/RaidBattleApi/RaidBattleResult", parameter)
+                .Subscribe(
+                    OnSuccessResult,
+                    ex => ApiUtil.OnFail(ex, retryAction: () => OnLoadResult(parameter)));
         }
 
         private void OnSuccessResult(RaidBattleResultDto apiResult)

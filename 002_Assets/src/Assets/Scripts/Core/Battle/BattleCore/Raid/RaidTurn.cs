@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Common.UserData;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Skills;
 using Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes;
@@ -375,7 +374,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                 yield return Observable.WhenAll(offsetHitPoints
                                                    .Select(x =>
                                                               Observable
-                                                                  .FromCoroutine(observer =>
+                                                                  .FromCoroutine<Unit>(observer =>
                                                                                      ExecuteResultAnimationAsync(observer,
                                                                                                                  x
                                                                                                                      .Key,
@@ -589,7 +588,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                 yield return Observable.WhenAll(offsetHitPoints
                                                    .Select(x =>
                                                               Observable
-                                                                  .FromCoroutine(observer =>
+                                                                  .FromCoroutine<Unit>(observer =>
                                                                                      ExecuteResultAnimationAsync(observer,
                                                                                                                  x
                                                                                                                      .Key,
@@ -663,17 +662,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                 yield break;
             }
 
-            // The controller is looked up on the prefab first and then on its children. A null
-            // from both would fail at Init below.
-            var healPointController = enemyCharacterController.CharacterMotion.HealPointPreFab
-                                                              .GetComponent<HealPointController>() ??
-                                      enemyCharacterController.CharacterMotion.HealPointPreFab
-                                                              .GetComponentInChildren<HealPointController>();
+            // The hit point change is shown by a heal point number spawned over the enemy.
+            var healPointController = SingletonMonoBehaviour<DamagePointSpawner>.Instance.SpawnHealPoint(enemyCharacterController);
 
             switch (animationType)
             {
                 case AnimationTypes.Damage:
-                    enemyCharacterController.CharacterMotion.DamageForward();
+                    enemyCharacterController.CharacterAnimation.DamageStart();
                     yield return BattleYielders.WaitForSeconds(0.4f);
 
                     healPointController.Init(offsetHitPoint);
@@ -684,35 +679,28 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                     break;
 
                 case AnimationTypes.Died:
-                    enemyCharacterController.CharacterMotion.DamageForward();
+                    enemyCharacterController.CharacterAnimation.DamageStart();
                     yield return BattleYielders.WaitForSeconds(0.4f);
 
                     healPointController.Init(offsetHitPoint);
 
                     yield return BattleYielders.WaitForSeconds(0.2f);
-                    // The hit point popup is hidden only when the death motion finishes.
-                    enemyCharacterController.CharacterMotion.Died(() =>
-                                                                  {
-                                                                      healPointController
-                                                                          .HideCompleteAction();
-                                                                  });
+                    enemyCharacterController.CharacterMotion.Died();
 
                     break;
 
                 case AnimationTypes.Heal:
                     healPointController.Init(offsetHitPoint);
-                    enemyCharacterController.CharacterMotion.HealAction();
+                    SingletonMonoBehaviour<ItemSpawnerController>.Instance.SpawnHeal(enemyCharacterController.BasePosition);
 
                     break;
 
                 case AnimationTypes.Revive:
-                    enemyCharacterController.CharacterMotion.DamageForward(false);
+                    enemyCharacterController.OnRevive(false);
                     yield return BattleYielders.WaitForSeconds(0.4f);
 
                     healPointController.Init(offsetHitPoint);
                     yield return BattleYielders.WaitForSeconds(0.2f);
-
-                    enemyCharacterController.CharacterMotion.DamageBackward(false);
 
                     yield return BattleYielders.WaitForSeconds(1.0f);
                     // The Alive state is set after the motion ends, 1.6 seconds after the

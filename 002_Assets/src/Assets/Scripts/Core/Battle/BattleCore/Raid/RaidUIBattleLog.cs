@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.Scripts.Common.Constants;
 using Burst.Shared.Dto.Battle.Const;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Raid

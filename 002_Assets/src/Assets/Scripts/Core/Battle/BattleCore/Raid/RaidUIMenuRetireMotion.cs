@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Assets.Scripts.Common;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Burst.Shared.Dto.Raid;
@@ -18,6 +17,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
     {
         private Image _retireButtonImage;
         private Image _raidEscapeButtonImage;
+
+        public RaidUIMenuRetireMotion(UIMenuViewController uiMenuViewController)
+        {
+            _retireButtonImage = uiMenuViewController.RetireButton.image;
+            _raidEscapeButtonImage = uiMenuViewController.RaidEscapeButton.image;
+        }
 
         /// <summary>
         /// リタイア処理

@@ -1,17 +1,9 @@
 using System;
-using Assets.Scripts.Common;
-using Assets.Scripts.Common.Constants;
-using Assets.Scripts.Components.Battle.BattleCore.Display;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.RaidBattle.Common;
-using Assets.Scripts.Components.Overworld;
 using Assets.Scripts.Core.Utility;
 using Burst.Shared.Dto.Raid;
 using UnityEngine;
 using static Burst.Shared.Common.AppCode;
-using Assets.Scripts.Core.Common.ModuleAPI;
-using Assets.Scripts.Components.RaidBattle.MenuRaid.Wall;
-using Assets.Scripts.Core.Controller.RaidBattle;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Raid
 {

@@ -1,10 +1,5 @@
 using System.Linq;
-using Assets.Scripts.Common;
-using Assets.Scripts.Common.Constants;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.RaidBattle.MenuRaid;
-using Assets.Scripts.Core.Common.ModuleAPI;
-using Assets.Scripts.Core.Controller.RaidBattle;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Raid;
 

@@ -5,7 +5,6 @@ using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Raid;
 using System;
 using System.Linq;
-using Unity.Linq;
 using UnityEngine;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.ElementAttack
