@@ -3,6 +3,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Common;
+using Burst.Shared.Dto.Friend;
 using Burst.Shared.Dto.Invite;
 using Burst.Shared.Dto.User;
 using UnityEngine;
@@ -86,8 +87,7 @@ public partial class InviteInputCodeController : MonoBehaviour
 
 	private void FriendRequest(int uid, string nickname)
 	{
-		var userApi = WebApiResistry.UsersApi;
-		userApi.RequestFriend(uid)
+		ObservableAPI.PostApiAsync("api/FriendApi/ApplyFriend", new FriendStatusChangeParameter { TargetUid = uid })
 			.Subscribe(_ => OnSuccessFriendRequest(nickname), ex =>
 			{
 				// On failure, ApiUtil.OnFail is given a retry that repeats the same request with

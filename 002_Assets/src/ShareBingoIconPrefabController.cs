@@ -5,7 +5,6 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Domain.ModelsApi;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.ShareBingo;

@@ -1,7 +1,6 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.UI.Common;
 using Burst.Shared.Dto.TalkList;
 using UnityEngine;
 

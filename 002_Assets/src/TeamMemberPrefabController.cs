@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.TeamSceneName.Api;
-using Assets.Scripts.Core.Domains.Team;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Burst.Shared.Dto.Team;
@@ -52,6 +50,17 @@ public class TeamMemberPrefabController : MonoBehaviour
   /// キャラクターアイコン
   /// </summary>
   private CharacterIconController _characterIconController;
+
+  /// <summary>
+  /// アイコンを作り、ボタンを登録する
+  /// </summary>
+  private void Start()
+  {
+    var obj = Instantiate(CharacterIconPrefab);
+    obj.transform.SetParent(CharacterIconParent, false);
+    _characterIconController = obj.GetComponent<CharacterIconController>();
+    Button.onClick.AddListener(OnClick);
+  }
 
   /// <summary>
   /// パネルにセットする
@@ -194,8 +203,8 @@ public class TeamMemberPrefabController : MonoBehaviour
   {
     // On failure ApiUtil.OnFail is given Entrust itself, so any retry repeats the whole request
     // with the same team and member ids.
-    TeamDomain.LeaderEntrust(SingletonMonoBehaviour<GlobalObject>.Instance.Team.TeamId,
-        SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid, _teamMember.Uid)
+    ObservableAPI.PostApiAsync("api/TeamApi/LeaderEntrust", new TeamParameter { TeamId = SingletonMonoBehaviour<GlobalObject>.Instance.Team.TeamId,
+        Uid = _teamMember.Uid })
       .Subscribe(_ => OnSuccessEntrust(), ex => ApiUtil.OnFail(ex, Entrust));
   }
 
@@ -220,9 +229,9 @@ public class TeamMemberPrefabController : MonoBehaviour
   {
     // After expulsion the team is fetched again so the global team and the sub menu reflect the
     // reduced member list; AddTo ties the subscription to this object's lifetime.
-    TeamDomain.MemberExpulsion(SingletonMonoBehaviour<GlobalObject>.Instance.Team.TeamId,
-        SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid, _teamMember.Uid)
-      .SelectMany(_ => TeamDomain.Get(SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid.ToString()))
+    ObservableAPI.PostApiAsync("api/TeamApi/MemberExpulsion", new TeamParameter { TeamId = SingletonMonoBehaviour<GlobalObject>.Instance.Team.TeamId,
+        Uid = _teamMember.Uid })
+      .SelectMany(_ => ObservableAPI.GetApiAsync<TeamDto>("api/TeamApi/Get"))
       .Subscribe(OnSuccessEject,
         ex => ApiUtil.OnFail(ex, Eject))
       .AddTo(this);

@@ -146,6 +146,19 @@ public class TeamPhotonLobby : Photon.PunBehaviour
         ObservableAPI.PostNotGamingApiAsync("api/unityunhandledlog", content).Subscribe();
     }
 
+    /// <summary>
+    /// Photonから切断された時の処理（画面ごとに差し替える）。
+    /// </summary>
+    public static UnityEngine.Events.UnityEvent OnDisconnect;
+
+    private void OnDisconnectedFromPhoton()
+    {
+        if (OnDisconnect != null)
+        {
+            OnDisconnect.Invoke();
+        }
+    }
+
     private void OnDestroy()
     {
         // シーンから離れる場合処理。

@@ -25,6 +25,21 @@ public class TeamPhotonRoom : Photon.PunBehaviour
     private int _myUid;
     private string _roomId;
 
+    private void Awake()
+    {
+        // The lobby sits on the same object (RequireComponent); the own Uid names the room and the
+        // player properties.
+        this._lobby = GetComponent<TeamPhotonLobby>();
+        this._myUid = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid;
+        // Only this room's events reach the team handler while the room exists.
+        PhotonNetwork.OnEventCall += TeamPhotonEventHandler.On;
+    }
+
+    private void OnDestroy()
+    {
+        PhotonNetwork.OnEventCall -= TeamPhotonEventHandler.On;
+    }
+
     /// <summary>
     ///     部屋を作成する。
     /// </summary>

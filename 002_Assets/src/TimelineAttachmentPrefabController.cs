@@ -1,7 +1,7 @@
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
+using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Timeline;
 using Burst.Shared.Dto.User;
 using UniRx;
@@ -30,6 +30,45 @@ public class TimelineAttachmentPrefabController : MonoBehaviour
     private TimelineAttachmentDto _attachment;
     private bool _isShow;
     private bool _completeInstantiated = false;
+
+    /// <summary>
+    /// 添付の種類（パーティ・キャラ・トロフィー）のパネルだけを表示して中身を入れる
+    /// </summary>
+    public void SetDetailPanel(TimelineAttachmentCategory category, TimelineAttachmentDto attachment, TimelineEntryPrefabController parentController = null)
+    {
+        _attachment = attachment;
+        DeckPanel.SetActive(category == TimelineAttachmentCategory.パーティ);
+        CharacterPanel.SetActive(category == TimelineAttachmentCategory.キャラ);
+        TrophyPanel.SetActive(category == TimelineAttachmentCategory.トロフィー);
+        switch (category)
+        {
+            case TimelineAttachmentCategory.パーティ:
+                _deck = attachment.AttachmentDeck;
+                foreach (var detail in _deck)
+                {
+                    var icon = Instantiate(CharacterIconPrefab);
+                    icon.transform.SetParent(DeckIconPanel.transform, false);
+                    icon.GetComponent<CharacterIconController>().Set(detail.UserEquipCharacter);
+                }
+                StatusDetailViewButton.onClick.AddListener(OnClickDeckStatusView);
+                break;
+            case TimelineAttachmentCategory.キャラ:
+                var character = attachment.AttachmentCharacter;
+                _assetBundleStruct = CharacterAssetBundle.GetFullAssetBundlePath(character.CharacterMasterDto.Id);
+                AssetCache.LoadAsync<Sprite>(_assetBundleStruct)
+                    .Subscribe(x => CharacterImage.SetCharacterFullImage(x), ex => CharacterImage.enabled = false)
+                    .AddTo(this);
+                DetailButton.onClick.AddListener(() =>
+                {
+                    var panelController = FindObjectOfType<UITimelineSwitchPanelController>();
+                    if (panelController != null)
+                    {
+                        panelController.SwitchPanel(UITimelineSwitchPanelController.Panel.Detail, character);
+                    }
+                });
+                break;
+        }
+    }
 
     public void OnClickDeckStatusView()
     {

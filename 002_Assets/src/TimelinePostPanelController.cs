@@ -4,15 +4,11 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.Formations;
-using Assets.Scripts.Core.Sound;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Sandbox.Communicator;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Timeline;
 using Burst.Shared.Dto.User;
-using Master.MClient.Conversion.Character.Characters;
 using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -286,7 +282,7 @@ public partial class TimelinePostPanelController : MonoBehaviour
     public void SetDataToScrollView(GameObject targetObj, UserDeckDto userDeck, int index)
     {
         var script = targetObj.GetComponent<QuestSelectDeckSelectPrefabController>();
-        script.CreateUserDeckCharacter(this, userDeck);
+        script.CreateUserDeckCharacter(this, userDeck, null);
     }
 
     void MoveLeft()

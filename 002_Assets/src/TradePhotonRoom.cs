@@ -24,6 +24,19 @@ public class TradePhotonRoom : Photon.PunBehaviour
     int _myUid;
     string _roomId;
 
+    private void Awake()
+    {
+        // The lobby sits on the same object (RequireComponent); the own Uid names the room.
+        _lobby = GetComponent<TradePhotonLobby>();
+        _myUid = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid;
+        // Only this room's events reach the trade handler while the room exists.
+        PhotonNetwork.OnEventCall += TradePhotonEventHandler.On;
+    }
+
+    private void OnDestroy()
+    {
+        PhotonNetwork.OnEventCall -= TradePhotonEventHandler.On;
+    }
 
 
     public void CreateRoom()
@@ -151,11 +164,11 @@ public class TradePhotonRoom : Photon.PunBehaviour
         // codeAndMsg[0] is the Photon error code, shown to the player.
         var msg = string.Format("部屋の作成に失敗しました。{1}[エラーコード:{0}]", codeAndMsg[0], Environment.NewLine);
         NoticeManager.Instance.CreateNotice(
-            title: "接続エラー",
-            info: msg,
-            buttonText: string.Join(Environment.NewLine, new[] { "トレード", "TOPへ" }),
-            buttonAction: () => { SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("TradeScene"); },
-            closeButtonText: string.Empty);
+            titleText: "接続エラー",
+            detailText: msg,
+            okButtonText: string.Join(Environment.NewLine, new[] { "トレード", "TOPへ" }),
+            okButtonAction: () => { SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("TradeScene"); },
+            cancelButtonText: string.Empty);
     }
 
     public override void OnPhotonCustomRoomPropertiesChanged(Hashtable propertiesThatChanged)
@@ -189,11 +202,11 @@ public class TradePhotonRoom : Photon.PunBehaviour
 
         var msg = string.Format("既に募集を終了しています。{1}[エラーコード:{0}]", codeAndMsg[0], Environment.NewLine);
         NoticeManager.Instance.CreateNotice(
-            title: "接続エラー",
-            info: msg,
-            buttonText: string.Join(Environment.NewLine, new[] { "トレード", "TOPへ" }),
-            buttonAction: () => { SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("TradeScene"); },
-            closeButtonText: string.Empty);
+            titleText: "接続エラー",
+            detailText: msg,
+            okButtonText: string.Join(Environment.NewLine, new[] { "トレード", "TOPへ" }),
+            okButtonAction: () => { SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("TradeScene"); },
+            cancelButtonText: string.Empty);
     }
 
     static void OnPauseHandler(bool pause)
@@ -210,11 +223,11 @@ public class TradePhotonRoom : Photon.PunBehaviour
         else
         {
             NoticeManager.Instance.CreateNotice(
-                title: "接続エラー",
-                info: "サーバーから切断されました。",
-                buttonText: string.Join(Environment.NewLine, new[] { "トレード", "TOPへ" }),
-                buttonAction: () => { SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("TradeScene"); },
-                closeButtonText: string.Empty);
+                titleText: "接続エラー",
+                detailText: "サーバーから切断されました。",
+                okButtonText: string.Join(Environment.NewLine, new[] { "トレード", "TOPへ" }),
+                okButtonAction: () => { SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("TradeScene"); },
+                cancelButtonText: string.Empty);
         }
     }
 

@@ -1,3 +1,4 @@
+using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto;

@@ -3,7 +3,6 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.TradeSceneName.PhotonVersion;
 using Assets.Scripts.Core;
 using Assets.Scripts.Extensions;
-using Common.Logger;
 using UnityEngine;
 using UnityEngine.UI;
 

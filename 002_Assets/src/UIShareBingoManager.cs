@@ -6,7 +6,6 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.ShareBingo;
-using Burst.Shared.WebApi.ShareBingo;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -147,10 +146,10 @@ public partial class UIShareBingoManager : SingletonMonoBehaviour<UIShareBingoMa
                     new []{ ProgressPanel, MissionDetailPanel },
                     new []{ BingoCardPanel },
                     "シェアビンゴシート",
-                    returnToPreviousSceneHandler: () => {
+                    backButtonAction: () => {
                         SwitchPanel(Panel.Progress);
                     },
-                    onBack: () => {
+                    onBeforeFadeIn: () => {
                         foreach (var shareBingoRewardPrefabController in ShareBingoRewardPrefabControllers) {
                             shareBingoRewardPrefabController.Set(null);
                         }
@@ -176,9 +175,6 @@ public partial class UIShareBingoManager : SingletonMonoBehaviour<UIShareBingoMa
                             ShareBingoIconPrefabControllers[count].Set(d, _shareBingo.ShareBingoQuest.ShareBingoId, _ownShareBingoQuestMember.IsOpened);
                             count++;
                         }
-                    },
-                    backProcess: () => {
-                        SwitchPanel(Panel.Progress);
                     }));
                 break;
             
@@ -187,10 +183,10 @@ public partial class UIShareBingoManager : SingletonMonoBehaviour<UIShareBingoMa
                     new []{ ProgressPanel, BingoCardPanel },
                     new []{ MissionDetailPanel },
                     "ミッション詳細",
-                    returnToPreviousSceneHandler: () => {
+                    backButtonAction: () => {
                         SwitchPanel(Panel.BingoCard);
                     },
-                    onBack: () => {
+                    onBeforeFadeIn: () => {
                         // The mission detail is filled as the panel is shown, using the data
                         // passed to SwitchPanel.
                         StartCoroutine(ShowMissionDetailBeforeFadeIn(data));

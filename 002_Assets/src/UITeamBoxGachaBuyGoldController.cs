@@ -4,9 +4,6 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.TeamBoxGacha;
-using Burst.Shared.Request.TeamBoxGacha;
-using Burst.Shared.Response.JsonRpc;
-using Burst.Shared.Response.TeamBoxGacha;
 using UnityEngine;
 using UnityEngine.UI;
 

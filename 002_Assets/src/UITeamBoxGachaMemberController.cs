@@ -2,9 +2,6 @@ using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.TeamBoxGacha;
-using Burst.Shared.Request.TeamBoxGacha;
-using Burst.Shared.Response.JsonRpc;
-using Burst.Shared.Response.TeamBoxGacha;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -3,9 +3,6 @@ using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Burst.Shared.Dto.TeamBoxGacha;
-using Burst.Shared.Request.TeamBoxGacha;
-using Burst.Shared.Response.JsonRpc;
-using Burst.Shared.Response.TeamBoxGacha;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -2,10 +2,6 @@ using System;
 using System.Collections;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.TeamSceneName.Api;
-using Assets.Scripts.Components.TeamSceneName.ChatVersion;
-using Assets.Scripts.Components.TeamSceneName.PhotonVersion;
-using Assets.Scripts.Core.Domains.Team;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
@@ -156,16 +152,6 @@ public partial class UITeamMemberManager : SingletonMonoBehaviour<UITeamMemberMa
 
     // Global更新
     SingletonMonoBehaviour<GlobalObject>.Instance.Team = data;
-
-    // Photon実行中ではなかった場合
-    if (!SingletonMonoBehaviour<TeamPhotonUnityClient>.Instance.Client.IsConnectedAndReady)
-      yield break;
-
-    // Photonに現在の状態を送る
-    SingletonMonoBehaviour<TeamPhotonUnityClient>.Instance.Client.OpRaiseEvent(Photon.Realtime.EventCode.SetProperties,
-      TeamPhotonEvents.Recruit,
-      new Photon.Realtime.RaiseEventOptions { TargetActors = new[] { TeamPhotonEvents.NowHostActorNumber } },
-      ExitGames.Client.Photon.SendOptions.SendReliable);
   }
 
 /// <summary>
@@ -268,7 +254,7 @@ public void SwitchPanel(TeamMemberPanel nextPanel, int targetUid = 0, string nic
         new[] {_profilePrefabController.gameObject},
         new[] {MemberPanel},
         _title,
-        backAction: () => SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("HomeScene")));
+        backButtonAction: () => SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("HomeScene")));
       break;
     // プロフィール
     case TeamMemberPanel.Profile:
@@ -285,8 +271,8 @@ public void SwitchPanel(TeamMemberPanel nextPanel, int targetUid = 0, string nic
         new[] {MemberPanel},
         new[] {_profilePrefabController.gameObject},
         $"{nickname}のプロフ",
-        backAction: backAction,
-        frontAction: () => _profilePrefabController.Set(targetUid, backAction)));
+        backButtonAction: backAction,
+        onBeforeFadeIn: () => _profilePrefabController.Set(targetUid, backAction)));
       break;
   }
 }

@@ -92,7 +92,7 @@ public partial class UITeamRecruitManager : SingletonMonoBehaviour<UITeamRecruit
 
         // OnDisconnect is a static slot, so assigning replaces any handler left by an earlier
         // screen; it must be set before the socket manager is instantiated.
-        TeamWebSocketManager.OnDisconnect = callback;
+        TeamPhotonLobby.OnDisconnect = callback;
 
         Instantiate(TeamWebSocketManagerPrefab);
     }

@@ -80,14 +80,14 @@ public partial class UITeamSearchManager : SingletonMonoBehaviour<UITeamSearchMa
 
         callback.AddListener(() =>
         {
-            NoticeManager.Instance.CreateNoticeShortNoButton("切断しました。",
+            NoticeManager.Instance.CreateNoticeShort("切断しました。",
                 "ネットワーク接続のよい別の場所で、また試してください。\nよろしければ、お知らせ画面で「点検お知らせ」がないか見てみてください。");
             // Unlike the recruit screen, every disconnect here shows the notice and goes back,
             // because this screen has no planned-leave flag.
-            GlobalNavigatorController.Instance.BackScene();
+            GlobalSceneHistory.Back();
         });
 
-        TeamWebSocketManager.OnDisconnect = callback;
+        TeamPhotonLobby.OnDisconnect = callback;
 
         Instantiate(TeamWebSocketManagerPrefab);
     }

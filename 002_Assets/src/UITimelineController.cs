@@ -13,7 +13,6 @@ using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Timeline;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.ApiParams.Timeline;
 using static Burst.Shared.Common.AppCode;
 
 public partial class UITimelineController : MonoBehaviour

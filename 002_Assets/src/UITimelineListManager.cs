@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Modal;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.Services;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.Services;
 using Burst.Shared.Dto.Timeline;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -212,7 +212,7 @@ public class UITimelineListPanelController : MonoBehaviour
     /// </summary>
     private void RequestApi()
     {
-        if (World.MyParameter.Coin < 0)
+        if (GlobalObject.Instance.UserInfo.Gold < 0)
         {
             return;   
         }
@@ -225,11 +225,11 @@ public class UITimelineListPanelController : MonoBehaviour
 
         // When the request fails, the flag is cleared before OnFail, so a retry through RequestApi
         // is not blocked.
-        TimelineService.GetService().GetTimelineEntryList(ApiUrl, 0,
+        ObservableAPI.GetApiAsync<TimelineEntryDto[]>(ApiUrl + 0).Subscribe(
             x => { StartCoroutine(OnSuccess(x)); }, ex =>
             {
                 _isLoading = false;
-                ex.OnFail(RequestApi);
+                ApiUtil.OnFail(ex, RequestApi);
             });
     }
 
@@ -241,7 +241,7 @@ public class UITimelineListPanelController : MonoBehaviour
         // Extra pages are loaded only once the first page has been built.
         if (_page == 1) return;
 
-        if (World.MyParameter.Coin < 0)
+        if (GlobalObject.Instance.UserInfo.Gold < 0)
         {
             return;   
         }
@@ -252,7 +252,7 @@ public class UITimelineListPanelController : MonoBehaviour
         _isLoading = true;
 
         // Pages after the first use _page, so the second request asks for page 2.
-        TimelineService.GetService().GetTimelineEntryList(ApiUrl, _page, x =>
+        ObservableAPI.GetApiAsync<TimelineEntryDto[]>(ApiUrl + _page).Subscribe(x =>
         {
             StartCoroutine(AddPage(x));
         }, ex =>

@@ -1,6 +1,4 @@
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Modal;
-using Assets.Scripts.Components.Modal.ListMessage;
 using Assets.Scripts.Extensions;
 using UnityEngine;
 using UnityEngine.SceneManagement;

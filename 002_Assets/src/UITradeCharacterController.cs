@@ -2,6 +2,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.TradeSceneName.PhotonVersion;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Trade;
+using Assets.Scripts.Extensions;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.User;
@@ -52,6 +53,19 @@ public class UITradeCharacterController : UITradeAbstractController
         get { return UITradeManager.Instance.OnCancelSelectItem; }
     }
 
+    void Start()
+    {
+        UITradeManager.Instance.CreateCharacterDetailObject();
+        ConfirmButton.OnClickResistOverlapAction(OnConfirmButtonClick);
+        ResetButton.OnClickResistOverlapAction(ResetCharacter);
+    }
+
+    void OnEnable()
+    {
+        Init();
+        ResetDisplay(true);
+    }
+
     static void SetDataToScrollView(GameObject targetObj, UserEquipCharacterDto data, int index)
     {
         SetCharacterIcon(targetObj, data, index);
@@ -81,7 +95,7 @@ public class UITradeCharacterController : UITradeAbstractController
                                     UITradeManager.Instance.SwitchCharacterDetail(true, data);
                                 },
                                 index: index,
-                                exsitsConditionDisplay: true);
+                                showDeckIcon: true);
 
         if (!SingletonMonoBehaviour<CharacterIconManager>.Instance) return;
 
@@ -163,22 +177,22 @@ public class UITradeCharacterController : UITradeAbstractController
             if (ClientConst.GroupingSortDisplays.Contains(SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.Value))
             {
                 yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                    data: CharacterScrollView.GetGroupingDataByCurrentPage(UIScrollViewController.CurrentPage, _canTradeEquipIds),
-                    itemPrefab: CharacterScrollView.CharacterIconGroupingPrefab,
-                    setDataToItem: SetDataToScrollViewGrouping,
-                    scrollType: ScrollViewType.Vertical,
-                    moveLeft: null,
-                    moveRight: null));
+                    source: CharacterScrollView.GetGroupingDataByCurrentPage(UIScrollViewController.CurrentPage, _canTradeEquipIds),
+                    prefab: CharacterScrollView.CharacterIconGroupingPrefab,
+                    action: SetDataToScrollViewGrouping,
+                    typeScrollView: ScrollViewType.Vertical,
+                    leftButtonAction: null,
+                    rightButtonAction: null));
             }
             else
             {
                 yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                    data: CharacterScrollView.TrimedCharacters.Paginate(50, UIScrollViewController.CurrentPage),
-                    itemPrefab: CharacterScrollView.CharacterIconPrefab,
-                    setDataToItem: SetDataToScrollView,
-                    scrollType: ScrollViewType.Vertical,
-                    moveLeft: null,
-                    moveRight: null));
+                    source: CharacterScrollView.TrimedCharacters.Paginate(50, UIScrollViewController.CurrentPage),
+                    prefab: CharacterScrollView.CharacterIconPrefab,
+                    action: SetDataToScrollView,
+                    typeScrollView: ScrollViewType.Vertical,
+                    leftButtonAction: null,
+                    rightButtonAction: null));
             }
         }
         else
@@ -186,22 +200,22 @@ public class UITradeCharacterController : UITradeAbstractController
             if (ClientConst.GroupingSortDisplays.Contains(SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.Value))
             {
                 yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                    data: CharacterScrollView.GetGroupingDataByCurrentPage(UIScrollViewController.CurrentPage, _canTradeEquipIds),
-                    itemPrefab: CharacterScrollView.CharacterIconGroupingPrefab,
-                    setDataToItem: SetDataToScrollViewGrouping,
-                    scrollType: ScrollViewType.VerticalPager,
-                    moveLeft: new UnityEngine.Events.UnityAction(MoveLeft),
-                    moveRight: new UnityEngine.Events.UnityAction(MoveRight)));
+                    source: CharacterScrollView.GetGroupingDataByCurrentPage(UIScrollViewController.CurrentPage, _canTradeEquipIds),
+                    prefab: CharacterScrollView.CharacterIconGroupingPrefab,
+                    action: SetDataToScrollViewGrouping,
+                    typeScrollView: ScrollViewType.VerticalPager,
+                    leftButtonAction: new UnityEngine.Events.UnityAction(MoveLeft),
+                    rightButtonAction: new UnityEngine.Events.UnityAction(MoveRight)));
             }
             else
             {
                 yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                    data: CharacterScrollView.TrimedCharacters.Paginate(50, UIScrollViewController.CurrentPage),
-                    itemPrefab: CharacterScrollView.CharacterIconPrefab,
-                    setDataToItem: SetDataToScrollView,
-                    scrollType: ScrollViewType.VerticalPager,
-                    moveLeft: new UnityEngine.Events.UnityAction(MoveLeft),
-                    moveRight: new UnityEngine.Events.UnityAction(MoveRight)));
+                    source: CharacterScrollView.TrimedCharacters.Paginate(50, UIScrollViewController.CurrentPage),
+                    prefab: CharacterScrollView.CharacterIconPrefab,
+                    action: SetDataToScrollView,
+                    typeScrollView: ScrollViewType.VerticalPager,
+                    leftButtonAction: new UnityEngine.Events.UnityAction(MoveLeft),
+                    rightButtonAction: new UnityEngine.Events.UnityAction(MoveRight)));
             }
         }
     }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.TradeSceneName.PhotonVersion;
-using Assets.Scripts.Constant;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Trade;
 using Assets.Scripts.Core.Utility;

@@ -1,6 +1,5 @@
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.TradeSceneName.PhotonVersion;
-using Assets.Scripts.Constant;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Trade;
 using Assets.Scripts.Extensions;
@@ -55,6 +54,13 @@ public class UITradeGoldController : UITradeAbstractController
                 SingletonMonoBehaviour<UITradeManager>.Instance.OnCancelSelectItem();
             };
         }
+    }
+
+    private void OnEnable()
+    {
+        Init();
+        // The amount is bounded by the gold owned when the page opens.
+        _currentGold = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Gold;
     }
 
     private void Start()

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.PhotonCommon;
 using Assets.Scripts.Components.TradeSceneName;
 using Assets.Scripts.Components.TradeSceneName.PhotonVersion;
 using Assets.Scripts.Core;
@@ -180,8 +179,9 @@ public partial class UITradeManager : SingletonMonoBehaviour<UITradeManager>
 
 	private void GetTradedTheDay()
 	{
-		ApiBuilder.Create("/api/trade/GetTradedTheDay").Build().CallApi(delegate(GetTradedTheDayDto result)
+		ObservableAPI.GetApiAsync<GetTradedTheDayDto>("api/TradeApi/GetTradedTheDay").Subscribe(delegate(GetTradedTheDayDto result)
 		{
+			CreatePhotonObject();
 			StartCoroutine(OnSuccessGetTradedTheDay(result));
 		}, delegate(Exception ex)
 		{
@@ -343,14 +343,14 @@ public partial class UITradeManager : SingletonMonoBehaviour<UITradeManager>
 
 	public void OnReceiveApplyTrade(TradePhotonPlayerProperties tradeUser)
 	{
-		UITradeConfirmController.SetApplyImage(isShow: false, isOtherApply: true);
+		UITradeConfirmController.SetApplyImage(isSelf: false, isActive: true);
 	}
 
 	public void OnChangeSelectItem()
 	{
 		// The apply image is reset before going back, so an earlier consent is not shown for the
 		// new choice.
-		UITradeConfirmController.SetApplyImage(isShow: true, isOtherApply: false);
+		UITradeConfirmController.SetApplyImage(isSelf: true, isActive: false);
 		BackToPrevious(PanelType.SelectItemPanel);
 		// Only the payload is cleared and the type is kept, so IsSelectTradeItem turns false while
 		// the item panel for the same type reopens.
@@ -393,7 +393,7 @@ public partial class UITradeManager : SingletonMonoBehaviour<UITradeManager>
 		TargetTradeItem.TradeItemType = TradeItemType.None;
 		if (IsSelectTradeItem)
 		{
-			UITradeConfirmController.SetApplyImage(isShow: false, isOtherApply: false);
+			UITradeConfirmController.SetApplyImage(isSelf: false, isActive: false);
 			UITradeConfirmController.SetTargetTradeItem();
 			UITradeConfirmController.SetStatusText("相手がトレード品を選んでいます。");
 		}
@@ -404,8 +404,8 @@ public partial class UITradeManager : SingletonMonoBehaviour<UITradeManager>
 	/// </summary>
 	public void OnCompleteTrade(long tradeId)
 	{
-		ApiBuilder.Create("/api/trade/CompleteTrade").SetParam("TradeId", tradeId).Build()
-			.CallApi(delegate(TradeChangedItemDto data)
+		ObservableAPI.PostApiAsync<TradeGetChangedStatusParameter, TradeChangedItemDto>("api/TradeApi/CompleteTrade", new TradeGetChangedStatusParameter { TradeId = tradeId })
+			.Subscribe(delegate(TradeChangedItemDto data)
 			{
 				// The response can arrive after the scene has been left; then local state is not
 				// updated.

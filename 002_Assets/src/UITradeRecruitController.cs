@@ -55,6 +55,11 @@ public class UITradeRecruitController : UITradeAbstractController
 		}
 	}
 
+	void OnEnable()
+	{
+		Init();
+	}
+
 	void Start()
     {
         // The button asks the manager to clear its cache for the EjectUser event.

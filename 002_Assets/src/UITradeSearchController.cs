@@ -4,7 +4,6 @@ using System.Linq;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Burst.Shared.Linking;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;

@@ -63,6 +63,11 @@ public class UITradeSelectItemTypeController : UITradeAbstractController
 
     public override UnityAction TitleBackButtonAction => null;
 
+    void OnEnable()
+    {
+        Init();
+    }
+
     // Use this for initialization
     void Start()
     {

@@ -40,6 +40,11 @@ public class UITradeSelectTypeController : UITradeAbstractController
 
     public override UnityAction TitleBackButtonAction => null;
 
+    private void OnEnable()
+    {
+        Init();
+    }
+
     // Use this for initialization
     public void Start()
     {
