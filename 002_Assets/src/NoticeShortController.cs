@@ -94,6 +94,8 @@ public class NoticeShortController : MonoBehaviour
 
         if (isHide)
         {
+            // A hidden dialog runs no coroutine, so it is shown before its timed hide starts.
+            Show();
             StartCoroutine(ShowAndHide());
             return;
         }

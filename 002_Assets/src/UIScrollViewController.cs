@@ -477,6 +477,7 @@ public class UIScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHan
         _contents.Clear();
         _lights.Clear();
         _displayObjects.Clear();
+        ContentCount = 0;
 
         if (_leftArrowImage != null)
         {

@@ -20,6 +20,11 @@ public class UITrophyCategoryPrefabController : MonoBehaviour
 
 	private TrophyCategory _category;
 
+	private void Start()
+	{
+		this.Button.OnClickAsObservable().Subscribe(OnClickButton);
+	}
+
 	/// <summary>
 	/// Set the specified data.
 	/// </summary>

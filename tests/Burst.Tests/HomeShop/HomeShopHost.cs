@@ -56,6 +56,13 @@ namespace Burst.Tests.HomeShop
             notice.OnHideEnd();
         }
 
+        /// <summary>Runs the frame loop for a while.</summary>
+        public static void Wait(double seconds)
+        {
+            var end = Time.realtimeSinceStartup + seconds;
+            Player.RunUntil(() => Time.realtimeSinceStartup >= end, seconds + 5);
+        }
+
         private static void OnSceneLoaded(string scene)
         {
             _loadedScene = scene;
