@@ -170,6 +170,8 @@ public class GlobalObject : SingletonMonoBehaviour<GlobalObject> {
 
 	public UserDeckDto[] UserDecks { get; set; }
 	public UserDeckDto UseRaidBattleDeck { get; set; }
+	public Burst.Shared.Dto.Quest.QuestHelperDto CurrentQuestHelperDto { get; set; }
+	public Burst.Shared.Dto.Quest.QuestHelperDto CurrentRaidQuestHelperDto { get; set; }
 	public UserDeckDto UseArenaDeck { get; set; }
     /// <summary>
     /// GvG Id

@@ -173,6 +173,14 @@ public partial class UIRaidHostDeckController : UIAbstractRaidModeController
                 }
             });
 
+        // 助っ人削除時に選択中のデッキ情報が消えるのでクッション
+        if (SingletonMonoBehaviour<GlobalObject>.Instance.CurrentRaidQuestHelperDto != null)
+        {
+            SingletonMonoBehaviour<GlobalObject>.Instance.CurrentQuestHelperDto =
+                SingletonMonoBehaviour<GlobalObject>.Instance.CurrentRaidQuestHelperDto;
+            SingletonMonoBehaviour<GlobalObject>.Instance.CurrentRaidQuestHelperDto = null;
+        }
+
         // Throws if the current deck id has no deck with members; the status animation needs at
         // least one member.
         var userDeck = SingletonMonoBehaviour<GlobalObject>.Instance.UserDecks.First(
