@@ -217,6 +217,14 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
     public IObservable<Unit> InputObservable { get; private set; }
 
     /// <summary>
+    /// 攻撃側の流れ。購読すると現在の攻撃側から流れる
+    /// </summary>
+    public IObservable<BattleConstBase.PlayerType> PlayerTypeObservable
+    {
+        get { return Turn.TurnSide; }
+    }
+
+    /// <summary>
     /// <para>前のシーンから引き継いだバトルデータからバトルを組み立てる</para>
     /// <para>シーンの各コントローラーが参照できるよう、Startより前に行う</para>
     /// </summary>

@@ -2,6 +2,7 @@ using Assets.Scripts.AssetBundles;
 using static Burst.Shared.Common.AppCode;
 using System;
 using System.Collections.Generic;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -50,6 +51,25 @@ public class GvGBossImagePrefabController : MonoBehaviour
             string.Join(Environment.NewLine, "アイアンボルト率いる鋼の守護騎士団。", "鉄の様に硬い心を持ち、", "聖域を脅かす者に裁きの鉄槌を与える。")
         },
     };
+
+    /// <summary>
+    /// 聖域のボスの画像、聖域名と説明を表示する
+    /// </summary>
+    public void SetImage(GvGSanctuaryType sanctuaryType)
+    {
+        SanctuaryText.text = sanctuaryType.ToString();
+        DescriptionText.text = DescriptionDict[sanctuaryType];
+
+        LoadingImages.SetActive(true);
+        AssetBundlePath.GetGvGBossObservable(sanctuaryType, out _assetBundleStruct)
+            .Subscribe(x =>
+            {
+                LoadingImages.SetActive(false);
+                if (!Image) return;
+                Image.sprite = x;
+            }, ex => { })
+            .AddTo(this);
+    }
 
     private void OnDestroy()
     {

@@ -41,6 +41,70 @@ public class GvGFirstRoundApiController : MonoBehaviour
     }
 
     /// <summary>
+    /// 予選の情報を取得する。isReload は画面表示後の再取得、showLoading でローディングを出す。
+    /// completeAction は情報を受け取れたときだけ呼ぶ
+    /// </summary>
+    public void OnLoad(bool isReload, bool showLoading = false, Action completeAction = null)
+    {
+        if (showLoading)
+        {
+            SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading();
+        }
+
+        var parameter = new GvGFirstRoundParameter { GvGId = SingletonMonoBehaviour<GlobalObject>.Instance.GvGId };
+        ObservableAPI.PostApiAsync<GvGFirstRoundParameter, UserGvGFirstRoundDto>("api/GvGFirstRoundApi/Get", parameter)
+            .Timeout(TimeSpan.FromSeconds(10)).Subscribe(
+            (UserGvGFirstRoundDto dto) =>
+            {
+                OnSuccess(dto, isReload);
+                if (FirstRoundDto == dto && completeAction != null)
+                {
+                    completeAction();
+                }
+            },
+            (Exception ex) =>
+            {
+                if (showLoading)
+                {
+                    SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
+                }
+                ApiUtil.OnFail(ex, () => OnLoad(isReload, showLoading, completeAction), true);
+            }, () =>
+            {
+                if (showLoading)
+                {
+                    SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
+                }
+            }
+        );
+    }
+
+    /// <summary>
+    /// 攻略済みバトルの結果を取得して予選バトル結果へ遷移する。
+    /// </summary>
+    public void OnLoadBattleResult(UserGvGFirstBattleDto battleDto)
+    {
+        SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading();
+
+        var parameter = new QuestResultParameter
+        {
+            BattleId = battleDto.FirstBattleId,
+            QuestType = Burst.Shared.Common.AppCode.QuestType.GvG予選,
+            StageId = battleDto.StageId,
+            AreaId = battleDto.AreaId
+        };
+        ObservableAPI.PostApiAsync<QuestResultParameter, GvGFirstRoundBattleResultDto>("api/GvGFirstRoundBattleApi/Result", parameter)
+            .Timeout(TimeSpan.FromSeconds(10)).Subscribe(
+            OnSuccessBattleResult,
+            (Exception ex) =>
+            {
+                SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
+                ApiUtil.OnFail(ex, () => OnLoadBattleResult(battleDto));
+            }
+        );
+    }
+
+    /// <summary>
     /// リトライ時の成功処理。
     /// </summary>
     private void OnSuccess(UserGvGFirstRoundDto dto, bool isReload)
@@ -157,7 +221,8 @@ public class GvGFirstRoundApiController : MonoBehaviour
             (UserGvGFirstRoundRecoveryDto dto) => OnSuccessRecoveryRequest(dto, isRequest),
             (Exception ex) =>
             {
-                ApiUtil.OnFail(ex, endLoadingImmediately: true);
+                SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
+                ApiUtil.OnFail(ex, confirmOnly: true);
             }, () => SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading()
         );
     }
@@ -223,7 +288,8 @@ public class GvGFirstRoundApiController : MonoBehaviour
             (UserGvGFirstRoundRecoveryDto dto) => OnSuccessAcceptRecovery(dto, nickName),
             (Exception ex) =>
             {
-                ApiUtil.OnFail(ex, endLoadingImmediately: true);
+                SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
+                ApiUtil.OnFail(ex, confirmOnly: true);
             }, () => SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading()
         );
     }
@@ -353,7 +419,8 @@ public class GvGFirstRoundApiController : MonoBehaviour
                 },
                 (Exception ex) =>
                 {
-                    ApiUtil.OnFail(ex, endLoadingImmediately: true);
+                    SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
+                    ApiUtil.OnFail(ex, confirmOnly: true);
                 }, () => SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading()
             );
     }

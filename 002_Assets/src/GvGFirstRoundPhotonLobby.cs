@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts;
-using Assets.Scripts.Components.Boss;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 

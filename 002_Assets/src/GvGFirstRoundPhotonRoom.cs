@@ -1,10 +1,5 @@
 using Assets.Scripts;
-using Assets.Scripts.Actions;
-using Assets.Scripts.Actions.Api;
 using Assets.Scripts.AssetBundles;
-using Assets.Scripts.Commands;
-using Assets.Scripts.Commands.Api;
-using Assets.Scripts.Commands.Api.GuildVsGuild;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
@@ -14,8 +9,6 @@ using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle;
 using Burst.Shared.Dto.GvG;
 using Burst.Shared.Dto.User;
-using Burst.Shared.DtoTest;
-using Burst.Shared.Mst;
 using ExitGames.Client.Photon;
 using Newtonsoft.Json;
 using System.Collections;
@@ -27,8 +20,7 @@ using UnityEngine.SceneManagement;
 using System;
 
 /// <summary>
-/// Requires the lobby component on the same GameObject; the lobby field below is never assigned
-/// here.
+/// Requires the lobby component on the same GameObject; the lobby field below takes it on Awake.
 /// </summary>
 [RequireComponent(typeof(GvGFirstRoundPhotonLobby))]
 public class GvGFirstRoundPhotonRoom : Photon.PunBehaviour
@@ -52,10 +44,15 @@ public class GvGFirstRoundPhotonRoom : Photon.PunBehaviour
     private GvGFirstRoundPhotonLobby _lobby;
 
     /// <summary>
-    /// True when _myUid matches HostUid. _myUid is never assigned here, so it stays 0 unless set
-    /// elsewhere.
+    /// True when _myUid, the own Uid taken on Awake, matches HostUid.
     /// </summary>
     public bool IsHost { get { return this.HostUid == this._myUid; } }
+
+    private void Awake()
+    {
+        _lobby = GetComponent<GvGFirstRoundPhotonLobby>();
+        _myUid = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid;
+    }
 
     /// <summary>
     /// Creates a Photon room named after the battle id. Does nothing outside a lobby, and stops
@@ -262,7 +259,7 @@ public class GvGFirstRoundPhotonRoom : Photon.PunBehaviour
         if (BattleManager.Instance)
         {
             StartCoroutine(CharacterLoader.Instance.DownLoadSpriteIcon(null,
-                new[] { CharacterAssetBundle.GetBattleIconAssetBundlePath(propDto.LeaderCharacterId) }));
+                new[] { CharacterAssetBundle.GetBattleIconAssetBundlePath(propDto.LeaderCharacterId) }, false));
         }
     }
 
@@ -292,18 +289,18 @@ public class GvGFirstRoundPhotonRoom : Photon.PunBehaviour
             if (IsHost)
             {
                 NoticeManager.Instance.CreateNoticeShort(string.Empty, $"退出しました。", "確認",
-                    forward: () =>
+                    okButtonAction: () =>
                     {
                         GlobalNavigatorController.Instance.LoadScene("HomeScene");
-                    }, desc: string.Empty);
+                    }, cancelButtonText: string.Empty);
             }
             else
             {
                 NoticeManager.Instance.CreateNoticeShort(string.Empty, $"退出しました。", "確認",
-                    forward: () =>
+                    okButtonAction: () =>
                     {
                         GlobalNavigatorController.Instance.LoadScene("HomeScene");
-                    }, desc: string.Empty);
+                    }, cancelButtonText: string.Empty);
             }
         }
     }

@@ -1,5 +1,5 @@
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.View.Common;
+using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.GvG;
 using UnityEngine;
 using UnityEngine.UI;
@@ -172,7 +172,7 @@ public class GvGMemberStatusPrefabController : MonoBehaviour {
         characterIconPrefab.transform.SetAsFirstSibling();
 
         // キャラ詳細を表示するように処理をUIUtilに移行
-        characterController.Set(leaderDto, true, longTap: longTapAction);
+        characterController.Set(leaderDto, true, longTap: longTapAction == null ? (System.Action)null : () => longTapAction());
 
         // The player's own name is highlighted in yellow. NickName keeps the plain text for use in
         // the confirmation messages.

@@ -4,7 +4,6 @@ using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.GvG;
-using Burst.Shared.Time;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

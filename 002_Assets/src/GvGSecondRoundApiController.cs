@@ -1,11 +1,8 @@
 using UnityEngine;
 
-using Assets.Scripts.Common.Extension;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.GvG.ServerApi;
 
-using Billing;
 
 using UniRx;
 

@@ -1,11 +1,9 @@
 using UnityEngine;
 using System.Collections;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.GvG.ServerApi;
 using System.Collections.Generic;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
-using Assets.Scripts.Library.Alchemy.Utility;
 using Assets.Scripts.Extensions;
 using UniRx;
 using Burst.Shared.Dto.GvG;
@@ -25,12 +23,10 @@ public class GvGSecondRoundBattleApiController : MonoBehaviour {
     /// <param name="targetUid">ターゲットUID</param>
     /// <param name="attackTurnCountType">ターン数</param>
     /// <param name="gvgId">GVG_ID</param>
-    protected void OnLoad(int gvgId, int targetUid, GvGAttackTurnCountType attackTurnCountType) {
-        // BattleScore is always sent as -1 when a battle is created.
+    public void OnLoad(int gvgId, int targetUid, GvGAttackTurnCountType attackTurnCountType) {
         var parameter = new CreateGvGSecondRoundBattleParameter() {
             TargetUid = targetUid,
-            BattleScore = -1,
-            AttackTurnCountType = attackTurnCountType,
+            AttackTurnCount = attackTurnCountType,
             GvGId = gvgId
         };
 
@@ -38,10 +34,16 @@ public class GvGSecondRoundBattleApiController : MonoBehaviour {
         // battle request.
         UnityEngine.Events.UnityAction retryAction = () => OnLoad(gvgId, targetUid, attackTurnCountType);
 
-        ObservableAPI.CreateGvGSecondRoundBattleAsync(parameter)
+        // The loading overlay stays open on success until the next scene; every failure ends it.
+        SingletonMonoBehaviour<GlobalNavigatorController>.Instance.StartLoading();
+        ObservableAPI.PostApiAsync<CreateGvGSecondRoundBattleParameter, BattleApiModel>("api/GvGSecondRoundBattleApi/Create", parameter)
              .Subscribe(
                  model => OnSuccess(parameter, model),
-                 ex => ApiUtil.OnFail(ex, retryAction));
+                 ex =>
+                 {
+                     SingletonMonoBehaviour<GlobalNavigatorController>.Instance.EndLoading();
+                     ApiUtil.OnFail(ex, retryAction);
+                 });
     }
 
     /// <summary>

@@ -4,7 +4,6 @@ using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.Extensions;
 using UnityEngine;
 using UnityEngine.UI;
-using Burst.Shared.Core.Utility;
 
 /// <summary>
 /// ギルド対抗戦2回戦ヘッダープレハブ

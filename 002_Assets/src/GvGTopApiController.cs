@@ -1,10 +1,7 @@
-using Assets.Scripts.Common.Extension;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
-using Assets.Scripts.GvG.ServerApi;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.GvG;
-using Jr.Utility.Linq;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
@@ -81,7 +78,7 @@ public partial class GvGTopApiController : MonoBehaviour {
 
         // rankingType is sent as the action field. sanctuaryType is not part of this request and
         // is only passed on to the retry.
-        ObservableAPI.PostApiAsync<GvGRankingParameter, TeamRankingDto[]>(BattleAPI.Gvg.GetTeamRanking, new GvGRankingParameter { GvGId = gvgId, action = rankingType })
+        ObservableAPI.PostApiAsync<GvGRankingParameter, TeamRankingDto[]>("api/GvGTopApi/GetTeamRanking", new GvGRankingParameter { GvGId = gvgId, action = rankingType })
                 .Subscribe(
                 dto => {
                     // completeAction is called only after the array has been stored, so callbacks
@@ -101,7 +98,7 @@ public partial class GvGTopApiController : MonoBehaviour {
     /// <param name="sanctuaryType">聖獣タイプ</param>
     public void OnLoadSecondRoundRanking(int gvgId, int sanctuaryType, UnityAction completeAction) {
 
-        ObservableAPI.PostApiAsync<GvGSecondRoundRankingParameter, SecondRoundRankingDto[]>(BattleAPI.Gvg.GetSecondRoundRanking, new GvGSecondRoundRankingParameter { GvGId = gvgId, SanctuaryType = sanctuaryType })
+        ObservableAPI.PostApiAsync<GvGSecondRoundRankingParameter, SecondRoundRankingDto[]>("api/GvGTopApi/GetSecondRoundRanking", new GvGSecondRoundRankingParameter { GvGId = gvgId, SanctuaryType = sanctuaryType })
                 .Subscribe(
                 dto => {
                     this.SecondRoundRankingDtos = dto;
@@ -121,7 +118,7 @@ public partial class GvGTopApiController : MonoBehaviour {
 
         // Always requests RankingType.Second and writes to the same TeamRankingDtos as
         // OnLoadRanking, so whichever call finishes last determines the data shown.
-        ObservableAPI.PostApiAsync<GvGRankingParameter, TeamRankingDto[]>(BattleAPI.Gvg.GetTeamRanking, new GvGRankingParameter { GvGId = gvgId, action = (int)RankingType.Second })
+        ObservableAPI.PostApiAsync<GvGRankingParameter, TeamRankingDto[]>("api/GvGTopApi/GetTeamRanking", new GvGRankingParameter { GvGId = gvgId, action = (int)RankingType.Second })
                 .Subscribe(
                 dto => {
                     this.TeamRankingDtos = dto;

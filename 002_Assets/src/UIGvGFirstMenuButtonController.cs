@@ -1,9 +1,7 @@
-using Assets.Scripts.Common.Extension;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.ReferenceAssets.Utility;
 
 /// <summary>
 /// GvGトップ 左側ボタン制御コンポーネント
@@ -44,6 +42,14 @@ public class UIGvGFirstMenuButtonController : MonoBehaviour {
     /// ボタンのテキスト色（選択不可時）
     /// </summary>
     private readonly Color32 _disableFontColor = new Color32(255, 255, 0, 255);
+    /// <summary>
+    /// ボタンを押したときの処理（SelfButton に登録する）
+    /// </summary>
+    public UnityEngine.Events.UnityAction OnClickAction
+    {
+        set { SelfButton.onClick.AddListener(value); }
+    }
+
     /// <summary>
     /// ボタン色を変更する
     /// </summary>

@@ -6,23 +6,11 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Burst.Shared.Dto.Quest;
-using Burst.Shared.Utility.Extension;
 using UniRx;
 using UniRx.Triggers;
-using Assets.Scripts.Components.Popup.Confirm;
 
-using Assets.Scripts.FromAssetBundle;
-using Assets.Scripts.Components.Navigation;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Sound;
-using Assets.Scripts.Components.BtnRefreshed;
-using Assets.Scripts.Components.Popup;
-using Assets.Scripts.Components.Api.GvG;
-using Assets.Scripts.Components.Api.Common;
 
-using Assets.Scripts.UI.Scene.GvGTop;
-using DG.Tweening;
-using Assets.Scripts.Components.Watcher;
 
 public class UIGvGFirstRoundMainController : UIAbstractGvGFirstRoundController    
 {
@@ -72,6 +60,14 @@ public class UIGvGFirstRoundMainController : UIAbstractGvGFirstRoundController
             }
             return nextController;
         }
+    }
+
+    /// <summary>
+    /// 予選の最初のパネルなので前のパネルはない
+    /// </summary>
+    public override UIAbstractGvGFirstRoundController PreviousController
+    {
+        get { return null; }
     }
 
     public override UnityAction BackButtonAction
@@ -172,8 +168,7 @@ public class UIGvGFirstRoundMainController : UIAbstractGvGFirstRoundController
 
     /// <summary>
     /// Ignored unless the switch panel is ready; SetReload is called before the load so the panel
-    /// state covers the request. After the load the screen moves to the war situation panel and
-    /// local notifications are rescheduled.
+    /// state covers the request. After the load the screen moves to the war situation panel.
     /// </summary>
     public void OnClickReload() 
     {
@@ -182,8 +177,7 @@ public class UIGvGFirstRoundMainController : UIAbstractGvGFirstRoundController
         SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.ApiController
             .OnLoad(true, true, ()=>
                 {
-                    ((GvGFirstRoundApiController)SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.ApiController).OnGoWarSituationPanel();
-                    SingletonMonoBehaviour<LocalNotificationScheduleWatcher>.Instance.Update();
+                    SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.OnGoWarSituationPanel();
                 }
             );
     }
@@ -224,28 +218,9 @@ public class UIGvGFirstRoundMainController : UIAbstractGvGFirstRoundController
             CurrentMode.Value = GvGFirstRoundDisplay.MineBattleDisplay;
         };
 
-		// Whenever any of the three panels reports it was shown, the panel for the current mode is
-		// hidden and its button reset, using a fresh token that is never cancelled and an observer
-		// that ignores the result.
-		SwitchPanelController.MemberConfirmParentPanel.OnShow.Subscribe(x =>
-			{
-                StartCoroutine(SwitchHideButton(new SelfDisposableObserver<Unit>(a => {}), 
-                                                    new CancellationToken(), CurrentMode.Value));
-			}).AddTo(this);
-		SwitchPanelController.JoinConfirmParentPanel.OnShow.Subscribe(x =>
-			{
-                StartCoroutine(SwitchHideButton(new SelfDisposableObserver<Unit>(a => {}), 
-                    new CancellationToken(), CurrentMode.Value));
-			}).AddTo(this);
-		SwitchPanelController.MineBattleParentPanel.OnShow.Subscribe(x =>
-			{
-                StartCoroutine(SwitchHideButton(new SelfDisposableObserver<Unit>(a => {}), 
-                    new CancellationToken(), CurrentMode.Value));
-			}).AddTo(this);
-
-		// The selection detail view must carry a GvGTeamInformationPrefabController, otherwise the
+		// The ranking detail prefab must carry a GvGTeamInformationPrefabController, otherwise the
 		// Set call below fails.
-		controller = SwitchPanelController.SelectionDetailViewController.GetComponent<GvGTeamInformationPrefabController>();
+		controller = Instantiate(GvGRankingDetailPrefab, RankingPrefabArea).GetComponent<GvGTeamInformationPrefabController>();
 		controller.Set(SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.ApiController.FirstRoundDto.TeamGvGDto);
         SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.CreateNoticeRecovery();
     }

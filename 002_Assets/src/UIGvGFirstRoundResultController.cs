@@ -8,7 +8,6 @@ using Assets.Scripts.Components.Common;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts;
-using Assets.Scripts.Core.ScrollViewHandler;
 
 public class UIGvGFirstRoundResultController : MonoBehaviour {
 	private const float AnimationTime = 0.5f;

@@ -58,7 +58,7 @@ public class UIGvGFirstRoundTeamMemberSelectController : UIAbstractGvGFirstRound
         // Helpers with no leader character are dropped, since the detail view needs one.
         var questHelperDto = SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.ApiController.FirstRoundDto.HelperDtos.Where(x => x.LeaderCharacter != null).ToArray();
         // The list is built once in Start and is not refreshed on later enables.
-        StartCoroutine(ScrollView.CreateScrollView(questHelperDto, HelperSelectPrefab, SetDataToScrollView));
+        StartCoroutine(ScrollView.CreateScrollView(questHelperDto, HelperSelectPrefab, SetDataToScrollView, ScrollViewType.Vertical));
     }
 
     void SetDataToScrollView(GameObject targetObj, QuestHelperDto dto, int index)

@@ -55,7 +55,7 @@ public class UIGvGFirstSwitchJoinConfirmController : MonoBehaviour
         }
 
         EmptyImage.SetActive(false);
-        yield return StartCoroutine(JoinScrollViewController.CreateScrollView(userFirstBattleDtos, RaidJoinPrefab, SetDataToJoinScrollView));
+        yield return StartCoroutine(JoinScrollViewController.CreateScrollView(userFirstBattleDtos, RaidJoinPrefab, SetDataToJoinScrollView, Assets.Scripts.Core.ScrollViewType.Vertical));
     }
 
     private static void SetDataToJoinScrollView(GameObject targetObj, UserGvGFirstBattleDto dto, int index)

@@ -50,7 +50,7 @@ public class UIGvGFirstSwitchMemberConfirmController : MonoBehaviour
         TeamGvG = SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.ApiController.FirstRoundDto.TeamGvGDto;
         UserFirstBattleDtos = SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.ApiController.FirstRoundDto.TeamGvGBattleDtos;
 
-        yield return StartCoroutine(MemberScrollViewController.CreateScrollView(TeamGvG.UserGvGDtos, GvGMemberStatusPrefab, SetDataToMemberScrollView));
+        yield return StartCoroutine(MemberScrollViewController.CreateScrollView(TeamGvG.UserGvGDtos, GvGMemberStatusPrefab, SetDataToMemberScrollView, Assets.Scripts.Core.ScrollViewType.Vertical));
     }
 
     private void SetDataToMemberScrollView(GameObject targetObj, UserGvGDto dto, int index)

@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts;
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.ScrollViewHandler;
 using Assets.Scripts.Extensions;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Components.Common;

@@ -44,6 +44,14 @@ public class UIGvGMenuWarSituationController : UIAbstractGvGTopController
     }
 
     /// <summary>
+    /// 次へ進むパネルはない
+    /// </summary>
+    public override UIAbstractGvGTopController NextController
+    {
+        get { return null; }
+    }
+
+    /// <summary>
     /// 前のパネル
     /// </summary>
     public override UIAbstractGvGTopController PreviousController

@@ -40,6 +40,14 @@ public class UIGvGSanctuarySelectController : UIAbstractGvGTopController
     }
 
     /// <summary>
+    /// 次へ進むパネルはない
+    /// </summary>
+    public override UIAbstractGvGTopController NextController
+    {
+        get { return null; }
+    }
+
+    /// <summary>
     /// 前のパネル
     /// </summary>
     public override UIAbstractGvGTopController PreviousController

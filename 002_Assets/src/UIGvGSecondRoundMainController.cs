@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets.Scripts.ApiController.Param;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;

@@ -1,15 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.ApiController.Param;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.GvG;
-using Mst.Client;
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine;
 
 public class UIGvGSecondRoundManager : SingletonMonoBehaviour<UIGvGSecondRoundManager>
@@ -34,17 +33,12 @@ public class UIGvGSecondRoundManager : SingletonMonoBehaviour<UIGvGSecondRoundMa
     private float _intervalTime;
 
     /// <summary>
-    /// Master data, assets and the first round data load before polling starts.
+    /// The second round data loads before polling starts.
     /// </summary>
     private IEnumerator Start()
     {
         yield return this.StartCoroutineContinue(new[]
         {
-            MstManager.LoadMasterData(SeListMst),
-            MstManager.LoadMasterData(GvGBattleActivitySeMst),
-            MstManager.LoadMasterData(SeaTypeComboMst),
-            AssetBundleManager.LoadAssetBundleFromName(AssetBundleNameConstants.GvGTrainingPrefab),
-            MstManager.LoadMasterData(CharacterGvGMst),
             ApiController.OnLoadSecondRoundData(),
         });
 

@@ -61,7 +61,7 @@ public class UIGvGSecondRoundResultController : MonoBehaviour
             });
             
             BGM? nullable = new BGM?(BGM.聖戦ホームテーマ);
-            BgmController.Play(nullable, 0.0f);
+            BgmController.Play(nullable.Value, 0.0f);
         }, 2f);
     }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
+using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.GvG;
 using UniRx;
 using UnityEngine;
@@ -40,10 +41,8 @@ public class UIGvGSecondRoundResultManager : SingletonMonoBehaviour<UIGvGSecondR
         yield return Observable.FromCoroutine(() => prefabController.StartHeaderAnimation())
             .StartAsCoroutine();
         
-        var playerPoint = _secondResultDto.GvGRankingDataSummaryDto.HolyPointSummary.GvGEarnedHolyPoint;
-        // Algebraically this equals the enemy's earned points; the 2000000 terms cancel out.
-        var enemyPoint = -(_secondResultDto.EnemyGvGRankingDataSummaryDto.HolyPointSummary.GvGEarnedHolyPoint - 2000000) +
-                         2000000;
+        var playerPoint = _secondResultDto.GotHolyPoint[BattleConstBase.PlayerType.Player];
+        var enemyPoint = _secondResultDto.GotHolyPoint[BattleConstBase.PlayerType.Enemy];
 
         // The one-second timer holds the count-up until the header animation has settled.
         yield return Observable.Timer(TimeSpan.FromSeconds(1))
@@ -55,14 +54,14 @@ public class UIGvGSecondRoundResultManager : SingletonMonoBehaviour<UIGvGSecondR
         yield return Observable.FromCoroutine(() => ResultController.StartBonusAnimation(_secondResultDto.AddAllDeadBonusHolyPoint))
             .StartAsCoroutine();
         
-        BGM? nullable = new BGM?(BGM.リザルト);
-        BgmController.Play(nullable, 0.0f);
+        BGM? nullable = new BGM?(BGM.バトル勝利のテーマ);
+        BgmController.Play(nullable.Value, 0.0f);
         
         yield return Observable.Timer(_animationDelay).StartAsCoroutine();
 
         // Bars are built only after the 0.2-second delay, so their animations start after the
         // point count-ups finish.
-        ResultController.CreateDamageSummary(_secondResultDto.DamagePoints, _secondResultDto.EnemyDamagePoints);
+        ResultController.CreateDamageSummary(_secondResultDto.PlayerDamagePointSummaries, _secondResultDto.EnemyDamagePointSummaries);
 
         // The button is enabled on both completion and error, so a failing bar animation cannot
         // leave the screen stuck.

@@ -354,13 +354,11 @@ public class UIGvGTopController : UIAbstractGvGTopController
 
     private IEnumerator Start()
     {
-        WebSocketManager.Instance.IsRankingStart = false;
-
         // ステータス集計完了後
         if (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGStatus == GvGStatus.本戦集計完了)
         {
             // The over notice appears only once the NTP time is past the final round's end date.
-            if (SingletonMonoBehaviour<NtpDateTime>.Instance.Now > SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.SecondEndDate)
+            if (SingletonMonoBehaviour<NtpDateTime>.Instance.Now > SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.PreviousGvGMasterDto.SecondEndDate)
             {
                 GvGMenuOverNoticeManager.Instance.Create(SingletonMonoBehaviour<UIGvGTopManager>.Instance.IsOpenGvG);
             }
@@ -454,7 +452,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
     public IEnumerator SetTopData()
     {
         _topUISettings = new GvGTopUISettings(SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto);
-        UIScrollViewController.Destroy();
+        UIScrollViewController.ClearContents();
 
         // Copies the list so the status page is not inserted into the shared rule list on every
         // refresh.
@@ -464,7 +462,7 @@ public class UIGvGTopController : UIAbstractGvGTopController
             descriptions.Insert(0, _topUISettings.StatusText);
         }
 
-        UIScrollViewController.Create(descriptions.Count, descriptions, SetDataToScrollView);
+        StartCoroutine(UIScrollViewController.CreateScrollView(descriptions, TopDescriptionPrefab, SetDataToScrollView, Assets.Scripts.Core.ScrollViewType.Horizontal));
         GvGHeaderTitlePrefabController.Set(_topUISettings.HeaderTitleText);
         GvGTopHeaderController.Set();
 

@@ -1,9 +1,7 @@
 using System;
 using Assets.Scripts;
 using Assets.Scripts.Components;
-using Assets.Scripts.Components.Boss;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Mission;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
@@ -119,7 +117,7 @@ public class UIGvGTopManager : SingletonMonoBehaviour<UIGvGTopManager>
                 controller.Title,
                 controller.SubTitle,
                 controller.BackButtonAction,
-                beforeFadeInAction: () =>
+                onBeforeFadeIn: () =>
                                     {
                                         this.StartCoroutine(controller.SetTopData());
                                     }));
@@ -158,7 +156,7 @@ public class UIGvGTopManager : SingletonMonoBehaviour<UIGvGTopManager>
                 controller.Title,
                 controller.SubTitle,
                 controller.BackButtonAction,
-                beforeFadeInAction: controller.BeforeFadeInAction));
+                onBeforeFadeIn: controller.BeforeFadeInAction));
     }
 
     private void OnDestroy()

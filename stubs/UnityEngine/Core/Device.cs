@@ -65,14 +65,17 @@ namespace UnityEngine
         public static int NameToLayer(string layerName) { return System.Array.IndexOf(builtIn, layerName); }
     }
 
-    public class Collider2D : Component { }
+    public class Collider2D : Component
+    {
+        [SerializeField] Vector2 m_Offset;
+
+        public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
+    }
 
     public sealed class BoxCollider2D : Collider2D
     {
-        [SerializeField] Vector2 m_Offset;
         [SerializeField] Vector2 m_Size = Vector2.one;
 
-        public Vector2 offset { get { return m_Offset; } set { m_Offset = value; } }
         public Vector2 size { get { return m_Size; } set { m_Size = value; } }
     }
 

@@ -20,5 +20,17 @@ namespace Assets.Scripts.Components.Common
         {
             return disposable.DisposeByOnDisable(component.gameObject);
         }
+
+        /// <summary>
+        /// 破棄して null を返す（保持しているフィールドに代入し直す用）。null なら何もしない
+        /// </summary>
+        public static IDisposable DisposeAndReturnNull(this IDisposable disposable)
+        {
+            if (disposable != null)
+            {
+                disposable.Dispose();
+            }
+            return null;
+        }
     }
 }

@@ -269,6 +269,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             });
         }
 
+        /// <summary>
+        /// 続きは次回：攻撃ターンを使い切ったときの演出。聖戦本戦だけが行う
+        /// </summary>
+        public virtual void ExecuteToBeContinued()
+        {
+        }
+
         public virtual void SendContinue()
         {
             throw new NotImplementedException();

@@ -546,6 +546,55 @@ namespace Assets.Scripts.Core.Battle.BattleCore {
         }
 
         /// <summary>
+        /// A boss made of parts raises the dead flag of one part; a character without parts has
+        /// none, so the base does nothing.
+        /// </summary>
+        public virtual void Died(DeckPosition deckPosition) {
+        }
+
+        /// <summary>
+        /// Death on behalf of the part at deckPosition: the part is marked dead, then the completes
+        /// run one after another. The observer is left to the part, which reports its own death.
+        /// </summary>
+        public virtual IEnumerator DiedAsync(IObserver<Unit> observer, CancellationToken cancel,
+            DeckPosition deckPosition, IEnumerator[] completes = null) {
+            Died(deckPosition);
+            yield return BattleYielders.WaitForSeconds(0.2f);
+            if (completes == null) {
+                yield break;
+            }
+            for (var i = 0; i < completes.Length; i++) {
+                if (cancel.IsCancellationRequested) {
+                    yield break;
+                }
+                yield return BattleManager.Instance.StartCoroutine(completes[i]);
+            }
+        }
+
+        /// <summary>
+        /// Death without its animation, for a character already dead when the battle (re)starts:
+        /// it is marked dead and its parent hidden, as at the end of DiedAsync.
+        /// </summary>
+        public virtual void Died() {
+            AnimationState = State.Died;
+            CharacterGameObject.transform.parent.gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// A boss made of parts clears the dead flag of one part; without parts there is nothing to
+        /// revive.
+        /// </summary>
+        public virtual IEnumerator Revive(DeckPosition deckPosition, UnityAction completeAction = null) {
+            yield break;
+        }
+
+        /// <summary>
+        /// A boss made of parts sets the damage flag of one part; without parts it does nothing.
+        /// </summary>
+        public virtual void SetIsDamagePartParameter(DeckPosition deckPosition, bool isEnabled) {
+        }
+
+        /// <summary>
         /// Acts only when the controller already reports IsDying. The alive check in
         /// SetIsDyingParameter applies on top of that.
         /// </summary>

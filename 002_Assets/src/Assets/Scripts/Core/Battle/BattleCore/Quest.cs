@@ -263,6 +263,22 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         }
 
         /// <summary>
+        /// 聖戦本戦結果用のパラメータ作成
+        /// </summary>
+        public virtual GvGSecondRoundBattleResultParameter CreateGvGSecondResultParameter()
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
+        /// API(サーバ)から聖戦本戦のリザルト結果を取得する
+        /// </summary>
+        public virtual void OnLoadGvGSecondResult(GvGSecondRoundBattleResultParameter parameter)
+        {
+            throw new NotImplementedException();
+        }
+
+        /// <summary>
         /// アリーナ結果用のパラメータ作成
         /// </summary>
         public virtual ArenaResultParameter CreateArenaResultParameter(BattleConstBase.BattleStatus battleStatus, bool isRetired = false)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.GvGScene.PhotonVersion.MainRound;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using static Burst.Shared.Common.AppCode;

@@ -9,6 +9,19 @@ namespace Assets.Scripts.Components.GvGScene.PhotonVersion.FirstRound
     [RequireComponent(typeof(GvGFirstRoundPhotonRoom))]
     public class GvGFirstRoundPhotonEvents : MonoBehaviour
     {
+        private readonly GvGFirstRoundPhotonEventHandler _handler = new GvGFirstRoundPhotonEventHandler();
+
+        void Start()
+        {
+            // Events of the room reach the handler from here on.
+            PhotonNetwork.OnEventCall += _handler.On;
+        }
+
+        void OnDestroy()
+        {
+            PhotonNetwork.OnEventCall -= _handler.On;
+        }
+
         public void SendStampMessage(int userId, string playerName, BattleConst.StampCategoryType category, int stampId)
         {
             if (stampId <= 0 || stampId > 10)

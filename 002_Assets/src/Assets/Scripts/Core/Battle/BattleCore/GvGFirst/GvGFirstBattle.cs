@@ -8,7 +8,6 @@ using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.GvG;
 using UnityEngine;
-using DG.Tweening;
 using UniRx;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
@@ -127,7 +126,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
         /// Must match the collider object names inside the boss prefab, e.g. deck position 3 gives
         /// "Part-3"; a mismatch leaves that ally unplaced.
         /// </summary>
-        public override string AttachedColliderObjectName(DeckPosition deckPosition)
+        public virtual string AttachedColliderObjectName(DeckPosition deckPosition)
         {
             return $"Part-{(int)deckPosition}";
         }
@@ -183,7 +182,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
 
             // The boss must exist before the parts are created, because part positions are read
             // from the boss's colliders.
-            EntityBossController = CreateInstance(parentObjects[(int)DeckPosition.Position5], entityBossCharacter, playerType);
+            EntityBossController = CreateInstance(parentObjects[(int)DeckPosition.Position5], entityBossCharacter, playerType, false);
             EntityBossController.BasePosition = _entityBossPosition;
             EntityBossController.transform.parent.position = _entityBossPosition;
 

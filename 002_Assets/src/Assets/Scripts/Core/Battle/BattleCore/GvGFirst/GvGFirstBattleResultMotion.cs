@@ -1,13 +1,9 @@
-using Assets.Scripts.Core.Battle.Presenter.View.CutIn;
-using Assets.Scripts.Core.Battle.Presenter.View.GameObjectComponent;
 using Burst.Shared.Dto.GvG;
 using UnityEngine.Events;
 using UniRx;
-using Assets.Scripts.Core.User.Domain.Helper;
 using Assets.Scripts.Core.Utility;
 using System;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Battle.BattleCore.Battle.Module.Interface;
 using Assets.Scripts.EnumValues;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
@@ -127,6 +123,41 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
         private static void OnHandledErrorLose(string message, UnityAction failedAction)
         {
             failedAction?.Invoke();
+        }
+
+        /// <summary>
+        /// 敗戦処理API。結果はOnSuccessLoseへ、サーバが扱ったエラーはOnHandledErrorLoseへ渡す
+        /// </summary>
+        private void OnLoadLose(Action succeedAction, UnityAction failedAction)
+        {
+            var parameter = new GvGFirstRoundBattleLoseParameter { FirstBattleId = BattleDataHolder.Instance.BattleId };
+            ObservableAPI.PostApiAsync<GvGFirstRoundBattleLoseParameter, GvGFirstRoundBattleLoseDto>("api/GvGFirstRoundBattleApi/Lose", parameter)
+                .Subscribe(
+                    dto => OnSuccessLose(dto, succeedAction),
+                    ex =>
+                    {
+                        if (ex is ApiHandledErrorException)
+                        {
+                            OnHandledErrorLose(ex.Message, failedAction);
+                            return;
+                        }
+                        ApiUtil.OnFail(ex, () => OnLoadLose(succeedAction, failedAction));
+                    });
+        }
+
+        /// <summary>
+        /// 撤退：サーバへリタイアを伝えてからホームへ戻る
+        /// </summary>
+        private void ExecuteRetire()
+        {
+            GlobalNavigatorController.Instance.StartLoading(false);
+            var parameter = new RetireGvGFirstRoundBattleParameter { FirstBattleId = BattleDataHolder.Instance.BattleId };
+            ObservableAPI.PostApiAsync("api/GvGFirstRoundBattleApi/Retire", parameter)
+                .Timeout(TimeSpan.FromSeconds(10))
+                .Subscribe(
+                    _ => OnSuccessRetire(),
+                    ex => ApiUtil.OnFail(ex, ExecuteRetire),
+                    GlobalNavigatorController.Instance.EndLoading);
         }
     }
 }

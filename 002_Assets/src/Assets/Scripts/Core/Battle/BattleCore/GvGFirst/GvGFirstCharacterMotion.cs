@@ -20,6 +20,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
 
         private readonly Vector3 _chaseParticleOffset;
 
+        public GvGFirstCharacterMotion(AbstractCharacterController characterController, CharacterAnimation characterAnimation)
+            : base(characterController, characterAnimation)
+        {
+            // Same split as GvGFirstCharacterAnimation: any enemy other than the entity boss is a part.
+            _isEntityBoss = characterController.Equals(BattleManager.Battle.EntityBossController);
+            _isPart = characterController.PlayerType == BattleConstBase.PlayerType.Enemy && !_isEntityBoss;
+        }
+
         protected override Vector3 DamagePointTotalPosition
         {
             get

@@ -56,6 +56,17 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
             BgmController.Play(EnumValues.BGM.聖戦レイド, 3f, 0f, 0f);
         }
 
+        /// <summary>
+        /// API(サーバ)から予選バトルのリザルト結果を取得する
+        /// </summary>
+        public override void OnLoadResult(QuestResultParameter parameter)
+        {
+            ObservableAPI.PostApiAsync<QuestResultParameter, GvGFirstRoundBattleResultDto>("api/GvGFirstRoundBattleApi/Result", parameter)
+                .Subscribe(
+                    OnSuccessResult,
+                    ex => ApiUtil.OnFail(ex, retryAction: () => OnLoadResult(parameter)));
+        }
+
         private void OnSuccessResult(GvGFirstRoundBattleResultDto apiResult)
         {
             // A common error shows a failure notice and returns to the guild top scene.

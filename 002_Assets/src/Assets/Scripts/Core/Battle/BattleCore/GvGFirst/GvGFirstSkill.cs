@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Core.Models.Managers.ConstInfo;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Dto.Battle.Editor;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
-using Burst.Shared.Dto.Battle.Models;
 using UniRx;
 using UnityEngine;
 

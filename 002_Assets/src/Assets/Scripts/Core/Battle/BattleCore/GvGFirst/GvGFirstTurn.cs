@@ -1,29 +1,18 @@
 namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
 {
+    using System;
     using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
     using UniRx;
     using UnityEngine;
     using Assets.Scripts.Components.Common;
-    using Assets.Scripts.Components.Controllers;
-    using Assets.Scripts.Components.Feature.Model.Battle.Character;
-    using Assets.Scripts.Components.Feature.Model.Battle.LimitGauge;
-    using Assets.Scripts.Components.GvG.Photon.GvGFirstRound.View;
-    using Assets.Scripts.Components.UI.Notice.View;
-    using Assets.Scripts.Components.UI.Slice.View;
-    using Assets.Scripts.Components.View.Battle.BattleCharacter;
-    using Assets.Scripts.Components.View.Battle.DamagePoint;
-    using Assets.Scripts.Components.View.Battle.ItemSpawner;
-    using Assets.Scripts.Components.View.SoundEffect;
     using Assets.Scripts.Core.Battle.BattleCore.Skills;
     using Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes;
     using Assets.Scripts.Core.Battle.BattleCore.Yielder;
     using Assets.Scripts.Core.Utility;
     using Assets.Scripts.EnumValues;
     using Assets.Scripts.Extensions;
-    using Assets.Scripts.Scenes.Battles;
-    using Assets.Scripts.Scenes.Globals;
     using static Burst.Shared.Common.AppCode;
     using Burst.Shared.Dto.Battle.Const;
     using Burst.Shared.Dto.Battle.Core;
@@ -402,7 +391,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
                 // All enemy animations start together, and the coroutine waits until the slowest
                 // one completes.
                 yield return offsetHitPoints
-                    .Select(x => Observable.FromCoroutine(observer => this.ExecuteResultAnimationAsync(observer, x.Key, animationTypess[x.Key], x.Value)))
+                    .Select(x => Observable.FromCoroutine<Unit>(observer => this.ExecuteResultAnimationAsync(observer, x.Key, animationTypess[x.Key], x.Value)))
                     .WhenAll()
                     .StartAsCoroutine();
             }
@@ -577,7 +566,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
             if (enemyHitPoint.Any())
             {
                 yield return enemyHitPoint
-                    .Select(x => Observable.FromCoroutine(observer => this.ExecuteResultAnimationAsync(observer, x.Key, animationTypess[x.Key], x.Value)))
+                    .Select(x => Observable.FromCoroutine<Unit>(observer => this.ExecuteResultAnimationAsync(observer, x.Key, animationTypess[x.Key], x.Value)))
                     .WhenAll()
                     .StartAsCoroutine();
             }

@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.GvG.First.Api.Raid.GvGFirstJoin;
 using Assets.Scripts.Core.Utility;
 using UniRx;
 using UnityEngine;

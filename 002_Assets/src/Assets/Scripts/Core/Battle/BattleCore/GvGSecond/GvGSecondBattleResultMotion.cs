@@ -2,7 +2,6 @@ using System.Collections;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Extensions;
-using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
 

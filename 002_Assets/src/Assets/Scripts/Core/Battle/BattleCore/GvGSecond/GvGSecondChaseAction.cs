@@ -3,7 +3,6 @@ using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.EnumValues;
 using Burst.Shared.Dto.Battle.Core;
 using UnityEngine;
-using DG.Tweening;
 using UnityEngine.Events;
 
 namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond

@@ -1,9 +1,6 @@
 using System;
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.GvG.Second.Api.Battle.GvGSecond;
-using Assets.Scripts.Core.Battle.BattleCore.QuestClear.Clear;
-using Assets.Scripts.Core.Battle.BattleCore.QuestClear.ClearItem;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
@@ -11,8 +8,6 @@ using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.GvG;
-using Burst.Shared.Dto.Quest.Clear;
-using Burst.Shared.Dto.Raid.RaidCampaign;
 using UnityEngine;
 using UnityEngine.Events;
 

@@ -2,16 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Common;
-using Assets.Scripts.Common.Master;
-using Assets.Scripts.Components.BattleCharacters;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Screens;
-using Assets.Scripts.Components.UI.Common;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Core.Utility;
+using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Common.Dto.Home;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.GvG;
@@ -202,7 +197,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
             {
                 SingletonMonoBehaviour<UIRootManager>.Instance.UiSliceInController.CreateSliceIn(
                     BattleConstBase.PlayerType.Player,
-                    "メンバーの攻撃");
+                    "メンバーの攻撃", null, null);
             }
 
             var offsetHitPoints = new Dictionary<DeckPosition, int>();
@@ -317,7 +312,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
             if (offsetHitPoints.Any())
             {
                 // All enemy animations run in parallel. This coroutine continues only after every
-                // one of them has sent OnCompleted, and each one does so in its hide callback.
+                // one of them has sent OnCompleted, once its reaction has played.
                 yield return Observable.StartAsCoroutine(
                     offsetHitPoints.Select(
                         x =>
@@ -369,13 +364,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
                 y => y.Character.RevivalCount);
 
 
-            // Clears the pending heal amounts so that the next turn's wait on CurrentAddHitPoint
-            // does not stall.
+            // Clears the pending heal amounts for the next turn.
             BattleManager.AllCharacterControllers.ForEach(x => x.Character.CurrentAddHitPoint = 0);
 
             // On the last attack turn, if the battle has not been judged over, the round-end
             // motion is played instead of the completion action, so the next turn does not start.
-            if (BattleManager.Turn.Count.Value == _battleData.BattleApiModel.GvGSecondApiModel.AttackTurnCount
+            if (BattleManager.Turn.Count.Value == (int)_battleData.BattleApiModel.GvGSecondApiModel.AttackTurnCount
                 && !BattleManager.Battle.IsJudgeEnd)
             {
                 BattleManager.BattleResultCutInController.BattleResultMotion.ExecuteToBeContinued();
@@ -394,119 +388,38 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
             int offsetHitPoint)
         {
             var controller = BattleManager.Enemies.FirstOrDefault(x => x.Character.DeckPosition == deckPosition);
-            // An enemy at zero or below shows its bar and numbers on the dead motion, so the
-            // matching controller is chosen once here.
-            var healController = controller.Character.HitPoint <= 0
-                ? controller.CharacterMotion.DeadMotion.HealPointController
-                : controller.CharacterMotion.HealPointController;
-            // The bar moves from the previous value, which is the current value minus the offset,
-            // to the current value.
-            var isVisibleHPBar = healController.TrySetVisibleHitPointBarConditionally(
-                healController.HitPoint,
-                (healController.HitPoint - offsetHitPoint), true);
-            // Waits one frame so the bar visibility takes effect before the numbers appear.
-            yield return null;
-
+            // The damage numbers were shown and the hit points set by UpdateEnemyStatus; this
+            // plays the enemy's reaction, as the first round does.
             switch (animationType)
             {
                 case AnimationTypes.Damage:
-                    if (controller.Character.HitPoint <= 0)
-                    {
-                        controller.CharacterMotion.DeadMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
-                    }
-                    else
-                    {
-                        controller.CharacterMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
-                    }
+                    controller.CharacterMotion.DamageBackward();
+                    yield return BattleYielders.WaitForSeconds(0.35F);
                     break;
                 case AnimationTypes.Died:
-                    if (controller.Character.HitPoint <= 0)
-                    {
-                        controller.CharacterMotion.DeadMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
-                    }
-                    else
-                    {
-                        controller.CharacterMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
-                    }
+                    controller.CharacterMotion.DamageBackward();
+                    yield return BattleYielders.WaitForSeconds(0.35F);
+                    controller.CharacterMotion.Died();
+                    yield return BattleYielders.WaitForSeconds(2F);
                     break;
                 case AnimationTypes.Heal:
-                    if (controller.Character.HitPoint <= 0)
-                    {
-                        controller.CharacterMotion.DeadMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
-                    }
-                    else
-                    {
-                        controller.CharacterMotion.DamagePointSummoner.ShowNumber(offsetHitPoint, false);
-                    }
-                    // Healing also raises the pending heal amount. The wait below holds until that
-                    // amount has been used up.
-                    healController.HealPoint += offsetHitPoint;
+                    var healPointController = SingletonMonoBehaviour<DamagePointSpawner>.Instance.SpawnHealPoint(controller);
+                    healPointController.Init(offsetHitPoint);
+                    yield return BattleYielders.WaitForSeconds(1.2F);
                     break;
                 case AnimationTypes.Revive:
+                    controller.OnRevive(false);
+                    yield return BattleYielders.WaitForSeconds(1.2F);
                     break;
             }
 
-            // Waits until the pending heal has been applied, so the bar does not hide halfway
-            // through.
-            while (controller.Character.CurrentAddHitPoint != 0)
+            if (cancel.IsCancellationRequested)
             {
-                yield return null;
+                yield break;
             }
 
-            if (isVisibleHPBar)
-            {
-                // The extra frame lets the bar animation start before its handle is checked.
-                yield return null;
-                while (!controller.CharacterMotion.DeadMotion.AnimationController.HitPointBar.AnimationHandle.IsCompleted)
-                {
-                    yield return null;
-                }
-            }
-
-            if (controller.Character.HitPoint <= 0)
-            {
-                // observer must always be completed inside the hide callback. Otherwise the
-                // parallel wait in UpdateEnemyStatus never finishes.
-                controller.CharacterMotion.DeadMotion.HideHealPointController(
-                    () =>
-                    {
-                        // A revived enemy still has the dead motion showing, so the living motion
-                        // is restored and its hit point refreshed here.
-                        if (animationType == AnimationTypes.Revive)
-                        {
-                            controller.CharacterMotion.DeadMotion.SetVisibleMotion(false);
-                            controller.CharacterMotion.SetVisibleMotion(true);
-                            controller.CharacterMotion.UpdateHitPoint();
-                            controller.CharacterMotion.Idle();
-                        }
-                        observer.OnNext(Unit.Default);
-                        observer.OnCompleted();
-                    });
-            }
-            else
-            {
-                controller.CharacterMotion.HideHealPointController(() =>
-                {
-                    switch (animationType)
-                    {
-                        case AnimationTypes.Died:
-                        case AnimationTypes.Damage:
-                            // Result is clamped to the range from 0 to HitPointBar.MaxHitPoint.
-                            controller.Character.HitPoint = (controller.Character.HitPoint <= 0)
-                                ? 0
-                                : (HitPointBar.MaxHitPoint < (controller.Character.HitPoint + offsetHitPoint))
-                                ? HitPointBar.MaxHitPoint
-                                : (controller.Character.HitPoint + offsetHitPoint);
-                            controller.CharacterMotion.UpdateHitPoint();
-                            break;
-                        default:
-                            break;
-                    }
-
-                    observer.OnNext(Unit.Default);
-                    observer.OnCompleted();
-                });
-            }
+            observer.OnNext(Unit.Default);
+            observer.OnCompleted();
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Unity.Battle.Input.Settings.Interface;
 using Assets.Scripts.Core.Battle.BattleCore.GvGFirst.LimitGimmicks.ElementAttack;
 using Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks;
 using Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.ElementAttack;

@@ -1,6 +1,5 @@
 using System.Linq;
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Unity.Battle.Input.Settings.Interface;
 using Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks;
 using Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.ElementAttack;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
