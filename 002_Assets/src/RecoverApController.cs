@@ -12,9 +12,15 @@ public partial class RecoverApController : MonoBehaviour
 {
     public Button Button;
 
+    /// <summary>
+    /// The quest screen may create this at run time, with no button of its own.
+    /// </summary>
     private void Start()
     {
-        Button.onClick.AddListener(RequestApi);
+        if (Button != null)
+        {
+            Button.onClick.AddListener(RequestApi);
+        }
     }
 
     /// <summary>
