@@ -217,11 +217,11 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
     public IObservable<Unit> InputObservable { get; private set; }
 
     /// <summary>
-    /// 攻撃側の流れ。購読すると現在の攻撃側から流れる
+    /// 攻撃側が変わるたびにその側を流す（購読したときの攻撃側は流さないので、最初に流れるのはキャラクターが揃ったバトル中）
     /// </summary>
     public IObservable<BattleConstBase.PlayerType> PlayerTypeObservable
     {
-        get { return Turn.TurnSide; }
+        get { return Turn.TurnSide.SkipLatestValueOnSubscribe(); }
     }
 
     /// <summary>

@@ -473,9 +473,12 @@ public class UIGvGTopController : UIAbstractGvGTopController
         SetInteractableSanctuarySelectButton(_topUISettings.IsEnabledButton);
         UnlockText.gameObject.SetActive(_topUISettings.IsEnabledUnlockText);
 
-        // Seconds until the final round starts; negative once it has begun. Needs GvGMasterDto to
-        // be non-null.
-        _timerTotalSeconds = (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGMasterDto.SecondStartDate - SingletonMonoBehaviour<NtpDateTime>.Instance.Now).TotalSeconds;
+        // Seconds until the final round starts; negative once it has begun, 0 while no GvG is
+        // open (as on resume).
+        if (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGMasterDto != null)
+        {
+            _timerTotalSeconds = (SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGMasterDto.SecondStartDate - SingletonMonoBehaviour<NtpDateTime>.Instance.Now).TotalSeconds;
+        }
 
         // 残りの時間を表示
         yield return StartCoroutine(UIAbstractGvGTopController.SetDescriptionRemainTimeCoroutine(_topUISettings.StatusText, time => {

@@ -62,6 +62,7 @@ public class UIGvGTopManager : SingletonMonoBehaviour<UIGvGTopManager>
     public void OnShowTop()
     {
         TopController.gameObject.SetActive(true);
+        StartCoroutine(TopController.SetTopData());
         StartCoroutine(GlobalNavigatorController.Instance.ShowScene());
     }
 
