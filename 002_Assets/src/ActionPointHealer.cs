@@ -16,6 +16,16 @@ public class ActionPointHealer : SingletonMonoBehaviour<ActionPointHealer>
 	public static bool Enable { get; set; }
 
 	/// <summary>
+	/// Asks once every heal interval, the time one point takes to come back.
+	/// </summary>
+	private void Start()
+	{
+		Observable.Interval(Burst.Shared.Common.AppCode.ActionPointHealIntervalTimeSpan)
+			.Subscribe(_ => HealActionPointByTime())
+			.AddTo(this);
+	}
+
+	/// <summary>
 	/// Asks the server for stamina regained over time and stores the reply in the user info; errors
 	/// and replies slower than five seconds are ignored.
 	/// </summary>

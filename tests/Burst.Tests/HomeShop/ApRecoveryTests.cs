@@ -39,6 +39,31 @@ namespace Burst.Tests.HomeShop
             Assert.Empty(Player.Exceptions);
         }
 
+        /// <summary>
+        /// Over time the healer takes the AP the server has healed, once a heal interval, on the
+        /// scenes that show AP and only while enabled.
+        /// </summary>
+        [Theory]
+        [InlineData("HomeScene", true, 42)]
+        [InlineData("HomeScene", false, 4)]
+        [InlineData("QuestSelectScene", true, 4)]
+        public void HealerTakesTheServersApOnceAnInterval(string scene, bool enable, int actionPoint)
+        {
+            HomeShopHost.StartSignedIn(new UserInfoDto { ActionPoint = 4, MaxActionPoint = 60 });
+            GlobalNavigatorController.Instance.LoadScene(scene);
+            Assert.True(Player.RunUntil(() => HomeShopHost.LoadedScene == scene, 10), "no load");
+            new GameObject("ActionPointHealer").AddComponent<ActionPointHealer>();
+            ActionPointHealer.Enable = enable;
+            // The 3 minute interval passes in about a second; the request then takes real time.
+            var start = Time.time;
+            Player.ClockRate = 200;
+            Assert.True(Player.RunUntil(() => Time.time >= start + 180, 10), "no interval");
+            Player.ClockRate = 1;
+            HomeShopHost.Wait(0.5);
+
+            Assert.Equal(actionPoint, GlobalObject.Instance.UserInfo.ActionPoint);
+        }
+
         /// <summary>Fewer than 3 diamonds: no recovery is offered, the notice leads to the shop.</summary>
         [Theory]
         [InlineData(0, 2, false)]
