@@ -8,6 +8,7 @@ using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Shop;
 using Burst.Shared.Dto.StoryMovie;
+using Prime31;
 using UniRx;
 using UnityEngine;
 

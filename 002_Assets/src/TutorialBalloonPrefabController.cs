@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -1046,4 +1048,110 @@ public class TutorialBalloonPrefabController : MonoBehaviour
             yield return null;
         }
     }
+
+    #region チュートリアルの進行
+
+    /// <summary> 一行を言い終えたとみなすまでの時間（ナビゲーターのクリックスキップ猶予と同じ） </summary>
+    private static readonly TimeSpan LineTime = TimeSpan.FromSeconds(1);
+
+    /// <summary> 進行の手順。購読された順に一つずつ実行する（true=タップで、false=前の手順からLineTime後に） </summary>
+    private readonly List<KeyValuePair<bool, IObserver<Unit>>> _steps = new List<KeyValuePair<bool, IObserver<Unit>>>();
+
+    private IDisposable _stepTrigger;
+
+    /// <summary> スキップ </summary>
+    public Subject<Unit> OnSkipTutorialObservable { get; } = new Subject<Unit>();
+
+    public IObservable<Unit> OnSkipTutorialObservableAsObservable { get { return OnSkipTutorialObservable; } }
+
+    /// <summary> 最初のタップ（一行目を出す） </summary>
+    public IObservable<Unit> ClickActionSubject { get { return new Step(this, true); } }
+
+    /// <summary> 次の行を出すタップ </summary>
+    public IObservable<Unit> VoiceStartSubject { get { return new Step(this, true); } }
+
+    /// <summary> 一行を言い終えた時 </summary>
+    public IObservable<Unit> VoiceEndSubject { get { return new Step(this, false); } }
+
+    /// <summary> 最後の行を言い終えてから少し後 </summary>
+    public IObservable<Unit> VoicedEndDelaySubject { get { return new Step(this, false); } }
+
+    // 吹き出しを読み終えて次へ進むタップ（進む先ごとの名前）
+    public IObservable<Unit> OnNextToReleaseObservableAsObservable { get { return NextTap(); } }
+    public IObservable<Unit> OnNextToReplayObservableAsObservable { get { return NextTap(); } }
+    public IObservable<Unit> OnNextReplayObservableAsObservable { get { return NextTap(); } }
+    public IObservable<Unit> OnNextToZoomInObservableAsObservable { get { return NextTap(); } }
+    public IObservable<Unit> OnNextSelectObservableAsObservable { get { return NextTap(); } }
+    public IObservable<Unit> OnNextToSelectObservableAsObservable { get { return NextTap(); } }
+    public IObservable<Unit> OnNextToReward1ObservableAsObservable { get { return NextTap(); } }
+    public IObservable<Unit> OnNextToHelperSelectObservableAsObservable { get { return NextTap(); } }
+    public IObservable<Unit> OnNextToSettingObservableAsObservable { get { return NextTap(); } }
+
+    /// <summary>
+    /// 最初のタップで行う処理を設定する
+    /// </summary>
+    public IDisposable SetClickAction(Action<Unit> action)
+    {
+        return ClickActionSubject.Subscribe(action);
+    }
+
+    /// <summary> 次のタップ（ステップ中はEventSystemが止まっているため入力を直接見る） </summary>
+    private static IObservable<Unit> NextTap()
+    {
+        return Observable.EveryUpdate().Where(_ => Input.GetMouseButtonDown(0)).Take(1).AsUnitObservable();
+    }
+
+    private IDisposable AddStep(bool onTap, IObserver<Unit> observer)
+    {
+        var step = new KeyValuePair<bool, IObserver<Unit>>(onTap, observer);
+        _steps.Add(step);
+        if (_stepTrigger == null)
+        {
+            WaitNextStep();
+        }
+
+        return Disposable.Create(() => _steps.Remove(step));
+    }
+
+    private void WaitNextStep()
+    {
+        if (_steps.Count == 0)
+        {
+            _stepTrigger = null;
+            return;
+        }
+
+        var step = _steps[0];
+        _stepTrigger = (step.Key ? NextTap() : Observable.Timer(LineTime).AsUnitObservable())
+            .Subscribe(_ =>
+            {
+                // 待っている間に購読が破棄された手順は実行しない
+                if (_steps.Remove(step))
+                {
+                    step.Value.OnNext(Unit.Default);
+                }
+
+                WaitNextStep();
+            });
+    }
+
+    /// <summary> 購読を手順として登録する </summary>
+    private sealed class Step : IObservable<Unit>
+    {
+        private readonly TutorialBalloonPrefabController _balloon;
+        private readonly bool _onTap;
+
+        public Step(TutorialBalloonPrefabController balloon, bool onTap)
+        {
+            _balloon = balloon;
+            _onTap = onTap;
+        }
+
+        public IDisposable Subscribe(IObserver<Unit> observer)
+        {
+            return _balloon.AddStep(_onTap, observer);
+        }
+    }
+
+    #endregion
 }

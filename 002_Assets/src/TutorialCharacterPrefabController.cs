@@ -4,8 +4,8 @@ using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
-using Burst.Shared.Core;
 using Burst.Shared.Dto.Top;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -25,6 +25,21 @@ public class TutorialCharacterPrefabController : MonoBehaviour
     public TutorialCharacterDto TutorialCharacter { get; private set; }
 
     private AssetBundleStruct _assetBundleStruct;
+
+    /// <summary>
+    /// キャラクターと配置位置を設定し、キャラクター画像を読み込む
+    /// </summary>
+    public void Set(TutorialCharacterDto data, int position)
+    {
+        TutorialCharacter = data;
+        ElementType = data.CharacterMaster.Element;
+        CurrentPosition = position;
+
+        LoadingImageSetterParent.SetActive(true);
+        CharacterAssetBundle.GetFullObservable(data.CharacterMaster.Id, out _assetBundleStruct)
+            .Subscribe(OnCharacterImageLoaded, ex => { })
+            .AddTo(this);
+    }
 
     /// <summary>
     /// Hides the loading indicator, shows the sprite, then unloads the bundle, so the bundle path

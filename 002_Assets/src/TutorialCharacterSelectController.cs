@@ -1,5 +1,4 @@
 using Assets.Scripts.Components.Common;
-using Assets.Scripts.Components.Common.Api;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;

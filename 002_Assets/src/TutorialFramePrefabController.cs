@@ -1,7 +1,9 @@
 using System.Collections;
+using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
+using static Burst.Shared.Common.AppCode;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using Assets.Scripts.Components.Battle.Api;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.EnumValues;

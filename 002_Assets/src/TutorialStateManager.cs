@@ -52,6 +52,12 @@ public class TutorialStateManager : SingletonMonoBehaviour<TutorialStateManager>
 
     #endregion
 
+    private void OnEnable()
+    {
+        // 案内中はEventSystemを止めているので、タップは入力を直接見る
+        _click = Observable.EveryUpdate().Where(_ => Input.GetMouseButtonDown(0)).AsUnitObservable();
+    }
+
     public void StartTutorial(ClientTutorialState state)
     {
         // Input is locked before the navigator starts, so the player cannot act on the screen
@@ -237,6 +243,15 @@ public class TutorialStateManager : SingletonMonoBehaviour<TutorialStateManager>
             }));
     }
 
+
+    /// <summary>
+    /// レイドバトルのチュートリアルを終えたことをサーバーへ伝え、終えたらレイドの画面へ戻る
+    /// </summary>
+    public void UpdateTutorialStatusEnd()
+    {
+        ObservableAPI.GetApiAsync("api/UserInfoApi/UpdateTutorialStatusEnd")
+            .Subscribe(_ => OnSuccess(), ex => ApiUtil.OnFail(ex, UpdateTutorialStatusEnd));
+    }
 
     private void OnSuccess()
     {

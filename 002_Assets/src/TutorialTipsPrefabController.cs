@@ -2,6 +2,8 @@ using System;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
+using Burst.Shared.Dto.Top;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,6 +16,26 @@ public class TutorialTipsPrefabController : MonoBehaviour
 	public Text Description;
 
 	private AssetBundleStruct _assetBundleStruct;
+
+	/// <summary>
+	/// 説明文を出し、Tips画像を読み込む
+	/// </summary>
+	public void Set(TutorialTipsMasterDto data)
+	{
+		Description.text = data.Description;
+		DescriptionPanel.SetActive(!string.IsNullOrEmpty(data.Description));
+
+		_assetBundleStruct = new AssetBundleStruct { AssetBundlePath = data.AssetBundlePath, AssetName = data.AssetBundleName };
+		LoadingImageSetterParent.SetActive(true);
+		ObservableAssetBundle.LoadAssetBundleAsync<Sprite>(_assetBundleStruct)
+			.Subscribe(x =>
+			{
+				LoadingImageSetterParent.SetActive(false);
+				TipsImage.sprite = x;
+				TipsImage.enabled = true;
+			}, OnFail)
+			.AddTo(this);
+	}
 
 	/// <summary>
 	/// Unloads the asset bundle named by _assetBundleStruct when this tips object is destroyed.

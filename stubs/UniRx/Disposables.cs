@@ -1,4 +1,4 @@
-// Replaces UniRx: CompositeDisposable and the AddTo extensions (with the BooleanDisposable behind
+// Replaces UniRx: Disposable.Create, CompositeDisposable and the AddTo extensions (with the BooleanDisposable behind
 // CancellationToken).
 using System;
 using System.Collections;
@@ -103,6 +103,11 @@ namespace UniRx
         }
 
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public static class Disposable
+    {
+        public static IDisposable Create(Action disposeAction) => System.Reactive.Disposables.Disposable.Create(disposeAction);
     }
 
     public static class DisposableExtensions

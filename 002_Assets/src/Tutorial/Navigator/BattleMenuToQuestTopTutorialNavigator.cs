@@ -4,6 +4,7 @@ using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using UnityEngine.UI;
 using UniRx;
+using Assets.Scripts.Extensions;
 
 namespace Tutorial.Navigator
 {
@@ -14,40 +15,24 @@ namespace Tutorial.Navigator
 	{
 		public BattleMenuToQuestTopTutorialNavigator(MonoBehaviour caller, ClientTutorialState clientTutorialState, TutorialStartPrefabController startController, TutorialArrowPrefabController arrowController, TutorialBalloonPrefabController balloonController, TutorialFramePrefabController frameController, GameObject tutorialArrowPrefab, IObservable<Unit> click) : base(caller, clientTutorialState, startController, arrowController, balloonController, frameController, tutorialArrowPrefab, click)
 		{
-			caller.StartCoroutine(Navigate(() =>
-				{
-					var uiHomeManager = GameObject.Find("UIHomeManager").GetComponent<UIHomeManager>();
-					var uiHomeBattleMenu = uiHomeManager.UIHomeBattleMenuController;
-					// The battle menu view has to be shown before the quest button is used as the
-					// anchor and framed.
-					uiHomeBattleMenu.ShowAnwserView();
-					startController.StartTutorial(uiHomeBattleMenu.MenuQuestButton.gameObject, () =>
-					{
-						// Input is off, so only the quest button, made the frame click receiver
-						// below, can react.
-						SwitchEventSystem(false);
-						NormalModeClick = () => { BalloonController.SetBalloonText(Voice.クエストボタンをタップしてください); };
-						ActiveFrameObjectWithArrow(uiHomeBattleMenu.MenuQuestButton.gameObject, uiHomeBattleMenu.MenuQuestButtonArrow);
-						SwitchFrameClickReceiveObject(uiHomeBattleMenu.MenuQuestButton.gameObject);
+		}
 
-                        // All blocks receive each shared tap in the order they are subscribed.
-                        IObservable<Unit> subject = this.MouseButtonDownAsObservable.Share();
-                        subject.Subscribe(a =>
-                        {
-                            BalloonController.SetBalloonText(Voice.クエストボタンをタップしてください);
-                        });
-                        subject.Subscribe(a =>
-                        {
-                            BalloonController.OnNextToVoice();
-                        });
-                        subject.Subscribe(__ =>
-                        {
-                            // The arrow is hidden, but the frame stays on the quest button.
-                            ArrowController.gameObject.SetActive(false);
-                        });
-                    }, new Vector3(0f, 60f, 0f), true, false);
-				}, ex => { clientNavigatorManager.ClearNavigator(); }
-				));
+		internal override void Navigate()
+		{
+			Caller.AddRxComponent(
+				a =>
+				{
+					BalloonController.SetBalloonText(Voice.クエストボタンをタップしてください);
+				},
+				a =>
+				{
+					BalloonController.OnNextToVoice();
+				},
+				__ =>
+				{
+					ArrowController.gameObject.SetActive(false);
+				}
+			);
 		}
 	}
 }

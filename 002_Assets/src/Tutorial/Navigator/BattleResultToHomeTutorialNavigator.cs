@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
@@ -21,7 +22,7 @@ namespace Tutorial.Navigator {
             BalloonController.SetClickAction(data => {
                 // Resets the balloon to its parent's origin before the start panel shows.
                 BalloonController.CurrenTransform.localPosition = Vector3.zero;
-                SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus = TutorialState.Gacha;
+                SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus = Burst.Shared.Common.AppCode.TutorialState.Gacha;
                 StartController.gameObject.SetActive(true);
                 Caller.StartCoroutine(GlobalNavigatorController.ShowCanvasCoroutine(StartController.CurrentCanvasGroup));
             })

@@ -1,3 +1,4 @@
+using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;

@@ -1,3 +1,4 @@
+using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using UnityEngine;
@@ -5,7 +6,7 @@ using UnityEngine;
 namespace Tutorial.Navigator {
     /// <summary>チュートリアルのナビゲーター</summary>
     class FusionAnimationTutorialNavigator : TutorialNavigator {
-        public FusionAnimationTutorialNavigator(MonoBehaviour caller, ClientTutorialState clientTutorialState, TutorialStartPrefabController startController, TutorialArrowPrefabController arrowController, TutorialBalloonPrefabController balloonController, TutorialFramePrefabController frameController, GameObject tutorialArrowPrefab, UniRx.IObservable<UniRx.Unit> click) : base(caller, clientTutorialState, startController, arrowController, balloonController, frameController, tutorialArrowPrefab, click) {
+        public FusionAnimationTutorialNavigator(MonoBehaviour caller, ClientTutorialState clientTutorialState, TutorialStartPrefabController startController, TutorialArrowPrefabController arrowController, TutorialBalloonPrefabController balloonController, TutorialFramePrefabController frameController, GameObject tutorialArrowPrefab, IObservable<UniRx.Unit> click) : base(caller, clientTutorialState, startController, arrowController, balloonController, frameController, tutorialArrowPrefab, click) {
         }
 
         /// <summary>

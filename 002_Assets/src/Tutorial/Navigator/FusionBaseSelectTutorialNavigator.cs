@@ -2,8 +2,6 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.UI.Component.Tutorial;
-using Assets.Scripts.UI.Managers.Party;
 using System;
 using UniRx;
 using UnityEngine;

@@ -1,9 +1,8 @@
+using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.UI.Component.Tutorial;
-using Assets.Scripts.UI.Managers.Party;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;

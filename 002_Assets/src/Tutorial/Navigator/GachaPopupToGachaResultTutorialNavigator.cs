@@ -1,5 +1,5 @@
+using System;
 using Assets.Scripts.Core;
-using Assets.Scripts.UI.Component.Tutorial;
 using UniRx;
 using UnityEngine;
 

@@ -1,8 +1,9 @@
+using System;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
-using Assets.Scripts.UI.Component.Tutorial;
 using UniRx;
 using UnityEngine;
+using Assets.Scripts.Extensions;
 
 namespace Tutorial.Navigator
 {

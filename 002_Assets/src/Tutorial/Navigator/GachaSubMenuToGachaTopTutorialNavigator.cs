@@ -1,9 +1,10 @@
+using System;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
-using Assets.Scripts.UI.Component.Tutorial;
 using UniRx;
 using UnityEngine;
+using Assets.Scripts.Extensions;
 
 namespace Tutorial.Navigator
 {

@@ -1,8 +1,6 @@
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
-using Assets.Scripts.UI.Component.Tutorial;
-using Assets.Scripts.UI.Managers.Gacha;
 using System;
 using UniRx;
 using UnityEngine;

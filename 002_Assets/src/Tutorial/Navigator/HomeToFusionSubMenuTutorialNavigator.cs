@@ -1,9 +1,10 @@
+using System;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
-using Assets.Scripts.UI.Component.Tutorial;
-using Assets.Scripts.UI.Managers.Home;
 using UniRx;
 using UnityEngine;
+using Assets.Scripts.Extensions;
+using Assets.Scripts.Components.Common;
 
 namespace Tutorial.Navigator
 {

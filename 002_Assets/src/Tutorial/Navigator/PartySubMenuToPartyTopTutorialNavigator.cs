@@ -1,12 +1,11 @@
-using Benchmark;
-using Elements;
-using Elements.RealTime;
 using Tutorial;
 using System;
 using UnityEngine;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Core;
 using UniRx;
+using Assets.Scripts.Extensions;
+using Assets.Scripts.Components.Common;
 
 namespace Tutorial.Navigator
 {
@@ -17,43 +16,27 @@ namespace Tutorial.Navigator
 	class PartySubMenuToPartyTopTutorialNavigator : TutorialNavigator
 	{
 		public PartySubMenuToPartyTopTutorialNavigator(MonoBehaviour caller, ClientTutorialState clientTutorialState, TutorialStartPrefabController startController, TutorialArrowPrefabController arrowController, TutorialBalloonPrefabController balloonController, TutorialFramePrefabController frameController, GameObject tutorialArrowPrefab, IObservable<Unit> click) : base(caller, clientTutorialState, startController, arrowController, balloonController, frameController, tutorialArrowPrefab, click)
-		{   
-			caller.StartCoroutine(Navigate(() =>
-			{
-						startController.StartTutorial(GlobalNavigatorSubMenuManager.Instance.FooterPartyButton.gameObject,() =>
-						{
-							// With input off, the footer button can only be reached through the
-							// frame click receiver set below.
-							SwitchEventSystem(false);
-							NormalModeClick = () =>
-							{
-								BalloonController.SetBalloonText(Voice.続いてパーティ編成ボタンをタップしてください);
-							};
-							ActiveFrameObjectWithArrow(GlobalNavigatorSubMenuManager.Instance.FooterPartyButton.gameObject, GlobalNavigatorSubMenuManager.Instance.FooterPartyButtonArrow);
-							SwitchFrameClickReceiveObject(GlobalNavigatorSubMenuManager.Instance.FooterPartyButton.gameObject);
+		{
+		}
 
-							// The tap stream is shared, so the text, voice and unlock blocks all
-							// see each tap in subscription order.
-							IObservable<Unit> subject = this.MouseButtonDownAsObservable.Share();
-							subject.Subscribe(a =>
-							{
-								BalloonController.SetBalloonText(Voice.続いてパーティ編成ボタンをタップしてください);
-							});
-							subject.Subscribe(a =>
-							{
-								BalloonController.OnNextToVoice();
-							});
-							subject.Subscribe(__ =>
-							{
-								// Re-enables the footer button component so that the tap through
-								// the frame can actually open the party screen.
-								GlobalNavigatorSubMenuManager.Instance.FooterPartyButton.enabled = true;
-								ArrowController.gameObject.SetActive(false);
-							});
-						});
-					},
-				ex => { clientNavigatorManager.ClearNavigator(); }
-				));
+		internal override void Navigate()
+		{
+			Caller.AddRxComponent(
+				a =>
+				{
+					BalloonController.SetBalloonText(Voice.続いてパーティ編成ボタンをタップしてください);
+				},
+				a =>
+				{
+					BalloonController.OnNextToVoice();
+				},
+				__ =>
+				{
+					// Re-enables the footer button component so that the tap can actually open the party screen.
+					SingletonMonoBehaviour<GlobalNavigatorSubMenuManager>.Instance.FooterPartyButton.enabled = true;
+					ArrowController.gameObject.SetActive(false);
+				}
+			);
 		}
 	}
 }

@@ -3,6 +3,7 @@ using UnityEngine;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using UniRx;
+using Assets.Scripts.Extensions;
 
 namespace Tutorial.Navigator
 {
@@ -13,33 +14,26 @@ namespace Tutorial.Navigator
 	{
 		public QuestResultTutorialNavigator(MonoBehaviour caller, ClientTutorialState clientTutorialState, TutorialStartPrefabController startController, TutorialArrowPrefabController arrowController, TutorialBalloonPrefabController balloonController, TutorialFramePrefabController frameController, GameObject tutorialArrowPrefab, IObservable<Unit> click) : base(caller, clientTutorialState, startController, arrowController, balloonController, frameController, tutorialArrowPrefab, click)
 		{
-			caller.StartCoroutine(Navigate(
-				() =>
-				{
-					// A null anchor is passed, so this step frames no button.
-					startController.StartTutorial(null, () =>
-					{
-						NormalModeClick = () => { BalloonController.SetQuestBalloonText(Voice.クエストを進めていくと多人数協力型コンテンツであるレイドバトルが開放); };
+		}
 
-                        IObservable<Unit> subject = this.MouseButtonDownAsObservable.Share();
-                        subject.Subscribe(a =>
-                        {
-                            BalloonController.SetQuestBalloonText(Voice.クエストを進めていくと多人数協力型コンテンツであるレイドバトルが開放);
-                        });
-                        subject.Subscribe(a =>
-                        {
-                            BalloonController.OnNextToVoice();
-                        });
-                        // Hides the balloon and restores input, which ends the guided part after
-                        // the line has played.
-                        subject.Subscribe(a =>
-                        {
-                            BalloonController.gameObject.SetActive(false);
-                            SwitchEventSystem(true);
-                        });
-					});
-				}, ex => { clientNavigatorManager.ClearNavigator(); }
-			));
+		internal override void Navigate()
+		{
+			Caller.AddRxComponent(
+				a =>
+				{
+					BalloonController.SetQuestBalloonText(Voice.クエストを進めていくと多人数協力型コンテンツであるレイドバトルが開放);
+				},
+				a =>
+				{
+					BalloonController.OnNextToVoice();
+				},
+				a =>
+				{
+					// Hides the balloon and restores input, which ends the guided part after the line has played.
+					BalloonController.gameObject.SetActive(false);
+					SwitchEventSystem(true);
+				}
+			);
 		}
 	}
 }

@@ -3,6 +3,7 @@ using UnityEngine;
 using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using UniRx;
+using Assets.Scripts.Extensions;
 
 namespace Tutorial.Navigator
 {
@@ -13,34 +14,24 @@ namespace Tutorial.Navigator
 	{
 		public QuestTypeSelectTutorialNavigator(MonoBehaviour caller, ClientTutorialState clientTutorialState, TutorialStartPrefabController startController, TutorialArrowPrefabController arrowController, TutorialBalloonPrefabController balloonController, TutorialFramePrefabController frameController, GameObject tutorialArrowPrefab, IObservable<Unit> click) : base(caller, clientTutorialState, startController, arrowController, balloonController, frameController, tutorialArrowPrefab, click)
 		{
-			caller.StartCoroutine(Navigate(
-				() =>
+		}
+
+		internal override void Navigate()
+		{
+			Caller.AddRxComponent(
+				a =>
 				{
-					var questModePanel = clientTutorialState.QuestSelectManager.QuestTypeSelectController;
-					startController.StartTutorial(ClientTutorialState.ローカライズ.メイン, questModePanel.MainQuestButton.gameObject, () =>
-					{
-						// SwitchEventSystem is not called, so input stays as the previous step
-						// left it.
-						NormalModeClick = () => { BalloonController.SetQuestBalloonText(Voice.メインクエストを選択します); };
-                        // The subscribers on the shared stream run in the order added.
-                        IObservable<Unit> subject = MouseButtonDownAsObservable.Share();
-                        subject.Subscribe(a =>
-                        {
-                            BalloonController.SetQuestBalloonText(Voice.メインクエストを選択します);
-                        });
-                        subject.Subscribe(a =>
-                        {
-                            BalloonController.OnNextToVoice();
-                        });
-                        subject.Subscribe(__ =>
-                        {
-                            // Only the arrow is hidden; choosing the main quest is left to the
-                            // player.
-                            ArrowController.gameObject.SetActive(false);
-                        });
-					});
-				}, ex => { clientNavigatorManager.ClearNavigator(); }
-				));
+					BalloonController.SetQuestBalloonText(Voice.メインクエストを選択します);
+				},
+				a =>
+				{
+					BalloonController.OnNextToVoice();
+				},
+				__ =>
+				{
+					ArrowController.gameObject.SetActive(false);
+				}
+			);
 		}
 	}
 }

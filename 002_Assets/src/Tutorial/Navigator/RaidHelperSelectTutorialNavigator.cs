@@ -4,6 +4,8 @@ using Assets.Scripts.Core;
 using Assets.Scripts.EnumValues;
 using UniRx;
 using UnityEngine;
+using Assets.Scripts.Extensions;
+using Assets.Scripts.Extensions.UniRx;
 
 namespace Tutorial.Navigator
 {

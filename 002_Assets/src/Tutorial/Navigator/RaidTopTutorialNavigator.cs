@@ -7,6 +7,7 @@ using Assets.Scripts.Extensions;
 using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
+using Assets.Scripts.Extensions.UniRx;
 
 namespace Tutorial.Navigator
 {

@@ -52,6 +52,16 @@ namespace Tutorial.Navigator
         /// </summary>
         protected IObservable<Unit> Click { get; private set; }
 
+        /// <summary>
+        /// 吹き出しをタップした時（進行の手順の一つ）
+        /// </summary>
+        protected IObservable<Unit> NextBalloonClickSubject { get { return BalloonController.ClickActionSubject; } }
+
+        /// <summary>
+        /// 開始パネルをタップした時（進行の手順の一つ）
+        /// </summary>
+        protected IObservable<Unit> NextPanelClickSubject { get { return BalloonController.ClickActionSubject; } }
+
         [SuppressMessage("ReSharper", "UnusedParameter.Local")]
         internal TutorialNavigator(MonoBehaviour caller, ClientTutorialState clientTutorialState, TutorialStartPrefabController startController, TutorialArrowPrefabController arrowController, TutorialBalloonPrefabController balloonController, TutorialFramePrefabController frameController, GameObject tutorialArrowPrefab, IObservable<Unit> click)
         {

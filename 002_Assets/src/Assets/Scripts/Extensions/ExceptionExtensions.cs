@@ -1,4 +1,5 @@
 using System;
+using UnityEngine;
 
 namespace Assets.Scripts.Extensions
 {
@@ -16,6 +17,14 @@ namespace Assets.Scripts.Extensions
                 exception = exception.InnerException;
             }
             return exception;
+        }
+
+        /// <summary>
+        /// 例外をログに出す
+        /// </summary>
+        public static void Log(this Exception exception)
+        {
+            Debug.LogException(exception);
         }
     }
 }

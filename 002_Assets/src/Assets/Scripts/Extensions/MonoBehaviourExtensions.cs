@@ -1,6 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using UniRx;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -138,6 +139,24 @@ namespace Assets.Scripts.Extensions
             {
                 action();
             }
+        }
+
+        /// <summary>
+        /// 手順を順に実行する。偶数番目はタップで、奇数番目は前の手順から一秒後に実行する
+        /// （タップで吹き出しの一行を出し、一秒後に次へ進むタップを待つ）。self が破棄されると止まる
+        /// </summary>
+        public static void AddRxComponent(this MonoBehaviour self, params System.Action<Unit>[] steps)
+        {
+            var chain = Observable.Return(Unit.Default);
+            for (var i = 0; i < steps.Length; i++)
+            {
+                chain = i % 2 == 0
+                    ? chain.SelectMany(Observable.EveryUpdate().Where(_ => Input.GetMouseButtonDown(0)).Take(1).AsUnitObservable())
+                    : chain.Delay(System.TimeSpan.FromSeconds(1));
+                chain = chain.Do(steps[i]);
+            }
+
+            chain.Subscribe().AddTo(self);
         }
     }
 }

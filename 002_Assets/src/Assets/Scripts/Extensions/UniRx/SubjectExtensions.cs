@@ -15,5 +15,13 @@ namespace Assets.Scripts.Extensions.UniRx
                 subject.OnCompleted();
             }
         }
+
+        /// <summary>
+        /// 値を持たない通知を流す
+        /// </summary>
+        public static void OnNext(this Subject<Unit> subject)
+        {
+            subject.OnNext(Unit.Default);
+        }
     }
 }
