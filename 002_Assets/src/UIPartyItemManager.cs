@@ -98,6 +98,7 @@ public class UIPartyItemManager : SingletonMonoBehaviour<UIPartyItemManager>
         // The title is updated and awaited before the list is rebuilt, so the new heading appears
         // before the entries.
         yield return StartCoroutine(GlobalNavigatorController.Instance.SetTitle());
+        UIScrollViewController.ClearContents();
         yield return StartCoroutine(UIScrollViewController.CreateScrollView<UserEquipEvolutionItemListDto>(
                 category == EvolutionItemCategory.進化アイテム ? Items.UserEquipEvolutionItemList : Items.UserEquipSanctuaryEvolutionList,
                 EvolutionItemListPrefab, SetDataToScrollView, ScrollViewType.Vertical));
@@ -120,6 +121,7 @@ public class UIPartyItemManager : SingletonMonoBehaviour<UIPartyItemManager>
     {
         GlobalNavigatorSettings.Instance.PageTitle = "強化アイテム一覧";
         yield return StartCoroutine(GlobalNavigatorController.Instance.SetTitle());
+        UIScrollViewController.ClearContents();
         yield return StartCoroutine(UIScrollViewController.CreateScrollView<UserEquipPlusItemListDto>(Items.UserEquipPlusItemList, PlusItemListPrefab, SetDataToScrollView, ScrollViewType.Vertical));
         _isIdle = true;
     }

@@ -114,7 +114,9 @@ public partial class UIPartySellManager : SingletonMonoBehaviour<UIPartySellMana
         #region キャラクターリストの表示
 
         // The scroll view must be prepared before MaxPage and CurrentPage are read, since both
-        // decide which layout is built below.
+        // decide which layout is built below. GetMaxPage also picks the characters to list.
+        UIScrollViewController.MaxPage = CharacterScrollView.GetMaxPage();
+        UIScrollViewController.CurrentPage = 1;
         yield return StartCoroutine(CharacterScrollView.PrepareScrollView());
 
         // One page or fewer gets a plain vertical list with no page arrows; more pages get the
