@@ -66,6 +66,8 @@ public partial class CharacterExchangeManager : SingletonMonoBehaviour<Character
         SingletonMonoBehaviour<GlobalObject>.Instance.SortUserEquipCharacters();
 
         _characterDetailPrefabController = CharacterDetailPrefab.GetComponent<CharacterDetailPrefabController>();
+        // The screen opens on the exchange items, the panel the first switch leaves.
+        _currentPanel = ExchangeItemPanel;
 
         // Locked characters are copied into the icon manager's set, which the icons watch to dim
         // locked characters.

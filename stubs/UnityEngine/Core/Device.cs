@@ -1,5 +1,5 @@
 // Stands in for the Unity engine: the device (Screen, Input, SystemInfo, Handheld, LayerMask, Physics2D). No screen,
-// touch, location or physics here: they answer as an idle device with nothing under the finger.
+// location or physics here: they answer as an idle device; the screen is touched only where the host taps.
 namespace UnityEngine
 {
     public static class Screen
@@ -23,7 +23,8 @@ namespace UnityEngine
         public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static LocationService location { get; } = new LocationService();
         public static bool GetKey(KeyCode key) { return false; }
-        public static bool GetMouseButtonDown(int button) { return false; }
+        // The finger touches the screen only where the host says so (Player.Tap): for one frame.
+        public static bool GetMouseButtonDown(int button) { return button == 0 && StandIn.Player.Tapped; }
     }
 
     // Location is off on this device, as when the user has not allowed it.

@@ -23,6 +23,7 @@ namespace UnityEngine.StandIn
         static double clockRate = 1.0, clockBase, clockMark, lastFrame;
         static string resourcesRoot, persistentDataPath;
         static bool stepping;
+        static int tapFrame = -1;
         const double MaximumDeltaTime = 1.0 / 3.0;
 
         public static event Action<string> SceneLoadRequested;
@@ -73,6 +74,11 @@ namespace UnityEngine.StandIn
                 }
             return Path.Combine(Directory.GetCurrentDirectory(), "002_Assets", "Resources");
         }
+
+        // The finger touches the screen: Input.GetMouseButtonDown(0) answers true during the next frame.
+        public static void Tap() { tapFrame = Time.frameCount + 1; }
+
+        internal static bool Tapped { get { return Time.frameCount == tapFrame; } }
 
         // Runs the action on the main thread at the start of the next frame; callable from any thread.
         public static void Post(Action action) { posted.Enqueue(action); }
@@ -159,6 +165,7 @@ namespace UnityEngine.StandIn
             exceptions.Clear();
             SceneManager.activeScene = "";
             QuitRequested = false;
+            tapFrame = -1;
             PlayerPrefs.Forget();
             Time.timeScale = 1f;
         }
