@@ -1,0 +1,34 @@
+using System.IO;
+using Burst.Tests.Common;
+using Burst.Tests.Start;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+namespace Burst.Tests.Tutorial
+{
+    /// <summary>
+    /// The program started up to its TopScene request as the common part's tests start it, then
+    /// the server answering from this part's data, with the title's sound objects in the scene.
+    /// </summary>
+    public abstract class TutorialHost : CommonHost
+    {
+        public static new string DataRoot { get; } = Path.Combine(Path.GetDirectoryName(StartHost.DataRoot), "..", "Tutorial", "data");
+
+        protected static void BeginOnTutorialData()
+        {
+            Begin();
+            StartHost.Serve(DataRoot);
+            new GameObject("GlobalAudioMixer").AddComponent<GlobalAudioMixer>();
+            new GameObject("BgmController").AddComponent<BgmController>();
+            new GameObject("SystemSeController").AddComponent<SystemSeController>();
+            Player.Step();
+        }
+
+        /// <summary>Runs the frame loop for a while of game time.</summary>
+        protected static void Wait(float seconds)
+        {
+            var end = Time.time + seconds;
+            Player.RunUntil(() => Time.time >= end, seconds + 5);
+        }
+    }
+}
