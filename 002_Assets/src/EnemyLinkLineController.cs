@@ -97,7 +97,7 @@ public class EnemyLinkLineController : MonoBehaviour
 			{
 				gameObject.layer = layer;
 			}
-		}, delegate
+		}, delegate(Exception ex)
 		{
 		});
 		// The fixed sortingOrder 102 is applied to every line regardless of the sorting layer

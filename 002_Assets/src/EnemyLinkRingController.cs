@@ -56,7 +56,7 @@ public class EnemyLinkRingController : MonoBehaviour
 				{
 					gameObject.layer = layer;
 				}
-			}, delegate
+			}, delegate(Exception ex)
 			{
 			});
 		}

@@ -1,11 +1,7 @@
-using Assets.Scripts.Api;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Utility;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Profile;
-using Burst.Shared.Enum;
-using Burst.Shared.Network.ApiRequest.Users;
-using Burst.Shared.Network.ApiResponse.Users;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Components.Common;
@@ -37,6 +33,7 @@ public class UICollectIconPrefabController : MonoBehaviour
         if (!_item.IsGot) return;
         
         Button.enabled = true;
+        Button.OnClickResistOverlapAction(() => _parentController.RequestDetail(_item.CharacterId));
         
         var characterIcon = Instantiate(CharacterIconPrefab);
         characterIcon.transform.SetParent(CharacterIconPanel.transform, false);

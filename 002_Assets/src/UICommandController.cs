@@ -112,7 +112,7 @@ public class UICommandController : MonoBehaviour, IBeginDragHandler, IDragHandle
         // Each wait loop re-polls once per frame; the order matters because later loops
         // dereference what earlier loops found, and no step has a timeout, so a missing manager
         // stalls the panel forever.
-        while (_uiRootManager == null || _uiRootManager.UiAreaModel == null || !_uiRootManager.UiAreaModel.IsInitialized.Value)
+        while (_uiRootManager == null || !_uiRootManager.IsReady)
         {
             _uiRootManager = FindObjectOfType<UIRootManager>();
             yield return null;
@@ -123,11 +123,7 @@ public class UICommandController : MonoBehaviour, IBeginDragHandler, IDragHandle
             _battleManager = FindObjectOfType<BattleManager>();
             yield return null;
         }
-        while (_battleManager.Battle == null || _uiRootManager.UiAreaModel.OrganizationCharacters == null)
-        {
-            yield return null;
-        }
-        while (_battleManager.Battle.Characters == null || _battleManager.Battle.Characters.Count <= 0)
+        while (_battleManager.Battle == null || !_battleManager.IsReadyPlayers)
         {
             yield return null;
         }
@@ -135,70 +131,37 @@ public class UICommandController : MonoBehaviour, IBeginDragHandler, IDragHandle
         // キャラクターコントローラーの生成待ち
         {
             var deckPosition = DeckPosition;
-            while (_battleManager.GetCharacterController(deckPosition) == null)
-            {
-                yield return null;
-            }
-            // Network battles read the character from NetCharacters, others from Characters; local
-            // battles check the panel's own controller for visibility, others the possessed
-            // player's controller. Both must hold before the character is read below.
-            while (
-                (_uiRootManager.IsNetworkBattle
-                ?(!_battleManager.Battle.NetCharacters.ContainsKey(deckPosition))
-                :(!_battleManager.Battle.Characters.ContainsKey(deckPosition)))
-                ||
-                (_battleManager.IsLocalBattle 
-                    ?(!_battleManager.GetCharacterController(deckPosition).IsOnView) 
-                    :(!_battleManager.GetPossesPlayerController(deckPosition).IsOnView))
-                )
+            // The player's controller of this deck position, once its Start has set up its attacks.
+            while (_battleManager.Players.FirstOrDefault(x => x.Character.DeckPosition == deckPosition && x.IsInitialized) == null)
             {
                 yield return null;
             }
         }
-        // キャラクター情報の読み込みを待つ
-        var character =
-            (_uiRootManager.IsNetworkBattle
-            ?_battleManager.Battle.NetCharacters[DeckPosition]
-            :_battleManager.Battle.Characters[DeckPosition])
-            ;
-        Character = character;
-        CharacterController = _battleManager.GetCharacterController(DeckPosition);
+        CharacterController = _battleManager.Players.First(x => x.Character.DeckPosition == DeckPosition);
+        Character = CharacterController.Character;
+        CharacterController.CommandController = this;
+        AttackMaxCount = CharacterController.Attack.MaxCount;
+        AttackSliderForeGroundImages = Enumerable.Range(0, AttackCountSliders.Length).ToDictionary(i => i, i => AttackCountSliders[i].fillRect.GetComponent<Image>());
 
-        // 画像
-        var key = CharacterController.IsDead
-                    ? character.DeadCharacterImgName
-                    : character.CharacterImageName;
+        // ボタン、アニメーション管理クラスを初期化
+        UiAnimation = new UICommandAnimation(this);
+        UiCommandMotion = (UICommandMotion)_battleManager.BattleActivator.CreateInstance(BattleActivator.InstanceType.UICommandMotion, this, UiAnimation);
+        SelfButton.onClick.AddListener(UiCommandMotion.OnClick);
 
-        // Throws if the sprite dictionary has no entry for the key; a character already dead at
-        // start shows its dead image.
-        CharacterSprite = _uiRootManager.CharacterSpriteDictionary[key];
-
-        // 多人数戦は範囲外除外するのでスキップ
-        while (!CharacterController.IsOnView)
-        {
-            yield return null;
-        }
+        // 画像 (a character dead at start shows the dead look of the animation below)
+        CharacterSprite = UiCommandMotion.TryGetIconAsset();
         CharacterImage.sprite = CharacterSprite;
         CharacterImage.preserveAspect = false;
 
-        // ボタン、アニメーション管理クラスを初期化
-        UiAnimation = new UICommandAnimation(CharacterController, this);
-        UiCommandMotion = new UICommandMotion(_uiRootManager, this);
-
         // 通信対戦時の相手キャラクターのボタンは無効化
-        if (CharacterController.CharacterModelType == CharacterModelType.OtherRemoteCharacter)
-        {
-            // Runs after UiCommandMotion exists, since OnChangeCommandEnabled returns early while
-            // it is null.
-            OnChangeCommandEnabled(false);
-        }
+        UiCommandMotion.Start();
 
         // HP
         HitPointSlider.maxValue = Character.MaxHitPoint.Get();
         HitPointSlider.value = Character.HitPoint;
 
         // HP減算
-        Character.OnChangedHitPoint
+        Character.OnChangeHitPointAsObserverable()
             .Select(x => x)
             .Subscribe(hitPoint =>
             {
@@ -212,7 +175,7 @@ public class UICommandController : MonoBehaviour, IBeginDragHandler, IDragHandle
             }, ex => { }).AddTo(this);
 
         // 生存判定
-        CharacterController.CharacterStateProvider.IsAlive.Select(x => x).Subscribe(isAlive =>
+        Character.IsAlive.Select(x => x).Subscribe(isAlive =>
         {
             // UiAnimation.IsDead guards against replaying the death or revive sequence when
             // IsAlive repeats the same value.
@@ -228,8 +191,9 @@ public class UICommandController : MonoBehaviour, IBeginDragHandler, IDragHandle
             }
         }, ex => { }).AddTo(this);
 
-        // キャストタイム表示
-        CharacterController.CharacterStateProvider.CastTime.Select(x => x).Subscribe(castTime =>
+        // キャストタイム表示 (the burst attack's cast turns)
+        var castTime = CharacterController.BurstAttack != null ? CharacterController.BurstAttack.CastTurn : new ReactiveProperty<int>();
+        castTime.Select(x => x).Subscribe(castTime =>
         {
             if (castTime > 0)
             {
@@ -252,7 +216,7 @@ public class UICommandController : MonoBehaviour, IBeginDragHandler, IDragHandle
         }, ex => { }).AddTo(this);
 
         // スキルのキャストターン判定
-        var notCastTurnObservable = CharacterController.CharacterStateProvider.CastTime
+        var notCastTurnObservable = castTime
             .Select(x => !CharacterController.Skill.IsCastTurn);
 
         // バースト攻撃の実行可否
@@ -395,6 +359,7 @@ public class UICommandController : MonoBehaviour, IBeginDragHandler, IDragHandle
                     }
                 }
             }).AddTo(gameObject);
+        IsReady = true;
     }
 
 

@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Assets.Scripts.AssetBundles
 {
-    using Assets.Scripts.Core.BattleConst;
+    using System;
     using UniRx;
 
     /// <summary>

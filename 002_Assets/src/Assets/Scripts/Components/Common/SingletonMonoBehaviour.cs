@@ -35,7 +35,7 @@ namespace Assets.Scripts.Components.Common
             }
         }
 
-        public void OnDestroy()
+        protected virtual void OnDestroy()
         {
             // Clears the instance for every destroyed copy, including duplicates, so the next
             // access searches again.

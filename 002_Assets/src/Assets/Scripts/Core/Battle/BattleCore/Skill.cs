@@ -79,9 +79,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             CastTurn.Value <= 0 &&
             CharacterController.Character.IsAlive.Value &&
             !CharacterController.IsGuard &&
-            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Stun) &&
-            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Freeze) && // 凍結時に行動させない
-            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.BIND);
+            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.麻痺) &&
+            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙) && // 凍結時に行動させない
+            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.スキル封印);
 
         // スキルを実行中かどうか
         public bool IsExecuteMotion { get; set; }
@@ -90,8 +90,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         /// 詠唱ターン削減可能かどうか
         /// </summary>
         public bool CanDecrementCastTurn => IsCastTurn &&
-            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.Freeze) &&
-            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.BIND);
+            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙) &&
+            !CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.スキル封印);
 
         public bool DrawExecution()
         {
