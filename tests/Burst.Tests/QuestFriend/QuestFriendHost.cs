@@ -1,50 +1,46 @@
 using System;
 using System.IO;
-using System.Linq;
+using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.User;
+using Burst.Tests.Common;
 using Burst.Tests.Start;
 using Newtonsoft.Json;
 using UnityEngine;
 using UnityEngine.StandIn;
-using Xunit;
 using static Burst.Shared.Common.AppCode;
 
 namespace Burst.Tests.QuestFriend
 {
     /// <summary>
-    /// The program started up to its TopScene request on the start's data, then the server answering
-    /// from this part's data, and a player (uid 1001) signed in: what the quest, friend and profile
+    /// The program started up to its TopScene request as the common part's tests start it, then
+    /// the server answering from this part's data (or a test's own answers), the start's voice
+    /// player in the scene and a player (uid 1001) signed in: what the quest, friend and profile
     /// screens find when they open.
     /// </summary>
-    internal static class QuestFriendHost
+    public abstract class QuestFriendHost : CommonHost
     {
         public const int Uid = 1001;
 
-        public static string DataRoot { get; } = Path.Combine(Path.GetDirectoryName(StartHost.DataRoot), "..", "QuestFriend", "data");
+        public static new string DataRoot { get; } = Path.Combine(Path.GetDirectoryName(StartHost.DataRoot), "..", "QuestFriend", "data");
 
-        public static void Begin(string dataRoot = null)
+        protected static void BeginOnQuestFriendData(string dataRoot = null, UserDeckDto[] decks = null, UserEquipCharacterDto[] characters = null)
         {
-            StartHost.Begin(StartHost.DataRoot);
-            // The loaded scene's own navigator settings come with it, as a scene holds them.
-            Action<string> settings = scene => new GameObject("GlobalNavigatorSettings").AddComponent<GlobalNavigatorSettings>();
-            Player.SceneLoadRequested += settings;
-            StartHost.CreateStartupScene();
-            var started = Player.RunUntil(() => Application.loadedLevelName == "TopScene", 20);
-            Player.SceneLoadRequested -= settings;
-            Assert.True(started, "no start");
+            Begin();
             StartHost.Serve(dataRoot ?? DataRoot);
+            new GameObject("VoiceController").AddComponent<VoiceController>();
             GlobalObject.Instance.Set(
                 new TutorialUserDto { Uid = Uid, TutorialStatus = TutorialState.End },
-                new UserInfoDto { Uid = Uid, Nickname = "テスター", ActionPoint = 30, MaxActionPoint = 50, MaxDeckCost = 40, MaxCharacterCount = 100, MaxFriendCount = 50, FreeDiamond = 5 },
-                new UserDeckDto[0],
-                new Burst.Shared.Dto.Character.UserEquipCharacterDto[0]);
+                new UserInfoDto { Uid = Uid, Nickname = "テスター", ActionPoint = 30, MaxActionPoint = 50, MaxDeckCost = 40, MaxCharacterCount = 100, MaxFriendCount = 50, FreeDiamond = 5, GachaPoint = 1000 },
+                decks ?? new UserDeckDto[0],
+                characters ?? new UserEquipCharacterDto[0]);
+            Player.Step();
         }
 
         /// <summary>
         /// A data folder answering each path with {"Data": data}; a given type signs the answer as
         /// that shared result type.
         /// </summary>
-        public static string Answers(params (string path, object data, Type signedAs)[] answers)
+        protected static string Answers(params (string path, object data, Type signedAs)[] answers)
         {
             var root = Directory.CreateTempSubdirectory("burst-questfriend").FullName;
             foreach (var (path, data, signedAs) in answers)
@@ -55,6 +51,13 @@ namespace Burst.Tests.QuestFriend
                 if (signedAs != null) File.WriteAllText(file + ".dto", signedAs.FullName);
             }
             return root;
+        }
+
+        /// <summary>Answers the notice's button, as the end of its hide animation does.</summary>
+        protected static void Press(UnityEngine.UI.Button button)
+        {
+            button.onClick.Invoke();
+            NoticeManager.Instance.NoticeShortController.OnHideEnd();
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Concurrent;
 using System.Linq;
 using Burst.Shared.Dto.Quest;
-using Burst.Tests.Start;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -14,22 +12,8 @@ namespace Burst.Tests.QuestFriend
     /// The quest select API controller: each quest type's quests, the sanctuary top and its closed
     /// states, from the server stand-in with signed answers.
     /// </summary>
-    public class QuestSelectApiTests : IDisposable
+    public class QuestSelectApiTests : QuestFriendHost
     {
-        private readonly ConcurrentQueue<string> _requests = new ConcurrentQueue<string>();
-        private readonly Action<string, string, int> _record;
-
-        public QuestSelectApiTests()
-        {
-            _record = (method, path, status) => _requests.Enqueue($"{method} {path} {status}");
-            StartHost.Server.Requested += _record;
-        }
-
-        public void Dispose()
-        {
-            StartHost.Server.Requested -= _record;
-            Player.Reset();
-        }
 
         [Theory]
         [InlineData(QuestType.メイン, "/api/QuestApi/GetMainQuest", "草原")]
@@ -37,7 +21,7 @@ namespace Burst.Tests.QuestFriend
         [InlineData(QuestType.聖域, "/api/QuestApi/GetSanctuaryQuest", "光の聖域")]
         public void EachQuestTypeLoadsItsQuestsThenRunsTheAction(QuestType questType, string path, string stageName)
         {
-            QuestFriendHost.Begin();
+            BeginOnQuestFriendData();
             var api = new GameObject("QuestSelectApi").AddComponent<QuestSelectApiController>();
             var done = 0;
             api.OnLoadQuest(questType, () => done++);
@@ -46,7 +30,7 @@ namespace Burst.Tests.QuestFriend
             var stages = api.QuestSelectDto.StageMasterDtos.Select(x => x.Name)
                 .Concat(api.QuestSelectDto.EventStageMasterDtos.Select(x => x.Name));
             Assert.Contains(stageName, stages);
-            Assert.Contains($"GET {path} 200", _requests);
+            Assert.Equal(new[] { path + " 200" }, Requests(path));
             Assert.Empty(Player.Exceptions);
         }
 
@@ -58,11 +42,11 @@ namespace Burst.Tests.QuestFriend
         public void SanctuaryTopIsKeptOnlyWhenOpenAndAClosedOneSendsThePlayerHome(BattleApiErrorCode code, bool closed)
         {
             var top = new SanctuaryTopDto { SanctuaryType = GvGSanctuaryType.水の聖域, SanctuaryEndDate = new DateTime(2030, 1, 2), ErrorCode = code, ErrorMessage = "終了しました" };
-            QuestFriendHost.Begin(QuestFriendHost.Answers(("api/QuestApi/GetSanctuaryTop", top, typeof(SanctuaryTopDto))));
+            BeginOnQuestFriendData(Answers(("api/QuestApi/GetSanctuaryTop", top, typeof(SanctuaryTopDto))));
             var api = new GameObject("QuestSelectApi").AddComponent<QuestSelectApiController>();
             api.OnLoadSactuary();
 
-            Assert.True(Player.RunUntil(() => _requests.Any(x => x.Contains("GetSanctuaryTop")), 10), "no request");
+            Assert.True(Player.RunUntil(() => Requests("/api/QuestApi/GetSanctuaryTop").Any(), 10), "no request");
             Player.RunUntil(() => false, 1);
             var notice = NoticeManager.Instance.NoticeShortController;
             Assert.Equal(closed, notice.gameObject.activeSelf);
@@ -78,8 +62,7 @@ namespace Burst.Tests.QuestFriend
             {
                 Assert.Equal("聖域クエスト", notice.TitleText.text);
                 Assert.Equal("終了しました", notice.DetailText.text);
-                notice.OkButton.onClick.Invoke();
-                notice.OnHideEnd(); // the end of the hide animation, which calls back into the dialog
+                Press(notice.OkButton);
                 Assert.True(Player.RunUntil(() => Player.SceneLoads.Contains("HomeScene"), 10), "not sent home");
             }
             Assert.Empty(Player.Exceptions);

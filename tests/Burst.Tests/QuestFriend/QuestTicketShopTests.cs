@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Concurrent;
 using System.Linq;
-using Burst.Tests.Start;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -12,26 +10,12 @@ namespace Burst.Tests.QuestFriend
     /// The quest ticket shop: its tickets from the server, one exchange a day for diamonds, and a
     /// shortage sent to the diamond shop.
     /// </summary>
-    public class QuestTicketShopTests : IDisposable
+    public class QuestTicketShopTests : QuestFriendHost
     {
-        private readonly ConcurrentQueue<string> _requests = new ConcurrentQueue<string>();
-        private readonly Action<string, string, int> _record;
-
-        public QuestTicketShopTests()
-        {
-            _record = (method, path, status) => _requests.Enqueue($"{method} {path} {status}");
-            StartHost.Server.Requested += _record;
-        }
-
-        public void Dispose()
-        {
-            StartHost.Server.Requested -= _record;
-            Player.Reset();
-        }
 
         private static ShopQuestTicketItemPrefabController[] OpenShop()
         {
-            QuestFriendHost.Begin();
+            BeginOnQuestFriendData();
             new GameObject("QuestTicketShop").AddComponent<QuestTicketShopManager>();
             ShopQuestTicketItemPrefabController[] items = null;
             Assert.True(Player.RunUntil(() => (items = UnityEngine.Object.FindObjectsOfType<ShopQuestTicketItemPrefabController>())
@@ -48,20 +32,18 @@ namespace Burst.Tests.QuestFriend
 
             ticket.Button.onClick.Invoke();
             Assert.Equal("交換確認", notice.TitleText.text);
-            notice.OkButton.onClick.Invoke();
-            notice.OnHideEnd();
+            Press(notice.OkButton);
 
             Assert.True(Player.RunUntil(() => notice.TitleText.text == "交換完了", 10), "no exchange");
-            Assert.Contains("POST /api/ShopApi/BuyQuestTicket 200", _requests);
+            Assert.Equal(new[] { "/api/ShopApi/BuyQuestTicket 200" }, Requests("/api/ShopApi/BuyQuestTicket"));
             Assert.Equal(2, GlobalObject.Instance.UserInfo.Diamond);
             Assert.Equal("所持数：<color=white>3</color>", ticket.HasCountText.text);
 
-            notice.OkButton.onClick.Invoke();
-            notice.OnHideEnd();
+            Press(notice.OkButton);
             Player.RunUntil(() => false, 3.1);
             ticket.Button.onClick.Invoke();
             Assert.Equal("交換不可", notice.TitleText.text);
-            Assert.Single(_requests, x => x.Contains("BuyQuestTicket"));
+            Assert.Single(Requests("/api/ShopApi/BuyQuestTicket"));
             Assert.Empty(Player.Exceptions);
         }
 
@@ -75,7 +57,7 @@ namespace Burst.Tests.QuestFriend
             var notice = NoticeManager.Instance.NoticeShortController;
             Assert.Equal("ダイヤ不足", notice.TitleText.text);
             Assert.Contains("ダイヤ所持数：<color=yellow>5</color>", notice.DetailText.text);
-            Assert.DoesNotContain(_requests, x => x.Contains("BuyQuestTicket"));
+            Assert.Empty(Requests("/api/ShopApi/BuyQuestTicket"));
         }
     }
 }
