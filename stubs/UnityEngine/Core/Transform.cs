@@ -16,7 +16,12 @@ namespace UnityEngine
         public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
         public Transform root { get { var t = this; while (t.parentTransform != null) t = t.parentTransform; return t; } }
         public int childCount { get { return children.Count; } }
-        public Transform GetChild(int index) { return children[index]; }
+        // A blank placeholder asked for a child it lacks gets blank children, as a prefab would hold them.
+        public Transform GetChild(int index)
+        {
+            while (index >= children.Count && gameObject.isPlaceholder) Placeholders.Make(typeof(GameObject), "Child", gameObject, gameObject.placeholderDepth);
+            return children[index];
+        }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
