@@ -32,8 +32,7 @@ public class CharacterIconSortManager : NoticeManager
     static CharacterIconSortManager _instance;
 
     /// <summary>
-    /// Only ever read here, never assigned in this class; until something fills it,
-    /// OnConditionToggleChanged would hit a null array.
+    /// The condition group's toggles, taken in Start.
     /// </summary>
     private Toggle[] _conditionToggles;
 
@@ -130,6 +129,34 @@ public class CharacterIconSortManager : NoticeManager
             // Destroys only this component, not its GameObject, so the duplicate's other
             // components stay alive.
             Destroy(this);
+        }
+    }
+
+    /// <summary>
+    /// The toggle turned on in a group names the setting: its element, its condition or its
+    /// display item. Only changes count, so opening the scene keeps the stored settings.
+    /// </summary>
+    private void Start()
+    {
+        foreach (Toggle toggle in ElementToggleGroup.GetComponentsInChildren<Toggle>(true))
+        {
+            var element = (ElementType)toggle.GetValue();
+            toggle.onValueChanged.AsObservable().Where(isOn => isOn)
+                .Subscribe(_ => SingletonMonoBehaviour<GlobalObject>.Instance.ElementTypeConditionReactiveProperty.Value = element)
+                .AddTo(this);
+        }
+
+        _conditionToggles = ConditionToggleGroup.GetComponentsInChildren<Toggle>(true);
+        Observable.Merge(_conditionToggles.Select(x => x.onValueChanged.AsObservable()).ToArray()).Select(_ => Unit.Default)
+            .Subscribe(OnConditionToggleChanged)
+            .AddTo(this);
+
+        foreach (Toggle toggle in DisplayTypeToggleGroup.GetComponentsInChildren<Toggle>(true))
+        {
+            var display = (SortDisplay)toggle.GetValue();
+            toggle.onValueChanged.AsObservable().Where(isOn => isOn)
+                .Subscribe(_ => SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.Value = display)
+                .AddTo(this);
         }
     }
 
