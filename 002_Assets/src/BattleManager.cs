@@ -255,6 +255,7 @@ public class BattleManager : SingletonMonoBehaviour<BattleManager>
         Quest = (Quest)BattleActivator.CreateInstance(BattleActivator.InstanceType.Quest);
         // 中断したバトルの再開時はターン数や記録を引き継ぐ
         Turn = (Turn)BattleActivator.CreateInstance(BattleActivator.InstanceType.Turn, battleDataHolder.TurnCount);
+        Turn.CreateCutIn();
         Combo = new Combo(apiModel.MaxComboCount);
         BurstAttackState = (BurstAttackState)BattleActivator.CreateInstance(BattleActivator.InstanceType.BurstAttackState, this, apiModel.MaxBurstAttackContinueCount);
         BurstChainState = (BurstChainState)BattleActivator.CreateInstance(BattleActivator.InstanceType.BurstChainState,
