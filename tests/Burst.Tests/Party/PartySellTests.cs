@@ -1,0 +1,111 @@
+using System.Linq;
+using Burst.Shared.Dto.Character;
+using Burst.Shared.Dto.User;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Burst.Tests.Party
+{
+    public class PartySellTests
+    {
+        private readonly UserEquipCharacterDto _a = PartyData.Character(11, 101, sellGold: 300);
+        private readonly UserEquipCharacterDto _b = PartyData.Character(12, 102, sellGold: 1200);
+        private readonly UserEquipCharacterDto _inDeck = PartyData.Character(13, 103, sellGold: 50);
+        private readonly UserEquipCharacterDto _locked = PartyData.Character(14, 104, sellGold: 70);
+
+        private UIPartySellManager OpenSellScreen(int gold)
+        {
+            _locked.Lock = true;
+            PartyData.Login(new[] { _a, _b, _inDeck, _locked }, new[] { PartyData.Deck(1, "一番隊", _inDeck) }, _inDeck.Id, gold);
+            new GameObject("CharacterIconManager").AddComponent<CharacterIconManager>().SceneType = CharacterIconManager.Scene.PartySell;
+            var manager = new GameObject("UIPartySellManager").AddComponent<UIPartySellManager>();
+            PartyHost.Wait(() => Icons(manager).Length == 4, "no character list");
+            return manager;
+        }
+
+        private static CharacterIconController[] Icons(UIPartySellManager manager)
+        {
+            return manager.UIScrollViewController.GetComponentsInChildren<CharacterIconController>();
+        }
+
+        private static void Tap(UIPartySellManager manager, UserEquipCharacterDto character)
+        {
+            Icons(manager).Single(x => x.UserEquipCharacter == character).Button.onClick.Invoke();
+        }
+
+        [Fact]
+        public void SellingTheChosenCharactersAddsTheirGoldAndTakesThemOut()
+        {
+            using (var host = new PartyHost())
+            {
+                var manager = OpenSellScreen(1000);
+
+                Tap(manager, _a);
+                Tap(manager, _b);
+                Assert.Equal("1500", manager.GetGoldText.text);
+                Assert.Equal("2500", manager.TotalGoldText.text);
+                Assert.Equal("<color=yellow>2</color>/10", manager.SelectCountText.text);
+
+                manager.ExecuteButton.onClick.Invoke();
+                var notice = NoticeManager.Instance.NoticeShortController;
+                PartyHost.Wait(() => notice.gameObject.activeSelf && notice.TitleText.text == "売却確認", "no confirm");
+                Assert.Contains("<color=yellow>2体</color>", notice.DetailText.text);
+                Assert.Contains("1,500", notice.DetailText.text);
+                notice.OkButton.onClick.Invoke();
+                notice.OnHideEnd();
+
+                PartyHost.Wait(() => GlobalObject.Instance.UserInfo.Gold == 2500, "gold not added");
+                Assert.Equal(new long[] { 13, 14 }, GlobalObject.Instance.UserEquipCharacters.Select(x => x.Id).OrderBy(x => x));
+                Assert.Single(host.Requested("/api/PartyApi/Sell"));
+                Assert.Empty(CharacterIconManager.Instance.SelectedCharacters);
+                Assert.Equal("0", manager.GetGoldText.text);
+                Assert.Empty(Player.Exceptions);
+            }
+        }
+
+        [Fact]
+        public void GoldStopsAtTheCap()
+        {
+            using (var host = new PartyHost())
+            {
+                var manager = OpenSellScreen(99999500);
+
+                Tap(manager, _a);
+                Tap(manager, _b);
+                Assert.Equal("99999999", manager.TotalGoldText.text);
+
+                // The cap warning comes first, then the sale's own confirmation.
+                manager.ExecuteButton.onClick.Invoke();
+                var notice = NoticeManager.Instance.NoticeShortController;
+                PartyHost.Wait(() => notice.gameObject.activeSelf && notice.DetailText.text.Contains("ゴルドは99,999,999以上増加しません。"), "no cap warning");
+                notice.OkButton.onClick.Invoke();
+                notice.OnHideEnd();
+                PartyHost.Wait(() => notice.gameObject.activeSelf && notice.TitleText.text == "売却確認", "no confirm");
+                notice.OkButton.onClick.Invoke();
+                notice.OnHideEnd();
+
+                PartyHost.Wait(() => GlobalObject.Instance.UserInfo.Gold == 99999999, "gold not capped");
+            }
+        }
+
+        [Theory]
+        [InlineData(13, "パーティに編成中のため、")]
+        [InlineData(14, "ロックされているため、")]
+        public void DeckMembersAndLockedCharactersAreNotSold(long id, string reason)
+        {
+            using (var host = new PartyHost())
+            {
+                var manager = OpenSellScreen(1000);
+
+                Tap(manager, GlobalObject.Instance.UserEquipCharacters.Single(x => x.Id == id));
+
+                var notice = NoticeManager.Instance.NoticeShortController;
+                PartyHost.Wait(() => notice.DetailText.text != "", "no notice");
+                Assert.Equal("売却できません", notice.TitleText.text);
+                Assert.StartsWith(reason, notice.DetailText.text);
+                Assert.Empty(CharacterIconManager.Instance.SelectedCharacters);
+            }
+        }
+    }
+}
