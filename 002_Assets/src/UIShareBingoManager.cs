@@ -73,9 +73,9 @@ public partial class UIShareBingoManager : SingletonMonoBehaviour<UIShareBingoMa
             SwitchPanel(Panel.BingoCard);
         }).AddTo(this);
 
-        // Only an array skips the Progress filter; any other sequence keeps just details in
-        // Progress status.
-        var shareBingoQuestDetails = shareBingoQuestDetail as ShareBingoQuestDetailDto[] ?? shareBingoQuestDetail.Where(x => 
+        // The progress list holds only the opened details; a panel opened later is added to it
+        // by AddShareBingoPrefab.
+        var shareBingoQuestDetails = shareBingoQuestDetail.Where(x => 
                 x.ShareBingoQuestStatus == ShareBingoQuestStatus.開封済み).ToArray();
         if (shareBingoQuestDetail == null || !shareBingoQuestDetails.Any()) {
             yield break;

@@ -27,13 +27,14 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return button == 0 && StandIn.Player.Tapped; }
     }
 
-    // Location is off on this device, as when the user has not allowed it.
+    // Location is off on this device, as when the user has not allowed it, unless the host turns it
+    // on (StandIn.Player.LocationEnabled): then it runs at once, at latitude and longitude 0.
     public class LocationService
     {
-        public bool isEnabledByUser { get { return false; } }
+        public bool isEnabledByUser { get { return StandIn.Player.LocationEnabled; } }
         public LocationServiceStatus status { get; private set; } = LocationServiceStatus.Stopped;
         public LocationInfo lastData { get { return new LocationInfo(); } }
-        public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters) { status = LocationServiceStatus.Failed; }
+        public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters) { status = isEnabledByUser ? LocationServiceStatus.Running : LocationServiceStatus.Failed; }
         public void Stop() { status = LocationServiceStatus.Stopped; }
     }
 

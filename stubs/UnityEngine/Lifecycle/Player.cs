@@ -31,6 +31,9 @@ namespace UnityEngine.StandIn
         public static IReadOnlyList<Exception> Exceptions { get { return exceptions; } }
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
 
+        // The device's location service is on (off by default, as Reset leaves it).
+        public static bool LocationEnabled { get; set; }
+
         // Application.Quit was called (the host may end its loop).
         public static bool QuitRequested { get; internal set; }
 
@@ -166,6 +169,7 @@ namespace UnityEngine.StandIn
             SceneManager.activeScene = "";
             QuitRequested = false;
             tapFrame = -1;
+            LocationEnabled = false;
             PlayerPrefs.Forget();
             Time.timeScale = 1f;
         }
