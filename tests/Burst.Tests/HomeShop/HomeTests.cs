@@ -1,0 +1,85 @@
+using System;
+using Burst.Shared.Common;
+using Burst.Shared.Dto.User;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+
+namespace Burst.Tests.HomeShop
+{
+    public class HomeTests : IDisposable
+    {
+        public void Dispose()
+        {
+            HomeShopHost.End();
+        }
+
+        private static UIHomeManager OpenHome(UserInfoDto userInfo)
+        {
+            HomeShopHost.StartSignedIn(userInfo);
+            // Kept across scenes from the start: the clock, the sub menus, sound and voice.
+            new GameObject("NtpDateTime").AddComponent<NtpDateTime>();
+            new GameObject("GlobalNavigatorSubMenu").AddComponent<GlobalNavigatorSubMenuManager>();
+            new GameObject("GlobalAudioMixer").AddComponent<GlobalAudioMixer>();
+            new GameObject("BgmController").AddComponent<BgmController>();
+            new GameObject("VoiceController").AddComponent<VoiceController>();
+            // The home scene: its login bonus dialogs, and the comeback list, hidden until opened.
+            new GameObject("LoginBonusManager").AddComponent<LoginBonusManager>();
+            var home = new GameObject("UIHomeManager").AddComponent<UIHomeManager>();
+            home.ComebackLoginBonusListController.gameObject.SetActive(false);
+            // The comeback button sits in its own frame, which home shows only for a comeback.
+            home.ComebackLoginBonusListButton.transform.SetParent(new GameObject("ComebackFrame").transform, false);
+            return home;
+        }
+
+        /// <summary>
+        /// Home takes AP, friends and news from the server's home data, badges the mail button,
+        /// and opens the queued helper notice; its OK credits the points, capped at 99999999.
+        /// </summary>
+        [Fact]
+        public void HomeShowsTheServersHomeDataAndCreditsHelperPointsUpToTheCap()
+        {
+            var home = OpenHome(new UserInfoDto { Uid = 5, ActionPoint = 1, MaxActionPoint = 50, GachaPoint = 99999990 });
+
+            var notice = NoticeManager.Instance.NoticeShortController;
+            Assert.True(Player.RunUntil(() => notice.gameObject.activeSelf, 20), "no notice");
+            Assert.Equal(37, GlobalObject.Instance.UserInfo.ActionPoint);
+            Assert.Equal(new[] { 7, 8 }, GlobalObject.Instance.FriendUids);
+            Assert.True(home.MailButton.GetComponent<Animator>().GetBool("Badge"));
+            Assert.False(home.PresentBoxButton.GetComponent<Animator>().GetBool("Badge"));
+            Assert.Equal("助っ人として選択されました", notice.TitleText.text);
+            Assert.Contains("99999990→<color=yellow>99999999</color>", notice.DetailText.text);
+
+            HomeShopHost.PressOk(notice);
+
+            Assert.Equal(99999999, GlobalObject.Instance.UserInfo.GachaPoint);
+            Assert.True(ActionPointHealer.Enable);
+            Assert.Empty(Player.Exceptions);
+        }
+        /// <summary>
+        /// In the tutorial, home goes by the server's tutorial state: the party step goes on in
+        /// the fusion scene without showing home, and a state home has no step for goes back to
+        /// the top.
+        /// </summary>
+        [Theory]
+        [InlineData(AppCode.TutorialState.PartyMemberChange, "PartyFusionScene", null)]
+        [InlineData(AppCode.TutorialState.InputNickname, "TopScene", "TOPへ")]
+        public void TutorialStateDecidesWhereHomeGoes(AppCode.TutorialState state, string scene, string okText)
+        {
+            var home = OpenHome(new UserInfoDto { Uid = 5 });
+            GlobalObject.Instance.TutorialUser.TutorialStatus = state;
+            new GameObject("TutorialStateManager").AddComponent<TutorialStateManager>();
+
+            if (okText != null)
+            {
+                var notice = NoticeManager.Instance.NoticeShortController;
+                Assert.True(Player.RunUntil(() => notice.gameObject.activeSelf, 20), "no notice");
+                Assert.Equal(okText, notice.OKButtonText.text);
+                HomeShopHost.PressOk(notice);
+            }
+
+            Assert.True(Player.RunUntil(() => HomeShopHost.LoadedScene == scene, 20), "no load of " + scene);
+            Assert.False(ActionPointHealer.Enable);
+        }
+    }
+}
