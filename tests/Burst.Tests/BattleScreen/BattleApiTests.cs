@@ -19,16 +19,8 @@ namespace Burst.Tests.BattleScreen
         public void CreateBattleKeepsTheServersBattleAndGoesToPreBattleScene()
         {
             BeginOnBattleData();
-            new GameObject("JunkManager").AddComponent<JunkManager>();
-            var quests = new GameObject("QuestSelect").AddComponent<QuestSelectManager>();
-            quests.enabled = false;
-            // The quest select screen's state once the player has picked a main quest.
-            typeof(QuestSelectManager).GetProperty("SelectedQuestType").SetValue(quests, QuestType.メイン);
-            quests.SelectedQuest = new QuestMasterDto { StageId = 5, AreaId = 3 };
-            quests.SelectedDeckId = 2;
-            Player.Step();
+            var api = SelectMainQuest();
             var exceptions = Player.Exceptions.Count;
-            var api = new GameObject("BattleApi").AddComponent<BattleApiController>();
 
             api.OnLoad(new QuestHelperDto { HelperUid = 2002, FriendPoint = 20, LeaderCharacter = new UserEquipCharacterDto { Id = 7, CharacterId = 31 } });
 
@@ -46,6 +38,36 @@ namespace Burst.Tests.BattleScreen
             Assert.Equal(exceptions, Player.Exceptions.Count);
         }
 
+        /// <summary>
+        /// A battle the server refused: short of AP the AP recovery is offered; a bad deck or a
+        /// quest out of its period is told with the server's message, the latter sending the player
+        /// home. No battle is kept.
+        /// </summary>
+        [Theory]
+        [InlineData("data-ap", "AP回復", null, null)]
+        [InlineData("data-deck", "クエスト失敗", "デッキが不正です", null)]
+        [InlineData("data-closed", "クエスト失敗", "クエストの期間外です", "HomeScene")]
+        public void ARefusedBattleIsToldAndNotKept(string dataFolder, string title, string message, string sceneAfterOk)
+        {
+            BeginOnBattleData(dataFolder);
+            var api = SelectMainQuest();
+
+            api.OnLoad();
+
+            var notice = NoticeManager.Instance.NoticeShortController;
+            Assert.True(Player.RunUntil(() => notice.gameObject.activeSelf, 10), "no notice");
+            Assert.Equal(title, notice.TitleText.text);
+            if (message != null) Assert.Equal(message, notice.DetailText.text);
+            Assert.Null(BattleDataHolder.Instance);
+            if (sceneAfterOk != null)
+            {
+                notice.OkButton.onClick.Invoke();
+                notice.OnHideEnd();
+                Assert.True(Player.RunUntil(() => Player.SceneLoads.Contains(sceneAfterOk), 5), "no " + sceneAfterOk);
+            }
+            Assert.DoesNotContain("PreBattleScene", Player.SceneLoads);
+        }
+
         [Fact]
         public void ContinueTakesTheServersUserInfoThenContinues()
         {
@@ -58,6 +80,27 @@ namespace Burst.Tests.BattleScreen
             Assert.True(Player.RunUntil(() => continued > 0, 10), "no continue");
             Assert.Equal(4, GlobalObject.Instance.UserInfo.Diamond);
             Assert.Equal(new[] { "/api/BattleApi/ContinueBattle 200" }, Requests("/api/BattleApi/ContinueBattle"));
+        }
+
+        [Fact]
+        public void AFailedContinueOffersARetryAndItsCancelLeadsToTheRetire()
+        {
+            BeginOnBattleData("data-closed");
+            var manager = BuildBattle();
+            var continued = 0;
+            var cancelled = 0;
+
+            manager.BattleContinueApiController.OnLoad(() => continued++, () => cancelled++);
+
+            var notice = NoticeManager.Instance.NoticeShortController;
+            Assert.True(Player.RunUntil(() => notice.gameObject.activeSelf, 10), "no notice");
+            Assert.Equal("リトライ", notice.OKButtonText.text);
+            notice.CancelButton.onClick.Invoke();
+            notice.OnHideEnd();
+
+            Assert.True(Player.RunUntil(() => cancelled > 0, 5), "cancel did not lead on");
+            Assert.Equal(0, continued);
+            Assert.Equal(7, GlobalObject.Instance.UserInfo.Diamond);
         }
 
         [Fact]
@@ -89,6 +132,19 @@ namespace Burst.Tests.BattleScreen
             Assert.Equal(4711, QuestResultDataHolder.Instance.QuestResult.BattleId);
             Assert.Contains(GlobalObject.Instance.UserEquipCharacters, x => x.Id == 77);
             Assert.Equal(new[] { "/api/QuestApi/QuestResult 200" }, Requests("/api/QuestApi/QuestResult"));
+        }
+
+        /// <summary>The quest select screen's state once the player has picked a main quest, and its battle API.</summary>
+        private static BattleApiController SelectMainQuest()
+        {
+            new GameObject("JunkManager").AddComponent<JunkManager>();
+            var quests = new GameObject("QuestSelect").AddComponent<QuestSelectManager>();
+            quests.enabled = false;
+            typeof(QuestSelectManager).GetProperty("SelectedQuestType").SetValue(quests, QuestType.メイン);
+            quests.SelectedQuest = new QuestMasterDto { StageId = 5, AreaId = 3 };
+            quests.SelectedDeckId = 2;
+            Player.Step();
+            return new GameObject("BattleApi").AddComponent<BattleApiController>();
         }
     }
 }
