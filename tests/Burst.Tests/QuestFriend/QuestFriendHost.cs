@@ -28,6 +28,8 @@ namespace Burst.Tests.QuestFriend
             Begin();
             StartHost.Serve(dataRoot ?? DataRoot);
             new GameObject("VoiceController").AddComponent<VoiceController>();
+            new GameObject("NtpDateTime").AddComponent<NtpDateTime>();
+            new GameObject("SystemSeController").AddComponent<SystemSeController>();
             GlobalObject.Instance.Set(
                 new TutorialUserDto { Uid = Uid, TutorialStatus = TutorialState.End },
                 new UserInfoDto { Uid = Uid, Nickname = "テスター", ActionPoint = 30, MaxActionPoint = 50, MaxDeckCost = 40, MaxCharacterCount = 100, MaxFriendCount = 50, FreeDiamond = 5, GachaPoint = 1000 },
