@@ -524,6 +524,8 @@ public partial class UIPartyDeckManager : SingletonMonoBehaviour<UIPartyDeckMana
         PartyNameChangeButton.onClick.AddListener(OnClickPartyNameChange);
         // PartyName is seeded from the shown deck before any panel can read it.
         PartyNameText.text = PartyName.Value = SingletonMonoBehaviour<GlobalObject>.Instance.UserDecks.First(x => x.DeckId == CurrentDeckId.Value).Name;
+        // A rename made on the name panel shows on the party panel too.
+        PartyName.Subscribe(x => PartyNameText.text = x).AddTo(this);
 
         CurrentMode.Subscribe(currentMode =>
         {

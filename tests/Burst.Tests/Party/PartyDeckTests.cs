@@ -160,7 +160,7 @@ namespace Burst.Tests.Party
                 nameChange.Button.onClick.Invoke();
 
                 PartyHost.Wait(() => GlobalObject.Instance.UserDecks[0].Name == "新選組", "name not saved");
-                Assert.Equal("新選組", manager.PartyName.Value);
+                Assert.Equal("新選組", manager.PartyNameText.text);
                 Assert.Single(host.Requested("/api/PartyApi/ChangeName"));
                 Assert.Equal("二番隊", GlobalObject.Instance.UserDecks[1].Name);
             }
