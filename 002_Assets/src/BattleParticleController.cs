@@ -36,7 +36,7 @@ public class BattleParticleController : MonoBehaviour
             .Subscribe(x =>
             {
                 // Waits each frame until every collected system has stopped before it finishes.
-                if (_particleSystems.All(p => p.isStopped) == false)
+                if (_particleSystems == null || _particleSystems.All(p => p.isStopped) == false)
                 {
                     return;
                 }
