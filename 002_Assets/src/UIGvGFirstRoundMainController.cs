@@ -184,13 +184,15 @@ public class UIGvGFirstRoundMainController : UIAbstractGvGFirstRoundController
     
     private void Start()
     {
-        // Each mode change pairs the previous and new mode (Buffer(2,1)), hides the old panel,
-        // then shows the new one. Switch() drops an unfinished transition when a newer change
+        // Each mode change pairs the previous and new mode (Buffer(2,1); the lone last mode that
+        // the buffer hands on when the screen goes is no change), hides the old panel, then shows
+        // the new one. Switch() drops an unfinished transition when a newer change
         // arrives, so only the latest pair finishes; the cancel checks after each await stop a
         // superseded coroutine from recolouring buttons or setting the header.
         this.ObserveEveryValueChanged(x => x.CurrentMode.Value)
             .StartWith(CurrentMode.Value)
                 .Buffer(2, 1)
+                .Where(x => x.Count == 2)
                     .Select(x => new Tuple<GvGFirstRoundDisplay, GvGFirstRoundDisplay>(
                         x[0], x[1]))
                         .Select(x => Observable.Concat(

@@ -32,8 +32,11 @@ public class UIGvGSecondRoundResultManager : SingletonMonoBehaviour<UIGvGSecondR
 
     private IEnumerator Start()
     {
+        // The result comes from the holder the battle left, as in the first round's result.
+        _secondResultDto = SingletonMonoBehaviour<GvGSecondRoundResultDataHolder>.Instance.SecondRoundResult;
         var prefabController = Instantiate(HeaderPrefab, HeaderPanel, false)
             .GetComponent<GvGSecondRoundHeaderPrefabController>();
+        prefabController.SetResultData(_secondResultDto);
 
         yield return Observable.FromCoroutine(() => SingletonMonoBehaviour<GlobalNavigatorController>.Instance.ShowScene())
             .StartAsCoroutine();
