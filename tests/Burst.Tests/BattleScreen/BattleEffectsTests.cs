@@ -41,7 +41,7 @@ namespace Burst.Tests.BattleScreen
             var gauge = new GameObject("UIEnemy").AddComponent<UIEnemyController>();
             Assert.True(Player.RunUntil(() => gauge.EnemyNameLabel.text == "スライム", 5), "no target shown");
             Assert.Equal("100", gauge.EnemyHpLabel.text);
-            var enemy = manager.Enemies.Single();
+            var enemy = manager.Enemies.Single(x => x.Character.DeckPosition == DeckPosition.Position1);
 
             foreach (var damage in new[] { -120, -60 })
             {
