@@ -27,16 +27,13 @@ namespace Burst.Tests.QuestFriend
             };
         }
 
-        private static QuestSelectManager OpenTypes(int actionPoint, int maxActionPoint, int diamonds)
+        /// <summary>The quest select scene (or the sanctuary's) as it is loaded, prepared first.</summary>
+        private static T Scene<T>(System.Action<T> prepare = null) where T : QuestSelectManager
         {
-            BeginOnQuestFriendData(decks: new[] { Deck(1, 35), Deck(2, 45) });
-            GlobalObject.Instance.UserInfo.ActionPoint = actionPoint;
-            GlobalObject.Instance.UserInfo.MaxActionPoint = maxActionPoint;
-            GlobalObject.Instance.UserInfo.FreeDiamond = diamonds;
             new GameObject("JunkManager").AddComponent<JunkManager>();
             var scene = new GameObject("QuestSelectScene");
             scene.SetActive(false);
-            var manager = scene.AddComponent<QuestSelectManager>();
+            var manager = scene.AddComponent<T>();
             // As the scene holds them: only the mode select panel is shown at first.
             foreach (var panel in new Component[] { manager.QuestTypeSelect, manager.EventSchedule, manager.MainQuestSelect, manager.MainAreaSelect,
                          manager.EventQuestSelect, manager.EventAreaSelect, manager.QuestHelperSelect, manager.QuestSelectDeckSelect,
@@ -44,8 +41,19 @@ namespace Burst.Tests.QuestFriend
                 panel.gameObject.SetActive(false);
             manager.MainAreaSelect.AreaSelectPrefab = manager.EventAreaSelect.AreaSelectPrefab = AreaPrefab();
             manager.QuestHelperSelect.HelperSelectPrefab = HelperPrefab();
+            prepare?.Invoke(manager);
             scene.SetActive(true);
             Player.Step();
+            return manager;
+        }
+
+        private static QuestSelectManager OpenTypes(int actionPoint, int maxActionPoint, int diamonds)
+        {
+            BeginOnQuestFriendData(decks: new[] { Deck(1, 35), Deck(2, 45) });
+            GlobalObject.Instance.UserInfo.ActionPoint = actionPoint;
+            GlobalObject.Instance.UserInfo.MaxActionPoint = maxActionPoint;
+            GlobalObject.Instance.UserInfo.FreeDiamond = diamonds;
+            var manager = Scene<QuestSelectManager>();
 
             manager.QuestModeSelect.SoloPlay.onClick.Invoke();
             Assert.True(Player.RunUntil(() => manager.QuestTypeSelect.gameObject.activeSelf && !manager.QuestModeSelect.gameObject.activeSelf, 10), "no type select");
@@ -144,6 +152,34 @@ namespace Burst.Tests.QuestFriend
             Assert.True(Player.RunUntil(() => manager.EventAreaSelect.gameObject.activeSelf && manager.EventAreaSelect.ScrollView.ContentCount == 1, 10), "no event areas");
             Assert.Equal(QuestType.イベント, manager.SelectedQuestType);
             Assert.Equal("収穫祭の畑", Object.FindObjectsOfType<MainAreaSelectPrefabController>().Single().QuestTitleName.text);
+        }
+
+        [Fact]
+        public void TheSanctuaryShowsItsEndAndListsItsStagesStraightFromTheModeAndBack()
+        {
+            BeginOnQuestFriendData();
+            var manager = Scene<SanctuaryQuestSelectManager>(x =>
+            {
+                var panel = new GameObject("SanctuaryModeSelect");
+                panel.transform.SetParent(x.transform, false);
+                panel.AddComponent<CanvasGroup>();
+                x.QuestModeSelect = panel.AddComponent<SanctuaryQuestModeSelectController>();
+                x.EventQuestSelect.EventQuestStageSelectPrefab = Resources.Load<GameObject>("Prefabs/QuestSelect/EventStagePrefab");
+                x.EventQuestSelect.EventQuestStageSelectPrefab.AddComponent<EventQuestSelectPrefabController>();
+            });
+            var mode = (SanctuaryQuestModeSelectController)manager.QuestModeSelect;
+            Assert.True(Player.RunUntil(() => mode.EndDateText.text != "", 10), "no sanctuary top");
+            Assert.Equal("04/05 18:30まで", mode.EndDateText.text);
+            Assert.Equal(GvGSanctuaryType.光の聖域, manager.SelectedSanctuaryType);
+
+            mode.SoloPlay.onClick.Invoke();
+            Assert.True(Player.RunUntil(() => manager.EventQuestSelect.ScrollView.ContentCount == 1, 10), "no sanctuary stages");
+            Assert.Equal(QuestType.聖域, manager.SelectedQuestType);
+            Assert.Equal("光の聖域", manager.EventQuestSelect.ScrollView.GetComponentInChildren<EventQuestSelectPrefabController>().Title.text);
+
+            Assert.True(Player.RunUntil(() => !mode.gameObject.activeSelf, 10), "mode select still shown");
+            manager.EventQuestSelect.BackButtonAction();
+            Assert.True(Player.RunUntil(() => mode.gameObject.activeSelf && !manager.EventQuestSelect.gameObject.activeSelf, 10), "not back to the mode");
         }
 
         [Theory]
