@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Reflection;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.User;
 using UnityEngine;
@@ -9,9 +11,19 @@ namespace Burst.Tests.HomeShop
 {
     public class HomeTests : IDisposable
     {
+        /// <summary>Home plays its music: the player's music state goes back to none, as at a fresh start.</summary>
         public void Dispose()
         {
             HomeShopHost.End();
+            foreach (var name in new[] { "_playingBgm", "_preparingBgm", "_playingGroup", "Source" })
+            {
+                typeof(BgmController).GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, null);
+            }
+
+            foreach (var name in new[] { "BgmObjects", "_loadedClip" })
+            {
+                ((IDictionary)typeof(BgmController).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+            }
         }
 
         private static UIHomeManager OpenHome(UserInfoDto userInfo)
