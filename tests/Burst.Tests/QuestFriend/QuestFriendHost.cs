@@ -45,6 +45,7 @@ namespace Burst.Tests.QuestFriend
         protected static string Answers(params (string path, object data, Type signedAs)[] answers)
         {
             var root = Directory.CreateTempSubdirectory("burst-questfriend").FullName;
+            AnswerFolders.Add(root);
             foreach (var (path, data, signedAs) in answers)
             {
                 var file = Path.Combine(root, path + ".json");
@@ -53,6 +54,15 @@ namespace Burst.Tests.QuestFriend
                 if (signedAs != null) File.WriteAllText(file + ".dto", signedAs.FullName);
             }
             return root;
+        }
+
+        private static readonly System.Collections.Generic.List<string> AnswerFolders = new System.Collections.Generic.List<string>();
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            AnswerFolders.ForEach(x => Directory.Delete(x, true));
+            AnswerFolders.Clear();
         }
 
         /// <summary>Answers the notice's button, as the end of its hide animation does.</summary>
