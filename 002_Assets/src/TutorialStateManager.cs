@@ -260,8 +260,7 @@ public class TutorialStateManager : SingletonMonoBehaviour<TutorialStateManager>
 
         var globalNavigatorController = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
 
-        // Loads the raid exchange scene and then the raid mode scene from its callback, so the two
-        // loads run one after the other.
+        // Loads the raid exchange scene; its back button leads to the raid mode scene.
         globalNavigatorController.LoadScene("RaidExchangeScene", 0f, 
             () =>
             {

@@ -22,6 +22,7 @@ public class UISkillController : AbstractUIMenuController
             yield return null;
         }
 
+        Init();
         // スキル状態の変更を購読する
         UiRootManager.CommandControllers.Where(x => x.IsReady)
             .Select(x => x.IsSkill.DistinctUntilChanged())
