@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using Burst.Shared.Common;
 using Burst.Shared.Dto.User;
@@ -68,6 +69,42 @@ namespace Burst.Tests.HomeShop
             Assert.True(ActionPointHealer.Enable);
             Assert.Empty(Player.Exceptions);
         }
+
+        /// <summary>
+        /// The battle menu takes the server's notices: the raid with its deck monitors red, the
+        /// closed arena grey, a quest or raid notice badges the battle button. Opened, the panel
+        /// rises and shows both notices without the badge; closed, it drops and the badge is back.
+        /// </summary>
+        [Fact]
+        public void BattleMenuShowsTheServersBattleNotices()
+        {
+            var home = OpenHome(new UserInfoDto { Uid = 5 });
+            var menu = home.UIHomeBattleMenuController;
+            menu.BattleMenuPanel.transform.localPosition = new Vector3(0f, -400f);
+            menu.UIHomeBattleNoticePrefabControllers = new[] { "Quest", "Raid" }.Select(x => new GameObject(x).AddComponent<UIHomeBattleNoticePrefabController>()).ToArray();
+            var badge = menu.BattleButton.GetComponent<Animator>();
+
+            Assert.True(Player.RunUntil(() => badge.GetBool("Badge"), 20), "no badge");
+            Assert.Equal(Color.red, menu.RaidButtonMonitorImage.color);
+            Assert.Equal(Color.gray, menu.ArenaButtonMonitorImage.color);
+            Assert.False(menu.ArenaButton.enabled);
+            Assert.True(menu.QuestButton.enabled);
+            Assert.Equal(3, GlobalObject.Instance.UseRaidBattleDeck.DeckId);
+
+            menu.BattleButton.onClick.Invoke();
+            Assert.True(Player.RunUntil(() => !menu.BattleButton.interactable, 5), "not opened");
+            Assert.False(badge.GetBool("Badge"));
+            Assert.Equal(0f, menu.BattleMenuPanel.transform.localPosition.y);
+            Assert.Equal(new[] { "イベント開催中", "ボス出現中" }, menu.UIHomeBattleNoticePrefabControllers.Select(x => x.Text.text));
+
+            menu.CloseButton.onClick.Invoke();
+            Assert.True(Player.RunUntil(() => menu.BattleButton.interactable, 5), "not closed");
+            Assert.Equal(-400f, menu.BattleMenuPanel.transform.localPosition.y);
+            Assert.True(badge.GetBool("Badge"));
+            Assert.All(menu.UIHomeBattleNoticePrefabControllers, x => Assert.False(x.gameObject.activeSelf));
+            Assert.Empty(Player.Exceptions);
+        }
+
         /// <summary>
         /// In the tutorial, home goes by the server's tutorial state: the party step goes on in
         /// the fusion scene without showing home, and a state home has no step for goes back to
