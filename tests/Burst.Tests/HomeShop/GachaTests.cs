@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Burst.Shared.Common;
+using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.User;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -94,6 +95,62 @@ namespace Burst.Tests.HomeShop
             Assert.Equal(enabled, multi.IsButtonEnable);
             Assert.Equal(enabled, multi.Button.interactable);
             Assert.Equal(points.ToString(), gacha.CurrentFriendPointText.text);
+        }
+
+        /// <summary>
+        /// A draw with more characters than the box holds offers the box extension instead; with
+        /// the diamonds for it and confirmed, the server's new limit and balances are taken.
+        /// </summary>
+        [Fact]
+        public void DrawWithAnOverfullBoxExtendsTheBoxByTheServersAnswer()
+        {
+            var over = OpenOverfullBox(10);
+            Assert.Equal("所持上限オーバー", over.TitleText.text);
+            Assert.EndsWith("所持数 <color=yellow>2</color>/1", over.DetailText.text);
+            Assert.Equal("BOX拡張", over.OtherButtonText.text);
+            over.OtherButton.onClick.Invoke();
+            over.OnHideEnd();
+
+            var notice = NoticeManager.Instance.NoticeShortController;
+            Assert.True(Player.RunUntil(() => notice.gameObject.activeSelf, 5), "no confirmation");
+            Assert.EndsWith("キャラクターBOXを5枠拡張しますか？", notice.DetailText.text);
+            HomeShopHost.PressOk(notice);
+
+            Assert.True(Player.RunUntil(() => notice.gameObject.activeSelf && notice.DetailText.text.Contains("現在"), 5), "no result");
+            Assert.EndsWith("現在のキャラクターBOX：1→<color=yellow>6</color>", notice.DetailText.text);
+            Assert.Equal(6, GlobalObject.Instance.UserInfo.MaxCharacterCount);
+            Assert.Equal(7, GlobalObject.Instance.UserInfo.Diamond);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>The diamond gacha with two characters in a box of one; a draw tapped opens the box-over notice.</summary>
+        private static CharacterOverNoticeShortController OpenOverfullBox(int diamonds)
+        {
+            var gacha = OpenGacha(AppCode.GachaType.Diamond, new UserInfoDto { Uid = 9, FreeDiamond = diamonds / 2, PaidDiamond = diamonds - diamonds / 2, MaxCharacterCount = 1 });
+            GlobalObject.Instance.UserEquipCharacters = new long[] { 1, 2 }.Select(id => new UserEquipCharacterDto { Id = id, CharacterMasterDto = new CharacterMasterDto() }).ToArray();
+            var over = new GameObject("CharacterOverNoticeManager").AddComponent<CharacterOverNoticeManager>().CharacterOverNoticeShortController;
+            Player.Step();
+            gacha.GachaBuyButtonControllers[0].Button.onClick.Invoke();
+            return over;
+        }
+
+        /// <summary>Short of the three diamonds, the box extension offers the shop and asks nothing of the server.</summary>
+        [Fact]
+        public void BoxExtensionShortOfDiamondsOffersTheShop()
+        {
+            var over = OpenOverfullBox(2);
+            var overlay = new GameObject("GlobalNavigatorOverlay").AddComponent<GlobalNavigatorOverlayManager>();
+            Player.Step();
+            over.OtherButton.onClick.Invoke();
+            over.OnHideEnd();
+
+            var notice = NoticeManager.Instance.NoticeShortController;
+            Assert.True(Player.RunUntil(() => notice.gameObject.activeSelf, 5), "no notice");
+            Assert.Equal("ダイヤ不足", notice.TitleText.text);
+            Assert.EndsWith("（ダイヤ所持数：<color=yellow>2</color>個）", notice.DetailText.text);
+            HomeShopHost.PressOk(notice);
+            Assert.True(overlay.AgeVerificationPanelController.gameObject.activeSelf);
+            Assert.Equal(1, GlobalObject.Instance.UserInfo.MaxCharacterCount);
         }
     }
 }
