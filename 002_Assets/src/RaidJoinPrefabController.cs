@@ -54,7 +54,7 @@ public partial class RaidJoinPrefabController : MonoBehaviour
 		SetQuestNameAndJoinCount(dto.BattleMemberDtos.Count(), SingletonMonoBehaviour<UIRaidModeManager>.Instance.RaidMemberCounts[(Burst.Shared.Dto.Battle.Const.BattleConstBase.RaidQuestAreas)raidMaster.AreaId], raidMaster.Name);
 		var ticketMaster = SingletonMonoBehaviour<UIRaidModeManager>.Instance.UserTicketList.FirstOrDefault(x => x.QuestTicketMaster.Id == raidMaster.QuestTicketId);
 		//必要なチケット枚数は最小
-		var usedTicketCount = raidMaster.QuestTicketNum;
+		var usedTicketCount = raidMaster.QuestTicketNum / 2;
 		// FirstOrDefault returns null when the player holds no ticket of this type, and
 		// ticketMaster is read here without a check.
 		SetTicketLabel(ticketMaster.QuestTicketMaster.Name, usedTicketCount);
