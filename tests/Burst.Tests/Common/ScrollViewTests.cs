@@ -173,5 +173,63 @@ namespace Burst.Tests.Common
             Assert.Equal(new long[] { 4, 1 }, lowestFirst);
             Assert.Equal(new long[] { 1, 4 }, highestFirst);
         }
+
+        /// <summary>
+        /// The sort and filter panel itself: its toggles set the element, use and shown value, its
+        /// order button sorts by them and closes the panel; with no use toggle on, no use filter.
+        /// </summary>
+        [Fact]
+        public void SortPanelsTogglesAndOrderButtonSortTheCharactersAndCloseIt()
+        {
+            UserEquipCharacterDto Chara(long id, ElementType element, CharacterUseType use, int attack)
+            {
+                return new UserEquipCharacterDto { Id = id, AttackPower = attack, CharacterMasterDto = new CharacterMasterDto { Id = (int)id, Element = element, CharacterUseType = use } };
+            }
+            var global = GlobalObject.Instance;
+            global.UserEquipCharacters = new[] { Chara(1, ElementType.火, CharacterUseType.Fusion, 300), Chara(2, ElementType.水, CharacterUseType.Fusion, 500), Chara(3, ElementType.火, CharacterUseType.Sell, 100), Chara(4, ElementType.火, CharacterUseType.Fusion, 200) };
+            global.ResetSortConditions();
+            var overlay = new GameObject("GlobalNavigatorOverlay").AddComponent<GlobalNavigatorOverlayManager>();
+            var go = new GameObject("SortSelectPanel");
+            go.SetActive(false);
+            var panel = go.AddComponent<SortSelectPanelController>();
+            ToggleGroup Group(string name, int count)
+            {
+                var group = new GameObject(name).AddComponent<ToggleGroup>();
+                group.transform.SetParent(go.transform, false);
+                for (var value = 0; value < count; value++)
+                {
+                    var toggle = new GameObject(value.ToString()).AddComponent<Toggle>();
+                    toggle.group = group;
+                    toggle.transform.SetParent(group.transform, false);
+                }
+                return group;
+            }
+            panel.ElementToggleGroup = Group("Element", 7);
+            panel.ConditionToggleGroup = Group("Condition", 4);
+            panel.ConditionToggleGroup.allowSwitchOff = true;   // its toggles turn off, as the panel reads
+            panel.DisplayTypeToggleGroup = Group("Display", 12);
+            overlay.SortSelectPanel = go;
+            overlay.SetActiveSortSelectPanel(true);
+            Player.Step();
+            Toggle On(ToggleGroup group, int value) => group.GetComponentsInChildren<Toggle>().Single(x => x.name == value.ToString());
+
+            Assert.True(On(panel.ElementToggleGroup, 0).isOn);   // opened on the stored settings
+            On(panel.ElementToggleGroup, (int)ElementType.火).isOn = true;
+            On(panel.ConditionToggleGroup, (int)SortCondition.強化用).isOn = true;
+            On(panel.DisplayTypeToggleGroup, (int)SortDisplay.攻撃力).isOn = true;
+            for (var i = 0; i < 6; i++) Player.Step();
+            panel.OrderByDecendingButton.onClick.Invoke();
+
+            Assert.Equal(new long[] { 1, 4 }, global.TrimedByConditionCharacters.Select(x => x.Id));
+            Assert.False(go.activeSelf);
+            Assert.Equal(SortDisplay.攻撃力, global.SortDisplayReactiveProperty.Value);
+
+            overlay.SetActiveSortSelectPanel(true);
+            Assert.True(On(panel.ConditionToggleGroup, (int)SortCondition.強化用).isOn);   // reopened on the new settings
+            On(panel.ConditionToggleGroup, (int)SortCondition.強化用).isOn = false;
+            for (var i = 0; i < 6; i++) Player.Step();
+            Assert.Equal(new long[] { 1, 4, 3 }, global.TrimedByConditionCharacters.Select(x => x.Id));
+            Assert.Empty(Player.Exceptions);
+        }
     }
 }
