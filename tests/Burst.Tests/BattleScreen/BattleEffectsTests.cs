@@ -1,4 +1,5 @@
 using System.Linq;
+using Assets.Scripts.Core;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Battle.Core;
 using UnityEngine;
@@ -30,6 +31,37 @@ namespace Burst.Tests.BattleScreen
             Assert.True(sources.Single(x => x.name == "GuardBreakSeKey").isPlaying);
             Assert.False(sources.Single(x => x.name == "GuardAttackSeKey").isPlaying);
             Assert.Contains("/assetbundles/Android/battle/se/guard/guardbreak 200", Requests("/assetbundles/Android/battle/se/guard/guardbreak"));
+        }
+
+        /// <summary>
+        /// The battle's background shows the first battle's picture from its bundle; a chase
+        /// darkens it and brings up the speed lines, which go again with the base colour.
+        /// </summary>
+        [Fact]
+        public void TheBackgroundShowsTheBattlesPictureAndTheChaseColour()
+        {
+            BeginOnBattleData();
+            CreateBattleScene();
+            var background = BackGroundController.Instance;
+            Assert.True(Player.RunUntil(() => background.IsReady, 20), "background not loaded");
+            // As the scene holds them: the colour layers hidden, the chase one left faded out.
+            foreach (var layer in background.ColorObjects.Take(4)) layer.SetActive(false);
+            var chase = background.ColorObjects[3];
+            chase.GetComponent<SpriteRenderer>().color = new Color(0, 0, 0, 0f);
+
+            Assert.Equal("1", background.GetComponent<SpriteRenderer>().sprite.name);
+            Assert.Contains("/assetbundles/Android/battle/background/1 200", Requests("/assetbundles/Android/battle/background/1"));
+
+            background.OnChangeColor(BattleConst.BackGroundColorType.ChaseAction);
+            Assert.True(chase.activeSelf);
+            Assert.Equal(1f, chase.GetComponent<SpriteRenderer>().color.a);   // its scene alpha, undoing a fade-out
+            Assert.True(background.ColorObjects[4].activeSelf);
+
+            background.OnChangeColor(BattleConst.BackGroundColorType.基本);
+            Assert.False(background.ColorObjects[4].activeSelf);
+            Assert.True(Player.RunUntil(() => !chase.activeSelf, 2), "chase colour not faded out");
+            Assert.Equal(0f, chase.GetComponent<SpriteRenderer>().color.a);
+            Assert.DoesNotContain(Player.Exceptions, x => x.StackTrace.Contains(nameof(BackGroundController)));
         }
 
         [Fact]
