@@ -158,6 +158,52 @@ namespace Burst.Tests.QuestFriend
             Assert.True(Player.RunUntil(() => Player.SceneLoads.Contains(scene), 10), "not back to the quests");
         }
 
+        /// <summary>
+        /// From the missions through the damage summary to the luck drops: the title names a luck
+        /// event, the note tells whether luck found anything (in a multi quest, that all share it);
+        /// a multi quest with a rare drop shows the rare drops next, else the totals follow.
+        /// </summary>
+        [Theory]
+        [InlineData(false, 5, true, "ラックドロップ<color=yellow>+5イベント開催中</color>", "", "QuestResultTotalDrop")]
+        [InlineData(false, 0, false, "ラックドロップ", "※今回のバトルでラックでのドロップはありませんでした。", "QuestResultTotalDrop")]
+        [InlineData(true, 0, true, "ラックドロップ", "※ラックドロップは誰かが見つけると全員が獲得できます。", "QuestResultRareDrop")]
+        public void TheLuckDropsFollowTheDamageSummaryAndLeadToTheRareDropsOrTheTotals(bool multi, int addOnPlusLuck, bool luck, string title, string note, string next)
+        {
+            var result = Result(null);
+            result.IsMultiQuest = multi;
+            result.UserQuestResults[0].AddOnPlusLuck = addOnPlusLuck;
+            if (!luck) result.UserQuestResults[0].LuckItems = new QuestRewardItemDto[0];
+            result.DamagePointSummaries[DeckPosition.Position1] = new DamagePointSummaryDto { Character = new ItemDto { EquipCategory = EquipCategory.キャラクター, ItemId = 7, Name = "剣士" }, TotalDamagePoint = 500 };
+            var manager = Open(result);
+            var luckDrop = manager.QuestResultLuckDrop;
+            manager.QuestResultDamageSummary.DamageSummaryPrefab = Prefab<QuestResultDamageSummaryPrefabController>("DamageSummaryPrefab");
+            luckDrop.QuestResultLuckDropPrefab = Prefab<QuestResultLuckDropPrefabController>("LuckDropPrefab");
+            manager.QuestResultRareDrop.QuestResultRareDropPrefab = Prefab<QuestResultRareDropPrefabController>("RareDropPrefab");
+            luckDrop.NextButton.interactable = false;
+            manager.QuestResultRareDrop.NextButton.interactable = false;
+
+            manager.QuestResultEvidence.NextButton.onClick.Invoke();
+            Assert.True(Player.RunUntil(() => manager.QuestResultDamageSummary.gameObject.activeSelf, 10), "no damage summary");
+            Player.RunUntil(() => false, 0.5);   // the panel's switch ends
+            manager.QuestResultDamageSummary.SelfNextButton.onClick.Invoke();
+            Assert.True(Player.RunUntil(() => luckDrop.NextButton.interactable, 10), "no luck drops");
+
+            Assert.Equal(title, luckDrop.TitleText.text);
+            Assert.Equal(note, luckDrop.MultiCautionText.text);
+            Assert.Equal("テスター", luckDrop.MainPanel.GetComponentInChildren<QuestResultLuckDropPrefabController>().PlayerNameText.text);
+
+            luckDrop.NextButton.onClick.Invoke();
+            var nextPanel = next == "QuestResultTotalDrop" ? (Component)manager.QuestResultTotalDrop : manager.QuestResultRareDrop;
+            Assert.True(Player.RunUntil(() => nextPanel.gameObject.activeSelf && !luckDrop.gameObject.activeSelf, 10), "no " + next);
+            if (multi)
+            {
+                Assert.True(Player.RunUntil(() => manager.QuestResultRareDrop.NextButton.interactable, 10), "rare drops not shown");
+                manager.QuestResultRareDrop.NextButton.onClick.Invoke();
+                Assert.True(Player.RunUntil(() => manager.QuestResultTotalDrop.gameObject.activeSelf && !manager.QuestResultRareDrop.gameObject.activeSelf, 10), "no totals after the rare drops");
+            }
+            Assert.Equal(multi, manager.QuestResultRareDrop.IsGetRareItem);
+        }
+
         /// <summary>A prefab asset, outside the scene, carrying the row's controller.</summary>
         private static GameObject Prefab<T>(string name) where T : Component
         {
