@@ -78,7 +78,7 @@ namespace UnityEngine.StandIn
         // A blank asset (sprite, clip, material, prefab...) of the type; null for a type that cannot be made.
         internal static Object Asset(Type type, string name)
         {
-            if (type == typeof(GameObject) || type == typeof(Object)) return new GameObject(name, true) { isPlaceholder = true };
+            if (type == typeof(GameObject) || type == typeof(Object) || type == typeof(object)) return new GameObject(name, true) { isPlaceholder = true };
             if (typeof(Component).IsAssignableFrom(type))
             {
                 if (type.IsAbstract) return null;
