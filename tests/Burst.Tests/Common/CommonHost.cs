@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Burst.Tests.Start;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -38,6 +40,20 @@ namespace Burst.Tests.Common
         protected string[] Requests(string path)
         {
             return _requests.Where(x => x.StartsWith(path + " ")).ToArray();
+        }
+
+        /// <summary>The music's state is static, kept for the app's life: back to none playing, as at a fresh start.</summary>
+        protected static void ResetMusic()
+        {
+            foreach (var name in new[] { "_playingBgm", "_preparingBgm", "_playingGroup", "Source" })
+            {
+                typeof(BgmController).GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, null);
+            }
+
+            foreach (var name in new[] { "BgmObjects", "_loadedClip" })
+            {
+                ((IDictionary)typeof(BgmController).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+            }
         }
 
         protected static void Begin()

@@ -1,5 +1,3 @@
-using System.Collections;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -8,21 +6,6 @@ namespace Burst.Tests.Tutorial
 {
     public class OpeningTests : TutorialHost
     {
-        /// <summary>The music's state is static, kept for the app's life: a later test starts from none playing.</summary>
-        public override void Dispose()
-        {
-            base.Dispose();
-            foreach (var name in new[] { "_playingBgm", "_preparingBgm", "_playingGroup", "Source" })
-            {
-                typeof(BgmController).GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, null);
-            }
-
-            foreach (var name in new[] { "BgmObjects", "_loadedClip" })
-            {
-                ((IDictionary)typeof(BgmController).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
-            }
-        }
-
         /// <summary>
         /// The opening plays its own music and says it is over only after a second's wait and the
         /// music's three-second fade to silence.
