@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Linq;
+using Burst.Shared.Dto.MultiQuest;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
@@ -49,6 +51,42 @@ namespace Burst.Tests.BattleScreen
             Player.RunUntil(() => !order.gameObject.activeSelf, 2);
 
             Assert.False(order.gameObject.activeSelf);
+        }
+
+        /// <summary>
+        /// In a multi quest the order display shows a badge per player, last in order first, names
+        /// cut to three characters; the playing player's own badge shows the time left, the others
+        /// their number; a change of player moves the turn to the next badge.
+        /// </summary>
+        [Fact]
+        public void TheOrderDisplayShowsEachPlayerOfAMultiQuestAndFollowsTheTurn()
+        {
+            BeginOnBattleData();
+            new GameObject("MultiQuestPhotonManager").AddComponent<MultiQuestPhotonManager>().RoomUsers = new Dictionary<DeckPosition, RoomUserDto>
+            {
+                { DeckPosition.Position1, new RoomUserDto { Uid = Uid, OrderNumber = 1, UserName = "テスター" } },
+                { DeckPosition.Position2, new RoomUserDto { Uid = 2002, OrderNumber = 2, UserName = "友" } },
+            };
+            var battle = Battle();
+            battle.IsMultiQuest = true;
+            new GameObject("BattleData").AddComponent<BattleDataHolder>().SetData(Uid, battle);
+            new GameObject("BattleResourceManager").AddComponent<BattleResourceManager>();
+            new GameObject("BattleManager").AddComponent<BattleManager>().enabled = false;
+            var order = new GameObject("Order").AddComponent<UIOrderController>();
+
+            Assert.True(Player.RunUntil(() => order.GetComponentsInChildren<UIOrderPrefabController>().Length == 2, 2), "no badges");
+            var badges = order.GetComponentsInChildren<UIOrderPrefabController>();
+            Assert.True(order.gameObject.activeSelf);
+            Assert.Equal(new[] { "友", "テスタ." }, badges.Select(x => x.TopText.text));
+            Assert.Equal(new[] { "2P", "0" }, badges.Select(x => x.BottomText.text));
+
+            AnimationEvent(badges[1], "OnChangeMyTurnEnd");
+            order.OnChangePlayUser(2);
+            AnimationEvent(badges[1], "OnChangeFriendTurnEnd");
+            AnimationEvent(badges[0], "OnChangeMyTurnEnd");
+
+            Assert.Same(badges[0], order.PlayUserOrderPrefabController);
+            Assert.Equal(new[] { "2P", "1P" }, badges.Select(x => x.BottomText.text));
         }
 
         [Fact]
