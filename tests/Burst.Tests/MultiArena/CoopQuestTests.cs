@@ -1,0 +1,142 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Assets.Scripts.Core;
+using Burst.Shared.Dto.Character;
+using Burst.Shared.Dto.MultiQuest;
+using Burst.Shared.Dto.Quest;
+using Burst.Shared.Dto.User;
+using Burst.Tests.QuestFriend;
+using Burst.Tests.Start;
+using ExitGames.Client.Photon;
+using Newtonsoft.Json;
+using Photon.StandIn;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using static Burst.Shared.Common.AppCode;
+
+namespace Burst.Tests.MultiArena
+{
+    /// <summary>
+    /// A co-op quest on the quest select screen over the Photon stand-in: the host recruits nearby
+    /// and starts once a guest has joined; a guest finds a room nearby, joins it and follows the
+    /// host's start. The quest screen answers from the quest part's data, the co-op battle from
+    /// this part's.
+    /// </summary>
+    public class CoopQuestTests : QuestFriendHost
+    {
+        private static readonly string Data = Path.Combine(Path.GetDirectoryName(StartHost.DataRoot), "..", "MultiArena", "data");
+        private readonly List<byte> _events = new List<byte>();
+
+        public CoopQuestTests()
+        {
+            PhotonCloud.Reset();
+            BeginOnQuestFriendData(decks: new[] { Deck(Uid, 1, 11) });
+            Player.LocationEnabled = true;
+            PhotonNetwork.OnEventCall += Heard;
+        }
+
+        public override void Dispose()
+        {
+            PhotonNetwork.OnEventCall -= Heard;
+            PhotonCloud.Reset();
+            base.Dispose();
+        }
+
+        private void Heard(byte code, object content, int sender)
+        {
+            _events.Add(code);
+        }
+
+        private static UserDeckDto Deck(int uid, int deckId, int characterId)
+        {
+            var character = new UserEquipCharacterDto { Id = uid * 10 + characterId, Uid = uid, CharacterId = characterId, CharacterMasterDto = new CharacterMasterDto { Id = characterId, Name = "剣士" + uid, Rarity = 3, Cost = 5 } };
+            return new UserDeckDto
+            {
+                Uid = uid, DeckId = deckId, Name = "部隊" + deckId,
+                UserDeckDetails = new[] { new UserDeckDetailDto { DeckId = deckId, DeckPositionId = DeckPosition.Position1, EquipCharacterId = character.Id, UserEquipCharacter = character } }
+            };
+        }
+
+        private static Hashtable Member(int uid, string name, bool received = false)
+        {
+            var user = new RoomUserDto { Uid = uid, UserName = name, RoomId = uid.ToString(), UserDeck = Deck(uid, 1, 21), IsReceivedBattleParameter = received };
+            return new Hashtable { { "RoomUserDto", JsonConvert.SerializeObject(user) } };
+        }
+
+        private static void Until(Func<bool> done, string what)
+        {
+            if (!Player.RunUntil(done, 15))
+                throw new Xunit.Sdk.XunitException(what + string.Concat(Player.Exceptions.Select(x => Environment.NewLine + x)));
+        }
+
+        /// <summary>
+        /// The quest select scene as loaded: the mode panel shown, the others hidden. The Photon
+        /// manager the screen makes in code holds no lobby, room or events yet, as in Unity (the
+        /// Unity stand-in gives code-made components the placeholders a scene would).
+        /// </summary>
+        private static QuestSelectManager Scene()
+        {
+            new GameObject("JunkManager").AddComponent<JunkManager>();
+            var scene = new GameObject("QuestSelectScene");
+            scene.SetActive(false);
+            var manager = scene.AddComponent<QuestSelectManager>();
+            foreach (var panel in new Component[] { manager.QuestTypeSelect, manager.EventSchedule, manager.MainQuestSelect, manager.MainAreaSelect,
+                         manager.EventQuestSelect, manager.EventAreaSelect, manager.QuestHelperSelect, manager.QuestSelectDeckSelect,
+                         manager.MultiRecruitTypeSelect, manager.MultiJoinRecruitSelect, manager.MultiRecruitRoom, manager.InputPopupController })
+                panel.gameObject.SetActive(false);
+            manager.MultiRecruitRoom.MultiRecruitRoomPrefabControllers = Enumerable.Range(1, 5).Select(i => new GameObject("Member" + i).AddComponent<MultiRecruitRoomPrefabController>()).ToArray();
+            scene.SetActive(true);
+            Until(() => manager.MultiQuestPhotonManager != null, "no Photon manager");
+            var photon = manager.MultiQuestPhotonManager;
+            foreach (var placeholder in new Component[] { photon.Lobby, photon.Room, photon.Events })
+            {
+                placeholder.gameObject.SetActive(false);
+                UnityEngine.Object.Destroy(placeholder.gameObject);
+            }
+            photon.Lobby = null;
+            photon.Room = null;
+            photon.Events = null;
+            Player.Step();
+            return manager;
+        }
+
+        [Fact]
+        public void HostRecruitsNearbyAndStartsTheBattleOnceAGuestHasJoined()
+        {
+            var manager = Scene();
+            manager.QuestModeSelect.MultiRecruit.onClick.Invoke();
+            Until(() => manager.QuestTypeSelect.gameObject.activeSelf, "no type select");
+            Player.Step();
+            manager.QuestTypeSelect.MainQuest.onClick.Invoke();
+            Until(() => manager.QuestSelectApi.QuestSelectDto != null && manager.MainQuestSelect.gameObject.activeSelf, "no stages");
+            manager.OnSelectArea(manager.QuestSelectApi.QuestSelectDto.StageMasterDtos[0].QuestMasterDtos[0]);
+            Until(() => manager.QuestSelectDeckSelect.gameObject.activeSelf, "no party select");
+            manager.OnSelectDeck(1);
+            Until(() => manager.MultiRecruitTypeSelect.gameObject.activeSelf, "no recruit types");
+            Player.Step();
+
+            manager.MultiRecruitTypeSelect.VicinityRecruit.onClick.Invoke();
+            var room = manager.MultiRecruitRoom;
+            Until(() => PhotonNetwork.inRoom && room.gameObject.activeSelf, "no recruit room");
+            Assert.Equal("1001", PhotonNetwork.room.name);
+            Assert.True(room.HostButtonPanel.activeSelf);
+            Assert.Equal(0.3f, room.EnterButtonCanvasGroup.alpha);
+
+            var guest = PhotonCloud.JoinRoom("1001", Member(3003, "仲間"));
+            Until(() => room.EnterButtonCanvasGroup.alpha == 1f, "the guest not shown");
+            Player.Step();
+            StartHost.Serve(Data);
+            room.EnterButton.onClick.Invoke();
+            Until(() => _events.Contains(7), "no battle start sent"); // LoadBattleScene
+            Assert.False(PhotonNetwork.room.open);
+            Assert.Equal(new[] { 1001, 3003 }, manager.MultiQuestPhotonManager.RoomUsers.Values.Select(x => x.Uid).Distinct());
+
+            guest.SetCustomProperties(Member(3003, "仲間", received: true));
+            Until(() => Player.SceneLoads.Contains("PreBattleScene"), "no co-op battle");
+            Assert.True(BattleDataHolder.Instance.IsMultiQuest);
+        }
+    }
+}
