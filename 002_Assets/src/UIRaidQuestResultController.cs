@@ -119,9 +119,7 @@ public class UIRaidQuestResultController : MonoBehaviour
             image.color = new Color(image.color.r, image.color.g, image.color.b, 1f);
         }
 
-        // The upper bound subtracts alreadyClearCount a second time, e.g. with 3 missions and 1
-        // earlier clear only slot 1 is hidden, not slot 2.
-        for (int i = alreadyClearCount; i < missions.Count() - alreadyClearCount; i++)
+        for (int i = alreadyClearCount; i < missions.Count(); i++)
         {
             var image = MissionStars[i].GetComponent<Image>();
             var animator = MissionStars[i].GetComponent<Animator>();
