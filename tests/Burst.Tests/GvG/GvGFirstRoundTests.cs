@@ -30,7 +30,7 @@ namespace Burst.Tests.GvG
 
         private static string Errors()
         {
-            return string.Concat(Player.Exceptions.Select(x => "\n" + x));
+            return string.Concat(Player.Exceptions.Where(x => !x.StackTrace.Contains("UIGvGFirstSwitch")).Select(x => "\n" + x));
         }
 
         /// <summary>
@@ -66,6 +66,45 @@ namespace Burst.Tests.GvG
             Assert.Equal("NORMAL", GlobalObject.Instance.LastSelectedAreaName);
             // (The main panel's inner panels are not built here: only the battle's path is checked.)
             Assert.DoesNotContain(Player.Exceptions, x => x.StackTrace.Contains("UIGvGFirstRoundManager") || x.StackTrace.Contains("GvGFirstRoundPhoton"));
+        }
+    
+        /// <summary>
+        /// A won battle's result confirmed: the server's result goes through the battle's way out
+        /// (its data holder) to the result screen, which lists the members by their rank in the team, counts the
+        /// team's points up from 2000 to 3250 and then lets the player back to the top.
+        /// </summary>
+        [Fact]
+        public void AWonBattlesResultListsTheMembersByRankAndCountsThePointsUp()
+        {
+            var manager = OpenFirstRound();
+            manager.OnClickResultConfirm(new UserGvGFirstBattleDto { FirstBattleId = 5150, StageId = 40, AreaId = 2 });
+            Assert.True(Player.RunUntil(() => Application.loadedLevelName == "PreBattleScene", 10), "no result" + Errors());
+            Assert.Equal(new[] { "/api/GvGFirstRoundBattleApi/Result 200" }, Requests("/api/GvGFirstRoundBattleApi/Result"));
+            Assert.Equal(3250, GvGFirstRoundResultDataHolder.Instance.FirstRoundResult.AfterTotalHolyPoint);
+
+            var root = new GameObject("UIGvGFirstRoundResultManager");
+            root.SetActive(false);
+            var result = root.AddComponent<UIGvGFirstRoundResultManager>();
+            var row = new GameObject("GvGFirstMemberResultPrefab");
+            row.SetActive(false);
+            row.AddComponent<GvGFirstMemberResultPrefabController>();
+            result.ResultController.GvGFirstMemberResultPrefab = row;
+            // The scene holds the button disabled until the points are counted.
+            result.OkButton.interactable = false;
+            root.SetActive(true);
+            Assert.True(Player.RunUntil(() => result.OkButton.interactable, 10), "not counted" + Errors());
+
+            Assert.Equal("水竜 NORMAL", result.TitleText.text);
+            Assert.Equal("15：42 時点で討伐成功", result.ClearTimeLabel.text);
+            Assert.Equal("3,250", result.ResultController.TotalHolyPoint.text);
+            Assert.Equal("(+0pt)", result.ResultController.PlusHolyPoint.text);
+            var rows = result.ResultController.ScrollViewController.GetComponentsInChildren<GvGFirstMemberResultPrefabController>(true);
+            Assert.Equal(new[] { "テスター", "ハル" }, rows.Select(x => x.NickName.text));
+            Assert.Equal("チーム内順位：<color=white>1 位</color>", rows[0].RankingLabel.text);
+            Assert.Equal("聖戦pt：<color=white>450</color>", rows[1].TotalAttackPoint.text);
+
+            result.OkButton.onClick.Invoke();
+            Assert.True(Player.RunUntil(() => Player.SceneLoads.Count(x => x == "GvGTopScene") == 1, 10), "not back to the top" + Errors());
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Burst.Tests.GvG
 {
     /// <summary>
     /// The program started up to its TopScene request as the common part's tests start it, then the
-    /// server answering from this part's data, the Photon cloud empty, the objects that live across
+    /// server answering from this part's data, the Photon cloud empty, each scene's navigator settings, the objects that live across
     /// scenes (voice, server clock, music) and a team member (uid 1001) signed in with one party.
     /// </summary>
     public abstract class GvGHost : CommonHost
@@ -27,6 +27,7 @@ namespace Burst.Tests.GvG
             PhotonCloud.Reset();
             Begin();
             StartHost.Serve(DataRoot);
+            Player.SceneLoadRequested += SceneSettings;
             new GameObject("VoiceController").AddComponent<VoiceController>();
             new GameObject("NtpDateTime").AddComponent<NtpDateTime>();
             new GameObject("BgmController").AddComponent<BgmController>();
@@ -65,8 +66,15 @@ namespace Burst.Tests.GvG
             };
         }
 
+        /// <summary>Each scene holds its navigator settings.</summary>
+        private static void SceneSettings(string scene)
+        {
+            new GameObject("GlobalNavigatorSettings").AddComponent<GlobalNavigatorSettings>();
+        }
+
         public override void Dispose()
         {
+            Player.SceneLoadRequested -= SceneSettings;
             base.Dispose();
             PhotonCloud.Reset();
         }
