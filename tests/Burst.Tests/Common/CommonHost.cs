@@ -42,18 +42,23 @@ namespace Burst.Tests.Common
             return _requests.Where(x => x.StartsWith(path + " ")).ToArray();
         }
 
-        /// <summary>The music's state is static, kept for the app's life: back to none playing, as at a fresh start.</summary>
-        protected static void ResetMusic()
+        /// <summary>
+        /// The music's and the system sounds' state is static, kept for the app's life: back to
+        /// none playing or loaded, as at a fresh start.
+        /// </summary>
+        protected static void ResetSound()
         {
-            foreach (var name in new[] { "_playingBgm", "_preparingBgm", "_playingGroup", "Source" })
+            foreach (var (type, name) in new[] { (typeof(BgmController), "_playingBgm"), (typeof(BgmController), "_preparingBgm"), (typeof(BgmController), "_playingGroup"), (typeof(BgmController), "Source"), (typeof(SystemSeController), "_source") })
             {
-                typeof(BgmController).GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, null);
+                type.GetField(name, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).SetValue(null, null);
             }
 
-            foreach (var name in new[] { "BgmObjects", "_loadedClip" })
+            foreach (var (type, name) in new[] { (typeof(BgmController), "BgmObjects"), (typeof(BgmController), "_loadedClip"), (typeof(SystemSeController), "NewSeObjectReferences"), (typeof(SystemSeController), "OldSeObjectReferences"), (typeof(SystemSeController), "_loadedClip") })
             {
-                ((IDictionary)typeof(BgmController).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
+                ((IDictionary)type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
             }
+
+            typeof(SystemSeController).GetField("_preparing", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         }
 
         protected static void Begin()

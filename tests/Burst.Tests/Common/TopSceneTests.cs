@@ -8,11 +8,11 @@ namespace Burst.Tests.Common
 {
     public class TopSceneTests : CommonHost
     {
-        /// <summary>The title plays music: a later test starts from none playing.</summary>
+        /// <summary>The title plays music and sounds: a later test starts from none playing.</summary>
         public override void Dispose()
         {
             base.Dispose();
-            ResetMusic();
+            ResetSound();
         }
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace Burst.Tests.Common
         [Fact]
         public void ReturningPlayerGetsTheUserDataAndTheTitleGoesHome()
         {
-            ResetMusic();
+            ResetSound();
             Begin();
             PlayerPrefs.SetString("?0naoRGE&P&kty9z", GlobalObject.Instance.DeviceGuid);
             PlayerPrefs.SetString("Wx3-qBrOpf2SiM3I", GlobalObject.Instance.DevicePassword);
@@ -36,7 +36,7 @@ namespace Burst.Tests.Common
             Assert.Contains("/api/TopApi/Get 200", Requests("/api/TopApi/Get"));
             Assert.False(GlobalObject.Instance.IsTutorial);
             Assert.True(Player.RunUntil(() => top.TopController.gameObject.activeSelf, 5), "no title panel");
-            Assert.Equal("1", BgmController.Source.clip.name);
+            Assert.True(Player.RunUntil(() => BgmController.Source != null && BgmController.Source.clip != null && BgmController.Source.clip.name == "1", 5), "no title music");
 
             ((UnityEngine.EventSystems.IPointerClickHandler)top.TopController.GetComponent<UniRx.Triggers.ObservablePointerClickTrigger>())
                 .OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null));

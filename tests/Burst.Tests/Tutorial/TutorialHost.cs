@@ -14,11 +14,11 @@ namespace Burst.Tests.Tutorial
     {
         public static new string DataRoot { get; } = Path.Combine(Path.GetDirectoryName(StartHost.DataRoot), "..", "Tutorial", "data");
 
-        /// <summary>The tutorial plays music: a later test starts from none playing.</summary>
+        /// <summary>The tutorial plays music and sounds: a later test starts from none playing.</summary>
         public override void Dispose()
         {
             base.Dispose();
-            ResetMusic();
+            ResetSound();
         }
 
         protected static void BeginOnTutorialData()
