@@ -630,6 +630,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             CharacterController.IsDeadAction = true;
             HideShieldBreakText();
+            // The stage gimmick hears of each fall (links, barriers, spheres and phase changes end or grow by it).
+            BattleManager.Battle.StageGimmick.ExecuteDeadAction(attacker != null ? attacker.Character.CharacterId : (int?)null,
+                attacker != null ? attacker.Character.DeckPosition : (DeckPosition?)null, Character.DeckPosition, Character.PlayerType, true);
 
             // An enemy defeated fills the burst gauge; a normal attack by an attacker whose passive
             // adds to the gauge fills it at that rate.

@@ -254,6 +254,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking {
                         // Hit points are set to zero directly rather than through damage, so the
                         // knock-out ignores defence and shields.
                         targetPlayer.Character.HitPoint = 0;
+                        // With no hit points left the player is dead, so its fall completes.
+                        targetPlayer.Character.State.Value = CharacterState.死;
                         targetPlayer.CharacterMotion.Died(null, CharacterAttackType.その他, true);
                     }
 
