@@ -10,6 +10,7 @@ using Burst.Tests.Start;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.StandIn;
+using UnityEngine.UI;
 using static Burst.Shared.Common.AppCode;
 
 namespace Burst.Tests.BattleScreen
@@ -45,10 +46,10 @@ namespace Burst.Tests.BattleScreen
             component.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(component, null);
         }
 
-        /// <summary>The battle the server's CreateBattle answer holds.</summary>
-        protected static BattleApiModel Battle()
+        /// <summary>The battle the server's CreateBattle answer holds (in this part's data, or in the data folder given).</summary>
+        protected static BattleApiModel Battle(string dataFolder = null)
         {
-            var answer = JObject.Parse(File.ReadAllText(Path.Combine(DataRoot, "api", "BattleApi", "CreateBattle.json")));
+            var answer = JObject.Parse(File.ReadAllText(Path.Combine(dataFolder ?? DataRoot, "api", "BattleApi", "CreateBattle.json")));
             return answer["Data"].ToObject<BattleApiModel>();
         }
 
@@ -80,15 +81,27 @@ namespace Burst.Tests.BattleScreen
             }
         }
 
-        /// <summary>The battle scene's root objects on that battle (and the music player), the manager started.</summary>
-        protected static BattleManager CreateBattleScene()
+        /// <summary>
+        /// The battle scene's root objects on that battle (or the data folder's), with its UI's
+        /// command panels and hidden views, its spawners, result cut-ins and the music player; the
+        /// manager started.
+        /// </summary>
+        protected static BattleManager CreateBattleScene(string dataFolder = null)
         {
             new GameObject("BgmController").AddComponent<BgmController>();
-            new GameObject("BattleData").AddComponent<BattleDataHolder>().SetData(Uid, Battle());
+            new GameObject("BattleData").AddComponent<BattleDataHolder>().SetData(Uid, Battle(dataFolder));
             new GameObject("BattleResourceManager").AddComponent<BattleResourceManager>();
             var ui = new GameObject("UIRootManager");
+            ui.SetActive(false);
             new GameObject("Transition").AddComponent<TransitionController>().transform.SetParent(ui.transform, false);
-            ui.AddComponent<UIRootManager>();
+            var root = ui.AddComponent<UIRootManager>();
+            root.CommandControllers = Enumerable.Range(1, 5).Select(i => CommandPanel(ui, (DeckPosition)i)).ToArray();
+            // The views that the scene keeps hidden until they are opened.
+            foreach (var hidden in new Component[] { root.UiSkillViewController, root.UiBattleLogViewController, root.UiSettings, root.UiRaidGaugeController, root.UiRaidOrderController })
+            {
+                hidden.gameObject.SetActive(false);
+            }
+            ui.SetActive(true);
             new GameObject("CharacterLoader").AddComponent<CharacterLoader>();
             var background = new GameObject("BackGround");
             background.AddComponent<SpriteRenderer>();
@@ -97,12 +110,49 @@ namespace Burst.Tests.BattleScreen
             new GameObject("BattleEffectLoader").AddComponent<BattleEffectLoader>();
             new GameObject("BattleSoundEffectManager").AddComponent<BattleSoundEffectManager>();
             new GameObject("Camera").AddComponent<Camera>().gameObject.AddComponent<CameraController>();
-            new GameObject("DamagePointSpawner").AddComponent<DamagePointSpawner>();
-            new GameObject("GuardBreakSpawner").AddComponent<GuardBreakSpawner>();
+            var spawners = new GameObject("Spawners");
+            spawners.AddComponent<DamagePointSpawner>();
+            spawners.AddComponent<GuardBreakSpawner>();
+            spawners.AddComponent<DamageEffectSpawner>();
+            spawners.AddComponent<ItemSpawnerController>();
+            spawners.AddComponent<ChaseActionSpawner>();
+            spawners.AddComponent<SkillSpawner>();
+            spawners.AddComponent<ShotSpawner>();
+            spawners.AddComponent<StageGimmickSpawner>();
+            spawners.AddComponent<AuraGimmickSpawner>();
+            new GameObject("QuestResult").AddComponent<QuestResultController>();
+            new GameObject("BattleResultCutIn").AddComponent<BattleResultCutInController>();
             var manager = new GameObject("BattleManager").AddComponent<BattleManager>();
+            // The burst chain's result hides itself until a chain ends.
+            manager.BurstChainCountDown.BurstChainResult.gameObject.SetActive(false);
             manager.PlayerParentObjects = Enumerable.Range(1, 5).Select(i => Place("Player" + i)).ToArray();
             manager.EnemyParentObjects = Enumerable.Range(1, 5).Select(i => Place("Enemy" + i)).ToArray();
             return manager;
+        }
+
+        /// <summary>The command panel of a deck position: its button, its animator and its three attack gauges.</summary>
+        private static UICommandController CommandPanel(GameObject root, DeckPosition position)
+        {
+            var panel = new GameObject("Command" + (int)position);
+            panel.transform.SetParent(root.transform, false);
+            panel.AddComponent<Button>();
+            panel.AddComponent<Animator>();
+            var command = panel.AddComponent<UICommandController>();
+            command.DeckPosition = position;
+            command.AttackCountSliders = Enumerable.Range(0, 3).Select(i =>
+            {
+                var slider = Child<Slider>(panel, "Attack" + i);
+                slider.fillRect = Child<Image>(slider.gameObject, "Fill").rectTransform;
+                return slider;
+            }).ToArray();
+            return command;
+        }
+
+        private static T Child<T>(GameObject parent, string name) where T : Component
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child.AddComponent<T>();
         }
 
         /// <summary>A character's place in the scene, with its guard break text.</summary>

@@ -661,7 +661,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         /// </summary>
         public virtual void LateUpdate()
         {
-            if (this.IsChanging.Value || this.IsExecutingAttackEndRoutines ||
+            // Nothing to judge before the battle's characters are made.
+            if (!this.BattleManager.IsReadyPlayers || this.IsChanging.Value || this.IsExecutingAttackEndRoutines ||
                 this.BattleManager.Battle.IsEnd.Value || this.BattleManager.Battle.IsPreparingNextBattle.Value)
             {
                 return;
