@@ -26,6 +26,13 @@ namespace Burst.Tests.Raid
             return new UserQuestResultDto { UserDto = new FriendUserDto { Uid = uid, NickName = name, LeaderCharacter = leader }, RareSoulItems = new QuestRewardItemDto[0], RareTreasureItems = new QuestRewardItemDto[0] };
         }
 
+        /// <summary>The result screen prepares its sounds; that state is static, kept for the app's life: a later test starts with none preparing.</summary>
+        public override void Dispose()
+        {
+            base.Dispose();
+            typeof(SystemSeController).GetField("_preparing", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, false);
+        }
+
         private static RaidQuestMissionDetailDto Mission(int id, bool clear, bool now)
         {
             return new RaidQuestMissionDetailDto { MissionId = id, ClearConditionTitle = "条件" + id, IsClear = clear, RewardDto = new ItemDto { Name = "ゴルド", ItemNum = 100 }, ClearRaidId = now ? 77L : clear ? 1L : (long?)null, RaidId = 77 };

@@ -109,8 +109,11 @@ namespace Burst.Tests.Raid
             var manager = OpenDeckPanel(Battle(77), raid);
             manager.RaidModePanel.JoinButton.onClick.Invoke();
             Assert.True(Player.RunUntil(() => manager.RaidJoinPanel.gameObject.activeSelf, 10), "no join list");
+            // The list is fetched again each time the panel shows; the rows of the last answer stay.
+            RaidJoinPrefabController[] rows = null;
             Player.RunUntil(() => false, 0.5);
-            var row = manager.RaidJoinPanel.GetComponentsInChildren<RaidJoinPrefabController>(true).Single();
+            Assert.True(Player.RunUntil(() => (rows = manager.RaidJoinPanel.GetComponentsInChildren<RaidJoinPrefabController>(true)).Length == 1, 5), "not one row");
+            var row = rows[0];
             Assert.Equal(("ホスト：<color=white>ホスト</color>", "参加：<color=white>1</color>/6"), (row.NameLabel.text, row.JoinLabel.text));
             Assert.Equal("消費：<color=white>勇気の証 x2</color>", row.TicketLabel.text);
             Assert.True(row.CurrentButton.interactable);
