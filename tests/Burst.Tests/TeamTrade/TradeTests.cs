@@ -7,6 +7,7 @@ using Burst.Shared.Common;
 using Burst.Shared.Dto;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Trade;
+using Burst.Shared.Dto.User;
 using ExitGames.Client.Photon;
 using Photon.StandIn;
 using UnityEngine;
@@ -87,6 +88,35 @@ namespace Burst.Tests.TeamTrade
             Assert.Equal(3000, trade.TradeItem.TradeGold.Gold);
             TeamTradeHost.Until(() => !PhotonNetwork.inRoom, "still in the room");
             Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// The character page lists only what can be traded: no deck member, locked character or
+        /// character of the top rarity.
+        /// </summary>
+        [Fact]
+        public void TheCharacterPageListsOnlyTradeableCharacters()
+        {
+            var trade = OpenTrade(5000);
+            UserEquipCharacterDto Chara(long id, int rarity, bool locked = false) => new UserEquipCharacterDto
+            {
+                Id = id, CharacterId = (int)id, Lock = locked, AttackPower = (int)id,
+                CharacterMasterDto = new CharacterMasterDto { Id = (int)id, Rarity = rarity }
+            };
+            var global = GlobalObject.Instance;
+            global.UserEquipCharacters = new[] { Chara(11, 3), Chara(12, 3, locked: true), Chara(13, 5), Chara(14, 4), Chara(15, 2) };
+            global.UserDecks = new[] { new UserDeckDto { UserDeckDetails = new[] { new UserDeckDetailDto { EquipCharacterId = 15 } } } };
+            global.ResetSortConditions();
+            global.SortDisplayReactiveProperty.Value = SortDisplay.攻撃力;
+            var page = trade.UITradeCharacterController;
+            page.CharacterScrollView.CharacterIconPrefab = TeamTradeHost.Prefab<CharacterIconController>();
+
+            page.gameObject.SetActive(true);
+
+            long[] Shown() => UnityEngine.Object.FindObjectsOfType<CharacterIconController>().Where(x => x.UserEquipCharacter != null).Select(x => x.UserEquipCharacter.Id).OrderBy(x => x).ToArray();
+            TeamTradeHost.Until(() => Shown().Length > 0, "no characters listed");
+            Player.RunUntil(() => false, 0.5);
+            Assert.Equal(new long[] { 11, 14 }, Shown());
         }
 
         /// <summary>The amount stays within the gold owned and a million.</summary>
