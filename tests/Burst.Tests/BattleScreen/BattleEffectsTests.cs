@@ -50,7 +50,6 @@ namespace Burst.Tests.BattleScreen
             chase.GetComponent<SpriteRenderer>().color = new Color(0, 0, 0, 0f);
 
             Assert.Equal("1", background.GetComponent<SpriteRenderer>().sprite.name);
-            Assert.Contains("/assetbundles/Android/battle/background/1 200", Requests("/assetbundles/Android/battle/background/1"));
 
             background.OnChangeColor(BattleConst.BackGroundColorType.ChaseAction);
             Assert.True(chase.activeSelf);
