@@ -205,6 +205,8 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
 	/// </summary>
 	private void OnLevelWasLoaded()
 	{
+		// The loaded scene may ask for the next one at once (the battle and result data holders do).
+		_isLoadingScene = false;
 		SetGlobalNavigatorSettings();
         SetHeaderFooterActive();
 		
@@ -305,8 +307,8 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
     public void LoadScene(string scene, float delaySeconds = 0, UnityAction backAction = null)
     {
         // Only one scene load runs at a time; calls made during a load are dropped. The flag is
-        // cleared in the finally block of LoadLevelAsync, or here if starting the coroutine
-        // throws.
+        // cleared once the scene is loaded (OnLevelWasLoaded), in the finally block of
+        // LoadLevelAsync, or here if starting the coroutine throws.
         if (_isLoadingScene)
         {
             return;

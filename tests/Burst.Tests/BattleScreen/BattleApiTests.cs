@@ -36,6 +36,9 @@ namespace Burst.Tests.BattleScreen
             Assert.Equal(99999999, GlobalObject.Instance.UserInfo.GachaPoint);
             Assert.Equal(new[] { "/api/BattleApi/CreateBattle 200" }, Requests("/api/BattleApi/CreateBattle"));
             Assert.Equal(exceptions, Player.Exceptions.Count);
+            // PreBattleScene loaded, the data holder asks for the battle.
+            Assert.True(Player.RunUntil(() => Player.SceneLoads.Contains("BattleScene"), 10), "no BattleScene");
+            Assert.Equal(new[] { "PreBattleScene", "BattleScene" }, Player.SceneLoads.Skip(Player.SceneLoads.Count - 2));
         }
 
         /// <summary>
