@@ -78,7 +78,7 @@ namespace Burst.Tests.GvG
         {
             var manager = OpenFirstRound();
             manager.OnClickResultConfirm(new UserGvGFirstBattleDto { FirstBattleId = 5150, StageId = 40, AreaId = 2 });
-            Assert.True(Player.RunUntil(() => Application.loadedLevelName == "PreBattleScene", 10), "no result" + Errors());
+            Assert.True(Player.RunUntil(() => Application.loadedLevelName == "GvGFirstRoundResultScene", 10), "no result" + Errors());
             Assert.Equal(new[] { "/api/GvGFirstRoundBattleApi/Result 200" }, Requests("/api/GvGFirstRoundBattleApi/Result"));
             Assert.Equal(3250, GvGFirstRoundResultDataHolder.Instance.FirstRoundResult.AfterTotalHolyPoint);
 

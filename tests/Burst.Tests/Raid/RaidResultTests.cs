@@ -73,7 +73,7 @@ namespace Burst.Tests.Raid
             Assert.Equal("報酬受け取りへ", manager.RaidBattlePanel.BattleButtonLabel.text);
 
             manager.RaidBattlePanel.StartButton.onClick.Invoke();
-            Assert.True(Player.RunUntil(() => Application.loadedLevelName == "PreBattleScene", 10), "no result");
+            Assert.True(Player.RunUntil(() => Application.loadedLevelName == "RaidResultScene", 10), "no result");
             var holder = RaidResultDataHolder.Instance;
             Assert.Equal(77, holder.QuestResult.RaidBattleDto.RaidId);
             Assert.Equal(new[] { 99 }, GlobalObject.Instance.UserEquipCharacters.Select(x => x.CharacterId));
