@@ -1,6 +1,7 @@
 using System.Collections;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.Battle.BattleCore;
+using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,6 +34,8 @@ public class UIBurstAlertController : MonoBehaviour
 
         _uiBurstAlertMotion =
             (UIBurstAlertMotion) _battleManager.BattleActivator.CreateInstance(BattleActivator.InstanceType.UIBurstAlertMotion, this, GaugeController);
+        // The alert comes each time the gauge fills.
+        _battleManager.BurstAttackState.BurstGauge.IsMaxBurstGauge.Where(x => x).Subscribe(_ => _uiBurstAlertMotion.MoveBurstOn()).AddTo(this);
     }
 
     public void MoveBurstOff()

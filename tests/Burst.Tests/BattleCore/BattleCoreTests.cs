@@ -168,7 +168,8 @@ namespace Burst.Tests.BattleCore
         }
 
         /// <summary>
-        /// A player of 50 HP against an enemy it cannot defeat: the enemy's hit (73) defeats it,
+        /// A player of 50 HP (its most, so the hearts its hits drop cannot heal it) against an
+        /// enemy it cannot defeat: the enemy's hit (73) defeats it,
         /// the battle is lost, and as the quest allows no continue the player is taken home.
         /// </summary>
         [Fact]
@@ -186,6 +187,28 @@ namespace Burst.Tests.BattleCore
             Assert.True(player.IsCompletedDead);
             Assert.Equal(BattleConstBase.BattleStatus.敗北, battle.Battle.BattleStatus.Value);
             Assert.Equal(new[] { "/api/QuestApi/UseApOrTicket 200" }, Requests("/api/QuestApi/UseApOrTicket"));
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// A full burst gauge shows the burst alert, whose 5 s window counts down; with no burst
+        /// entered by then the burst attack is cancelled and the alert closes.
+        /// </summary>
+        [Fact]
+        public void AFullGaugeOpensTheBurstWindowWhichCancelsTheBurstUnused()
+        {
+            var battle = Open("strong-enemy");
+            RunUntilPlayerTurn();
+            var alert = UIRootManager.Instance.UiBurstAlert;
+
+            battle.BurstAttackState.BurstGauge.SetBurstPoint(100);
+
+            Assert.True(battle.BurstAttackState.IsCheckingCancel);
+            Assert.True(alert.BurstAlertArea.activeSelf);
+            Assert.True(Player.RunUntil(() => alert.CancelTime.text == "3", 5), "no countdown");
+            Assert.True(Player.RunUntil(() => battle.BurstAttackState.IsCancelBurstAttack.Value, 5), "not cancelled");
+            Assert.False(battle.BurstAttackState.IsCheckingCancel);
+            Assert.False(alert.SelfAnimator.GetBool("IsBurst"));
             Assert.Empty(Player.Exceptions);
         }
     }

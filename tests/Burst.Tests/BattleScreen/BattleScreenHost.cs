@@ -79,6 +79,9 @@ namespace Burst.Tests.BattleScreen
             {
                 ((IDictionary)typeof(BgmController).GetField(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
             }
+
+            // So are the assets loaded from bundles: a later test loads its own.
+            ((IDictionary)typeof(AssetCache).GetField("CacheDictionary", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
         }
 
         /// <summary>
