@@ -241,6 +241,7 @@ public class UITradeCharacterController : UITradeAbstractController
                                                                           .Where(x => x.CharacterMasterDto.Rarity < 5)
                                                                           .Where(x => !x.Lock)
                                                                           .ToArray();
+        _canTradeEquipIds = _canTradeCharacters.Select(SelectId).ToArray();
     }
 
     static void OnNextHandler(Unit unit)

@@ -92,24 +92,34 @@ namespace Burst.Tests.TeamTrade
 
         /// <summary>
         /// The character page lists only what can be traded: no deck member, locked character or
-        /// character of the top rarity.
+        /// character of the top rarity; so do the views grouped by skill and by passive skill.
         /// </summary>
-        [Fact]
-        public void TheCharacterPageListsOnlyTradeableCharacters()
+        [Theory]
+        [InlineData(SortDisplay.攻撃力)]
+        [InlineData(SortDisplay.スキル)]
+        [InlineData(SortDisplay.パッシブスキル)]
+        public void TheCharacterPageListsOnlyTradeableCharacters(SortDisplay display)
         {
             var trade = OpenTrade(5000);
             UserEquipCharacterDto Chara(long id, int rarity, bool locked = false) => new UserEquipCharacterDto
             {
                 Id = id, CharacterId = (int)id, Lock = locked, AttackPower = (int)id,
-                CharacterMasterDto = new CharacterMasterDto { Id = (int)id, Rarity = rarity }
+                CharacterMasterDto = new CharacterMasterDto
+                {
+                    Id = (int)id, Rarity = rarity, SkillMasterDto = new SkillMasterDto { Name = "技" },
+                    PassiveSkillMasters = new[] { new PassiveSkillMasterDto { Name = "技" } }
+                }
             };
             var global = GlobalObject.Instance;
             global.UserEquipCharacters = new[] { Chara(11, 3), Chara(12, 3, locked: true), Chara(13, 5), Chara(14, 4), Chara(15, 2) };
             global.UserDecks = new[] { new UserDeckDto { UserDeckDetails = new[] { new UserDeckDetailDto { EquipCharacterId = 15 } } } };
             global.ResetSortConditions();
-            global.SortDisplayReactiveProperty.Value = SortDisplay.攻撃力;
+            global.SortDisplayReactiveProperty.Value = display;
             var page = trade.UITradeCharacterController;
             page.CharacterScrollView.CharacterIconPrefab = TeamTradeHost.Prefab<CharacterIconController>();
+            // The group prefab as an asset: a live one would run its Start and hide itself, empty.
+            page.CharacterScrollView.CharacterIconGroupingPrefab = Resources.Load<GameObject>("CharacterIconGrouping");
+            page.CharacterScrollView.CharacterIconGroupingPrefab.AddComponent<CharacterIconGroupingPrefabController>();
 
             page.gameObject.SetActive(true);
 
