@@ -107,11 +107,13 @@ namespace Burst.Tests.Raid
                 BattleMemberDtos = new[] { new UserRaidBattleMemberDto { RaidId = 77, JoinUid = 2002, NickName = "ホスト", TotalAttackPoint = 300 } },
             };
             var manager = OpenDeckPanel(Battle(77), raid);
+            // The join panel fetches the list each time it is enabled, so also once as the scene's
+            // objects are made; answers that overlap each add their rows. That first answer is
+            // taken (the empty image hidden) before the panel shows and fetches it again.
+            Assert.True(Player.RunUntil(() => !manager.RaidJoinPanel.EmptyImage.activeSelf, 10), "no first list");
             manager.RaidModePanel.JoinButton.onClick.Invoke();
             Assert.True(Player.RunUntil(() => manager.RaidJoinPanel.gameObject.activeSelf, 10), "no join list");
-            // The list is fetched again each time the panel shows; the rows of the last answer stay.
             RaidJoinPrefabController[] rows = null;
-            Player.RunUntil(() => false, 0.5);
             Assert.True(Player.RunUntil(() => (rows = manager.RaidJoinPanel.GetComponentsInChildren<RaidJoinPrefabController>(true)).Length == 1, 5), "not one row");
             var row = rows[0];
             Assert.Equal(("ホスト：<color=white>ホスト</color>", "参加：<color=white>1</color>/6"), (row.NameLabel.text, row.JoinLabel.text));
