@@ -133,6 +133,31 @@ namespace Burst.Tests.BattleScreen
             Assert.Equal(1f, text.transform.localScale.x, 3);
         }
 
+        /// <summary>
+        /// A guard that holds shrinks to the shield left of its base (30 of 40: 0.75), never past
+        /// full size, then hides back at full size.
+        /// </summary>
+        [Theory]
+        [InlineData(30, 0.75f)]
+        [InlineData(60, 1f)]
+        public void AHeldGuardShrinksToTheShieldLeft(int shieldBreakRate, float smallest)
+        {
+            BeginOnBattleData();
+            var manager = CreateBattleScene(System.IO.Path.Combine(DataRoot, "..", "data-guard"));
+            Assert.True(Player.RunUntil(() => manager.IsReadyPlayers && manager.Enemies.All(x => x.CharacterMotion != null), 20), "battle not ready");
+            var enemy = manager.Enemies.Single();
+            var guard = enemy.CharacterMotion.GuardController;
+            var least = 2f;
+
+            enemy.CharacterMotion.ShieldAttack(new AttackResultDto(DeckPosition.Position1, BattleConstBase.PlayerType.Player, 1, 1) { IsGuardShield = true, ShieldBreakRate = shieldBreakRate }, BattleConstBase.CharacterAttackType.通常攻撃);
+            Assert.True(guard.gameObject.activeSelf);
+            Player.RunUntil(() => { least = Mathf.Min(least, guard.transform.localScale.x); return !guard.gameObject.activeSelf; }, 2);
+
+            Assert.Equal(smallest, least, 3);
+            Assert.False(guard.gameObject.activeSelf);
+            Assert.Equal(1f, guard.transform.localScale.x);
+        }
+
         [Theory]
         [InlineData(BattleConstBase.CharacterAttackType.バーストアタック, ElementType.闇, "BURST ATTACK", 135, 0, 204)]
         [InlineData(BattleConstBase.CharacterAttackType.リミットアタックmax, ElementType.光, "MAX LIMIT", 255, 200, 0)]
