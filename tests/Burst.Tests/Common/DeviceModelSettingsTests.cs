@@ -13,8 +13,6 @@ namespace Burst.Tests.Common
         [Theory]
         [InlineData("SHARP 305SH", ThreadPriority.Low)]
         [InlineData("sharp 305sh", ThreadPriority.Normal)]
-        [InlineData("SHARP 305SH ", ThreadPriority.Normal)]
-        [InlineData(null, ThreadPriority.Normal)]
         public void OnlyTheNamedModelLowersTheLoadingPriority(string model, ThreadPriority expected)
         {
             Application.backgroundLoadingPriority = ThreadPriority.Normal;

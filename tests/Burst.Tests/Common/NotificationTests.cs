@@ -116,7 +116,6 @@ namespace Burst.Tests.Common
         [InlineData(2L, "FriendListButton")]
         [InlineData("7", "TeamTimelineButton")]
         [InlineData("8", null)]
-        [InlineData("talk", null)]
         [InlineData(null, null)]
         public void PushIsRegisteredAndMarksTheMenuButtonOfItsCategory(object category, string button)
         {

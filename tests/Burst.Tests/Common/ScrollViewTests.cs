@@ -143,40 +143,9 @@ namespace Burst.Tests.Common
         }
 
         /// <summary>
-        /// What the sort and filter panel sets: the element and use filters pick the characters,
-        /// and the order button sorts by the shown value, lowest first or highest first.
-        /// </summary>
-        [Fact]
-        public void SortPanelConditionsFilterAndOrderTheCharacters()
-        {
-            UserEquipCharacterDto Chara(long id, ElementType element, CharacterUseType use, int attack)
-            {
-                return new UserEquipCharacterDto { Id = id, AttackPower = attack, CharacterMasterDto = new CharacterMasterDto { Id = (int)id, Element = element, CharacterUseType = use } };
-            }
-            var global = GlobalObject.Instance;
-            global.UserEquipCharacters = new[]
-            {
-                Chara(1, ElementType.火, CharacterUseType.Fusion, 300),
-                Chara(2, ElementType.水, CharacterUseType.Fusion, 500),
-                Chara(3, ElementType.火, CharacterUseType.Sell, 100),
-                Chara(4, ElementType.火, CharacterUseType.Fusion, 200),
-            };
-
-            global.ElementTypeConditionReactiveProperty.Value = ElementType.火;
-            global.SortConditionReactiveProperty.Value = SortCondition.強化用;
-            global.SortDisplayReactiveProperty.Value = SortDisplay.攻撃力;
-            global.SortOrderByUserEquipCharacters();
-            var lowestFirst = global.TrimedByConditionCharacters.Select(x => x.Id).ToArray();
-            global.SortOrderByDecendingUserEquipCharacters();
-            var highestFirst = global.TrimedByConditionCharacters.Select(x => x.Id).ToArray();
-
-            Assert.Equal(new long[] { 4, 1 }, lowestFirst);
-            Assert.Equal(new long[] { 1, 4 }, highestFirst);
-        }
-
-        /// <summary>
         /// The sort and filter panel itself: its toggles set the element, use and shown value, its
-        /// order button sorts by them and closes the panel; with no use toggle on, no use filter.
+        /// order buttons sort by them, highest or lowest first, and close the panel; with no use
+        /// toggle on, no use filter.
         /// </summary>
         [Fact]
         public void SortPanelsTogglesAndOrderButtonSortTheCharactersAndCloseIt()
@@ -229,6 +198,8 @@ namespace Burst.Tests.Common
             On(panel.ConditionToggleGroup, (int)SortCondition.強化用).isOn = false;
             for (var i = 0; i < 6; i++) Player.Step();
             Assert.Equal(new long[] { 1, 4, 3 }, global.TrimedByConditionCharacters.Select(x => x.Id));
+            panel.OrderByButton.onClick.Invoke();
+            Assert.Equal(new long[] { 3, 4, 1 }, global.TrimedByConditionCharacters.Select(x => x.Id));
             Assert.Empty(Player.Exceptions);
         }
     }

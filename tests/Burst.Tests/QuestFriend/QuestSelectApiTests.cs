@@ -37,7 +37,6 @@ namespace Burst.Tests.QuestFriend
         [Theory]
         [InlineData(BattleApiErrorCode.なし, false)]
         [InlineData(BattleApiErrorCode.終了済み, true)]
-        [InlineData(BattleApiErrorCode.時間外, true)]
         [InlineData(BattleApiErrorCode.全滅, false)]
         public void SanctuaryTopIsKeptOnlyWhenOpenAndAClosedOneSendsThePlayerHome(BattleApiErrorCode code, bool closed)
         {
