@@ -1,0 +1,107 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Assets.Scripts.Components.Common;
+using Assets.Scripts.Components.GvGScene.PhotonVersion.FirstRound;
+using Burst.Shared.Dto.Battle.Const;
+using Burst.Shared.Dto.Character;
+using Burst.Shared.Dto.User;
+using Burst.Tests.BattleCore;
+using Burst.Tests.Start;
+using Photon.StandIn;
+using UniRx;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+using static Burst.Shared.Common.AppCode;
+
+namespace Burst.Tests.GvG
+{
+    /// <summary>
+    /// The guild war's battles on the battle core's scene host (data-battle/&lt;scenario&gt;): a
+    /// first-round battle against the team's boss, in the battle's Photon room, and a second-round battle.
+    /// </summary>
+    public class GvGBattleTests : BattleCoreHost
+    {
+        private static string Scenario(string name, [CallerFilePath] string sourceFile = null)
+        {
+            return Path.Combine(Path.GetDirectoryName(sourceFile), "data-battle", name);
+        }
+
+        /// <summary>
+        /// The first round's battle scene: the room of battle 5150 created by the player (its
+        /// leader: character 7), the scene's sixth enemy place holding the boss, the limit gimmick's
+        /// spawner and gauge dots; the server answers from data-battle (turn results, and the battle
+        /// screen's bundles with the boss's limit effects and sound).
+        /// </summary>
+        private static BattleManager OpenFirstRound(string scenario)
+        {
+            PhotonCloud.Reset();
+            var manager = Open(Scenario(scenario));
+            manager.enabled = false;
+            StartHost.Serve(Path.GetDirectoryName(Scenario(scenario)));
+            manager.EnemyParentObjects = manager.EnemyParentObjects.Concat(new[] { new GameObject("Boss") }).ToArray();
+            // The limit gimmick's effects and its gauge's canvas.
+            new GameObject("LimitGimmickSpawner").AddComponent<LimitGimmickSpawner>();
+            UIRootManager.Instance.gameObject.AddComponent<Canvas>();
+            UIRootManager.Instance.UiRaidGaugeController.LimitDotImages = Enumerable.Range(0, 3).Select(i => new GameObject("Dot" + i).AddComponent<Image>()).ToArray();
+            var photon = new GameObject("GvGFirstRoundPhotonManager");
+            var lobby = photon.AddComponent<GvGFirstRoundPhotonLobby>();
+            var room = photon.AddComponent<GvGFirstRoundPhotonRoom>();
+            var events = photon.AddComponent<GvGFirstRoundPhotonEvents>();
+            var photonManager = photon.AddComponent<GvGFirstRoundPhotonManager>();
+            photonManager.Lobby = lobby;
+            photonManager.Room = room;
+            photonManager.Events = events;
+            Assert.True(Player.RunUntil(() => PhotonNetwork.connected, 5), "not connected");
+            lobby.JoinLobby();
+            Assert.True(Player.RunUntil(() => PhotonNetwork.insideLobby, 5), "no lobby");
+            room.CreateRoom(5150, new UserDeckDto
+            {
+                UserDeckDetails = new[] { new UserDeckDetailDto { DeckPositionId = DeckPosition.Position1, UserEquipCharacter = new UserEquipCharacterDto { CharacterMasterDto = new CharacterMasterDto { Id = 7 } } } }
+            });
+            Assert.True(Player.RunUntil(() => PhotonNetwork.inRoom, 5), "no room");
+            manager.enabled = true;
+            // The first round has no auto play: its menu opens once the room hears the scene loaded.
+            var ui = UIRootManager.Instance;
+            Assert.True(Player.RunUntil(() => manager.IsReadyPlayers && manager.Players.All(x => x.IsInitialized && x.IsBasePosition)
+                && manager.Turn.IsPlayer.Value && !manager.Turn.IsChanging.Value && !ui.IsAttackMode && SingletonMonoBehaviour<GlobalSceneHistory>.Instance.BackKeyEnabled, 30),
+                $"the battle did not start: enemies {manager.Enemies?.Length} loads {string.Join(",", Player.SceneLoads)}" + string.Concat(Player.Exceptions.Select(x => "\n" + x)));
+            return manager;
+        }
+
+        public override void Dispose()
+        {
+            base.Dispose();
+            PhotonCloud.Reset();
+        }
+
+        /// <summary>
+        /// Battle 5150: the boss (1000 HP, so its limit gauge's border is 20 %: 200) takes the
+        /// player's three hits of 95; the third fills the gauge, which goes to boost and empties.
+        /// The turn's end sends the turn to the server, whose answer (the boss at 500 HP after the
+        /// whole team's attacks, the gauge at 40 in boost) the boss takes before the enemy's turn;
+        /// the player's second turn follows.
+        /// </summary>
+        [Fact]
+        public void AFirstRoundTurnFillsTheLimitGaugeAndTakesTheServersBossState()
+        {
+            var battle = OpenFirstRound("first");
+            var boss = battle.Enemies.Single();
+            var gimmick = battle.Battle.LimitGimmick.ActivatingLimitGimmick;
+            var gauge = new System.Collections.Generic.List<int>();
+            gimmick.CurrentGaugeValue.Subscribe(gauge.Add);
+
+            TapAllAttacks();
+
+            Assert.True(Player.RunUntil(() => battle.Turn.Count.Value == 2 && battle.Turn.IsPlayer.Value && !battle.Turn.IsChanging.Value, 40), "no second turn" + string.Concat(Player.Exceptions.Select(x => "\n" + x)));
+            Assert.Equal(new[] { "/api/GvGFirstRoundBattleApi/TurnResult 200" }, Requests("/api/GvGFirstRoundBattleApi/TurnResult"));
+            Assert.Equal(500, boss.Character.HitPoint);
+            Assert.Equal(new[] { 0, 95, 190, 200, 0, 40 }, gauge);
+            Assert.Equal(BattleConstBase.LimitGimmickModeType.Boost, gimmick.CurrentMode);
+            Assert.Equal(0, battle.Battle.LimitGimmick.AddTotalDamageForTurn);
+            Assert.Empty(Player.Exceptions);
+        }
+    }
+}
