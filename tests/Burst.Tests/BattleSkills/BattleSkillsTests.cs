@@ -1,0 +1,295 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Assets.Scripts.Core.Battle.BattleCore;
+using Assets.Scripts.Core.Battle.BattleCore.PassiveSkills;
+using Assets.Scripts.Core.Battle.BattleCore.Skills;
+using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.AreaEffect;
+using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.CountDown;
+using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink;
+using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Barrier;
+using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Invisible;
+using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking;
+using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.PhaseChange;
+using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Seal;
+using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Sphere;
+using Burst.Shared.Dto.Battle.Core;
+using Burst.Shared.Dto.Character;
+using Burst.Tests.BattleCore;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using static Burst.Shared.Common.AppCode;
+using static Burst.Shared.Dto.Battle.Const.BattleConstBase;
+
+namespace Burst.Tests.BattleSkills
+{
+    /// <summary>
+    /// Skills, passive skills, aura and stage gimmicks in the battles of data/&lt;scenario&gt;: one
+    /// player (attack 2000, three one-hit motions) against enemies of 1000 HP and defense 500,
+    /// whose shield halves every hit: 190 / 2 = 95 a hit.
+    /// </summary>
+    public class BattleSkillsTests : BattleCoreHost
+    {
+        private static readonly string Scenarios = Path.Combine(Here(), "data");
+
+        /// <summary>The battle of data/&lt;scenario&gt; up to the player's first turn.</summary>
+        private static BattleManager OpenAtPlayerTurn(string scenario)
+        {
+            Open(Path.Combine(Scenarios, scenario));
+            // The damage number's prefab holds its five sprites (advantage, normal, disadvantage,
+            // critical, miss), as the scene's prefab does.
+            DamagePointSpawner.Instance.DamagePointEachPrefab.AddComponent<DamagePointEachController>().DamageSprites =
+                Enumerable.Range(0, 5).Select(i => new Sprite()).ToArray();
+            RunUntilPlayerTurn();
+            return Manager;
+        }
+
+        /// <summary>
+        /// The player's skill (abnormal state, detail 毒|麻痺, on an enemy, 2 turns) cast at the
+        /// enemy as its command does: once its effects have played, the enemy is poisoned and
+        /// paralysed for 3 turns (2 and the one turn more these two states get), and the skill
+        /// waits its cast turn of 3 again.
+        /// </summary>
+        [Fact]
+        public void AnAbnormalStateSkillPoisonsAndParalysesTheEnemy()
+        {
+            var battle = OpenAtPlayerTurn("skill");
+            new GameObject("Effects").AddComponent<Effects>();
+            var player = battle.Players.Single();
+            var enemy = battle.Enemies.Single();
+            Assert.True(player.Skill.CanExecute);
+            Assert.Same(enemy, player.Skill.GetOptimumTarget());
+
+            player.Skill.ExecuteMotion(new[] { enemy }, true);
+
+            Assert.True(Player.RunUntil(() => !player.Skill.IsExecuting.Value, 20), "the skill did not end");
+            Assert.Equal(3, enemy.Character.GetAbnormalState(CharacterAbnormalState.毒).Value.EffectTurn);
+            Assert.Equal(3, enemy.Character.GetAbnormalState(CharacterAbnormalState.麻痺).Value.EffectTurn);
+            Assert.Equal(3, player.Skill.CastTurn.Value);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// An abnormal-state skill on the enemy side afflicts any living opponent; on the ally side
+        /// it cures, so it takes only an ally that has the state, and casting it cures the state.
+        /// </summary>
+        [Theory]
+        [InlineData(TargetType.Enemy, false, false, true)]
+        [InlineData(TargetType.Ally, false, false, false)]
+        [InlineData(TargetType.Ally, true, true, false)]
+        public void AnAbnormalStateSkillTakesOpponentsToAfflictAndAfflictedAlliesToCure(TargetType targetType, bool isPlayerPoisoned, bool canTargetPlayer, bool canTargetEnemy)
+        {
+            var battle = OpenAtPlayerTurn("skill");
+            var player = battle.Players.Single();
+            var enemy = battle.Enemies.Single();
+            if (isPlayerPoisoned) player.Character.AddAbnormalState(CharacterAbnormalState.毒, PlayerType.Enemy, 3, 10, 0, 0);
+            var master = new BattleSkillMasterDto { Category = SkillCategory.状態異常, DetailCategory = (int)CharacterAbnormalState.毒, TargetType = targetType, EffectTurn = 2 };
+            var skill = SkillEffectFactory.CreateInstance(master, player);
+
+            Assert.Equal(canTargetPlayer, skill.CanTarget(player));
+            Assert.Equal(canTargetEnemy, skill.CanTarget(enemy));
+
+            var target = canTargetPlayer ? player : enemy;
+            skill.Fire(new[] { target }, true).Single().SkillExecuteActions.ForEach(x => x());
+            Assert.Equal(targetType == TargetType.Enemy, target.Character.HasAbnormalState(CharacterAbnormalState.毒));
+        }
+
+        /// <summary>Each skill category is played by its own effect.</summary>
+        [Theory]
+        [InlineData(SkillCategory.蘇生, "SkillEffectRevive")]
+        [InlineData(SkillCategory.状態異常, "SkillEffectAbnormalState")]
+        [InlineData(SkillCategory.Burstキャストターン, "SkillEffectBurstCastTurn")]
+        [InlineData(SkillCategory.Skillキャストターン, "SkillEffectSkillCastTurn")]
+        [InlineData(SkillCategory.BurstGauge, "SkillEffectBurstGauge")]
+        [InlineData(SkillCategory.属性攻撃, "SkillEffectElementAttack")]
+        [InlineData(SkillCategory.ブレイク回復, "SkillEffectHealShieldBreak")]
+        [InlineData(SkillCategory.即死, "SkillEffectDead")]
+        [InlineData(SkillCategory.強力攻撃, "SkillEffectPowerfulAttack")]
+        [InlineData(SkillCategory.諸刃バフ, "SkillEffectDoubleEdgedSwordBuff")]
+        [InlineData(SkillCategory.死亡攻撃, "SkillEffectDeadAttack")]
+        [InlineData(SkillCategory.犠牲, "SkillEffectSacrifice")]
+        public void EachSkillCategoryHasItsEffect(SkillCategory category, string effect)
+        {
+            var battle = OpenAtPlayerTurn("skill");
+            var master = new BattleSkillMasterDto { Category = category, TargetType = TargetType.Enemy };
+
+            Assert.Equal(effect, SkillEffectFactory.CreateInstance(master, battle.Players.Single()).GetType().Name);
+        }
+
+        /// <summary>
+        /// The player's passive skill (anti abnormal state, detail 毒) is given it when the battle
+        /// builds it: poison no longer takes, paralysis still does, and area effects, whose poison
+        /// it resists, leave it alone.
+        /// </summary>
+        [Fact]
+        public void AnAntiPoisonPassiveKeepsPoisonAndAreaEffectsOff()
+        {
+            var battle = OpenAtPlayerTurn("passive");
+            var player = battle.Players.Single();
+            Assert.IsType<PassiveSkillAntiAbnormalState>(player.Character.PassiveSkill);
+
+            player.Character.AddAbnormalState(CharacterAbnormalState.毒, PlayerType.Enemy, 4, 10, 0, 0);
+            player.Character.AddAbnormalState(CharacterAbnormalState.麻痺, PlayerType.Enemy, 2, 0, 0, 0);
+
+            Assert.False(player.Character.HasAbnormalState(CharacterAbnormalState.毒));
+            Assert.True(player.Character.HasAbnormalState(CharacterAbnormalState.麻痺));
+            Assert.True(player.Character.PassiveSkill.ShouldInvalidStageGimmick(new StageGimmickMasterDto { GimmickCategory = StageGimmickCategory.エリアエフェクト }));
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>A passive that voids a kind of stage gimmick voids that kind only.</summary>
+        [Theory]
+        [InlineData(PassiveSkillType.サークル無効, StageGimmickCategory.エリアエフェクト, true)]
+        [InlineData(PassiveSkillType.サークル無効, StageGimmickCategory.スフィア, false)]
+        [InlineData(PassiveSkillType.スフィア無効, StageGimmickCategory.スフィア, true)]
+        [InlineData(PassiveSkillType.スフィア無効, StageGimmickCategory.エリアエフェクト, false)]
+        [InlineData(PassiveSkillType.アンチ状態異常, StageGimmickCategory.カウントダウン, false)]
+        public void APassiveVoidsItsKindOfStageGimmick(PassiveSkillType category, StageGimmickCategory gimmick, bool isVoided)
+        {
+            var battle = OpenAtPlayerTurn("skill");
+            var passive = PassiveSkillFactory.CreateInstance(
+                new PassiveSkillMasterDto { Category = category, DetailCategory = (long)CharacterAbnormalState.毒 }, null, battle.Players.Single());
+
+            Assert.Equal(isVoided, passive.ShouldInvalidStageGimmick(new StageGimmickMasterDto { GimmickCategory = gimmick }));
+        }
+
+        /// <summary>
+        /// A stage gimmick on the player's three hits (95 each, whole), the first taken at the
+        /// enemy at <paramref name="target"/>, the rest at the next one standing: the hit points
+        /// of the enemy at 1 once the player's turn has ended (the player untouched).
+        /// </summary>
+        [Theory]
+        // Guardian link: the master at 1 takes nothing while its stakeholder at 2 stands; once the
+        // stakeholder (50 HP) falls to the first hit, the master takes the other two.
+        [InlineData("guardian-link", DeckPosition.Position1, 1000)]
+        [InlineData("guardian-link-weak", DeckPosition.Position2, 1000 - 2 * 95)]
+        // Buffer link: the master at 1 is guarded by a defense buff (75 a hit) while its stakeholder stands.
+        [InlineData("buffer-link", DeckPosition.Position1, 1000 - 3 * 75)]
+        // An area effect cutting light attacks halves a light player's hits (47), not a dark one's.
+        [InlineData("light-cut-light", DeckPosition.Position1, 1000 - 3 * 47)]
+        [InlineData("light-cut-dark", DeckPosition.Position1, 1000 - 3 * 95)]
+        // A barrier of 0.5 on the enemy at 1 halves its hits.
+        [InlineData("barrier", DeckPosition.Position1, 1000 - 3 * 47)]
+        // Invisible: the enemy at 1 is missed, until another enemy (50 HP) has fallen in the turn.
+        [InlineData("invisible", DeckPosition.Position1, 1000)]
+        [InlineData("invisible", DeckPosition.Position2, 1000 - 2 * 95)]
+        public void AStageGimmickChangesThePlayersHits(string scenario, DeckPosition target, int enemyHitPoint)
+        {
+            var battle = OpenAtPlayerTurn(scenario);
+            var enemy = battle.Enemies.Single(x => x.Character.DeckPosition == DeckPosition.Position1);
+            Assert.True(battle.Battle.StageGimmick.IsActivating);
+            Assert.True(battle.TrySetTargetDeckPosition(target));
+
+            TapAllAttacks();
+
+            Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value, 40), "the player's turn did not end");
+            Assert.Equal(enemyHitPoint, enemy.Character.HitPoint);
+            Assert.Equal(1000, battle.Players.Single().Character.HitPoint);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// A seal of silence silences the players from the battle's start; with a barrier beside
+        /// it (two gimmicks, multiplied), both hold: the player is silenced and its hits on the
+        /// enemy at 1 halved.
+        /// </summary>
+        [Theory]
+        [InlineData("seal", 1000 - 3 * 95)]
+        [InlineData("multiply", 1000 - 3 * 47)]
+        public void ASealSilencesThePlayersAlsoBesideAnotherGimmick(string scenario, int enemyHitPoint)
+        {
+            var battle = OpenAtPlayerTurn(scenario);
+            var player = battle.Players.Single();
+            var enemy = battle.Enemies.Single(x => x.Character.DeckPosition == DeckPosition.Position1);
+            Assert.True(player.Character.HasAbnormalState(CharacterAbnormalState.沈黙));
+
+            TapAllAttacks();
+
+            Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value, 40), "the player's turn did not end");
+            Assert.Equal(enemyHitPoint, enemy.Character.HitPoint);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>Phase change: when the enemy at 1 falls, the master at 5 gains attack and defense.</summary>
+        [Fact]
+        public void APhaseChangeBuffsTheMasterWhenAnotherEnemyFalls()
+        {
+            var battle = OpenAtPlayerTurn("phase-change");
+            var master = battle.Enemies.Single(x => x.Character.DeckPosition == DeckPosition.Position5);
+            Assert.False(master.Character.HasAbnormalState(CharacterAbnormalState.攻撃Up));
+
+            TapAllAttacks();
+
+            Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value, 40), "the player's turn did not end");
+            Assert.True(master.Character.HasAbnormalState(CharacterAbnormalState.攻撃Up));
+            Assert.True(master.Character.HasAbnormalState(CharacterAbnormalState.防御Up));
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>A marking whose count has run out fells the player it marks at the battle's start.</summary>
+        [Fact]
+        public void AMarkingRunOutFellsTheMarkedPlayer()
+        {
+            var battle = Open(Path.Combine(Scenarios, "marking"));
+            Assert.True(Player.RunUntil(() => battle.IsReadyPlayers, 30));
+            var player = battle.Players.Single();
+
+            Assert.True(Player.RunUntil(() => player.IsCompletedDead, 30), "the player did not fall");
+            Assert.Equal(0, player.Character.HitPoint);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// A good (blue) and a bad (red) heal aura on the enemies, everyone at 500 of 1000 HP: when
+        /// the enemies fall, the blue aura heals the player and the red one the enemies by half
+        /// their max HP.
+        /// </summary>
+        [Fact]
+        public void HealAurasHealThePlayersAndTheEnemiesWhenTheirEnemyFalls()
+        {
+            var battle = OpenAtPlayerTurn("aura");
+            var player = battle.Players.Single();
+            // The spawner's aura and aura effect prefabs (blue, green, purple, red), as the scene holds them.
+            var spawner = AuraGimmickSpawner.Instance;
+            spawner.AuraPrefabs = Enumerable.Range(1, 4).Select(i => new GameObject("Aura" + i)).ToArray();
+            spawner.AuraEffectPrefabs = Enumerable.Range(1, 4).Select(i => new GameObject("AuraEffect" + i)).ToArray();
+            for (var i = 0; i < 64 && !battle.AuraGimmick.TryDrawAuraGimmick(); i++)
+            {
+            }
+            Assert.True(battle.AuraGimmick.IsActivating);
+
+            foreach (var enemy in battle.Enemies)
+            {
+                battle.AuraGimmick.OnExeucteDefeatEffect(player, enemy);
+            }
+
+            Assert.Equal(1000, player.Character.HitPoint);
+            Assert.All(battle.Enemies, x => Assert.Equal(1000, x.Character.HitPoint));
+            Assert.Empty(Player.Exceptions);
+        }
+
+        private static string Here([CallerFilePath] string sourceFile = null)
+        {
+            return Path.GetDirectoryName(sourceFile);
+        }
+    }
+
+    /// <summary>
+    /// Plays the battle effects: each active effect fires and then completes, as it does when its
+    /// particles have stopped.
+    /// </summary>
+    internal class Effects : MonoBehaviour
+    {
+        private void LateUpdate()
+        {
+            foreach (var effect in FindObjectsOfType<BattleParticleController>().Where(x => x.CompleteAction != null))
+            {
+                effect.OnFire();
+                effect.CompleteAction();
+            }
+        }
+    }
+}
