@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -5,9 +6,11 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.GvGScene.PhotonVersion.FirstRound;
 using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Character;
+using Burst.Shared.Dto.GvG;
 using Burst.Shared.Dto.User;
 using Burst.Tests.BattleCore;
 using Burst.Tests.Start;
+using Newtonsoft.Json;
 using Photon.StandIn;
 using UniRx;
 using UnityEngine;
@@ -47,10 +50,16 @@ namespace Burst.Tests.GvG
             UIRootManager.Instance.gameObject.AddComponent<Canvas>();
             UIRootManager.Instance.UiRaidGaugeController.LimitDotImages = Enumerable.Range(0, 3).Select(i => new GameObject("Dot" + i).AddComponent<Image>()).ToArray();
             var photon = new GameObject("GvGFirstRoundPhotonManager");
+            var photonManager = photon.AddComponent<GvGFirstRoundPhotonManager>();
+            // The scene's manager holds the room's own components, not placeholders (whose events would be heard twice).
+            foreach (var placeholder in new Component[] { photonManager.Lobby, photonManager.Room, photonManager.Events })
+            {
+                placeholder.gameObject.SetActive(false);
+                Object.Destroy(placeholder.gameObject);
+            }
             var lobby = photon.AddComponent<GvGFirstRoundPhotonLobby>();
             var room = photon.AddComponent<GvGFirstRoundPhotonRoom>();
             var events = photon.AddComponent<GvGFirstRoundPhotonEvents>();
-            var photonManager = photon.AddComponent<GvGFirstRoundPhotonManager>();
             photonManager.Lobby = lobby;
             photonManager.Room = room;
             photonManager.Events = events;
@@ -101,6 +110,47 @@ namespace Burst.Tests.GvG
             Assert.Equal(new[] { 0, 95, 190, 200, 0, 40 }, gauge);
             Assert.Equal(BattleConstBase.LimitGimmickModeType.Boost, gimmick.CurrentMode);
             Assert.Equal(0, battle.Battle.LimitGimmick.AddTotalDamageForTurn);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// Member ハル (uid 1002) in the battle's room sends its turn's results while the player
+        /// waits in its turn: the boss at 700 (stamp 150, newer than the battle's 100), then at 900
+        /// with the older stamp 50. Both are logged at once with the damage they report against the
+        /// boss's 1000 (300, 100) and the member's own log; the player's turn applies the newer
+        /// after its pause and drops the older, so the boss stays at 700.
+        /// </summary>
+        [Fact]
+        public void AMembersTurnResultsReachTheBossByTheirStamp()
+        {
+            var battle = OpenFirstRound("first");
+            var boss = battle.Enemies.Single();
+            var member = PhotonCloud.JoinRoom("5150", new ExitGames.Client.Photon.Hashtable
+            {
+                { "GvGFirstRoundRoomUserDto", JsonConvert.SerializeObject(new GvGFirstRoundRoomUserDto { RoomId = 5150, Uid = 1002, UserName = "ハル", LeaderCharacterId = 8 }) }
+            });
+
+            foreach (var (hitPoint, stamp) in new[] { (700, 150L), (900, 50L) })
+            {
+                PhotonCloud.RaiseEvent(member, 9, JsonConvert.SerializeObject(new GvGFirstRoundPhotonEventDtos.TurnResult
+                {
+                    PalyerTurnResult = new Dictionary<DeckPosition, int> { { DeckPosition.Position1, hitPoint } },
+                    PalyerLogList = new List<string> { "攻撃" + stamp },
+                    TimeStamp = stamp
+                }));
+            }
+
+            Assert.True(Player.RunUntil(() => boss.Character.HitPoint == 700, 10), "not applied" + string.Concat(Player.Exceptions.Select(x => "\n" + x)));
+            // The older result's turn in the queue: its slice-in (1.5 s) passes, and it is dropped.
+            Player.RunUntil(() => false, 3);
+            Assert.Equal(700, boss.Character.HitPoint);
+            var log = UIRootManager.Instance.BattleLog.GetRaidMemberLogList();
+            Assert.Equal(4, log.Count);
+            Assert.EndsWith("：攻撃150", log[0]);
+            Assert.Contains(">300<", log[1]);
+            Assert.EndsWith("：攻撃50", log[2]);
+            Assert.Contains(">100<", log[3]);
+            Assert.All(log, x => Assert.Contains("ハル", x));
             Assert.Empty(Player.Exceptions);
         }
     }
