@@ -35,12 +35,16 @@ namespace Burst.Tests.BattleCore
             base.Dispose();
         }
 
-        /// <summary>The start, then the battle scene on the battle of data/&lt;scenario&gt;.</summary>
-        protected static BattleManager Open(string scenario)
+        /// <summary>
+        /// The start, then the battle scene on the battle of data/&lt;scenario&gt; (or of a folder's
+        /// full path); what the earlier scenes leave (a co-op room, ...) is made before the scene.
+        /// </summary>
+        protected static BattleManager Open(string scenario, Action earlierScenes = null)
         {
             BeginOnBattleData();
             Player.SceneLoadRequested += NextSceneSettings;
             new GameObject("Clips").AddComponent<Clips>();
+            earlierScenes?.Invoke();
             return CreateBattleScene(Path.Combine(ScenarioRoot, scenario));
         }
 

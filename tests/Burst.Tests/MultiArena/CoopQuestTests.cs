@@ -50,7 +50,7 @@ namespace Burst.Tests.MultiArena
             _events.Add(code);
         }
 
-        private static UserDeckDto Deck(int uid, int deckId, int characterId)
+        internal static UserDeckDto Deck(int uid, int deckId, int characterId)
         {
             var character = new UserEquipCharacterDto { Id = uid * 10 + characterId, Uid = uid, CharacterId = characterId, CharacterMasterDto = new CharacterMasterDto { Id = characterId, Name = "剣士" + uid, Rarity = 3, Cost = 5 } };
             return new UserDeckDto
@@ -60,13 +60,14 @@ namespace Burst.Tests.MultiArena
             };
         }
 
-        private static Hashtable Member(int uid, string name, bool received = false)
+        /// <summary>A member's properties as its client sets them (its scene, its battle parameter received).</summary>
+        internal static Hashtable Member(int uid, string name, bool received = false, string scene = "QuestSelectScene")
         {
-            var user = new RoomUserDto { Uid = uid, UserName = name, RoomId = uid.ToString(), UserDeck = Deck(uid, 1, 21), IsReceivedBattleParameter = received };
+            var user = new RoomUserDto { Uid = uid, UserName = name, RoomId = uid.ToString(), UserDeck = Deck(uid, 1, 21), IsReceivedBattleParameter = received, SceneState = scene };
             return new Hashtable { { "RoomUserDto", JsonConvert.SerializeObject(user) } };
         }
 
-        private static void Until(Func<bool> done, string what)
+        internal static void Until(Func<bool> done, string what)
         {
             if (!Player.RunUntil(done, 15))
                 throw new Xunit.Sdk.XunitException(what + string.Concat(Player.Exceptions.Select(x => Environment.NewLine + x)));

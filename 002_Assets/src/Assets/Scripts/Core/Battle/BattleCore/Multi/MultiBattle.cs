@@ -22,7 +22,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
 
         public override bool IsPreparingReadyNextBattle { get; protected set; }
 
-        private readonly MultiQuestPhotonManager _multiQuestPhotonManager;
+        private readonly MultiQuestPhotonManager _multiQuestPhotonManager = SingletonMonoBehaviour<MultiQuestPhotonManager>.Instance;
 
         /// <summary>
         /// Read from the singleton rather than the injected field, so it reflects host changes
