@@ -67,9 +67,10 @@ public partial class UIRaidGaugeController : MonoBehaviour
 
     IEnumerator Start()
     {
-	// Waits until the battle manager exists and its activator is ready, because everything below
-	// reads characters and the limit gimmick through it.
-	while (!SingletonMonoBehaviour<BattleManager>.Exists || SingletonMonoBehaviour<BattleManager>.Instance.BattleActivator == null)
+	// Waits until the battle manager exists and its battle has made the enemies and the limit
+	// gimmick, because everything below reads them through it.
+	while (!SingletonMonoBehaviour<BattleManager>.Exists || SingletonMonoBehaviour<BattleManager>.Instance.BattleActivator == null
+	       || SingletonMonoBehaviour<BattleManager>.Instance.Battle.LimitGimmick == null)
 	    yield return null;
 	BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
 

@@ -54,7 +54,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.DecrementHitP
                     foreach (var target in players)
                     {
                         var parameter = Calculate(target);
-                        // In SuperLimit mode Calculate returns null, and that null goes to Damage.
+                        // In Rest mode Calculate returns null, and that null goes to Damage.
                         target.CharacterMotion.Damage(parameter, BattleConstBase.CharacterAttackType.通常攻撃);
                         target.CharacterMotion.DamageLongBackward();
                     }
@@ -67,7 +67,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.DecrementHitP
         private AttackResultDto Calculate(AbstractCharacterController target)
         {
             // 覚醒以下だったら計算自体をしない。
-            if (CurrentMode == BattleConstBase.LimitGimmickModeType.Boost)
+            if (CurrentMode == BattleConstBase.LimitGimmickModeType.Rest)
             {
                 return null;
             }
