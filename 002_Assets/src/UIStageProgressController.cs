@@ -39,7 +39,8 @@ public class UIStageProgressController : MonoBehaviour {
 	public Text StageCounText1;
 	public Text StageCounText2;
 
-	public BossEncountController BossController { get; set; }
+	// A field, so the scene assigns the banner (nothing sets it in code: as a property every boss wave threw)
+	public BossEncountController BossController;
 
 	private BattleManager _battleManager;
 
