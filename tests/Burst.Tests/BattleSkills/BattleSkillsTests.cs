@@ -243,6 +243,25 @@ namespace Burst.Tests.BattleSkills
         }
 
         /// <summary>
+        /// A battle resumed with the player at 2 fallen before (created dead, hidden): once the
+        /// player at 1 has hit three times, the turn passes to the enemy (it waited for ever on
+        /// the fallen one, whose fall was never marked complete).
+        /// </summary>
+        [Fact]
+        public void ThePlayersTurnEndsBesideAPlayerCreatedFallen()
+        {
+            var battle = OpenAtPlayerTurn("fallen-ally");
+            var fallen = battle.Players.Single(x => x.Character.DeckPosition == DeckPosition.Position2);
+            Assert.False(fallen.gameObject.activeInHierarchy);
+
+            TapAllAttacks();
+
+            Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value, 40), "the player's turn did not end");
+            Assert.Equal(1000 - 3 * 95, battle.Enemies.Single().Character.HitPoint);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
         /// A good (blue) and a bad (red) heal aura on the enemies, everyone at 500 of 1000 HP: when
         /// the enemies fall, the blue aura heals the player and the red one the enemies by half
         /// their max HP.

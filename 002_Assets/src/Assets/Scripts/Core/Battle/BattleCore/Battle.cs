@@ -215,6 +215,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         protected virtual void DisableForCreateInstance(AbstractCharacterController characterController, GameObject instance)
         {
             characterController.Init();
+            characterController.IsCompletedDead = true;
             instance.gameObject.SetActive(false);
         }
 
