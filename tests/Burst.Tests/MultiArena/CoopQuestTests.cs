@@ -2,13 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
 using Assets.Scripts.Core;
+using Burst.Shared.Dto.Battle;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.MultiQuest;
 using Burst.Shared.Dto.Quest;
 using Burst.Shared.Dto.User;
 using Burst.Tests.QuestFriend;
 using Burst.Tests.Start;
+using Burst.Tests.TeamTrade;
 using ExitGames.Client.Photon;
 using Newtonsoft.Json;
 using Photon.StandIn;
@@ -138,6 +141,76 @@ namespace Burst.Tests.MultiArena
             guest.SetCustomProperties(Member(3003, "仲間", received: true));
             Until(() => Player.SceneLoads.Contains("PreBattleScene"), "no co-op battle");
             Assert.True(BattleDataHolder.Instance.IsMultiQuest);
+        }
+
+        /// <summary>
+        /// A remote host's room in the co-op lobby, listing its quest and place (a team other
+        /// than the guest's, so only its place can make it nearby).
+        /// </summary>
+        private static PhotonPlayer HostsRoom(int hostUid, float latitude)
+        {
+            var parameter = new MultiQuestRoomParameter
+            {
+                HostUid = hostUid, HostName = "ホスト" + hostUid, TeamId = 77, Latitude = latitude, StageName = "草原",
+                LeaderCharacter = Deck(hostUid, 1, 21).UserDeckDetails[0].UserEquipCharacter,
+                QuestMaster = new QuestMasterDto { QuestType = QuestType.メイン, StageId = 5, AreaId = 3, Name = "草原の入口" },
+            };
+            var options = new RoomOptions
+            {
+                customRoomProperties = new Hashtable { { "MultiQuestRoomParameter", JsonConvert.SerializeObject(parameter) } },
+                customRoomPropertiesForLobby = new[] { "MultiQuestRoomParameter" }, isOpen = true, isVisible = true, maxPlayers = 5,
+            };
+            return PhotonCloud.CreateRoom(hostUid.ToString(), options, new TypedLobby("MultiQuest", LobbyType.Default), Member(hostUid, "ホスト" + hostUid));
+        }
+
+        /// <summary>
+        /// A guest searches nearby: of a room at its place and one 0.1 degree (11 km) away only the
+        /// first is listed; a tap on it joins the host's room. The host's battle start is taken
+        /// once it comes (the guest marks it received), and the guest loads its co-op battle with
+        /// the host's members once every member has received it.
+        /// </summary>
+        [Fact]
+        public void AGuestJoinsTheRoomFoundNearbyAndFollowsTheHostsStart()
+        {
+            var host = HostsRoom(2002, 0f);
+            HostsRoom(4004, 0.1f);
+            var manager = Scene();
+            manager.MultiJoinRecruitSelect.MultiJoinRecruitSelectPrefab = TeamTradeHost.Prefab<MultiJoinRecruitSelectPrefabController>(x => x.CharacterIconPrefab = TeamTradeHost.Prefab<CharacterIconController>());
+            manager.QuestModeSelect.MultiJoin.onClick.Invoke();
+            Until(() => manager.QuestSelectDeckSelect.gameObject.activeSelf, "no party select");
+            Player.Step();
+            manager.QuestSelectDeckSelect.NearSearchButton.onClick.Invoke();
+            Until(() => manager.MultiJoinRecruitSelect.gameObject.activeSelf && manager.MultiJoinRecruitSelect.GetComponentsInChildren<MultiJoinRecruitSelectPrefabController>().Any(), "no rooms listed");
+            Player.Step();
+            var row = manager.MultiJoinRecruitSelect.GetComponentsInChildren<MultiJoinRecruitSelectPrefabController>().Single();
+            Assert.Contains("ホスト2002", row.UserName.text);
+
+            row.SelfButton.onClick.Invoke();
+            var room = manager.MultiQuestPhotonManager.Room;
+            Until(() => PhotonNetwork.inRoom && manager.MultiRecruitRoom.gameObject.activeSelf, "not in the host's room");
+            Assert.Equal("2002", PhotonNetwork.room.name);
+            Assert.False(room.IsHost);
+
+            var start = new CreateBattleParameter
+            {
+                BattleId = 9090, QuestType = QuestType.メイン, StageId = 5, AreaId = 3, DeckId = 4,
+                RoomUsers = new Dictionary<DeckPosition, RoomUserDto>
+                {
+                    { DeckPosition.Position1, new RoomUserDto { Uid = 2002, UserName = "ホスト2002", OrderNumber = 1 } },
+                    { DeckPosition.Position2, new RoomUserDto { Uid = Uid, UserName = "テスター", OrderNumber = 2 } },
+                },
+            };
+            PhotonCloud.RaiseEvent(host, 7, JsonConvert.SerializeObject(new LoadBattleSceneParameter(start))); // LoadBattleScene
+            Until(() => room.GetPlayerList().Single(x => x.Uid == Uid).IsReceivedBattleParameter, "the start not taken");
+            Player.RunUntil(() => false, 1.5);
+            Assert.DoesNotContain("PreBattleScene", Player.SceneLoads);
+
+            StartHost.Serve(Data);
+            host.SetCustomProperties(Member(2002, "ホスト2002", received: true));
+            Until(() => Player.SceneLoads.Contains("PreBattleScene"), "no co-op battle");
+            Assert.True(BattleDataHolder.Instance.IsMultiQuest);
+            Assert.Equal(new[] { 2002, Uid }, manager.MultiQuestPhotonManager.RoomUsers.OrderBy(x => x.Key).Select(x => x.Value.Uid));
+            Assert.Equal(new[] { "/api/BattleApi/CreateMultiQuestBattle 200" }, Requests("/api/BattleApi/CreateMultiQuestBattle"));
         }
     }
 }
