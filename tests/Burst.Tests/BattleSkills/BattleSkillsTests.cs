@@ -18,6 +18,7 @@ using Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Sphere;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;
 using Burst.Tests.BattleCore;
+using UniRx;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
@@ -239,6 +240,37 @@ namespace Burst.Tests.BattleSkills
 
             Assert.True(Player.RunUntil(() => player.IsCompletedDead, 30), "the player did not fall");
             Assert.Equal(0, player.Character.HitPoint);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// A sphere on the enemy at 1 (10 % of the hitter's max HP a hit): each of the player's hits
+        /// on it costs 100, summed into one hit at its turn's end (the hearts that hits drop at
+        /// random heal apart). Its enemy felled (150 HP, two hits; the third goes to the next
+        /// enemy), the sphere is cleared.
+        /// </summary>
+        [Theory]
+        [InlineData("sphere", 3, true)]
+        [InlineData("sphere-weak", 2, false)]
+        public void ASphereCostsThePlayerAShareOfItsHitPointsForEachHitOnItsEnemy(string scenario, int hitsOnSphere, bool isActivating)
+        {
+            var battle = OpenAtPlayerTurn(scenario);
+            var sphere = Assert.IsType<GimmickSphere>(battle.Battle.StageGimmick.ActivatingStageGimmick);
+            Assert.Equal(DeckPosition.Position1, Assert.Single(sphere.MasterCharacterControllers).Character.DeckPosition);
+            var player = battle.Players.Single().Character;
+            var losses = new List<int>();
+            var hitPoint = player.HitPoint;
+            player.OnChangeHitPointAsObserverable().Subscribe(x =>
+            {
+                if (x < hitPoint) losses.Add(hitPoint - x);
+                hitPoint = x;
+            });
+
+            TapAllAttacks();
+
+            Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value, 40), "the player's turn did not end");
+            Assert.Equal(new[] { hitsOnSphere * 100 }, losses);
+            Assert.Equal(isActivating, sphere.IsActivating);
             Assert.Empty(Player.Exceptions);
         }
 
