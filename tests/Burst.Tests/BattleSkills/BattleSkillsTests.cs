@@ -20,6 +20,7 @@ using Burst.Shared.Dto.Character;
 using Burst.Tests.BattleCore;
 using UniRx;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.StandIn;
 using Xunit;
 using static Burst.Shared.Common.AppCode;
@@ -37,9 +38,10 @@ namespace Burst.Tests.BattleSkills
         private static readonly string Scenarios = Path.Combine(Here(), "data");
 
         /// <summary>The battle of data/&lt;scenario&gt; up to the player's first turn.</summary>
-        private static BattleManager OpenAtPlayerTurn(string scenario)
+        private static BattleManager OpenAtPlayerTurn(string scenario, Action setUp = null)
         {
             Open(Path.Combine(Scenarios, scenario));
+            setUp?.Invoke();
             // The damage number's prefab holds its five sprites (advantage, normal, disadvantage,
             // critical, miss), as the scene's prefab does.
             DamagePointSpawner.Instance.DamagePointEachPrefab.AddComponent<DamagePointEachController>().DamageSprites =
@@ -271,6 +273,62 @@ namespace Burst.Tests.BattleSkills
             Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value, 40), "the player's turn did not end");
             Assert.Equal(new[] { hitsOnSphere * 100 }, losses);
             Assert.Equal(isActivating, sphere.IsActivating);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// A burst link: the player's burst (285 a hit) at the master at 1 does nothing while its
+        /// stakeholder at 2 stands; at the stakeholder it hits.
+        /// </summary>
+        [Theory]
+        [InlineData(DeckPosition.Position1, 1000)]
+        [InlineData(DeckPosition.Position2, 1000 - 285)]
+        public void ABurstLinkKeepsTheBurstOffItsMasterWhileItsStakeholderStands(DeckPosition target, int enemyHitPoint)
+        {
+            var battle = OpenAtPlayerTurn("burst-link");
+            var player = battle.Players.Single();
+            var enemy = battle.Enemies.Single(x => x.Character.DeckPosition == target);
+            Assert.IsType<GimmickBurstLink>(battle.Battle.StageGimmick.ActivatingStageGimmick);
+            Assert.True(battle.TrySetTargetDeckPosition(target));
+            battle.BurstAttackState.BurstGauge.SetBurstPoint(100);
+
+            UIRootManager.Instance.CommandControllers.Single(x => x.CharacterController == player).UiCommandMotion.OnEndDrag(new Vector2(0, 150));
+
+            Assert.True(Player.RunUntil(() => player.Character.BurstAttackExecutionCount == 1 && !battle.BurstAttackState.IsExecuting.Value, 20), "no burst");
+            Assert.Equal(enemyHitPoint, enemy.Character.HitPoint);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// A count down of 10 s over the enemy at 1 (poison): left standing when the player's turn
+        /// ends, it poisons the player at the enemy's turn and counts again in the player's next;
+        /// felled by the first hit (50 HP), it succeeds and poisons no one.
+        /// </summary>
+        [Theory]
+        [InlineData("count-down", true)]
+        [InlineData("count-down-weak", false)]
+        public void ACountDownLeftStandingPoisonsThePlayerAtTheEnemysTurn(string scenario, bool isPoisoned)
+        {
+            var battle = OpenAtPlayerTurn(scenario, () =>
+            {
+                // The count down's prefab, as its bundle holds it: an icon and a balloon with the count.
+                GameObject prefab = null;
+                Assert.True(Player.RunUntil(() => BattleEffectLoader.Instance.TryGetEffectAsset(420101, out prefab), 30), "no count down");
+                prefab.AddComponent<CanvasGroup>();
+                new GameObject("Icon").transform.SetParent(prefab.transform, false);
+                var balloon = new GameObject("Balloon");
+                balloon.transform.SetParent(prefab.transform, false);
+                new GameObject("Count").AddComponent<Text>().transform.SetParent(balloon.transform, false);
+            });
+            var player = battle.Players.Single();
+            var countDown = Assert.Single(UnityEngine.Object.FindObjectsOfType<GimmickCountDownController>());
+
+            TapAllAttacks();
+
+            Assert.True(Player.RunUntil(() => battle.Turn.Count.Value == 2 && battle.Turn.IsPlayer.Value && !battle.Turn.IsChanging.Value, 40), "no second turn");
+            Assert.Equal(isPoisoned, player.Character.HasAbnormalState(CharacterAbnormalState.毒));
+            // The count down comes back for turn 2 over its enemy left standing.
+            Assert.Equal(isPoisoned, countDown.gameObject.activeSelf);
             Assert.Empty(Player.Exceptions);
         }
 
