@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.GvGScene.PhotonVersion.FirstRound;
@@ -84,6 +85,37 @@ namespace Burst.Tests.GvG
         {
             base.Dispose();
             PhotonCloud.Reset();
+        }
+
+        /// <summary>
+        /// Battle 6160 of the finals (one attack turn) against member ハル (1000 HP): the player's
+        /// three hits of 95, then the turn's end sends the turn to the server, whose answer (ハル at
+        /// 400 after the other members' attacks) ハル takes; it being the last attack turn, the
+        /// battle is continued next time and its result, asked of the server, goes on through
+        /// PreBattleScene to the result scene.
+        /// </summary>
+        [Fact]
+        public void AFinalsTurnTakesTheServersEnemyStateAndItsLastTurnHandsOnTheResult()
+        {
+            var battle = Open(Scenario("second"));
+            StartHost.Serve(Path.GetDirectoryName(Scenario("second")));
+            var ui = UIRootManager.Instance;
+            Assert.True(Player.RunUntil(() => battle.IsReadyPlayers && battle.Enemies.Any() && battle.Players.All(x => x.IsInitialized && x.IsBasePosition)
+                && battle.Turn.IsPlayer.Value && !battle.Turn.IsChanging.Value && !ui.IsAttackMode, 30), "the battle did not start" + string.Concat(Player.Exceptions.Select(x => "\n" + x)));
+            var enemy = battle.Enemies.Single();
+            // The battle's data came through PreBattleScene, whose load it answered with the battle scene.
+            typeof(BattleDataHolder).GetProperty("IsLoadedBattleScene", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(BattleDataHolder.Instance, true);
+
+            TapAllAttacks();
+            Assert.True(Player.RunUntil(() => enemy.Character.HitPoint == 1000 - 3 * 95, 20), "no hits");
+
+            Assert.True(Player.RunUntil(() => Player.SceneLoads.Contains("GvGSecondRoundResultScene"), 40), "no result" + string.Concat(Player.Exceptions.Select(x => "\n" + x)));
+            Assert.Equal(400, enemy.Character.HitPoint);
+            Assert.Equal(new[] { "/api/GvGSecondRoundBattleApi/TurnResult 200" }, Requests("/api/GvGSecondRoundBattleApi/TurnResult"));
+            Assert.Equal(new[] { "/api/GvGSecondRoundBattleApi/Result 200" }, Requests("/api/GvGSecondRoundBattleApi/Result"));
+            Assert.Equal(new[] { "PreBattleScene", "GvGSecondRoundResultScene" }, Player.SceneLoads.Skip(Player.SceneLoads.Count - 2));
+            Assert.Equal(285, GvGSecondRoundResultDataHolder.Instance.SecondRoundResult.GotHolyPoint[BattleConstBase.PlayerType.Player]);
+            Assert.Empty(Player.Exceptions);
         }
 
         /// <summary>
