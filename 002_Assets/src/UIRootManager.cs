@@ -180,6 +180,7 @@ public class UIRootManager : SingletonMonoBehaviour<UIRootManager>
         IsReadyAutoCommand = true;
         BattleLog = (UIBattleLog)activator.CreateInstance(BattleActivator.InstanceType.UIBattleLog);
         if (IsEnabledStamp) StampView = BattleResource.Spawn<UIStampViewController>(BattleResource.UIStampViewPrefab, BattleResource.FrontCanvas);
+        if (IsEnabledStamp) StartCoroutine(StampView.Create());
         TransitionController = GetComponentInChildren<TransitionController>(true);
 
         // The loading text is spawned after the battle manager is ready, because the resource

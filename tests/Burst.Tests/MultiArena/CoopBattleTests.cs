@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
+using Assets.Scripts.Core;
 using Burst.Shared.Dto.Quest;
 using Burst.Tests.BattleCore;
 using Burst.Tests.Start;
@@ -148,6 +149,36 @@ namespace Burst.Tests.MultiArena
             Tap(DeckPosition.Position1);
             Player.RunUntil(() => false, 1);
             Assert.Equal(7, _sent.Count(x => x == 9));
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// Stamps: the co-op battle's stamp view loads each category's stamps and builds a sheet of
+        /// buttons on them (it was never created: no stamp loaded, a stamp received was dropped).
+        /// With the panel open, the host's tap sends its stamp to the room; the stamp comes back
+        /// and shows with the host's name cut to three letters, and the guest's with its own.
+        /// </summary>
+        [Fact]
+        public void AStampTappedGoesToTheRoomAndShowsWithItsSendersName()
+        {
+            Open(Coop, CoopRoom);
+            GuestInBattleScene();
+            CoopQuestTests.Until(() => UIRootManager.Instance != null && UIRootManager.Instance.StampView != null && UIRootManager.Instance.StampView.IsReady, "no stamps");
+            var view = UIRootManager.Instance.StampView;
+            view.ExecutionButton.onClick.Invoke();
+            CoopQuestTests.Until(() => view.CanExecute, "the panel not open");
+            var button = view.ScrollView.GetComponentsInChildren<StampSheetPrefabController>(true).First().Parent.GetChild(2);
+            var sprite = button.GetComponent<UnityEngine.UI.Image>().sprite;
+            Assert.NotNull(sprite);
+
+            button.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+            PhotonCloud.RaiseEvent(_guest, 6, Newtonsoft.Json.JsonConvert.SerializeObject(new StampMessage { UserId = GuestUid, Name = "仲間", Category = 4, Id = 10 })); // Stamp
+            CoopQuestTests.Until(() => view.StampMessageRectTransform.childCount == 2, "no stamps shown");
+            var shown = Enumerable.Range(0, 2).Select(i => view.StampMessageRectTransform.GetChild(i).GetComponent<StampMessagePrefabController>()).ToArray();
+            Assert.Equal(1, _sent.Count(x => x == 6));
+            Assert.Equal((sprite, "テスタ."), (shown[0].StampImage.sprite, shown[0].SendUserNameLabel.text));
+            view.TryGetStamp(BattleConst.StampCategoryType.行動, 10, out var guests);
+            Assert.Equal((guests, "仲間"), (shown[1].StampImage.sprite, shown[1].SendUserNameLabel.text));
             Assert.Empty(Player.Exceptions);
         }
     }
