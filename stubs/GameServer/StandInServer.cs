@@ -48,6 +48,9 @@ namespace GameServer
         /// <summary>Raised on a worker thread for each request: method, path, status.</summary>
         public event Action<string, string, int> Requested;
 
+        /// <summary>Raised on a worker thread for each request with a body: path, body as UTF-8 text.</summary>
+        public event Action<string, string> Posted;
+
         /// <summary>This stand-in's own data folder (stubs/GameServer/data), found upwards from here.</summary>
         public static string DefaultDataRoot()
         {
@@ -104,7 +107,8 @@ namespace GameServer
                     foreach (var line in lines)
                         if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
                             int.TryParse(line.Substring(15).Trim(), out length);
-                    Skip(stream, length);
+                    var posted = Read(stream, length);
+                    if (posted.Length > 0) Posted?.Invoke(path, Encoding.UTF8.GetString(posted));
 
                     var file = method == "GET" || method == "POST" ? Resolve(path) : null;
                     var status = file == null ? 404 : 200;
@@ -135,15 +139,17 @@ namespace GameServer
             return null;
         }
 
-        private static void Skip(Stream stream, int length)
+        private static byte[] Read(Stream stream, int length)
         {
-            var buffer = new byte[4096];
-            while (length > 0)
+            var buffer = new byte[length];
+            var done = 0;
+            while (done < length)
             {
-                var read = stream.Read(buffer, 0, Math.Min(buffer.Length, length));
-                if (read <= 0) return;
-                length -= read;
+                var read = stream.Read(buffer, done, length - done);
+                if (read <= 0) break;
+                done += read;
             }
+            return buffer.AsSpan(0, done).ToArray();
         }
 
         public void Dispose()
