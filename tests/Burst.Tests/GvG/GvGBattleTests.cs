@@ -119,6 +119,28 @@ namespace Burst.Tests.GvG
         }
 
         /// <summary>
+        /// The same finals battle of three attack turns: the first turn's end takes the server's
+        /// answer as well, and the enemy's turn and the player's second follow; no result is asked.
+        /// </summary>
+        [Fact]
+        public void AFinalsTurnBeforeTheLastGoesOnToTheEnemysTurn()
+        {
+            var battle = Open(Scenario("second-three"));
+            StartHost.Serve(Path.GetDirectoryName(Scenario("second-three")));
+            Assert.True(Player.RunUntil(() => battle.IsReadyPlayers && battle.Enemies.Any() && battle.Players.All(x => x.IsInitialized && x.IsBasePosition)
+                && battle.Turn.IsPlayer.Value && !battle.Turn.IsChanging.Value && !UIRootManager.Instance.IsAttackMode, 30), "the battle did not start");
+
+            TapAllAttacks();
+
+            Assert.True(Player.RunUntil(() => battle.Turn.Count.Value == 2 && battle.Turn.IsPlayer.Value && !battle.Turn.IsChanging.Value, 40), "no second turn" + string.Concat(Player.Exceptions.Select(x => "\n" + x)));
+            Assert.Equal(400, battle.Enemies.Single().Character.HitPoint);
+            Assert.Single(Requests("/api/GvGSecondRoundBattleApi/TurnResult"));
+            Assert.Empty(Requests("/api/GvGSecondRoundBattleApi/Result"));
+            Assert.True(battle.Players.Single().Character.HitPoint < 1000);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
         /// Battle 5150: the boss (1000 HP, so its limit gauge's border is 20 %: 200) takes the
         /// player's three hits of 95; the third fills the gauge, which goes to boost and empties.
         /// The turn's end sends the turn to the server, whose answer (the boss at 500 HP after the
