@@ -3,6 +3,9 @@ using System.IO;
 using System.Linq;
 using Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion;
 using Assets.Scripts.Core;
+using Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Barrier;
+using Assets.Scripts.Core.Utility;
+using Burst.Shared.Dto.Battle.Const;
 using Burst.Shared.Dto.Quest;
 using Burst.Tests.BattleCore;
 using Burst.Tests.Start;
@@ -25,6 +28,8 @@ namespace Burst.Tests.MultiArena
         private const int GuestUid = 3003;
         private static readonly string Coop = Path.Combine(Path.GetDirectoryName(StartHost.DataRoot), "..", "MultiArena", "data-coop");
         private readonly List<byte> _sent = new List<byte>();
+        private readonly List<StageGimmickExecution> _gimmicks = new List<StageGimmickExecution>();
+        private bool _isGuestGimmickReady;
         private PhotonPlayer _guest;
 
         public CoopBattleTests()
@@ -78,7 +83,7 @@ namespace Burst.Tests.MultiArena
 
         /// <summary>
         /// Hears the host's events; the guest's client answers each turn change handshake as the
-        /// host's does (ready to change, the aura gimmick seen, the chase drawn, hearts absorbed, change completed).
+        /// host's does (ready to change, the stage gimmick run, the aura gimmick seen, the chase drawn, hearts absorbed, change completed).
         /// </summary>
         private void Answer(byte code, object content, int sender)
         {
@@ -88,7 +93,11 @@ namespace Burst.Tests.MultiArena
             }
 
             _sent.Add(code);
-            if (code == 19 || code == 32 || code == 35 || code == 42 || code == 45) // ReadyChangeTurn, ReadyAuraGimmick, ReadySelfChaseChance, ReadyHeartAbsorbed, CompletedChangeTurn
+            if (code == 28) // StageGimmickTurnChangeRoutine
+            {
+                _gimmicks.Add(content.HandleEvent<StageGimmickExecution>());
+            }
+            if (code == 29 && _isGuestGimmickReady || code == 19 || code == 32 || code == 35 || code == 42 || code == 45) // ReadyStageGimmick once the test lets it, ReadyChangeTurn, ReadyAuraGimmick, ReadySelfChaseChance, ReadyHeartAbsorbed, CompletedChangeTurn
             {
                 PhotonCloud.RaiseEvent(_guest, code, content);
             }
@@ -149,6 +158,45 @@ namespace Burst.Tests.MultiArena
             Tap(DeckPosition.Position1);
             Player.RunUntil(() => false, 1);
             Assert.Equal(7, _sent.Count(x => x == 9));
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// A barrier of 0.5 on the enemy at 1 (its only stakeholder, the enemy at 2 beside it):
+        /// the host's hits on it are halved (47). At each turn change the host runs the barrier
+        /// and sends its holders to the room, then waits for every member's ready: without the
+        /// guest's the enemy's turn does not begin; with it the host sends the completion, and
+        /// the guest's turn opens with the barrier again on the enemy at 1.
+        /// </summary>
+        [Fact]
+        public void TheHostsBarrierGoesToTheRoomAndItsTurnChangeWaitsForTheGuestsReady()
+        {
+            var battle = Open(Coop + "-barrier", CoopRoom);
+            GuestInBattleScene();
+            CoopQuestTests.Until(() => battle.Battle.IsBattleLoaded && !battle.Turn.IsChanging.Value && !UIRootManager.Instance.IsAttackMode
+                && battle.Players.All(x => x.IsInitialized && x.IsBasePosition), "the battle not started");
+            var barrier = Assert.IsType<MultiGimmickFullBarrier>(battle.Battle.StageGimmick.ActivatingStageGimmick);
+            var enemies = battle.Enemies.OrderBy(x => x.Character.DeckPosition).ToArray();
+            Assert.Equal(enemies[0], barrier.MasterCharacterControllers.Single());
+            Tap(DeckPosition.Position1);
+            CoopQuestTests.Until(() => battle.Players.First().IsAttackEnd && enemies[0].Character.HitPoint == 1000 - 3 * 47, "the first attacker's hits not done");
+            for (var i = 0; i < 200; i++) Player.Step();
+            Tap(DeckPosition.Position2);
+
+            CoopQuestTests.Until(() => _sent.Contains(29), "the host not ready"); // ReadyStageGimmick
+            Player.RunUntil(() => false, 2);
+            Assert.True(battle.Turn.IsChanging.Value);
+            Assert.DoesNotContain((byte)30, _sent); // CompleteStageGimmick
+            Assert.All(battle.Players, x => Assert.Equal(1000, x.Character.HitPoint));
+
+            _isGuestGimmickReady = true;
+            PhotonCloud.RaiseEvent(_guest, 29, "1");
+            CoopQuestTests.Until(() => battle.Turn.Count.Value == 2 && battle.Turn.IsPlayer.Value && !battle.Turn.IsChanging.Value, "no second turn");
+            Assert.Equal((1000 - 6 * 47, 1000), (enemies[0].Character.HitPoint, enemies[1].Character.HitPoint));
+            Assert.Equal(new[] { BattleConstBase.PlayerType.Enemy, BattleConstBase.PlayerType.Player }, _gimmicks.Select(x => x.PlayerType));
+            Assert.All(_gimmicks, x => Assert.Equal(new[] { 1 }, x.MasterDeckPositions));
+            Assert.Equal(2, _sent.Count(x => x == 30));
+            Assert.Equal(enemies[0], barrier.MasterCharacterControllers.Single());
             Assert.Empty(Player.Exceptions);
         }
 
