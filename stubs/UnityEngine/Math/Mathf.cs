@@ -39,7 +39,9 @@ namespace UnityEngine
 
     public static class Random
     {
-        static readonly System.Random random = new System.Random();
+        static System.Random random = new System.Random();
+
+        public static void InitState(int seed) { random = new System.Random(seed); }
 
         // [min, max] for floats
         public static float Range(float min, float max) { return min + (float)random.NextDouble() * (max - min); }
