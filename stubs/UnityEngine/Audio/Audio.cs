@@ -45,10 +45,8 @@ namespace UnityEngine.Audio
 
 namespace UnityEngine.Assertions
 {
-    // As in a release player, assertions are compiled out (UNITY_ASSERTIONS is not defined).
+    // The scripts import the namespace and call none of its assertions.
     public static class Assert
     {
-        [System.Diagnostics.Conditional("UNITY_ASSERTIONS")]
-        public static void IsTrue(bool condition) { }
     }
 }

@@ -16,6 +16,5 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() { return new Scene { name = activeScene }; }
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { Player.LoadScene(sceneName, mode == LoadSceneMode.Additive); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) { return Player.LoadScene(sceneName, mode == LoadSceneMode.Additive); }
     }
 }
