@@ -487,11 +487,12 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
     /// <summary>
     /// BackButtonのActionを設定する。
     /// [ReleaseCandidate]ReleaseCandidateでは、サブメニューを利用する為同時使用には問題あり。
+    /// Without an action, a tap runs the one the scene was loaded with, else goes back as the back key does.
     /// </summary>
     private IEnumerator SetBackButton(UnityAction action)
     {
         BackButton.onClick.RemoveAllListeners();
-        BackButton.onClick.AddListener(() => action.Invoke());
+        BackButton.onClick.AddListener(() => (action ?? SubscribedBackButtonAction ?? GlobalSceneHistory.Back)());
         yield return null;
     }
 

@@ -64,6 +64,37 @@ namespace Burst.Tests.HomeShop
             Assert.Empty(Player.Exceptions);
         }
 
+        /// <summary>
+        /// The header's back button runs the back action that a scene was loaded with; on a scene
+        /// loaded without one it goes back to the scene before, as the back key does.
+        /// </summary>
+        [Fact]
+        public void TheBackButtonRunsTheLoadsBackActionOrGoesBack()
+        {
+            HomeShopHost.StartSignedIn(new UserInfoDto { Uid = 9 });
+            var navigator = GlobalNavigatorController.Instance;
+            Action<string> titled = scene => GlobalNavigatorSettings.Instance.PageTitle = scene;
+            Player.SceneLoadRequested += titled;
+            try
+            {
+                var backs = 0;
+                navigator.LoadScene("HelpScene", 0, () => backs++);
+                Assert.True(Player.RunUntil(() => HomeShopHost.LoadedScene == "HelpScene" && !navigator.IsLoading, 10));
+                navigator.BackButton.onClick.Invoke();
+                Assert.Equal(1, backs);
+
+                GlobalSceneHistory.AddHistory("HelpScene");
+                navigator.LoadScene("DataTransferScene");
+                Assert.True(Player.RunUntil(() => HomeShopHost.LoadedScene == "DataTransferScene" && !navigator.IsLoading, 10));
+                navigator.BackButton.onClick.Invoke();
+                Assert.True(Player.RunUntil(() => HomeShopHost.LoadedScene == "HelpScene", 10), "no way back");
+            }
+            finally
+            {
+                Player.SceneLoadRequested -= titled;
+            }
+        }
+
         /// <summary>The friends menu's trade opens from the settings' rank on; below it the player is told the rank.</summary>
         [Theory]
         [InlineData(4, false)]
