@@ -14,31 +14,54 @@ namespace Burst.Tests.BattleCore
     public class BattleActionTests : BattleCoreHost
     {
         /// <summary>
-        /// With a full gauge, a flick up on the player's command enters its burst (one hit at
-        /// 300 %): ((2000 - 0.2 x 500) x 300 / 100 / 1 / 1 / 10) = 570, halved by the shield: 285.
-        /// The first burst of a series costs 20 points.
+        /// Two players (the second, Mina, with one attack) and an enemy of 2600 HP. With a full
+        /// gauge and the attacks done, a flick up on the player's command enters its burst (one
+        /// hit at 300 %, then a cast wait of one turn):
+        /// ((2000 - 0.2 x 500) x 300 / 100 / 1 / 1 / 10) = 570, halved by the shield: 285.
+        /// The first burst of a series costs 20 points; after it the turn goes on to the enemy's.
+        /// In the next turn both players burst (the second costs 40): with points left but no one
+        /// left to follow, the turn goes on again.
         /// </summary>
         [Fact]
         public void AFlickOnAFullGaugeEntersTheBurstWhichHitsForItsMotion()
         {
             var battle = Open("burst");
             RunUntilPlayerTurn();
-            var player = battle.Players.Single();
+            var player = battle.Players.First();
             var enemy = battle.Enemies.Single();
-            var command = UIRootManager.Instance.CommandControllers.Single(x => x.CharacterController == player);
+            var commands = UIRootManager.Instance.CommandControllers.Where(x => x.CharacterController != null).ToArray();
+            var command = commands.Single(x => x.CharacterController == player);
 
             battle.BurstAttackState.BurstGauge.SetBurstPoint(100);
+            TapAllAttacks();
+            Assert.True(Player.RunUntil(() => battle.IsAttackEnd && battle.Players.All(x => x.IsIdle && x.IsBasePosition), 20), "attacks not done");
+            var hitPoint = enemy.Character.HitPoint;
             Assert.True(command.CanExecuteBurstAttack);
             command.UiCommandMotion.OnEndDrag(new Vector2(0, 150));
 
             Assert.True(command.IsExecutingBurst);
             Assert.Equal(80f, battle.BurstAttackState.BurstGauge.BurstPoint.Value, 3);
-            Assert.True(Player.RunUntil(() => enemy.Character.HitPoint == 1000 - 285 && !battle.BurstAttackState.IsExecuting.Value, 20), "no burst hit");
+            Assert.True(Player.RunUntil(() => enemy.Character.HitPoint == hitPoint - 285 && !battle.BurstAttackState.IsExecuting.Value, 20), "no burst hit");
             Assert.Equal(1, player.Character.BurstAttackExecutionCount);
             // A single burst that leaves the gauge short of full starts no series.
             Assert.Empty(battle.BurstAttackState.BurstAttackExecuteList);
             Assert.Contains(UIRootManager.Instance.BattleLog.GetLogList(), x => x.Contains("Burst") && x.Contains(">285<"));
             Assert.False(battle.BurstAttackState.IsCancelBurstAttack.Value);
+            Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value, 10), "no enemy turn after the burst");
+
+            Assert.True(Player.RunUntil(() => battle.Turn.Count.Value == 2 && battle.Turn.IsPlayer.Value, 40), "no second turn");
+            RunUntilPlayerTurn();
+            battle.BurstAttackState.BurstGauge.SetBurstPoint(100);
+            TapAllAttacks();
+            Assert.True(Player.RunUntil(() => battle.IsAttackEnd && battle.Players.All(x => x.IsIdle && x.IsBasePosition), 20), "attacks not done");
+            foreach (var each in commands)
+            {
+                each.UiCommandMotion.OnEndDrag(new Vector2(0, 150));
+            }
+
+            Assert.Equal(2, battle.BurstAttackState.BurstAttackExecuteCount);
+            Assert.Equal(40f, battle.BurstAttackState.BurstGauge.BurstPoint.Value, 3);
+            Assert.True(Player.RunUntil(() => battle.Turn.Count.Value == 2 && !battle.Turn.IsPlayer.Value, 20), "no enemy turn after two bursts");
             Assert.Empty(Player.Exceptions);
         }
 

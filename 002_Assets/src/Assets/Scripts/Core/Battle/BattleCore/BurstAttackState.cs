@@ -121,10 +121,18 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             SetCancelBurstAttack(false);
 
             Disposable?.Dispose();
-            // A full gauge opens the burst attacks; once one has run, the others may follow while
-            // points are left.
-            Disposable = BurstGauge.BurstPoint.Subscribe(point =>
-                CanExecute.Value = BurstGauge.IsMaxBurstGauge.Value || BurstAttackExecuteCount > 0 && point > 0);
+            Disposable = BurstGauge.BurstPoint.Subscribe(_ => UpdateCanExecute());
+        }
+
+        /// <summary>
+        /// A full gauge opens the burst attacks; once one has run, the others may follow while
+        /// points are left and a living player who may burst is not yet in the history. Recomputed
+        /// when the points or the history change.
+        /// </summary>
+        private void UpdateCanExecute()
+        {
+            CanExecute.Value = BurstGauge.IsMaxBurstGauge.Value || BurstAttackExecuteCount > 0 && BurstGauge.BurstPoint.Value > 0
+                && BattleManager.Players.Any(x => x.BurstAttack != null && x.BurstAttack.CanExecute && !IsBurstAttackExecuteCharacter(x.Character.DeckPosition));
         }
 
         /// <summary>
@@ -149,6 +157,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             }
 
             BurstAttackExecuteList.Add(deckPosition);
+            UpdateCanExecute();
 
             // MaxContinueCount only ever rises to the current chain length and is never lowered
             // here or in ResetHistory, so it keeps the highest chain across resets.
@@ -165,6 +174,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             if (BurstAttackExecuteList.Any())
             {
                 BurstAttackExecuteList.Clear();
+                UpdateCanExecute();
             }
         }
 
