@@ -14,9 +14,9 @@ namespace Burst.Tests.BattleCore
     public class BattleActionTests : BattleCoreHost
     {
         /// <summary>
-        /// Two players (the second, Mina, with one attack) and an enemy of 2600 HP. With a full
-        /// gauge and the attacks done, a flick up on the player's command enters its burst (one
-        /// hit at 300 %, then a cast wait of one turn):
+        /// Two players (the second, Mina, with one attack) and an enemy of 2600 HP that attacks
+        /// all players. With a full gauge and the attacks done, a flick up on the player's command
+        /// enters its burst (one hit at 300 %, then a cast wait of one turn):
         /// ((2000 - 0.2 x 500) x 300 / 100 / 1 / 1 / 10) = 570, halved by the shield: 285.
         /// The first burst of a series costs 20 points; after it the turn goes on to the enemy's.
         /// In the next turn both players burst (the second costs 40): with points left but no one
@@ -50,6 +50,9 @@ namespace Burst.Tests.BattleCore
             Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value, 10), "no enemy turn after the burst");
 
             Assert.True(Player.RunUntil(() => battle.Turn.Count.Value == 2 && battle.Turn.IsPlayer.Value, 40), "no second turn");
+            // The enemy's attack on all players logs each target's own damage: Mina (defense 2500)
+            // takes ((1500 - 0.2 x 2500) / 1) x 100 / 100 / 10 = 100, halved: 50.
+            Assert.Contains(UIRootManager.Instance.BattleLog.GetLogList(), x => x.Contains("Mina") && x.Contains("のダメージを受けた！") && x.Contains(">50<"));
             RunUntilPlayerTurn();
             battle.BurstAttackState.BurstGauge.SetBurstPoint(100);
             TapAllAttacks();

@@ -336,9 +336,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 				Result.Add(attackResults[i]);
 				if (isLastHit)
 				{
-					// The total is negated because EffectPoint is negative for damage. For
-					// example, hits of -50 and -70 are logged as 120.
-					var damage = -Result.Where(x => x.AttackCount == attackCount).Sum(x => x.EffectPoint);
+					// The total of this attack's hits on this target is negated because EffectPoint
+					// is negative for damage. For example, hits of -50 and -70 are logged as 120.
+					var damage = -Result.Where(x => x.AttackCount == attackCount && x.TargetDeckPosition == attackResults[i].TargetDeckPosition).Sum(x => x.EffectPoint);
 					SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.CreateLogAttack(Character.CharacterName, targetCharacter.Character.CharacterName, damage, Character.PlayerType == PlayerType.Player);
 				}
 
