@@ -168,6 +168,31 @@ namespace Burst.Tests.GvG
         }
 
         /// <summary>
+        /// Battle 5150 whose turn the server answers as won (data-battle/first-win: the team's
+        /// attacks felled the boss): the boss falls dead at 0 HP, and the battle asks its result
+        /// and goes on through PreBattleScene to the first round's result scene.
+        /// </summary>
+        [Fact]
+        public void AFirstRoundTurnThatTheServerAnswersAsWonAsksTheResult()
+        {
+            var battle = OpenFirstRound("first");
+            var boss = battle.Enemies.Single();
+            typeof(BattleDataHolder).GetProperty("IsLoadedBattleScene", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(BattleDataHolder.Instance, true);
+            // The battle's bundles are loaded: the server answers the turn and the result from first-win.
+            StartHost.Serve(Scenario("first-win"));
+
+            TapAllAttacks();
+
+            Assert.True(Player.RunUntil(() => Player.SceneLoads.Contains("GvGFirstRoundResultScene"), 40), $"no result: boss {boss.Character.HitPoint} {boss.Character.State.Value}" + string.Concat(Player.Exceptions.Select(x => "\n" + x)));
+            Assert.Equal(0, boss.Character.HitPoint);
+            Assert.Equal(BattleConstBase.CharacterState.死, boss.Character.State.Value);
+            Assert.Equal(new[] { "/api/GvGFirstRoundBattleApi/Result 200" }, Requests("/api/GvGFirstRoundBattleApi/Result"));
+            Assert.Equal(new[] { "PreBattleScene", "GvGFirstRoundResultScene" }, Player.SceneLoads.Skip(Player.SceneLoads.Count - 2));
+            Assert.Equal(1500, GvGFirstRoundResultDataHolder.Instance.FirstRoundResult.AfterTotalHolyPoint);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
         /// Member ハル (uid 1002) in the battle's room sends its turn's results while the player
         /// waits in its turn: the boss at 700 (stamp 150, newer than the battle's 100), then at 900
         /// with the older stamp 50. Both are logged at once with the damage they report against the

@@ -423,7 +423,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
                         BgmController.Play(BGM.聖戦ホームテーマ);
                     });
                 // Every end-of-battle branch stops here. The complete callback is never invoked
-                // for them.
+                // for them; only a win ends the turn change, so the battle judges it.
                 yield break;
             }
             else if (result.IsContinued && result.IsWin)
@@ -462,11 +462,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
                 for (var i = 0; i < enemies.Length; i++)
                 {
                     enemies[i].Character.HitPoint = 0;
+                    enemies[i].Character.State.Value = BattleConstBase.CharacterState.死;
                     enemies[i].CharacterMotion.DamageBackward();
                 }
 
                 yield return BattleYielders.WaitForSeconds(0.35F);
                 enemies.ForEach(x => x.CharacterMotion.Died());
+                this.IsChanging.Value = false;
                 yield break;
             }
 
