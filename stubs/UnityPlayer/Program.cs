@@ -47,9 +47,11 @@ namespace UnityPlayer
     /// <summary>
     /// The root objects of the Startup scene: StartupInitializer and the singletons the start
     /// finds there (GlobalObject, which StartupInitializer writes the device keys to before its
-    /// own fallback would create one; the global navigator with its notice dialogs and scene
-    /// history; the loading overlay). Their other fields are left to the blank placeholders a
-    /// scene would fill.
+    /// own fallback would create one; the global navigator with its notice dialogs, sub menus,
+    /// overlays and scene history; the loading overlay), and the objects kept across scenes that
+    /// nothing else creates: the sound and voice players, local notifications, billing, the log
+    /// collector, video recording and the server clock (kept by the object it sits on). Their
+    /// other fields are left to the blank placeholders a scene would fill.
     /// </summary>
     public static class StartupScene
     {
@@ -64,9 +66,34 @@ namespace UnityPlayer
             var notices = new GameObject("NoticeManager");
             notices.transform.SetParent(navigator.transform, false);
             notices.AddComponent<NoticeManager>().GlobalNavigatorCanvasGroup = canvasGroup;
+            Child<GlobalNavigatorSubMenuManager>(navigator);
+            Child<GlobalNavigatorOverlayManager>(navigator);
 
             new GameObject("Loading").AddComponent<Loading>();
+            Root<GlobalAudioMixer>();
+            Root<BgmController>();
+            Root<SystemSeController>();
+            Root<VoiceController>();
+            Root<LocalNotificationManager>();
+            Root<GoogleIABController>();
+            Root<UnhandledLogCollector>();
+            Root<EveryplayController>();
+            var clock = new GameObject("NtpDateTime");
+            clock.AddComponent<DontDestroyOnLoad>();
+            clock.AddComponent<NtpDateTime>();
             new GameObject("StartupInitializer").AddComponent<StartupInitializer>();
+        }
+
+        private static void Root<T>() where T : Component
+        {
+            new GameObject(typeof(T).Name).AddComponent<T>();
+        }
+
+        private static void Child<T>(GameObject parent) where T : Component
+        {
+            var child = new GameObject(typeof(T).Name);
+            child.transform.SetParent(parent.transform, false);
+            child.AddComponent<T>();
         }
     }
 }

@@ -17,8 +17,8 @@ namespace Burst.Tests.BattleScreen
 {
     /// <summary>
     /// The program started up to its TopScene request as the common part's tests start it, then the
-    /// server answering from this part's data, the objects that live across scenes (voice, server
-    /// clock) and a player (uid 1001) signed in; the battle scene's objects as the scene holds them.
+    /// server answering from this part's data and a player (uid 1001) signed in; the battle scene's
+    /// objects as the scene holds them.
     /// </summary>
     public abstract class BattleScreenHost : CommonHost
     {
@@ -30,8 +30,6 @@ namespace Burst.Tests.BattleScreen
         {
             Begin();
             StartHost.Serve(Path.Combine(DataRoot, "..", dataFolder));
-            new GameObject("VoiceController").AddComponent<VoiceController>();
-            new GameObject("NtpDateTime").AddComponent<NtpDateTime>();
             GlobalObject.Instance.Set(
                 new TutorialUserDto { Uid = Uid, TutorialStatus = TutorialState.End },
                 new UserInfoDto { Uid = Uid, Nickname = "テスター", ActionPoint = 30, MaxActionPoint = 50, MaxCharacterCount = 100, FreeDiamond = 7, GachaPoint = 99999990 },
@@ -86,12 +84,10 @@ namespace Burst.Tests.BattleScreen
 
         /// <summary>
         /// The battle scene's root objects on that battle (or the data folder's), with its UI's
-        /// command panels and hidden views, its spawners, result cut-ins and the music player; the
-        /// manager started.
+        /// command panels and hidden views, its spawners and result cut-ins; the manager started.
         /// </summary>
         protected static BattleManager CreateBattleScene(string dataFolder = null)
         {
-            new GameObject("BgmController").AddComponent<BgmController>();
             new GameObject("BattleData").AddComponent<BattleDataHolder>().SetData(Uid, Battle(dataFolder));
             new GameObject("BattleResourceManager").AddComponent<BattleResourceManager>();
             var ui = new GameObject("UIRootManager");

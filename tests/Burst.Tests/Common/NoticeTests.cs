@@ -89,7 +89,7 @@ namespace Burst.Tests.Common
         [InlineData("From16To19", AgeCategory.Between16And19, true, false)]
         public void AgeCheckLeadsToTheShopOrAsksForConsentFirst(string button, AgeCategory category, bool asksConsent, bool consents)
         {
-            var overlay = new GameObject("GlobalNavigatorOverlay").AddComponent<GlobalNavigatorOverlayManager>();
+            var overlay = GlobalNavigatorOverlayManager.Instance;
             var panel = overlay.AgeVerificationPanelController;
             Player.Step();
 
@@ -117,7 +117,7 @@ namespace Burst.Tests.Common
         [Fact]
         public void AgeCheckClosedGoesNowhere()
         {
-            var overlay = new GameObject("GlobalNavigatorOverlay").AddComponent<GlobalNavigatorOverlayManager>();
+            var overlay = GlobalNavigatorOverlayManager.Instance;
             var panel = overlay.AgeVerificationPanelController;
             Player.Step();
             overlay.SetActiveAgeVerificationPanel(true);

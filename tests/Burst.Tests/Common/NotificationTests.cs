@@ -21,7 +21,6 @@ namespace Burst.Tests.Common
         public NotificationTests()
         {
             Begin();
-            new GameObject("NtpDateTime").AddComponent<NtpDateTime>();
         }
 
         private static void SignIn(int actionPoint, int maxActionPoint, double secondsSinceLastHeal, TutorialState tutorial = TutorialState.End)
@@ -40,12 +39,6 @@ namespace Burst.Tests.Common
             return LocalNotifications.Scheduled.Select(x => $"{x.RequestCode}:{x.Title}:{x.SecondsFromNow}").ToArray();
         }
 
-        private static void StartManager()
-        {
-            new GameObject("LocalNotificationManager").AddComponent<LocalNotificationManager>();
-            Player.Step();
-        }
-
         /// <summary>
         /// Leaving the app schedules the full-AP reminder, the coming event quests and the GvG entry
         /// deadline; coming back cancels them all.
@@ -62,7 +55,6 @@ namespace Burst.Tests.Common
             });
             GlobalObject.Instance.GvGNotice = new GvGNoticeDto { NoticeDate = DateTime.Now.AddHours(2) };
             GlobalObject.Instance.IsGvGNotificationEnabled = true;
-            StartManager();
 
             Player.Pause(true);
 
@@ -89,7 +81,6 @@ namespace Burst.Tests.Common
         {
             SignIn(actionPoint, max, sinceHeal);
             if (setting.HasValue) PlayerPrefs.SetInt(ApFullSettingKey, setting.Value);
-            StartManager();
 
             Player.Pause(true);
 
@@ -100,7 +91,6 @@ namespace Burst.Tests.Common
         public void NothingIsScheduledDuringTheTutorial()
         {
             SignIn(10, 50, 0, TutorialState.Gacha);
-            StartManager();
 
             Player.Pause(true);
 
@@ -120,7 +110,7 @@ namespace Burst.Tests.Common
         public void PushIsRegisteredAndMarksTheMenuButtonOfItsCategory(object category, string button)
         {
             PushService.RegistrationId = "registration-" + Guid.NewGuid().ToString("N");
-            var menu = new GameObject("GlobalNavigatorSubMenu").AddComponent<GlobalNavigatorSubMenuManager>();
+            var menu = GlobalNavigatorSubMenuManager.Instance;
             new GameObject("Push").AddComponent<PushNotificationRegisterMonoBehaviour>();
             Assert.True(Player.RunUntil(() => PushNotificationRegisterMonoBehaviour.DeviceToken == PushService.RegistrationId, 5), "not registered");
 

@@ -26,7 +26,6 @@ namespace Burst.Tests.Common
             _view = go.AddComponent<UIScrollViewController>();
             _view.ScrollViewContent = go;
             go.SetActive(true);
-            new GameObject("SystemSeController").AddComponent<SystemSeController>();
         }
 
         private bool Build(ScrollViewType type, params string[] items)
@@ -157,7 +156,7 @@ namespace Burst.Tests.Common
             var global = GlobalObject.Instance;
             global.UserEquipCharacters = new[] { Chara(1, ElementType.火, CharacterUseType.Fusion, 300), Chara(2, ElementType.水, CharacterUseType.Fusion, 500), Chara(3, ElementType.火, CharacterUseType.Sell, 100), Chara(4, ElementType.火, CharacterUseType.Fusion, 200) };
             global.ResetSortConditions();
-            var overlay = new GameObject("GlobalNavigatorOverlay").AddComponent<GlobalNavigatorOverlayManager>();
+            var overlay = GlobalNavigatorOverlayManager.Instance;
             var go = new GameObject("SortSelectPanel");
             go.SetActive(false);
             var panel = go.AddComponent<SortSelectPanelController>();

@@ -16,8 +16,7 @@ namespace Burst.Tests.Common
         public void BgmPlaysEachTracksClipAndCrossFadesBetweenTheTwoGroups()
         {
             Begin();
-            var mixer = new GameObject("GlobalAudioMixer").AddComponent<GlobalAudioMixer>();
-            new GameObject("BgmController").AddComponent<BgmController>();
+            var mixer = GlobalAudioMixer.Instance;
             Player.Step();
 
             BgmController.Play(BGM.メインテーマ);
@@ -45,8 +44,8 @@ namespace Burst.Tests.Common
         public void SystemSePlaysItsClipOnTheSystemSeGroupAndKeepsItForTheScene()
         {
             Begin();
-            var mixer = new GameObject("GlobalAudioMixer").AddComponent<GlobalAudioMixer>();
-            var se = new GameObject("SystemSeController").AddComponent<SystemSeController>();
+            var mixer = GlobalAudioMixer.Instance;
+            var se = SystemSeController.Instance;
             Player.Step();
 
             foreach (var (sound, clip) in new[] { (SystemSE.バードサウンド, "bird"), (SystemSE.ボタン, "button"), (SystemSE.ボタン, "button") })

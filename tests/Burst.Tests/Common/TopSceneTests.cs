@@ -26,9 +26,6 @@ namespace Burst.Tests.Common
             Begin();
             PlayerPrefs.SetString("?0naoRGE&P&kty9z", GlobalObject.Instance.DeviceGuid);
             PlayerPrefs.SetString("Wx3-qBrOpf2SiM3I", GlobalObject.Instance.DevicePassword);
-            new GameObject("GlobalAudioMixer").AddComponent<GlobalAudioMixer>();
-            new GameObject("BgmController").AddComponent<BgmController>();
-            new GameObject("SystemSeController").AddComponent<SystemSeController>();
             var top = new GameObject("TopManager").AddComponent<TopManager>();
 
             Assert.True(Player.RunUntil(() => top.IsDownloaded, 10), "no user data");
@@ -49,9 +46,6 @@ namespace Burst.Tests.Common
         {
             Begin();
             PlayerPrefs.DeleteKey("?0naoRGE&P&kty9z");
-            new GameObject("GlobalAudioMixer").AddComponent<GlobalAudioMixer>();
-            new GameObject("BgmController").AddComponent<BgmController>();
-            new GameObject("SystemSeController").AddComponent<SystemSeController>();
             var top = new GameObject("TopManager").AddComponent<TopManager>();
 
             Assert.True(Player.RunUntil(() => Object.FindObjectOfType<TopFirstTimeController>() != null, 10), "no first-time panel");

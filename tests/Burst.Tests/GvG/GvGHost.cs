@@ -13,8 +13,8 @@ namespace Burst.Tests.GvG
 {
     /// <summary>
     /// The program started up to its TopScene request as the common part's tests start it, then the
-    /// server answering from this part's data, the Photon cloud empty, each scene's navigator settings, the objects that live across
-    /// scenes (voice, server clock, music) and a team member (uid 1001) signed in with one party.
+    /// server answering from this part's data, the Photon cloud empty, each scene's navigator settings
+    /// and a team member (uid 1001) signed in with one party.
     /// </summary>
     public abstract class GvGHost : CommonHost
     {
@@ -28,9 +28,6 @@ namespace Burst.Tests.GvG
             Begin();
             StartHost.Serve(DataRoot);
             Player.SceneLoadRequested += SceneSettings;
-            new GameObject("VoiceController").AddComponent<VoiceController>();
-            new GameObject("NtpDateTime").AddComponent<NtpDateTime>();
-            new GameObject("BgmController").AddComponent<BgmController>();
             GlobalObject.Instance.Set(
                 new TutorialUserDto { Uid = Uid, TutorialStatus = TutorialState.End },
                 new UserInfoDto { Uid = Uid, Nickname = "テスター", Rank = 12, ActionPoint = 30, MaxActionPoint = 50, MaxCharacterCount = 100, GachaPoint = 1000 },

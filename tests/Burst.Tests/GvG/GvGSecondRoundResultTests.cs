@@ -31,7 +31,6 @@ namespace Burst.Tests.GvG
         public void TheResultCountsTheTeamsPointsFromBeforeTheBattleAndGoesBackToTheFinals()
         {
             BeginOnGvGData();
-            new GameObject("SystemSeController").AddComponent<SystemSeController>();
             var answer = JObject.Parse(File.ReadAllText(Path.Combine(DataRoot, "..", "data-battle", "api", "GvGSecondRoundBattleApi", "Result.json")));
             new GameObject("GvGSecondRoundResultDataHolder").AddComponent<GvGSecondRoundResultDataHolder>().SetData(answer["Data"].ToObject<GvGSecondRoundBattleResultDto>());
             var manager = new GameObject("UIGvGSecondRoundResultManager").AddComponent<UIGvGSecondRoundResultManager>();

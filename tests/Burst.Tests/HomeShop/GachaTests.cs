@@ -20,7 +20,6 @@ namespace Burst.Tests.HomeShop
         private static UIGachaManager OpenGacha(AppCode.GachaType type, UserInfoDto userInfo)
         {
             HomeShopHost.StartSignedIn(userInfo);
-            new GameObject("VoiceController").AddComponent<VoiceController>();
             GlobalObject.Instance.GachaType = type;
             var scene = new GameObject("UIGachaManager");
             scene.SetActive(false);
@@ -139,7 +138,7 @@ namespace Burst.Tests.HomeShop
         public void BoxExtensionShortOfDiamondsOffersTheShop()
         {
             var over = OpenOverfullBox(2);
-            var overlay = new GameObject("GlobalNavigatorOverlay").AddComponent<GlobalNavigatorOverlayManager>();
+            var overlay = GlobalNavigatorOverlayManager.Instance;
             Player.Step();
             over.OtherButton.onClick.Invoke();
             over.OnHideEnd();

@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using Burst.Shared.Dto.Configuration;
 using Burst.Shared.Dto.User;
 using UnityEngine;
@@ -18,17 +19,15 @@ namespace Burst.Tests.HomeShop
         private static GlobalNavigatorSubMenuManager OpenNavigator(UserInfoDto userInfo)
         {
             HomeShopHost.StartSignedIn(userInfo);
-            new GameObject("VoiceController").AddComponent<VoiceController>();
-            var navigator = new GameObject("GlobalNavigatorSubMenu");
-            navigator.SetActive(false);
-            var menus = navigator.AddComponent<GlobalNavigatorSubMenuManager>();
+            var menus = GlobalNavigatorSubMenuManager.Instance;
+            // The scene tints the backdrop, whose colour the sub menus take when they wake.
             menus.Background.color = new Color(0.2f, 0.4f, 0.6f, 0.8f);
+            typeof(GlobalNavigatorSubMenuManager).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(menus, null);
             // The scene holds the sub menus closed.
             foreach (var panel in new[] { menus.PartyPanel, menus.ShopPanel, menus.GachaPanel, menus.FriendsPanel, menus.TeamPanel, menus.Background.gameObject })
             {
                 panel.SetActive(false);
             }
-            navigator.SetActive(true);
             Player.Step();
             return menus;
         }

@@ -30,12 +30,6 @@ namespace Burst.Tests.HomeShop
         private static UIHomeManager OpenHome(UserInfoDto userInfo)
         {
             HomeShopHost.StartSignedIn(userInfo);
-            // Kept across scenes from the start: the clock, the sub menus, sound and voice.
-            new GameObject("NtpDateTime").AddComponent<NtpDateTime>();
-            new GameObject("GlobalNavigatorSubMenu").AddComponent<GlobalNavigatorSubMenuManager>();
-            new GameObject("GlobalAudioMixer").AddComponent<GlobalAudioMixer>();
-            new GameObject("BgmController").AddComponent<BgmController>();
-            new GameObject("VoiceController").AddComponent<VoiceController>();
             // The home scene: its login bonus dialogs, and the comeback list, hidden until opened.
             new GameObject("LoginBonusManager").AddComponent<LoginBonusManager>();
             var home = new GameObject("UIHomeManager").AddComponent<UIHomeManager>();

@@ -28,7 +28,6 @@ namespace Burst.Tests.MultiArena
         public ArenaTests()
         {
             BeginOnBattleData(Path.Combine("..", "MultiArena", "data"));
-            new GameObject("SystemSeController").AddComponent<SystemSeController>();
             Settings("ArenaScene");
             Player.SceneLoadRequested += Settings;
         }

@@ -11,7 +11,7 @@ namespace Burst.Tests.Party
 {
     /// <summary>
     /// What the party screens find when they open: the program started as the common part's tests
-    /// start it, the start's voice player, and the server answering from this part's data.
+    /// start it, and the server answering from this part's data.
     /// </summary>
     internal sealed class PartyHost : CommonHost
     {
@@ -24,7 +24,6 @@ namespace Burst.Tests.Party
             Begin();
             _shelf = null;
             Serve("data");
-            new GameObject("VoiceController").AddComponent<VoiceController>();
             Player.Step();
         }
 

@@ -13,9 +13,8 @@ namespace Burst.Tests.QuestFriend
 {
     /// <summary>
     /// The program started up to its TopScene request as the common part's tests start it, then
-    /// the server answering from this part's data (or a test's own answers), the start's voice
-    /// player in the scene and a player (uid 1001) signed in: what the quest, friend and profile
-    /// screens find when they open.
+    /// the server answering from this part's data (or a test's own answers) and a player (uid
+    /// 1001) signed in: what the quest, friend and profile screens find when they open.
     /// </summary>
     public abstract class QuestFriendHost : CommonHost
     {
@@ -27,9 +26,6 @@ namespace Burst.Tests.QuestFriend
         {
             Begin();
             StartHost.Serve(dataRoot ?? DataRoot);
-            new GameObject("VoiceController").AddComponent<VoiceController>();
-            new GameObject("NtpDateTime").AddComponent<NtpDateTime>();
-            new GameObject("SystemSeController").AddComponent<SystemSeController>();
             GlobalObject.Instance.Set(
                 new TutorialUserDto { Uid = Uid, TutorialStatus = TutorialState.End },
                 new UserInfoDto { Uid = Uid, Nickname = "テスター", ActionPoint = 30, MaxActionPoint = 50, MaxDeckCost = 40, MaxCharacterCount = 100, MaxFriendCount = 50, FreeDiamond = 5, GachaPoint = 1000 },

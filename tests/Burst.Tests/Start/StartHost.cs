@@ -3,7 +3,6 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using Assets.Scripts.Configuration;
 using GameServer;
-using UnityEngine;
 using UnityEngine.StandIn;
 
 namespace Burst.Tests.Start
@@ -46,20 +45,15 @@ namespace Burst.Tests.Start
             settings.AssetBundleUrl = Server.BaseUrl + "assetbundles/";
         }
 
-        /// <summary>As stubs/UnityPlayer creates them.</summary>
+        /// <summary>
+        /// As stubs/UnityPlayer creates them, the log collector held off: a test builds only part
+        /// of its scenes, and the exceptions of the parts it leaves out would come up as the
+        /// game's error notice.
+        /// </summary>
         public static void CreateStartupScene()
         {
-            new GameObject("GlobalObject").AddComponent<GlobalObject>();
-            var navigator = new GameObject("GlobalNavigator");
-            navigator.AddComponent<Canvas>();
-            var canvasGroup = navigator.AddComponent<CanvasGroup>();
-            navigator.AddComponent<GlobalNavigatorController>().GlobalNavigatorCanvasGroup = canvasGroup;
-            navigator.AddComponent<GlobalSceneHistory>();
-            var notices = new GameObject("NoticeManager");
-            notices.transform.SetParent(navigator.transform, false);
-            notices.AddComponent<NoticeManager>().GlobalNavigatorCanvasGroup = canvasGroup;
-            new GameObject("Loading").AddComponent<Loading>();
-            new GameObject("StartupInitializer").AddComponent<StartupInitializer>();
+            UnityPlayer.StartupScene.Create();
+            UnityEngine.Object.FindObjectOfType<UnhandledLogCollector>().enabled = false;
         }
 
         private static string Here([CallerFilePath] string sourceFile = null)

@@ -22,7 +22,6 @@ namespace Burst.Tests.TeamTrade
         public void TalkListShowsTheFriendsTalks()
         {
             TeamTradeHost.Begin();
-            new GameObject("GlobalNavigatorSubMenuManager").AddComponent<GlobalNavigatorSubMenuManager>();
             var root = new GameObject("TalkListScene");
             root.SetActive(false);
             var talks = root.AddComponent<UITalkListManager>();

@@ -31,8 +31,6 @@ namespace Burst.Tests.TeamTrade
             Action<string> settings = scene => new GameObject("GlobalNavigatorSettings").AddComponent<GlobalNavigatorSettings>();
             Player.SceneLoadRequested += settings;
             StartHost.CreateStartupScene();
-            new GameObject("GlobalAudioMixer").AddComponent<GlobalAudioMixer>();
-            new GameObject("VoiceController").AddComponent<VoiceController>();
             var started = Player.RunUntil(() => Application.loadedLevelName == "TopScene", 20);
             Player.SceneLoadRequested -= settings;
             if (!started) throw new InvalidOperationException("the start did not load TopScene");

@@ -38,7 +38,7 @@ namespace Burst.Tests.Tutorial
         public void TheGachaStepsTalkTheirLinesThenGiveTheGachaButtonBack()
         {
             var guide = Guide(TutorialState.Gacha);
-            var subMenu = new GameObject("GlobalNavigatorSubMenuManager").AddComponent<GlobalNavigatorSubMenuManager>();
+            var subMenu = GlobalNavigatorSubMenuManager.Instance;
             Player.Step();
             subMenu.FooterGachaButton.enabled = false;
             var balloon = guide.BalloonController;

@@ -20,7 +20,6 @@ namespace Burst.Tests.Tutorial
             BeginOnTutorialData();
             PlayerPrefs.SetString("?0naoRGE&P&kty9z", GlobalObject.Instance.DeviceGuid);
             PlayerPrefs.SetString("Wx3-qBrOpf2SiM3I", GlobalObject.Instance.DevicePassword);
-            new GameObject("VoiceController").AddComponent<VoiceController>();
             var top = new GameObject("TopManager").AddComponent<TopManager>();
             Object.Destroy(top.TutorialPanelPrefab);
             top.TutorialPanelPrefab = TutorialPanelPrefab();

@@ -8,7 +8,7 @@ namespace Burst.Tests.Tutorial
 {
     /// <summary>
     /// The program started up to its TopScene request as the common part's tests start it, then
-    /// the server answering from this part's data, with the title's sound objects in the scene.
+    /// the server answering from this part's data.
     /// </summary>
     public abstract class TutorialHost : CommonHost
     {
@@ -25,9 +25,6 @@ namespace Burst.Tests.Tutorial
         {
             Begin();
             StartHost.Serve(DataRoot);
-            new GameObject("GlobalAudioMixer").AddComponent<GlobalAudioMixer>();
-            new GameObject("BgmController").AddComponent<BgmController>();
-            new GameObject("SystemSeController").AddComponent<SystemSeController>();
             Player.Step();
         }
 
