@@ -81,11 +81,19 @@ namespace UnityEngine
         public Vector2 size { get { return m_Size; } set { m_Size = value; } }
     }
 
-    // The Java bridge of an Android player. There is no Java VM here: a static field reads as its type's default.
+    // The Java bridge of an Android player. There is no Java VM here: the API level (SDK_INT) reads as
+    // StandIn.Player.AndroidApiLevel, any other static field as its type's default.
     public class AndroidJavaClass
     {
-        public AndroidJavaClass(string className) { }
-        public T GetStatic<T>(string fieldName) { return default(T); }
+        readonly string className;
+
+        public AndroidJavaClass(string className) { this.className = className; }
+
+        public T GetStatic<T>(string fieldName)
+        {
+            if (className == "android.os.Build$VERSION" && fieldName == "SDK_INT") return (T)(object)StandIn.Player.AndroidApiLevel;
+            return default(T);
+        }
     }
 
     public struct RaycastHit2D

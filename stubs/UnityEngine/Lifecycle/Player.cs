@@ -31,6 +31,9 @@ namespace UnityEngine.StandIn
         public static IReadOnlyList<Exception> Exceptions { get { return exceptions; } }
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.Android;
 
+        // The Android API level the device answers (android.os.Build.VERSION.SDK_INT): a current one.
+        public static int AndroidApiLevel { get; set; } = 34;
+
         // The device's location service is on (off by default, as Reset leaves it).
         public static bool LocationEnabled { get; set; }
 

@@ -144,6 +144,26 @@ namespace Burst.Tests.MultiArena
         }
 
         /// <summary>
+        /// With the device's location off the recruit button says the location failed; once it is
+        /// on, the button opens the quest types.
+        /// </summary>
+        [Fact]
+        public void RecruitWithLocationOffSaysSoAndWorksOnceItIsOn()
+        {
+            var manager = Scene();
+            Player.LocationEnabled = false;
+            manager.QuestModeSelect.MultiRecruit.onClick.Invoke();
+            var notice = NoticeManager.Instance.NoticeShortController;
+            Until(() => notice.gameObject.activeSelf, "no notice");
+            Assert.Equal("位置情報取得失敗", notice.TitleText.text);
+            Press(notice.OkButton);
+
+            Player.LocationEnabled = true;
+            manager.QuestModeSelect.MultiRecruit.onClick.Invoke();
+            Until(() => manager.QuestTypeSelect.gameObject.activeSelf, "no type select");
+        }
+
+        /// <summary>
         /// A remote host's room in the co-op lobby, listing its quest and place (a team other
         /// than the guest's, so only its place can make it nearby).
         /// </summary>
