@@ -85,14 +85,11 @@ namespace UnityEngine
     // StandIn.Player.AndroidApiLevel, any other static field as its type's default.
     public class AndroidJavaClass
     {
-        readonly string className;
-
-        public AndroidJavaClass(string className) { this.className = className; }
+        public AndroidJavaClass(string className) { }
 
         public T GetStatic<T>(string fieldName)
         {
-            if (className == "android.os.Build$VERSION" && fieldName == "SDK_INT") return (T)(object)StandIn.Player.AndroidApiLevel;
-            return default(T);
+            return fieldName == "SDK_INT" ? (T)(object)StandIn.Player.AndroidApiLevel : default(T);
         }
     }
 
