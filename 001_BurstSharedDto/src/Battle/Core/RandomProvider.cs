@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 
 namespace Burst.Shared.Dto.Battle.Core
 {
@@ -7,11 +8,14 @@ namespace Burst.Shared.Dto.Battle.Core
     /// </summary>
     public static class RandomProvider
     {
+        private static readonly ThreadLocal<Random> random =
+            new ThreadLocal<Random>(() => new Random(Guid.NewGuid().GetHashCode()));
+
         public static Random Random
         {
-            // Every read builds a new Random seeded from the clock, so reads in quick succession
-            // can repeat values.
-            get { return new Random(); }
+            // Each thread keeps one Random with its own seed, so reads in quick succession
+            // continue the same sequence.
+            get { return random.Value; }
         }
 
         /// <summary>
