@@ -93,6 +93,7 @@ public class AgeVerificationPanelController : MonoBehaviour
     }
 
     // 選択結果ごとの処理
+    GlobalSceneHistory.DeleteLatestHistory();
     switch (SingletonMonoBehaviour<GlobalObject>.Instance.AgeCategory)
     {
       case AgeCategory.Under16:
