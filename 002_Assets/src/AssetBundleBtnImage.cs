@@ -39,9 +39,9 @@ public class AssetBundleBtnImage : MonoBehaviour
 		{
 			DefaultAssetName, HighlightedAssetName, PressedAssetName, DisabledAssetName
 		};
-		// Null names are skipped, so unset states load nothing.
+		// Null or empty names are skipped, so unset states load nothing.
 		var assetbundles = AssetNames
-			.Where(x => x != null)
+			.Where(x => !string.IsNullOrEmpty(x))
 			.Select(x => new AssetBundleStruct()
 			{
 				AssetBundlePath = AssetBundlePath,
