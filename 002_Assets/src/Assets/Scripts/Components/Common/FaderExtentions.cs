@@ -16,7 +16,11 @@ namespace Assets.Scripts.Components.Common
         public static void Fade(this GameObject target, FaderSettings settings)
         {
             // MonoBehaviourを取得してセットする
-            var mono = target.GetComponent<FaderMonoBehaviour>() ?? target.AddComponent<FaderMonoBehaviour>();
+            var mono = target.GetComponent<FaderMonoBehaviour>();
+            if (mono == null)
+            {
+                mono = target.AddComponent<FaderMonoBehaviour>();
+            }
             mono.FaderSettings = settings;
         }
 
