@@ -216,13 +216,14 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 			{
 				var targetDeckPosition = BattleManager.TargetDeckPosition.Value;
 				var targetCharacterController = BattleManager.GetTargetCharacterController(targetDeckPosition);
-				if (!Character.IsAlive.Value)
+				if (!targetCharacterController.Character.IsAlive.Value)
 				{
 					if (!BattleManager.TrySetTargetDeckPosition())
 					{
 						return false;
 					}
 
+					targetDeckPosition = BattleManager.TargetDeckPosition.Value;
 					targetCharacterController = BattleManager.GetTargetCharacterController(targetDeckPosition);
 				}
 
