@@ -31,10 +31,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
         //エフェクトを発動できるかをチェックする
         private bool CanShowEffect(Burst.Shared.Common.AppCode.DeckPosition deckPosition)
         {
-            // Shows the spawn effect only for positions already flagged true; flags start false
-            // and are only set inside that same branch, so by this code alone the effect is never
-            // shown.
-            return EffectResultDictionary[deckPosition];
+            // Shows the spawn effect only for positions not yet flagged; the flag is set once the
+            // effect has been shown, so each position shows it once.
+            return !EffectResultDictionary[deckPosition];
         }
 
         public override bool IsAttackCalculateEffectType
