@@ -114,10 +114,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 	                var players = BattleManager.Instance.Players.Where(x => x.Character.IsAlive.Value).ToArray();
 	                for (var i = 0; i < players.Length; i++)
 	                {
-	                    // The dictionary indexer needs every deck position present as a key. Once
-	                    // a position is already marked, the whole method returns, so the members
-	                    // after it are not processed either.
-	                    if (EffectResultDictionary[players[i].Character.DeckPosition]) return;
+	                    // The dictionary indexer needs every deck position present as a key. A
+	                    // position already marked is skipped, and the members after it are still
+	                    // processed.
+	                    if (EffectResultDictionary[players[i].Character.DeckPosition]) continue;
 	                    // The position is marked before the null check, so a member without a
 	                    // burst attack is also counted as handled.
 	                    EffectResultDictionary[players[i].Character.DeckPosition] = true;
@@ -141,7 +141,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 	                var enemies = BattleManager.Instance.Enemies.Where(x => x.Character.IsAlive.Value).ToArray();
                     for (var i = 0; i < enemies.Length; i++)
 	                {
-                        if (EffectResultDictionary[enemies[i].Character.DeckPosition]) return;
+                        if (EffectResultDictionary[enemies[i].Character.DeckPosition]) continue;
                         EffectResultDictionary[enemies[i].Character.DeckPosition] = true;
                         if (enemies[i].BurstAttack != null)
                         {

@@ -84,10 +84,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
                     {
                         var player = players[i];
 
-                        // This exits the whole method, not just the loop, as soon as a player
-                        // already cured is found. A second trigger therefore cures no one new
-                        // after the first player in order.
-                        if (EffectResultDictionary[player.Character.DeckPosition]) return;
+                        // A player already cured is skipped, and the loop moves on to the next
+                        // player. A second trigger therefore still cures players not yet cured.
+                        if (EffectResultDictionary[player.Character.DeckPosition]) continue;
 
                         // Marked before healing so each deck position is cured at most once by
                         // this aura.
@@ -118,8 +117,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
                     {
                         var enemy = enemies[i];
 
-                        // Returns from the method, just as in the player branch.
-                        if (EffectResultDictionary[enemy.Character.DeckPosition]) return;
+                        // Skips to the next enemy, just as in the player branch.
+                        if (EffectResultDictionary[enemy.Character.DeckPosition]) continue;
 
                         EffectResultDictionary[enemy.Character.DeckPosition] = true;
 
