@@ -129,6 +129,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks.Multi
         // is still sent so the host is not left waiting.
         if (good == null || bad == null)
         {
+          SendReadyAuraGimmick();
           return;
         }
         _auraMasters[true] = good;
