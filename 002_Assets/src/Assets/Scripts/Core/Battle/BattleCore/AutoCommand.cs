@@ -37,9 +37,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             SingletonMonoBehaviour<UIRootManager>.Instance.UiSettings.BurstAttackToggleGroup.GetComponentsInChildren<Toggle>(true).ForEach(toggle =>
                 toggle.OnValueChangedAsObservable().Subscribe(isOn =>
                 {
-                    // Skips the write when the toggle already matches, so subscribers of the
+                    // Skips the write when the toggle is off or already matches, so subscribers of the
                     // reactive property are not notified again for the same value.
-                    if (IsActivatingBurstAttack.Value == toggle.GetValue().ToBool()) return;
+                    if (!isOn || IsActivatingBurstAttack.Value == toggle.GetValue().ToBool()) return;
                     IsActivatingBurstAttack.Value = toggle.GetValue().ToBool();
                 }));
 
