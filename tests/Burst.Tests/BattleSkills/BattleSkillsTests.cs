@@ -352,6 +352,19 @@ namespace Burst.Tests.BattleSkills
         }
 
         /// <summary>
+        /// A burst chain of one roll beside the player at 2 fallen before counts the attack of the
+        /// standing player only: 15 x ln 2000 = 114 on the enemy (ln 4000 would give 124).
+        /// </summary>
+        [Fact]
+        public void ABurstChainCountsTheAttackOfTheStandingPlayersOnly()
+        {
+            var battle = OpenAtPlayerTurn("fallen-ally");
+
+            Assert.Equal(-114, battle.BurstChain.Calculate(1).Single().EffectPoint);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
         /// A good (blue) and a bad (red) heal aura on the enemies, everyone at 500 of 1000 HP: when
         /// the enemies fall, the blue aura heals the player and the red one the enemies by half
         /// their max HP.

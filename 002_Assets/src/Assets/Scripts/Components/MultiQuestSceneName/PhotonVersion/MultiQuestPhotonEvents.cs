@@ -178,10 +178,10 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
 
         public void SendCalculateBurstChain(int rollCount, DeckPosition[] targetDeckPositions)
         {
-            // Power is the sum of every player's current base attack power, read on the sending
-            // client. For example, values 120, 80 and 100 give 300. Receivers get only the
+            // Power is the sum of every living player's current base attack power, read on the
+            // sending client. For example, values 120, 80 and 100 give 300. Receivers get only the
             // computed results and never the power itself, so every player sees the same numbers.
-            var power = BattleManager.Instance.Players.Sum(x => x.Character.BaseAttackPower.Get());
+            var power = BattleManager.Instance.Players.Where(x => x.Character.IsAlive.Value).Sum(x => x.Character.BaseAttackPower.Get());
             // The results are always computed against PlayerType.Enemy at the given target
             // positions.
             var resultDtos = BurstChainArithmetic.GetAttackResultModel(rollCount, power, PlayerType.Enemy, targetDeckPositions);

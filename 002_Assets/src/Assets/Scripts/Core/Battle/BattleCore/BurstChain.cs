@@ -117,7 +117,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 .ToArray();
 
             // 攻撃力。生存しているキャラの攻撃力の合計。
-            var attackPower = BattleManager.Players.Sum(x => x.Character.BaseAttackPower.Get());
+            var attackPower = BattleManager.Players.Where(x => x.Character.IsAlive.Value).Sum(x => x.Character.BaseAttackPower.Get());
 
             // バーストチェインのベースとなるResultDto。
             var chainResultDtos =
