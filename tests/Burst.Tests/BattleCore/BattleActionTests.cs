@@ -91,6 +91,8 @@ namespace Burst.Tests.BattleCore
                 return battle.Combo.Count.Value == 3 && player.IsAttackEnd && player.IsBasePosition;
             }, 30), "no combo");
             Assert.Equal(1000 - 576, enemy.Character.HitPoint);
+            // Combos up to 10 add no combo bonus: the gauge holds the hit bonuses only (0 + 0.2 + 0.4).
+            Assert.Equal(0.6f, battle.BurstAttackState.BurstGauge.BurstPoint.Value, 3);
             // The player ran to the enemy for its attacks and back to its place.
             Assert.True(attackedThere);
             Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value, 30), "no enemy turn");

@@ -194,8 +194,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         {
             float comboBonusPoint;
 
-            // Combos of 10 or less and over 100 fall through to the top value 1, so low combos
-            // gain more than 11 to 100.
+            // Combos of 10 or less add nothing; over 100 falls through to the top value 1.
+            if (combo <= 10) return;
+
             if (11 <= combo && combo <= 30)
             {
                 comboBonusPoint = 0.1f;
