@@ -384,8 +384,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore {
                 }
                 Animator.enabled = true;
             }
-            // The dying pose is chosen only after the Animator is running again. DyingStart and
-            // DyingEnd only act when IsDying is already set.
+            // The dying pose is chosen only after the Animator is running again. DyingStart only
+            // acts when IsDying is already set.
             yield return BattleYielders.WaitForEndOfFrame();
             AnimationState = State.Idle;
             SetIsDamageParameter(false);
@@ -606,12 +606,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore {
         }
 
         /// <summary>
-        /// Has the same IsDying gate as DyingStart, so a dying flag set earlier stays on if IsDying
-        /// has since become false.
+        /// Clears a dying flag set earlier even if IsDying has since become false.
         /// </summary>
         public void DyingEnd() {
             // 死んでいる時は見ない
-            if (CharacterController.IsDying.Value) {
+            if (IsEnabledIsDyingParameter) {
                 SetIsDyingParameter(false);
             }
         }
@@ -778,7 +777,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore {
         /// </summary>
         public IEnumerator PoisonDamageBackward() {
             // A 0.2 second shake of up to 0.3 in x. This loop does not check IsDied, so it always
-            // runs to the end and calls DamageEnd.
+            // runs to the end; DamageEnd is skipped once death has begun.
             DamageStart();
 
             var startTime = Time.time;
@@ -802,7 +801,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore {
             // The character is snapped back to BasePosition, not to startPosition, so any offset
             // from before the shake is dropped.
             CharacterGameObject.transform.parent.position = CharacterController.BasePosition;
-            DamageEnd();
+            if (!IsDied) {
+                DamageEnd();
+            }
         }
 
         /// <summary>
