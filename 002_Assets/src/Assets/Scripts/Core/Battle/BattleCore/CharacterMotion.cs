@@ -259,11 +259,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 var positionX = easingFunction.Calculate(startPosition.x, endPosition.x, percentage);
                 var positionY = easingFunction.Calculate(startPosition.y, endPosition.y, percentage);
 
-                // The distance is re-measured each frame from the start, so once the current
-                // position is at least as far from the target as the start was, the character has
-                // crossed the target point.
+                // The distance travelled from the start is measured each frame, so once it is at
+                // least the distance from the start to the target, the character has crossed the
+                // target point.
                 var distance = Vector3.Distance(startPosition, targetPosition);
-                var currentDistance = Vector3.Distance(CharacterController.transform.parent.position, targetPosition);
+                var currentDistance = Vector3.Distance(startPosition, CharacterController.transform.parent.position);
                 // The isPassedTarget flag makes sure the chase result is added exactly once per
                 // dash, on the first frame after the target has been crossed.
                 if (!isPassedTarget && currentDistance >= distance)
@@ -279,8 +279,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             }
 
             // Snap to the overshoot end point, because the loop exits on time and the last eased
-            // frame can stop short of percentage 1.
+            // frame can stop short of percentage 1; a dash whose few long frames never showed
+            // the target crossed still adds its result here.
             CharacterController.transform.parent.position = new Vector3(endPosition.x, endPosition.y);
+            if (!isPassedTarget)
+            {
+                BattleManager.ChaseAction.AddResult(attackResult);
+            }
         }
 
         /// <summary>
