@@ -329,7 +329,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 var target = BattleManager.TargetSelector(BattleManager.Enemies, false).FirstOrDefault();
                 if (target == null)
                 {
-                    BattleManager.StartCoroutine(ExitChaseAttack());
+                    return null;
                 }
                 else
                 {
