@@ -64,9 +64,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             var enemies = BattleManager.Enemies.Where(x => x.Character.IsAlive.Value && x.Attack.RestCount.Value > 0 && !x.Character.HasAbnormalState(BattleConst.CharacterAbnormalState.麻痺) && !x.IsAttackEnd).ToArray();
 
-            // IsExecuting stays true here, because no Exit will come to clear it.
+            // IsExecuting is cleared here, because no Exit will come to clear it.
             if (!enemies.Any())
             {
+                IsExecuting = false;
                 return true;
             }
 
