@@ -135,14 +135,15 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
                             this.BattleManager.ConvertToCoroutine(() => { this._isUpdatingPlayerTurnResults = true; })
                         };
 
+                        var flushedCount = this._enemyHitPointResultRoutines.Count;
                         routines.AddRange(this._enemyHitPointResultRoutines);
                         routines.Add(this.BattleManager.ConvertToCoroutine(() =>
                         {
                             this._isUpdatingPlayerTurnResults = false;
                             this._updatePlayerTurnResult = 0F;
-                            // The timer restarts and the queue empties only when the flushed
-                            // routines have finished.
-                            this._enemyHitPointResultRoutines.Clear();
+                            // The timer restarts and the flushed routines leave the queue only
+                            // when they have finished.
+                            this._enemyHitPointResultRoutines.RemoveRange(0, flushedCount);
                         }));
 
                         this.BattleManager.StartCoroutineContinue(routines);

@@ -96,16 +96,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
                                        BattleManager.ConvertToCoroutine(() => { _isUpdatingPlayerTurnResults = true; })
                                    };
 
+                        var flushedCount = _enemyHitPointResultRoutines.Count;
                         list.AddRange(_enemyHitPointResultRoutines);
                         list.Add(BattleManager.ConvertToCoroutine(() =>
                                                                   {
                                                                       _isUpdatingPlayerTurnResults = false;
                                                                       _updatePlayerTurnResult = 0.0f;
-                                                                      // The queue is cleared only after every queued
-                                                                      // routine has finished. A result that arrives during
-                                                                      // playback is added to the list after it was copied,
-                                                                      // so the Clear drops it.
-                                                                      _enemyHitPointResultRoutines.Clear();
+                                                                      // The flushed routines leave the queue only after
+                                                                      // they have finished. A result that arrives during
+                                                                      // playback stays queued for the next batch.
+                                                                      _enemyHitPointResultRoutines.RemoveRange(0, flushedCount);
                                                                   }));
 
                         BattleManager.StartCoroutineContinue(list);
