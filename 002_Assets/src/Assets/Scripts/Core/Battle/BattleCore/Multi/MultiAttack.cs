@@ -111,15 +111,15 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
                 return false;
             }
 
-            // The target is captured before any reselection below; this original position is what
-            // gets sent to the other players, while the predicted damage may be booked on a
-            // different character.
+            // The target is captured before any reselection below; the position finally sent to the
+            // other players is that of the character the predicted damage is booked on.
             DeckPosition confirmedTargetDeckPosition = BattleManager.TargetDeckPosition.Value;
 
-            if (!Character.IsAlive.Value && !this.BattleManager.TrySetTargetDeckPosition())
+            if (!BattleManager.GetTargetCharacterController(confirmedTargetDeckPosition).Character.IsAlive.Value && !this.BattleManager.TrySetTargetDeckPosition())
             {
                 return false;
             }
+            confirmedTargetDeckPosition = BattleManager.TargetDeckPosition.Value;
 
             AbstractCharacterController targetCharacterController = BattleManager.GetTargetCharacterController(confirmedTargetDeckPosition);
             // Predicted rest hit points are booked per attack before the hit lands, so a target
@@ -177,7 +177,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
             // and retargets.
             targetCharacterController.AddPredictRestHitPoint(Character.DeckPosition, _predictAttackCount, predictRestTargetHitPoint);
 
-            SingletonMonoBehaviour<MultiQuestPhotonManager>.Instance.Events.SendExecuteAttack(Character.DeckPosition, confirmedTargetDeckPosition);
+            SingletonMonoBehaviour<MultiQuestPhotonManager>.Instance.Events.SendExecuteAttack(Character.DeckPosition, targetCharacterController.Character.DeckPosition);
 
             // Incremented only after a successful send; InitializeCount resets it to 1.
             _predictAttackCount++;
@@ -355,7 +355,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
             targetCharacterController.AddPredictRestHitPoint( this.Character.DeckPosition, _predictAttackCount, predictRestTargetHitPoint );
 
             SingletonMonoBehaviour<MultiQuestPhotonManager>.Instance.Events
-                .SendExecuteAttack( Character.DeckPosition, confirmedTargetDeckPosition );
+                .SendExecuteAttack( Character.DeckPosition, targetCharacterController.Character.DeckPosition );
 
             _predictAttackCount++;
         }
