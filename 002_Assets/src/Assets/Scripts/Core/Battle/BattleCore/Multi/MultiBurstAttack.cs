@@ -85,6 +85,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi
             // CASTがターンの時は処理しない
             if (0 < CastTurn.Value)
             {
+                if (!BattleManager.Turn.IsPlayer.Value)
+                {
+                    BattleManager.EnemyBurstAttack.SetSendingState(false);
+                }
                 return false;
             }
 
