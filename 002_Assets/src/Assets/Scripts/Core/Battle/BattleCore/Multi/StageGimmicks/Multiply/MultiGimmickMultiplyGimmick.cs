@@ -27,17 +27,19 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Multi.StageGimmicks.Multiply
 
         /// <summary>
         /// Runs both child turn-change routines in parallel and resumes only after both have
-        /// finished. The outer observer is handed to each child, so each child signals it on its
-        /// own completion.
+        /// finished. Each child signals its own observer, and the outer observer is signalled
+        /// once both have completed.
         /// </summary>
         public override IEnumerator SendExecuteTurnChangeRoutine(IObserver<Unit> observer, CancellationToken cancel, BattleConstBase.PlayerType playerType)
         {
-            var gimmick01 = Observable.FromCoroutine<Unit>((o, c) => Gimmick01.SendExecuteTurnChangeRoutine(observer, cancel, playerType));
-            var gimmick02 = Observable.FromCoroutine<Unit>((o, c) => Gimmick02.SendExecuteTurnChangeRoutine(observer, cancel, playerType));
+            var gimmick01 = Observable.FromCoroutine<Unit>((o, c) => Gimmick01.SendExecuteTurnChangeRoutine(o, c, playerType));
+            var gimmick02 = Observable.FromCoroutine<Unit>((o, c) => Gimmick02.SendExecuteTurnChangeRoutine(o, c, playerType));
 
             // WhenAll waits for both coroutines, so a slow or cancelled child holds back the whole
             // turn change.
             yield return Observable.WhenAll(new[] { gimmick01, gimmick02 }).StartAsCoroutine();
+            observer.OnNext(Unit.Default);
+            observer.OnCompleted();
         }
 
         /// <summary>
