@@ -143,6 +143,28 @@ namespace Burst.Tests.BattleSkills
             Assert.Empty(Player.Exceptions);
         }
 
+        /// <summary>
+        /// A passive poisoning on critical hits (always won) given the player: its three hits, none
+        /// critical, land as without it and poison no one (each hit threw: no skill was won, so
+        /// the result's list of won skills was null).
+        /// </summary>
+        [Fact]
+        public void ACriticalHitPassiveLeavesOrdinaryHitsAlone()
+        {
+            var battle = OpenAtPlayerTurn("skill");
+            var player = battle.Players.Single();
+            var enemy = battle.Enemies.Single();
+            player.Character.PassiveSkill = PassiveSkillFactory.CreateInstance(
+                new PassiveSkillMasterDto { Category = PassiveSkillType.クリティカル状態異常付与, DetailCategory = (long)CharacterAbnormalState.毒, EffectValue1 = 100 }, null, player);
+
+            TapAllAttacks();
+
+            Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value, 40), "the player's turn did not end");
+            Assert.Equal(1000 - 3 * 95, enemy.Character.HitPoint);
+            Assert.False(enemy.Character.HasAbnormalState(CharacterAbnormalState.毒));
+            Assert.Empty(Player.Exceptions);
+        }
+
         /// <summary>A passive that voids a kind of stage gimmick voids that kind only.</summary>
         [Theory]
         [InlineData(PassiveSkillType.サークル無効, StageGimmickCategory.エリアエフェクト, true)]

@@ -115,7 +115,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.PassiveSkills
             {
                 return result;
             }
-            if (!result.WonPassiveSkillIds.Contains(this.PassiveSkillMaster.Id))
+            if (result.WonPassiveSkillIds == null || !result.WonPassiveSkillIds.Contains(this.PassiveSkillMaster.Id))
             {
                 return result;
             }
