@@ -128,12 +128,15 @@ namespace Burst.Tests.BattleScreen
         {
             BeginOnBattleData();
             var manager = BuildBattle();
+            // The player's characters before the battle: 77 is in the result again, 5 is not.
+            GlobalObject.Instance.UserEquipCharacters = new[] { 5L, 77L }.Select(id => new UserEquipCharacterDto { Id = id, Uid = 1001, CharacterId = 901, Level = 0, CharacterMasterDto = new CharacterMasterDto { Id = 901 } }).ToArray();
 
             manager.Quest.OnLoadResult(new QuestResultParameter { BattleId = 4711, QuestType = QuestType.メイン, StageId = 5, AreaId = 3 });
 
             Assert.True(Player.RunUntil(() => Player.SceneLoads.Contains("PreBattleScene"), 10), "no PreBattleScene");
             Assert.Equal(4711, QuestResultDataHolder.Instance.QuestResult.BattleId);
-            Assert.Contains(GlobalObject.Instance.UserEquipCharacters, x => x.Id == 77);
+            // The result's 77 takes the place of the old one; the others stay.
+            Assert.Equal(new[] { (5L, 0), (77L, 1) }, GlobalObject.Instance.UserEquipCharacters.Select(x => (x.Id, x.Level)).OrderBy(x => x.Id));
             Assert.Equal(new[] { "/api/QuestApi/QuestResult 200" }, Requests("/api/QuestApi/QuestResult"));
         }
 

@@ -152,6 +152,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             // マークの方々のデータはリザルトで変更する可能性があるので更新しておく
             SingletonMonoBehaviour<GlobalObject>.Instance.UserEquipCharacters = SingletonMonoBehaviour<GlobalObject>.Instance.UserEquipCharacters
+                .Where(x => apiResult.UserEquipCharacters.All(y => y.Id != x.Id))
                 .Concat(apiResult.UserEquipCharacters)
                 .ToArray();
 
