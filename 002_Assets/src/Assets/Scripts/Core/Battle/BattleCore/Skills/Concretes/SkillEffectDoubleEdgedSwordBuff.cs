@@ -36,11 +36,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Skills.Concretes
                 SingletonMonoBehaviour<SkillSpawner>.Instance.SpawnExecutionSkillEffect(skillMaster.ExecutionEffectId, Trigger, Target, this);
             };
 
-            // This runs every turn change. It adds Trigger's defence to the target's attack and
+            // This runs every turn change. It adds the target's defence to the target's attack and
             // then zeroes the target's defence.
             TurnChangeAction = () =>
             {
-                var value = target.Character.AttackPower.Get() + Trigger.Character.Defense.Get();
+                var value = target.Character.AttackPower.Get() + target.Character.Defense.Get();
                 target.Character.AttackPower.Set(value);
                 target.Character.Defense.Set(0);
             };
