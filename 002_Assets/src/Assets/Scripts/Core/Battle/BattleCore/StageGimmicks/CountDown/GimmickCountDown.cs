@@ -225,10 +225,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.CountDown
         /// <returns></returns>
         protected bool CanExecute(DeckPosition deckPosition)
         {
-            // Only true when the master ExecutionCount is zero or less and at least one
+            // Only true when the remaining count is zero or less and at least one
             // stakeholder enemy is alive.
             return _stakeholders.Contains(deckPosition)
-                   && StageGimmickMaster.ExecutionCount <= 0
+                   && RestTime <= 0f
                    && BattleManager.Enemies.Any(x => _stakeholders.Contains(x.Character.DeckPosition) && x.Character.IsAlive.Value);
         }
 
