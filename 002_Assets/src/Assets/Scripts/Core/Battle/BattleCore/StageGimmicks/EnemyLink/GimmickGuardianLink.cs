@@ -164,6 +164,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
 				.All(x => x.Character.IsAlive.Value == false))
 			{
 				IsExtinct = true;
+				HideEnemyLinkEffects();
 			}
 
 			// The flag limits the extinction banner to one per player turn; it is reset at the
@@ -266,6 +267,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.EnemyLink
 		public override void OnExtinct(BattleConstBase.StageGimmickCategory stageGimmickCategory, int? attackCharacterId, DeckPosition? deckPosition, bool isMine)
 		{
 			IsExtinct = true;
+			HideEnemyLinkEffects();
 			if (IsShowExtinctionGimmickSliceIn)
 			{
 				return;
