@@ -389,6 +389,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Marking {
 
             // 確保しているオブジェクトは存在するか、マーキングが生きているかを確認する。
             if (cancel.IsCancellationRequested || !_stageGimmickSpawner || !enemyMark || !playerMark) {
+                observer.OnNext(Unit.Default);
+                observer.OnCompleted();
                 yield break;
             }
 
