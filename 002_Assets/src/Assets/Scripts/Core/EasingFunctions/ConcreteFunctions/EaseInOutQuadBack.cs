@@ -16,16 +16,17 @@ namespace Assets.Scripts.Core.EasingFunctions.ConcreteFunctions {
                 return target * 0.5f * percentage * percentage + start;
             }
             else if (percentage <= 0.95f) {
-                float backStart = target * 0.5f * 0.5f * 0.5f + start;
+                float backStart = (target - start) * 0.5f * 0.5f * 0.5f + start;
                 percentage = (percentage - 0.25f) / 0.7f;
-                return Mathf.Lerp(backStart, target * 1.05f, percentage);
+                return Mathf.Lerp(backStart, start + (target - start) * 1.05f, percentage);
             }
             else {
                 // The last 5% of time is remapped to 0 to 1 and then to −1 to 0. A quartic settles
-                // from 1.05 × target back to exactly target at p = 1.
+                // from start + 1.05 × distance back to exactly target at p = 1.
                 percentage = (percentage - 0.95f) / 0.05f;
                 percentage--;
-                return -1f * (target - target * 1.05f) * ((percentage * percentage * percentage * percentage) - 1) + target * 1.05f;
+                float overshoot = start + (target - start) * 1.05f;
+                return -1f * (target - overshoot) * ((percentage * percentage * percentage * percentage) - 1) + overshoot;
             }
         }
     }
