@@ -5,8 +5,8 @@ namespace Assets.Scripts.Core.EasingFunctions.ConcreteFunctions {
         public EaseType EaseType { get { return EaseType.EaseInOutSine; } }
         public float Calculate(float start, float target, float percentage) {
             target -= start;
-            // Uses sin(p × π/2): it starts fast and eases into target.
-            return target * Mathf.Sin(percentage * 1.5707964f) + start;
+            // Uses -(cos(p × π) - 1) / 2: it starts slow, speeds up, and eases into target.
+            return -target / 2f * (Mathf.Cos(Mathf.PI * percentage) - 1f) + start;
         }
     }
 }
