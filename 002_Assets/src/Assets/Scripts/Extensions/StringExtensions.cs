@@ -109,7 +109,7 @@ namespace Assets.Scripts.Extensions
                 throw new ArgumentNullException("value");
             }
 
-            var byteData = Encoding.ASCII.GetBytes(value);
+            var byteData = Encoding.UTF8.GetBytes(value);
             var hashData = hashAlgorithm.ComputeHash(byteData);
             var cryptedString = Convert.ToBase64String(hashData);
             return cryptedString;
