@@ -98,5 +98,28 @@ namespace Burst.Tests.QuestFriend
             Assert.True(Player.RunUntil(() => button.FriendStatus.Value == FriendStatus.申請可能, 10), "not deleted");
             Assert.Single(Requests("/api/FriendApi/DeleteFriend"));
         }
+
+        /// <summary>A friend set as favourite on the screen is offered the removal on the next tap.</summary>
+        [Fact]
+        public void AFriendSetAsFavouriteIsOfferedTheRemovalNext()
+        {
+            BeginOnQuestFriendData(Answers(("api/FriendApi/AddFavorite", null, null), ("api/FriendApi/DeleteFavorite", null, null)));
+            var button = new GameObject("FriendButton").AddComponent<FriendButtonController>();
+            button.Set(new FriendUserDto { Uid = 2002, NickName = "ともだち", FriendStatus = FriendStatus.フレンド, IsFavorite = false });
+            var notice = NoticeManager.Instance.NoticeShortController;
+
+            button.OnClickFavorite();
+            Assert.Equal("お気に入り設定", notice.TitleText.text);
+            Press(notice.OkButton);
+            Assert.True(Player.RunUntil(() => button.IsFavorite.Value, 10), "not set");
+            Press(notice.OkButton);
+
+            button.OnClickFavorite();
+            Assert.Equal("お気に入り解除", notice.TitleText.text);
+            Press(notice.OkButton);
+            Assert.True(Player.RunUntil(() => !button.IsFavorite.Value, 10), "not removed");
+            Assert.Single(Requests("/api/FriendApi/AddFavorite"));
+            Assert.Single(Requests("/api/FriendApi/DeleteFavorite"));
+        }
     }
 }

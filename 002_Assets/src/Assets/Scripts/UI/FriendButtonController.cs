@@ -119,8 +119,7 @@ namespace Assets.Scripts.UI
             UnityEngine.Events.UnityAction action;
 
             // The flag is read from the DTO, not from IsFavorite.Value. The favourite success
-            // handlers update only the reactive value, so after a toggle on this screen the DTO
-            // may still hold the old state.
+            // handlers update both the reactive value and the DTO.
             if (this._friendUserDto.IsFavorite)
             {
                 // Deleting a favourite friend asks twice: this first dialog leads to Confirmed,
@@ -149,8 +148,7 @@ namespace Assets.Scripts.UI
         public void OnClickFavorite()
         {
             // The dialog choice follows the DTO flag, which OnSuccessAddFavorite and
-            // OnSuccesDeleteFavorite never change. After one toggle here, the same direction may
-            // be offered again.
+            // OnSuccesDeleteFavorite keep up to date.
             if (this._friendUserDto.IsFavorite)
             {
                 NoticeManager.Instance.CreateNoticeShort("お気に入り解除", string.Join(Environment.NewLine, $"<color=yellow>{this._friendUserDto.NickName}</color>さんを", $"お気に入り解除します。"), "解除する", ExecuteDeleteFavorite, "キャンセル");
@@ -336,9 +334,9 @@ namespace Assets.Scripts.UI
         /// </summary>
         private void OnSuccessAddFavorite()
         {
-            // Only the reactive value changes here. _friendUserDto.IsFavorite keeps its old value,
-            // and it is the field that OnClickDelete, OnClickFavorite and the friend-list icon
-            // read.
+            // Both the reactive value and _friendUserDto.IsFavorite change here. The DTO field is
+            // the one that OnClickDelete, OnClickFavorite and the friend-list icon read.
+            this._friendUserDto.IsFavorite = true;
             this.IsFavorite.Value = true;
 
             if (NoticeManager.Instance != null)
@@ -352,6 +350,7 @@ namespace Assets.Scripts.UI
         /// </summary>
         private void OnSuccesDeleteFavorite()
         {
+            this._friendUserDto.IsFavorite = false;
             this.IsFavorite.Value = false;
 
             if (NoticeManager.Instance != null)
