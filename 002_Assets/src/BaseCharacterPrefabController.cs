@@ -143,7 +143,7 @@ public class BaseCharacterPrefabController : MonoBehaviour {
                             true
                         );
 
-        // The slider is optional here, but SetAdditional and Reset call it without this check.
+        // The slider is optional, so every use of it checks it first.
         if (CharacterLevelSliderController)
         {
             CharacterLevelSliderController.Set(_baseUserEquipCharacter, _baseUserEquipCharacter.Exp);
@@ -264,7 +264,10 @@ public class BaseCharacterPrefabController : MonoBehaviour {
 
         // The slider gets the current level's copy plus the extra experience, so it can show the
         // level-up progress.
-        CharacterLevelSliderController.Set(afterStatus, afterStatus.Exp + upExp);
+        if (CharacterLevelSliderController)
+        {
+            CharacterLevelSliderController.Set(afterStatus, afterStatus.Exp + upExp);
+        }
     }
 
     /// <summary>
@@ -286,7 +289,10 @@ public class BaseCharacterPrefabController : MonoBehaviour {
         SkillLevelText.text = string.Empty;
         LuckText.text = string.Empty;
 
-        CharacterLevelSliderController.Reset();
+        if (CharacterLevelSliderController)
+        {
+            CharacterLevelSliderController.Reset();
+        }
     }
 
     /// <summary>
