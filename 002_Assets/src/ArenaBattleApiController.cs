@@ -16,14 +16,20 @@ public partial class ArenaBattleApiController : MonoBehaviour
         SingletonMonoBehaviour<GlobalObject>.Instance.SettingsItem = apiResult.FlexibleAppSettingsItem;
 
         // Up to three retries two seconds apart; if all of them fail, the whole coroutine is
-        // restarted with the same result, after which this run still carries on past the yield.
+        // restarted with the same result, and this run stops after the yield.
+        var initFailed = false;
         yield return AssetBundleManager.Initialize()
             .OnErrorRetry((Exception ex) => { }, 3, TimeSpan.FromSeconds(2))
             .StartAsCoroutine(_ => { },
                 ex =>
                 {
+                    initFailed = true;
                     ApiUtil.OnFail(ex, () => StartCoroutine(CreateBattleDataHolder(apiResult)), true, false);
                 });
+        if (initFailed)
+        {
+            yield break;
+        }
 
         // The holder is created after bundle initialization, so the battle data is only built once
         // the bundle system is ready.

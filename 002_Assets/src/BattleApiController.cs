@@ -453,14 +453,19 @@ public class BattleApiController : MonoBehaviour
         // initialised.
         SingletonMonoBehaviour<GlobalObject>.Instance.SettingsItem = apiResult.FlexibleAppSettingsItem;
         // Initialisation is retried 3 times, 2 seconds apart; if it still fails, the error handler
-        // can restart this whole coroutine, and this run then continues past the yield.
+        // can restart this whole coroutine, and this run then stops after the yield.
+        var initFailed = false;
         yield return Assets.Scripts.AssetBundles.AssetBundleManager
                                 .Initialize()
                                 .OnErrorRetry((Exception ex) => { }, 3, TimeSpan.FromSeconds(2))
                                 .StartAsCoroutine(
                                        _ => { }, // 成功処理
-                                       ex => { ApiUtil.OnFail(ex, () => { StartCoroutine(CreateBattleDataHolder(apiResult)); }, true); });
+                                       ex => { initFailed = true; ApiUtil.OnFail(ex, () => { StartCoroutine(CreateBattleDataHolder(apiResult)); }, true); });
         //                                      ^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^^ リトライさせる     
+        if (initFailed)
+        {
+            yield break;
+        }
 
 
         var userId = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid;
