@@ -55,7 +55,7 @@ public class BattleSoundEffectManager : Assets.Scripts.Components.Common.Singlet
         // 読み込むリソース数の加算 始まり
         {
             // 通常攻撃SE
-            Assets.Scripts.Components.Common.SingletonMonoBehaviour<BattleManager>.Instance.NeedTotalResourceCount += characters.SelectMany(x => x.AttackMotions.Select(y => y.SoundEffectId)).Where(x => x > 0).Distinct().Count();
+            Assets.Scripts.Components.Common.SingletonMonoBehaviour<BattleManager>.Instance.NeedTotalResourceCount += characters.SelectMany(x => x.AttackMotions.Where(y => y != null).Select(y => y.SoundEffectId)).Where(x => x > 0).Distinct().Count();
 
             // ガード攻撃SE
             Assets.Scripts.Components.Common.SingletonMonoBehaviour<BattleManager>.Instance.NeedTotalResourceCount += 1;
