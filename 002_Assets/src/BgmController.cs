@@ -73,6 +73,7 @@ public class BgmController : SingletonMonoBehaviour<BgmController>
     /// </summary>
     public static void Stop()
     {
+        _playingBgm = null;
         if (Source == null || !Source.isPlaying) return;
         Source.Stop();
         Source = null;
@@ -80,7 +81,7 @@ public class BgmController : SingletonMonoBehaviour<BgmController>
 
     private void PlayCore(BGM bgm, float fadeOutTime, float delay, float fadeInTime)
     {
-        Stop();
+        if (fadeOutTime <= 0F) Stop();
 
         LoadAndPlay(bgm, fadeOutTime, delay, fadeInTime);
     }
@@ -136,6 +137,12 @@ public class BgmController : SingletonMonoBehaviour<BgmController>
         
         // fadeOut
         yield return StartCoroutine(FadeOut(_playingGroup, fadeOutTime));
+        GameObject playingObject;
+        if (BgmObjects.TryGetValue(_playingGroup.name, out playingObject))
+        {
+            var playingSource = playingObject.GetComponent<AudioSource>();
+            if (playingSource != null && playingSource != Source) playingSource.Stop();
+        }
 
         // The new group becomes the playing one only after the old one is silent, so the next
         // switch fades out this group.
