@@ -303,17 +303,23 @@ public class CharacterLoader : SingletonMonoBehaviour<CharacterLoader>
             var key = unUsedEnemies[i].CharacterId.ToString();
             _motionAssets.Remove(key);
 
-            // The indexers throw if the motion or icon bundle was never recorded under this id,
-            // for example after a load that was abandoned.
-            var assetMotionBundle = _motionAssetBundles[key];
-            AssetBundleManager.UnloadAssetBundle(assetMotionBundle.AssetBundlePath, true);
-            _motionAssetBundles.Remove(key);
+            // A motion or icon bundle that was never recorded under this id, for example after a
+            // load that was abandoned, is skipped.
+            AssetBundleStruct assetMotionBundle;
+            if (_motionAssetBundles.TryGetValue(key, out assetMotionBundle))
+            {
+                AssetBundleManager.UnloadAssetBundle(assetMotionBundle.AssetBundlePath, true);
+                _motionAssetBundles.Remove(key);
+            }
 
             _iconAssets.Remove(key);
 
-            var assetIcon = _iconAssetBundles[key];
-            AssetBundleManager.UnloadAssetBundle(assetIcon.AssetBundlePath, true);
-            _iconAssetBundles.Remove(key);
+            AssetBundleStruct assetIcon;
+            if (_iconAssetBundles.TryGetValue(key, out assetIcon))
+            {
+                AssetBundleManager.UnloadAssetBundle(assetIcon.AssetBundlePath, true);
+                _iconAssetBundles.Remove(key);
+            }
 
             if (unUsedEnemies[i].BurstAttackMotion == null || unUsedEnemies[i].BurstAttackMotion.BackGroundId <= 0)
             {
