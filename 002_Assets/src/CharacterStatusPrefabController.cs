@@ -149,7 +149,7 @@ public class CharacterStatusPrefabController : MonoBehaviour
 
         // Waits for Start to finish creating all stars, since Set may be started before Start
         // runs.
-        while (_rankCount != _rankStars.Count)
+        while (_rankCount == 0 || _rankCount != _rankStars.Count)
         {
             yield return null;
         }
