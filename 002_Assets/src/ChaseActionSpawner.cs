@@ -127,9 +127,10 @@ public class ChaseActionSpawner : SingletonMonoBehaviour<ChaseActionSpawner>
         else
         {
             // With worldPositionStays false, the position given to Instantiate is read as local to
-            // the new parent after SetParent, unlike the reused branch.
+            // the new parent after SetParent, so the world position is set again as in the reused branch.
             cloneObject = Instantiate(prefab, position, Quaternion.identity);
             cloneObject.transform.SetParent(parent, false);
+            cloneObject.transform.position = position;
         }
 
         return cloneObject;
