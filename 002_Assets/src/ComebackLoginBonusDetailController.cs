@@ -66,7 +66,7 @@ public class ComebackLoginBonusDetailController : LoginBonusDetailController
             value = 0;
         }
 
-        if (value > 1)
+        if (value > 1 || float.IsNaN(value))
         {
             value = 1;
         }
