@@ -103,8 +103,8 @@ public class DamagePointSpawner : SingletonMonoBehaviour<DamagePointSpawner>
     #region private Method
 
     /// <summary>
-    /// The pooled branch sets the position before SetParent with worldPositionStays false; the
-    /// parent change then treats that value as a local position.
+    /// The pooled branch sets the local position before SetParent with worldPositionStays false; the
+    /// parent change then keeps that value as the local position, as for new instances.
     /// </summary>
     private static T Spawn<T>(Queue<T> usedQueue, GameObject prefab, Vector3 position, Transform parent) where T : MonoBehaviour
     {
@@ -113,7 +113,7 @@ public class DamagePointSpawner : SingletonMonoBehaviour<DamagePointSpawner>
         {
             controller = usedQueue.Dequeue();
             controller.gameObject.SetActive(true);
-            controller.transform.position = position;
+            controller.transform.localPosition = position;
         }
         else
         {
