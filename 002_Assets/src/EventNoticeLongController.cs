@@ -46,6 +46,8 @@ public class EventNoticeLongController : NoticeLongController
     /// <param name="type">お知らせの種別</param>
     public IEnumerator Create(EventNoticeType type)
     {
+        PrepareLoadingContent();
+
         // Starts the enable animation at normalized time 1, its last frame, so the panel opens
         // without playing the transition.
         Animator.Play("NoticeLongEnable", 0, 1f);
