@@ -435,6 +435,7 @@ public partial class EveryplayController : SingletonMonoBehaviour<EveryplayContr
             return;
         }
 
+        _restartingFaceCamSession = false;
         Everyplay.FaceCamStartSession();
     }
 
