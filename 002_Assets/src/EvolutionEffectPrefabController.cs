@@ -33,6 +33,7 @@ public class EvolutionEffectPrefabController : MonoBehaviour
     public AudioSource[] AudioSources;
 
     private AssetBundleStruct _assetBundleStruct;
+    private readonly List<AssetBundleStruct> _assetBundleStructs = new List<AssetBundleStruct>();
 
     /// <summary>
     /// Clears scene history and turns off the back key so the effect can't be left midway; leaving
@@ -52,8 +53,8 @@ public class EvolutionEffectPrefabController : MonoBehaviour
             SingletonMonoBehaviour<UIPartyEvolutionManager>.Instance.SwitchPanel(UIPartyEvolutionManager.Panel.Result, afterCharacter);
         });
 
-        // The same _assetBundleStruct field is overwritten by each load, so OnDestroy unloads only
-        // the bundle from the last load started.
+        // The same _assetBundleStruct field is overwritten by each load, so each one is also
+        // recorded in _assetBundleStructs for OnDestroy to unload.
         CharacterAssetBundle.GetFullObservable(beforeCharacter.CharacterMasterDto.Id, out _assetBundleStruct)
                             .OnErrorRetry((Exception ex) => { }, 3, TimeSpan.FromSeconds(2))
                             .Subscribe(x =>
@@ -62,6 +63,7 @@ public class EvolutionEffectPrefabController : MonoBehaviour
                                 BeforeCharacterImage.enabled = true;
                             }, _ => { })
                             .AddTo(gameObject);
+        _assetBundleStructs.Add(_assetBundleStruct);
 
         CharacterAssetBundle.GetFullObservable(afterCharacter.CharacterMasterDto.Id, out _assetBundleStruct)
                             .OnErrorRetry((Exception ex) => { }, 3, TimeSpan.FromSeconds(2))
@@ -74,6 +76,7 @@ public class EvolutionEffectPrefabController : MonoBehaviour
                                 });
                             }, _ => { })
                             .AddTo(gameObject);
+        _assetBundleStructs.Add(_assetBundleStruct);
 
         var materials = new List<int>();
         // First throws if no evolution master has the before-character's id.
@@ -131,6 +134,7 @@ public class EvolutionEffectPrefabController : MonoBehaviour
                                 AudioSources[i].clip = audioClip;
                             }, _ => { })
                             .AddTo(gameObject);
+            _assetBundleStructs.Add(_assetBundleStruct);
         }
     }
 
@@ -165,6 +169,9 @@ public class EvolutionEffectPrefabController : MonoBehaviour
 
     private void OnDestroy()
     {
-        AssetBundleManager.UnloadAssetBundle(_assetBundleStruct.AssetBundlePath);
+        foreach (var assetBundleStruct in _assetBundleStructs)
+        {
+            AssetBundleManager.UnloadAssetBundle(assetBundleStruct.AssetBundlePath);
+        }
     }
 }

@@ -35,6 +35,7 @@ public class EvolutionRebirthEffectPrefabController : MonoBehaviour
     public ItemPrefabController[] ItemPrefabControllers;
     public AudioSource[] AudioSources;
     AssetBundleStruct _assetBundleStruct;
+    readonly List<AssetBundleStruct> _assetBundleStructs = new List<AssetBundleStruct>();
 
     /// <summary>
     /// Maps each cue to an index into AudioSources, so that array needs at least five entries in
@@ -93,6 +94,7 @@ public class EvolutionRebirthEffectPrefabController : MonoBehaviour
                 BeforeCharacterImage.enabled = true;
             }, _ => { })
             .AddTo(gameObject);
+        _assetBundleStructs.Add(_assetBundleStruct);
 
         CharacterAssetBundle.GetFullObservable(afterCharacter.CharacterMasterDto.Id, out _assetBundleStruct)
             .Subscribe(x =>
@@ -104,6 +106,7 @@ public class EvolutionRebirthEffectPrefabController : MonoBehaviour
                 });
             }, _ => { })
             .AddTo(gameObject);
+        _assetBundleStructs.Add(_assetBundleStruct);
 
         AudioSources.ForEach(x => x.outputAudioMixerGroup = SingletonMonoBehaviour<GlobalAudioMixer>.Instance.AnimationSeGroup);
         foreach (var animationSE in AnimationSEs)
@@ -113,6 +116,7 @@ public class EvolutionRebirthEffectPrefabController : MonoBehaviour
             SoundAssetBundleUtil.GetAnimationSeObservable(animationSE.Key, out assetBundleStruct)
                 .Subscribe(audioClip => { AudioSources[i].clip = audioClip; }, _ => { })
                 .AddTo(gameObject);
+            _assetBundleStructs.Add(assetBundleStruct);
         }
     }
 
@@ -142,10 +146,13 @@ public class EvolutionRebirthEffectPrefabController : MonoBehaviour
     }
 
     /// <summary>
-    /// Unloads whatever bundle path _assetBundleStruct holds when this object is destroyed.
+    /// Unloads every bundle that Set loaded when this object is destroyed.
     /// </summary>
     void OnDestroy()
     {
-        AssetBundleManager.UnloadAssetBundle(_assetBundleStruct.AssetBundlePath);
+        foreach (var assetBundleStruct in _assetBundleStructs)
+        {
+            AssetBundleManager.UnloadAssetBundle(assetBundleStruct.AssetBundlePath);
+        }
     }
 }
