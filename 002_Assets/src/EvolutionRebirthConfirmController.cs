@@ -38,6 +38,7 @@ public partial class EvolutionRebirthConfirmController : MonoBehaviour
     private int[] _possibleEvolutionCharacterIds;
     private int[] _possibleRebirthCharacterIds;
     private readonly Dictionary<TransformType, EvolutionRebirthConfirmPrefabController> _prefabControllers = new Dictionary<TransformType, EvolutionRebirthConfirmPrefabController>();
+    private readonly List<TransformType> _pageTypes = new List<TransformType>();
     private IDisposable _incrementDisposable;
 
     private IEnumerator Start()
@@ -64,9 +65,10 @@ public partial class EvolutionRebirthConfirmController : MonoBehaviour
                     else
                     {
                         var beforeType = this.CurrentTransformType;
-                        // The page index of the scroll view is cast straight to TransformType, so
-                        // page order must match the enum values.
-                        this.CurrentTransformType = (TransformType)UIScrollViewController.CurrentContent.Value;
+                        // The page index of the scroll view is looked up in the types in the
+                        // order their pages were added.
+                        var pageIndex = (int)UIScrollViewController.CurrentContent.Value;
+                        this.CurrentTransformType = pageIndex >= 0 && pageIndex < this._pageTypes.Count ? this._pageTypes[pageIndex] : TransformType.None;
                         if (beforeType != this.CurrentTransformType)
                         {
                             // The panel is refreshed only when the settled page differs from the
@@ -104,6 +106,7 @@ public partial class EvolutionRebirthConfirmController : MonoBehaviour
         // Dictionary.Add throws on a duplicate key, so _prefabControllers must be cleared before
         // each Set.
         this._prefabControllers.Add(executeType, controller);
+        this._pageTypes.Add(executeType);
     }
 
     /// <summary>
@@ -115,6 +118,7 @@ public partial class EvolutionRebirthConfirmController : MonoBehaviour
     {
         // Cleared first so the Add calls below do not meet keys left from the previous character.
         _prefabControllers.Clear();
+        _pageTypes.Clear();
 
         var manager = SingletonMonoBehaviour<UIPartyEvolutionRebirthManager>.Instance;
         //進化と転化に選択中キャラクターが含まれるか判定
@@ -172,7 +176,8 @@ public partial class EvolutionRebirthConfirmController : MonoBehaviour
         }
 
         // The shown page's figures are filled in once every page is ready.
-        this.CurrentTransformType = (TransformType)this.UIScrollViewController.CurrentContent.Value;
+        var shownIndex = this.UIScrollViewController.CurrentContent.Value;
+        this.CurrentTransformType = shownIndex >= 0 && shownIndex < this._pageTypes.Count ? this._pageTypes[shownIndex] : TransformType.None;
         this.SetInfomation(true);
     }
 

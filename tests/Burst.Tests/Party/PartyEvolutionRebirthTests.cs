@@ -1,4 +1,5 @@
 using System.Linq;
+using Assets.Scripts.Core;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.User;
 using UnityEngine;
@@ -83,6 +84,28 @@ namespace Burst.Tests.Party
                 Assert.False(page.CanExecute);
                 Assert.Equal("進化に必要なキャラクターレベルが足りません。", page.AlertText.text);
                 Assert.False(confirm.ExecuteButton.enabled);
+            }
+        }
+
+        /// <summary>A character that can only be reborn has one page, the first, and it is the rebirth's.</summary>
+        [Fact]
+        public void ACharacterThatCanOnlyBeRebornConfirmsTheRebirth()
+        {
+            using (var host = new PartyHost())
+            {
+                PartyHost.Serve("data-rebirth");
+                var baseCharacter = PartyData.Character(11, 101, cost: 5);
+                PartyData.Login(new[] { baseCharacter }, new[] { PartyData.Deck(1, "一番隊", baseCharacter) }, baseCharacter.Id, 1000);
+                var manager = new GameObject("UIPartyEvolutionRebirthManager").AddComponent<UIPartyEvolutionRebirthManager>();
+                manager.ConfirmController.ConfirmPrefab = ConfirmPrefab();
+                CharacterIconController icon = null;
+                PartyHost.Wait(() => (icon = manager.UIScrollViewController.GetComponentsInChildren<CharacterIconController>().SingleOrDefault()) != null, "no list");
+
+                icon.Button.onClick.Invoke();
+                var confirm = manager.ConfirmController;
+                PartyHost.Wait(() => confirm.UseGoldText.text == "900", "no rebirth figures");
+                Assert.Equal(TransformType.Rebirth, confirm.CurrentTransformType);
+                Assert.Equal("転化", confirm.ExecuteButtonText.text);
             }
         }
     }
