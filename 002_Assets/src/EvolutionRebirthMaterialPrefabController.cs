@@ -66,6 +66,7 @@ public class EvolutionRebirthMaterialPrefabController : MonoBehaviour
             _characterIconController.gameObject.SetActive(false);
         }
 
+        _evolutionItemPrefabController.gameObject.SetActive(true);
         _evolutionItemPrefabController.Set(itemId, currentCount, false);
         CountText.gameObject.SetActive(true);
 
@@ -105,6 +106,8 @@ public class EvolutionRebirthMaterialPrefabController : MonoBehaviour
         {
             _evolutionItemPrefabController.gameObject.SetActive(false);
         }
+
+        _characterIconController.gameObject.SetActive(true);
 
         // Characters placed in any deck are excluded, so a unit in use is never offered as
         // material.
