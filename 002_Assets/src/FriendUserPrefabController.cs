@@ -125,8 +125,7 @@ public class FriendUserPrefabController : MonoBehaviour, IBeginDragHandler, IDra
         LuckText.text = CharacterUtil.GetLuckString(data.LeaderCharacter.CharacterMasterDto.Rarity, data.LeaderCharacter.PlusLuck);
         ArenaRankText.text = data.ArenaRankName;
 
-        // The bonus panel and description are turned on only here and are never turned off for
-        // other statuses, so a reused row keeps them.
+        // The bonus panel and description are shown for friends and hidden for other statuses.
         if (data.FriendStatus == AppCode.FriendStatus.フレンド)
         {
             DetailTopPanel.SetActive(false);
@@ -136,6 +135,12 @@ public class FriendUserPrefabController : MonoBehaviour, IBeginDragHandler, IDra
 
             _characterIconController.DescriptionText.gameObject.SetActive(true);
             _characterIconController.DescriptionText.text = _characterIconController.GetDescription(SortDisplay.Lv);
+        }
+        else
+        {
+            DetailTopPanel.SetActive(true);
+            DetailBonusPanel.SetActive(false);
+            _characterIconController.DescriptionText.gameObject.SetActive(false);
         }
     }
 
