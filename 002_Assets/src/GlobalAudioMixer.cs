@@ -112,11 +112,11 @@ public class GlobalAudioMixer : SingletonMonoBehaviour<GlobalAudioMixer>
 
     void Start()
     {
-        // BattleSeVolume is not pushed at startup, so the mixer keeps its own value until the
-        // setter runs.
+        // Every saved channel level is pushed at startup, so the mixer matches the settings.
         Mixer.SetFloat("BGMVolume", BgmVolume);
         Mixer.SetFloat("SEVolume", SeVolume);
         Mixer.SetFloat("VoiceVolume", VoiceVolume);
+        Mixer.SetFloat("BattleSEVolume", BattleSeVolume);
 
         // Muting is applied after the channels, so a stored mute holds on launch.
         Mixer.SetFloat("MasterVolume", SettingSoundActive ? DefaultMasterVolume : MuteVolume);

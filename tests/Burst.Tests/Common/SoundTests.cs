@@ -1,4 +1,6 @@
+using Assets.Scripts.Core.ClientCache;
 using Assets.Scripts.EnumValues;
+using Burst.Tests.Start;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.StandIn;
@@ -37,6 +39,20 @@ namespace Burst.Tests.Common
             Assert.Equal(-80f, Volume(mixer.BgmTable2Group));
             Assert.Equal(new[] { "/assetbundles/Android/bgm/1 200" }, Requests("/assetbundles/Android/bgm/1"));
             Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>The saved battle sound level reaches the mixer at start, as the other levels do.</summary>
+        [Fact]
+        public void SavedBattleSeVolumeReachesTheMixerAtStart()
+        {
+            StartHost.Begin(StartHost.DataRoot);
+            PlayerPrefs.SetFloat(PlayerPrefsKey.SettingBattleSeVolume, -30f);
+            StartHost.CreateStartupScene();
+            Player.Step();
+
+            float volume;
+            Assert.True(GlobalAudioMixer.Instance.Mixer.GetFloat("BattleSEVolume", out volume));
+            Assert.Equal(-30f, volume);
         }
 
         /// <summary>The title's bird sound and the button sound each load their own clip, once.</summary>
