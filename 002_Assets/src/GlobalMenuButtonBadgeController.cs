@@ -110,6 +110,7 @@ public class GlobalMenuButtonBadgeController : SingletonMonoBehaviour<GlobalMenu
                 {
                     TeamMenuButtonAnimator.SetBool(BadgeParameterName, TeamMenuBadge);
                 }
-            });
+            })
+            .AddTo(this);
     }
 }
