@@ -397,7 +397,7 @@ public class GlobalNavigatorSubMenuManager : SingletonMonoBehaviour<GlobalNaviga
 		// Hiding runs in descending name order, the same order used for showing, so the stagger
 		// direction stays consistent. Closing takes roughly count × 0.05 s plus 0.1 s. For
 		// example, 4 animators take about 0.3 s before the panel is deactivated.
-		targetAnimators = targetAnimators.OrderByDescending(x => x.name).ToArray();
+		targetAnimators = targetAnimators.Where(x => x != null).OrderByDescending(x => x.name).ToArray();
 			foreach ( var targetAnimator in targetAnimators )
 			{
 				targetAnimator.SetTrigger(
