@@ -98,8 +98,7 @@ public class GlobalSceneHistory : SingletonMonoBehaviour<GlobalSceneHistory>
   /// </summary>
   private static IEnumerator BackCoroutine()
   {
-    // The back key is polled every frame while held, so without this guard one press could pop
-    // several entries.
+    // Drops a Back request that arrives while another one is still being handled.
     if (_isRunning)
     {
       yield break;
@@ -145,12 +144,11 @@ public class GlobalSceneHistory : SingletonMonoBehaviour<GlobalSceneHistory>
 
   private void Start()
   {
-    // GetKey is true on every frame the key is held, so the _isRunning guard is what limits this
-    // to one Back at a time.
+    // GetKeyDown is true only on the frame the key is pressed, so holding the key runs Back once.
     this.UpdateAsObservable()
       .Where(x => BackKeyEnabled)
       .Where(_ => !SingletonMonoBehaviour<GlobalNavigatorController>.Instance.IsLoading)
-      .Select(_ => Input.GetKey(KeyCode.Escape))
+      .Select(_ => Input.GetKeyDown(KeyCode.Escape))
       .Where(x => x)
       .Subscribe(_ => Back());
   }

@@ -22,7 +22,7 @@ namespace UnityEngine
         public static bool multiTouchEnabled { get; set; } = true;
         public static Vector3 mousePosition { get { return Vector3.zero; } }
         public static LocationService location { get; } = new LocationService();
-        public static bool GetKey(KeyCode key) { return false; }
+        public static bool GetKeyDown(KeyCode key) { return false; }
         // The finger touches the screen only where the host says so (Player.Tap): for one frame.
         public static bool GetMouseButtonDown(int button) { return button == 0 && StandIn.Player.Tapped; }
     }
