@@ -178,7 +178,7 @@ public class GvGSanctuarySituationPrefabController : MonoBehaviour
                 Texts[2].text = $"<color=yellow>＋{UIGvGTopManager.Instance.TopDto.GvGMasterDto.NeedMinHolyPointToSecondRound}pt以上で予選通過</color>";
 
                 // 詳細は聖域がチームと合致しているなら
-                if (dto.TeamGvGDto.SanctuaryType == this._type)
+                if (dto.TeamGvGDto != null && dto.TeamGvGDto.SanctuaryType == this._type)
                 {
                     DetailIcon.color = Color.yellow;
                 }
@@ -207,7 +207,7 @@ public class GvGSanctuarySituationPrefabController : MonoBehaviour
                 Texts[2].gameObject.SetActive(false);
 
                 // 詳細は聖域がチームと合致しているなら
-                if (dto.TeamGvGDto.SanctuaryType == this._type)
+                if (dto.TeamGvGDto != null && dto.TeamGvGDto.SanctuaryType == this._type)
                 {
                     DetailIcon.color = Color.yellow;
                 }
