@@ -96,12 +96,17 @@ public class GvGSecondRoundBattleApiController : MonoBehaviour {
         SingletonMonoBehaviour<GlobalObject>.Instance.SettingsItem = apiResult.FlexibleAppSettingsItem;
         // Bundle initialisation is tried up to three more times, 2 seconds apart. If all attempts
         // fail, the fallback reruns this whole coroutine.
+        bool initFailed = false;
         yield return Observable.OnErrorRetry(Assets.Scripts.AssetBundles.AssetBundleManager.Initialize(), (System.Exception ex) => { }, 3, System.TimeSpan.FromSeconds(2))
         .StartAsCoroutine(
         _ => { },
         ex => {
+            initFailed = true;
             ApiUtil.OnFail(ex, () => StartCoroutine(CreateBattleDataHolder(apiResult)), true);
         });
+        if (initFailed) {
+            yield break;
+        }
 
         int userId = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid;
 
