@@ -30,7 +30,7 @@ public class InputPopupController : MonoBehaviour
         InputField.text = string.Empty;
         // The default characterLimit of 0 means Unity applies no length limit.
         InputField.characterLimit = characterLimit;
-        InputField.contentType = InputField.ContentType.IntegerNumber;
+        InputField.contentType = contentType;
 
         bool isCancel = !string.IsNullOrEmpty(cancelButtonText);
         CancelButton.SetActive(isCancel);
