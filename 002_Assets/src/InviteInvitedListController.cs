@@ -14,10 +14,14 @@ public class InviteInvitedListController : MonoBehaviour
 
 	public System.Collections.IEnumerator Set(UserInviteDto[] data, InviteConditionDto[] currentConditions, int maxInviteCount)
 	{
-		// With no invited users, only the count is shown as 0 out of the maximum, and the old rows
-		// and conditions stay as they were.
+		// With no invited users, the old rows are cleared and only the count is shown as 0 out of
+		// the maximum, and the conditions stay as they were.
 		if (data == null || !data.Any())
 		{
+			if (UIScrollViewController.ContentCount > 0)
+			{
+				UIScrollViewController.ClearContents();
+			}
 			InvitedCountText.text = string.Format("招待人数：{0}/{1}", 0, maxInviteCount);
 			yield break;
 		}
