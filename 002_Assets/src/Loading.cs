@@ -26,6 +26,7 @@ public class Loading : SingletonMonoBehaviour<Loading>
   private void Start()
   {
     LoadingDialogPanel.transform.localScale = Vector3.zero;
+    _eventSystem = FindObjectOfType<EventSystem>();
     // Kept across scene loads, so the EventSystem reference is refreshed in OnLevelWasLoaded.
     DontDestroyOnLoad(gameObject);
   }
