@@ -13,7 +13,7 @@ public class LoadingImageController : MonoBehaviour
     
     void Start()
     {
-        // The subscription is never disposed, so it keeps running after this object is destroyed.
+        // The subscription is disposed when this object is destroyed.
         Observable.EveryUpdate()
             .Subscribe(_ =>
             {
@@ -21,6 +21,7 @@ public class LoadingImageController : MonoBehaviour
                 // two images turn in opposite directions.
                 LoadingImage1.transform.Rotate(Vector3.back * RotateSpeed);
                 LoadingImage2.transform.Rotate(Vector3.forward * RotateSpeed);
-            });
+            })
+            .AddTo(this);
     }
 }
