@@ -117,7 +117,8 @@ public partial class LoginBonusDetailController : MonoBehaviour
         TitleText.text = string.Format("連続ログイン　{0}日目", loginBonusDto.CurrentLoginCount);
         TotalTitleText.text = string.Format("継続ボーナス {0} 日目", loginBonusDto.TotalLogin);
         // 累計報酬を受け取るまでの日数を計算(4日目を受け取るには今日で受け取って15日目でないといけない)
-        var nextCount = loginBonusDto.ElapsedDaysRewardDtos.First().Count - loginBonusDto.TotalLogin;
+        var firstElapsedDto = loginBonusDto.ElapsedDaysRewardDtos.FirstOrDefault();
+        var nextCount = firstElapsedDto != null ? firstElapsedDto.Count - loginBonusDto.TotalLogin : 0;
         TotalText.text = string.Format("次の継続ボーナスまで{0}あと {1} 日", System.Environment.NewLine, nextCount >= 0 ? nextCount : 0);
         // タイミングが悪いのか、合計額が表示されなかったりしたので1フレーム待機
         yield return null;

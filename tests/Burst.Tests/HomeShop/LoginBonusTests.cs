@@ -95,5 +95,33 @@ namespace Burst.Tests.HomeShop
             Assert.True(Player.RunUntil(() => nextNotice, 5), "the next home notice did not run");
             Assert.Empty(Player.Exceptions);
         }
+
+        /// <summary>With no elapsed-day rewards the days are still shown, with no days left to count.</summary>
+        [Fact]
+        public void WithoutElapsedDayRewardsTheDaysAreStillShown()
+        {
+            HomeShopHost.StartSignedIn(new UserInfoDto { Uid = 9 });
+            var manager = new GameObject("LoginBonusManager").AddComponent<LoginBonusManager>();
+            var detail = manager.DetailController;
+            detail.Controllers = Enumerable.Range(1, 2).Select(i => new GameObject("Day" + i).AddComponent<LoginBonusItemPrefabController>()).ToList();
+            manager.ComebackDetailController.Controllers = new List<LoginBonusItemPrefabController>();
+            var dto = new LoginBonusDto
+            {
+                TotalLogin = 2,
+                CurrentLoginCount = 1,
+                ContinuousRewardDtos = new List<LoginBonusRewardDto>
+                {
+                    Reward(AppCode.LoginBonusType.通常連続, 1, 100, true, true),
+                    Reward(AppCode.LoginBonusType.通常連続, 2, 200, false, false),
+                },
+                ElapsedDaysRewardDtos = new List<LoginBonusRewardDto>(),
+            };
+
+            manager.StartLoginBonus(dto);
+
+            Assert.True(Player.RunUntil(() => detail.Controllers[1].BonusDayCount.text == "連続2日", 5), "no days shown");
+            Assert.Equal("次の継続ボーナスまで" + Environment.NewLine + "あと 0 日", detail.TotalText.text);
+            Assert.Empty(Player.Exceptions);
+        }
     }
 }
