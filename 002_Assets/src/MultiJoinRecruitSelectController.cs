@@ -152,9 +152,11 @@ public class MultiJoinRecruitSelectController : AbstractQuestSelectController
     {
         NotFoundPanel.SetActive(false);
 
-        // Assumes CreateButton has already assigned a subscription; disabling before that point
-        // would find the field null.
-        _disposable.Dispose();
+        // CreateButton may not have assigned a subscription yet if the screen is disabled early.
+        if (_disposable != null)
+        {
+            _disposable.Dispose();
+        }
  
         base.OnDisable();
     }
