@@ -142,20 +142,20 @@ public class MultiQuestPhotonManager : SingletonMonoBehaviour<MultiQuestPhotonMa
             {
                 deckPositionId = i + 1;
                 deckCharacter = membersCharacterDtos[i];
-                roomUsers[i].OrderNumber = i + 1;
+                playUsers[i].OrderNumber = i + 1;
 
                 tmpUser = new RoomUserDto
                 {
-                    RoomId = roomUsers[i].RoomId,
-                    ConnectionId = roomUsers[i].ConnectionId,
+                    RoomId = playUsers[i].RoomId,
+                    ConnectionId = playUsers[i].ConnectionId,
                     DeckPosition = deckPositionId,
-                    Uid = roomUsers[i].Uid,
+                    Uid = playUsers[i].Uid,
                     OrderNumber = i + 1,
-                    UserDeck = roomUsers[i].UserDeck,
-                    UserName = roomUsers[i].UserName,
-                    Rank = roomUsers[i].Rank,
+                    UserDeck = playUsers[i].UserDeck,
+                    UserName = playUsers[i].UserName,
+                    Rank = playUsers[i].Rank,
                     UserCharacterDto = deckCharacter,
-                    ArenaRankName = roomUsers[i].ArenaRankName,
+                    ArenaRankName = playUsers[i].ArenaRankName,
                 };
 
                 roomUserDic.Add((DeckPosition)deckPositionId, tmpUser);

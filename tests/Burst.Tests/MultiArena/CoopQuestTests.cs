@@ -144,6 +144,23 @@ namespace Burst.Tests.MultiArena
         }
 
         /// <summary>
+        /// The room's list naming the host twice before the guest: each takes one place in turn,
+        /// and the guest's place holds the guest with its own character (it held the host's
+        /// second listing with the guest's character).
+        /// </summary>
+        [Fact]
+        public void AMemberListedTwiceTakesOnePlaceAndTheNextMemberItsOwn()
+        {
+            var manager = new GameObject("MultiQuestPhotonManager").AddComponent<MultiQuestPhotonManager>();
+            var listed = new[] { Uid, Uid, 3003 }.Select(uid => new RoomUserDto { Uid = uid, UserName = "ユーザー" + uid, UserDeck = Deck(uid, 1, 11) }).ToList();
+
+            var members = manager.GetRoomUsers(listed);
+
+            Assert.Equal(new[] { (Uid, 1, Uid * 10 + 11L), (3003, 2, 3003 * 10 + 11L) },
+                members.OrderBy(x => x.Key).Select(x => (x.Value.Uid, x.Value.OrderNumber, x.Value.UserCharacterDto.Id)));
+        }
+
+        /// <summary>
         /// With the device's location off the recruit button says the location failed; once it is
         /// on, the button opens the quest types.
         /// </summary>
