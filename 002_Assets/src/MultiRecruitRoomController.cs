@@ -183,22 +183,22 @@ public class MultiRecruitRoomController : AbstractQuestSelectController
         {
             if (i < orderedRoomUsers.Length)
             {
-                // The server row list is indexed by i here as well, assuming its first entries
-                // line up with the distinct users; OrderNumber on the source row is overwritten.
+                // The distinct user at index i supplies the row for this slot; OrderNumber on the
+                // source row is overwritten.
                 var deckPosition = i + 1;
                 var deckCharacter = userEquipCharacterDtos[i];
-                roomUsers[i].OrderNumber = i + 1;
+                orderedRoomUsers[i].OrderNumber = i + 1;
                 var roomUser = new RoomUserDto
                 {
-                    RoomId = roomUsers[i].RoomId,
-                    ConnectionId = roomUsers[i].ConnectionId,
+                    RoomId = orderedRoomUsers[i].RoomId,
+                    ConnectionId = orderedRoomUsers[i].ConnectionId,
                     DeckPosition = deckPosition,
-                    Uid = roomUsers[i].Uid,
+                    Uid = orderedRoomUsers[i].Uid,
                     OrderNumber = i + 1,
-                    UserDeck = roomUsers[i].UserDeck,
-                    UserName = roomUsers[i].UserName,
+                    UserDeck = orderedRoomUsers[i].UserDeck,
+                    UserName = orderedRoomUsers[i].UserName,
                     UserCharacterDto = deckCharacter,
-                    ArenaRankName = roomUsers[i].ArenaRankName
+                    ArenaRankName = orderedRoomUsers[i].ArenaRankName
                 };
 
                 SetElementData((DeckPosition)deckPosition, roomUser, deckCharacter, false);
