@@ -524,8 +524,9 @@ public class ObservableCharacterAnimationTrigger : ObservableTriggerBase
             // matters if that list changes. The animator flags are what these calls really reset.
             _state = StateType.Idle;
             // OnAttackEnd also writes 0 to CurrentAttackCount, so this reset clears the attack
-            // combo count in the animator. The burst and limit flags are not cleared here, so a
-            // burst or limit animation keeps its flag after an idle reset.
+            // combo count in the animator. The burst and limit flags are cleared here as well.
+            OnBurstAttackEnd();
+            OnLimitAttackEnd();
             OnAttackEnd();
             OnRunEnd();
             OnDamageEnd();
