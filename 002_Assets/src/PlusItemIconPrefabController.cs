@@ -184,7 +184,7 @@ public partial class PlusItemIconPrefabController : MonoBehaviour,
             _doLongTap = false;
 
         CurrentCount = count;
-        Button.enabled = isActive;
+        if (Button != null) Button.enabled = isActive;
         if (HasCountText != null) {
             // Two-digit padding: 5 shows as "x05", 120 as "x120".
             HasCountText.text = string.Format("x{0:00}", count);
