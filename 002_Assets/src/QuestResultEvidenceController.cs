@@ -195,14 +195,14 @@ public class QuestResultEvidenceController : MonoBehaviour
                 continue;
             }
             // Newly cleared stars come after the ones already lit, so the star slot is
-            // alreadyClearCount + clearNowCount. Text uses the mission's own index instead.
+            // alreadyClearCount + clearNowCount. Text uses the row for the mission's id instead.
             Animator animator = MissionStars[alreadyClearCount + clearNowCount].GetComponent<Animator>();
             animator.enabled = true;
             clearNowCount++;
             SystemSeController.Play(SystemSE.アイテムゲット);
             yield return new WaitForSeconds(0.3f);
-            MissionStateTexts[index].text = "CLEAR";
-            MissionTitles[index].color = Color.white;
+            MissionStateTexts[missions[index].MissionId - 1].text = "CLEAR";
+            MissionTitles[missions[index].MissionId - 1].color = Color.white;
         }
         yield return new WaitForSeconds(0.5f);
 

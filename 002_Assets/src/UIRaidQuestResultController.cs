@@ -158,14 +158,14 @@ public class UIRaidQuestResultController : MonoBehaviour
             {
                 if(!missions[i].IsClearNow) continue;
                 // Stars after the earlier clears are lit in order, while the text slots use the
-                // mission's own array position i.
+                // row for the mission's id.
                 var animator = MissionStars[alreadyClearCount + clearNowCount].GetComponent<Animator>();
                 animator.enabled = true;
                 clearNowCount++;
                 yield return new WaitForSeconds(0.3f);
                 SystemSeController.Play(SystemSE.アイテムゲット);
-                MissionStateTexts[i].text = "CLEAR";
-                MissionTitles[i].color = Color.white;
+                MissionStateTexts[missions[i].MissionId - 1].text = "CLEAR";
+                MissionTitles[missions[i].MissionId - 1].color = Color.white;
             }
 
             yield return new WaitForSeconds(0.5f);
