@@ -58,7 +58,7 @@ public class RaidTicketPrefabController : MonoBehaviour
 
     private void OnClickShow()
     {
-        StartCoroutine(DropAnimation());
+        StartCoroutine(_isShow ? UpAnimation() : DropAnimation());
     }
 
 
