@@ -129,6 +129,8 @@ public class RebirthIconController : MonoBehaviour
 		}
 		// Alpha is set to exactly 1 after the loop because the last frame's percentage is below 1.
 		CurrentCanvasGroup.alpha = 1.0f;
+		observer.OnNext(Unit.Default);
+		observer.OnCompleted();
 	}	
 		
 	/// <summary>
@@ -164,6 +166,8 @@ public class RebirthIconController : MonoBehaviour
 		// full course.
 		CurrentCanvasGroup.alpha = 0.0f;
 		CurrentGameObject.SetActive(false);
+		observer.OnNext(Unit.Default);
+		observer.OnCompleted();
 	}
 
 	/// <summary>
