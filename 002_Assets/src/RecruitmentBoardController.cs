@@ -96,7 +96,7 @@ public partial class RecruitmentBoardController : MonoBehaviour
 
   /// <summary>
   /// Rebuilds the current page; keeps the current page unless there is exactly one page, which
-  /// forces page 1.
+  /// forces page 1, or it lies past the last page, which moves it to the last page.
   /// </summary>
   public void ResetDisplay() {
     if (0 < UIScrollViewController.ContentCount) {
@@ -104,7 +104,11 @@ public partial class RecruitmentBoardController : MonoBehaviour
     }
     UIScrollViewController.MaxPage      = MaxPage;
     // With zero pages the current page is left as it was.
-    UIScrollViewController.CurrentPage  = UIScrollViewController.MaxPage != 1 ? UIScrollViewController.CurrentPage : 1;
+    UIScrollViewController.CurrentPage  = UIScrollViewController.MaxPage != 1
+                                            ? (0 < UIScrollViewController.MaxPage && UIScrollViewController.MaxPage < UIScrollViewController.CurrentPage
+                                                 ? UIScrollViewController.MaxPage
+                                                 : UIScrollViewController.CurrentPage)
+                                            : 1;
     StartCoroutine(Display());
   }
 
