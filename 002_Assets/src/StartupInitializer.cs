@@ -23,6 +23,8 @@ public class StartupInitializer : SingletonMonoBehaviour<StartupInitializer> {
     private const int ExpirationDelay = 60*60*24*14;
     //アクセスされないキャッシュは削除
 
+    private bool assetBundleInitialized;
+
     private IEnumerator Start() {
         //クローン端末対応
         if (!Application.genuine) {
@@ -109,6 +111,10 @@ public class StartupInitializer : SingletonMonoBehaviour<StartupInitializer> {
         // AssetBundleManagerを初期化する
         yield return StartCoroutine(InitializeAssetBundle());
 
+        while (!assetBundleInitialized) {
+            yield return null;
+        }
+
         Application.LoadLevel("TopScene");
     }
 
@@ -119,7 +125,7 @@ public class StartupInitializer : SingletonMonoBehaviour<StartupInitializer> {
     private IEnumerator InitializeAssetBundle() {
         yield return AssetBundleManager.Initialize()
             .OnErrorRetry<Unit,Exception>(ex => {}, 3, TimeSpan.FromSeconds(2f))
-            .StartAsCoroutine(_ => {}, ex => {
+            .StartAsCoroutine(_ => { assetBundleInitialized = true; }, ex => {
 
                 ApiUtil.OnFail(ex, () => {
                 StartCoroutine(InitializeAssetBundle());

@@ -93,5 +93,39 @@ namespace Burst.Tests.Start
                 Directory.Delete(empty, true);
             }
         }
+
+        /// <summary>
+        /// A manifest the server lacks, after its retries, offers a retry and holds the start;
+        /// TopScene comes only once the retried manifest has loaded.
+        /// </summary>
+        [Fact]
+        public void MissingManifestHoldsTheStartUntilARetryLoadsIt()
+        {
+            var noBundles = Directory.CreateTempSubdirectory("burst-start-nobundles").FullName;
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(noBundles, "api", "StartupApi"));
+                File.Copy(Path.Combine(StartHost.DataRoot, "api", "StartupApi", "Get.json"), Path.Combine(noBundles, "api", "StartupApi", "Get.json"));
+                StartHost.Begin(noBundles);
+                Player.ClockRate = 10;
+                StartHost.CreateStartupScene();
+
+                var notice = NoticeManager.Instance.NoticeShortController;
+                Assert.True(Player.RunUntil(() => NoticeManager.Instance.IsActive && notice.gameObject.activeSelf, 20), "no notice");
+                Player.RunUntil(() => Player.SceneLoads.Any(), 1);
+                Assert.Empty(Player.SceneLoads);
+
+                StartHost.Serve(StartHost.DataRoot);
+                notice.OkButton.onClick.Invoke();
+                notice.OnHideEnd();
+
+                Assert.True(Player.RunUntil(() => Player.SceneLoads.Contains("TopScene"), 20), "no load of TopScene after the retry");
+                Assert.NotNull(AssetBundleManager.AssetBundleManifestObject);
+            }
+            finally
+            {
+                Directory.Delete(noBundles, true);
+            }
+        }
     }
 }
