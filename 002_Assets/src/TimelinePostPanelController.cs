@@ -485,6 +485,7 @@ public partial class TimelinePostPanelController : MonoBehaviour
 
                 PreviewHeaderText.text = _parameters.ShareEntry.Nickname;
                 PreviewCommentText.text = _parameters.ShareEntry.Comment;
+                PreviewCommentText.gameObject.SetActive(true);
 
                 if (_parameters.ShareEntry.Attachment != null)
                 {
@@ -492,6 +493,10 @@ public partial class TimelinePostPanelController : MonoBehaviour
                     _timelineAttachmentPrefabController.SetDetailPanel(_parameters.ShareEntry.AttachmentCategory, _parameters.ShareEntry.Attachment);
                     _timelineAttachmentPrefabController.DetailButton.gameObject.SetActive(false);
                     _timelineAttachmentPrefabController.StatusDetailViewButton.gameObject.SetActive(false);
+                }
+                else
+                {
+                    AttachPanel.SetActive(false);
                 }
             }
             else
