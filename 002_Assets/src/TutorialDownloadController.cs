@@ -108,14 +108,9 @@ public partial class TutorialDownloadController : TopAbstractController
         foreach (var assetBundle in assetBundles)
         {
             var request = AssetBundleManager.LoadAssetAsync<object>(assetBundle.AssetBundlePath, assetBundle.AssetName);
-            // A null request stops the whole download, so the flag, the Next button and the hidden
-            // progress panel are never reached.
-            if (request == null)
-            {
-                yield break;
-            }
-
-            while (!request.IsDone())
+            // A null request is not waited on, so the download still runs through every bundle and
+            // reaches the flag, the Next button and the hidden progress panel.
+            while (request != null && !request.IsDone())
             {
                 yield return null;
             }
