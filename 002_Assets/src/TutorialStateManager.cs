@@ -82,10 +82,10 @@ public class TutorialStateManager : SingletonMonoBehaviour<TutorialStateManager>
     /// </summary>
     public void SwitchCanvasGroupInteractable(ClientTutorialState state)
     {
-        // Outside the tutorial, this locks everything rather than unlocking it.
+        // Outside the tutorial, this unlocks everything.
         if (!SingletonMonoBehaviour<GlobalObject>.Instance.IsTutorial)
         {
-            SwitchCanvasGroupInteractable(false);
+            SwitchCanvasGroupInteractable(true);
             return;
         }
 
