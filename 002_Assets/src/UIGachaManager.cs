@@ -124,8 +124,9 @@ public partial class UIGachaManager : SingletonMonoBehaviour<UIGachaManager>
             ex => { });
 
         GachaBuyButtonControllers.ForEach(x => x.Button.enabled = true);
+        DetailButton.enabled = true;
 
-        DiamondGacha1Button.OnClickResistOverlapAction(() =>
+        DetailButton.OnClickResistOverlapAction(() =>
         {
             // Opens the detail panel, and its back action switches back to the main panel.
             StartCoroutine(Assets.Scripts.Components.Common.SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(
