@@ -154,7 +154,7 @@ public partial class UIGachaResultManager : SingletonMonoBehaviour<UIGachaResult
           });
           SingletonMonoBehaviour<TutorialStateManager>.Instance.StartTutorial(ClientTutorialState.ダイヤガチャ結果からホームへ);
         } else {
-          OnClickCharaIcon(GachaResultData.GachaResult.GetUserEquipCharacters.First(), () => GachaResultData.BackAction());  
+          OnClickCharaIcon(GachaResultData.GachaResult.GetUserEquipCharacters.First(), OnClickOk);  
         }
         
       } else {
