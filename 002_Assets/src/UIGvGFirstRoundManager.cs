@@ -459,13 +459,19 @@ public partial class UIGvGFirstRoundManager : SingletonMonoBehaviour<UIGvGFirstR
 		SingletonMonoBehaviour<GlobalObject>.Instance.LastSelectedAreaName = GetDifficultText(response.QuestMaster.AreaId);
 
 		// アセットバンドル初期化
+		var initFailed = false;
 		yield return AssetBundleManager.Initialize()
 				.OnErrorRetry((Exception ex) => {}, 3, TimeSpan.FromSeconds(2))
 				.StartAsCoroutine(_ => { }, ex =>
 				{
 					// リトライ三回してダメならタイトルへ
+					initFailed = true;
 					ApiUtil.OnFail(ex, () => StartCoroutine(LoadBattleScene(response, isRestart, isHost, deckId)), true, false);
 				});
+		if (initFailed)
+		{
+			yield break;
+		}
 
 		// フォトンルーム入り切るまで待つ
 		while (!PhotonNetwork.inRoom)
