@@ -3,6 +3,7 @@ using System.Collections;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
 using UniRx;
+using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -24,6 +25,12 @@ public partial class UIGvGSecondRoundTimeLeftController : MonoBehaviour
                 if (disposable != null)
                     disposable.Dispose();
                 disposable = SubscribeRestTime(gvgDto);
+            })
+            .TakeUntilDestroy(this)
+            .Finally(() =>
+            {
+                if (disposable != null)
+                    disposable.Dispose();
             })
             .StartAsCoroutine();
     }
