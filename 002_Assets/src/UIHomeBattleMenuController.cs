@@ -72,9 +72,9 @@ public partial class UIHomeBattleMenuController : MonoBehaviour
 		// コルーチンで行うとコンテキスト変わるまで変更されたときにおかしくなるので直接プロパティ設定
         _defaultBattlePanelLocalPositionY = BattleMenuPanel.transform.localPosition.y;
 
-        // Keeps the background's RGB at full alpha as the label's open colour, so the label can
+        // Keeps the label's start-up RGB at full alpha as the label's open colour, so the label can
         // fade from black to it and back.
-        _battleStringColor = new Color(Background.color.r, Background.color.g, Background.color.b, 1f);
+        _battleStringColor = new Color(BattleButtonStringImage.color.r, BattleButtonStringImage.color.g, BattleButtonStringImage.color.b, 1f);
 
         // Enables the monitor animators one every 0.1 seconds, so with four animators the last
         // starts about 0.3 seconds in and they do not run in lockstep.
