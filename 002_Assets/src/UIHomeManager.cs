@@ -167,12 +167,14 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 		_hasPresent = 0 < data.PresentCount;
 		// AssetBundleManager.Initialize is retried up to 3 times, 2 seconds apart, before the
 		// failure handler below runs. The deck, menus and notices below all come after this wait.
+		bool initFailed = false;
 		yield return UniRx.Observable.StartAsCoroutine(UniRx.Observable.OnErrorRetry(AssetBundleManager.Initialize(), delegate(System.Exception ex)
 		{
 		}, 3, System.TimeSpan.FromSeconds(2.0)), delegate
 		{
 		}, delegate(System.Exception ex)
 		{
+			initFailed = true;
 			ApiUtil.OnFail(ex, delegate
 			{
 				// On failure, ApiUtil.OnFail is handed a retry that reruns this whole coroutine
@@ -180,6 +182,10 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 				StartCoroutine(OnSuccess(data));
 			});
 		});
+		if (initFailed)
+		{
+			yield break;
+		}
 		Burst.Shared.Dto.User.UserDeckDto[] userDecks = SingletonMonoBehaviour<GlobalObject>.Instance.UserDecks;
 		if (System.Linq.Enumerable.Any(userDecks))
 		{
