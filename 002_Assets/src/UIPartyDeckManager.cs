@@ -449,6 +449,8 @@ public partial class UIPartyDeckManager : SingletonMonoBehaviour<UIPartyDeckMana
             // and returning to Idle, without sending anything to the server.
             GlobalSceneHistory.AddAction(() =>
             {
+                StopCoroutine(_repeatPlayVoiceChangePositionCoroutine);
+                gameObject.StopVoice();
                 _partyDeckPrefabControllers[_currentContentIndex].InitPosition();
                 CurrentMode.Value = PartyDeckMode.Idle;
             });
@@ -501,6 +503,8 @@ public partial class UIPartyDeckManager : SingletonMonoBehaviour<UIPartyDeckMana
             // This is the same back-navigation undo as for position change.
             GlobalSceneHistory.AddAction(() =>
             {
+                StopCoroutine(_repeatPlayVoiceChangeLeaderCoroutine);
+                gameObject.StopVoice();
                 _partyDeckPrefabControllers[_currentContentIndex].InitPosition();
                 CurrentMode.Value = PartyDeckMode.Idle;
             });
