@@ -337,7 +337,7 @@ public partial class UIPartyEvolutionRebirthManager : SingletonMonoBehaviour<UIP
             {
                 yield return StartCoroutine(
                     UIScrollViewController.CreateScrollView(
-                        CharacterScrollView.TrimedCharacters.Paginate(50, UIScrollViewController.CurrentPage),
+                        _canEvolutionRebirthCharacters.Paginate(50, UIScrollViewController.CurrentPage),
                         CharacterScrollView.CharacterIconPrefab,
                         SetDataToScrollView,
                         ScrollViewType.Vertical,
@@ -362,7 +362,7 @@ public partial class UIPartyEvolutionRebirthManager : SingletonMonoBehaviour<UIP
             {
                 yield return StartCoroutine(
                     UIScrollViewController.CreateScrollView(
-                        CharacterScrollView.TrimedCharacters.Paginate(50, UIScrollViewController.CurrentPage),
+                        _canEvolutionRebirthCharacters.Paginate(50, UIScrollViewController.CurrentPage),
                         CharacterScrollView.CharacterIconPrefab,
                         SetDataToScrollView,
                         ScrollViewType.VerticalPager,
