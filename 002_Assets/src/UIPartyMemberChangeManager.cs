@@ -296,9 +296,13 @@ public partial class UIPartyMemberChangeManager : SingletonMonoBehaviour<UIParty
             newUserDeckDetail.UserEquipCharacter = equipCharacter;
         }
 
-        // Cost is added only when the chosen character differs from the one already in the slot;
-        // choosing the same character again adds nothing.
-        CurrentCost = CurrentCost + (selectedUserDeckDetail.EquipCharacterId != equipCharacter.Id ? equipCharacter.CharacterMasterDto.Cost : 0);
+        // The cost of the character leaving the slot is taken off and the cost of the one placed
+        // in it is added; emptying the slot adds nothing.
+        var oldEquipCharacter = SingletonMonoBehaviour<GlobalObject>.Instance.UserEquipCharacters
+            .FirstOrDefault(x => x.Id == selectedUserDeckDetail.EquipCharacterId);
+        CurrentCost = CurrentCost
+            - (oldEquipCharacter != null ? oldEquipCharacter.CharacterMasterDto.Cost : 0)
+            + (newUserDeckDetail.UserEquipCharacter != null ? newUserDeckDetail.UserEquipCharacter.CharacterMasterDto.Cost : 0);
         // The leader id follows the slot only when the leader is replaced by another character in
         // deck 1; replacing it with an empty slot is stopped earlier, so the leader id never
         // becomes 0 here.
