@@ -107,7 +107,11 @@ public partial class UIPartySellManager : SingletonMonoBehaviour<UIPartySellMana
         // stale selection from an earlier screen is dropped without touching the totals.
         CharacterIconManager.Instance.SelectedCharacters.Clear();
 
-        ResetButton.onClick.AddListener(ResetInfomation);
+        ResetButton.onClick.AddListener(() =>
+        {
+            CharacterIconManager.Instance.Reset();
+            ResetInfomation();
+        });
 
         ExecuteButton.onClick.AddListener(CheckAlreadyFusion);
 

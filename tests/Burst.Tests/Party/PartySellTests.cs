@@ -64,6 +64,30 @@ namespace Burst.Tests.Party
             }
         }
 
+        /// <summary>Reset drops the selection too, so a character chosen before it is not sold.</summary>
+        [Fact]
+        public void ResetDropsTheSelectionSoOnlyLaterChoicesAreSold()
+        {
+            using (var host = new PartyHost())
+            {
+                var manager = OpenSellScreen(1000);
+
+                Tap(manager, _a);
+                manager.ResetButton.onClick.Invoke();
+                Tap(manager, _b);
+                Assert.Equal("1200", manager.GetGoldText.text);
+
+                manager.ExecuteButton.onClick.Invoke();
+                var notice = NoticeManager.Instance.NoticeShortController;
+                PartyHost.Wait(() => notice.gameObject.activeSelf && notice.TitleText.text == "売却確認", "no confirm");
+                notice.OkButton.onClick.Invoke();
+                notice.OnHideEnd();
+
+                PartyHost.Wait(() => GlobalObject.Instance.UserInfo.Gold == 2200, "gold not added");
+                Assert.Equal(new long[] { 11, 13, 14 }, GlobalObject.Instance.UserEquipCharacters.Select(x => x.Id).OrderBy(x => x));
+            }
+        }
+
         [Fact]
         public void GoldStopsAtTheCap()
         {
