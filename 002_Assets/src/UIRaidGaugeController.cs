@@ -139,6 +139,7 @@ public partial class UIRaidGaugeController : MonoBehaviour
 			  }, ex => { });
 
 	//ゲージのスライド
+	var transitionPending = false;
 	while (true)
 	{
 	    // Samples the value before yielding, so a change during the frame is caught by comparing
@@ -154,6 +155,13 @@ public partial class UIRaidGaugeController : MonoBehaviour
 
 	    // Cancels a slide still in progress, so only one slide drives the sliders at a time.
 	    _slideDisposable.Clear();
+	    if (transitionPending)
+	    {
+		SetModeType(modeType);
+		SetSliderCurrentValue(modeType, 0);
+		SetSliderEndValue(modeType, 0);
+	    }
+	    transitionPending = isMoveNextMode;
 	    Observable.FromCoroutine<Unit>((observer, cancel) => OnSlideGaugeAsync(observer, cancel, endValue))
 		      .Subscribe(x => { }, ex =>
 		       {
@@ -170,6 +178,7 @@ public partial class UIRaidGaugeController : MonoBehaviour
 			   {
 			       return;
 			   }
+			   transitionPending = false;
 			   // After a full slide into a new mode, it switches colour and title and restarts
 			   // from empty.
 			   SetModeType(limitGimmick.CurrentMode);
