@@ -156,7 +156,7 @@ public partial class UIRaidHostDeckController : UIAbstractRaidModeController
                     
                     var observer = Observable.Timer(TimeSpan.FromSeconds(0f), TimeSpan.FromSeconds(1d))
                          .Select(x => (int)(secondTime - x))
-                         .Where(x => x >= 0)
+                         .TakeWhile(x => x >= 0)
                          .TakeUntilDisable(this.gameObject)
                          .Subscribe(_ => { }, ex => SetUsedTicketLabel(master, ticket), () => SetUsedTicketLabel(master, ticket));
                 });
