@@ -568,11 +568,20 @@ public partial class UIRaidModeManager : SingletonMonoBehaviour<UIRaidModeManage
         // Asset bundle initialisation is retried up to 3 times, 2 seconds apart. If it still
         // fails, the failure handler can restart this whole coroutine, so every step above this
         // point can run again.
+        var initFailed = false;
         yield return AssetBundleManager.Initialize()
             .OnErrorRetry((Exception ex) => { }, 3, TimeSpan.FromSeconds(2))
             .StartAsCoroutine(
                 _ => { },
-                ex => ApiUtil.OnFail(ex, () => StartCoroutine(LoadBattleScene(response)), true));
+                ex =>
+                {
+                    initFailed = true;
+                    ApiUtil.OnFail(ex, () => StartCoroutine(LoadBattleScene(response)), true);
+                });
+        if (initFailed)
+        {
+            yield break;
+        }
 
         // The room join or create runs before this coroutine in the same sequence, but this wait
         // keeps the scene from loading until the client is actually in the room.
@@ -604,8 +613,7 @@ public partial class UIRaidModeManager : SingletonMonoBehaviour<UIRaidModeManage
         rankingDataHolder.TimeLimit = response.RaidEndDateTime;
 
         var userDeck = GlobalObject.Instance.UserDecks.First(x => x.DeckId == DeckId);
-        // Every ranking entry takes its leader id from this client's own deck, not from each
-        // member's LeaderCharacterDto, so all entries show the same leader character.
+        // Each ranking entry takes its leader id from that member's own LeaderCharacterDto.
         rankingDataHolder.RankingMemberDtos = CurrentRaidBattleDto.BattleMemberDtos
             .Select(x => new RaidAttackPointRankingDto
             {
@@ -617,7 +625,7 @@ public partial class UIRaidModeManager : SingletonMonoBehaviour<UIRaidModeManage
                 {
                     CharacterMasterDto = new CharacterMasterDto
                     {
-                        Id = userDeck.UserDeckDetails.OrderBy(y => y.DeckPositionId).First().UserEquipCharacter.CharacterId
+                        Id = x.LeaderCharacterDto.CharacterId
                     }
                 }
             })

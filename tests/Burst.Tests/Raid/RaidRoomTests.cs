@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;
@@ -7,6 +8,7 @@ using Burst.Shared.Dto.Quest;
 using Burst.Shared.Dto.Raid;
 using Burst.Shared.Dto.User;
 using Burst.Tests.QuestFriend;
+using Burst.Tests.Start;
 using ExitGames.Client.Photon;
 using Photon.StandIn;
 using PhotonWrapper;
@@ -62,7 +64,8 @@ namespace Burst.Tests.Raid
             BeginOnQuestFriendData(Answers(
                 ("api/RaidApi/RaidCheck", check, typeof(RaidCheckDto)),
                 ("api/RaidApi/GetRaidBattleList", recruits, typeof(RaidBattleJoinDto)),
-                ("api/RaidBattleApi/CreateRaidBattle", battle, typeof(BattleApiModel))), new[] { Deck(deckCost) });
+                ("api/RaidBattleApi/CreateRaidBattle", battle, typeof(BattleApiModel)),
+                ("assetbundles/Android/Android", "stand-in asset bundle manifest", null)), new[] { Deck(deckCost) });
             var manager = RaidModeTests.CreateScene();
             Assert.True(Player.RunUntil(() => manager.RaidModePanel.gameObject.activeSelf, 10), "no mode select");
             manager.RaidMasterList = new[] { Quest };
@@ -104,7 +107,7 @@ namespace Burst.Tests.Raid
             var raid = new UserRaidBattleDto
             {
                 RaidId = 77, HostUid = 2002, RaidMasterDto = Quest, TimeLimit = new DateTime(2099, 1, 1), MaxEnemyHp = 1000, CurrentEnemyHp = 900,
-                BattleMemberDtos = new[] { new UserRaidBattleMemberDto { RaidId = 77, JoinUid = 2002, NickName = "ホスト", TotalAttackPoint = 300 } },
+                BattleMemberDtos = new[] { new UserRaidBattleMemberDto { RaidId = 77, JoinUid = 2002, NickName = "ホスト", TotalAttackPoint = 300, LeaderCharacterDto = new UserEquipCharacterDto { CharacterId = 21 } } },
             };
             var manager = OpenDeckPanel(Battle(77), raid);
             // The join panel fetches the list each time it is enabled, so also once as the scene's
@@ -131,8 +134,26 @@ namespace Burst.Tests.Raid
             Assert.Equal(2, PhotonNetwork.room.playerCount);
             Assert.False(RaidBattlePhotonManager.Instance.Room.IsHost);
             Assert.Equal(new[] { "ホスト", "テスター" }, manager.CurrentRaidBattleDto.BattleMemberDtos.Select(x => x.NickName));
+            var ranking = UnityEngine.Object.FindObjectOfType<RaidRankingDataHolder>();
+            Assert.Equal(new[] { 21, 11 }, ranking.RankingMemberDtos.Select(x => x.LeaderCharacter.CharacterMasterDto.Id));
             Assert.Equal(Uid, Profile(PhotonNetwork.player).Uid);
             Assert.Empty(Player.Exceptions);
+        }
+
+        [Fact]
+        public void BundlesThatFailToLoadHoldTheBattleSceneBackBehindARetry()
+        {
+            var manager = OpenDeckPanel(Battle(501));
+            File.Delete(Path.Combine(StartHost.Server.DataRoot, "assetbundles", "Android", "Android.json"));
+            Player.ClockRate = 10;
+            manager.Display = UIRaidModeManager.RaidDisplay.RaidHostDeck;
+            manager.OnClickRaidStart(1);
+
+            var notice = NoticeManager.Instance.NoticeShortController;
+            Assert.True(Player.RunUntil(() => notice.gameObject.activeSelf && PhotonNetwork.inRoom, 10), "no notice");
+            Assert.Equal("リトライ", notice.OKButtonText.text);
+            Player.RunUntil(() => false, 0.5);
+            Assert.DoesNotContain("PreBattleScene", Player.SceneLoads);
         }
 
         [Fact]
