@@ -99,13 +99,19 @@ public class UIRaidRankingResultController: MonoBehaviour
             var controller = _rareDropPrefabControllers[userQuestResultDto.UserDto.Uid];
 
             // Starts one OnFit per rare item on the same member row, soul items first, then
-            // treasure items. RareSoulItems and RareTreasureItems are dereferenced without the
-            // null checks used in SetDataToScrollView.
-            yield return this.StartCoroutineContinue(userQuestResultDto.RareSoulItems.Select(x =>
-                controller.OnFit(false, EaseInTime, 0f)));
+            // treasure items. Null RareSoulItems or RareTreasureItems lists are skipped, as in
+            // SetDataToScrollView.
+            if (userQuestResultDto.RareSoulItems != null)
+            {
+                yield return this.StartCoroutineContinue(userQuestResultDto.RareSoulItems.Select(x =>
+                    controller.OnFit(false, EaseInTime, 0f)));
+            }
 
-            yield return this.StartCoroutineContinue(userQuestResultDto.RareTreasureItems.Select(x =>
-                controller.OnFit(true, EaseInTime, 0f)));
+            if (userQuestResultDto.RareTreasureItems != null)
+            {
+                yield return this.StartCoroutineContinue(userQuestResultDto.RareTreasureItems.Select(x =>
+                    controller.OnFit(true, EaseInTime, 0f)));
+            }
         }
     }
 
