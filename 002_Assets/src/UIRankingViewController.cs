@@ -29,10 +29,11 @@ public class UIRankingViewController : MonoBehaviour
         {
             GameObject inst;
             // Row objects are reused across openings and new ones are only added. Extra rows from
-            // an earlier, longer list stay as they were.
+            // an earlier, longer list are hidden.
             if (i < _rankingPrefabList.Count)
             {
                 inst = _rankingPrefabList[i];
+                inst.SetActive(true);
             }
             else
             {
@@ -43,6 +44,11 @@ public class UIRankingViewController : MonoBehaviour
 
             var controller = inst.GetComponent<UIRankingPrefabController>();
             controller.SetData(sortMemberDtos[i], i + 1);
+        }
+
+        for (var j = sortMemberDtos.Length; j < _rankingPrefabList.Count; j++)
+        {
+            _rankingPrefabList[j].SetActive(false);
         }
     }
 }
