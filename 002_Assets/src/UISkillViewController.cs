@@ -34,6 +34,7 @@ public class UISkillViewController : MonoBehaviour
 	private BattleManager BattleManager { get; set; }
 	private UISkillViewMotion ViewMotion { get; set; }
 	private DeckPosition TargetDeckPosition { get; set; }
+	private bool _hasTargetDeckPosition;
 
 	private void Start()
 	{
@@ -108,6 +109,7 @@ public class UISkillViewController : MonoBehaviour
 		// position that has one.
 		_selectedSkillController = UiSkillSelectControllers.First(x => x.Character != null && x.Character.DeckPosition == deckPosition);
 		_selectedCharaController = _selectedSkillController.CharacterController;
+		_hasTargetDeckPosition = false;
 		// These flags on UIRootManager drive both the target panel and JudgeSkillUse, so they must
 		// be set before SelectedTargetDisplay runs.
 		UiRootManager.IsSkillTargetAlly = _selectedCharaController.Character.Skill.TargetType == BattleConstBase.TargetType.Ally;
@@ -148,6 +150,7 @@ public class UISkillViewController : MonoBehaviour
 	{
 		_selectedCharaController = null;
 		_selectedSkillController = null;
+		_hasTargetDeckPosition = false;
 		ViewMotion.OffSkillUseButton();
 		UiSkillSelectControllers.ForEach(x =>
 		{
@@ -166,6 +169,7 @@ public class UISkillViewController : MonoBehaviour
 	public void SetTargetDeckPosition(DeckPosition deckPosition)
 	{
 		TargetDeckPosition = deckPosition;
+		_hasTargetDeckPosition = true;
 		JudgeSkillUse();
 	}
 
@@ -184,10 +188,10 @@ public class UISkillViewController : MonoBehaviour
 			? controllerArray.Where(x =>
 				_selectedCharaController.Skill.CanTarget(_selectedCharaController, x)).ToArray()
 			: controllerArray.Where(x =>
-				TargetDeckPosition == x.Character.DeckPosition && _selectedCharaController.Skill.CanTarget(_selectedCharaController, x)).ToArray();
+				_hasTargetDeckPosition && TargetDeckPosition == x.Character.DeckPosition && _selectedCharaController.Skill.CanTarget(_selectedCharaController, x)).ToArray();
 
 		// Only a single enemy choice is passed on to BattleManager as the shared target position.
-		if (!UiRootManager.IsSkillTargetAlly && !UiRootManager.IsSkillAllTarget)
+		if (_hasTargetDeckPosition && !UiRootManager.IsSkillTargetAlly && !UiRootManager.IsSkillAllTarget)
 		{
 			BattleManager.TrySetTargetDeckPosition(TargetDeckPosition);
 		}
