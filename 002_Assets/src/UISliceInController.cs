@@ -109,9 +109,7 @@ public class UISliceInController : MonoBehaviour {
 										UISliceInPrefabController playerController = Spawn(_usedPlayerQueue, PlayerGameObject, _playerSlicePosition);
 										playerController.UISliceInController = this;
 										playerController.SliceInStart(playerType, firstLineText, secondLineText, characterId, null, positive, isMine, shouldShowCharacter);
-										// CompleteAction is set after SliceInStart, so a banner
-										// that ends at once inside SliceInStart for lack of an
-										// icon is not returned to the pool yet.
+										// CompleteAction runs once, from the banner's 2 s Invoke.
 										playerController.CompleteAction = () => {
 																										playerController.gameObject.SetActive(false);
 																										AddUsedPlayerQueue(playerController);

@@ -90,9 +90,9 @@ public class UISliceInPrefabController : MonoBehaviour {
 	private void SetCharacterImage(BattleConstBase.PlayerType playerType, int? characterId, DeckPosition? deckPosition) {
 		Sprite sprite = UISliceInController.GetCharacterImage(CharacterImage, playerType, characterId, deckPosition);
 
-		// 適正な画像が見つからなかった場合は終了する
+		// No icon yet (still downloading) or none at all: the banner still shows, and the 2 s Invoke
+		// in SliceInStart completes it once.
 		if(sprite == null) {
-			SliceInDestroy();
 			return;
 		}
 
