@@ -395,14 +395,14 @@ public partial class UITimelineController : MonoBehaviour
         this.ResetDisplay();
     }
 
-    private static void OnPagingFailTeam(Exception ex)
+    private void OnPagingFailTeam(Exception ex)
     {
-
+        ApiUtil.OnFail(ex, PagingRequestApi);
     }
 
-    private static void OnPagingFail(Exception ex)
+    private void OnPagingFail(Exception ex)
     {
-
+        ApiUtil.OnFail(ex, PagingRequestApi);
     }
 
 }
