@@ -102,6 +102,8 @@ public class UITimelineListPanelController : MonoBehaviour
         // Old entries are cleared and one frame is waited before requesting, so the layout settles
         // before the new items arrive.
         UIScrollViewController.ClearContents();
+        _page = 1;
+        _completeLoading = false;
 
         // 1フレーム待つ
         yield return null;
@@ -146,6 +148,7 @@ public class UITimelineListPanelController : MonoBehaviour
         if (!data.Any())
         {
             _completeLoading = true;
+            _isLoading = false;
             yield break;
         }
 
@@ -257,7 +260,8 @@ public class UITimelineListPanelController : MonoBehaviour
             StartCoroutine(AddPage(x));
         }, ex =>
         {
-            AddPage();
+            _isLoading = false;
+            ApiUtil.OnFail(ex, AddPage);
         });
     }
 
