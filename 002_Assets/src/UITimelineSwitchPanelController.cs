@@ -213,6 +213,7 @@ public class UITimelineSwitchPanelController : MonoBehaviour
         void DetailPanelSetting()
         {
             // The saved set lists what is hidden now and must be shown again on return.
+            var prevShowPanels = _tempShowPanels;
             _tempShowPanels = new List<GameObject>();
             
             _tempShowPanels.Add(MainPanel);
@@ -224,6 +225,10 @@ public class UITimelineSwitchPanelController : MonoBehaviour
             if (_commentListObj.activeSelf)
             {
                 _tempShowPanels.Add(_commentListObj);
+                if (prevShowPanels.Contains(TimelinePostPanel))
+                {
+                    _tempShowPanels.Add(TimelinePostPanel);
+                }
                 backAction = BackToCommentListSetting;
             }
             else
@@ -307,6 +312,7 @@ public class UITimelineSwitchPanelController : MonoBehaviour
         // プロフィール
         void ProfilePanelSetting()
         {
+            var prevShowPanels = _tempShowPanels;
             _tempShowPanels = new List<GameObject>();
             _tempShowPanels.Add(MainPanel);
             
@@ -319,6 +325,10 @@ public class UITimelineSwitchPanelController : MonoBehaviour
             if (_commentListObj.activeSelf)
             {
                 _tempShowPanels.Add(_commentListObj);
+                if (prevShowPanels.Contains(TimelinePostPanel))
+                {
+                    _tempShowPanels.Add(TimelinePostPanel);
+                }
                 backAction = BackToCommentListSetting;
             }
             else
