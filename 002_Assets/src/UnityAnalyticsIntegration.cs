@@ -30,10 +30,11 @@ public class UnityAnalyticsIntegration : MonoBehaviour
     public static void CustomEvent(string customEventName, IDictionary<string,object> eventData = null)
     {
         // 引数eventDataを指定した場合はデフォルトデータにマージする
-        DefaultEventData.Merge(eventData, false);
-        // The same shared dictionary is sent every time, so keys merged by earlier calls stay in
-        // later events.
-        UnityAnalytics.CustomEvent(customEventName, DefaultEventData);
+        var data = new Dictionary<string, object>(DefaultEventData);
+        data.Merge(eventData, false);
+        // A fresh copy of the defaults is sent each time, so keys from earlier calls do not carry
+        // over.
+        UnityAnalytics.CustomEvent(customEventName, data);
     }
 
     private IEnumerator Start()
