@@ -46,7 +46,9 @@ public class WaveAnimationController : MonoBehaviour
 
 	public IEnumerator StartAnimation()
 	{
-		yield return AnimationAsync().ToYieldInstruction();
+		var instruction = AnimationAsync().ToYieldInstruction();
+		instruction.AddTo(_disposable);
+		yield return instruction;
 	}
 
 	public void StopAnimation()
