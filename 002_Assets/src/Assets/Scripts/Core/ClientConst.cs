@@ -290,7 +290,7 @@ namespace Assets.Scripts.Core {
         /// <summary>
         /// フレンドガチャ説明に含まれるクエストチケットで画像があるチケットIDを格納しています
         /// </summary>
-        public static int[] ExistsImageQuestTicketIds = new int[] { 1,2,3,4,5,6,7,8,9,SellMaxSelectCount,11,12,13,FriendGachaNeedPoint };
+        public static int[] ExistsImageQuestTicketIds = new int[] { 1,2,3,4,5,6,7,8,9,10,11,12,13,100 };
 
         /// <summary>
         /// プッシュ通知定義
