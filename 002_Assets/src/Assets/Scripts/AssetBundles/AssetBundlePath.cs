@@ -309,7 +309,7 @@ namespace Assets.Scripts.AssetBundles {
       }
       return new AssetBundleStruct {
         AssetBundlePath = QuestTickets,
-        AssetName = 9999.ToString()
+        AssetName = ClientConst.QuestTicketCommonImageId.ToString()
       };
     }
 
