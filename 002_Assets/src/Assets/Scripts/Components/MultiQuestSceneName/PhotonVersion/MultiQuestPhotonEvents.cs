@@ -47,7 +47,7 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
         public void SendStampMessage(int userId, string playerName, StampCategoryType category, int stampId)
         {
             // Only stamp ids 1 to 10 are sent. Any other id returns silently and raises no event.
-            if (stampId <= 0 || stampId > 10)
+            if (stampId <= 0 || stampId > StampCount)
                 return;
 
             var model = new StampMessage

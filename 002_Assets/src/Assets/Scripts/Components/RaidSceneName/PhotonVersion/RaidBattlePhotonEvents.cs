@@ -31,7 +31,7 @@ namespace Assets.Scripts.Components.RaidSceneName.PhotonVersion
         /// </summary>
         public void SendStampMessage(int userId, string playerName, StampCategoryType category, int stampId)
         {
-            if (stampId <= 0 || stampId > 10)
+            if (stampId <= 0 || stampId > StampCount)
             {
                 // スタンプIDの有効ではないので無視する。
                 return;

@@ -24,7 +24,7 @@ namespace Assets.Scripts.Components.GvGScene.PhotonVersion.FirstRound
 
         public void SendStampMessage(int userId, string playerName, BattleConst.StampCategoryType category, int stampId)
         {
-            if (stampId <= 0 || stampId > 10)
+            if (stampId <= 0 || stampId > BattleConst.StampCount)
             {
                 return;
             }
