@@ -320,7 +320,7 @@ namespace Burst.Shared.Dto.Battle.Core
             // Rounded half away from zero, then negated. A result of 0 or below becomes -1, the
             // minimum hit.
             var resultInt = (int)Math.Round(shieldResult, MidpointRounding.AwayFromZero);
-            return resultInt > 0 ? -resultInt : -1;
+            return resultInt > 0 ? -resultInt : MinDamageStatus;
         }
 
         /// <summary>
@@ -357,7 +357,7 @@ namespace Burst.Shared.Dto.Battle.Core
             shieldResult *= CorrectCriticalDamage(isCritical);
 
             var resultInt = (int)Math.Round(shieldResult, MidpointRounding.AwayFromZero);
-            return resultInt > 0 ? -resultInt : -1;
+            return resultInt > 0 ? -resultInt : MinDamageStatus;
         }
     }
 }
