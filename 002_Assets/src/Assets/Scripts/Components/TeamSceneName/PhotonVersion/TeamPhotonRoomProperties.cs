@@ -115,9 +115,9 @@ namespace Assets.Scripts.Components.TeamSceneName.PhotonVersion
         {
             SingletonMonoBehaviour<UITeamSearchManager>.Instance.OnReceiveApply(sender);
             byte eventCode = (byte)TeamPhotonEventCode.ApplySuccess;
-            var sendOnly = true;
+            var sendReliable = true;
             var raiseEventOptions = new RaiseEventOptions { Receivers = ExitGames.Client.Photon.ReceiverGroup.Others };
-            PhotonUtil.RaiseEvent(eventCode, sendOnly, raiseEventOptions);
+            PhotonUtil.RaiseEvent(eventCode, sendReliable, raiseEventOptions);
             PhotonNetwork.LeaveRoom();
         }
 
@@ -134,9 +134,9 @@ namespace Assets.Scripts.Components.TeamSceneName.PhotonVersion
         {
             SingletonMonoBehaviour<UITeamSearchManager>.Instance.OnReceiveEjectUser();
             byte eventCode = (byte)TeamPhotonEventCode.EjectUserSuccess;
-            var sendOnly = true;
+            var sendReliable = true;
             var raiseEventOptions = new RaiseEventOptions { Receivers = ExitGames.Client.Photon.ReceiverGroup.Others };
-            PhotonUtil.RaiseEvent(eventCode, sendOnly, raiseEventOptions);
+            PhotonUtil.RaiseEvent(eventCode, sendReliable, raiseEventOptions);
         }
 
         /// <summary>
@@ -155,9 +155,9 @@ namespace Assets.Scripts.Components.TeamSceneName.PhotonVersion
         {
             SingletonMonoBehaviour<UITeamRecruitManager>.Instance.OnReceiveCancel(sender);
             byte eventCode = (byte)TeamPhotonEventCode.CancelSuccess;
-            var sendOnly = true;
+            var sendReliable = true;
             var raiseEventOptions = new RaiseEventOptions { Receivers = ExitGames.Client.Photon.ReceiverGroup.Others };
-            PhotonUtil.RaiseEvent(eventCode, sendOnly, raiseEventOptions);
+            PhotonUtil.RaiseEvent(eventCode, sendReliable, raiseEventOptions);
         }
 
         private static void OnCancelSuccess()
@@ -169,9 +169,9 @@ namespace Assets.Scripts.Components.TeamSceneName.PhotonVersion
         {
             SingletonMonoBehaviour<UITeamSearchManager>.Instance.OnReceiveLeaveRecruiter();
             byte eventCode = (byte)TeamPhotonEventCode.LeaveRecruiterSuccess;
-            var sendOnly = true;
+            var sendReliable = true;
             var raiseEventOptions = new RaiseEventOptions { Receivers = ExitGames.Client.Photon.ReceiverGroup.Others };
-            PhotonUtil.RaiseEvent(eventCode, sendOnly, raiseEventOptions);
+            PhotonUtil.RaiseEvent(eventCode, sendReliable, raiseEventOptions);
         }
 
         /// <summary>
@@ -203,33 +203,33 @@ namespace Assets.Scripts.Components.TeamSceneName.PhotonVersion
         public static void Apply()
         {
             byte eventCode = (byte)TeamPhotonEventCode.ReceiveApply;
-            var sendOnly = true;
+            var sendReliable = true;
             var raiseEventOptions = new RaiseEventOptions { Receivers = ExitGames.Client.Photon.ReceiverGroup.Others };
-            PhotonUtil.RaiseEvent(eventCode, sendOnly, raiseEventOptions);
+            PhotonUtil.RaiseEvent(eventCode, sendReliable, raiseEventOptions);
         }
 
         public static void EjectUser()
         {
             byte eventCode = (byte)TeamPhotonEventCode.ReceiveEjectUser;
-            var sendOnly = true;
+            var sendReliable = true;
             var raiseEventOptions = new RaiseEventOptions { Receivers = ExitGames.Client.Photon.ReceiverGroup.Others };
-            PhotonUtil.RaiseEvent(eventCode, sendOnly, raiseEventOptions);
+            PhotonUtil.RaiseEvent(eventCode, sendReliable, raiseEventOptions);
         }
 
         public static void Cancel()
         {
             byte eventCode = (byte)TeamPhotonEventCode.ReceiveCancel;
-            var sendOnly = true;
+            var sendReliable = true;
             var raiseEventOptions = new RaiseEventOptions { Receivers = ExitGames.Client.Photon.ReceiverGroup.Others };
-            PhotonUtil.RaiseEvent(eventCode, sendOnly, raiseEventOptions);
+            PhotonUtil.RaiseEvent(eventCode, sendReliable, raiseEventOptions);
         }
 
         public static void LeaveRecruiter()
         {
             byte eventCode = (byte)TeamPhotonEventCode.ReceiveLeaveRecruiter;
-            var sendOnly = true;
+            var sendReliable = true;
             var raiseEventOptions = new RaiseEventOptions { Receivers = ExitGames.Client.Photon.ReceiverGroup.Others };
-            PhotonUtil.RaiseEvent(eventCode, sendOnly, raiseEventOptions);
+            PhotonUtil.RaiseEvent(eventCode, sendReliable, raiseEventOptions);
         }
     }
 }
