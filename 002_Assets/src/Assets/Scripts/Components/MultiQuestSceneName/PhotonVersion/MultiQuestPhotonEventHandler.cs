@@ -269,9 +269,9 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            var count = content.HandleEvent<string>();
+            var readyUidString = content.HandleEvent<string>();
 
-            if(!int.TryParse(count, out var battleCount)){
+            if(!int.TryParse(readyUidString, out var readyUid)){
                 return;
             }
 
@@ -280,7 +280,7 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            battleManager.Battle.ReceiveReadySelfNextBattle(battleCount);
+            battleManager.Battle.ReceiveReadySelfNextBattle(readyUid);
         }
         
         private static void OnReadySelfNextBattle(int senderUid){
@@ -324,9 +324,9 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            var deckPosition = content.HandleEvent<string>();
+            var deckPositionString = content.HandleEvent<string>();
 
-            if (!int.TryParse(deckPosition, out int n))
+            if (!int.TryParse(deckPositionString, out int deckPosition))
             {
                 return;
             }
@@ -337,7 +337,7 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            var commandController = uiRootManager.CommandControllers.FirstOrDefault(x => (int)x.DeckPosition == n);
+            var commandController = uiRootManager.CommandControllers.FirstOrDefault(x => (int)x.DeckPosition == deckPosition);
             if (commandController == null)
             {
                 return;
@@ -636,7 +636,7 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            if (!int.TryParse(content as string, out var i))
+            if (!int.TryParse(content as string, out var deckPosition))
             {
                 return;
             }
@@ -647,7 +647,7 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            battleManager.Battle.StageGimmick.ReceiveCountDownSuccess((DeckPosition) i);
+            battleManager.Battle.StageGimmick.ReceiveCountDownSuccess((DeckPosition) deckPosition);
         }
 
         private static void OnStageGimmickCountDownStop(object content)
@@ -657,7 +657,7 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            if (!int.TryParse(content as string, out var i))
+            if (!int.TryParse(content as string, out var deckPosition))
             {
                 return;
             }
@@ -668,7 +668,7 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            battleManager.Battle.StageGimmick.ReceiveCountDownStop((DeckPosition) i);
+            battleManager.Battle.StageGimmick.ReceiveCountDownStop((DeckPosition) deckPosition);
         }
 
         private static void OnStageGimmickTarget(object content)
@@ -678,14 +678,14 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            var p = content.HandleEvent<StageGimmickExecution>();
+            var parameter = content.HandleEvent<StageGimmickExecution>();
             var battleManager = SingletonMonoBehaviour<BattleManager>.Instance;
             if (battleManager == null)
             {
                 return;
             }
             
-            battleManager.Battle.StageGimmick.ReceiveExecuteTarget(p);
+            battleManager.Battle.StageGimmick.ReceiveExecuteTarget(parameter);
         }
         
         private static void OnStageGimmickTurnChangeRoutine(object content)
@@ -695,14 +695,14 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            var p = content.HandleEvent<StageGimmickExecution>();
+            var parameter = content.HandleEvent<StageGimmickExecution>();
             var battleManager = SingletonMonoBehaviour<BattleManager>.Instance;
             if (battleManager == null)
             {
                 return;
             }
             
-            battleManager.StartCoroutine(battleManager.Battle.StageGimmick.ReceiveExecuteTurnChangeRoutine(p));
+            battleManager.StartCoroutine(battleManager.Battle.StageGimmick.ReceiveExecuteTurnChangeRoutine(parameter));
         }
 
         private static void OnReadyStageGimmick(int senderUid, object content)
@@ -712,8 +712,8 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            var s = content.HandleEvent<string>();
-            if (!int.TryParse(s, out var i))
+            var stageGimmickIdString = content.HandleEvent<string>();
+            if (!int.TryParse(stageGimmickIdString, out var stageGimmickId))
             {
                 return;
             }
@@ -724,7 +724,7 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            battleManager.Battle.StageGimmick.ReceiveReadyStageGimmick(senderUid, i);
+            battleManager.Battle.StageGimmick.ReceiveReadyStageGimmick(senderUid, stageGimmickId);
         }
 
         private static void OnCompleteStageGimmick()
@@ -740,14 +740,14 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
         
         private static void OnExecuteAuraGimmick(object content)
         {
-            var p = content.HandleEvent<AuraGimmickExecution>();
+            var parameter = content.HandleEvent<AuraGimmickExecution>();
             var battleManager = SingletonMonoBehaviour<BattleManager>.Instance;
             if (battleManager == null)
             {
                 return;
             }
             
-            battleManager.AuraGimmick.ReceiveExecuteAuraGimmick(p);
+            battleManager.AuraGimmick.ReceiveExecuteAuraGimmick(parameter);
         }
 
         private static void OnReadyAuraGimmick(int senderUid)
@@ -899,11 +899,11 @@ namespace Assets.Scripts.Components.MultiQuestSceneName.PhotonVersion
                 return;
             }
 
-            var p = content.HandleEvent<StampMessage>();
+            var message = content.HandleEvent<StampMessage>();
 
             if (SingletonMonoBehaviour<UIRootManager>.Instance)
             {
-                SingletonMonoBehaviour<UIRootManager>.Instance.StampView.CreateStampMessage(p.UserId, p.Name, (StampCategoryType) p.Category, p.Id);
+                SingletonMonoBehaviour<UIRootManager>.Instance.StampView.CreateStampMessage(message.UserId, message.Name, (StampCategoryType) message.Category, message.Id);
             }
         }
     }
