@@ -333,8 +333,8 @@ namespace Assets.Scripts.Components.RaidSceneName.PhotonVersion
 
                 case RaidBattlePhotonEventCode.EnemyTurnResult:
                     // 敵のターン結果
-                    var playerTurnResult = CreateRoomUser(senderId);
-                    OnPlayerTurnResult(playerTurnResult, content);
+                    var turnResultPlayer = CreateRoomUser(senderId);
+                    OnPlayerTurnResult(turnResultPlayer, content);
                     break;
 
                 case RaidBattlePhotonEventCode.AttackPoint:
