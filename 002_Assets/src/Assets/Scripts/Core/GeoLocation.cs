@@ -81,11 +81,10 @@ namespace Assets.Scripts.Core {
             var lat1 = this.Latitude * (Mathf.PI / 180);
             var long1 = this.Longitude * (Mathf.PI / 180);
             var lat2 = other.Latitude * (Mathf.PI / 180);
-            // long2 holds the longitude difference, not the second longitude, and the formula
-            // below uses it that way.
-            var long2 = other.Longitude * (Mathf.PI / 180) - long1;
+            // deltaLongitude holds the longitude difference, as the formula below uses it.
+            var deltaLongitude = other.Longitude * (Mathf.PI / 180) - long1;
 
-            var a = Mathf.Pow(Mathf.Sin((lat2 - lat1) / 2), 2) + Mathf.Cos(lat1) * Mathf.Cos(lat2) * Mathf.Pow(Mathf.Sin(long2 / 2), 2);
+            var a = Mathf.Pow(Mathf.Sin((lat2 - lat1) / 2), 2) + Mathf.Cos(lat1) * Mathf.Cos(lat2) * Mathf.Pow(Mathf.Sin(deltaLongitude / 2), 2);
             var c = 2 * Mathf.Atan2(Mathf.Sqrt(a), Mathf.Sqrt(1 - a));
 
             return earthRadius * c;
