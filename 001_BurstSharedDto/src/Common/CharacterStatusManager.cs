@@ -57,10 +57,10 @@ namespace Burst.Shared.Dto.Common
         /// <returns>最大レベル</returns>
         public static int GetMaxLevel(int rarity)
         {
-            int coefficient;
+            int maxLevel;
             // Returns 0 for an unknown rarity; callers that divide by maxLevel - 1 then divide by
             // -1.
-            return AppCode.MaxLevels.TryGetValue((Rarity)rarity, out coefficient) ? coefficient : 0;
+            return AppCode.MaxLevels.TryGetValue((Rarity)rarity, out maxLevel) ? maxLevel : 0;
         }
 
         /// <summary>
