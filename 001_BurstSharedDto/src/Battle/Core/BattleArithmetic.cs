@@ -147,10 +147,10 @@ namespace Burst.Shared.Dto.Battle.Core
         /// <returns>ゴールドのドロップ数。</returns>
         public static int DrawDropGoldCount()
         {
-            const int GOLD_PLACEHOLDER = 1;
+            const int MinDropGold = 1;
 
             // Upper bound is exclusive, so the drop is 1 to 3 gold.
-            var gold = RandomProvider.Random.Next(GOLD_PLACEHOLDER, GOLD_PLACEHOLDER * 3 + 1);
+            var gold = RandomProvider.Random.Next(MinDropGold, MinDropGold * 3 + 1);
             return gold;
         }
 
