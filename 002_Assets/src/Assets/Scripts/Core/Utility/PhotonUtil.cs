@@ -73,8 +73,7 @@ namespace Assets.Scripts.Core.Utility
                 return null;
             }
 
-            var flag = ClientSettings.Instance.UseGzipForPhoton;
-            if (!flag)
+            if (!ClientSettings.Instance.UseGzipForPhoton)
             {
                 var json = content as string;
                 if (string.IsNullOrEmpty(json))
