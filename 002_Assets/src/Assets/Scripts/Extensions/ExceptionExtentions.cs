@@ -12,7 +12,7 @@ namespace Assets.Scripts.Extensions
         {
             var lsEx = exception as LocationServiceHandledErrorException;
             return (lsEx != null)
-                ? (LocationServiceManager.ResultType)lsEx.Result
+                ? lsEx.Result
                 : LocationServiceManager.ResultType.Unknown;
         }
     }
