@@ -111,8 +111,7 @@ namespace Assets.Scripts.Extensions
 
             var byteData = Encoding.UTF8.GetBytes(value);
             var hashData = hashAlgorithm.ComputeHash(byteData);
-            var cryptedString = Convert.ToBase64String(hashData);
-            return cryptedString;
+            return Convert.ToBase64String(hashData);
         }
 
         /// <summary>
