@@ -128,41 +128,41 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     // args[0] is the shared character data and args[1] is the side. Multi and the
                     // default both build Character; only tutorial differs.
                     var baseClass = (BattleCharacterBase)args[0];
-                    var type2 = (BattleConstBase.PlayerType)args[1];
+                    var playerType = (BattleConstBase.PlayerType)args[1];
                     if (_isMulti)
                     {
-                        return new Character(baseClass, type2);
+                        return new Character(baseClass, playerType);
                     }
                     else if (_isTutorial)
                     {
-                        return new TutorialCharacter(baseClass, type2);
+                        return new TutorialCharacter(baseClass, playerType);
                     }
-                    return new Character(baseClass, type2);
+                    return new Character(baseClass, playerType);
                 case InstanceType.Turn:
                     // args[0] is the turn number, passed unchanged to whichever turn class is
                     // picked.
-                    var no = (int)args[0];
+                    var turnCount = (int)args[0];
                     if (_isMulti)
                     {
-                        return new MultiTurn(no);
+                        return new MultiTurn(turnCount);
                     }
                     else if (_isRaid)
                     {
-                        return new RaidTurn(no);
+                        return new RaidTurn(turnCount);
                     }
                     else if (_isGvGFirst)
                     {
-                        return new GvGFirstTurn(no);
+                        return new GvGFirstTurn(turnCount);
                     }
                     else if (_isGvGSecond)
                     {
-                        return new GvGSecondTurn(no);
+                        return new GvGSecondTurn(turnCount);
                     }
                     else if (_isTutorial)
                     {
-                        return new TutorialTurn(no);
+                        return new TutorialTurn(turnCount);
                     }
-                    return new Turn(no);
+                    return new Turn(turnCount);
                 case InstanceType.BurstAttackState:
                     var battleManager = (BattleManager)args[0];
                     var state = (int)args[1];
@@ -329,21 +329,21 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     }
                     return new EnemySkill();
                 case InstanceType.Skill:
-                    var playerPoint = (AbstractCharacterController)args[0];
+                    var skillCharacter = (AbstractCharacterController)args[0];
                     var battleSkillMaster = (BattleSkillMasterDto)args[1];
                     if (_isMulti)
                     {
-                        return new MultiSkill(playerPoint, battleSkillMaster);
+                        return new MultiSkill(skillCharacter, battleSkillMaster);
                     }
                     else if (_isRaid)
                     {
-                        return new RaidSkill(playerPoint, battleSkillMaster);
+                        return new RaidSkill(skillCharacter, battleSkillMaster);
                     }
                     else if (_isGvGFirst)
                     { 
-                        return new GvGFirstSkill(playerPoint, battleSkillMaster);
+                        return new GvGFirstSkill(skillCharacter, battleSkillMaster);
                     }
-                    return new Skill(playerPoint, battleSkillMaster);
+                    return new Skill(skillCharacter, battleSkillMaster);
                 case InstanceType.Attack:
                     var character = (AbstractCharacterController)args[0];
                     var animation = (CharacterAnimation)args[1];
@@ -405,44 +405,44 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     }
                     return new BattleResultMotion(battleResultCutInController);
                 case InstanceType.UISkillSelectMotion:
-                    var ctrl = args[0] as UISkillSelectButtonController;
+                    var selectController = args[0] as UISkillSelectButtonController;
                     if (_isMulti)
                     {
-                        return new MultiUISkillSelectMotion(ctrl);
+                        return new MultiUISkillSelectMotion(selectController);
                     }
-                    return new UISkillSelectMotion(ctrl);
+                    return new UISkillSelectMotion(selectController);
                 case InstanceType.UICommandMotion:
-                    var ctrl2 = args[0] as UICommandController;
+                    var commandController = args[0] as UICommandController;
                     var anim = args[1] as UICommandAnimation;
                     if (_isMulti)
                     {
-                        return new MultiUICommandMotion(ctrl2, anim);
+                        return new MultiUICommandMotion(commandController, anim);
                     }
                     else if (_isArena)
                     {
-                        return new ArenaUICommandMotion(ctrl2, anim);
+                        return new ArenaUICommandMotion(commandController, anim);
                     }
                     else if (_isTutorial)
                     {
-                        return new TutorialUICommandMotion(ctrl2, anim);
+                        return new TutorialUICommandMotion(commandController, anim);
                     }
-                    return new UICommandMotion(ctrl2, anim);
+                    return new UICommandMotion(commandController, anim);
                 case InstanceType.SkillEffectElementAttack:
-                    var battleSkillMaster3 = (BattleSkillMasterDto)args[0];
-                    var controller3 = (AbstractCharacterController)args[1];
+                    var elementAttackMaster = (BattleSkillMasterDto)args[0];
+                    var elementAttackTrigger = (AbstractCharacterController)args[1];
                     if (_isMulti)
                     {
-                        return new MultiSkillEffectElementAttack(battleSkillMaster3, controller3);
+                        return new MultiSkillEffectElementAttack(elementAttackMaster, elementAttackTrigger);
                     }
-                    return new SkillEffectElementAttack(battleSkillMaster3, controller3);
+                    return new SkillEffectElementAttack(elementAttackMaster, elementAttackTrigger);
                 case InstanceType.SkillEffectPowerfulAttack:
-                    var battleSkillMaster4 = (BattleSkillMasterDto)args[0];
-                    var controller4 = (AbstractCharacterController)args[1];
+                    var powerfulAttackMaster = (BattleSkillMasterDto)args[0];
+                    var powerfulAttackTrigger = (AbstractCharacterController)args[1];
                     if (_isMulti)
                     {
-                        return new MultiSkillEffectPowerfulAttack(battleSkillMaster4, controller4);
+                        return new MultiSkillEffectPowerfulAttack(powerfulAttackMaster, powerfulAttackTrigger);
                     }
-                    return new SkillEffectPowerfulAttack(battleSkillMaster4, controller4);
+                    return new SkillEffectPowerfulAttack(powerfulAttackMaster, powerfulAttackTrigger);
                 case InstanceType.StageGimmick:
                     var battleStageGimmickMaster = args[0] as StageGimmickMasterDto;
                     var battleLimitedStageGimmickMaster = args[1] as StageGimmickMasterDto;
@@ -504,24 +504,24 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     }
                     return new AutoCommand(uiAutoController);
                 case InstanceType.CharacterMotion:
-                    var battleCharacter2 = args[0] as AbstractCharacterController;
+                    var motionCharacter = args[0] as AbstractCharacterController;
                     var characterAnimation = args[1] as CharacterAnimation;
                     if (_isTutorial)
                     {
-                        return new TutorialCharacterMotion(battleCharacter2, characterAnimation); 
+                        return new TutorialCharacterMotion(motionCharacter, characterAnimation); 
                     }
                     else if (_isGvGFirst)
                     {
-                        return new GvGFirstCharacterMotion(battleCharacter2, characterAnimation);
+                        return new GvGFirstCharacterMotion(motionCharacter, characterAnimation);
                     }
-                    return new CharacterMotion(battleCharacter2, characterAnimation);
+                    return new CharacterMotion(motionCharacter, characterAnimation);
                 case InstanceType.CharacterAnimation:
-                    var battleCharacter3 = args[0] as AbstractCharacterController;
+                    var animationCharacter = args[0] as AbstractCharacterController;
                     if (_isGvGFirst)
                     {
-                        return new GvGFirstCharacterAnimation(battleCharacter3);
+                        return new GvGFirstCharacterAnimation(animationCharacter);
                     }
-                    return new CharacterAnimation(battleCharacter3);
+                    return new CharacterAnimation(animationCharacter);
                 case InstanceType.BurstGauge:
                     if (_isTutorial)
                     {
@@ -549,8 +549,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     {
                         // Only raid reads args[0] here; the other retire motions take no
                         // arguments.
-                        var raid = args[0] as UIMenuViewController;
-                        return new RaidUIMenuRetireMotion(raid);
+                        var menuViewController = args[0] as UIMenuViewController;
+                        return new RaidUIMenuRetireMotion(menuViewController);
                     }
                     else if (_isArena)
                     {
