@@ -54,10 +54,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             GuardController = CharacterController.ParentObject.GetComponentsInChildren<GuardController>(true).FirstOrDefault();
             if (GuardController == null)
             {
-                GameObject temp = (GameObject)UnityEngine.Object.Instantiate(SingletonMonoBehaviour<GuardBreakSpawner>.Instance.Guard, Vector3.zero, Quaternion.identity);
-                temp.transform.SetParent(CharacterController.ParentObject.transform);
-                temp.SetActive(false);
-                GuardController = temp.GetComponent<GuardController>();
+                GameObject guard = (GameObject)UnityEngine.Object.Instantiate(SingletonMonoBehaviour<GuardBreakSpawner>.Instance.Guard, Vector3.zero, Quaternion.identity);
+                guard.transform.SetParent(CharacterController.ParentObject.transform);
+                guard.SetActive(false);
+                GuardController = guard.GetComponent<GuardController>();
             }
             _shieldBreakTextController = CharacterController.ParentObject.GetComponentsInChildren<GuardBreakTextController>(true).First();
             GuardController.SetCharacterController(CharacterController);

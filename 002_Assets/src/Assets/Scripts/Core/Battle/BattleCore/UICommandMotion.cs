@@ -321,30 +321,30 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     Character.HasAbnormalState(CharacterAbnormalState.バースト封印))
                 {
                     var silence = Character.GetAbnormalState(CharacterAbnormalState.沈黙);
-                    var weak = Character.GetAbnormalState(CharacterAbnormalState.バースト封印);
+                    var burstSeal = Character.GetAbnormalState(CharacterAbnormalState.バースト封印);
 
-                    if (silence == null && weak == null)
+                    if (silence == null && burstSeal == null)
                     {
                         // HasAbnormalState reported a state but neither lookup found one; the cast
                         // label is left untouched.
                         return;
                     }
 
-                    if (silence != null && weak != null)
+                    if (silence != null && burstSeal != null)
                     {
                         // With both states the longer remaining turn count is shown, e.g. silence
-                        // 2 and weak 5 shows "5"; counts above 100 show an empty label.
-                        CommandController.CastTurnLabel.text = silence.Value.EffectTurn <= weak.Value.EffectTurn ?
-                            weak.Value.EffectTurn <= 100 ?
-                                weak.Value.EffectTurn.ToString() : string.Empty :
+                        // 2 and burst seal 5 shows "5"; counts above 100 show an empty label.
+                        CommandController.CastTurnLabel.text = silence.Value.EffectTurn <= burstSeal.Value.EffectTurn ?
+                            burstSeal.Value.EffectTurn <= 100 ?
+                                burstSeal.Value.EffectTurn.ToString() : string.Empty :
                             silence.Value.EffectTurn <= 100 ?
                                 silence.Value.EffectTurn.ToString() : string.Empty;
                     }
                     else
                     {
                         CommandController.CastTurnLabel.text = silence == null ?
-                            weak.Value.EffectTurn <= 100 ?
-                                weak.Value.EffectTurn.ToString() : string.Empty :
+                            burstSeal.Value.EffectTurn <= 100 ?
+                                burstSeal.Value.EffectTurn.ToString() : string.Empty :
                             silence.Value.EffectTurn <= 100 ?
                                 silence.Value.EffectTurn.ToString() : string.Empty;
                     }

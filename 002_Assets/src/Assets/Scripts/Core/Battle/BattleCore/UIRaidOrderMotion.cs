@@ -123,9 +123,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             }
 
             // 自分の順位を取得
-            var jpuids = detailedRankingMemberDtos.Select(x => x.JoinUid).ToArray();
+            var joinUids = detailedRankingMemberDtos.Select(x => x.JoinUid).ToArray();
             // -1 when the player is absent, which the check below treats as already on screen.
-            var myOrder = System.Array.IndexOf(jpuids, myUid);
+            var myOrder = System.Array.IndexOf(joinUids, myUid);
 
             // 表示枠外ならば最下段に表示
             if (myOrder > 4)

@@ -42,31 +42,31 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             else if (CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.スキル封印)
                 || CharacterController.Character.HasAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙))//気絶
             {
-                var characterUnusableState = CharacterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.スキル封印);
-                var characterUnusableState1 = CharacterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙);
+                var skillSeal = CharacterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.スキル封印);
+                var silence = CharacterController.Character.GetAbnormalState(BattleConstBase.CharacterAbnormalState.沈黙);
                 // HasAbnormalState was true, yet both lookups may come back empty; the button is
                 // then left as it was and IsReady stays unchanged.
-                if (characterUnusableState == null && characterUnusableState1 == null)
+                if (skillSeal == null && silence == null)
                 {
                     return;
                 }
 
                 // With both stun kinds present the longer one is shown, e.g. 3 and 5 turns shows
                 // "5"; ties show the boss-skill value.
-                if (characterUnusableState != null && characterUnusableState1 != null)
+                if (skillSeal != null && silence != null)
                 {
                     //表示するターン数を残りターン数が長い方にする。
-                    SelectController.SkillCountText.text = characterUnusableState.Value.EffectTurn <= characterUnusableState1.Value.EffectTurn
-                        ? characterUnusableState1.Value.EffectTurn <= 100 ? characterUnusableState1.Value.EffectTurn.ToString() : string.Empty
-                        : characterUnusableState.Value.EffectTurn <= 100 ? characterUnusableState.Value.EffectTurn.ToString() : string.Empty;
+                    SelectController.SkillCountText.text = skillSeal.Value.EffectTurn <= silence.Value.EffectTurn
+                        ? silence.Value.EffectTurn <= 100 ? silence.Value.EffectTurn.ToString() : string.Empty
+                        : skillSeal.Value.EffectTurn <= 100 ? skillSeal.Value.EffectTurn.ToString() : string.Empty;
                 }
                 else
                 {
                     // Counts above 100 show nothing, so a stun of BattleConst.InfinityTurn leaves
                     // the text blank instead of "1000000".
-                    SelectController.SkillCountText.text = characterUnusableState == null
-                        ? characterUnusableState1.Value.EffectTurn <= 100 ? characterUnusableState1.Value.EffectTurn.ToString() : string.Empty
-                        : characterUnusableState.Value.EffectTurn <= 100 ? characterUnusableState.Value.EffectTurn.ToString() : string.Empty;
+                    SelectController.SkillCountText.text = skillSeal == null
+                        ? silence.Value.EffectTurn <= 100 ? silence.Value.EffectTurn.ToString() : string.Empty
+                        : skillSeal.Value.EffectTurn <= 100 ? skillSeal.Value.EffectTurn.ToString() : string.Empty;
                 }
                 SelectController.SkillSelectButton.interactable = false;
                 SelectController.SkillCharacterImage.color = Color.gray;

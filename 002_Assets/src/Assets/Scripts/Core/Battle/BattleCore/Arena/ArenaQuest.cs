@@ -51,11 +51,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Arena
             else
             {
                 // PreBattleScene側でバトリザの変更などを行うために使用するデータの保持
-                var obj = new GameObject();
+                var holderObject = new GameObject();
                 // A new GameObject is made for each non-retired result, and nothing here removes
                 // earlier ones.
-                obj.name = "ArenaResultDataHolder";
-                var dataHolder = obj.AddComponent<ArenaResultDataHolder>();
+                holderObject.name = "ArenaResultDataHolder";
+                var dataHolder = holderObject.AddComponent<ArenaResultDataHolder>();
                 dataHolder.SetData(apiResult);
 
                 // Same scene load as retire, but with the extra 0.2 argument.

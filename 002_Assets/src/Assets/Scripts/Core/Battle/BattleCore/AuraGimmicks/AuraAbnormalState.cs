@@ -125,15 +125,15 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
                         var turn = AuraGimmickMaster.EffectValue != 1 ? 1 : PoisonEffectedTurnForAll;
                         turn += 1;
                         var effectPer = AuraGimmickMaster.EffectValue != 1 ? 0 : 10;
-                        var effectapAttribute = AuraGimmickMaster.EffectValue != 1 ? 200022 : 200021;
+                        var effectId = AuraGimmickMaster.EffectValue != 1 ? 200022 : 200021;
 
                         enemies[i].Character.AddAbnormalState(
                             (BattleConstBase.CharacterAbnormalState)AuraGimmickMaster.EffectValue,
                             BattleConstBase.PlayerType.Player,
                             turn,
                             effectPer,
-                            effectapAttribute,
-                            effectapAttribute);
+                            effectId,
+                            effectId);
                     }
                     break;
                 // Red hits the player's own living characters, and the slide-in is shown as an
@@ -168,7 +168,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 
                                 var turn = AuraGimmickMaster.EffectValue != 1 ? 1 : PoisonEffectedTurnForAll;
                                 var effectPer = AuraGimmickMaster.EffectValue != 1 ? 0 : 10; 
-                                var effectapAttribute = AuraGimmickMaster.EffectValue != 1 ? 200022 : 200021;
+                                var effectId = AuraGimmickMaster.EffectValue != 1 ? 200022 : 200021;
                                 // Harmful states are credited to the enemy side and get the extra
                                 // turn; beneficial ones count as player-side and keep the base
                                 // turn count.
@@ -182,8 +182,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
                                                            playerType,
                                                            turn,
                                                            effectPer,
-                                                           effectapAttribute,
-                                                           effectapAttribute);
+                                                           effectId,
+                                                           effectId);
                             }));
                     }
 

@@ -144,11 +144,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
             // it, since the boss model supplies the visuals.
             if (isPart)
             {
-                var obj = new GameObject($"Part{(int)character.DeckPosition}");
-                obj.transform.SetParent(parentObject.transform, false);
+                var partObject = new GameObject($"Part{(int)character.DeckPosition}");
+                partObject.transform.SetParent(parentObject.transform, false);
                 var child = new GameObject("Child");
-                child.transform.parent = obj.transform;
-                return obj;
+                child.transform.parent = partObject.transform;
+                return partObject;
             }
 
             if (CharacterLoader.Instance.TryCreateMotion(character.CharacterId, parentObject.transform, Vector3.zero, out GameObject motionObject))
@@ -196,10 +196,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
                 {
                  continue;
                 }
-            var po = colider.transform.position;
+            var colliderPosition = colider.transform.position;
                 // x subtracts the collider offset while y adds it; a collider at (2, 1) with
                 // offset (0.5, 0.3) gives (1.5, 1.3).
-                var collideBasePosition = new Vector3(po.x - colider.offset.x, colider.transform.position.y + colider.offset.y, colider.transform.position.z);
+                var collideBasePosition = new Vector3(colliderPosition.x - colider.offset.x, colider.transform.position.y + colider.offset.y, colider.transform.position.z);
                 friendControllers[index].BasePosition = collideBasePosition;
                 friendControllers[index].transform.parent.position = collideBasePosition;
             }

@@ -125,8 +125,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
             }
 
             // The holder object keeps apiResult for PreBattleScene, which is loaded next.
-            var petroSiphoneData = new GameObject { name = "GvGSecondRoundResultDataHolder" };
-            var dataHolder = petroSiphoneData.AddComponent<GvGSecondRoundResultDataHolder>();
+            var holderObject = new GameObject { name = "GvGSecondRoundResultDataHolder" };
+            var dataHolder = holderObject.AddComponent<GvGSecondRoundResultDataHolder>();
             dataHolder.SetData(apiResult);
 
             GlobalNavigatorController.Instance.LoadScene("PreBattleScene", 0.2f);

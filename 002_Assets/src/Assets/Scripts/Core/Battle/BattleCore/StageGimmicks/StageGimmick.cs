@@ -67,9 +67,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks
 			if (IsActivating)
 			{
 				//攻撃可能なキャラクターが存在しているか確認する
-				var tCharaList = SingletonMonoBehaviour<BattleManager>.Instance.GetAttackCharacterController(x =>
+				var hasAttacker = SingletonMonoBehaviour<BattleManager>.Instance.GetAttackCharacterController(x =>
 					x.Character.IsAlive.Value && !x.Character.HasAbnormalState(CharacterAbnormalState.麻痺)).Any();
-				if (tCharaList)
+				if (hasAttacker)
 					yield return SingletonMonoBehaviour<BattleManager>.Instance.StartCoroutine(ActivatingStageGimmick.OnChangePalyerTurn(false, stageGimmickId));
 			}
 		}
