@@ -1118,11 +1118,11 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     // Each state keeps at most one effect instance; a second request while one
                     // exists is ignored.
                     if (_poison != null) return;
-                    effectId = 220021;
+                    effectId = BattleConst.PoisonCharacterEffectId;
                     break;
                 case CharacterAbnormalState.麻痺:
                     if (_paralysis != null) return;
-                    effectId = 220022;
+                    effectId = BattleConst.ParalysisCharacterEffectId;
                     break;
                 default:
                     return;

@@ -37,9 +37,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             var nextValue = Count.Value + count;
 
             // Capped at 999, so a count of 998 plus 5 stays at 999.
-            if (nextValue >= 999)
+            if (nextValue >= BattleConst.MaxComboNum)
             {
-                nextValue = 999;
+                nextValue = BattleConst.MaxComboNum;
             }
 
             if (MaxCount < nextValue)

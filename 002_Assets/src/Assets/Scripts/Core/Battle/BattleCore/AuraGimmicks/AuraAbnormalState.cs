@@ -125,7 +125,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
                         var turn = AuraGimmickMaster.EffectValue != 1 ? 1 : PoisonEffectedTurnForAll;
                         turn += 1;
                         var effectPer = AuraGimmickMaster.EffectValue != 1 ? 0 : 10;
-                        var effectId = AuraGimmickMaster.EffectValue != 1 ? 200022 : 200021;
+                        var effectId = AuraGimmickMaster.EffectValue != 1 ? BattleConst.ParalysisExecutionEffectId : BattleConst.PoisonExecutionEffectId;
 
                         enemies[i].Character.AddAbnormalState(
                             (BattleConstBase.CharacterAbnormalState)AuraGimmickMaster.EffectValue,
@@ -168,7 +168,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.AuraGimmicks
 
                                 var turn = AuraGimmickMaster.EffectValue != 1 ? 1 : PoisonEffectedTurnForAll;
                                 var effectPer = AuraGimmickMaster.EffectValue != 1 ? 0 : 10; 
-                                var effectId = AuraGimmickMaster.EffectValue != 1 ? 200022 : 200021;
+                                var effectId = AuraGimmickMaster.EffectValue != 1 ? BattleConst.ParalysisExecutionEffectId : BattleConst.PoisonExecutionEffectId;
                                 // Harmful states are credited to the enemy side and get the extra
                                 // turn; beneficial ones count as player-side and keep the base
                                 // turn count.

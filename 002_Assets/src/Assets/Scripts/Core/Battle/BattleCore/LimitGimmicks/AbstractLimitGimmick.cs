@@ -165,7 +165,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks
             // entering Boost or SuperBoost.
             if (this.CurrentMode != LimitGimmickModeType.Normal && this.ShouldShowBuffEffect)
             {
-                int buffEffectId = this.CurrentMode == LimitGimmickModeType.Boost ? 600001 : 600002;
+                int buffEffectId = this.CurrentMode == LimitGimmickModeType.Boost ? BattleConst.LimitBoostBuffEffectId : BattleConst.LimitRestStatusBackEffectId;
                 SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(buffEffectId, this.BossController.BasePosition);
                 yield return BattleYielders.WaitForSeconds(3.0f);
                 this.ShouldShowBuffEffect = false;
@@ -330,22 +330,22 @@ namespace Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks
             // KeyNotFoundException.
             var leftWorldPoisition = this._dotRectTransforms[0].transform.position;
             var rampLeftPosition = new Vector3(leftWorldPoisition.x, this._dotRectTransforms[0].transform.position.y);
-            var rampLeft = SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(600003, rampLeftPosition);
+            var rampLeft = SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(BattleConst.LimitRampOrbEffectId, rampLeftPosition);
             // Orbs spawn hidden and are shown by OrbAnimationAsync after their stagger delay.
             rampLeft.gameObject.SetActive(false);
 
             var centerWorldPosition = this._dotRectTransforms[1].transform.position;
             var rampCenterPosition = new Vector3(centerWorldPosition.x, this._dotRectTransforms[1].transform.position.y);
-            var rampCenter = SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(600003, rampCenterPosition);
+            var rampCenter = SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(BattleConst.LimitRampOrbEffectId, rampCenterPosition);
             rampCenter.gameObject.SetActive(false);
 
             var rightWorldPosition = this._dotRectTransforms[2].transform.position;
             var rampRightPosition = new Vector3(rightWorldPosition.x, this._dotRectTransforms[2].transform.position.y);
-            var rampRight = SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(600003, rampRightPosition);
+            var rampRight = SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(BattleConst.LimitRampOrbEffectId, rampRightPosition);
             rampRight.gameObject.SetActive(false);
 
             var bossPosition = MainCameraWorldPositionToUiCameraWorldPosition(this.BossController.BasePosition + new Vector3(0.0f, 0.7f));
-            var textEffectId = limitAttackType == CharacterAttackType.リミットアタック ? 600004 : 600006;
+            var textEffectId = limitAttackType == CharacterAttackType.リミットアタック ? BattleConst.LimitAttackTextEffectId : BattleConst.LimitMaxTextEffectId;
             var text = SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(textEffectId, bossPosition);
             text.gameObject.SetActive(true);
 
@@ -370,8 +370,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks
             {
                 var gaugePosition = this._raidGaugeRectTransform.transform.position;
                 var gaugeOrbPosition = new Vector3(gaugePosition.x, this._raidGaugeRectTransform.transform.position.y);
-                SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(600005, gaugeOrbPosition);
-                var gaugeOrb = SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(600007, gaugeOrbPosition);
+                SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(BattleConst.LimitMaxGaugeEffectId, gaugeOrbPosition);
+                var gaugeOrb = SingletonMonoBehaviour<LimitGimmickSpawner>.Instance.Spawn(BattleConst.LimitGaugeOrbEffectId, gaugeOrbPosition);
                 gaugeOrb.gameObject.SetActive(false);
 
                 var gauge = Observable.FromCoroutine<Unit>(

@@ -218,8 +218,8 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.PhaseChange
 
             // Attack and defence always receive the same value, with the effect id used for both
             // id arguments.
-            this._master.Character.AddAttackPowerBuff(this._master.Character.PlayerType, this.Buff, 1000000, this._effectId, this._effectId);
-            this._master.Character.AddDefenseBuff(this._master.Character.PlayerType, this.Buff, 1000000, this._effectId, this._effectId);
+            this._master.Character.AddAttackPowerBuff(this._master.Character.PlayerType, this.Buff, BattleConst.InfinityTurn, this._effectId, this._effectId);
+            this._master.Character.AddDefenseBuff(this._master.Character.PlayerType, this.Buff, BattleConst.InfinityTurn, this._effectId, this._effectId);
         }
 
         public override IEnumerator SendExecuteTurnChangeRoutine(IObserver<Unit> observer, CancellationToken cancel, BattleConstBase.PlayerType playerType)

@@ -121,7 +121,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Seal
 					.ForEach(x => x.Character.AddAbnormalState(
 						BattleConstBase.CharacterAbnormalState.スキル封印
 						, BattleConstBase.PlayerType.Enemy
-						, 1000000
+						, BattleConst.InfinityTurn
 						, 0
 						, _executionEffectId
 						, _executionEffectId));
@@ -131,7 +131,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Seal
 					.ForEach(x => x.Character.AddAbnormalState(
 						BattleConstBase.CharacterAbnormalState.バースト封印
 						, BattleConstBase.PlayerType.Enemy
-						, 1000000
+						, BattleConst.InfinityTurn
 						, 0
 						, _executionEffectId
 						, _executionEffectId));
@@ -141,7 +141,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.Seal
 					.ForEach(x => x.Character.AddAbnormalState(
 						BattleConstBase.CharacterAbnormalState.沈黙
 						, BattleConstBase.PlayerType.Enemy
-						, 1000000
+						, BattleConst.InfinityTurn
 						, 0
 						, _executionEffectId
 						, _executionEffectId));
