@@ -104,7 +104,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 parameter.AttackPower = attackCharacter.Character.AttackPower.Get();
                 parameter.CurrentHitCount = attackCharacter.BurstAttack.CurrentHitCount;
                 parameter.IsBurstAttack = true;
-                parameter.DamagePercentage = (float)attackMotion.DamagePercentage;
+                parameter.DamagePercentage = attackMotion.DamagePercentage;
                 parameter.IsCritical = distinguishDict[attackMotion.TargetCharacters[i].Character.DeckPosition];
                 parameter.AttackPowerBuff = attackCharacter.Character.AttackPowerBuff;
                 parameter.BurstAttackBuff = attackCharacter.Character.BurstAttackBuff;

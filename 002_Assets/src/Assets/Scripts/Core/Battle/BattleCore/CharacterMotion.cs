@@ -54,7 +54,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             GuardController = CharacterController.ParentObject.GetComponentsInChildren<GuardController>(true).FirstOrDefault();
             if (GuardController == null)
             {
-                GameObject guard = (GameObject)UnityEngine.Object.Instantiate(SingletonMonoBehaviour<GuardBreakSpawner>.Instance.Guard, Vector3.zero, Quaternion.identity);
+                GameObject guard = UnityEngine.Object.Instantiate(SingletonMonoBehaviour<GuardBreakSpawner>.Instance.Guard, Vector3.zero, Quaternion.identity);
                 guard.transform.SetParent(CharacterController.ParentObject.transform);
                 guard.SetActive(false);
                 GuardController = guard.GetComponent<GuardController>();
@@ -246,8 +246,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             var startPosition = CharacterController.transform.parent.position;
             var direction = (targetPosition - CharacterController.transform.parent.position).normalized;
-            var temp = direction * 10f;
-            var endPosition = temp + targetPosition;
+            var endPosition = direction * 10f + targetPosition;
 
             while (currentTime < startTime + 0.6f / 4)
             {
@@ -1132,7 +1131,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             if (SingletonMonoBehaviour<BattleEffectLoader>.Instance.TryGetEffectAsset(effectId, out effect))
             {
                 //状態異常エフェクトの表示
-                var instance = (GameObject)UnityEngine.Object.Instantiate(effect, Vector3.zero, Quaternion.identity);
+                var instance = UnityEngine.Object.Instantiate(effect, Vector3.zero, Quaternion.identity);
                 // Passing worldPositionStays = false makes the effect take the parent's position,
                 // because it was created at the origin.
                 instance.transform.SetParent(CharacterController.transform.parent, false);

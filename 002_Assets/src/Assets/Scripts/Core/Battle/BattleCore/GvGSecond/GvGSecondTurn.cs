@@ -185,7 +185,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGSecond
                     "OK",
                     () =>
                     {
-                        var p = BattleManager.Quest.CreateGvGSecondResultParameter() as GvGSecondRoundBattleResultParameter;
+                        var p = BattleManager.Quest.CreateGvGSecondResultParameter();
                         BattleManager.Quest.OnLoadGvGSecondResult(p);
                     },
                     string.Empty,

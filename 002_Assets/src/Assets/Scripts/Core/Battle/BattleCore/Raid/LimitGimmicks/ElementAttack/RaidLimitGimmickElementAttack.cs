@@ -148,7 +148,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid.LimitGimmicks.ElementAttack
                 AttackPower = AttackPower,
                 CurrentHitCount = CurrentHitCount,
                 IsBurstAttack = false,
-                DamagePercentage = (float)attackMotion.DamagePercentage,
+                DamagePercentage = attackMotion.DamagePercentage,
                 IsCritical = false,
                 AttackPowerBuff = AttackPowerBuff,
                 AttackFrameCount = Time.frameCount,
