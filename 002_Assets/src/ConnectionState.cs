@@ -13,6 +13,6 @@ public enum ConnectionState
 	/// <summary>Used to prevent redundant calls to disconnect.</summary>
 	Disconnecting,
 
-	/// <summary>A state Unity can have between scenes (when reloading the game, which you should avoid). See issue #7.</summary>
+	/// <summary>A state Unity can have between scenes (when reloading the game, which you should avoid).</summary>
 	InitializingApplication
 }
