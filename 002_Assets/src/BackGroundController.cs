@@ -203,7 +203,7 @@ public class BackGroundController : SingletonMonoBehaviour<BackGroundController>
         while (currentTime < startTime + 0.2f)
         {
             var percentage = (currentTime - startTime) / 0.2f;
-            var alpha = easingFunction.Calculate(0f, endAlpha, percentage);
+            var alpha = easingFunction.Calculate(HideAlpha, endAlpha, percentage);
             spriteRender.color = new Color(color.r, color.g, color.b, alpha);
             currentTime += Time.deltaTime;
             yield return null;
@@ -225,13 +225,13 @@ public class BackGroundController : SingletonMonoBehaviour<BackGroundController>
             var percentage = (currentTime - startTime) / 0.2f;
             // Always eases from 1 to 0, whatever the current alpha, so a partly faded object jumps
             // to full first.
-            var alpha = easingFunction.Calculate(1f, 0f, percentage);
+            var alpha = easingFunction.Calculate(ShowAlpha, HideAlpha, percentage);
             spriteRender.color = new Color(color.r, color.g, color.b, alpha);
             currentTime += Time.deltaTime;
             yield return null;
         }
 
-        spriteRender.color = new Color(color.r, color.g, color.b, 0f);
+        spriteRender.color = new Color(color.r, color.g, color.b, HideAlpha);
         colorObject.SetActive(false);
     }
 }
