@@ -29,9 +29,9 @@ public class CharacterExchangeItemPrefabController : MonoBehaviour
     private void Start()
     {
         // アイテム設定
-        var temp = Instantiate(ItemPrefab);
-        temp.transform.SetParent(ItemPrefabParent, false);
-        _itemPrefabController = temp.GetComponent<ItemPrefabController>();
+        var itemObject = Instantiate(ItemPrefab);
+        itemObject.transform.SetParent(ItemPrefabParent, false);
+        _itemPrefabController = itemObject.GetComponent<ItemPrefabController>();
     }
 
     /// <summary>

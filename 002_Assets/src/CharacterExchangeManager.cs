@@ -187,8 +187,8 @@ public partial class CharacterExchangeManager : SingletonMonoBehaviour<Character
             {
                 var selectedCharacter =
                     SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.First(x => x.Id == data.Id);
-                var index2 = SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.IndexOf(selectedCharacter);
-                controller.SetSelectIcon(index2 + 1);
+                var selectedIndex = SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.IndexOf(selectedCharacter);
+                controller.SetSelectIcon(selectedIndex + 1);
             }
         }
     }

@@ -529,7 +529,7 @@ public class FusionAnimationController : MonoBehaviour
     /// </summary>
     private IEnumerator HideConfirmCoroutine(IObserver<Unit> observer, CancellationToken cancel, AnimationType animationType)
     {
-        var function2 = EasingFunctionFactory.Create(EaseType.Linear);
+        var fadeOutFunction = EasingFunctionFactory.Create(EaseType.Linear);
         var startTime = Time.time;
         var currentTime = Time.time;
         FusionConfirmPrefabCanvasGroup.alpha = 1;
@@ -538,7 +538,7 @@ public class FusionAnimationController : MonoBehaviour
             if (cancel.IsCancellationRequested) yield break;
 
             var percentage = (currentTime - startTime) / AnimationSpeedConfirm;
-            var alpha = function2.Calculate(1, 0, percentage);
+            var alpha = fadeOutFunction.Calculate(1, 0, percentage);
             if (FusionConfirmPrefabCanvasGroup == null) yield break;
             FusionConfirmPrefabCanvasGroup.alpha = alpha;
             currentTime += Time.deltaTime;
@@ -574,7 +574,7 @@ public class FusionAnimationController : MonoBehaviour
 
 
         //退避してたパネルを表示
-        var function2_2 = EasingFunctionFactory.Create(EaseType.Linear);
+        var fadeInFunction = EasingFunctionFactory.Create(EaseType.Linear);
         startTime = Time.time;
         currentTime = Time.time;
         var targetCanvas = animationType == AnimationType.Fusion
@@ -587,7 +587,7 @@ public class FusionAnimationController : MonoBehaviour
             if (cancel.IsCancellationRequested) yield break;
 
             var percentage = (currentTime - startTime) / AnimationSpeedConfirm;
-            var alpha = function2_2.Calculate(0, 1, percentage);
+            var alpha = fadeInFunction.Calculate(0, 1, percentage);
             if (targetCanvas.Any(x => x == null)) yield break;
             targetCanvas.ForEach(x => x.alpha = alpha);
             currentTime += Time.deltaTime;

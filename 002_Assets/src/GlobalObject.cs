@@ -336,13 +336,13 @@ public class GlobalObject : SingletonMonoBehaviour<GlobalObject> {
 	/// </summary>
 	public CharacterIconGroupingStruct[] PaginateAndGroupSkillCharacters(int pageSize, int currentPage, long[] targetIds = null)
 	{
-		var c = GetSortedBySkillCharacters();
+		var sortedCharacters = GetSortedBySkillCharacters();
 
 		// Contains on an array is a linear scan, so the cost grows with the number of target ids
 		// times the number of characters.
-		var m = targetIds != null ? c.Where(x => targetIds.Contains(x.Id)).ToArray() : c;
+		var targetCharacters = targetIds != null ? sortedCharacters.Where(x => targetIds.Contains(x.Id)).ToArray() : sortedCharacters;
 
-		return m
+		return targetCharacters
 				.Paginate(pageSize, currentPage)
 				.GroupBy(x => Tuple.Create(x.CharacterMasterDto.SkillMasterDto.DispOrder, x.CharacterMasterDto.SkillMasterDto.Name))
 				.Select(x =>
@@ -405,13 +405,13 @@ public class GlobalObject : SingletonMonoBehaviour<GlobalObject> {
 
 	public CharacterIconGroupingStruct[] PaginateAndGroupPassiveSkillCharacters(int pageSize, int currentPage, long[] targetIds = null)
 	{
-		var c = GetSortedByPassiveSkillCharacters();
+		var sortedCharacters = GetSortedByPassiveSkillCharacters();
 
 		// The id filter matches on the underlying character, so both entries of a two-skill
 		// character are kept.
-		var m = targetIds != null ? c.Where(x => targetIds.Contains(x.EquipCharacter.Id)).ToArray() : c;
+		var targetCharacters = targetIds != null ? sortedCharacters.Where(x => targetIds.Contains(x.EquipCharacter.Id)).ToArray() : sortedCharacters;
 
-		return m
+		return targetCharacters
 				.Paginate(pageSize, currentPage)
 				.GroupBy(x => Tuple.Create(x.PassiveSkillMaster.DispOrder, x.PassiveSkillMaster.Name))
 				.Select(x =>

@@ -247,10 +247,10 @@ public class GvGSecondRoundHeaderPrefabController : MonoBehaviour
             // The percents grow from 1x to 2x while the group fades out. EaseInOutBack can
             // overshoot past either end during the change.
             var value = easingFunction.Calculate(1f, 2f, percentage);
-            var value2 = easingFunction.Calculate(1f, 0f, percentage);
+            var alpha = easingFunction.Calculate(1f, 0f, percentage);
             PlayerPercentage.transform.localScale = new Vector3(value, value);
             EnemyPercentage.transform.localScale = new Vector3(value, value);
-            Percentage.alpha = value2;
+            Percentage.alpha = alpha;
             currentTime += Time.deltaTime;
             yield return null;
         }
@@ -277,9 +277,9 @@ public class GvGSecondRoundHeaderPrefabController : MonoBehaviour
         {
             var percentage = (currentTime - startTime) / AnimationTime;
             var value = easingFunction.Calculate(fromSlider, toSlider, percentage);
-            var value2 = easingFunction.Calculate(_fromEnemyHolyPoint, _toEnemyHolyPoint, percentage);
+            var enemyHolyPoint = easingFunction.Calculate(_fromEnemyHolyPoint, _toEnemyHolyPoint, percentage);
             PowerSlider.maxValue = value;
-            PowerSlider.value = value2;
+            PowerSlider.value = enemyHolyPoint;
             currentTime += Time.deltaTime;
             yield return null;
         }
