@@ -449,9 +449,7 @@ public class GlobalObject : SingletonMonoBehaviour<GlobalObject> {
         if (!ids.Any()) return;
 
         // Every entry whose Id is in ids is removed. Ids that are not present are ignored.
-        var with = UserEquipCharacters.Where(x => !ids.Contains(x.Id)).ToArray();
-
-        UserEquipCharacters = with;
+        UserEquipCharacters = UserEquipCharacters.Where(x => !ids.Contains(x.Id)).ToArray();
     }
 
     /// <summary>所持キャラを現在の並び順でソートする</summary>

@@ -69,13 +69,12 @@ public class GvGWarSituationPrefabController : MonoBehaviour
     public void SetSecondRound(TeamGvGDto dto, GvGStatus status)
     {
         // 本戦は順位を決める方式ではないので、順位はなし。勝敗を表示
-        var isTrue = true;
         RibbonText.text = "本戦の聖戦pt";
         TotalPointText.text = string.Format("{0}pt", dto.UserGvGDtos.Sum(x => x.SecondHolyPoint));
 
         // IsWonInSecondRound is nullable. Null falls through to the qualifying result, and an
         // empty label is shown when that is also not false.
-        if (dto.IsWonInSecondRound == isTrue)
+        if (dto.IsWonInSecondRound == true)
         {
             RankText.text = "勝利";
         }
