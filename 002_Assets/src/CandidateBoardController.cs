@@ -46,11 +46,11 @@ public partial class CandidateBoardController : MonoBehaviour
         // returning early is enough.
         if (!isMaster)
         {
-            canvasGroup.alpha = 0.5f;
+            canvasGroup.alpha = ClientConst.DisabledAlpha;
             CancelRecruitmentButton.enabled = false;
             return;
         }
-        canvasGroup.alpha = 1f;
+        canvasGroup.alpha = ClientConst.EnabledAlpha;
         CancelRecruitmentButton.enabled = true;
 
         CancelRecruitmentButton.OnClickResistOverlapAction(() =>

@@ -397,13 +397,13 @@ public partial class CharacterExchangeManager : SingletonMonoBehaviour<Character
         {
             _blinkButtonController.StartAnimation();
             ExchangeButton.enabled = true;
-            _exchangeButtonCanvasGroup.alpha = 1;
+            _exchangeButtonCanvasGroup.alpha = ClientConst.EnabledAlpha;
         }
         else
         {
             _blinkButtonController.StopAnimation();
             ExchangeButton.enabled = false;
-            _exchangeButtonCanvasGroup.alpha = 0.5f;
+            _exchangeButtonCanvasGroup.alpha = ClientConst.DisabledAlpha;
         }
     }
 

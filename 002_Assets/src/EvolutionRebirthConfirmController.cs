@@ -197,12 +197,12 @@ public partial class EvolutionRebirthConfirmController : MonoBehaviour
         if (controller.CanExecute)
         {
             blink.StartAnimation();
-            canvasGroup.alpha = 1f;
+            canvasGroup.alpha = ClientConst.EnabledAlpha;
         }
         else
         {
             blink.StopAnimation();
-            canvasGroup.alpha = 0.5f;
+            canvasGroup.alpha = ClientConst.DisabledAlpha;
         }
 
         this.ExecuteButton.enabled = controller.CanExecute;

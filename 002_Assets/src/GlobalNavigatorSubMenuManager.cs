@@ -321,10 +321,10 @@ public class GlobalNavigatorSubMenuManager : SingletonMonoBehaviour<GlobalNaviga
 		ShopDiamondButton.enabled = isOpenShop;
 		// A closed shop or gacha button is shown at half opacity. A CanvasGroup is added if the
 		// object has none.
-		ShopDiamondButton.gameObject.GetOrAddComponent<CanvasGroup>().alpha = isOpenShop ? 1f : 0.5f;
+		ShopDiamondButton.gameObject.GetOrAddComponent<CanvasGroup>().alpha = isOpenShop ? ClientConst.EnabledAlpha : ClientConst.DisabledAlpha;
 
 		DiamondGachaButton.enabled = isOpenGacha;
-		DiamondGachaButton.gameObject.GetOrAddComponent<CanvasGroup>().alpha = isOpenGacha ? 1f : 0.5f;
+		DiamondGachaButton.gameObject.GetOrAddComponent<CanvasGroup>().alpha = isOpenGacha ? ClientConst.EnabledAlpha : ClientConst.DisabledAlpha;
 
 		ShopLimitedButton.enabled = isOpenLimitedShop;
 		// Closed buttons are tinted grey (100 of 255 per channel) instead of faded. An Image is

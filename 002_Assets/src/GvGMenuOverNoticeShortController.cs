@@ -1,4 +1,5 @@
 using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using System.Linq;
@@ -34,7 +35,7 @@ public class GvGMenuOverNoticeShortController : NoticeShortController
         {
             WarSituationButton.interactable = false;
             // A CanvasGroup is added when absent so the dimming works on any button prefab.
-            WarSituationButton.gameObject.GetOrAddComponent<CanvasGroup>().alpha = 0.5f;
+            WarSituationButton.gameObject.GetOrAddComponent<CanvasGroup>().alpha = ClientConst.DisabledAlpha;
         }
 
         if (// 最終報酬受取済み以外の時
@@ -44,7 +45,7 @@ public class GvGMenuOverNoticeShortController : NoticeShortController
             !SingletonMonoBehaviour<UIGvGTopManager>.Instance.TopDto.GvGTeamInfoDtos.Any())
         {
             SanctuaryButton.interactable = false;
-            SanctuaryButton.gameObject.GetOrAddComponent<CanvasGroup>().alpha = 0.5f;
+            SanctuaryButton.gameObject.GetOrAddComponent<CanvasGroup>().alpha = ClientConst.DisabledAlpha;
         }
 
         CreateComplete();
@@ -64,7 +65,7 @@ public class GvGMenuOverNoticeShortController : NoticeShortController
         if (SingletonMonoBehaviour<UIGvGTopManager>.Instance.IsJoinCurrentGvG == false)
         {
             WarSituationButton.interactable = false;
-            WarSituationButton.gameObject.GetOrAddComponent<CanvasGroup>().alpha = 0.5f;
+            WarSituationButton.gameObject.GetOrAddComponent<CanvasGroup>().alpha = ClientConst.DisabledAlpha;
         }
 
         CreateComplete();

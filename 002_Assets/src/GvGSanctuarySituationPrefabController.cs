@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Assets.Scripts.Core;
 using Assets.Scripts.Extensions;
 using static Burst.Shared.Common.AppCode;
 using Burst.Shared.Dto.GvG;
@@ -101,7 +102,7 @@ public class GvGSanctuarySituationPrefabController : MonoBehaviour
             Button.interactable = false;
             // Added only when absent, so repeated Set calls reuse one CanvasGroup; the alpha is
             // never restored to 1 by this class.
-            gameObject.GetOrAddComponent<CanvasGroup>().alpha = 0.5f;
+            gameObject.GetOrAddComponent<CanvasGroup>().alpha = ClientConst.DisabledAlpha;
 
             TextPanels[0].SetActive(false);
             TextPanels[1].SetActive(true);
@@ -158,7 +159,7 @@ public class GvGSanctuarySituationPrefabController : MonoBehaviour
                 {
                     // ボタンを押せない状態に
                     Button.interactable = false;
-                    gameObject.GetOrAddComponent<CanvasGroup>().alpha = 0.5f;
+                    gameObject.GetOrAddComponent<CanvasGroup>().alpha = ClientConst.DisabledAlpha;
                 }
 
                 break;

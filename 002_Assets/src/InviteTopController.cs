@@ -2,6 +2,7 @@ using System.Collections;
 using System.Linq;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
 using Assets.Scripts.Extensions;
 using Burst.Shared.Dto.Invite;
 using Prime31;
@@ -79,7 +80,7 @@ public partial class InviteTopController : MonoBehaviour
         else
         {
             var canvasGroup = InvitedListButton.GetComponent<CanvasGroup>();
-            canvasGroup.alpha = 0.5f;
+            canvasGroup.alpha = ClientConst.DisabledAlpha;
             InvitedListButton.enabled = false;
         }
         
@@ -98,7 +99,7 @@ public partial class InviteTopController : MonoBehaviour
 		if (!result.AlreadyInputed)
 		{
 			var canvasGroup = InputCodeButton.GetComponent<CanvasGroup>();
-			canvasGroup.alpha = 1f;
+			canvasGroup.alpha = ClientConst.EnabledAlpha;
 			InputCodeButton.enabled = true;
 
 			InputCodeButton.OnClickResistOverlapAction(() =>
