@@ -32,7 +32,7 @@ public partial class CandidateBoardController : MonoBehaviour
         get
         {
             var maxCount = _candidates.Length;
-            return maxCount % 20 != 0 ? (maxCount / 20) + 1 : maxCount / 20;
+            return maxCount % ClientConst.ScrollViewPageSize != 0 ? (maxCount / ClientConst.ScrollViewPageSize) + 1 : maxCount / ClientConst.ScrollViewPageSize;
         }
     }
 
@@ -147,9 +147,9 @@ public partial class CandidateBoardController : MonoBehaviour
         // Zero or one page uses a plain vertical list; more pages use the pager with the
         // wrap-around arrows.
         if (UIScrollViewController.MaxPage <= 1)
-            yield return StartCoroutine(UIScrollViewController.CreateScrollView(_candidates.Paginate(20, UIScrollViewController.CurrentPage), CandidatePrefab, SetDataToScrollView, ScrollViewType.Vertical));
+            yield return StartCoroutine(UIScrollViewController.CreateScrollView(_candidates.Paginate(ClientConst.ScrollViewPageSize, UIScrollViewController.CurrentPage), CandidatePrefab, SetDataToScrollView, ScrollViewType.Vertical));
         else
-            yield return StartCoroutine(UIScrollViewController.CreateScrollView(_candidates.Paginate(20, UIScrollViewController.CurrentPage), CandidatePrefab, SetDataToScrollView, ScrollViewType.VerticalPager, MoveLeft, MoveRight));
+            yield return StartCoroutine(UIScrollViewController.CreateScrollView(_candidates.Paginate(ClientConst.ScrollViewPageSize, UIScrollViewController.CurrentPage), CandidatePrefab, SetDataToScrollView, ScrollViewType.VerticalPager, MoveLeft, MoveRight));
     }
 
 }

@@ -226,13 +226,13 @@ public partial class CharacterExchangeManager : SingletonMonoBehaviour<Character
         if (_maxPage <= 1)
         {
             yield return StartCoroutine(CharacterScrollView.CreateScrollView(
-                _canExchangeCharacters.Paginate(50, _currentPage), CharacterIconPrefab, SetCharacterDataToScrollView,
+                _canExchangeCharacters.Paginate(ClientConst.ScrollViewCharacterPageSize, _currentPage), CharacterIconPrefab, SetCharacterDataToScrollView,
                 ScrollViewType.Vertical));
         }
         else
         {
             yield return StartCoroutine(CharacterScrollView.CreateScrollView(
-                _canExchangeCharacters.Paginate(50, _currentPage), CharacterIconPrefab, SetCharacterDataToScrollView,
+                _canExchangeCharacters.Paginate(ClientConst.ScrollViewCharacterPageSize, _currentPage), CharacterIconPrefab, SetCharacterDataToScrollView,
                 ScrollViewType.VerticalPager, MoveLeft, MoveRight));
         }
     }
@@ -274,7 +274,7 @@ public partial class CharacterExchangeManager : SingletonMonoBehaviour<Character
         var targetCount = _canExchangeCharacters.Count();
         // Ceiling division into pages of 50: 120 candidates give 120 / 50 + 1 = 3 pages, 100 give
         // exactly 2, and 0 give 0 pages.
-        _maxPage = targetCount % 50 != 0 ? targetCount / 50 + 1 : targetCount / 50;
+        _maxPage = targetCount % ClientConst.ScrollViewCharacterPageSize != 0 ? targetCount / ClientConst.ScrollViewCharacterPageSize + 1 : targetCount / ClientConst.ScrollViewCharacterPageSize;
         // A single page pins the page to 1; otherwise the current page is kept, so a rebuild after
         // paging or a detail view stays where the player was.
         _currentPage = _maxPage == 1 ? 1 : _currentPage;

@@ -111,8 +111,8 @@ public class CharacterScrollViewPrefabController : MonoBehaviour
     public CharacterIconGroupingStruct[] GetGroupingDataByCurrentPage(int currentPage, long[] targetIds = null)
     {
         return SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.Value != SortDisplay.スキル
-            ? SingletonMonoBehaviour<GlobalObject>.Instance.PaginateAndGroupPassiveSkillCharacters(50, currentPage, targetIds)
-            : SingletonMonoBehaviour<GlobalObject>.Instance.PaginateAndGroupSkillCharacters(50, currentPage, targetIds);
+            ? SingletonMonoBehaviour<GlobalObject>.Instance.PaginateAndGroupPassiveSkillCharacters(ClientConst.ScrollViewCharacterPageSize, currentPage, targetIds)
+            : SingletonMonoBehaviour<GlobalObject>.Instance.PaginateAndGroupSkillCharacters(ClientConst.ScrollViewCharacterPageSize, currentPage, targetIds);
     }
 
     public void AddCharacterIconParentController(int index, CharacterIconGroupingPrefabController parent)
@@ -171,9 +171,9 @@ public class CharacterScrollViewPrefabController : MonoBehaviour
 
         var count = TrimedCharacters.Count() + extraCount;
 
-        return count % 50 != 0
-            ? count / 50 + 1 // 端数あり
-            : count / 50; // 端数なし
+        return count % ClientConst.ScrollViewCharacterPageSize != 0
+            ? count / ClientConst.ScrollViewCharacterPageSize + 1 // 端数あり
+            : count / ClientConst.ScrollViewCharacterPageSize; // 端数なし
     }
 
     /// <summary>
@@ -209,8 +209,8 @@ public class CharacterScrollViewPrefabController : MonoBehaviour
                 .IndexOf(x => SingletonMonoBehaviour<GlobalObject>.Instance.ContinueFusionEquipId != null && x.Id == SingletonMonoBehaviour<GlobalObject>.Instance.ContinueFusionEquipId.Value);
         }
 
-        return indexOfTarget >= 50
-            ? indexOfTarget / 50 + 1
+        return indexOfTarget >= ClientConst.ScrollViewCharacterPageSize
+            ? indexOfTarget / ClientConst.ScrollViewCharacterPageSize + 1
             : 1;
     }
 }
