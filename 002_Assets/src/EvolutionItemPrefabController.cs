@@ -6,6 +6,7 @@ using UniRx;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using Assets.Scripts.Core;
 using Assets.Scripts.Components.Common;
 using UnityEngine.SceneManagement;
 
@@ -182,7 +183,7 @@ public partial class EvolutionItemPrefabController : MonoBehaviour, IPointerDown
     {
         // A long press fires 0.5s of real time after the press. Real time is used so that the
         // delay is not affected by timeScale.
-        _raiseTime = Time.realtimeSinceStartup + 0.5f;
+        _raiseTime = Time.realtimeSinceStartup + ClientConst.LongTapTime;
     }
 
     void IPointerUpHandler.OnPointerUp(PointerEventData eventData)
