@@ -13,6 +13,7 @@ using Time = UnityEngine.Time;
 using Burst.Shared.Dto.Common;
 using Assets.Scripts.Core.Battle.BattleCore.Yielder;
 using Assets.Scripts.Core.Battle.BattleCore;
+using Assets.Scripts.Core;
 using Burst.Shared.Dto.Battle.Const;
 
 public partial class BattleTutorialStateManager : SingletonMonoBehaviour<BattleTutorialStateManager>
@@ -344,10 +345,10 @@ public partial class BattleTutorialStateManager : SingletonMonoBehaviour<BattleT
                     // 0以下になるなら、0になる様にする
                     burstPoint = 0;
                 }
-                else if (burstGauge.BurstPoint.Value + addBurstPoint >= 100)
+                else if (burstGauge.BurstPoint.Value + addBurstPoint >= BattleConst.MaxBurstGauge)
                 {
                     // 100以上になるなら、100になる様にして次へ
-                    burstPoint = 100;
+                    burstPoint = BattleConst.MaxBurstGauge;
                     // Reaching 100 is the only thing that moves the tutorial past the first-fill
                     // wait. The clamp also keeps the value from going above 100.
                     UpdateCheckPoint(BattleTutorialState.バーストゲージ一回目満タン);
@@ -368,7 +369,7 @@ public partial class BattleTutorialStateManager : SingletonMonoBehaviour<BattleT
             {
                 // During the second-fill steps the gauge is pinned at 100 whatever the amount, so
                 // the second burst attack is always available.
-                burstPoint = 100;
+                burstPoint = BattleConst.MaxBurstGauge;
                 return true;
             }
             default:
