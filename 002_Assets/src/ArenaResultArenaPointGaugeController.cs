@@ -3,6 +3,7 @@ using System.Collections;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core.EasingFunctions;
 using Assets.Scripts.Extensions;
+using Burst.Shared.Common;
 using UniRx;
 using UnityEngine;
 using UnityEngine.UI;
@@ -60,10 +61,10 @@ public class ArenaResultArenaPointGaugeController : MonoBehaviour
     {
         ArenaRankText.text = afterExp.Name;
         // Points run from 0 to 100, mapped to fillAmount 0 to 1.
-        SetGaugeValue(isArenaRankUp ? 0 : 100);
-        SetCurrentArenaPoint(isArenaRankUp ? 0 : 100);
+        SetGaugeValue(isArenaRankUp ? 0 : AppCode.ArenaPointByRankRange);
+        SetCurrentArenaPoint(isArenaRankUp ? 0 : AppCode.ArenaPointByRankRange);
         SetAddArenaPointTitle(isArenaRankUp, true);
-        SetAddArenaPoint(!isArenaRankUp ? afterExp.Exp - 100 : afterExp.Exp, isArenaRankUp, true);
+        SetAddArenaPoint(!isArenaRankUp ? afterExp.Exp - AppCode.ArenaPointByRankRange : afterExp.Exp, isArenaRankUp, true);
     }
 
     private float GetPointPositionY()
@@ -85,7 +86,7 @@ public class ArenaResultArenaPointGaugeController : MonoBehaviour
         }
 
         // Float division, so 45 gives a fill of 0.45.
-        Gauge.fillAmount = arenaPoint / 100;
+        Gauge.fillAmount = arenaPoint / AppCode.ArenaPointByRankRange;
     }
 
     private void SetCurrentArenaPoint(int currentArenaPoint)
@@ -161,7 +162,7 @@ public class ArenaResultArenaPointGaugeController : MonoBehaviour
 
             // The start value is read from the gauge itself, so a previous setter decides where
             // the animation begins.
-            var fromValue = Gauge.fillAmount * 100f;
+            var fromValue = Gauge.fillAmount * AppCode.ArenaPointByRankRange;
             var toValue = toPoint;
 
             while (currentTime < startTime + AnimationTime)

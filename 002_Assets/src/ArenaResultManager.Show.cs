@@ -1,5 +1,6 @@
 using System.Collections;
 using Assets.Scripts.EnumValues;
+using Burst.Shared.Common;
 using UniRx;
 
 public partial class ArenaResultManager
@@ -26,14 +27,14 @@ public partial class ArenaResultManager
         var rawAddArenaPoint = _arenaResultDto.RawAddArenaPoint;
 
         // ゲージはランク内の0から100まで
-        var toPoint = UnityEngine.Mathf.Clamp(before.Exp + rawAddArenaPoint, 0, 100);
+        var toPoint = UnityEngine.Mathf.Clamp(before.Exp + rawAddArenaPoint, 0, AppCode.ArenaPointByRankRange);
         yield return MoveArenaPoint(before.Exp, toPoint, rawAddArenaPoint, rawAddArenaPoint - (toPoint - before.Exp));
 
         if (before.Level != after.Level)
         {
             var isArenaRankUp = before.Level < after.Level;
             ArenaResultArenaPointGauge.SetRankUpDownData(isArenaRankUp, after, rawAddArenaPoint);
-            var fromPoint = isArenaRankUp ? 0 : 100;
+            var fromPoint = isArenaRankUp ? 0 : AppCode.ArenaPointByRankRange;
             yield return MoveArenaPoint(fromPoint, after.Exp, after.Exp - fromPoint, 0);
         }
 
