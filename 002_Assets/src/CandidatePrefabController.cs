@@ -84,7 +84,7 @@ public partial class CandidatePrefabController : MonoBehaviour
         UnityAction onClickAction = null;
         // At five or more members the OK button moves to the member list scene; below that it has
         // no action.
-        if (SingletonMonoBehaviour<RecruitmentBoardManager>.Instance.SelfTeamMemberCount >= 5)
+        if (SingletonMonoBehaviour<RecruitmentBoardManager>.Instance.SelfTeamMemberCount >= AppCode.MaxTeamMember)
         {
             onClickAction = () => SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("TeamMemberScene");
 
