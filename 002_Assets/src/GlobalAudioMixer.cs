@@ -1,4 +1,5 @@
 using Assets.Scripts.Core.ClientCache;
+using Assets.Scripts.Core;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Extensions;
 using UnityEngine;
@@ -32,7 +33,7 @@ public class GlobalAudioMixer : SingletonMonoBehaviour<GlobalAudioMixer>
         {
             // The values are in decibels; without a saved value, BGM defaults to -8 dB.
             return PlayerPrefs.HasKey(PlayerPrefsKey.SettingBgmVolume) ?
-                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingBgmVolume) : -8;
+                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingBgmVolume) : ClientConst.DefaultBgmVolume;
         }
         set
         {
@@ -48,7 +49,7 @@ public class GlobalAudioMixer : SingletonMonoBehaviour<GlobalAudioMixer>
         get
         {
             return PlayerPrefs.HasKey(PlayerPrefsKey.SettingSeVolume) ?
-                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingSeVolume) : -10;
+                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingSeVolume) : ClientConst.DefaultSeVolume;
         }
         set
         {
@@ -62,7 +63,7 @@ public class GlobalAudioMixer : SingletonMonoBehaviour<GlobalAudioMixer>
         get
         {
             return PlayerPrefs.HasKey(PlayerPrefsKey.SettingVoiceVolume) ?
-                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingVoiceVolume) : -6;
+                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingVoiceVolume) : ClientConst.DefaultVoiceVolume;
         }
         set
         {
@@ -76,7 +77,7 @@ public class GlobalAudioMixer : SingletonMonoBehaviour<GlobalAudioMixer>
         get
         {
             return PlayerPrefs.HasKey(PlayerPrefsKey.SettingBattleSeVolume) ?
-                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingBattleSeVolume) : -10;
+                PlayerPrefs.GetFloat(PlayerPrefsKey.SettingBattleSeVolume) : ClientConst.DefaultBattleSeVolume;
         }
         set
         {
