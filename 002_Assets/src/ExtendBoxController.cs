@@ -80,7 +80,7 @@ String.Join(Environment.NewLine, "キャラクターBOXが最大のため、", "
         if (!CheckDiamond()) return;
         // The cap check runs on the client before the request, e.g. a limit of 500 would become
         // 505 and is refused; the server can still answer Box最大の超過.
-        if (SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.MaxCharacterCount + 5 > 500)
+        if (SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.MaxCharacterCount + AppCode.ExtendBoxNum > AppCode.MaxCharacterCount)
         {
             NoticeManager.Instance.CreateNoticeShort("キャラクターBOX最大",
 String.Join(Environment.NewLine, "キャラクターBOXが最大のため、", "これ以上増やすことはできません。"), "OK", null);
