@@ -402,7 +402,7 @@ public class BattleApiController : MonoBehaviour
             {
                 // Friend points from a solo helper are added to GachaPoint, capped at 99999999;
                 // for example 99999990 + 20 stores 99999999.
-                SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint = (99999999 >= SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint + parameter.Helper.FriendPoint) ? SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint + parameter.Helper.FriendPoint : 99999999;
+                SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint = (MaxGachaPoint >= SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint + parameter.Helper.FriendPoint) ? SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint + parameter.Helper.FriendPoint : MaxGachaPoint;
             }
 
             // Non-host members of a multiplayer quest also reach this branch.
