@@ -428,7 +428,7 @@ public class BattleEffectLoader : SingletonMonoBehaviour<BattleEffectLoader>
             if (retryCount > 0)
             {
                 // リトライするときはリトライ回数の2乗秒待つ
-                float waitSeconds = Mathf.Pow(retryCount, 2) * 1.0f;
+                float waitSeconds = Mathf.Pow(retryCount, 2) * BattleAssetBundleLoader.RetryInterval;
                 // Backoff grows with the square of the retry count: 1, 4 and 9 seconds before the
                 // second, third and fourth attempts.
                 yield return BattleYielders.WaitForSeconds(waitSeconds);
@@ -478,7 +478,7 @@ public class BattleEffectLoader : SingletonMonoBehaviour<BattleEffectLoader>
             // After four failed attempts (retryCount reaches 4) the loop stops retrying on its own
             // and waits for the retry prompt, which resets retryCount to 0 so the backoff starts
             // over.
-            if (retryCount > 3)
+            if (retryCount > BattleAssetBundleLoader.MaxRetryCount)
             {
                 bool isClicked = false;
 

@@ -366,7 +366,7 @@ public class CharacterLoader : SingletonMonoBehaviour<CharacterLoader>
                 {
                     // Linear backoff is not used here: the wait grows with the square of the
                     // failure count, so the 1st, 2nd and 3rd retries wait 1, 4 and 9 seconds.
-                    var waitSeconds = Mathf.Pow(retryCount, 2) * 1.0f;
+                    var waitSeconds = Mathf.Pow(retryCount, 2) * BattleAssetBundleLoader.RetryInterval;
                     yield return BattleYielders.WaitForSeconds(waitSeconds);
                 }
                 yield return StartCoroutine(BattleAssetBundleLoader.Load<GameObject>(targetAssetBundleStructs, prefab =>
@@ -396,7 +396,7 @@ public class CharacterLoader : SingletonMonoBehaviour<CharacterLoader>
                 // Up to three failures are retried automatically. The fourth failure falls through
                 // to the notice loop, and with a 16-second wait before each of its retries, it
                 // comes after about 14 seconds of waiting.
-                if (retryCount <= 3)
+                if (retryCount <= BattleAssetBundleLoader.MaxRetryCount)
                 {
                     continue;
                 }
@@ -465,7 +465,7 @@ public class CharacterLoader : SingletonMonoBehaviour<CharacterLoader>
             {
                 if (retryCount > 0)
                 {
-                    var waitSeconds = Mathf.Pow(retryCount, 2) * 1.0f;
+                    var waitSeconds = Mathf.Pow(retryCount, 2) * BattleAssetBundleLoader.RetryInterval;
                     yield return BattleYielders.WaitForSeconds(waitSeconds);
                 }
 
@@ -500,7 +500,7 @@ public class CharacterLoader : SingletonMonoBehaviour<CharacterLoader>
                     isSucceed = false;
                 }));
 
-                if (retryCount <= 3)
+                if (retryCount <= BattleAssetBundleLoader.MaxRetryCount)
                 {
                     continue;
                 }
@@ -576,7 +576,7 @@ public class CharacterLoader : SingletonMonoBehaviour<CharacterLoader>
             {
                 if (retryCount > 0)
                 {
-                    var waitSeconds = Mathf.Pow(retryCount, 2) * 1.0f;
+                    var waitSeconds = Mathf.Pow(retryCount, 2) * BattleAssetBundleLoader.RetryInterval;
                     yield return BattleYielders.WaitForSeconds(waitSeconds);
                 }
 
@@ -599,7 +599,7 @@ public class CharacterLoader : SingletonMonoBehaviour<CharacterLoader>
                     isSucceed = false;
                 }));
 
-                if (retryCount <= 3)
+                if (retryCount <= BattleAssetBundleLoader.MaxRetryCount)
                 {
                     continue;
                 }
