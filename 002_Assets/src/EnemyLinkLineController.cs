@@ -103,7 +103,7 @@ public class EnemyLinkLineController : MonoBehaviour
 		// The fixed sortingOrder 102 is applied to every line regardless of the sorting layer
 		// chosen above.
 		SelfLineRenderer.sortingOrder = 102;
-		SelfLineRenderer.SetWidth(2f, 2f);
+		SelfLineRenderer.SetWidth(LineWidth, LineWidth);
 		SelfLineRenderer.SetColors(_lineColors[GimmickEffectType], _lineColors[GimmickEffectType]);
 		SelfLineRenderer.SetVertexCount(2);
 		// Starts the material cycle timer so the first material switch happens at least three
@@ -140,7 +140,7 @@ public class EnemyLinkLineController : MonoBehaviour
 	{
 		// Advances one material every three frames, wrapping to 0. With 4 materials, the index
 		// goes 0,1,2,3,0.
-		if (Time.frameCount - _lastFrameCount < 3 || SingletonMonoBehaviour<StageGimmickSpawner>.Instance.LinkLineMaterials == null)
+		if (Time.frameCount - _lastFrameCount < ChangeMaterialFrameCount || SingletonMonoBehaviour<StageGimmickSpawner>.Instance.LinkLineMaterials == null)
 		{
 			return;
 		}
@@ -177,9 +177,9 @@ public class EnemyLinkLineController : MonoBehaviour
 		SelfLineRenderer.SetPosition(0, startPosition);
 		// Grows the end point along the line over 0.15 s. For example, at 0.075 s with a distance
 		// of 4, the end point sits 2 units from the start.
-		while (currentTime < startTime + 0.15f)
+		while (currentTime < startTime + ShowAnimationTime)
 		{
-			float percentage = (currentTime - startTime) / 0.15f;
+			float percentage = (currentTime - startTime) / ShowAnimationTime;
 			float currentDistance = ease.Calculate(0f, distance, percentage);
 			Vector3 position = currentDistance * (endPosition - startPosition).normalized + startPosition;
 			SelfLineRenderer.SetPosition(1, position);
@@ -198,11 +198,11 @@ public class EnemyLinkLineController : MonoBehaviour
 		float startTime = Time.time;
 		float currentTime = Time.time;
 		IEasingFunction ease = EasingFunctionFactory.Create(EaseType.EaseOutQuad);
-		while (currentTime < startTime + 0.2f)
+		while (currentTime < startTime + HideAnimationTime)
 		{
 			// Fades alpha from 1 to 0 over 0.2 s with an ease-out. For example, at 0.1 s the alpha
 			// is 0.25.
-			float percentage = (currentTime - startTime) / 0.2f;
+			float percentage = (currentTime - startTime) / HideAnimationTime;
 			float alpha = ease.Calculate(1f, 0f, percentage);
 			SelfLineRenderer.SetColors(new Color(_lineColors[GimmickEffectType].r / 255f, _lineColors[GimmickEffectType].g / 255f, _lineColors[GimmickEffectType].b / 255f, alpha), new Color(_lineColors[GimmickEffectType].r / 255f, _lineColors[GimmickEffectType].g / 255f, _lineColors[GimmickEffectType].b / 255f, alpha));
 			currentTime += Time.deltaTime;
