@@ -131,7 +131,7 @@ public class LoginBonusManager : SingletonMonoBehaviour<LoginBonusManager>
             {
                 if (assetBundle.DiamondPrefab != null)
                 {
-                    var obj = Instantiate(assetBundle.DiamondPrefab) as GameObject;
+                    var obj = Instantiate(assetBundle.DiamondPrefab);
                     // The name must stay "Diamond", because the lookup above depends on it on
                     // later calls.
                     obj.name = "Diamond";

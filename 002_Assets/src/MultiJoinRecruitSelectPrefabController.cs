@@ -30,7 +30,7 @@ public class MultiJoinRecruitSelectPrefabController : MonoBehaviour
 
         // Each call adds another leader icon placed first under the parent, so calling this twice
         // on one row stacks icons.
-        var chara = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        var chara = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
         chara.transform.SetParent(ParentCharacterIcon, false);
         chara.transform.SetAsFirstSibling();
         var characterIconController = chara.GetComponent<CharacterIconController>();

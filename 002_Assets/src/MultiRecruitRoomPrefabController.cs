@@ -45,7 +45,7 @@ public partial class MultiRecruitRoomPrefabController : MonoBehaviour
                 return _characterIcon;
             }
 
-            var chara = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            var chara = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
             chara.transform.SetParent(ParentCharacterIcon, false);
             chara.transform.SetAsFirstSibling();
             _characterIcon = chara.GetComponent<CharacterIconController>();

@@ -55,7 +55,7 @@ public class QuestHelperSelectPrefabController : MonoBehaviour
     {
         // Each call adds a new icon under ParentCharacterIcon and never removes an old one, so a
         // row meant to be reused would stack icons.
-        var obj = (GameObject)Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
+        var obj = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
         var characterIcon = obj.GetComponent<CharacterIconController>();
         obj.transform.SetParent(ParentCharacterIcon, false);
         // The icon goes first among its siblings so it sits before any children the prefab already

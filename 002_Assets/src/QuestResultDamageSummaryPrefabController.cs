@@ -33,7 +33,7 @@ public class QuestResultDamageSummaryPrefabController : MonoBehaviour
 		DamageSlider.value = 0;
 
 		//各画像
-		var obj = (GameObject)Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
+		var obj = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
 		obj.transform.SetParent(ParentCharacterIcon, false);
 		obj.transform.SetAsFirstSibling();
 		var characterIcon = obj.GetComponent<CharacterIconController>();

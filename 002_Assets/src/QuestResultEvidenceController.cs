@@ -87,7 +87,7 @@ public class QuestResultEvidenceController : MonoBehaviour
 
     private void CreateQuestResultReward(ItemDto getItemDto)
     {
-        var instance = (GameObject)Instantiate(QuestResultRewardPrefab, Vector3.zero, Quaternion.identity);
+        var instance = Instantiate(QuestResultRewardPrefab, Vector3.zero, Quaternion.identity);
         instance.transform.SetParent(RewaredDetailPanel.transform, false);
         var controller = instance.GetComponent<QuestResultRewardPrefabController>();
         controller.SetData(getItemDto.Name, getItemDto.ItemNum);

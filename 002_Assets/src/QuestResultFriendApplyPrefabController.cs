@@ -38,7 +38,7 @@ public class QuestResultFriendApplyPrefabController : MonoBehaviour {
     {
 	    _multiBonusResult = multiBonusResult;
 
-        var obj = (GameObject)Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
+        var obj = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
         obj.transform.SetParent(ParenCharacterIcon, false);
 		var characterIcon = obj.GetComponent<CharacterIconController>();
 		characterIcon.SetData(userDto.LeaderCharacter.CharacterMasterDto.Id, userDto.LeaderCharacter.CharacterMasterDto.Element, true, () => longTapAction());

@@ -46,7 +46,7 @@ public class QuestResultRareDropController : MonoBehaviour
     {
         foreach (var userQuestResultDto in userQuestResultDtos)
         {
-            var prefab = Instantiate(QuestResultRareDropPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            var prefab = Instantiate(QuestResultRareDropPrefab, Vector3.zero, Quaternion.identity);
 
             prefab.transform.SetParent(MainPanel.transform, false);
 

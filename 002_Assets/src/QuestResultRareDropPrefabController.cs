@@ -167,7 +167,7 @@ public class QuestResultRareDropPrefabController : MonoBehaviour
     private void SetRareDropData(UserQuestResultDto userQuestResult)
     {
         // The icon is set as first sibling so it sits behind the prefab's other children.
-        var prefab = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        var prefab = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
 
         prefab.transform.SetParent(SelfTransform, false);
         prefab.transform.SetAsFirstSibling();

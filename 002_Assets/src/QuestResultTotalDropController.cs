@@ -129,7 +129,7 @@ public class QuestResultTotalDropController : MonoBehaviour
     /// <param name="isAllOpened"></param>
     private void CreatePrefab(CoverItemType coverItemType, QuestRewardItemDto dropItem, bool isAllOpened = false)
     {
-        var obj = Instantiate(DropItemPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+        var obj = Instantiate(DropItemPrefab, Vector3.zero, Quaternion.identity);
         var prefabController = obj.GetComponent<QuestResultDropItemPrefabController>();
 
         obj.transform.SetParent(DropItemPanel.transform, false);

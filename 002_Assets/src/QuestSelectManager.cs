@@ -98,7 +98,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
 
         // The character detail view is parented last so it draws above the other panels. It starts
         // hidden and is shown through SwitchPanel.
-        var characterDetailObject = (GameObject)Instantiate(CharacterDetailPrefab, Vector3.zero, Quaternion.identity);
+        var characterDetailObject = Instantiate(CharacterDetailPrefab, Vector3.zero, Quaternion.identity);
         characterDetailObject.transform.SetParent(transform, false);
         characterDetailObject.transform.SetAsLastSibling();
         CharacterDetail = characterDetailObject.GetComponent<CharacterDetailPrefabController>();

@@ -75,7 +75,7 @@ public class QuestTypeSelectController : AbstractQuestSelectController
 			// refreshes its data instead of stacking new banners.
 			if (_controller == null)
 			{
-				var prefabObject = (GameObject)Instantiate(EventStagePrefab, Vector3.zero, Quaternion.identity);
+				var prefabObject = Instantiate(EventStagePrefab, Vector3.zero, Quaternion.identity);
 				// Passing false keeps the prefab's local layout instead of its world position
 				// under the banner anchor.
 				prefabObject.transform.SetParent(BannerTransform, false);

@@ -18,7 +18,7 @@ public class RaidBattleUserPrefabController : MonoBehaviour
 	public GameObject EscapeLabel;
 
 	public void SetUserData(UserRaidBattleMemberDto dto,int ranking, System.Action longTapAction) {
-		var iconObject = (GameObject)Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
+		var iconObject = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
 		iconObject.transform.SetParent(CharaIconArea.transform, false);
 		var controller = iconObject.GetComponent<CharacterIconController>();
 		controller.SetData(dto.LeaderCharacterDto.CharacterMasterDto.Id, dto.LeaderCharacterDto.CharacterMasterDto.Element, true, longTapAction);

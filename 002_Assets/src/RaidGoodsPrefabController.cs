@@ -84,7 +84,7 @@ public class RaidGoodsPrefabController : MonoBehaviour
 			GoodsTitleLabel.text = master.Name;
 			GoodsNameLabel.text = string.Empty;
 			GoodsImage.gameObject.SetActive(false);
-			var iconObject = (GameObject)Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
+			var iconObject = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
 			iconObject.transform.SetParent(CharaGameObject.transform, false);
 			iconObject.GetComponent<CharacterIconController>().SetData(master.Id, master.Element, longTapAction != null, longTapAction);
 			return;

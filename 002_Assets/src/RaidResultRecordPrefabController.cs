@@ -25,7 +25,7 @@ public class RaidResultRecordPrefabController : UnityEngine.MonoBehaviour
     {
         // A new icon is created on every call, so calling twice leaves two icons in CharaIconArea.
         var clone =
-            (UnityEngine.GameObject)UnityEngine.Object.Instantiate(this.CharacterIconPrefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
+            UnityEngine.Object.Instantiate(this.CharacterIconPrefab, UnityEngine.Vector3.zero, UnityEngine.Quaternion.identity);
         // Passing false keeps the prefab's local layout instead of the world position.
         clone.transform.SetParent(this.CharaIconArea.transform, false);
         var characterIconPrefab = clone.GetComponent<CharacterIconController>();

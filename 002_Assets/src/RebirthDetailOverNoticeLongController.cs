@@ -48,7 +48,7 @@ public class RebirthDetailOverNoticeLongController : NoticeLongController
     // The quest character icon is made once and reused on later Creates.
     if (_characterIconController == null)
     {
-      var newIcon = (GameObject)Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
+      var newIcon = Instantiate(CharacterIconPrefab, Vector3.zero, Quaternion.identity);
       newIcon.transform.SetParent(CharacterIconArea.transform, false);
       _characterIconController = newIcon.GetComponent<CharacterIconController>();
     }

@@ -35,7 +35,7 @@ public class SanctuaryQuestSelectManager : QuestSelectManager
         StartCoroutine(SingletonMonoBehaviour<GlobalNavigatorController>.Instance.ShowScene());
 
         // キャラクター詳細画面の作成.
-        var characterDetailObject = (GameObject)Instantiate(CharacterDetailPrefab, Vector3.zero, Quaternion.identity);
+        var characterDetailObject = Instantiate(CharacterDetailPrefab, Vector3.zero, Quaternion.identity);
         characterDetailObject.transform.SetParent(transform, false);
         characterDetailObject.transform.SetAsLastSibling();
         CharacterDetail = characterDetailObject.GetComponent<CharacterDetailPrefabController>();

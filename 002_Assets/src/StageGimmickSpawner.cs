@@ -91,7 +91,7 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = (GameObject)Instantiate(effectAsset, Vector3.zero, Quaternion.identity);
+            var gameObject = Instantiate(effectAsset, Vector3.zero, Quaternion.identity);
             controller = gameObject.AddComponent<EnemyLinkLineController>();
         }
 
@@ -142,7 +142,7 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = (GameObject)Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
             controller = gameObject.AddComponent<EnemyLinkRingController>();
         }
 
@@ -189,7 +189,7 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = (GameObject)Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
             controller = gameObject.AddComponent<BattleParticleController>();
         }
 
@@ -256,7 +256,7 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = (GameObject)Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
             controller = gameObject.AddComponent<GimmickCountDownController>();
         }
 
@@ -315,7 +315,7 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = (GameObject)Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
             controller = gameObject.AddComponent<GimmickCountDownController>();
         }
 
@@ -365,7 +365,7 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = (GameObject)Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
             controller = gameObject.AddComponent<MarkingLineController>();
         }
 
@@ -412,7 +412,7 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = (GameObject)Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
             controller = gameObject.AddComponent<MarkingRingController>();
         }
 
@@ -494,7 +494,7 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
             }
 
             // Pooling is per effect id, so a reused instance always comes from the same prefab.
-            var gameObject = (GameObject)Instantiate(effectAsset, position, Quaternion.identity);
+            var gameObject = Instantiate(effectAsset, position, Quaternion.identity);
             controller = gameObject.AddComponent<BattleParticleController>();
         }
 

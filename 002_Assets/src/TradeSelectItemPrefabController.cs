@@ -37,7 +37,7 @@ public class TradeSelectItemPrefabController : MonoBehaviour
                 // a non-null array. The same holds for the other lists below.
                 foreach (var record in data.TradeCharacters)
                 {
-                    var instantiate = (GameObject)Instantiate(CharacterIconPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
+                    var instantiate = Instantiate(CharacterIconPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
                     instantiate.transform.SetParent(OtherPanel.transform, false);
                     var component = instantiate.GetComponent<CharacterIconController>();
                     component.Set(record.CharacterId, false);
@@ -51,7 +51,7 @@ public class TradeSelectItemPrefabController : MonoBehaviour
             case TradeItemType.EvolutionItem:
                 foreach (var record in data.TradeEvolutionItems)
                 {
-                    var instantiate = (GameObject)Instantiate(EvolutionItemPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
+                    var instantiate = Instantiate(EvolutionItemPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
                     instantiate.transform.SetParent(OtherPanel.transform, false);
                     var component = instantiate.GetComponent<EvolutionItemPrefabController>();
                     component.Set(record.Id, record.ItemCount, true);
@@ -60,7 +60,7 @@ public class TradeSelectItemPrefabController : MonoBehaviour
             case TradeItemType.QuestTicket:
                 foreach (var record in data.TradeQuestTickets)
                 {
-                    var instantiate = (GameObject)Instantiate(QuestTicketPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
+                    var instantiate = Instantiate(QuestTicketPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
                     instantiate.transform.SetParent(OtherPanel.transform, false);
                     var component = instantiate.GetComponent<QuestTicketPrefabController>();
                     component.Set(record.Id, record.ItemCount, true);
