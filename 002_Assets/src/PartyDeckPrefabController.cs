@@ -35,7 +35,7 @@ public class PartyDeckPrefabController : MonoBehaviour
 
 		for (var index = 0; index < DeckPositionTransforms.Length; index++)
 		{
-			var transform = DeckPositionTransforms[index];
+			var slotTransform = DeckPositionTransforms[index];
 			// Slot positions start at 1, so transform index 0 is position 1, index 4 is position
 			// 5, and so on.
 			var deckPosition = (Burst.Shared.Common.AppCode.DeckPosition)index + 1;
@@ -47,7 +47,7 @@ public class PartyDeckPrefabController : MonoBehaviour
 			if (!this._prefabControllers.ContainsKey(deckPosition))
 			{
 				var prefab = Instantiate(PartyDeckDetailPrefab);
-				prefab.transform.SetParent(transform, false);
+				prefab.transform.SetParent(slotTransform, false);
 
 				var prefabController = prefab.GetComponent<PartyDeckDetailPrefabController>();
 				this._prefabControllers[deckPosition] = prefabController;
@@ -64,14 +64,14 @@ public class PartyDeckPrefabController : MonoBehaviour
 	{
 		for (var index = 0; index < DeckPositionTransforms.Length; index++)
 		{
-			var transform = DeckPositionTransforms[index];
+			var slotTransform = DeckPositionTransforms[index];
 			var deckPosition = (Burst.Shared.Common.AppCode.DeckPosition)index + 1;
 			var userDeckDetail = this._defaultUserDeckDetails.FirstOrDefault(x => x.DeckPositionId == deckPosition);
 
 			if (!this._prefabControllers.ContainsKey(deckPosition))
 			{
 				var prefab = Instantiate(PartyDeckDetailPrefab);
-				prefab.transform.SetParent(transform, false);
+				prefab.transform.SetParent(slotTransform, false);
 
 				var prefabController = prefab.GetComponent<PartyDeckDetailPrefabController>();
 				this._prefabControllers[deckPosition] = prefabController;

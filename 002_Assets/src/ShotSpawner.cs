@@ -20,13 +20,13 @@ public class ShotSpawner : SingletonMonoBehaviour<ShotSpawner>
 
 	public GameObject Spawn(AttackMotion attackMotion, Transform shotTransform, AbstractCharacterController characterController, AbstractCharacterController targetCharacterController)
 	{
-		GameObject gameObject;
+		GameObject shotObject;
 		// Pooled objects are reused first. The asset loader is only asked when no pooled object
 		// exists for this id.
 		if (_usedObjectQueue.ContainsKey(attackMotion.ShotEffectId) && _usedObjectQueue[attackMotion.ShotEffectId].Count > 0)
 		{
-			gameObject = _usedObjectQueue[attackMotion.ShotEffectId].Dequeue();
-			gameObject.SetActive(true);
+			shotObject = _usedObjectQueue[attackMotion.ShotEffectId].Dequeue();
+			shotObject.SetActive(true);
 		}
 		else
 		{
@@ -35,19 +35,19 @@ public class ShotSpawner : SingletonMonoBehaviour<ShotSpawner>
 				// Callers must handle null: an id with no loaded asset spawns nothing.
 				return null;
 			}
-			gameObject = UnityEngine.Object.Instantiate(effectAsset, shotTransform.position, Quaternion.identity);
+			shotObject = UnityEngine.Object.Instantiate(effectAsset, shotTransform.position, Quaternion.identity);
 			// Only the first instance's scale is recorded, so every later spawn of this id is
 			// restored to the prefab's own scale.
 			if (!_shotScale.ContainsKey(attackMotion.ShotEffectId))
 			{
-				_shotScale.Add(attackMotion.ShotEffectId, gameObject.transform.localScale);
+				_shotScale.Add(attackMotion.ShotEffectId, shotObject.transform.localScale);
 			}
 		}
 		// worldPositionStays false keeps the prefab's local values; the next line then snaps the
 		// world position onto the shot point.
-		gameObject.transform.SetParent(shotTransform, worldPositionStays: false);
-		gameObject.transform.position = shotTransform.position;
-		SpriteRenderer[] componentsInChildren = gameObject.GetComponentsInChildren<SpriteRenderer>();
+		shotObject.transform.SetParent(shotTransform, worldPositionStays: false);
+		shotObject.transform.position = shotTransform.position;
+		SpriteRenderer[] componentsInChildren = shotObject.GetComponentsInChildren<SpriteRenderer>();
 		componentsInChildren.ForEach(delegate(SpriteRenderer x)
 		{
 			if (BattleManager.Instance.BattleSortingLayer.CanResetSortingLayer(x))
@@ -56,8 +56,8 @@ public class ShotSpawner : SingletonMonoBehaviour<ShotSpawner>
 			}
 		});
 		// Undoes any scale that the parent or earlier use left on a pooled object.
-		gameObject.transform.localScale = _shotScale[attackMotion.ShotEffectId];
-		return gameObject;
+		shotObject.transform.localScale = _shotScale[attackMotion.ShotEffectId];
+		return shotObject;
 	}
 
 	public void AddUsedObject(int shotEffectId, GameObject usedObject)
@@ -89,8 +89,8 @@ public class ShotSpawner : SingletonMonoBehaviour<ShotSpawner>
 		}
 		while (_usedObjectQueue[effectId].Count > 0)
 		{
-			GameObject gameObject = _usedObjectQueue[effectId].Dequeue();
-			UnityEngine.Object.Destroy(gameObject.gameObject);
+			GameObject shotObject = _usedObjectQueue[effectId].Dequeue();
+			UnityEngine.Object.Destroy(shotObject.gameObject);
 		}
 	}
 }

@@ -91,8 +91,8 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = Instantiate(effectAsset, Vector3.zero, Quaternion.identity);
-            controller = gameObject.AddComponent<EnemyLinkLineController>();
+            var effectObject = Instantiate(effectAsset, Vector3.zero, Quaternion.identity);
+            controller = effectObject.AddComponent<EnemyLinkLineController>();
         }
 
         // The stakeholder is the line's start and the master its end, the reverse of the parameter
@@ -142,8 +142,8 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
-            controller = gameObject.AddComponent<EnemyLinkRingController>();
+            var effectObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            controller = effectObject.AddComponent<EnemyLinkRingController>();
         }
 
         controller.CharacterController = masterController;
@@ -189,8 +189,8 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
-            controller = gameObject.AddComponent<BattleParticleController>();
+            var effectObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            controller = effectObject.AddComponent<BattleParticleController>();
         }
 
         controller.transform.SetParent(ParentTransform);
@@ -256,8 +256,8 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
-            controller = gameObject.AddComponent<GimmickCountDownController>();
+            var effectObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            controller = effectObject.AddComponent<GimmickCountDownController>();
         }
 
         // Countdowns go under the canvas parent rather than the effect parent.
@@ -315,8 +315,8 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
-            controller = gameObject.AddComponent<GimmickCountDownController>();
+            var effectObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            controller = effectObject.AddComponent<GimmickCountDownController>();
         }
 
         controller.transform.SetParent(ParentCanvasTransform);
@@ -365,8 +365,8 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
-            controller = gameObject.AddComponent<MarkingLineController>();
+            var effectObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            controller = effectObject.AddComponent<MarkingLineController>();
         }
 
         controller.StartCharacterController = startController;
@@ -412,8 +412,8 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
                 return null;
             }
 
-            var gameObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
-            controller = gameObject.AddComponent<MarkingRingController>();
+            var effectObject = Instantiate(effectAsset, spawnPosition, Quaternion.identity);
+            controller = effectObject.AddComponent<MarkingRingController>();
         }
 
         controller.CharacterController = masterController;
@@ -494,8 +494,8 @@ public class StageGimmickSpawner : SingletonMonoBehaviour<StageGimmickSpawner>
             }
 
             // Pooling is per effect id, so a reused instance always comes from the same prefab.
-            var gameObject = Instantiate(effectAsset, position, Quaternion.identity);
-            controller = gameObject.AddComponent<BattleParticleController>();
+            var effectObject = Instantiate(effectAsset, position, Quaternion.identity);
+            controller = effectObject.AddComponent<BattleParticleController>();
         }
 
         controller.transform.SetParent(parenTransform);
