@@ -151,9 +151,9 @@ public partial class MainAreaSelectPrefabController : MonoBehaviour
                 if(questTicket != null)
                 {
                     var text2 = QuestClearState;
-                    var text3 = string.Format("あと{0}{1}回", Environment.NewLine, questTicket.ItemCount);
-                    MissionClearState.text = text3;
-                    text2.text = text3;
+                    var remainingCountText = string.Format("あと{0}{1}回", Environment.NewLine, questTicket.ItemCount);
+                    MissionClearState.text = remainingCountText;
+                    text2.text = remainingCountText;
                     // Only the passed text turns yellow, although both texts receive the count.
                     text.color = Color.yellow;
                     SelfAnimator.SetBool("Badge", !isClear);

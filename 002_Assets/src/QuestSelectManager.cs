@@ -164,16 +164,16 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
         // SwitchPanel restores the footer.
         var nextPanelAction = new UnityAction(() => CharacterDetail.Set(userEquipCharacter, () => SwitchPanel(nextPanel)));
 
-        var action1 = new UnityAction(() => SingletonMonoBehaviour<GlobalNavigatorSettings>.Instance.ShowGlobalFooter = false);
-        var action2 = new UnityAction(nextPanelAction);
+        var hideFooter = new UnityAction(() => SingletonMonoBehaviour<GlobalNavigatorSettings>.Instance.ShowGlobalFooter = false);
+        var setCharacterDetail = new UnityAction(nextPanelAction);
         StartCoroutine(SingletonMonoBehaviour<GlobalNavigatorController>.Instance.SwitchPanel(
             new[] { panel },
             new[] { CharacterDetail.gameObject },
             "キャラクター詳細",
             string.Empty,
             null,
-            action1,
-            action2));
+            hideFooter,
+            setCharacterDetail));
     }
 
     public void SwitchPanel(Panel nextPanel)
@@ -221,7 +221,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
         switch (mode)
         {
             case QuestMode.ソロ:
-                var action1 = new UnityAction(() =>
+                var startTutorial = new UnityAction(() =>
                 {
                     if (IsQuestTutorial)
                         SingletonMonoBehaviour<TutorialStateManager>.Instance.StartTutorial(ClientTutorialState.クエストタイプ選択);
@@ -234,7 +234,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
                     QuestTypeSelect.BackButtonAction,
                     null,
                     null,
-                    action1));
+                    startTutorial));
                 break;
 
             case QuestMode.マルチ募集:
@@ -279,7 +279,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
                             EventQuestSelect.BackButtonAction));
                         break;
                     case QuestType.メイン:
-                        var action1 = new UnityAction(() =>
+                        var startTutorial = new UnityAction(() =>
                         {
                             if (IsQuestTutorial)
                                 SingletonMonoBehaviour<TutorialStateManager>.Instance.StartTutorial(ClientTutorialState.クエストステージ選択);
@@ -292,7 +292,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
                             MainQuestSelect.BackButtonAction,
                             null,
                             null,
-                            action1));
+                            startTutorial));
                         break;
                 }
             });
@@ -319,7 +319,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
     {
         SingletonMonoBehaviour<GlobalObject>.Instance.LastSelectedStageName = stageMaster.Name;
         MainAreaSelect.StageId = stageMaster.StageId;
-        var action1 = new UnityAction(
+        var startTutorial = new UnityAction(
             () =>
             {
                 if (IsQuestTutorial)
@@ -333,7 +333,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
             MainAreaSelect.BackButtonAction,
             null,
             null,
-            action1));
+            startTutorial));
     }
 
     public void OnSelectArea(QuestMasterDto questMaster)
@@ -389,7 +389,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
                 : null;
             if (helpers != null && helpers.Any())
             {
-                var action1 = new UnityAction(() =>
+                var startTutorial = new UnityAction(() =>
                 {
                     if (IsQuestTutorial)
                         SingletonMonoBehaviour<TutorialStateManager>.Instance.StartTutorial(ClientTutorialState.クエスト助っ人選択);
@@ -405,7 +405,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
                     QuestHelperSelect.BackButtonAction,
                     null,
                     null,
-                    action1));
+                    startTutorial));
             }
             else
             {
@@ -453,7 +453,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
     public void OnSelectHelper(QuestHelperDto helper)
     {
         SelectedHelper = helper;
-        var action1 = new UnityAction(() =>
+        var startTutorial = new UnityAction(() =>
         {
             if (IsQuestTutorial)
                 SingletonMonoBehaviour<TutorialStateManager>.Instance.StartTutorial(ClientTutorialState.クエストパーティ選択);
@@ -466,7 +466,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
             QuestSelectDeckSelect.BackButtonAction,
             null,
             null,
-            action1));
+            startTutorial));
     }
 
     public void OnSelectDeck(int deckId, MultiJoinType multiJoinType = MultiJoinType.なし)
