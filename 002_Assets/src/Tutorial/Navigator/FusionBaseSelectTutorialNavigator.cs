@@ -65,11 +65,9 @@ namespace Tutorial.Navigator
                 // Kept in ArrowControllers so the click handler can hide and clear it with any
                 // other per-icon arrows.
                 ArrowControllers.Add(arrowController);
-                var arrowController2 = ArrowController;
                 // The shared arrow is moved to point at the confirm button.
-                arrowController2.SetArrowCursor(new Vector2(380, -520));
-                var canvasGroup2 = uiPartyFusionManager.BaseCharacterSelectButton.GetComponent<CanvasGroup>();
-                canvasGroup2.ignoreParentGroups = true;
+                ArrowController.SetArrowCursor(new Vector2(380, -520));
+                uiPartyFusionManager.BaseCharacterSelectButton.GetComponent<CanvasGroup>().ignoreParentGroups = true;
                 uiPartyFusionManager.BaseCharacterSelectButton.OnClickResistOverlapAction(() =>
                 {
                     var baseCharacter = characterIconManager.BaseCharacter.Value;

@@ -39,8 +39,7 @@ namespace Tutorial.Navigator
             }, a =>
             {
                 BalloonController.gameObject.SetActive(false);
-                var arrowController2 = ArrowController;
-                arrowController2.SetArrowCursor(new Vector2(380, -520));
+                ArrowController.SetArrowCursor(new Vector2(380, -520));
                 // Locking the main canvas leaves only controls that ignore parent groups usable.
                 uiPartyFusionManager.MainCanvasCanvasGroup.interactable = false;
                 uiPartyFusionManager.InformationExecuteButton.OnClickResistOverlapAction(() =>

@@ -74,12 +74,9 @@ namespace Tutorial.Navigator
                 // must be selected.
                 SingletonMonoBehaviour<TutorialStateManager>.Instance.NeedMaterialsCount = ArrowControllers.Count;
 
-                var arrowController2 = ArrowController;
-
-                arrowController2.SetArrowCursor(new Vector2(380, -520));
-                var canvasGroup2 = uiPartyFusionManager.InformationExecuteButton.GetComponent<CanvasGroup>();
+                ArrowController.SetArrowCursor(new Vector2(380, -520));
                 // Exempts the execute button from the locked main canvas so it stays tappable.
-                canvasGroup2.ignoreParentGroups = true;
+                uiPartyFusionManager.InformationExecuteButton.GetComponent<CanvasGroup>().ignoreParentGroups = true;
 
                 uiPartyFusionManager.InformationExecuteButton.OnClickResistOverlapAction(() =>
                 {
