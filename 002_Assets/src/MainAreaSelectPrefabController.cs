@@ -150,10 +150,9 @@ public partial class MainAreaSelectPrefabController : MonoBehaviour
                 var questTicket = SingletonMonoBehaviour<QuestSelectManager>.Instance.QuestSelectApi.QuestSelectDto.UserEquipQuestTicketDtos.FirstOrDefault(x => x.QuestTicketMaster.Id == questMaster.NeedTicketId.Value);
                 if(questTicket != null)
                 {
-                    var text2 = QuestClearState;
                     var remainingCountText = string.Format("あと{0}{1}回", Environment.NewLine, questTicket.ItemCount);
                     MissionClearState.text = remainingCountText;
-                    text2.text = remainingCountText;
+                    QuestClearState.text = remainingCountText;
                     // Only the passed text turns yellow, although both texts receive the count.
                     text.color = Color.yellow;
                     SelfAnimator.SetBool("Badge", !isClear);
