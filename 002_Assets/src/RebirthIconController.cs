@@ -121,7 +121,7 @@ public class RebirthIconController : MonoBehaviour
 			}
 
 			var percentage = (currentTime - startTime) / AnimationSpeed;
-			var alpha = (float)function.Calculate (0.0f, 1.0f, percentage);
+			var alpha = function.Calculate (0.0f, 1.0f, percentage);
 			CurrentCanvasGroup.alpha = alpha;
 
 			currentTime += Time.deltaTime;
@@ -156,7 +156,7 @@ public class RebirthIconController : MonoBehaviour
 			}
 
 			var percentage = (currentTime - startTime) / AnimationSpeed;
-			var alpha = (float)function.Calculate (1.0f, 0.0f, percentage);
+			var alpha = function.Calculate (1.0f, 0.0f, percentage);
 			CurrentCanvasGroup.alpha = alpha;
 
 			currentTime += Time.deltaTime;

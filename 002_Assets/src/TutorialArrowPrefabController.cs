@@ -113,7 +113,7 @@ public class TutorialArrowPrefabController : MonoBehaviour
         {
             float percentage = (currentTime - startTime) / ProcTime;
 
-            var pos = (float)easingFunction.Calculate(startVal, endVal, percentage);
+            var pos = easingFunction.Calculate(startVal, endVal, percentage);
             ArrowTransform.localPosition = new Vector2(0F, pos);
 
             // Moves currentTime to the current real time. Real time is used, so the bob keeps
