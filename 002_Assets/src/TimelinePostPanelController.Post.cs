@@ -92,7 +92,7 @@ public partial class TimelinePostPanelController
     /// </summary>
     private void SetDeckStatus()
     {
-        var deckId = (int)_uiScrollViewControllerDeck.CurrentContent.Value + 1;
+        var deckId = _uiScrollViewControllerDeck.CurrentContent.Value + 1;
         var deck = GlobalObject.Instance.UserDecks.FirstOrDefault(x => x.DeckId == deckId);
         if (deck != null)
         {

@@ -430,7 +430,7 @@ public partial class TimelinePostPanelController : MonoBehaviour
     {
         // CurrentContent is a zero-based index while deck ids start at 1, so content 0 selects
         // DeckId 1. First throws if no deck has that id.
-        var selectDeckId = (int)_uiScrollViewControllerDeck.CurrentContent.Value + 1;
+        var selectDeckId = _uiScrollViewControllerDeck.CurrentContent.Value + 1;
         var detailDtos = GlobalObject.Instance.UserDecks.First(x => x.DeckId == selectDeckId).UserDeckDetails;
         Attachment = new TimelineAttachmentDto()
         {
