@@ -80,22 +80,22 @@ public class LoginBonusManager : SingletonMonoBehaviour<LoginBonusManager>
     {
         // Only the currency category loads the diamond prefab. Every other category, cash currency
         // included, goes down the sprite path.
-        GameObject x = null;
-        Sprite s = null;
+        GameObject diamondPrefab = null;
+        Sprite sprite = null;
         LoginBonusRewardItemAssetBundle bundle;
         AssetBundleStruct assetBundleStruct;
         if (item.Item1 == EquipCategory.無料ダイヤ)
         {
-            yield return AssetBundlePath.GetDiamondWithAnimationObservable(out assetBundleStruct).StartAsCoroutine((y) => { x = y; }, ex => { });
-            bundle = new LoginBonusRewardItemAssetBundle { EquipCategory = item.Item1, EquipId = item.Item2, DiamondPrefab = x };
+            yield return AssetBundlePath.GetDiamondWithAnimationObservable(out assetBundleStruct).StartAsCoroutine((y) => { diamondPrefab = y; }, ex => { });
+            bundle = new LoginBonusRewardItemAssetBundle { EquipCategory = item.Item1, EquipId = item.Item2, DiamondPrefab = diamondPrefab };
             // Unloads with false, so the loaded prefab and sprite stay usable after their bundle
             // is released.
             AssetBundleManager.UnloadAssetBundle(assetBundleStruct.AssetBundlePath, false);
         }
         else
         {
-            yield return AssetBundlePath.GetAssetBundleObservable(item.Item1, item.Item2, out assetBundleStruct).StartAsCoroutine((y) => { s = y; }, ex => { });
-            bundle = new LoginBonusRewardItemAssetBundle { EquipCategory = item.Item1, EquipId = item.Item2, ItemSprite = s };
+            yield return AssetBundlePath.GetAssetBundleObservable(item.Item1, item.Item2, out assetBundleStruct).StartAsCoroutine((y) => { sprite = y; }, ex => { });
+            bundle = new LoginBonusRewardItemAssetBundle { EquipCategory = item.Item1, EquipId = item.Item2, ItemSprite = sprite };
             AssetBundleManager.UnloadAssetBundle(assetBundleStruct.AssetBundlePath, false);
 
         }
