@@ -37,10 +37,10 @@ public class TradeSelectItemPrefabController : MonoBehaviour
                 // a non-null array. The same holds for the other lists below.
                 foreach (var record in data.TradeCharacters)
                 {
-                    var instantiate = Instantiate(CharacterIconPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
-                    instantiate.transform.SetParent(OtherPanel.transform, false);
-                    var component = instantiate.GetComponent<CharacterIconController>();
-                    component.Set(record.CharacterId, false);
+                    var itemObject = Instantiate(CharacterIconPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
+                    itemObject.transform.SetParent(OtherPanel.transform, false);
+                    var itemController = itemObject.GetComponent<CharacterIconController>();
+                    itemController.Set(record.CharacterId, false);
                 }
                 return true;
             case TradeItemType.Gold:
@@ -51,19 +51,19 @@ public class TradeSelectItemPrefabController : MonoBehaviour
             case TradeItemType.EvolutionItem:
                 foreach (var record in data.TradeEvolutionItems)
                 {
-                    var instantiate = Instantiate(EvolutionItemPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
-                    instantiate.transform.SetParent(OtherPanel.transform, false);
-                    var component = instantiate.GetComponent<EvolutionItemPrefabController>();
-                    component.Set(record.Id, record.ItemCount, true);
+                    var itemObject = Instantiate(EvolutionItemPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
+                    itemObject.transform.SetParent(OtherPanel.transform, false);
+                    var itemController = itemObject.GetComponent<EvolutionItemPrefabController>();
+                    itemController.Set(record.Id, record.ItemCount, true);
                 }
                 return true;
             case TradeItemType.QuestTicket:
                 foreach (var record in data.TradeQuestTickets)
                 {
-                    var instantiate = Instantiate(QuestTicketPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
-                    instantiate.transform.SetParent(OtherPanel.transform, false);
-                    var component = instantiate.GetComponent<QuestTicketPrefabController>();
-                    component.Set(record.Id, record.ItemCount, true);
+                    var itemObject = Instantiate(QuestTicketPrefab, OtherPanel.transform.localPosition, Quaternion.identity);
+                    itemObject.transform.SetParent(OtherPanel.transform, false);
+                    var itemController = itemObject.GetComponent<QuestTicketPrefabController>();
+                    itemController.Set(record.Id, record.ItemCount, true);
                 }
                 return true;
             // An unlisted type leaves the panels as they were but still reports success.
