@@ -20,7 +20,7 @@ public class QuestTicketListPrefabController : MonoBehaviour
     private readonly Dictionary<CountryType, QuestTicketPrefabController> _controllers =
         new Dictionary<CountryType, QuestTicketPrefabController>();
 
-    private static readonly Dictionary<QuestTicketCategory, string> QuestTicketCategory =
+    private static readonly Dictionary<QuestTicketCategory, string> QuestTicketCategoryNames =
         new Dictionary<QuestTicketCategory, string>
         {
             { Burst.Shared.Common.AppCode.QuestTicketCategory.レイドの証, "レイドの証" },
@@ -55,7 +55,7 @@ public class QuestTicketListPrefabController : MonoBehaviour
         }
 
         // An unknown category leaves the label at the dictionary default instead of throwing.
-        ItemNameText.text = QuestTicketCategory.GetValueOrDefault((QuestTicketCategory)data.Category);
+        ItemNameText.text = QuestTicketCategoryNames.GetValueOrDefault((QuestTicketCategory)data.Category);
        
         foreach (var equipItem in data.UserEquipQuestTickets)
         {
