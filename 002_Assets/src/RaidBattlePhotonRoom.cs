@@ -8,6 +8,7 @@ using Burst.Shared.Dto.Raid;
 using Burst.Shared.Dto.User;
 using Assets.Scripts.AssetBundles;
 using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
 
 using UnityEngine;
 using PhotonWrapper;
@@ -89,7 +90,7 @@ public class RaidBattlePhotonRoom : Photon.PunBehaviour
         options.isOpen = true;
         options.isVisible = true;
         // At most 10 players; a join beyond that fails and ends in OnPhotonJoinRoomFailed.
-        options.maxPlayers = 10;
+        options.maxPlayers = BattleConst.RaidMaxPlayerCount;
         PhotonNetwork.CreateRoom(roomName.ToString(), options, PhotonNetwork.lobby);
     }
 
@@ -145,7 +146,7 @@ public class RaidBattlePhotonRoom : Photon.PunBehaviour
         options.customRoomPropertiesForLobby = new string[] { "RaidBattleRoomParameter" };
         options.isOpen = true;
         options.isVisible = true;
-        options.maxPlayers = 10;
+        options.maxPlayers = BattleConst.RaidMaxPlayerCount;
         // JoinOrCreate means that if the room has already closed, this player silently creates a
         // fresh room under the same name.
         PhotonNetwork.JoinOrCreateRoom(room.RaidId.ToString(), options, PhotonNetwork.lobby);
@@ -187,7 +188,7 @@ public class RaidBattlePhotonRoom : Photon.PunBehaviour
         options.customRoomPropertiesForLobby = new string[] { "RaidBattleRoomParameter" };
         options.isOpen = true;
         options.isVisible = true;
-        options.maxPlayers = 10;
+        options.maxPlayers = BattleConst.RaidMaxPlayerCount;
         PhotonNetwork.JoinOrCreateRoom(mineBattle.RaidId.ToString(), options, PhotonNetwork.lobby);
     }
 
