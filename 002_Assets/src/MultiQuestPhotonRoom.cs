@@ -4,6 +4,7 @@ using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Components;
 using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
 using Assets.Scripts.Core.Serialization;
 using Assets.Scripts.EnumValues;
 using Assets.Scripts.Extensions;
@@ -127,7 +128,7 @@ public class MultiQuestPhotonRoom : Photon.PunBehaviour
             customRoomPropertiesForLobby = new[] {"MultiQuestRoomParameter"},
             isOpen = true,
             isVisible = true,
-            maxPlayers = 5,
+            maxPlayers = BattleConst.MultiMaxPlayerCount,
         };
 
         PhotonNetwork.CreateRoom(roomUserDto.Uid.ToString(), room, PhotonNetwork.lobby);
