@@ -493,7 +493,7 @@ public partial class ProfilePrefabController : MonoBehaviour
         // Only rarity 6 and above gets an element effect, and only one effect is loaded per
         // element.
         var effectList = _profileDto.UserDeck.UserDeckDetails
-            .Where(x => x.UserEquipCharacter != null && !(x.UserEquipCharacter.CharacterMasterDto.Rarity < 6))
+            .Where(x => x.UserEquipCharacter != null && !(x.UserEquipCharacter.CharacterMasterDto.Rarity < UIProfileDeckPrefabController.EffectTargetMinRarity))
             .Distinct(x => x.UserEquipCharacter.CharacterMasterDto.Element)
             .ToArray();
 
