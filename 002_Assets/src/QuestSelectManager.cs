@@ -798,7 +798,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
             .First()
             .Subscribe((_) => { }, ex => { });
 
-        var title = string.Format("友達に聞いた{0}{1}桁の番号を設定してください", Environment.NewLine, 3);
+        var title = string.Format("友達に聞いた{0}{1}桁の番号を設定してください", Environment.NewLine, ClientConst.MultiPassCodeLength);
         Action action = () =>
         {
             var inputText = InputPopupController.InputField.text.Trim();
@@ -813,7 +813,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
             // The popup closes only after the search has started.
             InputPopupController.Close();
         };
-        InputPopupController.CreateInputPanel("ルームカギ検索", title, "OK", action, "キャンセル", InputField.ContentType.IntegerNumber, 3);
+        InputPopupController.CreateInputPanel("ルームカギ検索", title, "OK", action, "キャンセル", InputField.ContentType.IntegerNumber, ClientConst.MultiPassCodeLength);
         if (PlayerPrefs.HasKey("*zVWq&DH=h"))
             InputPopupController.InputField.text = PlayerPrefs.GetString("*zVWq&DH=h");
         InputPopupController.OnDisableAsObservable().First().Subscribe(_ => { voice.Dispose(); }, ex => { });
@@ -827,7 +827,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
             .First()
             .Subscribe((_) => { }, ex => { });
 
-        var title = string.Format("{0}桁の番号を設定して{1}友達に伝えて下さい", 3, Environment.NewLine);
+        var title = string.Format("{0}桁の番号を設定して{1}友達に伝えて下さい", ClientConst.MultiPassCodeLength, Environment.NewLine);
         Action action = () =>
         {
             var inputText = InputPopupController.InputField.text.Trim();
@@ -841,7 +841,7 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
 
             InputPopupController.Close();
         };
-        InputPopupController.CreateInputPanel("ルームカギ設定", title, "OK", action, "キャンセル", InputField.ContentType.IntegerNumber, 3);
+        InputPopupController.CreateInputPanel("ルームカギ設定", title, "OK", action, "キャンセル", InputField.ContentType.IntegerNumber, ClientConst.MultiPassCodeLength);
         if (PlayerPrefs.HasKey("*zVWq&DH=h"))
             InputPopupController.InputField.text = PlayerPrefs.GetString("*zVWq&DH=h");
         InputPopupController.OnDisableAsObservable()
@@ -857,9 +857,9 @@ public partial class QuestSelectManager : SingletonMonoBehaviour<QuestSelectMana
         // is what gets used.
         inputText = inputText.Trim();
 
-        if (inputText.Length != 3)
+        if (inputText.Length != ClientConst.MultiPassCodeLength)
         {
-            NoticeManager.Instance.Error(string.Format("{0}桁で入力してください。", 3), null, "閉じる");
+            NoticeManager.Instance.Error(string.Format("{0}桁で入力してください。", ClientConst.MultiPassCodeLength), null, "閉じる");
             return false;
         }
 
