@@ -23,9 +23,9 @@ public partial class RecruitmentBoardController : MonoBehaviour
   /// Pages of 20 rounded up: 41 boards give 3 pages, 40 give 2, and an empty board gives 0.
   /// </summary>
   private static int MaxPage =>
-    RecruitmentBoardManager.Instance.RecruitmentBoards.Length is var res && res % 20 != 0
-      ? res / 20 + 1
-      : res / 20;
+    RecruitmentBoardManager.Instance.RecruitmentBoards.Length is var res && res % ClientConst.ScrollViewPageSize != 0
+      ? res / ClientConst.ScrollViewPageSize + 1
+      : res / ClientConst.ScrollViewPageSize;
 
   private void Start()
   {
@@ -117,14 +117,14 @@ public partial class RecruitmentBoardController : MonoBehaviour
     // actions.
     if (UIScrollViewController.MaxPage <= 1) {
       yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                                                                          source: RecruitmentBoardManager.Instance.RecruitmentBoards.Paginate(20, UIScrollViewController.CurrentPage).ToArray(),
+                                                                          source: RecruitmentBoardManager.Instance.RecruitmentBoards.Paginate(ClientConst.ScrollViewPageSize, UIScrollViewController.CurrentPage).ToArray(),
                                                                           prefab: RecruiterPrefab,
                                                                           action: SetDataToScrollView,
                                                                           typeScrollView: ScrollViewType.Vertical));
       yield break;
     }
     yield return StartCoroutine(UIScrollViewController.CreateScrollView(
-                                                                        source: RecruitmentBoardManager.Instance.RecruitmentBoards.Paginate(20, UIScrollViewController.CurrentPage).ToArray(),
+                                                                        source: RecruitmentBoardManager.Instance.RecruitmentBoards.Paginate(ClientConst.ScrollViewPageSize, UIScrollViewController.CurrentPage).ToArray(),
                                                                         prefab: RecruiterPrefab,
                                                                         action: SetDataToScrollView,
                                                                         typeScrollView: ScrollViewType.VerticalPager,
