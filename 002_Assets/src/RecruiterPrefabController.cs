@@ -41,7 +41,7 @@ public class RecruiterPrefabController : MonoBehaviour
     var teamMaster = data.TeamMembers.First(x => x.IsMaster);
     _characterIconController.Set(teamMaster.LeaderCharacter, false);
     TeamNameText.text    = data.Name;
-    MemberCountText.text = $"メンバー数：<color=white>{data.MemberCount}</color>/{5}";
+    MemberCountText.text = $"メンバー数：<color=white>{data.MemberCount}</color>/{Burst.Shared.Common.AppCode.MaxTeamMember}";
     AverageRankText.text = $"平均Rank：{data.AverageRank}";
     Message.text         = data.Message;
     Button.enabled       = isEnabledButton;

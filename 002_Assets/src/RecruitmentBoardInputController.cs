@@ -37,10 +37,10 @@ public partial class RecruitmentBoardInputController : MonoBehaviour
       ExecuteRecruit(message: _inputed);
     });
     // The 34 limit set on the field matches the limit shown in the hint text below it.
-    InputField.characterLimit = 34;
+    InputField.characterLimit = RecruitMessageMaxLength;
     Text.text                 = string.Join(Environment.NewLine,
-                                            $"※最大{34}文字",
-                                            $"※募集は{7}日間掲載されます。");
+                                            $"※最大{RecruitMessageMaxLength}文字",
+                                            $"※募集は{RecruitAndRequestRetentionPeriod}日間掲載されます。");
   }
 
   /// <summary>

@@ -55,7 +55,7 @@ public partial class RecruitmentBoardTeamMemberController : MonoBehaviour
     {
         NoticeManager.Instance.CreateNoticeShort(
             "申請完了",
-            string.Join(Environment.NewLine, new string[] { string.Format("<color=yellow>{0}</color>に", _teamName), "加入申請を送りました。", string.Empty, string.Format("{0}日以内に返事がない場合は、", 7), "自動的に取り下げます。" }),
+            string.Join(Environment.NewLine, new string[] { string.Format("<color=yellow>{0}</color>に", _teamName), "加入申請を送りました。", string.Empty, string.Format("{0}日以内に返事がない場合は、", Burst.Shared.Common.AppCode.RecruitAndRequestRetentionPeriod), "自動的に取り下げます。" }),
             "OK",
             okButtonAction: () =>
             {
