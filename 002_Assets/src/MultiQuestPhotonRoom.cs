@@ -277,7 +277,7 @@ public class MultiQuestPhotonRoom : Photon.PunBehaviour
 
         var message = string.Format("[{0}]が参戦しました。RoomUserDto:{1}", newUser.UserName, newUser);
 
-        if (PhotonNetwork.playerList.Count() >= 2)
+        if (PhotonNetwork.playerList.Count() >= ClientConst.MultiMinUserNum)
         {
         }
     }

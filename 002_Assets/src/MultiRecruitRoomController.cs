@@ -244,7 +244,7 @@ public class MultiRecruitRoomController : AbstractQuestSelectController
         
         // This counts raw rows, not distinct users, so duplicate rows for one member can enable
         // start.
-        if (roomUsers.Count() >= 2)
+        if (roomUsers.Count() >= ClientConst.MultiMinUserNum)
         {
             OnEnableEnterButton();
         }
