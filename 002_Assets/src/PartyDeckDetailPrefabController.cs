@@ -53,7 +53,7 @@ public class PartyDeckDetailPrefabController : MonoBehaviour
 		DeckPosition = deckPosition;
 		UserDeckDetail = data;
 
-		var isLeader = data != null && parent.DeckId == 1 && data.EquipCharacterId == SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.LeaderEquipId;
+		var isLeader = data != null && parent.DeckId == DefaultMainDeckId && data.EquipCharacterId == SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.LeaderEquipId;
 		SetLeaderIcon(isLeader);
 		SetCanSelectText(isLeader);
 

@@ -180,7 +180,7 @@ public class PartyDeckPrefabController : MonoBehaviour
 		this.SelectedController.SetLeaderIcon(false);
 
 		// Deck 1 also shows the blinking selectable text on the chosen card.
-		if(DeckId == 1)
+		if(DeckId == DefaultMainDeckId)
 		{
 			this.SelectedController.SetCanSelectText(false);
 		}
@@ -188,7 +188,7 @@ public class PartyDeckPrefabController : MonoBehaviour
 		controller.SetSelectIcon(true);
 		controller.SetLeaderIcon(true);
 
-		if (DeckId == 1)
+		if (DeckId == DefaultMainDeckId)
 		{
 			controller.SetCanSelectText(true);
 		}

@@ -16,7 +16,7 @@ public partial class PartyMemberPrefabController
 		_userDeckDetail = data;
 
 		var manager = SingletonMonoBehaviour<UIPartyMemberChangeManager>.Instance;
-		SetLeaderIcon(data != null && manager.DeckId == 1 && data.EquipCharacterId == manager.LeaderEquipId);
+		SetLeaderIcon(data != null && manager.DeckId == DefaultMainDeckId && data.EquipCharacterId == manager.LeaderEquipId);
 
 		if (data == null || data.UserEquipCharacter == null)
 		{
