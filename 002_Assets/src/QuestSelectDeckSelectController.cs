@@ -203,7 +203,7 @@ public class QuestSelectDeckSelectController : AbstractQuestSelectController
             // During the tutorial the first party is always shown, whatever deck was stored.
             ScrollView.Sort(0);
         }
-        else if (currentDeckId != 1)
+        else if (currentDeckId != DefaultMainDeckId)
         {
             // This converts the stored 1-based id back to a content index, e.g. deck 3 becomes
             // content 2. Deck 1 needs no Sort because content 0 is already shown first.
