@@ -5,6 +5,7 @@ using UnityEngine.UI;
 using UniRx;
 using UnityEngine.EventSystems;
 using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
 using Assets.Scripts.Extensions.UniRx;
 using Burst.Shared.Dto.User;
 
@@ -190,7 +191,7 @@ public partial class PlusItemIconPrefabController : MonoBehaviour,
             HasCountText.text = string.Format("x{0:00}", count);
         }
         if (CanvasGroup == null) return;
-        CanvasGroup.alpha = isActive ? 1 : 0.5f;
+        CanvasGroup.alpha = isActive ? ClientConst.EnabledAlpha : ClientConst.DisabledAlpha;
     }
 
     /// <summary>
@@ -237,7 +238,7 @@ public partial class PlusItemIconPrefabController : MonoBehaviour,
     /// </summary>
     void IPointerDownHandler.OnPointerDown(PointerEventData eventData) {
         // A press counts as long after half a second of real time, unaffected by Time.timeScale.
-        _raiseTime = Time.realtimeSinceStartup + 0.5f;
+        _raiseTime = Time.realtimeSinceStartup + ClientConst.LongTapTime;
     }
 
     /// <summary>

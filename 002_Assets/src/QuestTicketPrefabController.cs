@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Assets.Scripts.AssetBundles;
 using UnityEngine;
 using Assets.Scripts.Components.Common;
+using Assets.Scripts.Core;
 using Assets.Scripts.Extensions.UniRx;
 using Burst.Shared.Dto.Item;
 using Burst.Shared.Dto.User;
@@ -36,7 +37,7 @@ public partial class QuestTicketPrefabController : MonoBehaviour, IPointerDownHa
     
     private bool _doLongTap;
     
-    void IPointerDownHandler.OnPointerDown(PointerEventData eventData) => _raiseTime = Time.realtimeSinceStartup + 0.5f;
+    void IPointerDownHandler.OnPointerDown(PointerEventData eventData) => _raiseTime = Time.realtimeSinceStartup + ClientConst.LongTapTime;
 
     void IPointerUpHandler.OnPointerUp(PointerEventData eventData) => _raiseTime = null;
     
@@ -215,7 +216,7 @@ public partial class QuestTicketPrefabController : MonoBehaviour, IPointerDownHa
             return;
         }
         // Inactive slots are drawn at half opacity.
-        CanvasGroup.alpha = !isActive ? 0.5f : 1f;
+        CanvasGroup.alpha = !isActive ? ClientConst.DisabledAlpha : ClientConst.EnabledAlpha;
     }
 
     /// <summary>
