@@ -462,16 +462,16 @@ public partial class TimelinePostPanelController : MonoBehaviour
             CurrentAttachmentCategory = TimelineAttachmentCategory.なし;
             CharacterAttachButton.enabled = true;
             DeckAttachButton.enabled = true;
-            CharacterAttachButton.GetComponent<CanvasGroup>().alpha = 1;
-            DeckAttachButton.GetComponent<CanvasGroup>().alpha = 1;
+            CharacterAttachButton.GetComponent<CanvasGroup>().alpha = ClientConst.EnabledAlpha;
+            DeckAttachButton.GetComponent<CanvasGroup>().alpha = ClientConst.EnabledAlpha;
             PreviewPanel.SetActive(false);
         }
         else
         {
             CharacterAttachButton.enabled = false;
             DeckAttachButton.enabled = false;
-            CharacterAttachButton.GetComponent<CanvasGroup>().alpha = 0.5f;
-            DeckAttachButton.GetComponent<CanvasGroup>().alpha = 0.5f;
+            CharacterAttachButton.GetComponent<CanvasGroup>().alpha = ClientConst.DisabledAlpha;
+            DeckAttachButton.GetComponent<CanvasGroup>().alpha = ClientConst.DisabledAlpha;
             PreviewPanel.SetActive(true);
 
             if (previewType == PreviewType.シェア元の投稿)
