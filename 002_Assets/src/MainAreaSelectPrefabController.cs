@@ -46,7 +46,7 @@ public partial class MainAreaSelectPrefabController : MonoBehaviour
         if(SingletonMonoBehaviour<GlobalObject>.Instance.IsTutorial && questMaster.AreaId == 1)
         {
             var cg = gameObject.GetComponent<CanvasGroup>();
-            cg.alpha = 0.5f;
+            cg.alpha = ClientConst.DisabledAlpha;
             cg.interactable = false;
         }
         else
