@@ -108,7 +108,7 @@ public class TargetController : MonoBehaviour
         }
 
         // The loop stops before percentage reaches 1, so full alpha is set explicitly.
-        SelfSpriteRenderer.color = new Color(color.r, color.g, color.b, 1.0f);
+        SelfSpriteRenderer.color = new Color(color.r, color.g, color.b, ShowAlpha);
     }
 
     private IEnumerator OnShowingTargetIcon()
