@@ -48,7 +48,7 @@ public class StampMessagePrefabController : MonoBehaviour
         StampImage.sprite = sprite;
         // Names longer than three characters are cut to three plus a dot. For example, "Alexander"
         // becomes "Ale.".
-        SendUserNameLabel.text = userName.Length <= 3 ? userName : userName.Substring(0, 3) + ".";
+        SendUserNameLabel.text = userName.Length <= BattleConst.MaxLengthUserName ? userName : userName.Substring(0, BattleConst.MaxLengthUserName) + ".";
         SendUserNameLabel.gameObject.SetActive(true);
     }
 
