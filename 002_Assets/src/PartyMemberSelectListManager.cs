@@ -116,10 +116,10 @@ public class PartyMemberSelectListManager : SingletonMonoBehaviour<PartyMemberSe
 		}
 
 		//位置は逆で更新
-		SetByDeckPosition((DeckPosition)toDeckPosition, fromUserDeckDetail);
+		SetByDeckPosition(toDeckPosition, fromUserDeckDetail);
 		// Each copy is drawn at its new position, which is the opposite slot from where it was
 		// picked.
-		SetByDeckPosition((DeckPosition)fromDeckPosition, toUserDeckDetail);
+		SetByDeckPosition(fromDeckPosition, toUserDeckDetail);
 
 		// Lets the manager re-check whether the edited deck differs from the saved one.
 		SingletonMonoBehaviour<UIPartyMemberChangeManager>.Instance.CheckBlinkSaveButton();
