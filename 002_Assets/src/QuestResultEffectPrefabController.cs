@@ -134,7 +134,7 @@ public partial class QuestResultEffectPrefabController : MonoBehaviour
         {
             CharacterNameText.gameObject.SetActive(true);
             NumText.gameObject.SetActive(false);
-            var characterDetail = _newCharacterDto.DetailCharacterDto as UserEquipCharacterDto;
+            var characterDetail = _newCharacterDto.DetailCharacterDto;
             if (characterDetail != null)
             {
                 SetNewFullCharacterSprite(CharacterImage, _newCharacterDto.ItemId);
