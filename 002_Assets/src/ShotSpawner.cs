@@ -47,8 +47,8 @@ public class ShotSpawner : SingletonMonoBehaviour<ShotSpawner>
 		// world position onto the shot point.
 		shotObject.transform.SetParent(shotTransform, worldPositionStays: false);
 		shotObject.transform.position = shotTransform.position;
-		SpriteRenderer[] componentsInChildren = shotObject.GetComponentsInChildren<SpriteRenderer>();
-		componentsInChildren.ForEach(delegate(SpriteRenderer x)
+		SpriteRenderer[] spriteRenderers = shotObject.GetComponentsInChildren<SpriteRenderer>();
+		spriteRenderers.ForEach(delegate(SpriteRenderer x)
 		{
 			if (BattleManager.Instance.BattleSortingLayer.CanResetSortingLayer(x))
 			{

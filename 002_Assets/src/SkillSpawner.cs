@@ -30,8 +30,8 @@ public class SkillSpawner : SingletonMonoBehaviour<SkillSpawner>
 		}
 		else
 		{
-			GameObject obj = UnityEngine.Object.Instantiate(TriggerEffectPrefab);
-			battleParticleController = obj.AddComponent<BattleParticleController>();
+			GameObject effectObject = UnityEngine.Object.Instantiate(TriggerEffectPrefab);
+			battleParticleController = effectObject.AddComponent<BattleParticleController>();
 		}
 		battleParticleController.transform.SetParent(ParentObject.transform);
 		battleParticleController.transform.position = characterController.transform.parent.position;
@@ -79,8 +79,8 @@ public class SkillSpawner : SingletonMonoBehaviour<SkillSpawner>
 			{
 				return null;
 			}
-			GameObject obj = UnityEngine.Object.Instantiate(effectAsset, position, Quaternion.identity);
-			battleParticleController = obj.AddComponent<BattleParticleController>();
+			GameObject effectObject = UnityEngine.Object.Instantiate(effectAsset, position, Quaternion.identity);
+			battleParticleController = effectObject.AddComponent<BattleParticleController>();
 		}
 		battleParticleController.transform.SetParent(ParentObject.transform);
 		battleParticleController.transform.position = position;
@@ -149,8 +149,8 @@ public class SkillSpawner : SingletonMonoBehaviour<SkillSpawner>
 			{
 				return null;
 			}
-			GameObject obj = UnityEngine.Object.Instantiate(effectAsset, position, Quaternion.identity);
-			battleParticleController = obj.AddComponent<BattleParticleController>();
+			GameObject effectObject = UnityEngine.Object.Instantiate(effectAsset, position, Quaternion.identity);
+			battleParticleController = effectObject.AddComponent<BattleParticleController>();
 		}
 		battleParticleController.transform.SetParent(ParentObject.transform);
 		battleParticleController.transform.position = position;
