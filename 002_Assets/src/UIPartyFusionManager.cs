@@ -102,16 +102,16 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 
 	private void SetDataToScrollViewGrouping(GameObject targetObj, CharacterIconGroupingStruct data, int parentIndex)
 	{
-		CharacterIconGroupingPrefabController component = targetObj.GetComponent<CharacterIconGroupingPrefabController>();
-		component.Set(data);
+		CharacterIconGroupingPrefabController groupController = targetObj.GetComponent<CharacterIconGroupingPrefabController>();
+		groupController.Set(data);
 		// The group controller is registered before its icons so each icon index is added under
 		// this parent.
-		this.CharacterScrollView.AddCharacterIconParentController(parentIndex, component);
+		this.CharacterScrollView.AddCharacterIconParentController(parentIndex, groupController);
 		foreach (UserEquipCharacterDto userEquipCharacterDto in data.EquipCharacters)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.CharacterScrollView.CharacterIconPrefab);
-			gameObject.transform.SetParent(component.CharacterIconParent, false);
-			int index = this.CharacterScrollView.AddCharacterIcon(gameObject, parentIndex);
+			GameObject characterIcon = UnityEngine.Object.Instantiate<GameObject>(this.CharacterScrollView.CharacterIconPrefab);
+			characterIcon.transform.SetParent(groupController.CharacterIconParent, false);
+			int index = this.CharacterScrollView.AddCharacterIcon(characterIcon, parentIndex);
 			this.SetCharacterIcon(gameObject, userEquipCharacterDto, index);
 		}
 	}
@@ -122,12 +122,12 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 		// A character counts as in a party if any saved deck holds it; the arena deck is checked
 		// on its own and may be null.
 		bool isContains = GlobalObject.Instance.UserDecks.Any((UserDeckDto x) => x.UserDeckDetails.Any((UserDeckDetailDto z) => z.EquipCharacterId == data.Id));
-		bool flag = false;
+		bool isInArenaDeck = false;
 		if (GlobalObject.Instance.UseArenaDeck != null && GlobalObject.Instance.UseArenaDeck.UserDeckDetails != null)
 		{
-			flag = GlobalObject.Instance.UseArenaDeck.UserDeckDetails.Any((UserDeckDetailDto z) => z.EquipCharacterId == data.Id);
+			isInArenaDeck = GlobalObject.Instance.UseArenaDeck.UserDeckDetails.Any((UserDeckDetailDto z) => z.EquipCharacterId == data.Id);
 		}
-		characterIconController.SetInPartyIcon(isContains || flag);
+		characterIconController.SetInPartyIcon(isContains || isInArenaDeck);
 		bool isMaxAll = false;
 		CharacterMasterDto characterMasterDto = data.CharacterMasterDto;
 		// Greyed and blocked as a base only when level, luck, every plus value and the skill level
@@ -167,11 +167,11 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 					NoticeManager.Instance.Error("パーティに編成中です。", null, "閉じる");
 					return;
 				}
-				long[] values = (from x in SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters
+				long[] selectedIds = (from x in SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters
 					select x.Id).ToArray<long>();
 				// Locked characters cannot be newly picked as material, but one already selected
 				// can still be tapped to remove it.
-				if (!values.Contains(data.Id) && data.Lock)
+				if (!selectedIds.Contains(data.Id) && data.Lock)
 				{
 					NoticeManager.Instance.CreateNoticeShort("選択できません", "ロックされているため選択できません。", "OK", null, string.Empty, null, null, null);
 					return;
@@ -259,8 +259,8 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 			select x.Id).Contains(data.Id))
 		{
 			UserEquipCharacterDto item = SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.First((UserEquipCharacterDto x) => x.Id == data.Id);
-			int num = SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.IndexOf(item);
-			characterIconController.SetSelectIcon(new int?(num + 1));
+			int selectedIndex = SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.IndexOf(item);
+			characterIconController.SetSelectIcon(new int?(selectedIndex + 1));
 		}
 	}
 
@@ -275,16 +275,16 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 				"素材に含まれています。"
 			});
 		}
-		UserEquipCharacterDto value = SingletonMonoBehaviour<CharacterIconManager>.Instance.BaseCharacter.Value;
-		int maxLuck = CharacterStatusManager.GetMaxLuck(value.CharacterMasterDto.Rarity);
+		UserEquipCharacterDto baseCharacter = SingletonMonoBehaviour<CharacterIconManager>.Instance.BaseCharacter.Value;
+		int maxLuck = CharacterStatusManager.GetMaxLuck(baseCharacter.CharacterMasterDto.Rarity);
 		// The luck preview may run past the rarity cap; e.g. cap 100, current 95 and +10 pending
 		// reports an excess of 5 before confirming.
-		if (maxLuck < value.PlusLuck + this._addLuck)
+		if (maxLuck < baseCharacter.PlusLuck + this._addLuck)
 		{
 			text = string.Join(Environment.NewLine, new string[]
 			{
 				text,
-				string.Format("※ラックの最大値を{0}超過します。", value.PlusLuck + this._addLuck - maxLuck),
+				string.Format("※ラックの最大値を{0}超過します。", baseCharacter.PlusLuck + this._addLuck - maxLuck),
 				"超過分は切り捨てられます。"
 			});
 		}
@@ -364,7 +364,7 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 		{
 			return;
 		}
-		GlobalNavigatorController instance = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
+		GlobalNavigatorController navigator = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
 		UnityEngine.Events.UnityAction onStart = delegate()
 		{
 			GlobalNavigatorSettings.Instance.ShowGlobalHeader = false;
@@ -377,11 +377,11 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 			// e.g. 10 to 13 gives entries 10, 11, 12 and 13.
 			for (int i = result.BeforeCharacter.Level; i <= result.AfterCharacter.Level; i++)
 			{
-				UserEquipCharacterDto userEquipCharacterDto = new UserEquipCharacterDto();
-				userEquipCharacterDto.Level = i;
-				userEquipCharacterDto.CharacterStatusType = result.BeforeCharacter.CharacterStatusType;
-				userEquipCharacterDto.CharacterMasterDto = result.BeforeCharacter.CharacterMasterDto;
-				UserEquipCharacterDto userEquipCharacterDto2 = userEquipCharacterDto;
+				UserEquipCharacterDto levelStatus = new UserEquipCharacterDto();
+				levelStatus.Level = i;
+				levelStatus.CharacterStatusType = result.BeforeCharacter.CharacterStatusType;
+				levelStatus.CharacterMasterDto = result.BeforeCharacter.CharacterMasterDto;
+				UserEquipCharacterDto userEquipCharacterDto2 = levelStatus;
 				userEquipCharacterDto2.AdjustStatus();
 				afterStatuses.Add(i, userEquipCharacterDto2);
 			}
@@ -411,7 +411,7 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 			// The result animation starts only after the selection and totals are reset.
 			this.FusionEffectPrefabController.Animator.SetTrigger(trigger);
 		};
-		base.StartCoroutine(instance.SwitchPanel(new GameObject[]
+		base.StartCoroutine(navigator.SwitchPanel(new GameObject[]
 		{
 			this.SelectPanel
 		}, new GameObject[]
@@ -424,8 +424,8 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 	{
 		// Same-element materials give 1.5x their fusion experience, truncated to int after the
 		// add; e.g. FusionExp 101 gives 151 for a matching element and 101 otherwise.
-		double num = (baseCharacter.CharacterMasterDto.Element != addedCharacter.CharacterMasterDto.Element) ? (double)addedCharacter.FusionSellMasterDto.FusionExp : ((double)addedCharacter.FusionSellMasterDto.FusionExp * 1.5);
-		this._addExp += (int)num;
+		double exp = (baseCharacter.CharacterMasterDto.Element != addedCharacter.CharacterMasterDto.Element) ? (double)addedCharacter.FusionSellMasterDto.FusionExp : ((double)addedCharacter.FusionSellMasterDto.FusionExp * 1.5);
+		this._addExp += (int)exp;
 		// Gold is recomputed from the whole selection rather than adjusted by a delta, so the
 		// selection must already include this material when this runs.
 		this._useGold = CharacterStatusManager.CalcFusionGold(baseCharacter, SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.ToArray<UserEquipCharacterDto>());
@@ -452,8 +452,8 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 		// Must mirror AddFusionResult exactly, including the 1.5x element bonus and the int
 		// truncation, so adding then removing the same material returns _addExp to its earlier
 		// value.
-		double num = (baseCharacter.CharacterMasterDto.Element != removedCharacter.CharacterMasterDto.Element) ? ((double)-removedCharacter.FusionSellMasterDto.FusionExp) : ((double)-removedCharacter.FusionSellMasterDto.FusionExp * 1.5);
-		this._addExp += (int)num;
+		double exp = (baseCharacter.CharacterMasterDto.Element != removedCharacter.CharacterMasterDto.Element) ? ((double)-removedCharacter.FusionSellMasterDto.FusionExp) : ((double)-removedCharacter.FusionSellMasterDto.FusionExp * 1.5);
+		this._addExp += (int)exp;
 		// The selection must already exclude the removed material here, because the cost is
 		// recomputed from the current SelectedCharacters.
 		this._useGold = CharacterStatusManager.CalcFusionGold(baseCharacter, SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.ToArray<UserEquipCharacterDto>());
@@ -472,16 +472,16 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 
 	private void UpdateFusionResult()
 	{
-		UserEquipCharacterDto value = SingletonMonoBehaviour<CharacterIconManager>.Instance.BaseCharacter.Value;
-		Rarity key = (Rarity)value.CharacterMasterDto.Rarity;
-		LevelMasterDto[] array;
-		if (!GlobalObject.Instance.LevelMasters.TryGetValue(key, out array))
+		UserEquipCharacterDto baseCharacter = SingletonMonoBehaviour<CharacterIconManager>.Instance.BaseCharacter.Value;
+		Rarity rarity = (Rarity)baseCharacter.CharacterMasterDto.Rarity;
+		LevelMasterDto[] levelMasters;
+		if (!GlobalObject.Instance.LevelMasters.TryGetValue(rarity, out levelMasters))
 		{
 			return;
 		}
 		// Level is derived from total experience after the pending gain, using the level table for
 		// this rarity; with no table for the rarity the preview is left unchanged.
-		int level = CharacterStatusManager.CalcLevel(array, value.Exp + this._addExp);
+		int level = CharacterStatusManager.CalcLevel(levelMasters, baseCharacter.Exp + this._addExp);
 		this.BaseCharacterPrefabController.SetAdditional(level, this._addExp, this._addSkillLevel, this._addLuck, this._addPlusHp, this._addPlusAttack, this._addPlusDefense);
 		this.UpdateInformation();
 	}
@@ -551,12 +551,12 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 		{
 		case UIPartyFusionManager.Panel.Select:
 		{
-			GlobalNavigatorController instance = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
+			GlobalNavigatorController navigator = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
 			UnityEngine.Events.UnityAction onEnd = delegate()
 			{
 				GlobalNavigatorSettings.Instance.ShowGlobalFooter = true;
 			};
-			base.StartCoroutine(instance.SwitchPanel(new GameObject[]
+			base.StartCoroutine(navigator.SwitchPanel(new GameObject[]
 			{
 				this._characterDetailPrefabController.gameObject
 			}, new GameObject[]
@@ -567,7 +567,7 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 		}
 		case UIPartyFusionManager.Panel.CharacterDetail:
 		{
-			GlobalNavigatorController instance2 = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
+			GlobalNavigatorController navigator = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
 			UnityEngine.Events.UnityAction onStart = delegate()
 			{
 				GlobalNavigatorSettings.Instance.ShowGlobalFooter = false;
@@ -581,7 +581,7 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 					this.SwitchPanel(UIPartyFusionManager.Panel.Select, null);
 				}, true, null);
 			};
-			base.StartCoroutine(instance2.SwitchPanel(new GameObject[]
+			base.StartCoroutine(navigator.SwitchPanel(new GameObject[]
 			{
 				this.SelectPanel
 			}, new GameObject[]
