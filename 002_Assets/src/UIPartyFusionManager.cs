@@ -253,14 +253,14 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 		if (SingletonMonoBehaviour<CharacterIconManager>.Instance.BaseCharacter.Value.Id == data.Id)
 		{
 			// Badge 0 marks the base; materials get their one-based place in the selection order.
-			characterIconController.SetSelectIcon(new int?(0));
+			characterIconController.SetSelectIcon(0);
 		}
 		else if ((from x in SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters
 			select x.Id).Contains(data.Id))
 		{
 			UserEquipCharacterDto item = SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.First((UserEquipCharacterDto x) => x.Id == data.Id);
 			int selectedIndex = SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.IndexOf(item);
-			characterIconController.SetSelectIcon(new int?(selectedIndex + 1));
+			characterIconController.SetSelectIcon(selectedIndex + 1);
 		}
 	}
 
@@ -381,9 +381,8 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 				levelStatus.Level = i;
 				levelStatus.CharacterStatusType = result.BeforeCharacter.CharacterStatusType;
 				levelStatus.CharacterMasterDto = result.BeforeCharacter.CharacterMasterDto;
-				UserEquipCharacterDto userEquipCharacterDto2 = levelStatus;
-				userEquipCharacterDto2.AdjustStatus();
-				afterStatuses.Add(i, userEquipCharacterDto2);
+				levelStatus.AdjustStatus();
+				afterStatuses.Add(i, levelStatus);
 			}
 			// Reads the selection before onEnd resets it, so this must run while the materials are
 			// still selected.
