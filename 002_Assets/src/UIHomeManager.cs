@@ -367,9 +367,9 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 		{
 		case Panel.Main:
 		{
-			GlobalNavigatorController instance2 = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
-			GameObject[] showObjects2 = new GameObject[4] { MainPanel, UIHomeBattleMenuController.gameObject, Background, BackgroundDot };
-			StartCoroutine(instance2.SwitchPanel(new GameObject[2] { MenuPanel, ComebackLoginBonusListPanel }, showObjects2, string.Empty, string.Empty, null, delegate
+			GlobalNavigatorController navigator = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
+			GameObject[] showObjects = new GameObject[4] { MainPanel, UIHomeBattleMenuController.gameObject, Background, BackgroundDot };
+			StartCoroutine(navigator.SwitchPanel(new GameObject[2] { MenuPanel, ComebackLoginBonusListPanel }, showObjects, string.Empty, string.Empty, null, delegate
 			{
 				// The battle menu is tagged "CanvasGroup" while Main is shown and "Untagged" while
 				// a sub-panel is open.
@@ -391,9 +391,9 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 		}
 		case Panel.Menu:
 		{
-			GlobalNavigatorController instance = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
+			GlobalNavigatorController navigator = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
 			GameObject[] hideObjects = new GameObject[4] { MainPanel, UIHomeBattleMenuController.gameObject, Background, BackgroundDot };
-			StartCoroutine(instance.SwitchPanel(hideObjects, new GameObject[1] { MenuPanel }, "その他メニュー", string.Empty, delegate
+			StartCoroutine(navigator.SwitchPanel(hideObjects, new GameObject[1] { MenuPanel }, "その他メニュー", string.Empty, delegate
 			{
 				SwitchPanel(Panel.Main);
 			}, delegate
@@ -406,9 +406,9 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 		}
 		case Panel.ComebackLoginBonus:
 		{
-			GlobalNavigatorController instance3 = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
-			GameObject[] hideObjects3 = new GameObject[4] { MainPanel, UIHomeBattleMenuController.gameObject, Background, BackgroundDot };
-			StartCoroutine(instance3.SwitchPanel(hideObjects3, new GameObject[1] { ComebackLoginBonusListPanel }, "カムバックログインボーナス", string.Empty, delegate
+			GlobalNavigatorController navigator = SingletonMonoBehaviour<GlobalNavigatorController>.Instance;
+			GameObject[] hideObjects = new GameObject[4] { MainPanel, UIHomeBattleMenuController.gameObject, Background, BackgroundDot };
+			StartCoroutine(navigator.SwitchPanel(hideObjects, new GameObject[1] { ComebackLoginBonusListPanel }, "カムバックログインボーナス", string.Empty, delegate
 			{
 				SwitchPanel(Panel.Main);
 			}, delegate
