@@ -362,8 +362,7 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 	/// </summary>
 	private void SwitchPanel(Panel nextPanel)
 	{
-		Panel panel = nextPanel;
-		switch (panel)
+		switch (nextPanel)
 		{
 		case Panel.Main:
 		{
