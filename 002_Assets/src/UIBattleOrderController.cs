@@ -48,10 +48,10 @@ public class UIBattleOrderController : MonoBehaviour
             .Instance.RoomUsers.Values.OrderByDescending(x => x.OrderNumber).Distinct(x => x.OrderNumber).ToArray();
         for (var i = 0; i < userInfos.Length; i++)
         {
-            var gameObject = Instantiate(UiOrderPrefab, Vector3.zero,
+            var badge = Instantiate(UiOrderPrefab, Vector3.zero,
                 Quaternion.identity);
-            gameObject.transform.SetParent(transform, false);
-            var prefabController = gameObject.GetComponent<UIBattleOrderPrefabController>();
+            badge.transform.SetParent(transform, false);
+            var prefabController = badge.GetComponent<UIBattleOrderPrefabController>();
             prefabController.UiOrderController = this;
             prefabController.SetData(userInfos[i].Uid, userInfos[i].OrderNumber, userInfos[i].UserName);
             // Indexer assignment, so a repeated uid replaces the earlier badge in the dictionary

@@ -320,8 +320,8 @@ public partial class UIGvGFirstRoundManager : SingletonMonoBehaviour<UIGvGFirstR
 		// connect so stale lobby components are destroyed first.
 		if (!GvGFirstRoundPhotonManager)
 		{
-			var gameObject = new GameObject("RaidBattlePhotonManager");
-			GvGFirstRoundPhotonManager = gameObject.AddComponent<GvGFirstRoundPhotonManager>();
+			var managerObject = new GameObject("RaidBattlePhotonManager");
+			GvGFirstRoundPhotonManager = managerObject.AddComponent<GvGFirstRoundPhotonManager>();
 		}
 		if (PhotonLobby)
 		{
@@ -494,8 +494,8 @@ public partial class UIGvGFirstRoundManager : SingletonMonoBehaviour<UIGvGFirstR
 		DontDestroyOnLoad(GvGFirstRoundPhotonManager.Events);
 
 		var userId = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.Uid;
-		var instance = new GameObject("BattleData");
-		var battleDataHolder = instance.AddComponent<BattleDataHolder>();
+		var battleDataObject = new GameObject("BattleData");
+		var battleDataHolder = battleDataObject.AddComponent<BattleDataHolder>();
 		battleDataHolder.SetData(userId, response);
 
 		var raidInstance = new GameObject("RaidRankingData");

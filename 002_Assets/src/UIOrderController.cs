@@ -48,10 +48,10 @@ public class UIOrderController : MonoBehaviour
             .Instance.RoomUsers.Values.OrderByDescending(x => x.OrderNumber).Distinct(x => x.OrderNumber).ToArray();
         for (var i = 0; i < userInfos.Length; i++)
         {
-            var gameObject = Instantiate(UiOrderPrefab, Vector3.zero,
+            var badge = Instantiate(UiOrderPrefab, Vector3.zero,
                 Quaternion.identity);
-            gameObject.transform.SetParent(transform, false);
-            var prefabController = gameObject.GetComponent<UIOrderPrefabController>();
+            badge.transform.SetParent(transform, false);
+            var prefabController = badge.GetComponent<UIOrderPrefabController>();
             prefabController.UiOrderController = this;
             prefabController.SetData(userInfos[i].Uid, userInfos[i].OrderNumber, userInfos[i].UserName);
             // A later user with the same order number replaces the earlier badge; Distinct above
