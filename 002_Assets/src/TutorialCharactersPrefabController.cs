@@ -93,12 +93,12 @@ public class TutorialCharactersPrefabController : MonoBehaviour, IBeginDragHandl
             if (position == DeckPosition.Position1)
             {
                 var elementType = tutorialCharacter.CharacterMaster.Element;
-                Tuple<Color32, Color32> item2;
-                if (ClientConst.ElementBackgroundColorways.TryGetValue(elementType, out item2))
+                Tuple<Color32, Color32> colorway;
+                if (ClientConst.ElementBackgroundColorways.TryGetValue(elementType, out colorway))
                 {
-                    BackgroundDot.color = item2.Item1;
-                    Background.color = item2.Item2;
-                    MagicSquareImage.color = item2.Item1;
+                    BackgroundDot.color = colorway.Item1;
+                    Background.color = colorway.Item2;
+                    MagicSquareImage.color = colorway.Item1;
                 }
 
                 SetCharacterStatus(tutorialCharacter);

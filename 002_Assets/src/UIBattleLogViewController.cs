@@ -72,17 +72,17 @@ public class UIBattleLogViewController : MonoBehaviour {
 		var logs = _isMemberFlg ? SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.GetRaidMemberLogList() : SingletonMonoBehaviour<UIRootManager>.Instance.BattleLog.GetLogList();
 
 		for(int i = 0; i < logs.Count(); i++) {
-			GameObject obj;
+			GameObject message;
 			if(_messagePrefabList.Count > i) {
-				obj = _messagePrefabList[i];
-				obj.SetActive(true);
+				message = _messagePrefabList[i];
+				message.SetActive(true);
 			} else {
-				obj = (GameObject)Instantiate(MessagePrefab, Vector3.zero, Quaternion.identity);
-				obj.transform.SetParent(ParentContents.transform, false);
-				_messagePrefabList.Add(obj);
+				message = (GameObject)Instantiate(MessagePrefab, Vector3.zero, Quaternion.identity);
+				message.transform.SetParent(ParentContents.transform, false);
+				_messagePrefabList.Add(message);
 			}
-			obj.GetComponent<Text>().text = logs[i];
-			obj.transform.SetAsFirstSibling();
+			message.GetComponent<Text>().text = logs[i];
+			message.transform.SetAsFirstSibling();
 		}
 	}
 

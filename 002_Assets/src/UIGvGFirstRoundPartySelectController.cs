@@ -108,13 +108,13 @@ public partial class UIGvGFirstRoundPartySelectController : UIAbstractGvGFirstRo
         {
             // Without a selected master the ticket cost is halved with integer division, so a
             // quest costing 5 tickets shows x2 and one costing 1 shows x0.
-            var num = SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.SelectedMasterDto == null
+            var ticketCount = SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.SelectedMasterDto == null
                 ? questMaster.QuestTicketCount / 2
                 : questMaster.QuestTicketCount;
 
             this.StageTitle.text = questMaster.Name;
             this.QuestTitle.text = SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.GetDifficultText(questMaster.AreaId);
-            this.TicketLabel.text = string.Format("{0} x{1} 消費", SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.CurrentTicketDto.QuestTicketMaster.Name, num);
+            this.TicketLabel.text = string.Format("{0} x{1} 消費", SingletonMonoBehaviour<UIGvGFirstRoundManager>.Instance.CurrentTicketDto.QuestTicketMaster.Name, ticketCount);
         }
 
         // The alert is only ever set here, never cleared, so once written it stays on later

@@ -468,14 +468,14 @@ public class UIHomePartyPrefabController : MonoBehaviour, IBeginDragHandler, IDr
 
   private void OnSetSiblingIndex (Unit _)
   {
-    int num = 0;
+    int siblingIndex = 0;
 
     // The farthest z gets sibling index 0, so the front slot is drawn last and stays on top.
     var orderedControllers = UIHomePartyCharacterPrefabControllers.OrderByDescending (x => x.transform.localPosition.z);
     foreach (var controller in orderedControllers)
     {
-      controller.transform.SetSiblingIndex (num);
-      num++;
+      controller.transform.SetSiblingIndex (siblingIndex);
+      siblingIndex++;
     }
   }
 }

@@ -104,8 +104,8 @@ public class UITradeCharacterController : UITradeAbstractController
         if (SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.Select(x => x.Id).Contains(data.Id))
         {
             var selectedCharacter = SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.First(x => x.Id == data.Id);
-            var index2 = SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.IndexOf(selectedCharacter);
-            characterIconController.SetSelectIcon(index2 + 1);
+            var selectedIndex = SingletonMonoBehaviour<CharacterIconManager>.Instance.SelectedCharacters.IndexOf(selectedCharacter);
+            characterIconController.SetSelectIcon(selectedIndex + 1);
         }
     }
 
