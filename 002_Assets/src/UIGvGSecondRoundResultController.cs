@@ -60,8 +60,7 @@ public class UIGvGSecondRoundResultController : MonoBehaviour
                 SingletonMonoBehaviour<GlobalNavigatorController>.Instance.LoadScene("GvGTopScene");
             });
             
-            BGM? nullable = new BGM?(BGM.聖戦ホームテーマ);
-            BgmController.Play(nullable.Value, 0.0f);
+            BgmController.Play(BGM.聖戦ホームテーマ, 0.0f);
         }, 2f);
     }
 

@@ -57,8 +57,7 @@ public class UIGvGSecondRoundResultManager : SingletonMonoBehaviour<UIGvGSecondR
         yield return Observable.FromCoroutine(() => ResultController.StartBonusAnimation(_secondResultDto.AddAllDeadBonusHolyPoint))
             .StartAsCoroutine();
         
-        BGM? nullable = new BGM?(BGM.バトル勝利のテーマ);
-        BgmController.Play(nullable.Value, 0.0f);
+        BgmController.Play(BGM.バトル勝利のテーマ, 0.0f);
         
         yield return Observable.Timer(_animationDelay).StartAsCoroutine();
 
