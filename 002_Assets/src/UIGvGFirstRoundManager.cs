@@ -399,9 +399,9 @@ public partial class UIGvGFirstRoundManager : SingletonMonoBehaviour<UIGvGFirstR
 			if (helper != null)
 			{
 				//ヘルパーを呼んだ場合、フレンドポイントをセッティング
-				var userPoint = (SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint + helper.FriendPoint) <= 99999999
+				var userPoint = (SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint + helper.FriendPoint) <= MaxGachaPoint
 									 ? (SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint + helper.FriendPoint)
-									 : 99999999;
+									 : MaxGachaPoint;
 				SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint = userPoint;
 			}
 			IEnumerator createPhotonInfo = CreatePhotonRoom(response.BattleId, deckId);
@@ -415,9 +415,9 @@ public partial class UIGvGFirstRoundManager : SingletonMonoBehaviour<UIGvGFirstR
 			if (helper != null)
 			{
 				//ヘルパーを呼んだ場合、フレンドポイントをセッティング
-				var userPoint = (SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint + helper.FriendPoint) <= 99999999
+				var userPoint = (SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint + helper.FriendPoint) <= MaxGachaPoint
 					                 ? (SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint + helper.FriendPoint)
-					                 : 99999999;
+					                 : MaxGachaPoint;
 				SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint = userPoint;
 			}
 			//非ホスト

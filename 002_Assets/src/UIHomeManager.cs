@@ -307,7 +307,7 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 				// Clamp to 99999999: if the current points plus the helper reward exceed it, show
 				// and store the cap instead. With 99999990 held and 20 earned, the result is
 				// 99999999, not 100000010.
-				long afterGachaPoint = ((99999999 >= gachaPoint + data.GachaPointByQuest.HelperGotGachaPoint) ? (gachaPoint + data.GachaPointByQuest.HelperGotGachaPoint) : 99999999);
+				long afterGachaPoint = ((AppCode.MaxGachaPoint >= gachaPoint + data.GachaPointByQuest.HelperGotGachaPoint) ? (gachaPoint + data.GachaPointByQuest.HelperGotGachaPoint) : AppCode.MaxGachaPoint);
 				// A zero or negative reward shows only the selection count. Otherwise it shows
 				// count, points earned, a blank line and the before/after totals.
 				string text = ((data.GachaPointByQuest.HelperGotGachaPoint <= 0) ? $"{data.GachaPointByQuest.HelperUsedCount}回選ばれました" : string.Join(System.Environment.NewLine, $"{data.GachaPointByQuest.HelperUsedCount}回選ばれて", $"{data.GachaPointByQuest.HelperGotGachaPoint}pt獲得しました", string.Empty, $"{SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo.GachaPoint}→<color=yellow>{afterGachaPoint}</color>"));

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Assets.Scripts.Core.Utility;
+using Burst.Shared.Common;
 using Burst.Shared.Dto.Party;
 using UniRx;
 
@@ -35,7 +36,7 @@ public partial class UIPartySellManager
     private void OnSuccessSell(PartySellParameter parameter)
     {
         // Gold never passes the 99999999 cap that the confirmation warned about.
-        GlobalObject.Instance.UserInfo.Gold = Math.Min(99999999, GlobalObject.Instance.UserInfo.Gold + parameter.AddedGold);
+        GlobalObject.Instance.UserInfo.Gold = Math.Min(AppCode.MaxGold, GlobalObject.Instance.UserInfo.Gold + parameter.AddedGold);
         GlobalObject.Instance.RemoveUserEquipCharacters(parameter.EquipCharacterIds.ToList());
 
         CharacterIconManager.Instance.Reset();

@@ -6,6 +6,7 @@ using Assets.Scripts.Components.Common;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Party;
 using Assets.Scripts.Core.Utility;
+using Burst.Shared.Common;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Party;
 using UniRx;
@@ -308,8 +309,8 @@ public partial class UIPartySellManager : SingletonMonoBehaviour<UIPartySellMana
     {
         // The new total is the current gold plus the sale, capped at 99999999. For example,
         // 99999000 + 5000 shows 99999999.
-        _totalGold = 99999999 >= (_getGold + GlobalObject.Instance.UserInfo.Gold)
-            ? _getGold + GlobalObject.Instance.UserInfo.Gold : 99999999;
+        _totalGold = AppCode.MaxGold >= (_getGold + GlobalObject.Instance.UserInfo.Gold)
+            ? _getGold + GlobalObject.Instance.UserInfo.Gold : AppCode.MaxGold;
 
         GetGoldText.text = _getGold.ToString();
         TotalGoldText.text = string.Format("{0}", _totalGold);
@@ -346,9 +347,9 @@ public partial class UIPartySellManager : SingletonMonoBehaviour<UIPartySellMana
 
         // This fires when the capped total reaches 99999999, which means any gold past the cap
         // would be lost.
-        if(99999999 <= _totalGold)
+        if(AppCode.MaxGold <= _totalGold)
         {
-            messages.Add(string.Format("{1}は{0:#,0}以上増加しません。", 99999999, "ゴルド"));
+            messages.Add(string.Format("{1}は{0:#,0}以上増加しません。", AppCode.MaxGold, "ゴルド"));
         }
 
         if (0 < messages.Count)
