@@ -136,11 +136,11 @@ public class TutorialCharactersPrefabController : MonoBehaviour, IBeginDragHandl
                 var nextPosition = x.CurrentPosition + 1;
                 // Wraps past the last slot back to slot 1; with three cards, slot 3 goes to 1.
                 if (TutorialCharacterPrefabControllers.Count() < nextPosition) nextPosition = 1;
-                Tuple<Vector3, float> nextPositionInfo;
-                if (!_positions.TryGetValue(x.CurrentPosition, out nextPositionInfo)) return;
+                Tuple<Vector3, float> currentPositionInfo;
+                if (!_positions.TryGetValue(x.CurrentPosition, out currentPositionInfo)) return;
 
-                Tuple<Vector3, float> nextPositionInfo2;
-                if (!_positions.TryGetValue(nextPosition, out nextPositionInfo2)) return;
+                Tuple<Vector3, float> nextPositionInfo;
+                if (!_positions.TryGetValue(nextPosition, out nextPositionInfo)) return;
                 // True when the finger has moved back towards the press point since the last
                 // event; the cards then ease towards their own slot instead of the next one.
                 var isBeforeDistanceFraster =
@@ -148,24 +148,24 @@ public class TutorialCharactersPrefabController : MonoBehaviour, IBeginDragHandl
 
                 //滑らかに移動するように少しず変位させているため isBeforeDistanceFraster で距離が逆転しているか調べている
                 x.transform.localPosition = Vector3.Slerp(x.transform.localPosition
-                    , isBeforeDistanceFraster ? nextPositionInfo.Item1 : nextPositionInfo2.Item1
+                    , isBeforeDistanceFraster ? currentPositionInfo.Item1 : nextPositionInfo.Item1
                     , Smooth);
 
                 var nextScale = x.transform.localScale.x;
-                var endScale = isBeforeDistanceFraster ? nextPositionInfo.Item2 : nextPositionInfo2.Item2;
+                var endScale = isBeforeDistanceFraster ? currentPositionInfo.Item2 : nextPositionInfo.Item2;
                 var scale = Mathf.Lerp(nextScale, endScale, Smooth);
                 x.transform.localScale = new Vector3(scale, scale, scale);
             });
 
             //背景色変える
             var targetCharacter = TutorialCharacterPrefabControllers.FirstOrDefault(x => x.CurrentPosition == 3);
-            Tuple<Color32, Color32> backgroundColor2;
+            Tuple<Color32, Color32> colorway;
             if (ClientConst.ElementBackgroundColorways.TryGetValue(targetCharacter.ElementType,
-                out backgroundColor2))
+                out colorway))
             {
-                BackgroundDot.color = Color.Lerp(BackgroundDot.color, backgroundColor2.Item1, Smooth);
-                Background.color = Color.Lerp(Background.color, backgroundColor2.Item2, Smooth);
-                MagicSquareImage.color = Color.Lerp(MagicSquareImage.color, backgroundColor2.Item1, Smooth);
+                BackgroundDot.color = Color.Lerp(BackgroundDot.color, colorway.Item1, Smooth);
+                Background.color = Color.Lerp(Background.color, colorway.Item2, Smooth);
+                MagicSquareImage.color = Color.Lerp(MagicSquareImage.color, colorway.Item1, Smooth);
             }
 
             _beforeDistance = eventData.pressPosition.x - eventData.position.x;
@@ -183,34 +183,34 @@ public class TutorialCharactersPrefabController : MonoBehaviour, IBeginDragHandl
                 var nextPosition = x.CurrentPosition - 1;
                 // Wraps below slot 1 to slot 3; this assumes exactly three cards.
                 if (nextPosition <= 0) nextPosition = 3;
-                Tuple<Vector3, float> nextPositionInfo;
-                if (!_positions.TryGetValue(x.CurrentPosition, out nextPositionInfo)) return;
+                Tuple<Vector3, float> currentPositionInfo;
+                if (!_positions.TryGetValue(x.CurrentPosition, out currentPositionInfo)) return;
 
-                Tuple<Vector3, float> nextPositionInfo2;
-                if (!_positions.TryGetValue(nextPosition, out nextPositionInfo2)) return;
+                Tuple<Vector3, float> nextPositionInfo;
+                if (!_positions.TryGetValue(nextPosition, out nextPositionInfo)) return;
                 var isBeforeDistanceFraster =
                     eventData.position.x - eventData.pressPosition.x < _beforeDistance;
 
                 //滑らかに移動するように少しず変位させているため isBeforeDistanceFraster で距離が逆転しているか調べている
                 x.transform.localPosition = Vector3.Slerp(x.transform.localPosition
-                    , isBeforeDistanceFraster ? nextPositionInfo.Item1 : nextPositionInfo2.Item1
+                    , isBeforeDistanceFraster ? currentPositionInfo.Item1 : nextPositionInfo.Item1
                     , Smooth);
 
                 var nextScale = x.transform.localScale.x;
-                var endScale = isBeforeDistanceFraster ? nextPositionInfo.Item2 : nextPositionInfo2.Item2;
+                var endScale = isBeforeDistanceFraster ? currentPositionInfo.Item2 : nextPositionInfo.Item2;
                 var scale = Mathf.Lerp(nextScale, endScale, Smooth);
                 x.transform.localScale = new Vector3(scale, scale, scale);
             });
 
             //背景色変える
             var targetCharacter = TutorialCharacterPrefabControllers.FirstOrDefault(x => x.CurrentPosition == 2);
-            Tuple<Color32, Color32> backgroundColor2;
+            Tuple<Color32, Color32> colorway;
             if (ClientConst.ElementBackgroundColorways.TryGetValue(targetCharacter.ElementType,
-                out backgroundColor2))
+                out colorway))
             {
-                BackgroundDot.color = Color.Lerp(BackgroundDot.color, backgroundColor2.Item1, Smooth);
-                Background.color = Color.Lerp(Background.color, backgroundColor2.Item2, Smooth);
-                MagicSquareImage.color = Color.Lerp(MagicSquareImage.color, backgroundColor2.Item1, Smooth);
+                BackgroundDot.color = Color.Lerp(BackgroundDot.color, colorway.Item1, Smooth);
+                Background.color = Color.Lerp(Background.color, colorway.Item2, Smooth);
+                MagicSquareImage.color = Color.Lerp(MagicSquareImage.color, colorway.Item1, Smooth);
             }
 
             _beforeDistance = eventData.position.x - eventData.pressPosition.x;
