@@ -439,7 +439,7 @@ public class UICommandController : MonoBehaviour, IBeginDragHandler, IDragHandle
                 UiCommandMotion.DisabledCharacterState(abnormalState);
             }
         }
-        else if ((long)abnormalState == 1 << 11 || (long)abnormalState == 1 << 23)
+        else if (abnormalState == BattleConstBase.CharacterAbnormalState.バースト封印 || abnormalState == BattleConstBase.CharacterAbnormalState.沈黙)
         {
             if (addFlg)
             {

@@ -138,10 +138,10 @@ public partial class UIPartyDeckManager : SingletonMonoBehaviour<UIPartyDeckMana
             // nothing here.
             switch ((int)SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus)
             {
-                case 700:
+                case (int)TutorialState.PartyMemberChange:
                     SingletonMonoBehaviour<TutorialStateManager>.Instance.StartTutorial(ClientTutorialState.パーティトップ);
                     break;
-                case 800:
+                case (int)TutorialState.QuestTop:
                     SingletonMonoBehaviour<TutorialStateManager>.Instance.StartTutorial(ClientTutorialState.パーティトップからホームへ);
                     break;
             }
