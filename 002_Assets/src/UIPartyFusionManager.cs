@@ -301,7 +301,7 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 				text,
 				string.Empty,
 				"本当によろしいですか？"
-			}), "強化する", new UnityEngine.Events.UnityAction(this.ExecuteFusion), "キャンセル", null, null, null);
+			}), "強化する", this.ExecuteFusion, "キャンセル", null, null, null);
 		}
 	}
 
@@ -525,21 +525,21 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 		{
 			if (ClientConst.GroupingSortDisplays.Contains(SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.Value))
 			{
-				yield return base.StartCoroutine(this.UIScrollViewController.CreateScrollView<CharacterIconGroupingStruct>(this.CharacterScrollView.GetGroupingDataByCurrentPage(this.UIScrollViewController.CurrentPage, null), this.CharacterScrollView.CharacterIconGroupingPrefab, new Action<GameObject, CharacterIconGroupingStruct, int>(this.SetDataToScrollViewGrouping), ScrollViewType.Vertical, null, null));
+				yield return base.StartCoroutine(this.UIScrollViewController.CreateScrollView<CharacterIconGroupingStruct>(this.CharacterScrollView.GetGroupingDataByCurrentPage(this.UIScrollViewController.CurrentPage, null), this.CharacterScrollView.CharacterIconGroupingPrefab, this.SetDataToScrollViewGrouping, ScrollViewType.Vertical, null, null));
 			}
 			else
 			{
 				// Ungrouped lists are shown 50 characters per page.
-				yield return base.StartCoroutine(this.UIScrollViewController.CreateScrollView<UserEquipCharacterDto>(this.CharacterScrollView.TrimedCharacters.Paginate(50, this.UIScrollViewController.CurrentPage), this.CharacterScrollView.CharacterIconPrefab, new Action<GameObject, UserEquipCharacterDto, int>(this.SetDataToScrollView), ScrollViewType.Vertical, null, null));
+				yield return base.StartCoroutine(this.UIScrollViewController.CreateScrollView<UserEquipCharacterDto>(this.CharacterScrollView.TrimedCharacters.Paginate(50, this.UIScrollViewController.CurrentPage), this.CharacterScrollView.CharacterIconPrefab, this.SetDataToScrollView, ScrollViewType.Vertical, null, null));
 			}
 		}
 		else if (ClientConst.GroupingSortDisplays.Contains(SingletonMonoBehaviour<GlobalObject>.Instance.SortDisplayReactiveProperty.Value))
 		{
-			yield return base.StartCoroutine(this.UIScrollViewController.CreateScrollView<CharacterIconGroupingStruct>(this.CharacterScrollView.GetGroupingDataByCurrentPage(this.UIScrollViewController.CurrentPage, null), this.CharacterScrollView.CharacterIconGroupingPrefab, new Action<GameObject, CharacterIconGroupingStruct, int>(this.SetDataToScrollViewGrouping), ScrollViewType.VerticalPager, new UnityEngine.Events.UnityAction(this.MoveLeft), new UnityEngine.Events.UnityAction(this.MoveRight)));
+			yield return base.StartCoroutine(this.UIScrollViewController.CreateScrollView<CharacterIconGroupingStruct>(this.CharacterScrollView.GetGroupingDataByCurrentPage(this.UIScrollViewController.CurrentPage, null), this.CharacterScrollView.CharacterIconGroupingPrefab, this.SetDataToScrollViewGrouping, ScrollViewType.VerticalPager, this.MoveLeft, this.MoveRight));
 		}
 		else
 		{
-			yield return base.StartCoroutine(this.UIScrollViewController.CreateScrollView<UserEquipCharacterDto>(this.CharacterScrollView.TrimedCharacters.Paginate(50, this.UIScrollViewController.CurrentPage), this.CharacterScrollView.CharacterIconPrefab, new Action<GameObject, UserEquipCharacterDto, int>(this.SetDataToScrollView), ScrollViewType.VerticalPager, new UnityEngine.Events.UnityAction(this.MoveLeft), new UnityEngine.Events.UnityAction(this.MoveRight)));
+			yield return base.StartCoroutine(this.UIScrollViewController.CreateScrollView<UserEquipCharacterDto>(this.CharacterScrollView.TrimedCharacters.Paginate(50, this.UIScrollViewController.CurrentPage), this.CharacterScrollView.CharacterIconPrefab, this.SetDataToScrollView, ScrollViewType.VerticalPager, this.MoveLeft, this.MoveRight));
 		}
 		yield break;
 	}

@@ -204,8 +204,8 @@ public class UITradeCharacterController : UITradeAbstractController
                     prefab: CharacterScrollView.CharacterIconGroupingPrefab,
                     action: SetDataToScrollViewGrouping,
                     typeScrollView: ScrollViewType.VerticalPager,
-                    leftButtonAction: new UnityEngine.Events.UnityAction(MoveLeft),
-                    rightButtonAction: new UnityEngine.Events.UnityAction(MoveRight)));
+                    leftButtonAction: MoveLeft,
+                    rightButtonAction: MoveRight));
             }
             else
             {
@@ -214,8 +214,8 @@ public class UITradeCharacterController : UITradeAbstractController
                     prefab: CharacterScrollView.CharacterIconPrefab,
                     action: SetDataToScrollView,
                     typeScrollView: ScrollViewType.VerticalPager,
-                    leftButtonAction: new UnityEngine.Events.UnityAction(MoveLeft),
-                    rightButtonAction: new UnityEngine.Events.UnityAction(MoveRight)));
+                    leftButtonAction: MoveLeft,
+                    rightButtonAction: MoveRight));
             }
         }
     }
