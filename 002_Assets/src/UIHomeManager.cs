@@ -62,7 +62,7 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 		if (!_everyPlayInitilized)
 		{
 			_everyPlayInitilized = true;
-			if ((Object)EveryplayController.Instance)
+			if (EveryplayController.Instance)
 			{
 				EveryplayController.Instance.Initialize();
 			}
@@ -72,7 +72,7 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 		{
 			PhotonNetwork.Disconnect();
 		}
-		if (SingletonMonoBehaviour<GlobalObject>.Instance.IsTutorial && (Object)TutorialStateManager.Instance)
+		if (SingletonMonoBehaviour<GlobalObject>.Instance.IsTutorial && TutorialStateManager.Instance)
 		{
 			MailButton.enabled = false;
 			PresentBoxButton.enabled = false;
@@ -201,7 +201,7 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 		ComebackLoginBonusListButton.gameObject.transform.parent.gameObject.SetActive(data.IsComebackLoginBonus);
 		// Tutorial users leave here: Ready is set and the scene shown, but friends, badges, voices
 		// and queued notices are all skipped.
-		if (SingletonMonoBehaviour<GlobalObject>.Instance.IsTutorial && (Object)TutorialStateManager.Instance)
+		if (SingletonMonoBehaviour<GlobalObject>.Instance.IsTutorial && TutorialStateManager.Instance)
 		{
 			ClientTutorialState state;
 			switch (SingletonMonoBehaviour<GlobalObject>.Instance.TutorialUser.TutorialStatus)
@@ -423,7 +423,7 @@ public partial class UIHomeManager : SingletonMonoBehaviour<UIHomeManager>
 	private void OnDestroy()
 	{
 		// Home is added to scene history only while GlobalObject still exists.
-		if ((Object)SingletonMonoBehaviour<GlobalObject>.Instance)
+		if (SingletonMonoBehaviour<GlobalObject>.Instance)
 		{
 			GlobalSceneHistory.AddHistory("HomeScene");
 		}
