@@ -188,9 +188,9 @@ public class UIPartyCharacterListManager : SingletonMonoBehaviour<UIPartyCharact
         // MaxPage is recomputed before CurrentPage is checked against it, so the page choice on
         // the next line uses the fresh count.
         UIScrollViewController.MaxPage = CharacterScrollView.GetMaxPage();
-        // The current page is kept only when there is more than one page and the reload did not
-        // come from a sort. A single page or a sorted reload always starts again at page 1.
-        UIScrollViewController.CurrentPage = UIScrollViewController.MaxPage != 1 && !bySorted ? UIScrollViewController.CurrentPage : 1;
+        // The current page is kept only when there is more than one page, the reload did not come
+        // from a sort and the list still reaches that page. Otherwise it starts again at page 1.
+        UIScrollViewController.CurrentPage = UIScrollViewController.MaxPage != 1 && !bySorted && UIScrollViewController.CurrentPage <= UIScrollViewController.MaxPage ? UIScrollViewController.CurrentPage : 1;
 
         StartCoroutine(Display());
     }

@@ -366,9 +366,9 @@ public class UIPartyEvolutionManager : SingletonMonoBehaviour<UIPartyEvolutionMa
         .ToArray();
 
         _maxPage = (_canEvolutionCharacters.Count() % MaxDisplayNum) != 0 ? (_canEvolutionCharacters.Count() / MaxDisplayNum) + 1 : (_canEvolutionCharacters.Count() / MaxDisplayNum);
-        // A re-sort or a shrink to one page returns to page 1; otherwise the current page is kept
-        // even if the list shrank below it.
-        _currentPage = (_maxPage == 1 || bySorted) ? 1 : _currentPage;
+        // A re-sort, a shrink to one page or a shrink below the current page returns to page 1;
+        // otherwise the current page is kept.
+        _currentPage = (_maxPage == 1 || bySorted || _currentPage > _maxPage) ? 1 : _currentPage;
         StartCoroutine(Display());
     }
 

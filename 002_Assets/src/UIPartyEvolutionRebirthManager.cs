@@ -305,9 +305,9 @@ public partial class UIPartyEvolutionRebirthManager : SingletonMonoBehaviour<UIP
         _canEvolutionRebirthCharacters = GlobalObject.Instance.TrimedByConditionCharacters.Where(x => _targetEquipIds.Contains(x.Id)).ToArray();
 
         UIScrollViewController.MaxPage = CharacterScrollView.GetMaxPage(_canEvolutionRebirthCharacters);
-        // The current page is kept unless there is only one page or the order changed. This stops
-        // a stale page number from being shown after the count shrinks.
-        UIScrollViewController.CurrentPage = UIScrollViewController.MaxPage == 1 || bySorted ? 1 : UIScrollViewController.CurrentPage;
+        // The current page is kept unless there is only one page, the order changed or the count
+        // shrank below it. This stops a stale page number from being shown after the count shrinks.
+        UIScrollViewController.CurrentPage = UIScrollViewController.MaxPage == 1 || bySorted || UIScrollViewController.CurrentPage > UIScrollViewController.MaxPage ? 1 : UIScrollViewController.CurrentPage;
 
         StartCoroutine(Display());
     }

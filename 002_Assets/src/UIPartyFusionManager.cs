@@ -510,9 +510,9 @@ public partial class UIPartyFusionManager : SingletonMonoBehaviour<UIPartyFusion
 	{
 		this.UIScrollViewController.ClearContents();
 		this.UIScrollViewController.MaxPage = this.CharacterScrollView.GetMaxPage(null);
-		// After a sort, or when there is only one page, the view returns to page 1; otherwise the
-		// current page is kept.
-		this.UIScrollViewController.CurrentPage = ((this.UIScrollViewController.MaxPage == 1 || bySorted) ? 1 : this.UIScrollViewController.CurrentPage);
+		// After a sort, when there is only one page, or when the list shrank below the current
+		// page, the view returns to page 1; otherwise the current page is kept.
+		this.UIScrollViewController.CurrentPage = ((this.UIScrollViewController.MaxPage == 1 || bySorted || this.UIScrollViewController.CurrentPage > this.UIScrollViewController.MaxPage) ? 1 : this.UIScrollViewController.CurrentPage);
 		base.StartCoroutine(this.Display());
 	}
 

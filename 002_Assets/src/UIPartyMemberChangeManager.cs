@@ -531,9 +531,9 @@ public partial class UIPartyMemberChangeManager : SingletonMonoBehaviour<UIParty
     {
         UIScrollViewController.ClearContents();
         UIScrollViewController.MaxPage = CharacterScrollView.GetMaxPage();
-        // The page goes back to 1 after a sort or when only one page remains, so it never points
-        // past the new page count.
-        UIScrollViewController.CurrentPage = UIScrollViewController.MaxPage == 1 || bySorted ? 1 : UIScrollViewController.CurrentPage;
+        // The page goes back to 1 after a sort, when only one page remains or when the list shrank
+        // below it, so it never points past the new page count.
+        UIScrollViewController.CurrentPage = UIScrollViewController.MaxPage == 1 || bySorted || UIScrollViewController.CurrentPage > UIScrollViewController.MaxPage ? 1 : UIScrollViewController.CurrentPage;
 
         StartCoroutine(Display());
     }

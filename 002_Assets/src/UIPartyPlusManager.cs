@@ -434,9 +434,9 @@ public partial class UIPartyPlusManager : SingletonMonoBehaviour<UIPartyPlusMana
         UIScrollViewController.ClearContents();
 
         UIScrollViewController.MaxPage = CharacterScrollView.GetMaxPage();
-        // The current page is kept on a plain refresh, but a sort or a single-page list restarts
-        // at page 1.
-        UIScrollViewController.CurrentPage = (UIScrollViewController.MaxPage != 1 && !bySorted) ? UIScrollViewController.CurrentPage : 1;
+        // The current page is kept on a plain refresh, but a sort, a single-page list or a list
+        // shrunk below the current page restarts at page 1.
+        UIScrollViewController.CurrentPage = (UIScrollViewController.MaxPage != 1 && !bySorted && UIScrollViewController.CurrentPage <= UIScrollViewController.MaxPage) ? UIScrollViewController.CurrentPage : 1;
 
         StartCoroutine(Display());
     }

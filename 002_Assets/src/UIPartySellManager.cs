@@ -394,9 +394,9 @@ public partial class UIPartySellManager : SingletonMonoBehaviour<UIPartySellMana
     {
         UIScrollViewController.ClearContents();
         this.UIScrollViewController.MaxPage = CharacterScrollView.GetMaxPage();
-        // The current page is kept only while there are several pages and the list was not
-        // re-sorted; otherwise the view returns to page 1.
-        this.UIScrollViewController.CurrentPage = this.UIScrollViewController.MaxPage != 1 && !bySorted
+        // The current page is kept only while there are several pages, the list was not re-sorted
+        // and it still reaches that page; otherwise the view returns to page 1.
+        this.UIScrollViewController.CurrentPage = this.UIScrollViewController.MaxPage != 1 && !bySorted && this.UIScrollViewController.CurrentPage <= this.UIScrollViewController.MaxPage
             ? this.UIScrollViewController.CurrentPage : 1;
         // The contents are cleared before the page values are set, so Display rebuilds from an
         // empty view. It uses the same layout rules as Start.

@@ -160,9 +160,9 @@ public class UITradeCharacterController : UITradeAbstractController
         UpdateCanTradeCharacters();
 
         UIScrollViewController.MaxPage = CharacterScrollView.GetMaxPage(_canTradeCharacters);
-        // After a sort, or when there is only one page, it returns to page 1. Otherwise the
-        // current page is kept.
-        UIScrollViewController.CurrentPage = UIScrollViewController.MaxPage != 1 && !bySorted ? UIScrollViewController.CurrentPage : 1;
+        // After a sort, when there is only one page, or when the list shrank below the current
+        // page, it returns to page 1. Otherwise the current page is kept.
+        UIScrollViewController.CurrentPage = UIScrollViewController.MaxPage != 1 && !bySorted && UIScrollViewController.CurrentPage <= UIScrollViewController.MaxPage ? UIScrollViewController.CurrentPage : 1;
         StartCoroutine(Display());
     }
 

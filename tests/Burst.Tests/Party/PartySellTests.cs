@@ -2,6 +2,7 @@ using System.Linq;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.User;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.StandIn;
 using Xunit;
 
@@ -129,6 +130,43 @@ namespace Burst.Tests.Party
                 Assert.Equal("売却できません", notice.TitleText.text);
                 Assert.StartsWith(reason, notice.DetailText.text);
                 Assert.Empty(CharacterIconManager.Instance.SelectedCharacters);
+            }
+        }
+
+        /// <summary>
+        /// 101 characters make three pages of 50; selling the one on page 3 leaves two pages, and
+        /// the list comes back on a full page 1, not an empty page 3.
+        /// </summary>
+        [Fact]
+        public void SellingTheLastPagesCharacterShowsAFilledPage()
+        {
+            using (var host = new PartyHost())
+            {
+                var characters = Enumerable.Range(1, 101).Select(i => PartyData.Character(i, 101)).ToArray();
+                PartyData.Login(characters, new[] { PartyData.Deck(1, "一番隊", characters[100]) }, 101);
+                new GameObject("CharacterIconManager").AddComponent<CharacterIconManager>().SceneType = CharacterIconManager.Scene.PartySell;
+                var manager = new GameObject("UIPartySellManager").AddComponent<UIPartySellManager>();
+                var right = new PointerEventData(null) { delta = new Vector2(-130f, 0f) };
+                PartyHost.Wait(() => Icons(manager).Length == 50, "no character list");
+                for (var i = 0; i < 2; i++)
+                {
+                    Player.RunUntil(() => false, 0.5);
+                    manager.UIScrollViewController.OnBeginDrag(right);
+                    manager.UIScrollViewController.OnDrag(right);
+                    manager.UIScrollViewController.OnEndDrag(right);
+                }
+                PartyHost.Wait(() => Icons(manager).Length == 1, "no page 3");
+                Player.RunUntil(() => false, 0.5);
+
+                Icons(manager)[0].Button.onClick.Invoke();
+                manager.ExecuteButton.onClick.Invoke();
+                var notice = NoticeManager.Instance.NoticeShortController;
+                PartyHost.Wait(() => notice.gameObject.activeSelf && notice.TitleText.text == "売却確認", "no confirm");
+                notice.OkButton.onClick.Invoke();
+                notice.OnHideEnd();
+
+                PartyHost.Wait(() => GlobalObject.Instance.UserEquipCharacters.Length == 100, "not sold");
+                PartyHost.Wait(() => Icons(manager).Length == 50, "no filled page after the sale");
             }
         }
     }

@@ -129,6 +129,45 @@ namespace Burst.Tests.TeamTrade
             Assert.Equal(new long[] { 11, 14 }, Shown());
         }
 
+        /// <summary>
+        /// 120 tradeable characters make three pages of 50; on page 3 the sort panel's filter to
+        /// fire leaves 80 (two pages) and redraws the page as it does for trade: a full page 1
+        /// shows, not an empty page 3.
+        /// </summary>
+        [Fact]
+        public void AFilterThatShrinksTheListBelowTheShownPageShowsAFilledPage()
+        {
+            var trade = OpenTrade(5000);
+            var global = GlobalObject.Instance;
+            global.UserEquipCharacters = Enumerable.Range(1, 120).Select(i => new UserEquipCharacterDto
+            {
+                Id = i, CharacterId = i, AttackPower = i,
+                CharacterMasterDto = new CharacterMasterDto { Id = i, Rarity = 3, Element = i <= 80 ? AppCode.ElementType.火 : AppCode.ElementType.水 }
+            }).ToArray();
+            global.ResetSortConditions();
+            var page = trade.UITradeCharacterController;
+            page.CharacterScrollView.CharacterIconPrefab = TeamTradeHost.Prefab<CharacterIconController>();
+            page.gameObject.SetActive(true);
+            var view = page.UIScrollViewController;
+            int Shown() => view.GetComponentsInChildren<CharacterIconController>().Length;
+            TeamTradeHost.Until(() => Shown() == 50, "no characters listed");
+            var right = new UnityEngine.EventSystems.PointerEventData(null) { delta = new Vector2(-130f, 0f) };
+            for (var i = 0; i < 2; i++)
+            {
+                Player.RunUntil(() => false, 0.5);
+                view.OnBeginDrag(right);
+                view.OnDrag(right);
+                view.OnEndDrag(right);
+            }
+            TeamTradeHost.Until(() => Shown() == 20, "no page 3");
+
+            global.ElementTypeConditionReactiveProperty.Value = AppCode.ElementType.火;
+            page.ResetDisplay(false);
+
+            TeamTradeHost.Until(() => Shown() == 50, "no filled page after the filter");
+            Assert.Empty(Player.Exceptions);
+        }
+
         /// <summary>The amount stays within the gold owned and a million.</summary>
         [Theory]
         [InlineData(250000, new[] { 100000, 100000, 100000 }, "250,000 ゴルド")]
