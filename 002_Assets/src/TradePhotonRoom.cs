@@ -44,7 +44,6 @@ public class TradePhotonRoom : Photon.PunBehaviour
         // Only valid while inside the lobby. Otherwise the call does nothing and no loading screen
         // is shown.
         if (!PhotonNetwork.insideLobby) return;
-        _isHost = true;
 
         var myUser = SingletonMonoBehaviour<GlobalObject>.Instance.UserInfo;
         var equips = SingletonMonoBehaviour<GlobalObject>.Instance.UserEquipCharacters;
@@ -55,6 +54,7 @@ public class TradePhotonRoom : Photon.PunBehaviour
             NoticeManager.Instance.Error("リーダーが設定されていません。");
             return;
         }
+        _isHost = true;
 
         // The room name is the local uid, so one player can host at most one room under this id at
         // a time.

@@ -91,6 +91,29 @@ namespace Burst.Tests.TeamTrade
         }
 
         /// <summary>
+        /// A recruit refused for want of a leader leaves the player a joiner: with a leader set, a
+        /// joined room's host is read and the player goes on to the next page.
+        /// </summary>
+        [Fact]
+        public void AJoinAfterARecruitRefusedForNoLeaderReadsTheHost()
+        {
+            var trade = OpenTrade(5000);
+            GlobalObject.Instance.UserInfo.LeaderEquipId = 0;
+            trade.UITradeSelectTypeController.RecruitButton.onClick.Invoke();
+            Assert.Equal("リーダーが設定されていません。", TeamTradeHost.Notice("エラー").DetailText.text);
+            Assert.False(PhotonNetwork.inRoom);
+
+            GlobalObject.Instance.UserInfo.LeaderEquipId = 11;
+            var host = new TradePhotonPlayerProperties { Uid = 4004, Nickname = "相手", LeaderId = 104, Location = new GeoLocation(0, 0) };
+            PhotonCloud.CreateRoom("4004",
+                new RoomOptions { maxPlayers = 2, customRoomProperties = new Hashtable { { "TradeRoomParameter", JsonConvert.SerializeObject(new TradePhotonRoomProperties { Host = host }) } } },
+                PhotonNetwork.lobby, new Hashtable { { "RoomUserDto", JsonConvert.SerializeObject(host) } });
+            trade.TradePhotonRoom.JoinRoom("4004");
+
+            TeamTradeHost.Until(() => PhotonNetwork.inRoom && trade.TargetNickname == "相手" && trade.CurrentController != trade.UITradeSelectTypeController, "host not read");
+        }
+
+        /// <summary>
         /// The character page lists only what can be traded: no deck member, locked character or
         /// character of the top rarity; so do the views grouped by skill and by passive skill.
         /// </summary>
