@@ -41,8 +41,8 @@ public static class ObservableAPI
     /// <returns>生成したURI。</returns>
     static string BuildApiUrl(RuntimePlatform platform, string path)
     {
-        // Only Android and iOS map to a server URL; every other platform, including the editor,
-        // yields null, and the public callers pass that null straight into the request.
+        // iOS has its own server URL; every other platform, including the editor, uses the
+        // Android one.
         switch (platform)
         {
             case RuntimePlatform.Android:
@@ -50,7 +50,7 @@ public static class ObservableAPI
             case RuntimePlatform.IPhonePlayer:
                 return ClientSettings.BuildIosApiUrl(path);
             default:
-                return null;
+                return ClientSettings.BuildAndroidApiUrl(path);
         }
     }
 

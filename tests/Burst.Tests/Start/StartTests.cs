@@ -48,6 +48,26 @@ namespace Burst.Tests.Start
             Assert.Empty(Player.Exceptions);
         }
 
+        /// <summary>Off Android and iOS, as in the editor, the settings request goes to the Android URL.</summary>
+        [Fact]
+        public void InTheEditorTheStartTakesTheServersSettings()
+        {
+            Player.Platform = UnityEngine.RuntimePlatform.WindowsEditor;
+            try
+            {
+                StartHost.Begin(StartHost.DataRoot);
+                StartHost.CreateStartupScene();
+
+                Assert.True(Player.RunUntil(() => GlobalObject.Instance.SettingsItem != null, 10), "no settings");
+                Assert.Equal(17, GlobalObject.Instance.SettingsItem.TradeCanRank);
+                Assert.Contains("GET /api/StartupApi/Get 200", _requests);
+            }
+            finally
+            {
+                Player.Platform = UnityEngine.RuntimePlatform.Android;
+            }
+        }
+
         /// <summary>
         /// A settings request without an answer goes to ApiUtil.OnFail, whose notice offers a
         /// retry; the retry, once the server answers, carries the start on to TopScene.
