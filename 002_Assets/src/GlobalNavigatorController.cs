@@ -343,6 +343,7 @@ public class GlobalNavigatorController : SingletonMonoBehaviour<GlobalNavigatorC
         try
         {
             var asyncLoadLevel = Application.LoadLevelAsync(scene);
+            asyncLoadLevel.allowSceneActivation = false;
             this.StartLoading();
 
             yield return new WaitForSeconds(delaySeconds);

@@ -94,6 +94,18 @@ namespace Burst.Tests.HomeShop
             }
         }
 
+        /// <summary>A load with a delay keeps the scene before until the delay has passed.</summary>
+        [Fact]
+        public void ADelayedLoadActivatesItsSceneAfterTheDelay()
+        {
+            HomeShopHost.StartSignedIn(new UserInfoDto { Uid = 9 });
+            GlobalNavigatorController.Instance.LoadScene("HelpScene", 0.5f);
+
+            HomeShopHost.Wait(0.2);
+            Assert.Equal("TopScene", HomeShopHost.LoadedScene);
+            Assert.True(Player.RunUntil(() => HomeShopHost.LoadedScene == "HelpScene", 10), "no load");
+        }
+
         /// <summary>The friends menu's trade opens from the settings' rank on; below it the player is told the rank.</summary>
         [Theory]
         [InlineData(4, false)]
