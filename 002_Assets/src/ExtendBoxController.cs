@@ -71,12 +71,11 @@ String.Join(Environment.NewLine, "キャラクターBOXが最大のため、", "
 
 
     /// <summary>
-    /// Disables ActionPointHealer before any check, and ConfirmAgent_OnCompleteAction is what turns
-    /// it back on, so an early return here leaves it disabled.
+    /// Disables ActionPointHealer once the checks pass and the confirmation opens;
+    /// ConfirmAgent_OnCompleteAction turns it back on when the confirmation closes.
     /// </summary>
     private void RequestApi()
     {
-        ActionPointHealer.Enable = false;
         if (!CheckDiamond()) return;
         // The cap check runs on the client before the request, e.g. a limit of 500 would become
         // 505 and is refused; the server can still answer Box最大の超過.
@@ -87,6 +86,7 @@ String.Join(Environment.NewLine, "キャラクターBOXが最大のため、", "
 
             return;
         }
+        ActionPointHealer.Enable = false;
         ConfirmExtendBox();
     }
 
