@@ -91,13 +91,13 @@ String.Join(Environment.NewLine, "APが<color=yellow>全回復状態</color>で�
     }
 
     /// <summary>
-    /// ActionPointHealer is disabled first and only ConfirmAgent_OnCompleteAction re-enables it, so
-    /// returning on low diamonds leaves it off.
+    /// ActionPointHealer is disabled once the diamonds suffice and the confirmation opens;
+    /// ConfirmAgent_OnCompleteAction re-enables it when the confirmation closes.
     /// </summary>
     private void RequestApi()
     {
-        ActionPointHealer.Enable = false;
         if (!CheckDiamond()) return;
+        ActionPointHealer.Enable = false;
         ConfirmRecoveryAp();
     }
 

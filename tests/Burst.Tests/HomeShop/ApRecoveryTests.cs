@@ -77,6 +77,12 @@ namespace Burst.Tests.HomeShop
             Assert.Equal(enough, recoverAp.CheckDiamond());
             var notice = NoticeManager.Instance.NoticeShortController;
             Assert.Equal(!enough, Player.RunUntil(() => notice.gameObject.activeSelf && notice.TitleText.text == "ダイヤ不足", 1));
+
+            // Its button turns the healer off only while a recovery is being confirmed.
+            ActionPointHealer.Enable = true;
+            Player.Step();
+            recoverAp.Button.onClick.Invoke();
+            Assert.Equal(!enough, ActionPointHealer.Enable);
         }
     }
 }
