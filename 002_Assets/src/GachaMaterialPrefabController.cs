@@ -29,10 +29,10 @@ public class GachaMaterialPrefabController : MonoBehaviour
         {
             ItemBoxImage.gameObject.SetActive(false);
             SetSoulIcon();
+            Animator.enabled = true;
             // The indexer throws if the icon type has no entry in SoulIconParameter.
             Animator.SetTrigger(GachaEffectPrefabController.SoulIconParameter[_iconType]);
             SoulImage.gameObject.SetActive(true);
-            Animator.enabled = true;
         }
         else
         {
