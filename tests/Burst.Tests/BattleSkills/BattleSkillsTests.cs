@@ -238,19 +238,29 @@ namespace Burst.Tests.BattleSkills
             Assert.Empty(Player.Exceptions);
         }
 
-        /// <summary>Phase change: when the enemy at 1 falls, the master at 5 gains attack and defense.</summary>
-        [Fact]
-        public void APhaseChangeBuffsTheMasterWhenAnotherEnemyFalls()
+        /// <summary>
+        /// Phase change: when the enemy at 1 falls, the master at 5 gains attack and defense. With
+        /// the master fallen before the battle, or none at 5, the gimmick is spent: nothing is
+        /// buffed (the fallen master was buffed, and the missing one was buffed as null and threw).
+        /// </summary>
+        [Theory]
+        [InlineData("phase-change", true)]
+        [InlineData("phase-change-fallen-master", false)]
+        [InlineData("phase-change-no-master", false)]
+        public void APhaseChangeBuffsTheMasterWhenAnotherEnemyFalls(string scenario, bool isBuffed)
         {
-            var battle = OpenAtPlayerTurn("phase-change");
-            var master = battle.Enemies.Single(x => x.Character.DeckPosition == DeckPosition.Position5);
+            var battle = OpenAtPlayerTurn(scenario);
+            var master = battle.Enemies.Single(x => x.Character.UniqueId == 90025);
+            var other = battle.Enemies.Single(x => x.Character.DeckPosition == DeckPosition.Position1);
             Assert.False(master.Character.HasAbnormalState(CharacterAbnormalState.攻撃Up));
 
+            Assert.True(battle.TrySetTargetDeckPosition(DeckPosition.Position1));
             TapAllAttacks();
 
-            Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value, 40), "the player's turn did not end");
-            Assert.True(master.Character.HasAbnormalState(CharacterAbnormalState.攻撃Up));
-            Assert.True(master.Character.HasAbnormalState(CharacterAbnormalState.防御Up));
+            Assert.True(Player.RunUntil(() => !battle.Turn.IsPlayer.Value || battle.Battle.IsEnd.Value, 40), "the player's turn did not end");
+            Assert.False(other.Character.IsAlive.Value);
+            Assert.Equal(isBuffed, master.Character.HasAbnormalState(CharacterAbnormalState.攻撃Up));
+            Assert.Equal(isBuffed, master.Character.HasAbnormalState(CharacterAbnormalState.防御Up));
             Assert.Empty(Player.Exceptions);
         }
 

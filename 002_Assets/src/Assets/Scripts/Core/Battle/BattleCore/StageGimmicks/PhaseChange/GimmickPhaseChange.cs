@@ -49,9 +49,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.StageGimmicks.PhaseChange
             // counted as dead. Dead() indexes this by slot, so a slot missing here would throw.
             this._isAlreadyDeads = this.BattleManager.Enemies.ToDictionary(x => x.Character.DeckPosition, y => !y.Character.IsAlive.Value);
             this._master = this.BattleManager.Enemies.FirstOrDefault(x => x.Character.DeckPosition == MasterDeckPosition);
-            // Without a living leader there is nothing to buff. The effect id stays at its default
-            // and no starting buff is applied.
-            if (this._master == null || !this._master.Character.IsAlive.Value) return;
+            // Without a living leader there is nothing to buff, so the gimmick is spent from the
+            // start. The effect id stays at its default and no starting buff is applied.
+            if (this._master == null || !this._master.Character.IsAlive.Value)
+            {
+                this.IsExtinct = true;
+                return;
+            }
 
             // The effect comes from the entry with DetailId 1. If there is none, _effectId stays
             // at its default.
