@@ -191,8 +191,9 @@ namespace Burst.Tests.BattleCore
         }
 
         /// <summary>
-        /// A full burst gauge shows the burst alert, whose 5 s window counts down; with no burst
-        /// entered by then the burst attack is cancelled and the alert closes.
+        /// A full burst gauge shows the burst alert, whose 5 s window counts down; the gauge filled
+        /// again starts the window anew (the countdown it replaced turned the new one off); with no
+        /// burst entered by then the burst attack is cancelled and the alert closes.
         /// </summary>
         [Fact]
         public void AFullGaugeOpensTheBurstWindowWhichCancelsTheBurstUnused()
@@ -206,6 +207,10 @@ namespace Burst.Tests.BattleCore
             Assert.True(battle.BurstAttackState.IsCheckingCancel);
             Assert.True(alert.BurstAlertArea.activeSelf);
             Assert.True(Player.RunUntil(() => alert.CancelTime.text == "3", 5), "no countdown");
+            battle.BurstAttackState.BurstGauge.SetBurstPoint(0);
+            battle.BurstAttackState.BurstGauge.SetBurstPoint(100);
+            Assert.True(Player.RunUntil(() => alert.CancelTime.text == "4", 5), "no new countdown");
+            Assert.True(battle.BurstAttackState.IsCheckingCancel);
             Assert.True(Player.RunUntil(() => battle.BurstAttackState.IsCancelBurstAttack.Value, 5), "not cancelled");
             Assert.False(battle.BurstAttackState.IsCheckingCancel);
             Assert.False(alert.SelfAnimator.GetBool("IsBurst"));

@@ -43,6 +43,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         /// </summary>
         private IDisposable _disposable;
 
+        /// <summary>
+        /// Number of countdowns started; a countdown whose number is no longer the last one has
+        /// been replaced by a newer one.
+        /// </summary>
+        private int _countDownNumber;
+
         public UIBurstAlertMotion(UIBurstAlertController alertController, UIBurstGaugeController gaugeController)
         {
             BattleManager = SingletonMonoBehaviour<BattleManager>.Instance;
@@ -90,17 +96,22 @@ namespace Assets.Scripts.Core.Battle.BattleCore
         public IEnumerator CancelTimeCountAsync(IObserver<Unit> observer, CancellationToken cancel)
         {
             float cancelTime = 0f;
+            var countDownNumber = ++_countDownNumber;
             // The loop ends as soon as the cancel flag turns true, whether it is set here, by the
             // ring drag or elsewhere. Only that route calls OnNext and OnCompleted.
             while (!BattleManager.BurstAttackState.IsCancelBurstAttack.Value)
             {
-                // Disposing the subscription raises this token. The loop then turns the alert off
-                // and stops without completing the observer.
+                // Disposing the subscription raises this token. The loop then turns the alert off,
+                // unless a newer countdown has replaced this one and owns the alert, and stops
+                // without completing the observer.
                 if (cancel.IsCancellationRequested)
                 {
                     try
                     {
-                        MoveBurstOff();
+                        if (countDownNumber == _countDownNumber)
+                        {
+                            MoveBurstOff();
+                        }
                     }
                     catch (Exception ex)
                     {
