@@ -146,10 +146,6 @@ namespace Burst.Shared.Dto.Character
         /// </summary>
         public AttackMotionMasterDto[] AttackMotionMasters { get; set; }
 
-        /// <summary>
-        /// Nested token arrays, such as those added by PassiveSkillMasters, are not flattened here
-        /// and print as their type name.
-        /// </summary>
         public override string ToString()
         {
             return string.Join(" ", TokenProperties().Where(x => x != null).Select(x => x.ToString()).ToArray());
@@ -196,9 +192,8 @@ namespace Burst.Shared.Dto.Character
             }
             if (PassiveSkillMasters != null)
             {
-                // Adds one object array per passive skill, not its elements, so each passive
-                // becomes a single nested token.
-                tokens.AddRange(PassiveSkillMasters.Select(x => x.TokenProperties()).ToArray());
+                // Each passive skill's values are added one token each, as the skill master's are.
+                tokens.AddRange(PassiveSkillMasters.SelectMany(x => x.TokenProperties()).ToArray());
             }
             if (BurstAttackMasterDto != null)
             {
