@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using Assets.Scripts.Components.RaidSceneName.PhotonVersion;
 using Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks;
 using Burst.Shared.Dto.Battle.Const;
+using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.Raid;
 using Burst.Shared.Dto.User;
@@ -127,6 +128,30 @@ namespace Burst.Tests.Raid
             Assert.True(Player.RunUntil(() => gauge.TotalHpSliderFg.value == 415 && gauge.LimitGaugeSliderFg.value == 80, 5), "gauge not set");
             Assert.Equal("BOOST", gauge.LimitGaugeTitle.text);
             Assert.Equal(new[] { false, true, true }, gauge.LimitDotImages.Select(x => x.color == Color.black));
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// Another member's all-party skill that arrives during the attack waits for the turn
+        /// result and plays after it; one that arrives while it plays waits for the next playback
+        /// and the turn goes on without an error (it was added to the list being played, which
+        /// threw).
+        /// </summary>
+        [Fact]
+        public void APartySkillArrivingWhileThePartySkillsPlayBreaksNoPlayback()
+        {
+            var battle = OpenRaid();
+            RunUntilRaidPlayerTurn(1);
+            var gimmick = battle.Battle.LimitGimmick.ActivatingLimitGimmick;
+            var member = new RaidRoomUserDto { UserName = "メンバー" };
+            var skill = new BattleSkillMasterDto { Name = "全体", IsAllParty = true, Category = BattleConstBase.SkillCategory.状態異常, TargetType = BattleConstBase.TargetType.Enemy };
+
+            TapAllAttacks();
+            battle.Turn.AddAllPartySkillExecution(member, skill, true);
+            Assert.True(Player.RunUntil(() => gimmick.CurrentGaugeValue.Value == 120, 30), "no turn result");
+            battle.Turn.AddAllPartySkillExecution(member, skill, true);
+
+            RunUntilRaidPlayerTurn(2);
             Assert.Empty(Player.Exceptions);
         }
 

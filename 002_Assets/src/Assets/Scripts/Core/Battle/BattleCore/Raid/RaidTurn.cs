@@ -627,11 +627,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore.Raid
             BattleManager.AllCharacterControllers.ForEach(o => { o.Character.RevivalCount = 0; });
 
             // Deferred all-party skill effects play after the enemy state settles, and complete is
-            // called only after they finish.
+            // called only after they finish. A skill that arrives while they play stays queued for
+            // the next playback.
             if (_allPartySkillExecutionRoutines.Any())
             {
-                yield return BattleManager.StartCoroutineContinue(_allPartySkillExecutionRoutines);
-                _allPartySkillExecutionRoutines.Clear();
+                var executedCount = _allPartySkillExecutionRoutines.Count;
+                yield return BattleManager.StartCoroutineContinue(_allPartySkillExecutionRoutines.ToArray());
+                _allPartySkillExecutionRoutines.RemoveRange(0, executedCount);
             }
 
             if (complete != null)
