@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using Assets.Scripts.Components.Common;
 using Assets.Scripts.Components.GvGScene.PhotonVersion.FirstRound;
 using Burst.Shared.Dto.Battle.Const;
+using Burst.Shared.Dto.Battle.Core;
 using Burst.Shared.Dto.Character;
 using Burst.Shared.Dto.GvG;
 using Burst.Shared.Dto.User;
@@ -164,6 +165,28 @@ namespace Burst.Tests.GvG
             Assert.Equal(new[] { 0, 95, 190, 200, 0, 40 }, gauge);
             Assert.Equal(BattleConstBase.LimitGimmickModeType.Boost, gimmick.CurrentMode);
             Assert.Equal(0, battle.Battle.LimitGimmick.AddTotalDamageForTurn);
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
+        /// A member's all-party skill that arrives during the attack waits for the turn result and
+        /// plays after it; one that arrives while it plays waits for the next playback and the turn
+        /// goes on without an error (it was added to the list being played, which threw).
+        /// </summary>
+        [Fact]
+        public void APartySkillArrivingWhileThePartySkillsPlayBreaksNoPlayback()
+        {
+            var battle = OpenFirstRound("first");
+            var gimmick = battle.Battle.LimitGimmick.ActivatingLimitGimmick;
+            var member = new GvGFirstRoundRoomUserDto { UserName = "ハル" };
+            var skill = new BattleSkillMasterDto { Name = "全体", IsAllParty = true, Category = BattleConstBase.SkillCategory.状態異常, TargetType = BattleConstBase.TargetType.Enemy };
+
+            TapAllAttacks();
+            battle.Turn.AddAllPartySkillExecution(member, skill, true);
+            Assert.True(Player.RunUntil(() => gimmick.CurrentGaugeValue.Value == 40, 30), "no turn result");
+            battle.Turn.AddAllPartySkillExecution(member, skill, true);
+
+            Assert.True(Player.RunUntil(() => battle.Turn.Count.Value == 2 && battle.Turn.IsPlayer.Value && !battle.Turn.IsChanging.Value, 40), "no second turn" + string.Concat(Player.Exceptions.Select(x => "\n" + x)));
             Assert.Empty(Player.Exceptions);
         }
 

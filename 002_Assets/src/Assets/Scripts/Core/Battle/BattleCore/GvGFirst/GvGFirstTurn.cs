@@ -597,11 +597,12 @@ namespace Assets.Scripts.Core.Battle.BattleCore.GvGFirst
             this.BattleManager.AllCharacterControllers.ForEach(x => x.Character.RevivalCount = 0);
 
             // All-party skill effects deferred during the turn play last, in the order they were
-            // received.
+            // received. A skill that arrives while they play stays queued for the next playback.
             if (this._allPartySkillExecutionRoutines.Any())
             {
-                yield return this.BattleManager.StartCoroutineContinue(this._allPartySkillExecutionRoutines);
-                this._allPartySkillExecutionRoutines.Clear();
+                var executedCount = this._allPartySkillExecutionRoutines.Count;
+                yield return this.BattleManager.StartCoroutineContinue(this._allPartySkillExecutionRoutines.ToArray());
+                this._allPartySkillExecutionRoutines.RemoveRange(0, executedCount);
             }
 
             if (complete != null)
