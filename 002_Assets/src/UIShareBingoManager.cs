@@ -110,9 +110,8 @@ public partial class UIShareBingoManager : SingletonMonoBehaviour<UIShareBingoMa
             if (MaxBingoIconCount < count) {
                 yield break;
             }
-            // _ownShareBingoQuestMember is null when the user is not on the team, and only the
-            // button state above checks for that.
-            ShareBingoIconPrefabControllers[count].Set(d, _shareBingo.ShareBingoQuest.ShareBingoId, _ownShareBingoQuestMember.IsOpened);
+            // A user not on the team has no member entry and can open no panel.
+            ShareBingoIconPrefabControllers[count].Set(d, _shareBingo.ShareBingoQuest.ShareBingoId, _ownShareBingoQuestMember == null || _ownShareBingoQuestMember.IsOpened);
             count++;
         }
     }

@@ -20,9 +20,10 @@ namespace Burst.Tests.TeamTrade
             TeamTradeHost.End();
         }
 
-        private static UIShareBingoManager OpenBingo()
+        private static UIShareBingoManager OpenBingo(int uid = TeamTradeHost.Uid)
         {
             TeamTradeHost.Begin();
+            GlobalObject.Instance.UserInfo.Uid = uid;
             var bingo = new GameObject("UIShareBingoManager").AddComponent<UIShareBingoManager>();
             bingo.UIShareBingoMemberControllers = Enumerable.Range(0, 5).Select(i => new GameObject("member" + i).AddComponent<UIShareBingoMemberController>()).ToArray();
             bingo.ShareBingoRewardPrefabControllers = Enumerable.Range(0, 5).Select(i => new GameObject("reward" + i).AddComponent<ShareBingoRewardPrefabController>()).ToArray();
@@ -54,6 +55,19 @@ namespace Burst.Tests.TeamTrade
             Assert.False(bingo.NoticeText.gameObject.activeSelf);
             Assert.Same(bingo.ShareBingoIconPrefabControllers[0].ProgressSprites[1], bingo.ShareBingoIconPrefabControllers[0].ProgressImage.sprite);
             Assert.Same(bingo.ShareBingoIconPrefabControllers[1].ProgressSprites[0], bingo.ShareBingoIconPrefabControllers[1].ProgressImage.sprite);
+        }
+
+        /// <summary>A user not on the team gets the card's panels filled, none of them open to him.</summary>
+        [Fact]
+        public void BingoForAUserNotOnTheTeamFillsThePanelsClosedToHim()
+        {
+            var bingo = OpenBingo(3003);
+            var panel = bingo.ShareBingoIconPrefabControllers[1];
+
+            Assert.False(bingo.GoToBingoCardButton.interactable);
+            Assert.Same(bingo.ShareBingoIconPrefabControllers[0].ProgressSprites[1], bingo.ShareBingoIconPrefabControllers[0].ProgressImage.sprite);
+            panel.Button.onClick.Invoke();
+            TeamTradeHost.Notice("本日開封済み");
         }
 
         /// <summary>Opening a closed panel: the mission is told, the member marked, the mission listed.</summary>
