@@ -541,7 +541,7 @@ public class UIScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHan
                 var firstRectTransform = firstContent.GetComponent<RectTransform>();
                 _scrollViewContentRectTransform.anchoredPosition = new Vector2(ContentCount <= 2 ? 0 : -firstRectTransform.sizeDelta.x,
                                                                                _scrollViewContentRectTransform.anchoredPosition.y);
-                if (_scrollViewType == ScrollViewType.Horizontal && ContentCount == 2)
+                if (_scrollViewType == ScrollViewType.Horizontal && ContentCount == 2 && _leftArrowImage != null && _rightArrowImage != null)
                 {
                     _leftArrowImage.enabled = false;
                     _rightArrowImage.enabled = true;
@@ -702,8 +702,12 @@ public class UIScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHan
         }
         if (ContentCount == 2)
         {
-            _leftArrowImage.enabled = false;
-            _rightArrowImage.enabled = true;
+            // A view built without arrows has none to switch.
+            if (_leftArrowImage != null && _rightArrowImage != null)
+            {
+                _leftArrowImage.enabled = false;
+                _rightArrowImage.enabled = true;
+            }
         }
         else
         {
@@ -744,8 +748,12 @@ public class UIScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHan
         }
         if (ContentCount == 2)
         {
-            _leftArrowImage.enabled = true;
-            _rightArrowImage.enabled = false;
+            // A view built without arrows has none to switch.
+            if (_leftArrowImage != null && _rightArrowImage != null)
+            {
+                _leftArrowImage.enabled = true;
+                _rightArrowImage.enabled = false;
+            }
         }
         else
         {

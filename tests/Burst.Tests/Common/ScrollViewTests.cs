@@ -111,6 +111,24 @@ namespace Burst.Tests.Common
             Assert.Equal(new[] { "0*", "1", "2" }, Dots());
         }
 
+        /// <summary>A two-entry carousel without arrows steps right and back again.</summary>
+        [Fact]
+        public void TwoEntryCarouselWithoutArrowsStepsBothWays()
+        {
+            Assert.True(Build(ScrollViewType.Horizontal, "a", "b"), "carousel not built");
+            var seen = new List<int>();
+            _view.MoveRight();
+            Assert.True(Player.RunUntil(() => !_view.IsMoving.Value, 5), "still moving right");
+            seen.Add(_view.CurrentContent.Value);
+            _view.MoveLeft();
+            Assert.True(Player.RunUntil(() => !_view.IsMoving.Value, 5), "still moving left");
+            seen.Add(_view.CurrentContent.Value);
+            _view.ResetPosition();
+
+            Assert.Equal(2, seen.Distinct().Count());
+            Assert.Empty(Player.Exceptions);
+        }
+
         /// <summary>
         /// A pager turns its page on a swipe of at least 120 pixels across that strays no more
         /// than 80 up or down.
