@@ -519,12 +519,18 @@ public class UIScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHan
         IsDragging.Value = false;
         IsMoving.Value = false;
 
-        // Arrows are hidden while locked. When ShowButton is set, both arrow images must exist
-        // here.
+        // Arrows are hidden while locked and shown again when unlocked. Each keeps its enabled
+        // state, so a two-entry view shows only the arrow it showed before. When ShowButton is
+        // set, both arrow images must exist to lock.
         if (ShowButton && isEnabled == false)
         {
-            _leftArrowImage.enabled = false;
-            _rightArrowImage.enabled = false;
+            _leftArrowImage.gameObject.SetActive(false);
+            _rightArrowImage.gameObject.SetActive(false);
+        }
+        else if (ShowButton && _leftArrowImage != null && _rightArrowImage != null)
+        {
+            _leftArrowImage.gameObject.SetActive(true);
+            _rightArrowImage.gameObject.SetActive(true);
         }
     }
 

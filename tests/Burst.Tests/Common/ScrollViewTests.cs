@@ -130,6 +130,30 @@ namespace Burst.Tests.Common
         }
 
         /// <summary>
+        /// Arrows hidden while the view is locked come back as they were when it is unlocked: with
+        /// two entries, only the one toward the other entry.
+        /// </summary>
+        [Fact]
+        public void ArrowsComeBackAsTheyWereWhenTheViewIsUnlocked()
+        {
+            _view.ShowButton = true;
+            _view.SetActiveScrollView(true);   // as a panel's OnEnable does before its first build
+            Assert.True(Build(ScrollViewType.Horizontal, "a", "b"), "carousel not built");
+            string Shown() => string.Join(",", new[] { "LeftArrow", "RightArrow" }.Where(x => _view.transform.Find(x).GetComponent<Image>().isActiveAndEnabled));
+
+            Assert.Equal("RightArrow", Shown());
+            _view.SetActiveScrollView(false);
+            _view.SetActiveScrollView(false);
+            Assert.Equal("", Shown());
+            _view.SetActiveScrollView(true);
+            Assert.Equal("RightArrow", Shown());
+            _view.MoveRight();
+            Assert.True(Player.RunUntil(() => !_view.IsMoving.Value, 5), "still moving");
+            Assert.Equal("LeftArrow", Shown());
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
         /// A pager turns its page on a swipe of at least 120 pixels across that strays no more
         /// than 80 up or down.
         /// </summary>
