@@ -457,6 +457,13 @@ public class UIScrollViewController : MonoBehaviour, IBeginDragHandler, IDragHan
         var item = _displayObjects[index];
         _contents.Remove(item);
         _displayObjects.Remove(index);
+        // The entry's dot is named like the entry and goes with it.
+        var light = _lights.FirstOrDefault(x => x.name == item.name);
+        if (light != null)
+        {
+            _lights.Remove(light);
+            Destroy(light);
+        }
         Destroy(item);
         ContentCount -= 1;
     }

@@ -62,6 +62,11 @@ namespace Burst.Tests.Common
             Assert.Equal(3, _view.ContentCount);
             Assert.Equal(new[] { "0", "1", "2" }, Rows().Select(x => x.name));
             Assert.Equal(new[] { "0*", "1", "2" }, Dots());
+
+            _view.DeleteItem(1);
+            Player.Step();
+            Assert.Equal(new[] { "0", "2" }, Rows().Select(x => x.name));
+            Assert.Equal(new[] { "0*", "2" }, Dots());
             Assert.Empty(Player.Exceptions);
         }
 
