@@ -168,6 +168,35 @@ namespace Burst.Tests.BattleCore
         }
 
         /// <summary>
+        /// A player with two attack ups of 30 % (for three of its turns) and then an enemy's attack
+        /// down of 20 % (three enemy turns), which cancels one up. Each keeps its own direction as
+        /// the turns pass (1 + 0.3 - 0.2), and the up is held once: a second down cancels it
+        /// (the turn change turned the down into an up, or the up's re-adding took the down or
+        /// doubled the up).
+        /// </summary>
+        [Fact]
+        public void AnAttackUpAndDownEachLastThroughTheTurnsAndAFreshDownCancelsTheUp()
+        {
+            Open("strong-enemy");
+            RunUntilPlayerTurn();
+            var battle = Manager;
+            var player = battle.Players.Single().Character;
+            player.AddAttackPowerBuff(BattleConstBase.PlayerType.Player, 30, 3, 0, 0);
+            player.AddAttackPowerBuff(BattleConstBase.PlayerType.Player, 30, 3, 0, 0);
+            player.AddAttackPowerBuff(BattleConstBase.PlayerType.Enemy, -20, 3, 0, 0);
+
+            TapAllAttacks();
+
+            Assert.True(Player.RunUntil(() => battle.Turn.Count.Value == 2 && !battle.Turn.IsChanging.Value, 40), "no second turn");
+            Assert.True(player.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃Up));
+            Assert.True(player.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃Down));
+            Assert.Equal(1.1, player.AttackPowerBuff, 6);
+            player.AddAttackPowerBuff(BattleConstBase.PlayerType.Enemy, -20, 3, 0, 0);
+            Assert.False(player.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃Up));
+            Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>
         /// A player of 50 HP (its most, so the hearts its hits drop cannot heal it) against an
         /// enemy it cannot defeat: the enemy's hit (73) defeats it,
         /// the battle is lost, and as the quest allows no continue the player is taken home.

@@ -983,12 +983,9 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
                 if (_attackPowerBuffEffects.Any(x => x.AbnormalState == abnormalState))
                 {
-                    // This rewrite sets AbnormalState to the current state on every entry in the
-                    // list, including entries of the opposite direction, which then take this
-                    // state's type.
                     _attackPowerBuffEffects = _attackPowerBuffEffects.Select(x => new AbnormalStateStruct
                     {
-                        AbnormalState = abnormalState,
+                        AbnormalState = x.AbnormalState,
                         ExecutionPlayerType = x.ExecutionPlayerType,
                         EffectTurn = (x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide) ? x.EffectTurn - 1 : x.EffectTurn,
                         EffectValue = x.EffectValue,
@@ -1001,14 +998,16 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     _attackPowerBuffEffects.RemoveAll(x => x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide && x.EffectTurn <= 0);
 
                     var effect = _attackPowerBuffEffects.Where(x => x.AbnormalState == abnormalState).ToArray();
+                    // Re-adding through AddAttackPowerBuff rebuilds the modifier and logs the buff;
+                    // the list is then put back, so no survivor is doubled and no opposite entry is
+                    // removed.
+                    var buffEffects = _attackPowerBuffEffects.ToList();
                     for (int i = 0; i < effect.Length; i++)
                     {
-                        // Re-adding goes through AddAttackPowerBuff, which removes one opposite
-                        // entry and appends a fresh copy of each survivor, so each survivor then
-                        // appears twice in the list.
                         AddAttackPowerBuff(effect[i].ExecutionPlayerType, effect[i].EffectValue,
                                                 effect[i].EffectTurn, effect[i].ExecutionEffectId, effect[i].TriggerEffectId);
                     }
+                    _attackPowerBuffEffects = buffEffects;
                 }
             }
 
@@ -1021,7 +1020,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 {
                     _attackPowerBuffEffects = _attackPowerBuffEffects.Select(x => new AbnormalStateStruct
                     {
-                        AbnormalState = abnormalState,
+                        AbnormalState = x.AbnormalState,
                         ExecutionPlayerType = x.ExecutionPlayerType,
                         EffectTurn = (x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide) ? x.EffectTurn - 1 : x.EffectTurn,
                         EffectValue = x.EffectValue,
@@ -1033,11 +1032,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
                     var effect = _attackPowerBuffEffects.Where(x => x.AbnormalState == abnormalState).ToArray();
 
+                    var buffEffects = _attackPowerBuffEffects.ToList();
                     for (int i = 0; i < effect.Length; i++)
                     {
                         AddAttackPowerBuff(effect[i].ExecutionPlayerType, effect[i].EffectValue,
                                                 effect[i].EffectTurn, effect[i].ExecutionEffectId, effect[i].TriggerEffectId);
                     }
+                    _attackPowerBuffEffects = buffEffects;
                 }
             }
 
@@ -1050,7 +1051,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 {
                     _defenseBuffEffects = _defenseBuffEffects.Select(x => new AbnormalStateStruct
                     {
-                        AbnormalState = abnormalState,
+                        AbnormalState = x.AbnormalState,
                         ExecutionPlayerType = x.ExecutionPlayerType,
                         EffectTurn = (x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide) ? x.EffectTurn - 1 : x.EffectTurn,
                         EffectValue = x.EffectValue,
@@ -1061,11 +1062,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     _defenseBuffEffects.RemoveAll(x => x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide && x.EffectTurn <= 0);
 
                     var effect = _defenseBuffEffects.Where(x => x.AbnormalState == abnormalState).ToArray();
+                    var buffEffects = _defenseBuffEffects.ToList();
                     for (int i = 0; i < effect.Length; i++)
                     {
                         AddDefenseBuff(effect[i].ExecutionPlayerType, effect[i].EffectValue,
                                             effect[i].EffectTurn, effect[i].ExecutionEffectId, effect[i].TriggerEffectId);
                     }
+                    _defenseBuffEffects = buffEffects;
                 }
             }
 
@@ -1078,7 +1081,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 {
                     _defenseBuffEffects = _defenseBuffEffects.Select(x => new AbnormalStateStruct
                     {
-                        AbnormalState = abnormalState,
+                        AbnormalState = x.AbnormalState,
                         ExecutionPlayerType = x.ExecutionPlayerType,
                         EffectTurn = (x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide) ? x.EffectTurn - 1 : x.EffectTurn,
                         EffectValue = x.EffectValue,
@@ -1089,11 +1092,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     _defenseBuffEffects.RemoveAll(x => x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide && x.EffectTurn <= 0);
 
                     var effect = _defenseBuffEffects.Where(x => x.AbnormalState == abnormalState).ToArray();
+                    var buffEffects = _defenseBuffEffects.ToList();
                     for (int i = 0; i < effect.Length; i++)
                     {
                         AddDefenseBuff(effect[i].ExecutionPlayerType, effect[i].EffectValue,
                                             effect[i].EffectTurn, effect[i].ExecutionEffectId, effect[i].TriggerEffectId);
                     }
+                    _defenseBuffEffects = buffEffects;
                 }
             }
 
@@ -1106,7 +1111,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 {
                     _burstAttackBuffEffects = _burstAttackBuffEffects.Select(x => new AbnormalStateStruct
                     {
-                        AbnormalState = abnormalState,
+                        AbnormalState = x.AbnormalState,
                         ExecutionPlayerType = x.ExecutionPlayerType,
                         EffectTurn = (x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide) ? x.EffectTurn - 1 : x.EffectTurn,
                         EffectValue = x.EffectValue,
@@ -1117,11 +1122,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     _burstAttackBuffEffects.RemoveAll(x => x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide && x.EffectTurn <= 0);
 
                     var effect = _burstAttackBuffEffects.Where(x => x.AbnormalState == abnormalState).ToArray();
+                    var buffEffects = _burstAttackBuffEffects.ToList();
                     for (int i = 0; i < effect.Length; i++)
                     {
                         AddBurstAttackBuff(effect[i].ExecutionPlayerType, effect[i].EffectValue,
                                             effect[i].EffectTurn, effect[i].ExecutionEffectId, effect[i].TriggerEffectId);
                     }
+                    _burstAttackBuffEffects = buffEffects;
                 }
             }
 
@@ -1134,7 +1141,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 {
                     _burstAttackBuffEffects = _burstAttackBuffEffects.Select(x => new AbnormalStateStruct
                     {
-                        AbnormalState = abnormalState,
+                        AbnormalState = x.AbnormalState,
                         ExecutionPlayerType = x.ExecutionPlayerType,
                         EffectTurn = (x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide) ? x.EffectTurn - 1 : x.EffectTurn,
                         EffectValue = x.EffectValue,
@@ -1145,11 +1152,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     _burstAttackBuffEffects.RemoveAll(x => x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide && x.EffectTurn <= 0);
 
                     var effect = _burstAttackBuffEffects.Where(x => x.AbnormalState == abnormalState).ToArray();
+                    var buffEffects = _burstAttackBuffEffects.ToList();
                     for (int i = 0; i < effect.Length; i++)
                     {
                         AddBurstAttackBuff(effect[i].ExecutionPlayerType, effect[i].EffectValue,
                                             effect[i].EffectTurn, effect[i].ExecutionEffectId, effect[i].TriggerEffectId);
                     }
+                    _burstAttackBuffEffects = buffEffects;
                 }
             }
 
@@ -1162,7 +1171,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 {
                     _skillAttackBuffEffects = _skillAttackBuffEffects.Select(x => new AbnormalStateStruct
                     {
-                        AbnormalState = abnormalState,
+                        AbnormalState = x.AbnormalState,
                         ExecutionPlayerType = x.ExecutionPlayerType,
                         EffectTurn = (x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide) ? x.EffectTurn - 1 : x.EffectTurn,
                         EffectValue = x.EffectValue,
@@ -1173,11 +1182,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     _skillAttackBuffEffects.RemoveAll(x => x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide && x.EffectTurn <= 0);
 
                     var effect = _skillAttackBuffEffects.Where(x => x.AbnormalState == abnormalState).ToArray();
+                    var buffEffects = _skillAttackBuffEffects.ToList();
                     for (int i = 0; i < effect.Length; i++)
                     {
                         AddSkillAttackBuff(effect[i].ExecutionPlayerType, effect[i].EffectValue,
                                             effect[i].EffectTurn, effect[i].ExecutionEffectId, effect[i].TriggerEffectId);
                     }
+                    _skillAttackBuffEffects = buffEffects;
                 }
             }
 
@@ -1190,7 +1201,7 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                 {
                     _skillAttackBuffEffects = _skillAttackBuffEffects.Select(x => new AbnormalStateStruct
                     {
-                        AbnormalState = abnormalState,
+                        AbnormalState = x.AbnormalState,
                         ExecutionPlayerType = x.ExecutionPlayerType,
                         EffectTurn = (x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide) ? x.EffectTurn - 1 : x.EffectTurn,
                         EffectValue = x.EffectValue,
@@ -1201,11 +1212,13 @@ namespace Assets.Scripts.Core.Battle.BattleCore
                     _skillAttackBuffEffects.RemoveAll(x => x.AbnormalState == abnormalState && x.ExecutionPlayerType == turnSide && x.EffectTurn <= 0);
 
                     var effect = _skillAttackBuffEffects.Where(x => x.AbnormalState == abnormalState).ToArray();
+                    var buffEffects = _skillAttackBuffEffects.ToList();
                     for (int i = 0; i < effect.Length; i++)
                     {
                         AddSkillAttackBuff(effect[i].ExecutionPlayerType, effect[i].EffectValue,
                                             effect[i].EffectTurn, effect[i].ExecutionEffectId, effect[i].TriggerEffectId);
                     }
+                    _skillAttackBuffEffects = buffEffects;
                 }
             }
         }
