@@ -172,7 +172,8 @@ namespace Burst.Tests.BattleCore
         /// down of 20 % (three enemy turns), which cancels one up. Each keeps its own direction as
         /// the turns pass (1 + 0.3 - 0.2), and the up is held once: a second down cancels it
         /// (the turn change turned the down into an up, or the up's re-adding took the down or
-        /// doubled the up).
+        /// doubled the up). The skill attack's up and down do the same (its down took another down
+        /// and left the up).
         /// </summary>
         [Fact]
         public void AnAttackUpAndDownEachLastThroughTheTurnsAndAFreshDownCancelsTheUp()
@@ -184,6 +185,9 @@ namespace Burst.Tests.BattleCore
             player.AddAttackPowerBuff(BattleConstBase.PlayerType.Player, 30, 3, 0, 0);
             player.AddAttackPowerBuff(BattleConstBase.PlayerType.Player, 30, 3, 0, 0);
             player.AddAttackPowerBuff(BattleConstBase.PlayerType.Enemy, -20, 3, 0, 0);
+            player.AddSkillAttackBuff(BattleConstBase.PlayerType.Player, 30, 3, 0, 0);
+            player.AddSkillAttackBuff(BattleConstBase.PlayerType.Player, 30, 3, 0, 0);
+            player.AddSkillAttackBuff(BattleConstBase.PlayerType.Enemy, -20, 3, 0, 0);
 
             TapAllAttacks();
 
@@ -193,6 +197,11 @@ namespace Burst.Tests.BattleCore
             Assert.Equal(1.1, player.AttackPowerBuff, 6);
             player.AddAttackPowerBuff(BattleConstBase.PlayerType.Enemy, -20, 3, 0, 0);
             Assert.False(player.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃Up));
+            Assert.True(player.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキルUp));
+            Assert.True(player.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキルDown));
+            Assert.Equal(1.1, player.SkillAttackBuff, 6);
+            player.AddSkillAttackBuff(BattleConstBase.PlayerType.Enemy, -20, 3, 0, 0);
+            Assert.False(player.HasAbnormalState(BattleConstBase.CharacterAbnormalState.攻撃スキルUp));
             Assert.Empty(Player.Exceptions);
         }
 

@@ -552,10 +552,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
 
             if (bonus < 0)
             {
-                //スキル攻撃力ダウンを発見したら削除
-                if (_skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルDown))
+                //スキル攻撃力アップを発見したら削除
+                if (_skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルUp))
                 {
-                    var up = _skillAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルDown);
+                    var up = _skillAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルUp);
                     _skillAttackBuffEffects.Remove(up);
                 }
 
@@ -579,10 +579,10 @@ namespace Assets.Scripts.Core.Battle.BattleCore
             }
             else if (bonus > 0)
             {
-                //スキル攻撃力アップを発見したら削除
-                if (_skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルUp))
+                //スキル攻撃力ダウンを発見したら削除
+                if (_skillAttackBuffEffects.Any(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルDown))
                 {
-                    var down = _skillAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルUp);
+                    var down = _skillAttackBuffEffects.First(x => x.AbnormalState == BattleConstBase.CharacterAbnormalState.攻撃スキルDown);
                     _skillAttackBuffEffects.Remove(down);
                 }
 
