@@ -562,7 +562,7 @@ public partial class UIRaidGaugeController : MonoBehaviour
 
 	try
 	{
-	    if (LimitDotImages.Any())
+	    if (!cancel.IsCancellationRequested && LimitDotImages.Any())
 	    {
 		LimitDotImages.ForEach(x => { x.color = colorE; });
 	    }
@@ -598,7 +598,7 @@ public partial class UIRaidGaugeController : MonoBehaviour
 
 	try
 	{
-	    if (LimitDotImages.Any(x => x))
+	    if (!cancel.IsCancellationRequested && LimitDotImages.Any(x => x))
 	    {
 		LimitDotImages.Where(x => x).ForEach(x => { x.color = colorS; });
 	    }

@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using Assets.Scripts.Components.RaidSceneName.PhotonVersion;
 using Assets.Scripts.Core.Battle.BattleCore.LimitGimmicks;
 using Burst.Shared.Dto.Battle.Const;
@@ -160,7 +162,8 @@ namespace Burst.Tests.Raid
         /// damage to the enemy side fills the gauge, and only the own damage counts toward the
         /// turn's total sent to the server; reaching the border (200) moves the mode on (Normal,
         /// Boost, Rest, Normal), drops the rest of the damage and locks the gauge until the next
-        /// countdown; the countdown stands still in Rest and never goes below 1.
+        /// countdown; the countdown stands still in Rest and never goes below 1, and the limit
+        /// attack's reset of it to 4 puts out the flashing turn dots.
         /// </summary>
         [Fact]
         public void TheGaugeMovesTheModeOnAtItsBorderAndTheCountdownStopsAtOne()
@@ -194,12 +197,30 @@ namespace Burst.Tests.Raid
             limit.IncrementCurrentGaugeValue(250, BattleConstBase.PlayerType.Enemy, true);
             Assert.Equal((BattleConstBase.LimitGimmickModeType.Normal, 0), (gimmick.CurrentMode, gimmick.CurrentGaugeValue.Value));
 
+            Player.ClockRate = 0;
             countdown();
             countdown();
             countdown();
             Assert.Equal(1, gimmick.CurrentCastTurn.Value);
             Assert.Equal(3, UIRootManager.Instance.BattleLog.GetLogList().Count(x => x.Contains("「Gimmick」のMode")));
+
+            // The dots began to flash at 1 with the clock stopped; the limit attack sets the countdown
+            // back to 4 in the frame in which the flash's pulse has run its time: the dots all go out
+            // and the stopped flash, ending its pulse the next frame, leaves them out.
+            Player.ClockRate = 1;
+            Thread.Sleep(200);
+            battle.StartCoroutine(ResetCastTurn(gimmick));
+            Player.Step();
+            Player.Step();
+            Assert.Equal(new[] { true, true, true }, UIRootManager.Instance.UiRaidGaugeController.LimitDotImages.Select(x => x.color == Color.black));
             Assert.Empty(Player.Exceptions);
+        }
+
+        /// <summary>The limit attack's reset of the countdown, made inside a frame by a battle coroutine.</summary>
+        private static IEnumerator ResetCastTurn(AbstractLimitGimmick gimmick)
+        {
+            yield return null;
+            gimmick.CurrentCastTurn.Value = 4;
         }
 
         /// <summary>
