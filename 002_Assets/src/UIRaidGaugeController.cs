@@ -444,7 +444,7 @@ public partial class UIRaidGaugeController : MonoBehaviour
 
 	try
 	{
-	    if (LimitGaugeImageFg)
+	    if (!cancel.IsCancellationRequested && LimitGaugeImageFg)
 	    {
 		LimitGaugeImageFg.color = colorE;
 	    }
@@ -480,7 +480,7 @@ public partial class UIRaidGaugeController : MonoBehaviour
 
 	try
 	{
-	    if (LimitGaugeImageFg)
+	    if (!cancel.IsCancellationRequested && LimitGaugeImageFg)
 	    {
 		LimitGaugeImageFg.color = colorS;
 	    }

@@ -216,6 +216,41 @@ namespace Burst.Tests.Raid
             Assert.Empty(Player.Exceptions);
         }
 
+        /// <summary>
+        /// The gauge flashes in Boost and takes Rest's colour when it moves on to Rest, also when
+        /// the stopped flash's pulse ends the frame after its slide into Rest.
+        /// </summary>
+        [Fact]
+        public void TheGaugeMovingOnToRestStopsItsBoostFlashInRestsColour()
+        {
+            var battle = OpenRaid();
+            RunUntilRaidPlayerTurn(1);
+            var limit = battle.Battle.LimitGimmick;
+            var gauge = UIRootManager.Instance.UiRaidGaugeController;
+            limit.IncrementCurrentGaugeValue(200, BattleConstBase.PlayerType.Enemy, true);
+            Assert.True(Player.RunUntil(() => gauge.LimitGaugeTitle.text == "BOOST", 5), "no Boost");
+            // The clock stops as the Boost flash begins; a countdown opens the gauge for the border
+            // into Rest.
+            Player.ClockRate = 0;
+            battle.StartCoroutine(limit.ExecuteDecrementCastTurn());
+            limit.IncrementCurrentGaugeValue(200, BattleConstBase.PlayerType.Enemy, true);
+            Player.Step();
+
+            // The slide into Rest runs its time in one frame of fast game time, short of the flash's
+            // pulse; the pulse has run its time in the frame in which the slide ends.
+            Time.timeScale = 1000;
+            Player.ClockRate = 1;
+            Thread.Sleep(1);
+            Player.Step();
+            Time.timeScale = 1;
+            Thread.Sleep(200);
+            Player.Step();
+            Player.Step();
+            Assert.Equal("REST", gauge.LimitGaugeTitle.text);
+            Assert.Equal((Color)new Color32(0, 180, 255, 255), gauge.LimitGaugeImageFg.color);
+            Assert.Empty(Player.Exceptions);
+        }
+
         /// <summary>The limit attack's reset of the countdown, made inside a frame by a battle coroutine.</summary>
         private static IEnumerator ResetCastTurn(AbstractLimitGimmick gimmick)
         {
